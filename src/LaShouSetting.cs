@@ -1,0 +1,1 @@
+using System; using System.Collections.Generic; using System.Text; namespace UnionMallSync.LaShou { 	public class LaShouSetting 	{ 		public static string UNION_MALL_ID = "LASHOU"; 		public static string UNION_MALL_NAME = "拉手网"; 	} }

@@ -1,0 +1,9 @@
+namespace UnionMallSync.VJIASOP
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class VJIASOPAPI
+    {
+    }
+}

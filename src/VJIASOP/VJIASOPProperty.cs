@@ -1,0 +1,6 @@
+namespace UnionMallSync.VJIASOP
+{
+    public class VJIASOPProperty : ISyncProperty
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace UnionMallSync.VjiaStockOrder {
+    using System.Xml.Serialization;
+    using System.Web.Services.Protocols;
+    using System.Web.Services;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.6.1586.0")]
+    public delegate void GetStockUpAmountCompletedEventHandler(object sender, GetStockUpAmountCompletedEventArgs e);
+}

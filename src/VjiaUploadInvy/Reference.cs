@@ -1,0 +1,10 @@
+namespace UnionMallSync.VjiaUploadInvy {
+    using System.Xml.Serialization;
+    using System.Web.Services.Protocols;
+    using System.ComponentModel;
+    using System.Web.Services;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.6.1586.0")]
+    public delegate void AddInfoCompletedEventHandler(object sender, System.ComponentModel.AsyncCompletedEventArgs e);
+}

@@ -1,0 +1,9 @@
+namespace UnionMallSync.VjiaUploadInvy3 {
+    using System.Xml.Serialization;
+    using System.Web.Services.Protocols;
+    using System.Web.Services;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.6.1586.0")]
+    public delegate void StorageSyncCompletedEventHandler(object sender, StorageSyncCompletedEventArgs e);
+}

@@ -1,0 +1,12 @@
+using Tiger.UnionWall;
+
+
+namespace UnionMallSync.YouLe
+{
+    /// <summary>
+    /// Empty; all behaviour comes from Handler.
+    /// </summary>
+    public class YouLeProperty : Handler, ISyncProperty
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnionMallEntity;
+using UnionMallBll;
+
+namespace UnionMallSync._3G
+{
+    public partial class _3GCategory : ISyncCategory
+    {
+    }
+}
