@@ -1,4 +1,4 @@
-using System; using System.Collections; using System.Text; using System.Text.RegularExpressions; using Tiger.EShop.Entity; using Top.Api; using System.Web; using UnionMallEntity; using UnionMallBll; using System.Collections.Generic; using System.IO; using Tiger.Common.WebApplication; using Tiger.Common; using Tiger.EShop.BusinessLogic; namespace UnionMallSync.LaShou { 	public class LaShouProduct : Handler, ISyncProduct 	{
+using System; using System.Collections; using System.Text; using System.Text.RegularExpressions; using Tiger.EShop.Entity; using Top.Api; using System.Web; using UnionMallEntity; using UnionMallBll; using System.Collections.Generic; using System.IO; using Tiger.Common; using Tiger.EShop.BusinessLogic; namespace UnionMallSync.LaShou { 	public class LaShouProduct : Handler, ISyncProduct 	{
 	    /// <summary>
 	    /// Left empty on purpose: this overload does nothing, while the one without a parameter
 	    /// throws.

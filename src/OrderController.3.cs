@@ -1,4 +1,3 @@
-using book.union_mall.sdk.domain.top;
 using LeFeng.POP.OpenAPI;
 using System;
 using System.Linq;

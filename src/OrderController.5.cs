@@ -10,8 +10,6 @@ using System.Security.Cryptography;
 using Tiger.EShop.BusinessLogic;
 using System.Configuration;
 using System.Windows.Forms;
-using UnionMallSync.taobao.qimen.config;
-using UnionMallSync.taobao.qimen.request;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using UnionMallSync.BEIBEI;

@@ -10,13 +10,7 @@ using System.Xml.Serialization;
 using System.ServiceModel;
 using UnionMallEntity;
 using UnionMallBll;
-using System.ServiceModel.Web;
 using System.Runtime.Serialization.Json;
-using UnionMallSync.com.vip.vop.ipp.order.submitship;
-using com.vip.osp.sdk.exception;
-using UnionMallSync.com.vip.vop.osp.service.ordnotification;
-using UnionMallSync.blk.tp.v1.BKInterface;
-using UnionMallSync.blk.tp.v1.Entity;
 
 namespace UnionMallSync
 {

@@ -4,7 +4,7 @@ using System.Web;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnionMallBll;
-using UnionMallEntity.UMProductDS;
+using static UnionMallEntity.UMProductDS;
 
 
 namespace UnionMallSync

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Tiger.Common;
-using UnionMallModel;
 using Tiger.EShop.BusinessLogic;
 using Tiger.EShop.Entity;
 using UnionMallBll;

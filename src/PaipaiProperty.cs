@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using Newtonsoft.Json.Linq;
 using UnionMallBll;
-using UnionMallEntity.UMProductDS;
+using static UnionMallEntity.UMProductDS;
 
 
 namespace UnionMallSync

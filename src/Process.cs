@@ -24,7 +24,6 @@ using UnionMallSync.VelreTra;
 using UnionMallSync.JalreLor;
 using UnionMallSync.JDWomen;
 using UnionMallSync.SuperMall;
-using UnionMallSync.JDBSX;
 
 using UnionMallSync.JDSOP;
 
@@ -36,7 +35,6 @@ using UnionMallSync.VANCL;
 using UnionMallSync.VJIASOP;
 using UnionMallSync.Jumei;
 using UnionMallSync.YouGou;
-using UnionMallSync.JDLOG;
 
 using UnionMallSync.WEIKEDUO;
 using UnionMallSync.OKBUYSOP;

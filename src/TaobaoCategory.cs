@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnionMallBll;
-using UnionMallEntity.UMProductDS;
+using static UnionMallEntity.UMProductDS;
 
 using Top.Api;
 using Top.Api.Domain;

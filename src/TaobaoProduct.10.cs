@@ -15,6 +15,7 @@ using Top.Api.Request;
 using Top.Api.Util;
 
 using UnionMallSync.tmallsync;
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 using UnionMallEntity;
 using UnionMallBll;
 using UnionMallSync;

@@ -31,7 +31,7 @@ namespace UnionMallSync
 
             ///判断喜喜网是否有白红水印
 
-            if ((DownLoadImage.Instance.CheckXXWaterMark(site, styleID, tbsplitstyle, ref isWatermark) && (!split|isWatermark)))
+            if ((DownLoadImage.Instance.CheckXXWaterMark(site, styleID, tbsplitstyle, out isWatermark) && (!split|isWatermark)))
             {
                 if (isWatermark)
                     for (int i = 4;i >= 0;i--)

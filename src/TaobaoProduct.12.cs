@@ -9,12 +9,12 @@ using Top.Api;
 using Top.Api.Request;
 using Top.Api.Response;
 using Top.Api.Domain;
-using Tiger.ProcessEshopPhoto;
 using UnionMallBll;
 using UnionMallEntity;
 using UnionMallSync;
 using DownLoadPhoto;
 using ImageEit;
+using ImageChange = ImageEit.ImageChange;
 using VirtualWare;
 using Microsoft.Office.Interop.Excel;
 

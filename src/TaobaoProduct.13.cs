@@ -27,7 +27,7 @@ namespace UnionMallSync
                 req.NumIid = IID;
                 // The call goes through the shared client under the configured mall name; all
                 // methods in this class use this same session.
-                ItemUpdateDelistingResponse rsp = TaobaoClient.Instance.SyncClient.ItemUpdateDelistingExecute(req, TaobaoSetting.UNION_MALL_NAME);            
+                ItemUpdateDelistingResponse rsp = TaobaoClient.Instance.SyncClient.ItemUpdateDelistingExecute2(req, TaobaoSetting.UNION_MALL_NAME);            
                 if (rsp.IsError)
                 {
                     Log("Taobao itemDelisting error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
@@ -189,7 +189,7 @@ namespace UnionMallSync
             req.Num = quantity;
             try
             {
-                ItemUpdateListingResponse rsp = TaobaoClient.Instance.SyncClient.ItemUpdateListingExecute(req, TaobaoSetting.UNION_MALL_NAME);
+                ItemUpdateListingResponse rsp = TaobaoClient.Instance.SyncClient.ItemUpdateListingExecute2(req, TaobaoSetting.UNION_MALL_NAME);
                 //rsp.IsError 表示请求是否出错了，如果没有出错返回数据，否则是详细的错误信息
                 //rsp.ErrCode,rsp.ErrMsg 错误码和错误信息
                 if (rsp.IsError)

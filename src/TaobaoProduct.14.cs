@@ -146,7 +146,7 @@ namespace UnionMallSync
                         strbody.AppendLine("操作机号:" + Environment.MachineName);
                         strbody.AppendLine("</br>");
                         strbody.AppendLine("</span>");
-                        this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuFreeShip方法时出错", strbody.ToString());
+                        ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuFreeShip方法时出错", strbody.ToString());
                     }
                 }
             }
@@ -225,7 +225,7 @@ namespace UnionMallSync
                         strbody.AppendLine("操作机号:" + Environment.MachineName);
                         strbody.AppendLine("</br>");
                         strbody.AppendLine("</span>");
-                        this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuFreeShip方法时出错", strbody.ToString());
+                        ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuFreeShip方法时出错", strbody.ToString());
                     }
                 }
             }
@@ -289,7 +289,7 @@ namespace UnionMallSync
                             strbody.AppendLine("操作机号:" + Environment.MachineName);
                             strbody.AppendLine("</br>");
                             strbody.AppendLine("</span>");
-                            this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuFreeShip方法时出错", strbody.ToString());
+                            ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuFreeShip方法时出错", strbody.ToString());
                         }
                     }
                 }
@@ -426,7 +426,7 @@ namespace UnionMallSync
                             strbody.AppendLine("操作机号: " + Environment.MachineName);
                             strbody.AppendLine("</br>");
                             strbody.AppendLine("</span>");
-                            this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行ProductAddResponse方法时出错", strbody.ToString());
+                            ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行ProductAddResponse方法时出错", strbody.ToString());
                         }
                     }
                 }
@@ -474,7 +474,7 @@ namespace UnionMallSync
                                 strbody.AppendLine("操作机号: " + Environment.MachineName);
                                 strbody.AppendLine("</br>");
                                 strbody.AppendLine("</span>");
-                                this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行ProductAddResponse方法时出错", strbody.ToString());
+                                ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行ProductAddResponse方法时出错", strbody.ToString());
                             }
                         }
                     }
@@ -585,7 +585,7 @@ namespace UnionMallSync
                                             strbody.AppendLine("操作机号:" + Environment.MachineName);
                                             strbody.AppendLine("</br>");
                                             strbody.AppendLine("</span>");
-                                            this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行ItemSkuUpdateResponse时出错", strbody.ToString());
+                                            ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行ItemSkuUpdateResponse时出错", strbody.ToString());
                                         }
                                     }
                                 }

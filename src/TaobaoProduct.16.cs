@@ -3,12 +3,10 @@ using System.Data;
 using System.Text;
 using System.Collections.Generic;
 using Tiger.Common;
-using UnionMallDac;
 using UnionMallEntity;
 using UnionMallBll;
 using Top.Api.Util;
 using System.Data.SqlClient;
-using USPlanApi;
 using System.Collections;
 
 /// <summary>
@@ -721,7 +719,7 @@ namespace UnionMallSync
             string Itemnumber = "";
             string ItemPrice = "";
             string sql_value = @"INSERT dbo.tbonsale( styleid, type, property )VALUES  ( @styleid,@type,@property)";
-            string connectionString = "Server=db-server.example;Integrated Security=false;Packet Size=32768;Database=eshop;uid=<db_user>;password=<db_password>;max pool size=512";
+            string connectionString = Tools.tiger13eshopconn;
 
             List<Top.Api.Domain.Item> product2 = GetItemsNew(UnionMallSync.tmallsync.Approve_Status.ALL, ref strErrMsg);
             foreach (Top.Api.Domain.Item product111 in product2)
@@ -736,15 +734,10 @@ namespace UnionMallSync
                     ItemPrice = product111.Price;
                     // A new connection is opened for each row. Nothing is batched, and there is no
                     // transaction, so a failure partway keeps the rows already inserted.
-                    using (SqlConnection conn = new SqlConnection(connectionString))
-                    using (SqlCommand cmd = new SqlCommand(sql_value, conn))
-                    {
-                        cmd.Parameters.AddWithValue("@styleid", Itemnumber ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@type", typeid ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@property", ItemPrice ?? string.Empty);
-                        conn.Open();
-                        cmd.ExecuteNonQuery();
-                    }
+                    DBClient.NonQuery(sql_value, new SqlParameter[] {
+                        new SqlParameter("@styleid", Itemnumber ?? string.Empty),
+                        new SqlParameter("@type", typeid ?? string.Empty),
+                        new SqlParameter("@property", ItemPrice ?? string.Empty) }, connectionString);
                 }
             }
         }
@@ -802,7 +795,7 @@ namespace UnionMallSync
                                 innerText.AppendLine("</br>");
                                 innerText.AppendLine("</span>");
 
-                                this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 删除属性出错", innerText.ToString());
+                                ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 删除属性出错", innerText.ToString());
                             }
                         }
                     }
@@ -823,7 +816,7 @@ namespace UnionMallSync
                 innerText.AppendLine("</br>");
                 innerText.AppendLine("</span>");
 
-                this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 删除属性出错", innerText.ToString());
+                ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 删除属性出错", innerText.ToString());
             }
         }
 
@@ -858,7 +851,7 @@ namespace UnionMallSync
                 innerText.AppendLine("</br>");
                 innerText.AppendLine("</span>");
 
-                this.ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 下架商品库存更新为0出错", innerText.ToString());
+                ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 下架商品库存更新为0出错", innerText.ToString());
             }
         }
 

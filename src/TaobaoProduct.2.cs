@@ -9,7 +9,7 @@ using Top.Api.Domain;
 using Top.Api.Request;
 using Top.Api.Response;
 using UnionMallBll;
-using UnionMallBll.UMTools;
+using static UnionMallBll.UMTools;
 //淘宝相关类
 namespace UnionMallSync
 {

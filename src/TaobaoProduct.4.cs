@@ -9,6 +9,7 @@ using Top.Api.Util;
 using Top.Schema.Factory;
 using Top.Schema.Fields;
 using Top.Schema.Rules;
+using Rule = Top.Schema.Rules.Rule;
 using Top.Schema.Values;
 using System.Net.Mail;
 using System.Text;

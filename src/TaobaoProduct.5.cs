@@ -5,8 +5,6 @@ using System.Text;
 using System.Configuration;
 using System.IO;
 using System.Web.Services;
-using Gif.Service;
-using Tiger.Message;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
 using UnionMallBll;
@@ -23,9 +21,6 @@ using Top.Api.DataObject;
 using UnionMallSync.Taobao;
 using UnionMallSync.tmallsync;
 using System.Web;
-using UMBLL;
-using UMEntity;
-using UMBLL.ERP;
 
 namespace UnionMallSync
 {

@@ -18,6 +18,7 @@ using Top.Schema.Factory;
 using Top.Schema.Fields;
 using Top.Schema.Options;
 using Top.Schema.Rules;
+using Rule = Top.Schema.Rules.Rule;
 
 
 namespace UnionMallSync

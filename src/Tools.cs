@@ -16,7 +16,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using UnionMallEntity;
 using System.Web;
-using ProcessEshopPhoto;
 using UnionMallSync;
 using System.Security.Cryptography;
 using System.Net.Mail;
@@ -47,9 +46,9 @@ namespace UnionMallSync
         /// <summary>
         /// 数据库连接串声明
         /// </summary>
-        public static string eshopwarehose = "server=dbwarehouse.example;User ID=<db-user>;Password=<db-password>;database=eshop;Connection Timeout=1200;max pool size=5000;";
-        public static string tiger0 = "server=dbcore.example;User ID=<db-user>;Password=<db-password>;database=cnselbevo;Connection Timeout=1200;max pool size=5000;";
-        public static string tiger13eshopconn = "Server=dbserver.example;Integrated Security=false;Packet Size=32768;Database=eshop;uid=<db-user>;password=<db-password>;max pool size=512";
+        public static string eshopwarehose = ConfigurationManager.ConnectionStrings["eshopwarehose"].ConnectionString;
+        public static string tiger0 = ConfigurationManager.ConnectionStrings["tiger0"].ConnectionString;
+        public static string tiger13eshopconn = ConfigurationManager.ConnectionStrings["tiger13eshopconn"].ConnectionString;
 
         /// <summary>
         /// 多线程中创建类的实例

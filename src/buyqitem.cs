@@ -23,7 +23,7 @@ namespace UnionMallSync
         /// Untyped Hashtable, so keys and values are objects and any lookup needs a cast.
         /// </summary>
         public IDictionary properties = new System.Collections.Hashtable();
-        public List<UnionMallEntity.StockItem> stockList = new List<StockItem>();
+        public List<StockItem> stockList = new List<StockItem>();
         /// <summary>
         /// 折扣
         /// </summary>

@@ -1,7 +1,4 @@
-using UnionMallSync.api;
 using UnionMallSync;
-using UnionMallSync.request;
-using UnionMallSync.response;
 using UnionMallBll;
 using UnionMallEntity;
 using System.Windows.Forms;

@@ -17,7 +17,7 @@ namespace UnionMallSync.ICBC
     /// reports shipments back through the ICBC API. Members with empty bodies do nothing for this
     /// mall.
     /// </summary>
-    public class ICBCOrder : UnionMallSync.ICBC.Handler, ISyncOrder
+    public class ICBCOrder : Handler, ISyncOrder
     {
         private OrderController myController;
         public void Download()

@@ -1,5 +1,4 @@
 using System;
-using Pririro.Sync;
 using System.Windows.Forms;
 using UnionMallSync.tmallsync;
 using System.Collections.Generic;

@@ -16,6 +16,7 @@ using UnionMallBll;
 using UnionMallSync.tmallsync;
 using ImageEit;
 
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 namespace UnionMallSync.MIBERA
 {
     public partial class MIBERAProduct : Handler, ISyncProduct

@@ -4,30 +4,25 @@ using System.Linq;
 using System.Text;
 using UnionMallSync.tmallsync;
 using UnionMallBll;
-using UnionMallBll.UMDAL;
 using UnionMallEntity;
 using System.Data.SqlClient;
 using System.IO;
 using Top.Api.Request;
 using Top.Api.Util;
 using Top.Api.Response;
-using Tiger.Entity;
 using Tiger.EShop.Entity;
-using Tiger.EShop.Bll.Web;
 using System.Configuration;
 using Tiger.Web;
 using System.Collections;
-using TaobaoSDK;
-using API;
 using ImageEit;
 using System.Drawing;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using Brilliance.Service;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Top.Api.Domain;
 
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 namespace UnionMallSync.MIBERA
 {
     /// <summary>

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Collections;
 
 using System.Linq.Expressions;
-using UnionMallSync.Entity;
 using UnionMallBll;
 using System.Net.Mail;
 namespace UnionMallSync.MIBERA

@@ -14,12 +14,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using UnionMallBll;
 using UnionMallSync.MALLHTML;
-using taobao.connect.common;
-using ThirdParty;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
-using UnionMallSync.TMALL;
-using common;
 
 namespace UnionMallSync.MIBERA
 {

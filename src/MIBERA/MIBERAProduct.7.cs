@@ -1,13 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnionMallEntity.TbMallDS;
 using UnionMallEntity;
 using Tiger.EShop.Entity;
-using OfflineDB.DAO;
 using UnionMallSync;
 using UnionMallBll;
-using LeFeng.POP.OpenAPI.Model;
 namespace UnionMallSync.MIBERA
 {
     public partial class MIBERAProduct : Handler, ISyncProduct

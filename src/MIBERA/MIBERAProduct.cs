@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Tiger.MallSyncLib;
 using Top.Api;
 using System.Collections;
 using UnionMallSync.Taobao;
@@ -15,7 +14,6 @@ using System.Timers;
 using System.Configuration;
 using UnionMallSync.tmallsync;
 using UnionMallBll;
-using LeFeng.Taozp;
 using System.Web;
 using System.Security.Cryptography;
 using LeFeng.POP.OpenAPI;
@@ -407,7 +405,7 @@ namespace UnionMallSync.MIBERA
                     req.OuterId = styleID;
 
                     try {
-                        ItemsCustomGetResponse resp = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute(req, MIBERASetting.UNION_MALL_NAME);
+                        ItemsCustomGetResponse resp = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute2(req, MIBERASetting.UNION_MALL_NAME);
                         if (resp.IsError) {
                             Log("Taobao GetSearchItem error msg:" + resp.ErrMsg + "; error code: " + resp.ErrCode, "F");
                             if (!errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
@@ -484,7 +482,7 @@ namespace UnionMallSync.MIBERA
                         // Any other exception leaves the list null.
                         if (ex.Message.Contains("未将对象引用设置到对象的实例") ||
                             ex.Message.Contains("由于 ContractFilter 在 EndpointDispatcher 不匹配")) {
-                            ItemsCustomGetResponse resp = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute(req, MIBERASetting.UNION_MALL_NAME);
+                            ItemsCustomGetResponse resp = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute2(req, MIBERASetting.UNION_MALL_NAME);
                             if (resp.IsError) {
                                 Log("Taobao GetSearchItem error msg:" + resp.ErrMsg + "; error code: " + resp.ErrCode, "F");
                                 if (!errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";

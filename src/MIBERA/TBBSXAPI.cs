@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Top.Api; 
 using Top.Api.Util;
-using API.TigerService;
 using Top.Api.Domain;
 namespace UnionMallSync.MIBERA
 {

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.IO;
 using System.Net;
 using System.Text;
-using UnionMallSync.TrueValue;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
 using System.Data;
-using UnionMallSync.TaoBaoSync;
 
 namespace UnionMallSync.Shopee
 {

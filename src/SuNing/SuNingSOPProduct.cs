@@ -19,7 +19,7 @@ namespace UnionMallSync.SuNing
     /// raw JSON string passed to HttpUtil.invokeApi or as a typed SDK request. Every row it reads
     /// or writes is keyed by SuNingSOPSetting.UNION_MALL_ID.
     /// </summary>
-    public class SuNingSOPProduct : UnionMallSync.FlowControl.Handler, ISyncProduct
+    public class SuNingSOPProduct : Handler, ISyncProduct
     {
 
          #region ISyncProduct 成员

@@ -15,11 +15,10 @@ using Top.Api.Util;
 using Top.Api.Response;
 
 
-using UnionMallSync.ShopElf;
 using UnionMallSync.tmallsync;
 
 using Tiger.Common;
-using Tiger.EShop.Entity.OrderDS;
+using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
 
 

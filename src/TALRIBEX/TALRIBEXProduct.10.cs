@@ -20,7 +20,6 @@ namespace UnionMallSync.TALRIBEX
        /// <summary>
        /// Not read or written anywhere in this file.
        /// </summary>
-       string Errmsg = string.Empty;
        int Del = 0;
         #region 库存和可销售数量
         /// <summary>
@@ -384,7 +383,7 @@ namespace UnionMallSync.TALRIBEX
             req.NumIid = IID;
             req.Type = type;
             req.OuteridQuantities = parameter;
-            SkusQuantityUpdateResponse rsp = this.TaobaoClient.Instance.SyncClient.SkusQuantityUpdateExecute2(req, TALRIBEXSetting.UNION_MALL_NAME);
+            SkusQuantityUpdateResponse rsp = TaobaoClient.Instance.SyncClient.SkusQuantityUpdateExecute2(req, TALRIBEXSetting.UNION_MALL_NAME);
             ifResult = rsp.IsError;
             Log(parameter);
             return ifResult;
@@ -404,7 +403,7 @@ namespace UnionMallSync.TALRIBEX
             List<Sku> tSKUlist = new List<Sku>();
             try
             {
-                SkusCustomGetResponse response = this.TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req, TALRIBEXSetting.UNION_MALL_NAME);
+                SkusCustomGetResponse response = TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req, TALRIBEXSetting.UNION_MALL_NAME);
                 if (response.IsError)
                 {
                     Log("Taobao GetSku error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Text;
 using Top.Api;
 using System.Configuration;
-using UnionMallEntity.UM;
 using UnionMallSync.tmallsync;
-using UnionMallBll.UM;
 using System.IO;
 using Top.Api.Domain;
 using Top.Api.Request;
@@ -16,6 +14,7 @@ using Top.Api.Response;
 using Top.Api.Util;
 using UnionMallEntity;
 
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 namespace UnionMallSync.TALRIBEX
 {
     public partial class TALRIBEXProduct : Handler, ISyncProduct

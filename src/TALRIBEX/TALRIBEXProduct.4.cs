@@ -9,7 +9,6 @@ using Top.Api.Request;
 using UnionMallBll;
 using System.Configuration;
 using UnionMallSync.tmallsync;
-using UnionMallBll.MarkDown;
 using UnionMallEntity;
 using Top.Api;
 

@@ -15,11 +15,11 @@ using Top.Api.Request;
 using Top.Api.Response;
 using Top.Api.Domain;
 
-using TigerCommon;
 using Tiger.EShop.BusinessLogic;
 using Tiger.EShop.Entity;
 using ImageEit;
 
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 namespace UnionMallSync.TALRIBEX
 {
     public partial class TALRIBEXProduct : Handler, ISyncProduct

@@ -2,19 +2,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnionMallSync.TALRIBEXService;
-using TigerCommon;
-using VirtualWare.Signature;
 using UnionMallBll;
 using UnionMallEntity;
-using UnionMallEntity.UMProductDS;
+using static UnionMallEntity.UMProductDS;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
 using Top.Api;
 using Top.Api.Request;
 using Top.Api.Response;
 using Top.Api.Domain;
-using UnionMallSync.Tag;
 
 namespace UnionMallSync.TALRIBEX
 {

@@ -8,7 +8,6 @@ using Top.Api.Response;
 using UnionMallSync.Taobao;
 using UnionMallSync.tmallsync;
 using Top.Api.Domain;
-using UnionMallSync.source;
 using UnionMallSync;
 
 namespace UnionMallSync.TALRIBEX
@@ -17,7 +16,7 @@ namespace UnionMallSync.TALRIBEX
     /// Marketplace sync for this shop. The public methods mostly forward to base Handler
     /// operations. Errors accumulate in Errmsg, and mail is sent when the configuration enables it.
     /// </summary>
-    public class TALRIBEXProduct : Handler, ISyncProduct
+    public partial class TALRIBEXProduct : Handler, ISyncProduct
     {
         /// <summary>
         /// Created on first use and reused for the life of this object. The getter has no locking.
@@ -40,7 +39,6 @@ namespace UnionMallSync.TALRIBEX
         /// that call errmsg.Contains throw until something assigns it.
         /// </summary>
         string Errmsg = null;
-        UnionMallSync.Taobao.TmallItem _tmallitem = new UnionMallSync.Taobao.TmallItem();
 
         //更新仓库
         public void DownloadSku(string type)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Top.Api;
 using System.Data.SqlClient;
-using Tiger.Core;
 
 namespace UnionMallSync.TBC2C
 {

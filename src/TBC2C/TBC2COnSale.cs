@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-using Tiger.Core;
 using Top.Api.Domain;
 using UnionMallBll;
 

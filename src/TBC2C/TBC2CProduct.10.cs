@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Collections;
 using System.Threading;
-using Lib;
 using Top.Api.Request;
 using Top.Api.Response;
 using Top.Api.Util;
@@ -260,7 +259,7 @@ namespace UnionMallSync.TBC2C
             {
                 bool ifFind = false;
                 bool ifFind2 = false;
-                foreach (UnionMallBll.IDS ids in colrCNIDSs)
+                foreach (IDS ids in colrCNIDSs)
                 {
 
                     if (cid == 50009032L)
@@ -282,7 +281,7 @@ namespace UnionMallSync.TBC2C
                 // slot is taken, and when none is free the colour is dropped.
                 if (!ifFind)
                 {
-                    foreach (UnionMallBll.IDS ids in colrCNIDSs)
+                    foreach (IDS ids in colrCNIDSs)
                     {
                         if (ids.Status == "N" || ids.Status == "U")
                         {
@@ -316,7 +315,7 @@ namespace UnionMallSync.TBC2C
             {
                 bool ifFindColr = false;
                 bool ifFindSize = false;
-                foreach (UnionMallBll.IDS ids in colrCNIDSs)
+                foreach (IDS ids in colrCNIDSs)
                 {
                     if (ids.ColrID == umStyle.ColorID)
                     {
@@ -325,7 +324,7 @@ namespace UnionMallSync.TBC2C
                 }
                 if (!ifFindColr)
                 {
-                    foreach (UnionMallBll.IDS ids in colrCNIDSs)
+                    foreach (IDS ids in colrCNIDSs)
                     {
                         if (ids.Status == "N" || ids.Status == "U")
                         {

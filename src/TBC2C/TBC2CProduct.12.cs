@@ -10,7 +10,6 @@ namespace UnionMallSync.TBC2C
     using System.IO;
     using System.Resources;
     using System.Text;
-    using Tiger.Logger;
     using UnionMallBll;
     using UnionMallEntity;
     using Top.Api.Response;
@@ -19,7 +18,7 @@ namespace UnionMallSync.TBC2C
     using System.Net.Mime;
     using UnionMallSync.TBC2C;
     using UnionMallSync.tmallsync;
-    using UnionMallSync.qimen;
+    using ImageItem = UnionMallSync.tmallsync.ImageItem;
     public partial class TBC2CProduct : Handler, ISyncProduct
     {
         private string Errmsg = string.Empty;

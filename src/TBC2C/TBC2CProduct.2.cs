@@ -12,6 +12,7 @@ namespace UnionMallSync.TBC2C
     using Top.Api.Util;
     using UnionMallBll;
     using UnionMallSync.tmallsync;
+    using ImageItem = UnionMallSync.tmallsync.ImageItem;
 
     public partial class TBC2CProduct : Handler, ISyncProduct
     {

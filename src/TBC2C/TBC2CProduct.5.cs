@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Configuration;
-using UnionMallSync.RLT;
 using Top.Api;
 using Top.Api.Domain;
 using Top.Api.Request;
@@ -21,7 +20,7 @@ using Newtonsoft.Json.Linq;
 using Top.Schema;
 using Top.Schema.Factory;
 using UnionMallEntity;
-using UnionMallBll.UMTools;
+using static UnionMallBll.UMTools;
 using Top.Schema.Fields;
 
 namespace UnionMallSync.TBC2C
@@ -468,7 +467,7 @@ namespace UnionMallSync.TBC2C
                         // The update schema is requested for the desktop and mobile description
                         // fields, and its rules drive the XML built below.
                         req.UpdateFields = "description,wl_description";
-                        ItemIncrementUpdateSchemaGetResponse rsp = UnionMallSync.TBC2C.TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
+                        ItemIncrementUpdateSchemaGetResponse rsp = UnionMallSync.TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
                         if (rsp.IsError)
                         {
                             resmodel.IsError = true;

@@ -23,7 +23,7 @@ using Top.Schema.Service.Request;
 using Top.Schema.Service.Response;
 
 using UnionMallBll;
-using UnionMallBll.UMTools;
+using static UnionMallBll.UMTools;
 using UnionMallEntity;
 
 using UnionMallSync;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
-using Common;
 using Tiger.EShop.Entity;
 using Top.Api;
 using UnionMallEntity;
@@ -10,7 +9,6 @@ using Top.Api.Domain;
 using Top.Api.Request;
 using Top.Api.Response;
 using Tiger.EShop.BusinessLogic;
-using Routin;
 using System.Configuration;
 using System.Text;
 
@@ -161,6 +159,26 @@ namespace UnionMallSync.TBC2C
         }
 
         #region 更新价格
+        /// <summary>
+        /// 更新单个款在taobao的价格（本类缺此方法，照同族各渠道补上：只做检查，不发价格）
+        /// </summary>
+        public void ItemUpdatePrice(string styleID, ref string errmsg)
+        {
+            if (UMProductBLL.Instance.GetUploadStat(TBC2CSetting.UNION_MALL_ID, "updateprice", styleID))
+            {
+                errmsg = styleID + "已设置不能更新价格";
+                return;
+            }
+            if (!UMProductBLL.Instance.CheckTaobaoPriceOnlineandEO(styleID))
+            {
+                errmsg = styleID + "吊牌价有误,不能更新价格";
+                Log("吊牌价有误,不能更新价格");
+                return;
+            }
+            errmsg = styleID + "不能更新价格";
+            Log("不能更新价格");
+        }
+
         /// <summary>
         /// 更新所有在销售款和仓库款的价格
         /// </summary>

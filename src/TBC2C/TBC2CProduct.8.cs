@@ -6,7 +6,6 @@ using UnionMallEntity;
 using UnionMallBll;
 using System.Collections;
 using System.Configuration;
-using UnionMallSync.Util;
 
 namespace UnionMallSync.TBC2C
 {

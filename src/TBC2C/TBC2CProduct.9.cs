@@ -14,9 +14,7 @@ using System.Drawing;
 using Top.Api;
 using UnionMallSync.TBC2C;
 using UnionMallBll;
-using UnionMallEntity.Search;
-using UnionMallEntity.Invy;
-using UnionMallEntity.UMProductDS;
+using static UnionMallEntity.UMProductDS;
 using UnionMallSync;
 
 namespace UnionMallSync.TBC2C
@@ -112,7 +110,7 @@ namespace UnionMallSync.TBC2C
                 if (string.IsNullOrEmpty(title))
                 {
                     title = UMProductBLL.Instance.GetStyleTitleHead(tempstyle, TBC2CSetting.UNION_MALL_ID) + UMProductBLL.Instance.GetStyleName(tempstyle) + styleID.Substring(0, 8);
-                    title = UnionMallSync.TBC2C.Tools.Instance.GetTitle(TBC2CSetting.UNION_MALL_ID, title, cs, defaultprice, backOrder, styleID);
+                    title = UnionMallSync.Tools.Instance.GetTitle(TBC2CSetting.UNION_MALL_ID, title, cs, defaultprice, backOrder, styleID);
                 }
 
                 #endregion
@@ -295,7 +293,7 @@ namespace UnionMallSync.TBC2C
                         // A short description is used as the selling point only when it is at most
                         // 150 long as GetLength measures it, with line breaks removed; a longer
                         // one leaves the selling point empty.
-                        if (UnionMallSync.TBC2C.Tools.Instance.GetLength(Shortdesc) <= 150)
+                        if (UnionMallSync.Tools.Instance.GetLength(Shortdesc) <= 150)
                         {
                             sellPoint = Shortdesc;
                             sellPoint = sellPoint.Replace("\r\n", "");
@@ -386,7 +384,7 @@ namespace UnionMallSync.TBC2C
                                 sb.AppendLine("操作机号:" + System.Environment.MachineName);
                                 sb.AppendLine("</br>");
                                 sb.AppendLine("</span>");
-                                ErrSendMail(UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行ItemAddResponse方法时出错", sb.ToString());
+                                ErrSendMail(UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行ItemAddResponse方法时出错", sb.ToString());
                             }
                         }
                     }
@@ -670,7 +668,7 @@ namespace UnionMallSync.TBC2C
                     sb0.AppendLine("操作机号:" + System.Environment.MachineName);
                     sb0.AppendLine("</br>");
                     sb0.AppendLine("</span>");
-                    ErrSendMail(UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行ItemSkuDeleteResponse时出错", sb0.ToString());
+                    ErrSendMail(UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行ItemSkuDeleteResponse时出错", sb0.ToString());
                 }
             }
             else
@@ -729,7 +727,7 @@ namespace UnionMallSync.TBC2C
                         sb.AppendLine("操作机号:" + System.Environment.MachineName);
                         sb.AppendLine("</br>");
                         sb.AppendLine("</span>");
-                        ErrSendMail(UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), UnionMallSync.TBC2C.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行SkuAdd方法时出错", sb.ToString());
+                        ErrSendMail(UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), UnionMallSync.Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行SkuAdd方法时出错", sb.ToString());
                     }
                     return false;
                 }

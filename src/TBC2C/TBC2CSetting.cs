@@ -4,7 +4,6 @@ namespace UnionMallSync.TBC2C
     using Top.Api.Domain;
     using UnionMallBll;
     using System.Resources;
-    using UnionMallSync.qimen;
     
     /// <summary>
     /// 天猫渠道定义

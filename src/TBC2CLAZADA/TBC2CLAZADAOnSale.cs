@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using Microsoft.Win32;
 using System.Drawing.Imaging;
 using System.Resources;
-using UnionMallSync.TBO2OTMALL;
 using UnionMallBll;
 using UnionMallEntity;
 using Top.Api.Util;

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using UnionMallSync.tmallsync;
 using System.Data.SqlClient;
 using System.Data;
-using UnionMallSync.TBC2CQimen;
 
 namespace UnionMallSync.TBC2CLAZADA
 {

@@ -20,7 +20,7 @@ using System.IO;
 
 namespace UnionMallSync.TBC2CLAZADA
 {
-    public class TBC2CLAZADAProduct : Handler, ISyncProduct
+    public partial class TBC2CLAZADAProduct : Handler, ISyncProduct
     {
         #region "Variables..."
 

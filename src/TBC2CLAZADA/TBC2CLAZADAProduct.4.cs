@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
 using UnionMallBll;
-using UnionMallBll.UMTools;
+using static UnionMallBll.UMTools;
 using System.IO;
 using UnionMallEntity;
 using Newtonsoft.Json;
@@ -15,6 +15,7 @@ using LeFeng.POP.OpenAPI;
 using Newtonsoft.Json.Linq;
 using UnionMallSync.MALLHTML;
 using UnionMallSync.tmallsync;
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 using System.Collections;
 using System.Configuration;
 using System.Text;

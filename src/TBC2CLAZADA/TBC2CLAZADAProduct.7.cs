@@ -19,9 +19,8 @@ using Top.Api.Util;
 using System.Configuration;
 using System.Web.Script.Serialization;
 
-using ULEsignature;
-using WebCollPriceTM;
 using UnionMallSync.tmallsync;
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 
 
 

@@ -563,7 +563,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     httpreq.OuterId = styleID;
                     try
                     {
-                        ItemsCustomGetResponse httpres = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute(httpreq, TBC2CLAZADASetting.UNION_MALL_NAME);
+                        ItemsCustomGetResponse httpres = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute2(httpreq, TBC2CLAZADASetting.UNION_MALL_NAME);
                         if (httpres.IsError)
                         {
                             // The log level is blank when the response has no items and "F"
@@ -666,7 +666,7 @@ namespace UnionMallSync.TBC2CLAZADA
                         // the full read.
                         if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                         {
-                            ItemsCustomGetResponse httpres = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute(httpreq, TBC2CLAZADASetting.UNION_MALL_NAME);
+                            ItemsCustomGetResponse httpres = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute2(httpreq, TBC2CLAZADASetting.UNION_MALL_NAME);
                             if (httpres.IsError)
                             {
                                 this.Log("Taobao GetSearchItem error msg:" + httpres.ErrMsg + "; error code: " + httpres.SubErrMsg, httpres.SubErrMsg.Contains("ITEM_NOT_FOUND_MESSAGE") ? "" : "F");

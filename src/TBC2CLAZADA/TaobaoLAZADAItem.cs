@@ -28,7 +28,7 @@ namespace UnionMallSync.TBC2CLAZADA
     public class TaobaoLAZADAItem : Handler
     {
        
-       private Taobao.Top.Api.ITopClient _topClient;
+       private Top.Api.ITopClient _topClient;
        private SyncServiceClient _tbclient;
        public SyncServiceClient tbclient
        {

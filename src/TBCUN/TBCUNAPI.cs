@@ -5,7 +5,6 @@ using Top.Api.Util;
 using Top.Api.Request;
 using Top.Api.Response;
 using Top.Api.Domain;
-using Omnipotent.Logger;
 
 namespace UnionMallSync.TBCUN
 {

@@ -3,19 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Diagnostics;//进程管理空间，用来获取中间语言（委托）、启动程序和进程等等。
-using Tiger.EShop.Business;
-using Tiger.Mall;
 using Tiger.EShop.BusinessLogic;
 using Tiger.Common;
 using Tiger.EShop.Entity;
-using Tiger.EShop.Entity.DSBusinessDataTableAdapters;
-using Tiger.EShop.Entity.DSOMSDataTableAdapters;
-using Tiger.EShop.Entity.DSOfficeResourceTableAdapters;
 using System.Resources;
-using Tiger.EShop.Entity.DSVipWebTableAdapters;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using Tiger.EShop.Entity.DSProductTableAdapters;
 using UnionMallBll;
 using System.Web.Services.Protocols;
 using UnionMallSync.tmallsync;
@@ -236,7 +229,7 @@ namespace UnionMallSync.TBCUN
                 int pageno = 0;
                 while (true)
                 {
-                    Trade_FullinfosGetResponse response = UnionMallSync.tmallsync.TaobaoClient.Instance.SyncClient.GetTrades(status, fromDate, toDate, pageno, 1000, TBCUNSetting.UNION_MALL_NAME);
+                    Trade_FullinfosGetResponse response = UnionMallSync.TaobaoClient.Instance.SyncClient.GetTrades(status, fromDate, toDate, pageno, 1000, TBCUNSetting.UNION_MALL_NAME);
                     for (int index = 0; index < response.Orders.Length; index++)
                     {
                         if (!list.Contains(response.Orders[index].Tid.ToString()))

@@ -1,5 +1,4 @@
 using System;
-using TaobaoISV;
 using System.Collections.Generic;
 using System.Text;
 using System.Runtime.Serialization.Json;

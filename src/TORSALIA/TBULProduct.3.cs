@@ -1,17 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using UnionMallEntity.UMProductDS;
+using static UnionMallEntity.UMProductDS;
 using UnionMallBll;
-using TBULAPI.Top.Api;
-using TBULAPI.Top.Api.Request.UmpProduct;
-using TBULAPI.Top.Api.Response.UmpProduct;
-using TBULAPI.Top.Api.Domain;
-using TBULAPI.Top.Api.Request.UmpBrand;
-using TBULAPI.Top.Api.Request.UmpPicture;
-using UnionMallBll.Utils;
-using TBULAPI.Top.Api.Response.UmpPicture;
-using TBULAPI.Top.Api.Request.UmpUmpProductItemsQuantityPrice;
 
 namespace UnionMallSync.TORSALIA
 {

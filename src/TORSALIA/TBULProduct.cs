@@ -14,6 +14,7 @@ using UnionMallSync.tmallsync;
 using UnionMallEntity;
 using UnionMallBll;
 
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
 namespace UnionMallSync.TORSALIA
 {
     public partial class TBULProduct : Handler, ISyncProduct

@@ -1,6 +1,4 @@
 using UnionMallSync.Taobao;
-using Omnipotent.NoSql.Redis;
-using Omnipotent.Logger;
 
 namespace UnionMallSync.TORSALIA
 {

@@ -14,9 +14,11 @@ using Top.Api.Domain;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
+using TORSALIASetting = UnionMallSync.TORSALIA.TBULSetting;
 namespace UnionMallSync.TORSALIA
 {
-    public partial class TORSALIAProduct : Handler, ISyncProduct
+    public partial class TBULProduct : Handler, ISyncProduct
     {
         /// <summary>
         /// Uploads the colour image for one SKU property of listing IID. If the photo file is not
@@ -87,7 +89,7 @@ namespace UnionMallSync.TORSALIA
                             sendinfo.AppendLine("操作机号:" + Environment.MachineName);
                             sendinfo.AppendLine("</br>");
                             sendinfo.AppendLine("</span>");
-                            base.ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
+                            ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
                             Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "T"),
                             Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "C"),
                             "TORSALIA 运行ItemPropimgUploadResponse时出错", sendinfo.ToString());
@@ -135,7 +137,7 @@ namespace UnionMallSync.TORSALIA
                                 sendinfo.AppendLine("操作机号:" + Environment.MachineName);
                                 sendinfo.AppendLine("</br>");
                                 sendinfo.AppendLine("</span>");
-                                base.ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
+                                ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
                                 Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "T"),
                                 Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "C"),
                                 "TORSALIA 运行ItemPropimgUploadResponse时出错", sendinfo.ToString());
@@ -554,7 +556,7 @@ namespace UnionMallSync.TORSALIA
                                     sendinfo.AppendLine("操作机号: " + Environment.MachineName);
                                     sendinfo.AppendLine("</br>");
                                     sendinfo.AppendLine("</span>");
-                                    base.ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
+                                    ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
                                     Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "T"),
                                     Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "C"),
                                     "TORSALIA 调用ItemUpdateDesc方法时出错", sendinfo.ToString());
@@ -633,7 +635,7 @@ namespace UnionMallSync.TORSALIA
                                         sendinfo.AppendLine("操作机号: " + Environment.MachineName);
                                         sendinfo.AppendLine("</br>");
                                         sendinfo.AppendLine("</span>");
-                                        base.ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
+                                        ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
                                         Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "T"),
                                         Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "C"),
                                         "TORSALIA 调用ItemUpdateDesc方法时出错", sendinfo.ToString());
@@ -664,7 +666,7 @@ namespace UnionMallSync.TORSALIA
                                 sendinfo.AppendLine("操作机号: " + Environment.MachineName);
                                 sendinfo.AppendLine("</br>");
                                 sendinfo.AppendLine("</span>");
-                                base.ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
+                                ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
                                 Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "T"),
                                 Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "C"),
                                 "TORSALIA 调用ItemUpdateDesc方法时出错", sendinfo.ToString());
@@ -678,7 +680,7 @@ namespace UnionMallSync.TORSALIA
                 // An empty styleID, a null search result or no matching listing is always mailed
                 // here. SendEmailStat is not checked.
                 Log(styleID + "在" + TORSALIASetting.UNION_MALL_NAME + "没有上款", "F");
-                base.ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
+                ErrSendMail(Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "F"),
                                     Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "T"),
                                     Tools.Instance.GetEmailRole(TORSALIASetting.UNION_MALL_ID, "C"),
                                     "TORSALIA 调用ItemUpdateDesc方法时出错", styleID + "在" + TORSALIASetting.UNION_MALL_NAME + "没有上款");
@@ -690,7 +692,7 @@ namespace UnionMallSync.TORSALIA
             // Returns an empty table when no listing is found. Callers must check for the keys
             // before reading them.
             IDictionary styleDict = new Hashtable();
-            List<Item> items = base.GetSearchItem(styleID, ref errmsg);
+            List<Item> items = GetSearchItem(styleID, ref errmsg);
 
             if (items != null && items.Count > 0)
             {
@@ -709,13 +711,13 @@ namespace UnionMallSync.TORSALIA
         /// </summary>
         private void ItemUpdateDescAll(ref string errmsg)
         {
-            List<Item> items_onsale = base.GetOnSaleItems(ref errmsg);
+            List<Item> items_onsale = GetOnSaleItems(ref errmsg);
             foreach (Item item in items_onsale)
             {
                 TmallItemUpdateDesc(item.OuterId, ref errmsg);
             }
 
-            List<Item> items_inventory = base.GetInventoryItems(ref errmsg);
+            List<Item> items_inventory = GetInventoryItems(ref errmsg);
             foreach (Item item in items_inventory)
             {
                 TmallItemUpdateDesc(item.OuterId, ref errmsg);
@@ -727,7 +729,7 @@ namespace UnionMallSync.TORSALIA
         /// </summary>
         public void ItemImageUpdate(String styleID, ref string errmsg)
         {
-            List<Item> items = base.GetSearchItem(styleID, ref errmsg);
+            List<Item> items = GetSearchItem(styleID, ref errmsg);
             if (!String.IsNullOrEmpty(styleID) && items != null)
             {
                 if (items.Count > 0)
@@ -817,7 +819,7 @@ namespace UnionMallSync.TORSALIA
             string ret = string.Empty;
             try
             {
-                List<Item> items = base.GetOnSaleItems(ref errmsg);
+                List<Item> items = GetOnSaleItems(ref errmsg);
                 // A null list from GetOnSaleItems throws here. The outer catch then returns that
                 // exception's message.
                 if (items.Count > 0)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Configuration;
-using BDUnionMallSyncWeb.Common;
 using Top.Api;
 using Top.Api.Domain;
 using Top.Api.Request;
@@ -13,9 +12,10 @@ using Top.Api.Response;
 using UnionMallBll;
 using UnionMallEntity;
 
+using TORSALIASetting = UnionMallSync.TORSALIA.TBULSetting;
 namespace UnionMallSync.TORSALIA
 {
-    public partial class TORSALIAProduct : Handler,ISyncProduct
+    public partial class TBULProduct : Handler,ISyncProduct
     {
         #region 更新运费模板
 

@@ -15,9 +15,11 @@ using System.Collections;
 using UnionMallSync.MALLHTML;
 using System.Net;
  
+using ImageItem = UnionMallSync.tmallsync.ImageItem;
+using TORSALIASetting = UnionMallSync.TORSALIA.TBULSetting;
 namespace UnionMallSync.TORSALIA
 {
-    public partial class TORSALIAProduct : Handler, ISyncProduct
+    public partial class TBULProduct : Handler, ISyncProduct
     {
 
         #region ISyncProduct Members

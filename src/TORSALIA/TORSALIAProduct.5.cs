@@ -12,12 +12,13 @@ using Top.Api.Domain;
 using UnionMallEntity;
 using UnionMallSync.Taobao;
 
+using TORSALIASetting = UnionMallSync.TORSALIA.TBULSetting;
 namespace UnionMallSync.TORSALIA
 {
     /// <summary>
     /// 抛单类
     /// </summary>
-    public partial class TORSALIAProduct : Handler, ISyncProduct
+    public partial class TBULProduct : Handler, ISyncProduct
     {
 
         #region //增加SKU

@@ -12,9 +12,10 @@ using UnionMallEntity;
 
 using UnionMallSync.tmallsync;
 
+using TORSALIASetting = UnionMallSync.TORSALIA.TBULSetting;
 namespace UnionMallSync.TORSALIA
 {
-    public partial class TORSALIAProduct : Handler, ISyncProduct
+    public partial class TBULProduct : Handler, ISyncProduct
     {
         /// <summary>
         /// Created on first use through the TSDK property, so each instance holds at most one
@@ -251,9 +252,9 @@ namespace UnionMallSync.TORSALIA
                     emailString.AppendLine("</span>");
                     // The "F", "T" and "C" roles fill the from, to and cc arguments of
                     // ErrSendMail, in that order.
-                    ErrSendMail(Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "F"),
-                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "T"),
-                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "C"),
+                    ErrSendMail(Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "F"),
+                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "T"),
+                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "C"),
                         "TORSALIA 运行TmallItemUpdate方法时出错",
                         emailString.ToString()
                         );
@@ -299,9 +300,9 @@ namespace UnionMallSync.TORSALIA
                     emailString.AppendLine("操作机号:" + Environment.MachineName);
                     emailString.AppendLine("</br>");
                     emailString.AppendLine("</span>");
-                    ErrSendMail(Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "F"),
-                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "T"),
-                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "C"),
+                    ErrSendMail(Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "F"),
+                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "T"),
+                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "C"),
                         "TORSALIA 运行TmallItemUpdateDesc方法时出错",
                         emailString.ToString()
                         );
@@ -343,9 +344,9 @@ namespace UnionMallSync.TORSALIA
                     emailString.AppendLine("操作机号:" + Environment.MachineName);
                     emailString.AppendLine("</br>");
                     emailString.AppendLine("</span>");
-                    ErrSendMail(Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "F"),
-                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "T"),
-                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TORSALIASetting.UNION_MALL_ID, "C"),
+                    ErrSendMail(Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "F"),
+                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "T"),
+                        Tools.Instance.GetEmailRole(UnionMallSync.TORSALIA.TBULSetting.UNION_MALL_ID, "C"),
                         "TORSALIA 运行TmallItemUpdateMobileDesc方法时出错",
                         emailString.ToString()
                         );

@@ -77,9 +77,9 @@ namespace UnionMallSync.Taobao
                     _qClient = new QimenCloud.Api.DefaultQimenCloudClient(TOP_INTERFACE_URL, AppKey, AppSercet);
                     break;
                 case "eula官方旗舰店":
-                    _top_INTERFACE_URL = TBUL.TBULSetting.QimenUrl;
-                    _appKey = TBUL.TBULSetting.APP_KEY;
-                    _appSercet = TaobaoSetting.GetSecretBySQL(TBUL.TBULSetting.UNION_MALL_ID);
+                    _top_INTERFACE_URL = TORSALIA.TBULSetting.QimenUrl;
+                    _appKey = TORSALIA.TBULSetting.APP_KEY;
+                    _appSercet = TaobaoSetting.GetSecretBySQL(TORSALIA.TBULSetting.UNION_MALL_ID);
                     _qClient = new QimenCloud.Api.DefaultQimenCloudClient(TOP_INTERFACE_URL, AppKey, AppSercet);
                     break;
                 case "佐丹奴掌柜":

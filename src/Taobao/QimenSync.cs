@@ -14,7 +14,6 @@ using Tiger.EShop.BusinessLogic;using UnionMallSync.tmallsync;
 using Newtonsoft.Json.Linq;
 using System.Configuration;
 using System.Data;
-using UnionMallEntity.EfficientModel;
 using UnionMallBll;
 
 namespace UnionMallSync.Taobao

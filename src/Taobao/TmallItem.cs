@@ -13,6 +13,7 @@ using Top.Api.Util;
 using Top.Api.Request;
 using Top.Api.Response;
 using Top.Schema.Rules;
+using Rule = Top.Schema.Rules.Rule;
 using Top.Schema.Values;
 using Top.Schema.Fields;
 using Top.Schema.Factory;
@@ -263,18 +264,18 @@ namespace UnionMallSync.Taobao
                             #region 使用原款上新
 
 
-                            TmallProductSchemaMatchRequest req1 = new TmallProductSchemaMatchRequest();
-                            req1.CategoryId = cateid;
-                            req1.Propvalues = xml;
+                            TmallProductSchemaMatchRequest req12 = new TmallProductSchemaMatchRequest();
+                            req12.CategoryId = cateid;
+                            req12.Propvalues = xml;
 
 
-                            TmallProductSchemaMatchResponse rsp1 = TaobaoClient.Instance.SyncClient.TmallProductSchemaMatchExecute(req1, UNION_MALL_NAME);
+                            TmallProductSchemaMatchResponse rsp12 = TaobaoClient.Instance.SyncClient.TmallProductSchemaMatchExecute(req12, UNION_MALL_NAME);
 
-                            if (!rsp1.IsError)
+                            if (!rsp12.IsError)
                             {
 
                                 // MatchResult must parse as a long, or this throws.
-                                product_id = long.Parse( rsp1.MatchResult);
+                                product_id = long.Parse( rsp12.MatchResult);
                                 TmallProductSchemaUpdateRequest req2 = new TmallProductSchemaUpdateRequest();
                                 req2.ProductId = product_id;
                                 req2.XmlData = xml;
@@ -307,8 +308,8 @@ namespace UnionMallSync.Taobao
                                 // If the match fails, product_id stays 0 and the item add goes on
                                 // without a product.
                                 product_id = 0;
-                                if (rsp1.SubErrMsg == null) rsp1.SubErrMsg = rsp1.SubErrCode;
-                                if (!errmsg.Contains(rsp1.SubErrMsg)) errmsg = errmsg + rsp1.SubErrMsg + " ";
+                                if (rsp12.SubErrMsg == null) rsp12.SubErrMsg = rsp12.SubErrCode;
+                                if (!errmsg.Contains(rsp12.SubErrMsg)) errmsg = errmsg + rsp12.SubErrMsg + " ";
                                 Log(errmsg, "F");
 
 
@@ -318,7 +319,7 @@ namespace UnionMallSync.Taobao
                                     StringBuilder m = new StringBuilder();
                                     m.AppendLine("<span>淘宝 运行TmallProductMatch时出错:");
                                     m.AppendLine("</br>");
-                                    m.AppendLine("出错信息:" + rsp1.SubErrMsg);
+                                    m.AppendLine("出错信息:" + rsp12.SubErrMsg);
                                     m.AppendLine("</br>");
                                     m.AppendLine("详细参数: StyleID=" + styleID);
                                     m.AppendLine("</br>");

@@ -17,6 +17,7 @@ namespace UnionMallSync.VjiaUploadInvy3
         /// stock payload, not a plain identifier. The reply is read from the StorageSyncResure
         /// element.
         /// </summary>
+        [System.Web.Services.Protocols.SoapHeaderAttribute("MySoapHeaderValue")]
         [SoapDocumentMethodAttribute("", RequestNamespace = "http://mock.interface.optimus.insyn.acsi.synacorp.com/", ResponseNamespace = "http://mock.interface.optimus.insyn.acsi.synacorp.com/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("StorageSyncResure")]
         public string StorageSync(string supplierId, string xmldata) {

@@ -11,7 +11,6 @@ using Tiger.EShop.BusinessLogic;
 using Tiger.EShop.Entity;
 using UnionMallBll;
 using UnionMallSync;
-using UnionMallSync.Extends;
 
 namespace UnionMallSync.WEIKEDUO
 {

@@ -188,27 +188,27 @@ namespace UnionMallSync.tmallsync {
             return base.Channel.ItemUpdateOldExecute(IID, OutID, Title, price, skuQutys, skuPrices, skuProps, props, inputstr, inputpids, propertyalias, outids, desc, changeprops, sellerNick);
         }
         
-        public Top.Api.Response.ItemAddResponse ItemAddExecute(long Quantity_must, string price_must, string type_must, UnionMallSync.tmallsync.Stuff_Status stuffStatus_must, string title_must, string desc_must, string locationState_must, string locationCity_must, long cid_must, UnionMallSync.tmallsync.Approve_Status approveStatus, string props, UnionMallSync.tmallsync.Freight_Payer freightPayer, long validThru, string hasInvoice, string hasWarranty, string hasShowCase, string sellerCids, string hasDiscount, long postageId, Top.Api.Domain.ImageItem i_must, long auctionPoint, string propertyAlias, string inputPids, string skuProperties, string skuQuantities, string skuPrices, string skuOuterIds, string outerId, long productId, string inputStr, string sellPromise, long subStock, string changeProp, string sellPoint, string descModules, string isOffline, string barcode, string skuBarcode, string sellerNick, string url, string appKey, string appSercet, string sessionKey, string hostname) {
+        public Top.Api.Response.ItemAddResponse ItemAddExecute(long Quantity_must, string price_must, string type_must, UnionMallSync.tmallsync.Stuff_Status stuffStatus_must, string title_must, string desc_must, string locationState_must, string locationCity_must, long cid_must, UnionMallSync.tmallsync.Approve_Status approveStatus, string props, UnionMallSync.tmallsync.Freight_Payer freightPayer, long validThru, string hasInvoice, string hasWarranty, string hasShowCase, string sellerCids, string hasDiscount, long postageId, UnionMallSync.tmallsync.ImageItem i_must, long auctionPoint, string propertyAlias, string inputPids, string skuProperties, string skuQuantities, string skuPrices, string skuOuterIds, string outerId, long productId, string inputStr, string sellPromise, long subStock, string changeProp, string sellPoint, string descModules, string isOffline, string barcode, string skuBarcode, string sellerNick, string url, string appKey, string appSercet, string sessionKey, string hostname) {
             return base.Channel.ItemAddExecute(Quantity_must, price_must, type_must, stuffStatus_must, title_must, desc_must, locationState_must, locationCity_must, cid_must, approveStatus, props, freightPayer, validThru, hasInvoice, hasWarranty, hasShowCase, sellerCids, hasDiscount, postageId, i_must, auctionPoint, propertyAlias, inputPids, skuProperties, skuQuantities, skuPrices, skuOuterIds, outerId, productId, inputStr, sellPromise, subStock, changeProp, sellPoint, descModules, isOffline, barcode, skuBarcode, sellerNick, url, appKey, appSercet, sessionKey, hostname);
         }
         
-        public Top.Api.Response.ItemAddResponse ItemAddExecute2(long Quantity_must, string price_must, string type_must, UnionMallSync.tmallsync.Stuff_Status stuffStatus_must, string title_must, string desc_must, string locationState_must, string locationCity_must, long cid_must, UnionMallSync.tmallsync.Approve_Status approveStatus, string props, UnionMallSync.tmallsync.Freight_Payer freightPayer, long validThru, string hasInvoice, string hasWarranty, string hasShowCase, string sellerCids, string hasDiscount, long postageId, Top.Api.Domain.ImageItem i_must, long auctionPoint, string propertyAlias, string inputPids, string skuProperties, string skuQuantities, string skuPrices, string skuOuterIds, string outerId, long productId, string inputStr, string sellPromise, long subStock, string changeProp, string sellPoint, string descModules, string isOffline, string barcode, string skuBarcode, string sellerNick, string hostname) {
+        public Top.Api.Response.ItemAddResponse ItemAddExecute2(long Quantity_must, string price_must, string type_must, UnionMallSync.tmallsync.Stuff_Status stuffStatus_must, string title_must, string desc_must, string locationState_must, string locationCity_must, long cid_must, UnionMallSync.tmallsync.Approve_Status approveStatus, string props, UnionMallSync.tmallsync.Freight_Payer freightPayer, long validThru, string hasInvoice, string hasWarranty, string hasShowCase, string sellerCids, string hasDiscount, long postageId, UnionMallSync.tmallsync.ImageItem i_must, long auctionPoint, string propertyAlias, string inputPids, string skuProperties, string skuQuantities, string skuPrices, string skuOuterIds, string outerId, long productId, string inputStr, string sellPromise, long subStock, string changeProp, string sellPoint, string descModules, string isOffline, string barcode, string skuBarcode, string sellerNick, string hostname) {
             return base.Channel.ItemAddExecute2(Quantity_must, price_must, type_must, stuffStatus_must, title_must, desc_must, locationState_must, locationCity_must, cid_must, approveStatus, props, freightPayer, validThru, hasInvoice, hasWarranty, hasShowCase, sellerCids, hasDiscount, postageId, i_must, auctionPoint, propertyAlias, inputPids, skuProperties, skuQuantities, skuPrices, skuOuterIds, outerId, productId, inputStr, sellPromise, subStock, changeProp, sellPoint, descModules, isOffline, barcode, skuBarcode, sellerNick, hostname);
         }
         
-        public Top.Api.Response.ItemPropimgUploadResponse ItemPropimgUploadExecute(long numIID_Must, string properties_Must, Top.Api.Domain.ImageItem i_Must, long id, long position, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
+        public Top.Api.Response.ItemPropimgUploadResponse ItemPropimgUploadExecute(long numIID_Must, string properties_Must, UnionMallSync.tmallsync.ImageItem i_Must, long id, long position, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
             return base.Channel.ItemPropimgUploadExecute(numIID_Must, properties_Must, i_Must, id, position, sellerNick, url, appKey, appSercet, sessionKey);
         }
         
-        public Top.Api.Response.ItemPropimgUploadResponse ItemPropimgUploadExecute2(long numIID_Must, string properties_Must, Top.Api.Domain.ImageItem i_Must, long id, long position, string sellerNick) {
+        public Top.Api.Response.ItemPropimgUploadResponse ItemPropimgUploadExecute2(long numIID_Must, string properties_Must, UnionMallSync.tmallsync.ImageItem i_Must, long id, long position, string sellerNick) {
             return base.Channel.ItemPropimgUploadExecute2(numIID_Must, properties_Must, i_Must, id, position, sellerNick);
         }
         
-        public Top.Api.Response.ItemImgUploadResponse ItemImgUploadExecute(long numIID_Must, Top.Api.Domain.ImageItem i_Must, long position, bool isMajor, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
+        public Top.Api.Response.ItemImgUploadResponse ItemImgUploadExecute(long numIID_Must, UnionMallSync.tmallsync.ImageItem i_Must, long position, bool isMajor, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
             return base.Channel.ItemImgUploadExecute(numIID_Must, i_Must, position, isMajor, sellerNick, url, appKey, appSercet, sessionKey);
         }
         
-        public Top.Api.Response.ItemImgUploadResponse ItemImgUploadExecute2(long numIID_Must, Top.Api.Domain.ImageItem i_Must, long position, bool isMajor, string sellerNick) {
+        public Top.Api.Response.ItemImgUploadResponse ItemImgUploadExecute2(long numIID_Must, UnionMallSync.tmallsync.ImageItem i_Must, long position, bool isMajor, string sellerNick) {
             return base.Channel.ItemImgUploadExecute2(numIID_Must, i_Must, position, isMajor, sellerNick);
         }
         
@@ -316,11 +316,11 @@ namespace UnionMallSync.tmallsync {
             return base.Channel.PictureCategoryGetExecute2(req, sellerNick);
         }
         
-        public Top.Api.Response.PictureUploadResponse PictureUploadExecute(long picutre_categoryID, Top.Api.Domain.ImageItem i_must, string imageInputTitle_Must, string title, string clientType, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
+        public Top.Api.Response.PictureUploadResponse PictureUploadExecute(long picutre_categoryID, UnionMallSync.tmallsync.ImageItem i_must, string imageInputTitle_Must, string title, string clientType, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
             return base.Channel.PictureUploadExecute(picutre_categoryID, i_must, imageInputTitle_Must, title, clientType, sellerNick, url, appKey, appSercet, sessionKey);
         }
         
-        public Top.Api.Response.PictureUploadResponse PictureUploadExecute2(long picutre_categoryID, Top.Api.Domain.ImageItem i_must, string imageInputTitle_Must, string title, string clientType, string sellerNick) {
+        public Top.Api.Response.PictureUploadResponse PictureUploadExecute2(long picutre_categoryID, UnionMallSync.tmallsync.ImageItem i_must, string imageInputTitle_Must, string title, string clientType, string sellerNick) {
             return base.Channel.PictureUploadExecute2(picutre_categoryID, i_must, imageInputTitle_Must, title, clientType, sellerNick);
         }
         
@@ -332,11 +332,11 @@ namespace UnionMallSync.tmallsync {
             return base.Channel.PictureGetExecute2(req, sellerNick);
         }
         
-        public Top.Api.Response.PictureReplaceResponse PictureReplaceExecute(long picture_id, Top.Api.Domain.ImageItem i_must, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
+        public Top.Api.Response.PictureReplaceResponse PictureReplaceExecute(long picture_id, UnionMallSync.tmallsync.ImageItem i_must, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
             return base.Channel.PictureReplaceExecute(picture_id, i_must, sellerNick, url, appKey, appSercet, sessionKey);
         }
         
-        public Top.Api.Response.PictureReplaceResponse PictureReplaceExecute2(long picture_id, Top.Api.Domain.ImageItem i_must, string sellerNick) {
+        public Top.Api.Response.PictureReplaceResponse PictureReplaceExecute2(long picture_id, UnionMallSync.tmallsync.ImageItem i_must, string sellerNick) {
             return base.Channel.PictureReplaceExecute2(picture_id, i_must, sellerNick);
         }
         
@@ -352,11 +352,11 @@ namespace UnionMallSync.tmallsync {
             return base.Channel.ItemSellerGetExecute(req, sellerNick);
         }
         
-        public Top.Api.Response.ProductAddResponse ProductAddExecute(long cid_must, Top.Api.Domain.ImageItem i_must, string outerID, string props, string binds, string saleProps, string customerProps, string price, string name, string desc, bool isMajor, string marketTime, string propertyAlias, string packingList, string extraInfo, string marketID, string sellPt, long templateID, string suiteItemsStr, bool isPubSuite, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
+        public Top.Api.Response.ProductAddResponse ProductAddExecute(long cid_must, UnionMallSync.tmallsync.ImageItem i_must, string outerID, string props, string binds, string saleProps, string customerProps, string price, string name, string desc, bool isMajor, string marketTime, string propertyAlias, string packingList, string extraInfo, string marketID, string sellPt, long templateID, string suiteItemsStr, bool isPubSuite, string sellerNick, string url, string appKey, string appSercet, string sessionKey) {
             return base.Channel.ProductAddExecute(cid_must, i_must, outerID, props, binds, saleProps, customerProps, price, name, desc, isMajor, marketTime, propertyAlias, packingList, extraInfo, marketID, sellPt, templateID, suiteItemsStr, isPubSuite, sellerNick, url, appKey, appSercet, sessionKey);
         }
         
-        public Top.Api.Response.ProductAddResponse ProductAddExecute2(long cid_must, Top.Api.Domain.ImageItem i_must, string outerID, string props, string binds, string saleProps, string customerProps, string price, string name, string desc, bool isMajor, string marketTime, string propertyAlias, string packingList, string extraInfo, string marketID, string sellPt, long templateID, string suiteItemsStr, bool isPubSuite, string sellerNick) {
+        public Top.Api.Response.ProductAddResponse ProductAddExecute2(long cid_must, UnionMallSync.tmallsync.ImageItem i_must, string outerID, string props, string binds, string saleProps, string customerProps, string price, string name, string desc, bool isMajor, string marketTime, string propertyAlias, string packingList, string extraInfo, string marketID, string sellPt, long templateID, string suiteItemsStr, bool isPubSuite, string sellerNick) {
             return base.Channel.ProductAddExecute2(cid_must, i_must, outerID, props, binds, saleProps, customerProps, price, name, desc, isMajor, marketTime, propertyAlias, packingList, extraInfo, marketID, sellPt, templateID, suiteItemsStr, isPubSuite, sellerNick);
         }
         

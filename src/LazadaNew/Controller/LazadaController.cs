@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using System.Web;
-using UnionMallSync.LazadaNew.DB;
+using CalriTra.Lazada;
 using System.Data;
 using Tiger.EShop.BusinessLogic;
 using System.Data.SqlClient;
