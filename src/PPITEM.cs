@@ -55,7 +55,7 @@ namespace UnionMallSync
 
     }
 
-    public class ProductImage
+    public partial class ProductImage
     {
         private string _imagePath;
 

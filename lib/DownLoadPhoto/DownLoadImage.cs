@@ -153,22 +153,22 @@ namespace DownLoadPhoto
         /// </summary>
         public bool CheckXXWaterMark(string site, string styleID)
         {
-            string splitColor;
+            bool splitColor;
             return CheckXXWaterMark(site, styleID, string.Empty, out splitColor);
         }
 
         /// <summary>
         /// As above, for the split style of a mobile/computer description (tbSplitStyle); splitColor
-        /// is the colour whose photos are used for it (empty when none is set).
+        /// is true when a colour is set for it (the style then has the split-colour YY photos).
         /// </summary>
-        public bool CheckXXWaterMark(string site, string styleID, string tbSplitStyle, out string splitColor)
+        public bool CheckXXWaterMark(string site, string styleID, string tbSplitStyle, out bool splitColor)
         {
-            splitColor = string.Empty;
+            splitColor = false;
             DataTable dt = DBClient.GetDBData("select wmcolr from esxxwm where wmsite = @site and wmstyl = @style and (wmsplt = @split or wmsplt = '') order by wmsplt desc",
                 new SqlParameter[] { new SqlParameter("@site", site ?? ""), new SqlParameter("@style", styleID ?? ""), new SqlParameter("@split", tbSplitStyle ?? "") }, DBClient.DefaultConnection).Tables[0];
             if (dt.Rows.Count == 0)
                 return false;
-            splitColor = dt.Rows[0]["wmcolr"] == DBNull.Value ? string.Empty : dt.Rows[0]["wmcolr"].ToString().Trim();
+            splitColor = dt.Rows[0]["wmcolr"] != DBNull.Value && dt.Rows[0]["wmcolr"].ToString().Trim().Length > 0;
             return true;
         }
     }

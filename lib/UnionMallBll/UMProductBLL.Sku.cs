@@ -341,8 +341,9 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The stock of a style's SKUs uploaded to a Taiwan site: table 0 the items (prodid), table 1
-        /// the SKUs (skun, prodid, onhd); null when the style was never uploaded there.
+        /// The stock of a style's SKUs uploaded to a Taiwan site: table 0 the items (prodid, IID), table 1
+        /// the SKUs (skun, prodid, onhd, ssku the SKU as the mall lists it), table 2 the SKUs taken off
+        /// sale there (sku), whose stock is left alone; null when the style was never uploaded there.
         /// </summary>
         public DataSet GetStyleWSInvy_TW(string styleID, string site)
         {
@@ -363,9 +364,10 @@ namespace UnionMallBll
             SqlParameter[] paras = new SqlParameter[] { P("@site", site), P("@style", StyleOf(styleID)) };
             if (!Exists("select 1 from unskun where uksite = @site and ukgsty = @style", paras))
                 return null;
-            return QuerySet("select distinct ukusty as prodid from unskun where uksite = @site and ukgsty = @style order by 1;"
-                + " select u.ukusty as prodid, s.skun, u.ukusku as variation_sku, u.ukusku as variation_id, s.onhand as onhd, s.onhand as stock, s.rstamp"
-                + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by s.skun", paras);
+            return QuerySet("select distinct ukusty as prodid, ukusty as \"IID\" from unskun where uksite = @site and ukgsty = @style order by 1;"
+                + " select u.ukusty as prodid, s.skun, u.ukusku as variation_sku, u.ukusku as variation_id, s.onhand as onhd, s.onhand as stock, s.rstamp, u.ukgsku as ssku"
+                + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by s.skun;"
+                + " select ukgsku as sku from unskun where uksite = @site and ukgsty = @style and ukunum = 1 order by 1", paras);
         }
 
         /// <summary>

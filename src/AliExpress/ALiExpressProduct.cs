@@ -12,7 +12,6 @@ using UnionMallBll;
 using Tiger.Common;
 using UnionMallEntity;
 using System.IO;
-using Tiger.EShop.BLL;
 using ImageEit;
 namespace UnionMallSync.AliExpress
 {
@@ -22,7 +21,7 @@ namespace UnionMallSync.AliExpress
     public class ALiExpressProduct : Handler, ISyncProduct
     {
 
-        private string constring = "Server=dbserver.example;Integrated Security=false;Packet Size=32768;Database=eshop;uid=<DB_USER>;password=<DB_PASSWORD>;max pool size=512";
+        private string constring = Tools.tiger13eshopconn;
         /// <summary>
         /// Photo路径
         /// </summary>
@@ -3068,10 +3067,10 @@ namespace UnionMallSync.AliExpress
                 if (shopiid == skuid.Substring(0, 11))
                 {
                 }
-                DataTable dt = UnionMallBll.UMProductBLL.Instance.GetSku(AliExpressSetting.UNION_MALL_CHANNELID, iid, skuid, shopiid, shopskuid, enabled);
+                UnionMallBll.UMProductBLL.Instance.GetSku(AliExpressSetting.UNION_MALL_CHANNELID, iid, skuid, shopiid, shopskuid, enabled);
                 //处理SKU为绑定状态下的情况
                 if (enabled == "0")
-                    dt = UnionMallBll.UMProductBLL.Instance.GetSku(AliExpressSetting.UNION_MALL_CHANNELID, "", iid, "", shopiid, enabled);
+                    UnionMallBll.UMProductBLL.Instance.GetSku(AliExpressSetting.UNION_MALL_CHANNELID, "", iid, "", shopiid, enabled);
                 // Each style and shop item pair is kept once; disabled mappings and repeats go to
                 // the error list.
                 if (!itemlistpass.Contains(new KeyValuePair<string, string>(skuid.Substring(0, 11), shopiid)) && enabled == "0" && skuid != "参数为空")

@@ -15,7 +15,6 @@ using Newtonsoft.Json.Linq;
 using UnionMallBll;
 using UnionMallEntity;
 using System.Security.Cryptography.X509Certificates;
-using UnionMallBll.FY;
 using System.Drawing;
 using System.Drawing.Imaging;
 

@@ -13,7 +13,6 @@ using Tiger.Common;
 using Tiger.EShop.BusinessLogic;
 using Tiger.EShop.Entity;
 using Tiger.EShop.Entity.OrderDSTableAdapters;
-using Tiger.Common.JuShuiTan;
 using System.Runtime.Serialization.Json;
 
 
@@ -22,8 +21,6 @@ using UnionMallEntity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnionMallSync;
-using AliExpress;
-using Com.Alibaba.Product.Open;
 
 
 using System.Security.Cryptography;

@@ -8,14 +8,11 @@ using UnionMallSync.Properties;
 using Tiger.EShop.BusinessLogic;
 using Tiger.Common;
 using Tiger.Web;
-using Tiger.Web.Services;
-using Tiger.Web.Xml;
 using Tiger.EShop.Entity;
 using System.Data;
 using System.Net;
 using VJBLL;
 using System.Drawing.Imaging;
-using Tiger.Web.Security;
 namespace UnionMallSync.Amazon
 {
     /// <summary>

@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Com.Lefeng.Ex.Api.Domain;
-using Com.Lefeng.Ex.Api.Request;
-using Com.Lefeng.Ex.Api.Response;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnionMallBll;
 using System.Diagnostics;
 using UnionMallEntity;
-using Com.Garsavan.Selbevo.Service.Order.Models;
-using Com.Garsavan.Selbevo.Service.Order;
 using Tiger.Common;
 using System.Web;
 using System.Data.SqlClient;
@@ -20,7 +15,6 @@ using Tiger.EShop.Entity;
 using System.Text;
 using System.Security.Cryptography;
 using System.Data.SqlTypes;
-using Com.Garsavan.Selbevo.DownloadPhoto;
 
 namespace UnionMallSync.BEIBEI
 {

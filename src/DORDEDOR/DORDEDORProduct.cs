@@ -3,7 +3,6 @@ using System.Text;
 using System.Data;
 using System.IO;
 using Tiger.Common;
-using Tiger.CommonLib;
 using System.Xml.Serialization;
 
 namespace UnionMallSync.DORDEDOR

@@ -5,7 +5,6 @@ using System.Text;
 using System.IO;
 using UnionMallSync.Properties;
 using UnionMallBll;
-using UnionMallClient;
 using System.Collections;
 using System.Xml;
 using Tiger.EShop.Entity;

@@ -894,10 +894,10 @@ namespace UnionMallSync.DangDang
             for (int i = 0; i < dt.Count; i++)
             {
                 if (dt[i].PropertyID == "501")
-                    item.specialColrName = dt[i].Name;
+                    item.specialColrName = dt[i].PropertyName;
                 else
                 {
-                    item.specialSizeName = dt[i].Name;
+                    item.specialSizeName = dt[i].PropertyName;
                     salecatg = dt[i].PropertyID;
                 }
             }

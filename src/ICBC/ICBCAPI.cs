@@ -9,9 +9,7 @@ using System.Web;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using System.Collections;
-using Tiger.EShop.BusinessLogic.WebServices.UnionMallService;
 using System.Configuration;
-using Base64Encoder;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 
@@ -76,7 +74,7 @@ namespace UnionMallSync.ICBC
 
             bytDataIn = System.Text.Encoding.UTF8.GetBytes(sDataIn);
             bytHash = hmacsha256.ComputeHash(bytDataIn);
-            string signByBASE64 = Encoder.GetEncoded(bytHash);
+            string signByBASE64 = Convert.ToBase64String(bytHash);
             return signByBASE64;
         }
 

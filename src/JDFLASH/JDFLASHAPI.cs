@@ -15,7 +15,7 @@ namespace UnionMallSync.JDFLASH
     /// <summary>
     /// Builds signed requests to the mall API and the URLs for token authorisation and refresh.
     /// </summary>
-    public class JDFLASHAPI
+    public partial class JDFLASHAPI
     {
         #region 授权参数
         /// <summary>

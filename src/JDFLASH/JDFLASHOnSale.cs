@@ -12,7 +12,6 @@ using Top.Api.Response;
 using Tiger.Common;
 using UnionMallBll;
 using UnionMallEntity;
-using JD.Api;
 using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 

@@ -9,7 +9,7 @@ using Tiger.Common;
 using Tiger.EShop.BusinessLogic;
 using System.Data;
 using System.Windows.Forms;
-using Tiger.EShop.Entity.OrderDS;
+using Tiger.EShop.Entity;
 
 
 
@@ -1055,7 +1055,7 @@ namespace UnionMallSync.JDFLASH
 
                 if (!string.IsNullOrEmpty(orderid))
                 {
-                    OrderHeaderDataTable headerTb = OrderManager.Instance.GetDTOrderHeader(orderid);
+                    OrderDS.OrderHeaderDataTable headerTb = OrderManager.Instance.GetDTOrderHeader(orderid);
                     // Only orders whose back-office header status is "Y" are resent.
                     if (headerTb.Count > 0 && headerTb[0].Status.ToUpper() == "Y")
                     {
@@ -1306,7 +1306,7 @@ namespace UnionMallSync.JDFLASH
                             String paytype = Tools.Instance.Analysis((string)jarry[i]["pay_type"]);
                             String orderStartDate = Tools.Instance.Analysis((string)jarry[i]["order_start_time"]);
                             String orderEndDate = Tools.Instance.Analysis((string)jarry[i]["order_end_time"]);
-                            orderEndDate = orderEndDate.Left(10) + " " + orderEndDate.Replace(orderEndDate.Left(10), "");
+                            orderEndDate = SystemFunction.Left(orderEndDate, 10) + " " + orderEndDate.Replace(SystemFunction.Left(orderEndDate, 10), "");
                             order.end_time = orderEndDate;
                             order.deal_code = dealCode;
                             list.Add(order);
@@ -1367,7 +1367,7 @@ namespace UnionMallSync.JDFLASH
                                     String paytype = Tools.Instance.Analysis((string)jarry[j]["pay_type"]);
                                     String orderStartDate = Tools.Instance.Analysis((string)jarry[j]["order_start_time"]);
                                     String orderEndDate = Tools.Instance.Analysis((string)jarry[j]["order_end_time"]);
-                                    orderEndDate = orderEndDate.Left(10) + " " + orderEndDate.Replace(orderEndDate.Left(10), "");
+                                    orderEndDate = SystemFunction.Left(orderEndDate, 10) + " " + orderEndDate.Replace(SystemFunction.Left(orderEndDate, 10), "");
                                     order.end_time = orderEndDate;
                                     order.deal_code = dealCode;
                                     list.Add(order);
@@ -1497,7 +1497,7 @@ namespace UnionMallSync.JDFLASH
             string dealCode = string.Empty;
             // The marketplace deal code is read from the CREFE property of the back-office order.
             // When that property is missing, the query runs with an empty order_id.
-            OrderPropertyRow orderstat =
+            OrderDS.OrderPropertyRow orderstat =
                 Tiger.EShop.BusinessLogic.OrderManager.Instance.GetDTOrderProperty(orderid).FindByOrderIDKey(orderid, "CREFE");
             if (orderstat != null)
             {
@@ -1652,9 +1652,9 @@ namespace UnionMallSync.JDFLASH
                     // Rebuilds the timestamp as the first 10 characters, a space, then the rest
                     // with those 10 removed. Replace removes every occurrence of the date prefix,
                     // not only the leading one.
-                    order_start_time = order_start_time.Left(10) + " " + order_start_time.Replace(order_start_time.Left(10), "");
+                    order_start_time = SystemFunction.Left(order_start_time, 10) + " " + order_start_time.Replace(SystemFunction.Left(order_start_time, 10), "");
                     String payment_confirm_time = (string)info["payment_confirm_time"];
-                    payment_confirm_time = payment_confirm_time.Left(10) + " " + payment_confirm_time.Replace(payment_confirm_time.Left(10), "");
+                    payment_confirm_time = SystemFunction.Left(payment_confirm_time, 10) + " " + payment_confirm_time.Replace(SystemFunction.Left(payment_confirm_time, 10), "");
 
 
 
@@ -1948,7 +1948,7 @@ namespace UnionMallSync.JDFLASH
                     string orderState = (string)info["order_state"];
                     string order_state_remark = (string)info["order_state_remark"];
                     String order_start_time = (string)info["order_start_time"];
-                    order_start_time = order_start_time.Left(10) + " " + order_start_time.Replace(order_start_time.Left(10), "");
+                    order_start_time = SystemFunction.Left(order_start_time, 10) + " " + order_start_time.Replace(SystemFunction.Left(order_start_time, 10), "");
                     order.order_stat = orderState;
                     order.order_stat_mark = order_state_remark;
                 }

@@ -1,6 +1,5 @@
 using UnionMallEntity;
 using UnionMallBll;
-using Tiger.EShop.Components;
 using UnionMallBll;
 
 namespace UnionMallSync.JDJunior

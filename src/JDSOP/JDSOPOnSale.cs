@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using Tiger.Common;
-using Tiger.EShop.NetDao;
 using Tiger.EShop.Entity;
 using UnionMallBll;
 using UnionMallEntity;
 using ImageEit;
 using Tiger.EShop.BusinessLogic;
-using Tiger.EShop.Common;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
-using Website.ASPX.ULE;
-using TigerWeb;
 
 namespace UnionMallSync.JDSOP
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Data;
 using Newtonsoft.Json.Linq;
-using JDOP.API.Messages;
 using UnionMallBll;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +15,6 @@ using System.Text;
 using UnionMallSync.MALLHTML;
 using System.Drawing;
 using System.Diagnostics;
-using JDOP.API.Response;
 using DataTable = System.Data.DataTable;
 
 namespace UnionMallSync.JDSOP
@@ -2005,7 +2003,7 @@ namespace UnionMallSync.JDSOP
             string sign_Value = JDSOPAPI.GetMD5(AppKey_Value + JDSOPSetting.TestVenderID.ToString() + timestamp + AppKey_Value);
             //调用搜索方法
             String outType = "outerSkuId"; //String | 外部商家编码的Id类型，枚举（jdSkuIdOuterId,sellerWareIdOuterId,sellerSkuIdOuterId）
-            apiResult resultmgs = proclient.updateSkuInfo(sign_Value, timestamp, JDSOPSetting.TestVenderID, jdID, outType, skunID);
+            JDSkuInfoUpdate.apiResult resultmgs = proclient.updateSkuInfo(sign_Value, timestamp, JDSOPSetting.TestVenderID, jdID, outType, skunID);
         }
         #endregion
         #region //更新库存——返回skunode

@@ -7,7 +7,6 @@ using UnionMallBll;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
 using Newtonsoft.Json;
-using TigerWeb;
 using UnionMallSync.JDProductInfoSearch;
 using UnionMallSync.JDSkuInfoUpdate;
 using UnionMallSync.JDSkuInfoSearch;

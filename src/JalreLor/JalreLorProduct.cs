@@ -6,7 +6,6 @@ using Tiger.Common;
 using UnionMallBll;
 using UnionMallEntity;
 using VirtualWare;
-using lapi1.order;
 using UnionMallSync.VelreTra;
 using Microsoft.Office.Interop.Excel;
 namespace UnionMallSync.JalreLor

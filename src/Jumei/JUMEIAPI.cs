@@ -8,7 +8,6 @@ using System.Web.Script.Serialization;
 using Tiger.Common;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
-using TigerWeb.Biz;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 

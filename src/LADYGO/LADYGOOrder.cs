@@ -7,7 +7,6 @@ using System.IO;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
 using Tiger.Common;
-using Raltavex.BSHolding.BusinessRule.Entity;
 
 namespace UnionMallSync.LADYGO
 {

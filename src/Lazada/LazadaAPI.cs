@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using UnionMallBll;
+using CalriTra.Lazada;
 
 namespace UnionMallSync.Lazada
 {

@@ -6,7 +6,7 @@ using System.Data;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using UnionMallAPI.Entity;
+using CalriTra.Lazada;
 using Tiger.Common;
 using UnionMallBll;
 

@@ -9,8 +9,8 @@ using System.IO;
 using System.Web;
 using System.Data;
 using Tiger.Common;
-using Till.WebBaseLib.Core.BLL;
 using UnionMallBll;
+using CalriTra.Lazada;
 using UnionMallSync.Lazada.bean;
 using UnionMallSync.Lazada.bean.product;
 using System.Collections;
@@ -21,7 +21,7 @@ using ImageEit;
 using System.Drawing;
 using System.Drawing.Imaging;
 using UnionMallEntity;
-using Osp.Till.Tiger.DownLoadPhoto;
+using DownLoadPhoto;
 
 namespace UnionMallSync.Lazada
 {

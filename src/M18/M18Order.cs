@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Data;
 using System.IO;
 using System.Xml;
-using UnionMallBll.UassC;
 using UnionMallBll;
 
 namespace UnionMallSync.M18

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Diagnostics;
 
-using Tiger.EShop.Common;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
 

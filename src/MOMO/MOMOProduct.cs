@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.IO;
 using Newtonsoft.Json.Linq;
 
-using Tiger.SiteMapping;
 using UnionMallBll;
 
 namespace UnionMallSync.MOMO
@@ -877,7 +876,7 @@ namespace UnionMallSync.MOMO
                 string item = dr["ukusty"].ToString();
                 try
                 {
-                   string re= MOMOAPI.Instance.gavinCheckSkuFunc(item.Trim(), "", "", "");
+                   string re= MOMOAPI.Instance.cynetraCheckSkuFunc(item.Trim(), "", "", "");
                    if(!string.IsNullOrEmpty(re))
                    {
                        result.Add(re);

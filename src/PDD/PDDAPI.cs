@@ -8,11 +8,9 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
-using Ude_Signature;
 
 using UnionMallEntity;
 using UnionMallBll;
-using Tigerwiki;
 
 namespace UnionMallSync.PDD
 {

@@ -9,7 +9,6 @@ using Tiger.Web;
 using UnionMallSync;
 using UnionMallEntity;
 using UnionMallBll;
-using allvent.Common.Mail;
 
 namespace UnionMallSync.RalvaTra
 {

@@ -127,7 +127,7 @@ namespace UnionMallSync.SELVONIX
             SELVONIXAPI api = new SELVONIXAPI();
             string apiurl = api.GetUrlApi2(method, para);
             string respString = string.Empty;
-            api.invokeApi(apiurl, out respString, true);
+            api.invokeApi(apiurl, ref respString, true);
             JObject wareListing = (JObject)JObject.Parse(respString)["ware_listing_get_response"];
             int TotalPage = 1;
            
@@ -146,7 +146,7 @@ namespace UnionMallSync.SELVONIX
                              para = "{\"cid\":\"\",\"end_modified\":\"\",\"page\":\"" + i + "\",\"page_size\":\"" + pagesize + "\",\"start_modified\":\"\"}";
                              apiurl = api.GetUrlApi2(method, para);
                              respString = string.Empty;
-                             api.invokeApi(apiurl, out respString, true);
+                             api.invokeApi(apiurl, ref respString, true);
                              wareListing = (JObject)JObject.Parse(respString)["ware_listing_get_response"];
                              if (Tools.Instance.Analysis(wareListing["code"].ToString()) == "0")
                              {
@@ -166,7 +166,7 @@ namespace UnionMallSync.SELVONIX
                                          para = "{\"fields\":\"" + "" + "\",\"ware_id\":\"" + wareid + "\"}";
                                          apiurl = api.GetUrlApi2(method, para);
                                          respString = string.Empty;
-                                         api.invokeApi(apiurl, out respString, true);
+                                         api.invokeApi(apiurl, ref respString, true);
 
                                          int rr = 0;
                                          // Repeats the ware.get call while the response still
@@ -176,7 +176,7 @@ namespace UnionMallSync.SELVONIX
                                          {
                                              apiurl = api.GetUrlApi2(method, para);
                                              respString = string.Empty;
-                                             api.invokeApi(apiurl, out respString, true);
+                                             api.invokeApi(apiurl, ref respString, true);
                                              rr++;
                                              if (rr > 10)
                                              {
@@ -365,7 +365,7 @@ namespace UnionMallSync.SELVONIX
                                             para = "{\"fields\":\"" + fields + "\",\"sku_id\":\"" + skuid + "\"}";
                                             apiurl = api.GetUrlApi2(method, para);
                                             respString = string.Empty;
-                                            api.invokeApi(apiurl, out respString, true);
+                                            api.invokeApi(apiurl, ref respString, true);
                                             JObject sku = (JObject)JObject.Parse(respString)["ware_sku_get_response"];
                                             if (Tools.Instance.Analysis(sku["code"].ToString()) == "0")
                                             {
@@ -441,7 +441,7 @@ namespace UnionMallSync.SELVONIX
             SELVONIXAPI api = new SELVONIXAPI();
             string apiurl = api.GetUrlApi2(method, para);
             string respString = string.Empty;
-            api.invokeApi(apiurl, out respString, true);
+            api.invokeApi(apiurl, ref respString, true);
             JObject responce = (JObject)JObject.Parse(respString)["jingdong_seller_promotion_list_responce"];
             if (Tools.Instance.Analysis(responce["code"].ToString()) == "0")
             {
@@ -485,7 +485,7 @@ namespace UnionMallSync.SELVONIX
             SELVONIXAPI api = new SELVONIXAPI();
             string apiurl = api.GetUrlApi2(method, para);
             string respString = string.Empty;
-            api.invokeApi(apiurl, out respString, true);
+            api.invokeApi(apiurl, ref respString, true);
             JObject responce = (JObject)JObject.Parse(respString)["jingdong_seller_promotion_sku_list_responce"];
             if (Tools.Instance.Analysis(responce["code"].ToString()) == "0")
             {
@@ -533,7 +533,7 @@ namespace UnionMallSync.SELVONIX
             SELVONIXAPI api = new SELVONIXAPI();
             string apiurl = api.GetUrlApi2(method, para);
             string respString = string.Empty;
-            api.invokeApi(apiurl, out respString, true);
+            api.invokeApi(apiurl, ref respString, true);
             JObject Promotion = (JObject)JObject.Parse(respString)["promotion_search_response"];
             if (Tools.Instance.Analysis(Promotion["code"].ToString()) == "0")
             {

@@ -5,13 +5,12 @@ using System.Net;
 using System.Windows.Forms;
 using Tiger.Web;
 using Tiger.EShop.BusinessLogic;
-using Tiger.EShop.Entity.OrderDS;
+using Tiger.EShop.Entity;
 
 using System.ServiceModel;
 using System.Text.RegularExpressions;
 using Tiger.Common;
 using System.Diagnostics;
-using LazopSdk.Util;
 using System.Data;
 using System.Text;
 using System.Net.Mime;

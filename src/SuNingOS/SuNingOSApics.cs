@@ -6,7 +6,6 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using suning_api_sdk.Models.CustomItemModel;
-using suning_api_sdk.Models.ItemModel;
 
 namespace UnionMallSync.SuNingOS
 {

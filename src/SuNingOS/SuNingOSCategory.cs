@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnionMallBll;
 using suning_api_sdk.Models.CustomItemModel;
-using suning_api_sdk.Models.ItemModel;
 
 namespace UnionMallSync.SuNingOS
 {

@@ -33,7 +33,7 @@ using suning_api_sdk.BizRequest.CustomTransactionRequest;
 
 using System.Net.Mail;
 using System.Web;
-using UnionMallSync.SuNingOS.SuNingOSApics;
+using static UnionMallSync.SuNingOS.SuNingOSApics;
 
 namespace UnionMallSync.SuNingOS
 {

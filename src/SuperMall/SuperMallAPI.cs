@@ -10,11 +10,8 @@ using System.Text.RegularExpressions;
 using System.Globalization;
 using System.Net.Sockets;
 
-using TigerControl;
-using TigerEntity;
 using System.Data;
 
-using TigerCommon;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 

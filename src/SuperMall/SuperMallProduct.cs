@@ -5,7 +5,6 @@ using System.Web;
 using UnionMallBll;
 using UnionMallEntity;
 using Tiger.EShop.Entity;
-using Tiger.EShop.BusinessProvider;
 using System.Data;
 
 

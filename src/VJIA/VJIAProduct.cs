@@ -980,7 +980,7 @@ namespace UnionMallSync.VJIA
                     imgurl = imgurl.Replace("src=", "");
                     imgurl = imgurl.Replace("small", "mid");
 
-                    DataTable dttt = Tiger.Common.DBClient.GetDBData("es_vj_insertsrcimg 'CID01','" + sku.Replace("'", "''") + "','" + imgurl.Replace("'", "''") + "'", sqlconn);
+                    DataSet dttt = Tiger.Common.DBClient.GetDBData("es_vj_insertsrcimg 'CID01','" + sku.Replace("'", "''") + "','" + imgurl.Replace("'", "''") + "'", sqlconn);
 
 
                 }

@@ -14,10 +14,7 @@ using System.Text.RegularExpressions;
 using Tiger.Common;
 using Tiger.EShop.Entity;
 using UnionMallSync.Properties;
-using PhotoJob;
-using TwoWayData;
 using VJBLL;
-using Tiger.EShop.EShopCommon;
 using UnionMallSync.VjiaGetOrder;
 using UnionMallSync.VjiaStockOrder;
 
@@ -761,15 +758,15 @@ namespace UnionMallSync.VJIA
                             string line, strResult;
                             string[] lineValue;
                             StreamReader ssr = new StreamReader(truefile, Encoding.GetEncoding("GB2312"));
-                            int o = 0;
+                            int oc = 0;
                             while (ssr.Peek() >= 0)
                             {
                                 line = ssr.ReadLine();
 
-                                o++;
+                                oc++;
                                 // The first line is the header. Clearing saleDataList here
                                 // restarts the CRCTD flags for each file.
-                                if (o == 1)
+                                if (oc == 1)
                                 {
                                     saleDataList.Clear();
                                     continue;

@@ -6,7 +6,7 @@ using System.Xml;
 using System.Security.Cryptography;
 using Tiger.EShop.BusinessLogic;
 using UnionMallBll;
-using Tiger.EShop.Entity.OrderDS;
+using static Tiger.EShop.Entity.OrderDS;
 using UnionMallEntity;
 using Tiger.Common;
 namespace UnionMallSync.VJIASOP

@@ -8,10 +8,10 @@ using System.Reflection;
 using System.IO;
 using DownLoadPhoto;
 using ImageEit;
+using ImageChange = ImageEit.ImageChange;
 using Tiger.EShop.Controller;
 using UnionMallSync.Properties;
 using System.Web.Script.Serialization;
-using OrderAPI.Common;
 using UnionMallBll;
 
 namespace UnionMallSync.VelreTra

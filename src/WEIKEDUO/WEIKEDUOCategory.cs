@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnionMallEntity.UMProductDSTableAdapters;
 using UnionMallBll;
 using UnionMallEntity;
-using PayPalEASPSample.Paypal;
-using Com.Alibaba.Openapi.Client.Util;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 

@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml;
 using System.Web;
 
-using Tiger.ESHOP.Web.Weibo.Extends;
 using Tiger.Common;
 using Tiger.EShop.BusinessLogic;
 using Tiger.EShop.Entity;

@@ -10,7 +10,7 @@ using Top.Api.Response;
 using System.Diagnostics;
 using System.Configuration;
 using Newtonsoft.Json.Linq;
-using TigerWeb;
+using Top.Api.Util;
 
 namespace UnionMallSync.WEIKEDUO
 {

@@ -224,8 +224,7 @@ namespace UnionMallSync.YHDSOP
         /// <returns></returns>
         private List<string> getInvyStyle()
         {
-            string _connString15 = "Server=dbserver.example;Integrated Security=false;Packet Size=32768;" +
-        "Database=eshop;uid=<db-user>;password=<db-password>;max pool size=512";
+            string _connString15 = Tools.tiger13eshopconn;
             List<string> capAl = new List<string>();
 
             DataTable dt = DBClient.GetDBData("yhd_onsalestyle", _connString15).Tables[0] as DataTable;
@@ -295,8 +294,7 @@ namespace UnionMallSync.YHDSOP
             // text.
             if (strResult.Contains("\"updateCount\":1"))
             {
-                string _connString15 = "Server=dbserver.example;Integrated Security=false;Packet Size=32768;" +
-                "Database=eshop;uid=<db-user>;password=<db-password>;max pool size=512";
+                string _connString15 = Tools.tiger13eshopconn;
                 DBClient.NonQuery("yhd_upsalestyle '" + (styleid ?? "").Replace("'", "''") + "'", _connString15);
             }
         }

@@ -6,7 +6,6 @@ using UnionMallBll;
 using System.Web;
 using System.Net;
 using Tiger.Common;
-using Tiger.Remoting;
 
 namespace UnionMallSync.Yihaodian
 {

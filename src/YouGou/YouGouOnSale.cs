@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnionMallBll;
 using UnionMallEntity;
-using Tiger.UnionWall;
 using Tiger.Common;
 using Newtonsoft.Json.Linq;
 

@@ -6,7 +6,6 @@ using System.Text;
 using Tiger.Common;
 using Tiger.EShop.Entity;
 using Tiger.EShop.BusinessLogic;
-using UnionMallWebUI;
 using UnionMallBll;
 using Osp.Sdk;
 using Newtonsoft.Json.Linq;

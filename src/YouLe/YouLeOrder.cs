@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnionMallBll;
-using UnionMallBll.Model;
 using Tiger.Web;
 using Tiger.Common;
 using Tiger.EShop.BusinessLogic;

@@ -784,7 +784,7 @@ namespace UnionMallSync.YouLe
                         {
                             // A new instance is used per row. Each row rebuilds its item and
                             // rewrites the local stock figures as it goes.
-                            ISyncProduct s = new YouLeProduct();
+                            YouLeProduct s = new YouLeProduct();
 
                             id = s.GetStylItem(dr["styleID"].ToString());
                             // Styles that cannot be built are left out of the file but are still

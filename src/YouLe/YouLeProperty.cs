@@ -1,4 +1,3 @@
-using Tiger.UnionWall;
 
 
 namespace UnionMallSync.YouLe

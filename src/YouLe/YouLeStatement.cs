@@ -5,7 +5,6 @@ using System.IO;
 using System.Data.OleDb;
 using Microsoft.Office.Interop.Excel;
 using UnionMallBll;
-using Tiger.UnionWall;
 #endregion
 
 namespace UnionMallSync.YouLe

@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using Tiger.Common;
 using Tiger.EShop.BusinessLogic;
-using Tiger.EShop.WebCenter;
 using Tiger.Web;
 using System.Data;
 using System.Net.Mail;

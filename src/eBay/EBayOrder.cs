@@ -49,13 +49,13 @@ namespace UnionMallSync.eBay
             // Clears the order cache before the run so GetGenedOrderID reads the current state.
             Ixdenex.EShop.BusinessLogic.OrderManager.Instance.RemoveAllOrderCache();
             Log("eBay拉单程序开始:");
-            List<UnionMallEntity.Order> orderList = this.GetOrderListByEBay(fileDirectory);
+            List<Order> orderList = this.GetOrderListByEBay(fileDirectory);
 
             Log("eBay订单数量:" + orderList.Count);
-            foreach (UnionMallEntity.Order order in orderList)
+            foreach (Order order in orderList)
             {
                 // Deal codes in SucceedOrderList are skipped without any log or mail.
-                if (!UnionMallSync.eBay.OrderController.SucceedOrderList.Contains(order.deal_code))
+                if (!OrderController.SucceedOrderList.Contains(order.deal_code))
                 {
                     // An order is saved only when no error was recorded and it has at least one
                     // item. This also keeps out rows with no paid date, since those never get a
@@ -76,7 +76,7 @@ namespace UnionMallSync.eBay
                             }
                             else
                             {
-                                UnionMallSync.eBay.OrderController.SucceedOrderList.Add(order.deal_code);
+                                OrderController.SucceedOrderList.Add(order.deal_code);
                             }
                         }
                         else
@@ -180,7 +180,7 @@ namespace UnionMallSync.eBay
                                 for (int i = 0; i < tbSource.Rows.Count; i++)//遍历每行
                                 {
                                     item_amount = 0;
-                                    UnionMallEntity.Order order = new UnionMallEntity.Order();
+                                    Order order = new Order();
                                     // Removes every "R" from the record number, not just a leading
                                     // one. Rows with an empty record number are skipped.
                                     orderPre = tbSource.Rows[i]["SalesRecordNumber"].ToString().Replace("R", string.Empty);

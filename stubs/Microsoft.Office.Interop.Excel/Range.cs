@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public interface Range
+    public partial interface Range
     {
         /// <summary>
         /// Cells[row, column] (from 1, relative to the range), Rows[row], Columns[column], or an
@@ -82,7 +82,7 @@ namespace Microsoft.Office.Interop.Excel
     /// <summary>
     /// The implementation of Range (public, so that calls through dynamic reach it).
     /// </summary>
-    public class XlRange : Range
+    public partial class XlRange : Range
     {
         internal enum Kind { Cells, Rows, Columns }
 

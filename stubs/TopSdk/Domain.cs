@@ -14,12 +14,6 @@ namespace Top.Api.Domain
         public string Zip { get; set; }
     }
 
-    public class ImageItem
-    {
-        public string FileName { get; set; }
-        public string ImageUrl { get; set; }
-    }
-
     public class Item
     {
         public string ApproveStatus { get; set; }

@@ -128,6 +128,34 @@ namespace Top.Schema.Rules
         public string Name { get; set; }
 
         public string Value { get; set; }
+
+        /// <summary>
+        /// 规则生效的条件（depend-group），没有时为 null
+        /// </summary>
+        public DependGroup DependGroup { get; set; }
+    }
+
+    /// <summary>
+    /// 规则的依赖条件组：：&lt;depend-group operator&gt; 下的 depend-expresslt;depend-group：&lt;depend-group operator&gt; 下的 depend-expressgt; 下的 depend-express
+    /// </summary>
+    public class DependGroup
+    {
+        internal List<DependExpress> expresses = new List<DependExpress>();
+
+        public List<DependExpress> GetDependExpressList()
+        {
+            return expresses;
+        }
+    }
+
+    /// <summary>
+    /// 一个依赖条件：字段 fieldId 与值 value
+    /// </summary>
+    public class DependExpress
+    {
+        public string FieldId { get; set; }
+
+        public string Value { get; set; }
     }
 }
 
@@ -439,7 +467,7 @@ namespace Top.Schema.Factory
             XElement rules = e.Element("rules");
             if (rules != null)
             {
-                f.rules = rules.Elements("rule").Select(r => new Rule { Name = (string)r.Attribute("name"), Value = (string)r.Attribute("value") }).ToList();
+                f.rules = rules.Elements("rule").Select(r => new Rule { Name = (string)r.Attribute("name"), Value = (string)r.Attribute("value"), DependGroup = ReadDependGroup(r.Element("depend-group")) }).ToList();
             }
             OptionsField of = f as OptionsField;
             XElement options = e.Element("options");
@@ -462,6 +490,17 @@ namespace Top.Schema.Factory
             }
             f.ReadDefaults(e);
             return f;
+        }
+
+        /// <summary>
+        /// 读规则的 depend-group 及其 depend-express
+        /// </summary>
+        internal static DependGroup ReadDependGroup(XElement e)
+        {
+            if (e == null) return null;
+            DependGroup g = new DependGroup();
+            g.expresses = e.Elements("depend-express").Select(d => new DependExpress { FieldId = (string)d.Attribute("fieldId"), Value = (string)d.Attribute("value") }).ToList();
+            return g;
         }
 
         /// <summary>

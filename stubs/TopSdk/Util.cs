@@ -19,7 +19,7 @@ namespace Top.Api.Util
     /// <summary>
     /// 上传的文件
     /// </summary>
-    public class FileItem
+    public partial class FileItem
     {
         private string fileName;
         private byte[] content;

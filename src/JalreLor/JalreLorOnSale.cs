@@ -1,0 +1,11 @@
+namespace UnionMallSync.JalreLor
+{
+    /// <summary>
+    /// The link of the handler chain that Process.ExecByMethod makes for the queue rows of
+    /// JALRELOR/OnSale. No file of the program holds its methods, so a row that names one is
+    /// logged as failed (Handler.HandleRequest finds no such method).
+    /// </summary>
+    public class JalreLorOnSale : Handler
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace UnionMallSync.ShopeeTeldatix
+{
+    /// <summary>
+    /// The TELDATIX shop's order handler, which ShopeeOrder.Download runs after its own shop. The
+    /// first commit has no file and no order code for this shop: Download does nothing.
+    /// </summary>
+    public class ShopeeTeldatixOrder : Handler
+    {
+        public void Download()
+        {
+        }
+    }
+}
