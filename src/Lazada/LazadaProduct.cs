@@ -21,7 +21,6 @@ using ImageEit;
 using System.Drawing;
 using System.Drawing.Imaging;
 using UnionMallEntity;
-using DownLoadPhoto;
 
 namespace UnionMallSync.Lazada
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Security;
 using System.Text;
 using Lazop.Api;
@@ -46,15 +45,36 @@ namespace UnionMallSync.LazadaNew
             return ReadProducts(request, ref errMsg);
         }
 
+        /// <summary>
+        /// 分页（每页 50 条）读完全部商品
+        /// </summary>
         private LazadaProductBean ReadProducts(LazopRequest request, ref string errMsg)
         {
-            string body = Call(request, ref errMsg);
-            if (body == null)
+            LazadaProductBean all = new LazadaProductBean();
+            all.products = new List<Product>();
+            request.AddApiParameter("limit", "50");
+            while (true)
             {
-                return null;
+                request.AddApiParameter("offset", all.products.Count.ToString());
+                string body = Call(request, ref errMsg);
+                if (body == null)
+                {
+                    return null;
+                }
+                JToken data = JObject.Parse(body)["data"];
+                LazadaProductBean page = data == null ? null : data.ToObject<LazadaProductBean>();
+                if (page == null || page.products == null || page.products.Count == 0)
+                {
+                    return all;
+                }
+                all.products.AddRange(page.products);
+                all.total_products = page.total_products;
+                int total;
+                if (page.products.Count < 50 || (int.TryParse(page.total_products, out total) && all.products.Count >= total))
+                {
+                    return all;
+                }
             }
-            JToken data = JObject.Parse(body)["data"];
-            return data == null ? new LazadaProductBean() : data.ToObject<LazadaProductBean>();
         }
 
         /// <summary>
@@ -164,7 +184,9 @@ namespace UnionMallSync.LazadaNew
         }
 
         /// <summary>
-        /// 商品报文：类目、关联 SKU、属性（uploadAttrs）与各 SKU 的字段
+        /// 商品报文：类目、关联 SKU、属性（uploadAttrs）与各 SKU 的字段；不带属性时为改价报文
+        /// （SKU 的价格、促销价与促销时间）。SalePrice/SaleStartDate/SaleEndDate 在上新报文中
+        /// 为 special_price/special_from_date/special_to_date。
         /// </summary>
         public static string ProductXml(Product pt, string associateSku, bool withAttributes, bool withImages)
         {
@@ -192,6 +214,11 @@ namespace UnionMallSync.LazadaNew
                 {
                     Element(xml, "color_family", sku.color_family);
                     Element(xml, "size", sku.size);
+                    Element(xml, "quantity", sku.quantity);
+                    Element(xml, "price", sku.price);
+                    Element(xml, "special_price", sku.SalePrice);
+                    Element(xml, "special_from_date", sku.SaleStartDate);
+                    Element(xml, "special_to_date", sku.SaleEndDate);
                     Element(xml, "package_length", sku.package_length);
                     Element(xml, "package_height", sku.package_height);
                     Element(xml, "package_width", sku.package_width);
@@ -199,11 +226,15 @@ namespace UnionMallSync.LazadaNew
                     Element(xml, "package_content", sku.package_content);
                     Element(xml, "tax_class", sku.tax_class);
                 }
-                Element(xml, "quantity", sku.quantity);
-                Element(xml, "price", sku.price);
-                Element(xml, "special_price", sku.special_price);
-                Element(xml, "special_from_date", sku.special_from_date);
-                Element(xml, "special_to_date", sku.special_to_date);
+                else
+                {
+                    // /product/price_quantity/update 的字段名
+                    Element(xml, "Quantity", sku.quantity);
+                    Element(xml, "Price", sku.price);
+                    Element(xml, "SalePrice", sku.SalePrice);
+                    Element(xml, "SaleStartDate", sku.SaleStartDate);
+                    Element(xml, "SaleEndDate", sku.SaleEndDate);
+                }
                 if (withImages)
                 {
                     Images(xml, sku);
