@@ -3966,7 +3966,6 @@ namespace UnionMallSync
                 PaipaiProduct oPaipaiProduct = new PaipaiProduct();
                 YouLeProduct oYouLeProduct = new YouLeProduct();
 
-                TaobaoOrder oTaobaoOrder = new TaobaoOrder();
                 PaipaiOrder oPaipaiOrder = new PaipaiOrder();
                 PaipaiOnSale oPaipaiOnSale = new PaipaiOnSale();
                 VJIAOrder oVJIAOrder = new VJIAOrder();
@@ -4089,6 +4088,58 @@ namespace UnionMallSync
              ShopeeOrder oShopeeOrder= new ShopeeOrder();
              ShopeeProduct oShopeeProduct = new ShopeeProduct();
              ShopeeTeldatixProduct oShopeeTeldatixProduct = new ShopeeTeldatixProduct();
+             AlibabaCategory oAlibabaCategory = new AlibabaCategory();
+             AlibabaOnSale oAlibabaOnSale = new AlibabaOnSale();
+             AlibabaProperty oAlibabaProperty = new AlibabaProperty();
+             AmazonProduct oAmazonProduct = new AmazonProduct();
+             BuyQQCategory oBuyQQCategory = new BuyQQCategory();
+             BuyQQProperty oBuyQQProperty = new BuyQQProperty();
+             DangdangCategory oDangdangCategory = new DangdangCategory();
+             DangdangProperty oDangdangProperty = new DangdangProperty();
+             DangdangStatement oDangdangStatement = new DangdangStatement();
+             HiTao.HiTaoOrder oHiTaoOrder = new HiTao.HiTaoOrder();
+             HiTao.HiTaoProduct oHiTaoProduct = new HiTao.HiTaoProduct();
+             JDJunior.JDJuniorOrder oJDJuniorOrder = new JDJunior.JDJuniorOrder();
+             JDJunior.JDJuniorProduct oJDJuniorProduct = new JDJunior.JDJuniorProduct();
+             JalreLorStatement oJalreLorStatement = new JalreLorStatement();
+             LADYGO.LADYGOOrder oLADYGOOrder = new LADYGO.LADYGOOrder();
+             LEFENGCategory oLEFENGCategory = new LEFENGCategory();
+             LaShou.LaShouOrder oLaShouOrder = new LaShou.LaShouOrder();
+             LaShou.LaShouProduct oLaShouProduct = new LaShou.LaShouProduct();
+             MIBERACategory oMIBERACategory = new MIBERACategory();
+             MIBERAOnSale oMIBERAOnSale = new MIBERAOnSale();
+             MOMOCategory oMOMOCategory = new MOMOCategory();
+             MOMOProperty oMOMOProperty = new MOMOProperty();
+             NuoMi.NuoMiOrder oNuoMiOrder = new NuoMi.NuoMiOrder();
+             PDDCategory oPDDCategory = new PDDCategory();
+             RalvaTraOnSale oRalvaTraOnSale = new RalvaTraOnSale();
+             RalvaTraStatement oRalvaTraStatement = new RalvaTraStatement();
+             RedBabyCategory oRedBabyCategory = new RedBabyCategory();
+             RedBabyProperty oRedBabyProperty = new RedBabyProperty();
+             SELVONIXStatement oSELVONIXStatement = new SELVONIXStatement();
+             SuNingOSCategory oSuNingOSCategory = new SuNingOSCategory();
+             SuNingOSOnSale oSuNingOSOnSale = new SuNingOSOnSale();
+             SuNingSOPStatement oSuNingSOPStatement = new SuNingSOPStatement();
+             SuperMallProperty oSuperMallProperty = new SuperMallProperty();
+             TALRIBEXOnSale oTALRIBEXOnSale = new TALRIBEXOnSale();
+             TBC2CLAZADA.TBC2CLAZADAOnSale oTBC2CLAZADAOnSale = new TBC2CLAZADA.TBC2CLAZADAOnSale();
+             TBC2CLAZADA.TBC2CLAZADAOrder oTBC2CLAZADAOrder = new TBC2CLAZADA.TBC2CLAZADAOrder();
+             TBC2CLAZADA.TBC2CLAZADAProduct oTBC2CLAZADAProduct = new TBC2CLAZADA.TBC2CLAZADAProduct();
+             TBC2COnSale oTBC2COnSale = new TBC2COnSale();
+             TBULOnSale oTBULOnSale = new TBULOnSale();
+             VJIASOPStatement oVJIASOPStatement = new VJIASOPStatement();
+             VJIAStatement oVJIAStatement = new VJIAStatement();
+             VelreTraStatement oVelreTraStatement = new VelreTraStatement();
+             WEIKEDUOCategory oWEIKEDUOCategory = new WEIKEDUOCategory();
+             WEIKEDUOProperty oWEIKEDUOProperty = new WEIKEDUOProperty();
+             YihaodianStatement oYihaodianStatement = new YihaodianStatement();
+             Yoho.YohoOrder oYohoOrder = new Yoho.YohoOrder();
+             Yoho.YohoProduct oYohoProduct = new Yoho.YohoProduct();
+             YouGouOnSale oYouGouOnSale = new YouGouOnSale();
+             YouLeCategory oYouLeCategory = new YouLeCategory();
+             YouLeProperty oYouLeProperty = new YouLeProperty();
+             YouLeStatement oYouLeStatement = new YouLeStatement();
+             _3GStatement o_3GStatement = new _3GStatement();
 
                 // The handlers are linked into one chain in a fixed order, with oTaobaoCategory as
                 // its head. If two handlers could both accept a request, the earlier one in this
@@ -4100,8 +4151,7 @@ namespace UnionMallSync
                 oTaobaoExchange.SetSuccessor(oPaipaiProperty);
                 oPaipaiProperty.SetSuccessor(oTaobaoProduct);
                 oTaobaoProduct.SetSuccessor(oPaipaiProduct);
-                  oPaipaiProduct.SetSuccessor(oTaobaoOrder);
-                oTaobaoOrder.SetSuccessor(oPaipaiOrder);
+                  oPaipaiProduct.SetSuccessor(oPaipaiOrder);
                 oPaipaiOrder.SetSuccessor(oPaipaiOnSale);
                 oPaipaiOnSale.SetSuccessor(oVJIAOrder);
                 oVJIAOrder.SetSuccessor(oYihaodianOrder);
@@ -4219,9 +4269,61 @@ namespace UnionMallSync
                 oLAZADAProduct.SetSuccessor(oLAZADAOrder);
                 oLAZADAOrder.SetSuccessor(oShopeeOrder);
                 oShopeeOrder.SetSuccessor(oShopeeProduct);
-                // oShopeeTeldatixProduct is the last link and gets no successor. A request no handler
+                // o_3GStatement is the last link and gets no successor. A request no handler
                 // accepts ends here, and HandleRequest reports the outcome.
                 oShopeeProduct.SetSuccessor(oShopeeTeldatixProduct);
+                oShopeeTeldatixProduct.SetSuccessor(oAlibabaCategory);
+                oAlibabaCategory.SetSuccessor(oAlibabaOnSale);
+                oAlibabaOnSale.SetSuccessor(oAlibabaProperty);
+                oAlibabaProperty.SetSuccessor(oAmazonProduct);
+                oAmazonProduct.SetSuccessor(oBuyQQCategory);
+                oBuyQQCategory.SetSuccessor(oBuyQQProperty);
+                oBuyQQProperty.SetSuccessor(oDangdangCategory);
+                oDangdangCategory.SetSuccessor(oDangdangProperty);
+                oDangdangProperty.SetSuccessor(oDangdangStatement);
+                oDangdangStatement.SetSuccessor(oHiTaoOrder);
+                oHiTaoOrder.SetSuccessor(oHiTaoProduct);
+                oHiTaoProduct.SetSuccessor(oJDJuniorOrder);
+                oJDJuniorOrder.SetSuccessor(oJDJuniorProduct);
+                oJDJuniorProduct.SetSuccessor(oJalreLorStatement);
+                oJalreLorStatement.SetSuccessor(oLADYGOOrder);
+                oLADYGOOrder.SetSuccessor(oLEFENGCategory);
+                oLEFENGCategory.SetSuccessor(oLaShouOrder);
+                oLaShouOrder.SetSuccessor(oLaShouProduct);
+                oLaShouProduct.SetSuccessor(oMIBERACategory);
+                oMIBERACategory.SetSuccessor(oMIBERAOnSale);
+                oMIBERAOnSale.SetSuccessor(oMOMOCategory);
+                oMOMOCategory.SetSuccessor(oMOMOProperty);
+                oMOMOProperty.SetSuccessor(oNuoMiOrder);
+                oNuoMiOrder.SetSuccessor(oPDDCategory);
+                oPDDCategory.SetSuccessor(oRalvaTraOnSale);
+                oRalvaTraOnSale.SetSuccessor(oRalvaTraStatement);
+                oRalvaTraStatement.SetSuccessor(oRedBabyCategory);
+                oRedBabyCategory.SetSuccessor(oRedBabyProperty);
+                oRedBabyProperty.SetSuccessor(oSELVONIXStatement);
+                oSELVONIXStatement.SetSuccessor(oSuNingOSCategory);
+                oSuNingOSCategory.SetSuccessor(oSuNingOSOnSale);
+                oSuNingOSOnSale.SetSuccessor(oSuNingSOPStatement);
+                oSuNingSOPStatement.SetSuccessor(oSuperMallProperty);
+                oSuperMallProperty.SetSuccessor(oTALRIBEXOnSale);
+                oTALRIBEXOnSale.SetSuccessor(oTBC2CLAZADAOnSale);
+                oTBC2CLAZADAOnSale.SetSuccessor(oTBC2CLAZADAOrder);
+                oTBC2CLAZADAOrder.SetSuccessor(oTBC2CLAZADAProduct);
+                oTBC2CLAZADAProduct.SetSuccessor(oTBC2COnSale);
+                oTBC2COnSale.SetSuccessor(oTBULOnSale);
+                oTBULOnSale.SetSuccessor(oVJIASOPStatement);
+                oVJIASOPStatement.SetSuccessor(oVJIAStatement);
+                oVJIAStatement.SetSuccessor(oVelreTraStatement);
+                oVelreTraStatement.SetSuccessor(oWEIKEDUOCategory);
+                oWEIKEDUOCategory.SetSuccessor(oWEIKEDUOProperty);
+                oWEIKEDUOProperty.SetSuccessor(oYihaodianStatement);
+                oYihaodianStatement.SetSuccessor(oYohoOrder);
+                oYohoOrder.SetSuccessor(oYohoProduct);
+                oYohoProduct.SetSuccessor(oYouGouOnSale);
+                oYouGouOnSale.SetSuccessor(oYouLeCategory);
+                oYouLeCategory.SetSuccessor(oYouLeProperty);
+                oYouLeProperty.SetSuccessor(oYouLeStatement);
+                oYouLeStatement.SetSuccessor(o_3GStatement);
 
                 // Select() with no filter returns every row, so rows are taken in the table's own
                 // order. Copying them into an array first means the loop does not walk the live
