@@ -4023,7 +4023,6 @@ namespace UnionMallSync
                 BuyQQProduct oBuyQQProduct = new BuyQQProduct();
                 BuyQQOrder oBuyQQOrder = new BuyQQOrder();
                 VANCLSOPProduct oVanclDalmetoProduct = new VANCLSOPProduct();
-                VANCLSOPOrder oVanclDalmetoOrder = new VANCLSOPOrder();
                 VJIASOPProduct oVJIADalmetoProduct = new VJIASOPProduct();
                 VJIASOPOrder oVJIADalmetoOrder = new VJIASOPOrder();
                 VJIASOPOnSale oVJIADalmetoOnSale = new VJIASOPOnSale();
@@ -4091,7 +4090,6 @@ namespace UnionMallSync
              AlibabaCategory oAlibabaCategory = new AlibabaCategory();
              AlibabaOnSale oAlibabaOnSale = new AlibabaOnSale();
              AlibabaProperty oAlibabaProperty = new AlibabaProperty();
-             AmazonProduct oAmazonProduct = new AmazonProduct();
              BuyQQCategory oBuyQQCategory = new BuyQQCategory();
              BuyQQProperty oBuyQQProperty = new BuyQQProperty();
              DangdangCategory oDangdangCategory = new DangdangCategory();
@@ -4203,8 +4201,7 @@ namespace UnionMallSync
                 oSELVONIXDalmetoOnSale.SetSuccessor(oJalreLorOnSale);
                 oJalreLorOnSale.SetSuccessor(oBuyQQOrder);
                 oBuyQQOrder.SetSuccessor(oVanclDalmetoProduct);
-                oVanclDalmetoProduct.SetSuccessor(oVanclDalmetoOrder);
-                oVanclDalmetoOrder.SetSuccessor(oVJIADalmetoProduct);
+                oVanclDalmetoProduct.SetSuccessor(oVJIADalmetoProduct);
                 oVJIADalmetoProduct.SetSuccessor(oVJIADalmetoOrder);
                 oVJIADalmetoOrder.SetSuccessor(oVJIADalmetoOnSale);
                 oVJIADalmetoOnSale.SetSuccessor(oJUMEIOrder);
@@ -4275,8 +4272,7 @@ namespace UnionMallSync
                 oShopeeTeldatixProduct.SetSuccessor(oAlibabaCategory);
                 oAlibabaCategory.SetSuccessor(oAlibabaOnSale);
                 oAlibabaOnSale.SetSuccessor(oAlibabaProperty);
-                oAlibabaProperty.SetSuccessor(oAmazonProduct);
-                oAmazonProduct.SetSuccessor(oBuyQQCategory);
+                oAlibabaProperty.SetSuccessor(oBuyQQCategory);
                 oBuyQQCategory.SetSuccessor(oBuyQQProperty);
                 oBuyQQProperty.SetSuccessor(oDangdangCategory);
                 oDangdangCategory.SetSuccessor(oDangdangProperty);

@@ -42,7 +42,7 @@ namespace UnionMallSync.RalvaTra
                     csvStream.Close();
 
                     //  4.解压文件
-                    Process process = new Process();
+                    System.Diagnostics.Process process = new System.Diagnostics.Process();
                     process.StartInfo.FileName = sevenZip;
                     process.StartInfo.Arguments = " e \"" + path + "\\" + currentFolder + "\\" + fileName + "\" -o\"" + path + "\\" + currentFolder + "\" -y";
                     process.Start();
