@@ -264,12 +264,13 @@ namespace UnionMallBll
         #region prices and promotions
 
         /// <summary>
-        /// The prices of a style's SKUs on the market: color, sku, originPrice, salePrice, endDate;
+        /// The prices of a style's SKUs on the market: color, sku, originPrice, salePrice (and newPrice), endDate;
         /// null when it has no SKU there.
         /// </summary>
         public DataTable Lazada_GetPirceByStyle(string styleID, string market, string site)
         {
             return NullIfEmpty(Query("select s.colrid as color, s.skun as sku, coalesce(p.oriprice, st.oriprice::text) as \"originPrice\", coalesce(p.saleprice, st.price::text) as \"salePrice\","
+                + " coalesce(p.saleprice, st.price::text) as \"newPrice\","
                 + " p.enddate as \"endDate\" from unskun u join um_skun s on s.skun = u.ukgsku join um_style st on st.style = s.style"
                 + " left join lazada_price p on p.style = s.style and p.market = @market where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by s.skun",
                 P("@market", market), P("@site", LazadaSite(site.ToUpper() == "LAZADA" ? market : site)), P("@style", StyleOf(styleID))));
@@ -328,11 +329,11 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The address lines the rebuy orders are sent to: value.
+        /// Where the rebuy orders are sent, as keys / value (RebuyUser the receiver).
         /// </summary>
         public DataTable Lazada_GetRebuyAddressInfo()
         {
-            return Query("select cvalue as value from um_config where ckey = 'LazadaRebuyAddress'");
+            return Query("select ckey as keys, cvalue as value from um_config where ckey like 'Rebuy%' order by ckey");
         }
 
         #endregion

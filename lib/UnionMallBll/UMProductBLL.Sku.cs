@@ -223,17 +223,21 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The first row kept for a style on the site: unionsku the mall's id, giosku the ERP SKU.
+        /// The first row kept for a style on the site: unionsku the mall's id, unionasin the mall's
+        /// item id, giosku the ERP SKU; empty when the site keeps none.
         /// flag Y takes the row of the whole style (the parent), else the first SKU's.
         /// </summary>
         public IDictionary GetSkunASIN(string site, string styleID, string flag)
         {
-            string sql = "select ukusku as unionsku, ukgsku as giosku from unskun where uksite = @site and ukgsku like @style || '%'"
+            string sql = "select ukusku as unionsku, coalesce(ukusty, '') as unionasin, ukgsku as giosku from unskun where uksite = @site and ukgsku like @style || '%'"
                 + (flag == "Y" ? " and ukgsku = @style" : " and length(ukgsku) > 11") + " order by ukgsku limit 1";
             DataTable dt = Query(sql, P("@site", site), P("@style", StyleOf(styleID)));
             IDictionary d = new Hashtable();
-            d["unionsku"] = dt.Rows.Count == 0 ? string.Empty : dt.Rows[0]["unionsku"].ToString();
-            d["giosku"] = dt.Rows.Count == 0 ? string.Empty : dt.Rows[0]["giosku"].ToString();
+            if (dt.Rows.Count == 0)
+                return d;
+            d["unionsku"] = dt.Rows[0]["unionsku"].ToString();
+            d["unionasin"] = dt.Rows[0]["unionasin"].ToString();
+            d["giosku"] = dt.Rows[0]["giosku"].ToString();
             return d;
         }
 
@@ -441,7 +445,8 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The SKUs kept on the site with their stock: skunid, newinventory, rstamp, ukusku, ukusty.
+        /// The SKUs kept on the site with their stock: skunid (and skun), newinventory, oldinventory
+        /// (the stock last put on the site, 0 if none), rstamp, ukusku, ukusty.
         /// </summary>
         public DataTable GetYouLeItem(string site)
         {
@@ -453,8 +458,8 @@ namespace UnionMallBll
         /// </summary>
         public DataTable GetYouLeItem(string site, string styleID)
         {
-            return Query("select s.skun as skunid, s.onhand as newinventory, s.rstamp, u.ukusku, u.ukusty from unskun u join um_skun s on s.skun = u.ukgsku"
-                + " where upper(u.uksite) = upper(@site) and u.ukunum <> 9 and (@style = '' or s.style = @style) order by s.skun", P("@site", site), P("@style", StyleOf(styleID)));
+            return Query("select s.skun as skunid, s.skun, s.onhand as newinventory, coalesce(i.qty, 0) as oldinventory, s.rstamp, u.ukusku, u.ukusty from unskun u join um_skun s on s.skun = u.ukgsku"
+                + " left join um_iteminvy i on i.site = u.uksite and i.skun = s.skun where upper(u.uksite) = upper(@site) and u.ukunum <> 9 and (@style = '' or s.style = @style) order by s.skun", P("@site", site), P("@style", StyleOf(styleID)));
         }
 
         #endregion

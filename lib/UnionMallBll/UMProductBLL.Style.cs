@@ -516,17 +516,32 @@ namespace UnionMallBll
 
         /// <summary>
         /// The split style sold on the site under the code: sourcestyle, fakestyle, defaultcolor,
-        /// title, defaultprice and colors; null when the code is not a split style.
+        /// title, shorttitle, sellpoint (text), defaultprice (decimal) and colors (List&lt;SplitColr&gt;,
+        /// its colours with their source and fake style and colour); null when the code is not a
+        /// split style.
         /// </summary>
         public IDictionary GetSplitStyleProperty(string site, string styleID)
         {
-            DataTable dt = Query("select sourcestyle, fakestyle, defaultcolor, title, defaultprice, colors from um_splitstyle where site = @site and fakestyle = @style",
+            DataTable dt = Query("select sourcestyle, fakestyle, defaultcolor, title, shorttitle, sellpoint, defaultprice from um_splitstyle where site = @site and fakestyle = @style",
                 P("@site", site), P("@style", StyleOf(styleID)));
             if (dt.Rows.Count == 0)
                 return null;
             IDictionary dict = new Hashtable();
             foreach (DataColumn c in dt.Columns)
-                dict[c.ColumnName] = dt.Rows[0][c].ToString();
+                dict[c.ColumnName] = dt.Rows[0][c];
+            List<SplitColr> colors = new List<SplitColr>();
+            foreach (DataRow r in Query("select splitstyle, splitcolor, sourcestyle, sourcecolor, fakestyle, fakecolor from um_splitcolor where site = @site and splitstyle = @style order by splitcolor",
+                P("@site", site), P("@style", StyleOf(styleID))).Rows)
+                colors.Add(new SplitColr
+                {
+                    SplitStyle = (string)r["splitstyle"],
+                    SplitColor = (string)r["splitcolor"],
+                    SourceStyle = (string)r["sourcestyle"],
+                    SourceColor = (string)r["sourcecolor"],
+                    FakeStyle = (string)r["fakestyle"],
+                    FakeColor = (string)r["fakecolor"]
+                });
+            dict["colors"] = colors;
             return dict;
         }
 

@@ -86,9 +86,22 @@ create table um_splitstyle (
   sourcestyle  varchar(50) not null,
   defaultcolor varchar(10) not null default '',
   title        varchar(500) not null default '',
+  shorttitle   varchar(200) not null default '',
+  sellpoint    varchar(500) not null default '',
   defaultprice numeric(18,2) not null default 0,
-  colors       varchar(200) not null default '',
   primary key (site, fakestyle)
+);
+-- the colours of a split style (splitstyle = um_splitstyle.fakestyle): the source style and
+-- colour each comes from, and the fake style and colour it is sold as ('' when none)
+create table um_splitcolor (
+  site        varchar(50) not null,
+  splitstyle  varchar(50) not null,
+  splitcolor  varchar(10) not null,
+  sourcestyle varchar(50) not null,
+  sourcecolor varchar(10) not null,
+  fakestyle   varchar(50) not null default '',
+  fakecolor   varchar(10) not null default '',
+  primary key (site, splitstyle, splitcolor)
 );
 -- the malls' ids of the SKUs: uksite the site (or channel), ukgsku/ukgsty the ERP SKU and style,
 -- ukusku/ukusty the mall's SKU and item ids, ukunum 0 on sale, 1 not on sale, 9 deleted (X)
@@ -314,7 +327,19 @@ create table um_followprice (
   oldwhlprice numeric(18,2) not null default 0,
   newwhlprice numeric(18,2) not null default 0,
   oldprice    numeric(18,2) not null default 0,
-  newprice    numeric(18,2) not null default 0
+  newprice    numeric(18,2) not null default 0,
+  -- the price list of a sale (VJIA): its dates (edate 1980-01-01 while stock lasts), the style's
+  -- brand, colour and market prices, and the reason
+  bdate          timestamp not null default now(),
+  edate          timestamp not null default '1980-01-01',
+  brand          varchar(50) not null default '',
+  brandname      varchar(100) not null default '',
+  styleid        varchar(50) not null default '',
+  colorid        varchar(10) not null default '',
+  colorname      varchar(100) not null default '',
+  orimarketprice numeric(18,2) not null default 0,
+  marketprice    numeric(18,2) not null default 0,
+  reson          varchar(500) not null default ''
 );
 -- JD vendor center: applies for audit, the audit queue, the wares, purchase and return orders
 create table jdvc_apply (

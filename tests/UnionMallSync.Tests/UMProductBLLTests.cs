@@ -147,6 +147,26 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void SplitStylePropertyValuesHaveTheTypesCallersCastTo()
+        {
+            string style = NewStyle();
+            string fake = NewCode("F");
+            string site = NewCode("T");
+            Sql("insert into um_splitstyle (site, fakestyle, sourcestyle, defaultcolor, title, sellpoint, defaultprice) values (@p0, @p1, @p2, '01', 'T', 'Soft', 199.5)", site, fake, style);
+            Sql("insert into um_splitcolor (site, splitstyle, splitcolor, sourcestyle, sourcecolor, fakestyle, fakecolor) values (@p0, @p1, 'A1', @p2, '02', '', ''), (@p0, @p1, 'A2', @p2, '01', 'X' || @p2, '09')", site, fake, style);
+
+            IDictionary split = Bll.GetSplitStyleProperty(site, fake + "A1M");
+            Assert.Equal(199.5m, (decimal)split["defaultprice"]);
+            Assert.Equal("Soft", (string)split["sellpoint"]);
+            List<SplitColr> colors = (List<SplitColr>)split["colors"];
+            Assert.Equal(new[] { "A1", "A2" }, colors.Select(c => c.SplitColor));
+            Assert.Equal(fake, colors[0].SplitStyle);
+            Assert.Equal(style + "02", colors[0].SourceStyle + colors[0].SourceColor);
+            Assert.Equal("", colors[0].FakeStyle);
+            Assert.Equal("X" + style + "09", colors[1].FakeStyle + colors[1].FakeColor);
+        }
+
+        [Fact]
         public void NamesDescriptionsAndColoursFallBackAsCallersExpect()
         {
             string style = NewStyle();
