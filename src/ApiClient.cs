@@ -67,10 +67,14 @@ namespace UnionMallSync
     public class PaipaiFileItems
     {
         private FileInfo fileInfo;
+        private string fileName;
+        private string mimeType = "application/octet-stream";
+        private byte[] content;
 
         public PaipaiFileItems(FileInfo fileInfo)
         {
             this.fileInfo = fileInfo;
+            this.fileName = fileInfo.Name;
         }
 
         public PaipaiFileItems(string path)
@@ -78,14 +82,29 @@ namespace UnionMallSync
         {
         }
 
+        /// <summary>
+        /// 已读入的文件（如微客多的 Top FileItem）：文件名、类型与内容
+        /// </summary>
+        internal PaipaiFileItems(string fileName, string mimeType, byte[] content)
+        {
+            this.fileName = fileName;
+            this.mimeType = mimeType;
+            this.content = content;
+        }
+
         internal string FileName
         {
-            get { return fileInfo.Name; }
+            get { return fileName; }
+        }
+
+        internal string MimeType
+        {
+            get { return mimeType; }
         }
 
         internal byte[] GetContent()
         {
-            return File.ReadAllBytes(fileInfo.FullName);
+            return content ?? File.ReadAllBytes(fileInfo.FullName);
         }
     }
 
@@ -158,7 +177,7 @@ namespace UnionMallSync
             }
             foreach (KeyValuePair<string, PaipaiFileItems> kv in uploads)
             {
-                Write(body, "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + kv.Key + "\"; filename=\"" + kv.Value.FileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+                Write(body, "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + kv.Key + "\"; filename=\"" + kv.Value.FileName + "\"\r\nContent-Type: " + kv.Value.MimeType + "\r\n\r\n");
                 byte[] content = kv.Value.GetContent();
                 body.Write(content, 0, content.Length);
                 Write(body, "\r\n");
@@ -181,7 +200,7 @@ namespace UnionMallSync
             return HttpUtility.UrlEncode(text ?? "", Encoding.UTF8);
         }
 
-        private static string BuildQuery(IDictionary<string, string> para, bool encode)
+        protected static string BuildQuery(IDictionary<string, string> para, bool encode)
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, string> kv in para)
@@ -199,7 +218,7 @@ namespace UnionMallSync
             s.Write(b, 0, b.Length);
         }
 
-        private static string Post(string url, string contentType, byte[] body)
+        protected static string Post(string url, string contentType, byte[] body)
         {
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = "POST";

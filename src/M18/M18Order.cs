@@ -216,42 +216,22 @@ namespace UnionMallSync.M18
                     // The text after the first 11 characters is tried as the color name first. If
                     // that lookup finds nothing, the sheet's color column is tried instead.
                     string subProductName = productName.Substring(11, (productName.Length - 11));
-                    using (SqlConnection conn = new SqlConnection(Tools.tiger13eshopconn))
+                    // When the procedure returns several rows, the last row's skskun wins.
+                    foreach (DataRow dr in Tiger.Common.DBClient.GetDBData("EXEC Entity_ProductDS_GetSkunBYColorNameSizeName @productCode, @colorName, @sizeName", new SqlParameter[] {
+                        new SqlParameter("@productCode", productCode),
+                        new SqlParameter("@colorName", subProductName),
+                        new SqlParameter("@sizeName", sizeName) }, Tools.tiger13eshopconn).Tables[0].Rows)
                     {
-                        conn.Open();
-                        using (SqlCommand cmd = new SqlCommand("EXEC Entity_ProductDS_GetSkunBYColorNameSizeName @productCode, @colorName, @sizeName", conn))
-                        {
-                            cmd.Parameters.AddWithValue("@productCode", productCode);
-                            cmd.Parameters.AddWithValue("@colorName", subProductName);
-                            cmd.Parameters.AddWithValue("@sizeName", sizeName);
-                            SqlDataReader dr = cmd.ExecuteReader();
-                            // When the procedure returns several rows, the last row's skskun wins.
-                            while (dr.Read())
-                            {
-                                skun = dr["skskun"].ToString();
-                            }
-                            dr.Close();
-                        }
-                        conn.Close();
+                        skun = dr["skskun"].ToString();
                     }
                     if (string.IsNullOrEmpty(skun))
                     {
-                        using (SqlConnection conn = new SqlConnection(Tools.tiger13eshopconn))
+                        foreach (DataRow dr in Tiger.Common.DBClient.GetDBData("EXEC Entity_ProductDS_GetSkunBYColorNameSizeName @productCode, @colorName, @sizeName", new SqlParameter[] {
+                            new SqlParameter("@productCode", productCode),
+                            new SqlParameter("@colorName", colorName),
+                            new SqlParameter("@sizeName", sizeName) }, Tools.tiger13eshopconn).Tables[0].Rows)
                         {
-                            conn.Open();
-                            using (SqlCommand cmd = new SqlCommand("EXEC Entity_ProductDS_GetSkunBYColorNameSizeName @productCode, @colorName, @sizeName", conn))
-                            {
-                                cmd.Parameters.AddWithValue("@productCode", productCode);
-                                cmd.Parameters.AddWithValue("@colorName", colorName);
-                                cmd.Parameters.AddWithValue("@sizeName", sizeName);
-                                SqlDataReader dr = cmd.ExecuteReader();
-                                while (dr.Read())
-                                {
-                                    skun = dr["skskun"].ToString();
-                                }
-                                dr.Close();
-                            }
-                            conn.Close();
+                            skun = dr["skskun"].ToString();
                         }
                     }
                     return skun;

@@ -1848,21 +1848,16 @@ namespace UnionMallSync.SuNing
 
                     // Each row opens its own connection, so a failure stops the load with the
                     // earlier rows already written.
-                    using (SqlConnection conn = new SqlConnection(ConfigurationManager.AppSettings["SQLConnection"].ToString()))
-                    using (SqlCommand cmd = new SqlCommand(sql, conn))
-                    {
-                        cmd.Parameters.AddWithValue("@p0", nationCode ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p1", Tools.Instance.Analysis(cityArray[i]["provinceCode"].ToString()) ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p2", Tools.Instance.Analysis(cityArray[i]["provinceName"].ToString()) ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p3", Tools.Instance.Analysis(cityArray[i]["cityCode"].ToString()) ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p4", Tools.Instance.Analysis(cityArray[i]["cityName"].ToString()) ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p5", Tools.Instance.Analysis(cityArray[i]["districtCode"].ToString()) ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p6", Tools.Instance.Analysis(cityArray[i]["districtName"].ToString()) ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p7", Tools.Instance.Analysis(cityArray[i]["regionCode"].ToString()) ?? string.Empty);
-                        cmd.Parameters.AddWithValue("@p8", Tools.Instance.Analysis(cityArray[i]["regionName"].ToString()) ?? string.Empty);
-                        conn.Open();
-                        cmd.ExecuteNonQuery();
-                    }
+                    DBClient.NonQuery(sql, new SqlParameter[] {
+                        new SqlParameter("@p0", nationCode ?? string.Empty),
+                        new SqlParameter("@p1", Tools.Instance.Analysis(cityArray[i]["provinceCode"].ToString()) ?? string.Empty),
+                        new SqlParameter("@p2", Tools.Instance.Analysis(cityArray[i]["provinceName"].ToString()) ?? string.Empty),
+                        new SqlParameter("@p3", Tools.Instance.Analysis(cityArray[i]["cityCode"].ToString()) ?? string.Empty),
+                        new SqlParameter("@p4", Tools.Instance.Analysis(cityArray[i]["cityName"].ToString()) ?? string.Empty),
+                        new SqlParameter("@p5", Tools.Instance.Analysis(cityArray[i]["districtCode"].ToString()) ?? string.Empty),
+                        new SqlParameter("@p6", Tools.Instance.Analysis(cityArray[i]["districtName"].ToString()) ?? string.Empty),
+                        new SqlParameter("@p7", Tools.Instance.Analysis(cityArray[i]["regionCode"].ToString()) ?? string.Empty),
+                        new SqlParameter("@p8", Tools.Instance.Analysis(cityArray[i]["regionName"].ToString()) ?? string.Empty) }, ConfigurationManager.AppSettings["SQLConnection"].ToString());
 
                 }
             }

@@ -421,14 +421,7 @@ namespace UnionMallSync.VJIA
         /// </summary>
         private DataTable GetStyleTable(string styleCode)
         {
-            using (SqlConnection cn = new SqlConnection(tiger13eshopconn))
-            using (SqlDataAdapter da = new SqlDataAdapter("es_photojob_getstyle @style", cn))
-            {
-                da.SelectCommand.Parameters.AddWithValue("@style", styleCode);
-                DataTable dt = new DataTable();
-                da.Fill(dt);
-                return dt;
-            }
+            return DBClient.GetDBData("es_photojob_getstyle @style", new SqlParameter[] { new SqlParameter("@style", styleCode) }, tiger13eshopconn).Tables[0];
         }
 
         /// <summary>
@@ -704,19 +697,14 @@ namespace UnionMallSync.VJIA
                 saleDataList.Add(Saletransactiondate + Invoice);
             }
 
-            using (SqlConnection cn = new SqlConnection(tiger13eshopconn))
+            object[] values = new object[] { Saletransactiondate, Timestamp, Invoice, Skun10, Skun12, SorR, OriginalPrice, Price, DiscountPorperation, DiscountName, DiscountMask, Qty, Amount, CommissionRule, ROGQtyisNegative
+                ,CommissionC, CRCTD };
+            SqlParameter[] paras = new SqlParameter[values.Length];
+            for (int p = 0; p < values.Length; p++)
             {
-                SqlCommand cmd = new SqlCommand(@"es_office_saveVjiaSaleDate @p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@p16", cn);
-                object[] values = new object[] { Saletransactiondate, Timestamp, Invoice, Skun10, Skun12, SorR, OriginalPrice, Price, DiscountPorperation, DiscountName, DiscountMask, Qty, Amount, CommissionRule, ROGQtyisNegative
-                    ,CommissionC, CRCTD };
-                for (int p = 0; p < values.Length; p++)
-                {
-                    cmd.Parameters.AddWithValue("@p" + p, values[p].ToString());
-                }
-                cn.Open();
-                cmd.ExecuteNonQuery();
-                cn.Close();
+                paras[p] = new SqlParameter("@p" + p, values[p].ToString());
             }
+            DBClient.NonQuery(@"es_office_saveVjiaSaleDate @p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@p16", paras, tiger13eshopconn);
 
         }
 

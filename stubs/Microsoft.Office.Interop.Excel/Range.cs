@@ -117,10 +117,10 @@ namespace Microsoft.Office.Interop.Excel
 
         private Range At(object rowIndex, object columnIndex)
         {
-            if (rowIndex is string)
+            if (rowIndex is string || rowIndex is XlRange)
             {
-                int[] a = Parse((string)rowIndex);
-                int[] b = Given(columnIndex) ? Parse((string)columnIndex) : a;
+                int[] a = Corners(rowIndex);
+                int[] b = Given(columnIndex) ? Corners(columnIndex) : a;
                 return new XlRange(sheet, Math.Min(a[0], b[0]), Math.Min(a[1], b[1]), Math.Max(a[2], b[2]), Math.Max(a[3], b[3]), Kind.Cells);
             }
             int index = Convert.ToInt32(rowIndex);
@@ -145,6 +145,16 @@ namespace Microsoft.Office.Interop.Excel
         private static bool Given(object index)
         {
             return index != null && !(index is System.Reflection.Missing);
+        }
+
+        /// <summary>
+        /// A range (a corner such as Cells[r, c]) or an address as first row, first column, last
+        /// row, last column.
+        /// </summary>
+        private static int[] Corners(object cell)
+        {
+            XlRange range = cell as XlRange;
+            return range != null ? new int[] { range.r1, range.c1, range.r2, range.c2 } : Parse((string)cell);
         }
 
         /// <summary>

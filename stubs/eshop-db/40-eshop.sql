@@ -150,7 +150,9 @@ create table mfloca (
   lolkey uuid,
   locity int,
   lozipc varchar(200),
-  loaddr varchar(1000)
+  loaddr varchar(1000),
+  -- the row's own guid (the address that AliExpressOrder inserts gives it newid())
+  rowguid uuid
 );
 -- AddressDS.AddressDistrict
 create table eslcdi (

@@ -170,6 +170,19 @@ returns table("GIOSKU" varchar, "AliSKU" varchar) language sql stable as $$
    where uksite = 'ALIEXPRESS' and ukunum <> 9 and coalesce(ukusty, '') <> ''
 $$;
 
+-- The receiver's address of an AliExpress order (AliExpressOrder.JstSaveOrderDetailAddress) is
+-- made from the cities of the receiver's country (mfcity, by market) whose country (mfcoun) has
+-- the city's name as its English description; the address rows are 40-eshop.sql's (mfloca).
+create table if not exists mfcity (
+  mcmakt varchar(200),
+  mccity int,
+  mcname varchar(200)
+);
+create table if not exists mfcoun (
+  cncoun varchar(200),
+  cnedes varchar(200)
+);
+
 -- Alibaba (1688): the picture album made for a style on a site
 create table um_productalbum (
   ppsite varchar(50) not null,

@@ -218,7 +218,7 @@ begin
   return next r;
   open c for select * from mfcont where ctckey in (select rcckey from esrciv join esordh on ohrgid = rcguid where ohtxnt = id);
   return next c;
-  open a for select * from mfloca where lolkey in (select rclkey from esrciv join esordh on ohrgid = rcguid where ohtxnt = id);
+  open a for select lolkey, locity, lozipc, loaddr from mfloca where lolkey in (select rclkey from esrciv join esordh on ohrgid = rcguid where ohtxnt = id);
   return next a;
   open x for select * from eslcdi where ldlkey in (select rclkey from esrciv join esordh on ohrgid = rcguid where ohtxnt = id);
   return next x;

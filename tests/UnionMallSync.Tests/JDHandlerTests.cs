@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
 using Tiger.Common;
@@ -10,6 +9,7 @@ using UnionMallSync.JDFLASH;
 using UnionMallSync.JDSOP;
 using UnionMallSync.SELVONIX;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -21,24 +21,6 @@ namespace UnionMallSync.Tests
         private readonly List<ProcessArgs> logged = new List<ProcessArgs>();
 
         private void OnLog(object sender, ProcessArgs e) { logged.Add(e); }
-
-        private static string NewId(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpper();
-        }
-
-        private static void Exec(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
-
-        private static DataTable Query(string sql)
-        {
-            return DBClient.GetDBData(sql, UMTools.tiger13eshopconn).Tables[0];
-        }
 
         private static void NewOrder(string txnt, string stat, string crefe, string address, params string[] props)
         {
@@ -56,7 +38,7 @@ namespace UnionMallSync.Tests
 
         private static string Status(string txnt)
         {
-            return Query("select ohstat from esordh where ohtxnt = '" + txnt + "'").Rows[0][0].ToString();
+            return Rows("select ohstat from esordh where ohtxnt = '" + txnt + "'").Rows[0][0].ToString();
         }
 
         [Fact]
@@ -135,7 +117,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void WarehouseOrdersAreListedPostedCancelledAndRejected()
         {
-            string held = NewId("W"), plain = NewId("W"), shipped = NewId("W");
+            string held = NewCode("W", 12), plain = NewCode("W", 12), shipped = NewCode("W", 12);
             NewOrder(held, "P", held + "J", "addr", "JDWAR", "store1", "HBACK", "Y");
             NewOrder(plain, "P", plain + "J", "addr");
             NewOrder(shipped, "Y", shipped + "J", "addr", "JDWAR", "store1", "HBACK", "Y");
@@ -144,34 +126,34 @@ namespace UnionMallSync.Tests
             NewLine(held, "SKU1", 1, 10, "S");
             NewLine(held, "SKU3", 1, 10, "R");
 
-            DataTable orders = Query("unionmall_jingdong_getjdstoreorder");
+            DataTable orders = Rows("unionmall_jingdong_getjdstoreorder");
             Assert.Contains(orders.Rows.Cast<DataRow>(), r => r["txnt"].ToString() == held && r["crefe"].ToString() == held + "J");
             Assert.DoesNotContain(orders.Rows.Cast<DataRow>(), r => r["txnt"].ToString() == plain || r["txnt"].ToString() == shipped);
 
             // The POS gets every SKU sold or given once per unit; returned lines stay out.
-            DataTable pos = Query("unionmall_jingdong_GetPOSdetail '" + held + "'");
+            DataTable pos = Rows("unionmall_jingdong_GetPOSdetail '" + held + "'");
             Assert.Equal(new[] { "SKU1:3", "SKU2:1" }, pos.Rows.Cast<DataRow>().Select(r => r["skun"] + ":" + r["qty"]).ToArray());
 
-            Query("unionmall_jingdong_canceljdstoreware '" + held + "'");
+            Rows("unionmall_jingdong_canceljdstoreware '" + held + "'");
             Assert.Equal("I", Status(held));
-            Assert.DoesNotContain(Query("unionmall_jingdong_getjdstoreorder").Rows.Cast<DataRow>(), r => r["txnt"].ToString() == held);
+            Assert.DoesNotContain(Rows("unionmall_jingdong_getjdstoreorder").Rows.Cast<DataRow>(), r => r["txnt"].ToString() == held);
 
-            string rejection = NewId("R");
+            string rejection = NewCode("R", 12);
             Exec("insert into jd_storereturn (eltxnt, txnt) values (@e, @t)", "@e", rejection, "@t", shipped);
-            Assert.Contains(Query("unionmall_jingdong_getjdstorereturnorder").Rows.Cast<DataRow>(),
+            Assert.Contains(Rows("unionmall_jingdong_getjdstorereturnorder").Rows.Cast<DataRow>(),
                 r => r["eltxnt"].ToString() == rejection && r["crefe"].ToString() == shipped + "J");
-            Query("unionmall_jingdong_Closejdstorereturnorder N'" + rejection + "'");
-            Assert.DoesNotContain(Query("unionmall_jingdong_getjdstorereturnorder").Rows.Cast<DataRow>(), r => r["eltxnt"].ToString() == rejection);
+            Rows("unionmall_jingdong_Closejdstorereturnorder N'" + rejection + "'");
+            Assert.DoesNotContain(Rows("unionmall_jingdong_getjdstorereturnorder").Rows.Cast<DataRow>(), r => r["eltxnt"].ToString() == rejection);
         }
 
         [Fact]
         public void CancellingAtJDCancelsOnlyUnshippedOrders()
         {
-            string crefe = NewId("C"), open = NewId("O"), sent = NewId("S");
+            string crefe = NewCode("C", 12), open = NewCode("O", 12), sent = NewCode("S", 12);
             NewOrder(open, "V", crefe, "");
             NewOrder(sent, "Y", crefe, "");
 
-            Assert.Equal("1", Query("um_cancelOrder_jd '" + crefe + "'").Rows[0][0].ToString());
+            Assert.Equal("1", Rows("um_cancelOrder_jd '" + crefe + "'").Rows[0][0].ToString());
             Assert.Equal("I", Status(open));
             Assert.Equal("Y", Status(sent));
         }
@@ -179,37 +161,37 @@ namespace UnionMallSync.Tests
         [Fact]
         public void DifferenceOrdersGiveTheirReturnAndAreClosedByTheNewOrder()
         {
-            string order = NewId("D"), ret = NewId("D"), neworder = NewId("N");
+            string order = NewCode("D", 12), ret = NewCode("D", 12), neworder = NewCode("N", 12);
             Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @c, @r, 35.5)", "@o", order, "@c", order + "J", "@r", ret);
             NewLine(ret, "SKU9", 2, 60, "R");
-            Assert.Contains(Query("jd_getDiffOrder").Rows.Cast<DataRow>(), r => r["oitxnt"].ToString() == order);
+            Assert.Contains(Rows("jd_getDiffOrder").Rows.Cast<DataRow>(), r => r["oitxnt"].ToString() == order);
 
             DataSet ds = DBClient.GetDBData("jd_loadorder '" + order + "'", UMTools.tiger13eshopconn);
             Assert.Equal(ret, ds.Tables[0].Rows[0]["rtordr"].ToString());
             Assert.Equal(order + "J", ds.Tables[0].Rows[0]["oivalu"].ToString());
             Assert.Equal(35.5m, Convert.ToDecimal(ds.Tables[1].Rows[0]["oidiff"]));
 
-            DataTable lines = Query("finishDiffOrder '" + order + "','" + neworder + "'");
+            DataTable lines = Rows("finishDiffOrder '" + order + "','" + neworder + "'");
             Assert.Equal("SKU9", lines.Rows[0]["odskun"].ToString());
             Assert.Equal(60m, Convert.ToDecimal(lines.Rows[0]["odamnt"]));
-            Assert.DoesNotContain(Query("jd_getDiffOrder").Rows.Cast<DataRow>(), r => r["oitxnt"].ToString() == order);
+            Assert.DoesNotContain(Rows("jd_getDiffOrder").Rows.Cast<DataRow>(), r => r["oitxnt"].ToString() == order);
         }
 
         [Fact]
         public void OrdersWithoutAddressAreReadAgainAndJDSkusAreMapped()
         {
-            string noAddress = NewId("A"), withAddress = NewId("A");
+            string noAddress = NewCode("A", 12), withAddress = NewCode("A", 12);
             NewOrder(noAddress, "V", noAddress + "J", " ");
             NewOrder(withAddress, "V", withAddress + "J", "addr");
-            List<string> again = Query("fn_loada").Rows.Cast<DataRow>().Select(r => r["oivalu"].ToString()).ToList();
+            List<string> again = Rows("fn_loada").Rows.Cast<DataRow>().Select(r => r["oivalu"].ToString()).ToList();
             Assert.Contains(noAddress + "J", again);
             Assert.DoesNotContain(withAddress + "J", again);
 
             // The JD SKU is filed under the site: 0 on sale, 1 not; a second call updates the row.
-            string jdsku = NewId("K"), sku = NewId("X");
+            string jdsku = NewCode("K", 12), sku = NewCode("X", 12);
             DBClient.NonQuery("JDOffice_TELDATIX_SaveUnSkun '" + sku + "','" + jdsku + "','0','W1','JDBSX'", UMTools.tiger13eshopconn);
             DBClient.NonQuery("JDOffice_TELDATIX_SaveUnSkun '" + sku + "','" + jdsku + "','1','W1','JDBSX'", UMTools.tiger13eshopconn);
-            DataTable rows = Query("select ukgsku, ukgsty, ukusty, ukunum from unskun where uksite = 'JDBSX' and ukusku = '" + jdsku + "'");
+            DataTable rows = Rows("select ukgsku, ukgsty, ukusty, ukunum from unskun where uksite = 'JDBSX' and ukusku = '" + jdsku + "'");
             Assert.Equal(1, rows.Rows.Count);
             Assert.Equal(sku.Substring(0, 11), rows.Rows[0]["ukgsty"].ToString());
             Assert.Equal("1", rows.Rows[0]["ukunum"].ToString());

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using System.Data;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Tiger.Common;
-using UnionMallBll;
+using Newtonsoft.Json.Linq;
 using UnionMallSync.AliExpress;
 using UnionMallSync.Alibaba;
 using UnionMallSync.LazadaNew;
@@ -13,6 +12,7 @@ using UnionMallSync.LazadaNew.Bean;
 using UnionMallSync.Shopee;
 using UnionMallSync.Wish;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -24,19 +24,6 @@ namespace UnionMallSync.Tests
         private readonly List<ProcessArgs> logged = new List<ProcessArgs>();
 
         private void OnLog(object sender, ProcessArgs e) { logged.Add(e); }
-
-        private static string NewCode(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 11 - prefix.Length).ToUpper();
-        }
-
-        private static void Exec(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
 
         [Fact]
         public void LazadaUploadStopsWithoutACategoryOrAnEnglishName()
@@ -137,6 +124,25 @@ namespace UnionMallSync.Tests
             Dictionary<string, string> ps = new Dictionary<string, string> { { "b", "1" }, { "access_token", "t" }, { "a", "2" } };
             Assert.Equal(Hmac("a2access_tokentb1"), AliExpressAPI.Instance.CreateSign(ps));
             Assert.Equal(Hmac("param2/1/x/api.y/123a2access_tokentb1"), AliExpressAPI.Instance.CreateSign("param2/1/x/api.y/123", ps));
+        }
+
+        [Fact]
+        public void AliExpressReceiverAddressIsSavedUnderTheCitiesOfTheReceiversCountry()
+        {
+            // A row per city of the country's market that its country describes by name; the
+            // postcode is cut at the dash and the country leads the address.
+            string market = NewCode("M", 6);
+            Guid key = Guid.NewGuid();
+            Exec("insert into mfcity (mcmakt, mccity, mcname) values (@m, 11, 'Ruritania'), (@m, 12, 'Strelsau')", "@m", market);
+            Exec("insert into mfcoun (cncoun, cnedes) values (@m, 'Ruritania')", "@m", market);
+            JObject order = JObject.Parse("{\"receiver_state\":\"State\",\"receiver_city\":\"Town\",\"receiver_address\":\"1 Main St\",\"receiver_zip\":\"12345-678\"}");
+            order["receiver_country"] = market;
+
+            new AliExpressOrder().JstSaveOrderDetailAddress(order, "A1", key.ToString());
+
+            DataTable rows = Rows("select locity, lozipc, loaddr from mfloca where lolkey = @k", "@k", key);
+            Assert.Single(rows.Rows);
+            Assert.Equal(new object[] { 11, "12345", market + " 1 Main St Town State " }, rows.Rows[0].ItemArray);
         }
 
         private static string Hmac(string text)

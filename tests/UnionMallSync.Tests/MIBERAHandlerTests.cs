@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
-using System.Data.SqlClient;
-using Tiger.Common;
-using UnionMallBll;
 using UnionMallSync.MIBERA;
 using UnionMallSync.TALRIBEX;
 using UnionMallSync.TORSALIA;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -18,11 +16,6 @@ namespace UnionMallSync.Tests
     {
         private static readonly Random Rnd = new Random();
 
-        private static string NewCode(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 11 - prefix.Length).ToUpper();
-        }
-
         /// <summary>
         /// A category id of the father site (TAOBAO) that no other test uses and that is none of the
         /// categories the handlers treat apart.
@@ -31,14 +24,6 @@ namespace UnionMallSync.Tests
         {
             lock (Rnd)
                 return 900000000L + Rnd.Next(1, 99999999);
-        }
-
-        private static void Sql(string sql, params object[] values)
-        {
-            SqlParameter[] paras = new SqlParameter[values.Length];
-            for (int i = 0; i < values.Length; i++)
-                paras[i] = new SqlParameter("@p" + i, values[i]);
-            DBClient.NonQuery(sql, paras, UMTools.tiger13eshopconn);
         }
 
         private static void NewSku(string style, string colr, string colrName, string size, string sizeName, int onhand)

@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Tiger.Common;
-using UnionMallBll;
 using UnionMallSync.Eshop;
 using UnionMallSync.MOMO;
 using UnionMallSync.YahooMall;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -23,27 +21,6 @@ namespace UnionMallSync.Tests
         private readonly List<ProcessArgs> logged = new List<ProcessArgs>();
 
         private void OnLog(object sender, ProcessArgs e) { logged.Add(e); }
-
-        private static string NewCode(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
-        }
-
-        private static void Exec(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
-
-        private static object Scalar(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            return DBClient.GetScalar(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
 
         private static void AddSku(string site, string sku, string prodid, string mallSku, int state)
         {

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.Data.SqlClient;
-using Tiger.Common;
 using UnionMallBll;
 using UnionMallSync.YahooMall;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -12,19 +10,6 @@ namespace UnionMallSync.Tests
     // compiles once the root OrderController does).
     public class MomoSuperMallOrderTests
     {
-        private static string NewCode(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
-        }
-
-        private static void Exec(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
-
         [Fact]
         public void YahooCleanupForgetsTheCodesOfOrdersNotSavedSoTheyAreDownloadedAgain()
         {

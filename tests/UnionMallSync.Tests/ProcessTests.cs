@@ -7,6 +7,7 @@ using Tiger.Common;
 using UnionMallBll;
 using UnionMallSync.YahooMall;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -16,21 +17,20 @@ namespace UnionMallSync.Tests
         private static Guid Queue(string method, string para, int yearsAgo)
         {
             Guid seq = Guid.NewGuid();
-            DBClient.NonQuery("insert into um_execute (sequence, serviceobject, site, object, method, para, createtime) values (@s, 'Order', 'YahooMall', 'Product', @m, @p, now() - make_interval(years => @y))",
-                new[] { new SqlParameter("@s", seq), new SqlParameter("@m", method), new SqlParameter("@p", para), new SqlParameter("@y", yearsAgo) },
-                UMTools.tiger13eshopconn);
+            Exec("insert into um_execute (sequence, serviceobject, site, object, method, para, createtime) values (@s, 'Order', 'YahooMall', 'Product', @m, @p, now() - make_interval(years => @y))",
+                "@s", seq, "@m", method, "@p", para, "@y", yearsAgo);
             return seq;
         }
 
         private static object Status(Guid seq)
         {
-            return DBClient.GetDBData("select status from um_execute where sequence = @s", new[] { new SqlParameter("@s", seq) }, UMTools.tiger13eshopconn).Tables[0].Rows[0]["status"];
+            return Rows("select status from um_execute where sequence = @s", "@s", seq).Rows[0]["status"];
         }
 
         // The row's process log as "message|status" lines.
         private static List<string> Logged(Guid seq)
         {
-            DataTable log = DBClient.GetDBData("select message, status from um_executelog where sequence = @s order by id", new[] { new SqlParameter("@s", seq) }, UMTools.tiger13eshopconn).Tables[0];
+            DataTable log = Rows("select message, status from um_executelog where sequence = @s order by id", "@s", seq);
             return log.Rows.Cast<DataRow>().Select(r => r["message"] + "|" + r["status"]).ToList();
         }
 
@@ -39,7 +39,7 @@ namespace UnionMallSync.Tests
         {
             // The oldest open rows of the queue: a stock job of a style not listed on the mall (it runs
             // on the database alone) and a method that the handler lacks.
-            string style = "Y" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+            string style = NewCode("Y");
             Guid job = Queue("UpdateOnhand", style, 200);
             Guid missing = Queue("NoSuchMethod", "", 199);
 

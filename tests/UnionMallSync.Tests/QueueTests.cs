@@ -5,6 +5,7 @@ using Tiger.Common;
 using UnionMallBll;
 using UnionMallEntity;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -13,16 +14,15 @@ namespace UnionMallSync.Tests
         private static Guid Queue(string serviceObject, string method, string para, int minutes)
         {
             Guid seq = Guid.NewGuid();
-            DBClient.NonQuery("insert into um_execute (sequence, serviceobject, site, object, method, para, createtime) values (@s, @q, 'Taobao', 'Product', @m, @p, now() - make_interval(mins => @t))",
-                new[] { new SqlParameter("@s", seq), new SqlParameter("@q", serviceObject), new SqlParameter("@m", method), new SqlParameter("@p", para), new SqlParameter("@t", minutes) },
-                UMTools.tiger13eshopconn);
+            Exec("insert into um_execute (sequence, serviceobject, site, object, method, para, createtime) values (@s, @q, 'Taobao', 'Product', @m, @p, now() - make_interval(mins => @t))",
+                "@s", seq, "@q", serviceObject, "@m", method, "@p", para, "@t", minutes);
             return seq;
         }
 
         [Fact]
         public void OpenRowsOfTheQueueComeBackOldestFirstAndClosedOnesNot()
         {
-            string name = "Q" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string name = NewID("Q", 10);
             Guid newer = Queue(name, "SyncItem", "A01", 1);
             Guid older = Queue(name, "SyncStock", "", 5);
             Guid done = Queue(name, "SyncPrice", "", 9);
@@ -42,7 +42,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void AfterExecuteAndLogProcessAreStored()
         {
-            Guid seq = Queue("Q" + Guid.NewGuid().ToString("N").Substring(0, 10), "SyncItem", "", 1);
+            Guid seq = Queue(NewID("Q", 10), "SyncItem", "", 1);
             DateTime at = new DateTime(2026, 12, 1, 8, 30, 0);
 
             ExecuteBLL.Instance.LogProcess(seq, "开始处理：TaobaoProduct.SyncItem()", "");

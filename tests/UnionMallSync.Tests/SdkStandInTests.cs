@@ -270,6 +270,8 @@ namespace UnionMallSync.Tests
             object[,] column = (object[,])read.Cells.Range["A1", "A2"].Value2;
             Assert.Equal("货号", column[1, 1]);
             Assert.Equal("01027204002", column[2, 1]);
+            // Corners given as cells (as the code that merges cells gives them) make the same range.
+            Assert.Equal(column, (object[,])read.get_Range(read.Cells[1, 1], read.Cells[2, 1]).Value2);
             again.Quit();
             File.Delete(path);
         }

@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
-using Tiger.Common;
-using UnionMallBll;
 using UnionMallSync.DangDang;
 using UnionMallSync.SuNing;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -15,27 +12,6 @@ namespace UnionMallSync.Tests
     // answer gives, the pictures of a description already sent to the mall).
     public class SuningPddHandlerTests
     {
-        private static string NewCode(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
-        }
-
-        private static void Exec(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
-
-        private static DataTable Rows(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            return DBClient.GetDBData(sql, ps.ToArray(), UMTools.tiger13eshopconn).Tables[0];
-        }
-
         private static string Kept(string site, string sku)
         {
             DataTable dt = Rows("select ukusku, ukusty, ukunum from unskun where uksite = @site and ukgsku = @sku", "@site", site, "@sku", sku);

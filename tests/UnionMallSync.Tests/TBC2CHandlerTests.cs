@@ -7,6 +7,7 @@ using UnionMallBll;
 using UnionMallSync.TBC2C;
 using UnionMallSync.TBCUN;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -18,19 +19,6 @@ namespace UnionMallSync.Tests
 
         private void OnLog(object sender, ProcessArgs e) { logged.Add(e); }
 
-        private static string NewStyle()
-        {
-            return "T" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
-        }
-
-        private static void Exec(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
-
         private List<string> Messages()
         {
             return logged.Where(l => !l.ProcessMessage.StartsWith("开始处理")).Select(l => l.ProcessMessage).ToList();
@@ -41,7 +29,7 @@ namespace UnionMallSync.Tests
         {
             // No listing can be read for the style (no item id mapped, the search fails): nothing is
             // pushed, the run logs the style's stock update as failed and the queue row succeeds.
-            string style = NewStyle();
+            string style = NewCode("T");
             TBCUNProduct product = new TBCUNProduct();
 
             Assert.True(product.HandleRequest(Guid.NewGuid(), "TBCUN", "Product", "UpdateOnhand", style + "0203", OnLog));
@@ -73,7 +61,7 @@ namespace UnionMallSync.Tests
         {
             // The style's tag price differs from the EO price; split style A is barred from price
             // updates; split style B passes the check. None gets a price sent to the mall.
-            string style = NewStyle(), fakeA = NewStyle(), fakeB = NewStyle();
+            string style = NewCode("T"), fakeA = NewCode("T"), fakeB = NewCode("T");
             Exec("insert into um_style (style, oriprice, eoprice) values (@s, 199, 99)", "@s", style);
             Exec("insert into um_style (style, oriprice, eoprice) values (@s, 199, 199)", "@s", fakeB);
             foreach (string fake in new[] { fakeA, fakeB })
@@ -87,7 +75,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void TBC2CDescriptionTakesTheImagesOfTheUpdateImageColourElseOfTheDefaultColour()
         {
-            string style = NewStyle();
+            string style = NewCode("T");
             Exec("insert into um_style (style, defaultcolr) values (@s, '02')", "@s", style);
             Exec("insert into um_stylelang (style, lang, styledesc) values (@s, 'CN', 'desc')", "@s", style);
             Exec("insert into um_styleimage (style, colr, seq, url) values (@s, '02', 1, 'http://img/02.jpg'), (@s, '05', 1, 'http://img/05.jpg')", "@s", style);

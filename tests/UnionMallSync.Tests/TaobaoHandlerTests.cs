@@ -18,6 +18,7 @@ using Tiger.EShop.Entity.OrderDSTableAdapters;
 using UnionMallBll;
 using UnionMallSync.Taobao;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -29,16 +30,6 @@ namespace UnionMallSync.Tests
     /// </summary>
     public class TaobaoHandlerTests
     {
-        private static string NewID(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
-        private static int Exec(string sql, params SqlParameter[] paras)
-        {
-            return DBClient.NonQuery(sql, paras, UMTools.tiger13eshopconn);
-        }
-
         // A delivery order as the Qimen gateway stores it for the channel.
         private static Guid StoreOrder(string tid, string xml)
         {

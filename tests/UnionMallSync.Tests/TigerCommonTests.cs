@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Tiger.Common;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -16,15 +17,10 @@ namespace UnionMallSync.Tests
     {
         private static readonly string Conn = ConfigurationManager.ConnectionStrings["tiger13eshopconn"].ConnectionString;
 
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
         [Fact]
         public void ProcedureCallWithQuotedArgumentsReturnsTheRowsOfTheStandInFunction()
         {
-            string proc = Unique("tc_proc_");
+            string proc = NewID("tc_proc_");
             DBClient.NonQuery("create function " + proc + "(site varchar, style varchar, qty varchar) returns table(site varchar, style varchar, qty int)"
                 + " language sql as $$ select site, style, qty::int union all select site, style || '-2', qty::int * 2 $$", Conn);
             try
@@ -46,7 +42,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void ProcedureOfSeveralResultSetsFillsOneTablePerCursor()
         {
-            string proc = Unique("tc_sets_");
+            string proc = NewID("tc_sets_");
             DBClient.NonQuery("create function " + proc + "(style varchar) returns setof refcursor language plpgsql as $$"
                 + " declare a refcursor; b refcursor; begin"
                 + " open a for select style as sku; return next a;"
@@ -69,7 +65,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void GivenTsqlStatementsRunOnTheStandIn()
         {
-            string table = Unique("tc_tab_");
+            string table = NewID("tc_tab_");
             DBClient.NonQuery("create table " + table + " (k varchar(20), v varchar(50), d varchar(10))", Conn);
             try
             {
@@ -103,8 +99,8 @@ namespace UnionMallSync.Tests
         [Fact]
         public void ProcedureValuesAndCacheTableReachTheDatabase()
         {
-            string proc = Unique("tc_ins_");
-            string table = Unique("tc_log_");
+            string proc = NewID("tc_ins_");
+            string table = NewID("tc_log_");
             DBClient.NonQuery("create table " + table + " (mall varchar, file varchar)", Conn);
             DBClient.NonQuery("create function " + proc + "(mall varchar, file varchar) returns void language sql as $$ insert into " + table + " values (mall, file) $$", Conn);
             try
@@ -134,7 +130,7 @@ namespace UnionMallSync.Tests
         public void MailLandsInThePickupFolderWithSubjectAndBody()
         {
             string folder = ((SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).SpecifiedPickupDirectory.PickupDirectoryLocation;
-            string subject = Unique("拉单错误 ");
+            string subject = NewID("拉单错误 ");
             string[] before = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
 
             SystemFunction.SendMail("ops@example.com", "a@example.com;b@example.com", "", subject, "出错码:<b>010069</b></br>");
@@ -148,7 +144,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void HtmlPageBecomesAPictureOfTheThumbnailWidthAsHighAsItsContent()
         {
-            string file = Path.Combine(Path.GetTempPath(), Unique("tc_html_") + ".html");
+            string file = Path.Combine(Path.GetTempPath(), NewID("tc_html_") + ".html");
             string row = "<tr><td>S</td><td>80</td></tr>";
             File.WriteAllText(file, "<p>尺码表</p><table>" + row + "</table>", Encoding.Unicode);
             System.Drawing.Bitmap shortPage = new HtmlConvertImg(file, 645, 0, 620, 0).GetBitmap();

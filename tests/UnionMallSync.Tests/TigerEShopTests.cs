@@ -4,6 +4,7 @@ using System.IO;
 using Tiger.EShop.BusinessLogic;
 using Tiger.EShop.Entity;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -13,15 +14,10 @@ namespace UnionMallSync.Tests
     /// </summary>
     public class TigerEShopTests
     {
-        private static string NewDeal()
-        {
-            return "T" + Guid.NewGuid().ToString("N").Substring(0, 16);
-        }
-
         [Fact]
         public void NewOrderIdIsMadeOncePerMallOrderAndFoundAgain()
         {
-            string deal = NewDeal();
+            string deal = NewID("T", 16);
             Assert.Equal(string.Empty, OrderManager.Instance.GetGenedOrderID("TESTMALL", deal));
 
             string id = OrderManager.Instance.GenNewUnionMallOrderID("TW");

@@ -1,8 +1,7 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
-using Tiger.Common;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -12,24 +11,6 @@ namespace UnionMallSync.Tests
     /// </summary>
     public class ToolsTests
     {
-        private static string Key(int length)
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, length).ToUpper();
-        }
-
-        private static void Sql(string sql, string conn, params object[] values)
-        {
-            SqlParameter[] paras = new SqlParameter[values.Length];
-            for (int i = 0; i < values.Length; i++)
-                paras[i] = new SqlParameter("@p" + i, values[i]);
-            DBClient.NonQuery(sql, paras, conn);
-        }
-
-        private static void Eshop(string sql, params object[] values)
-        {
-            Sql(sql, Tools.tiger13eshopconn, values);
-        }
-
         [Fact]
         public void WideCharactersCountTwiceAndSellPointsAreCutAtTheLastSemicolonThatFits()
         {
@@ -72,10 +53,10 @@ namespace UnionMallSync.Tests
         [Fact]
         public void TitleGetsFreeShippingFromTheSitePriceAndLosesBracketsAndCategoryWords()
         {
-            string site = "S" + Key(8);
-            string style = "0124" + Key(7);
-            Eshop("insert into um_channelproperty (site, property, value) values (@p0, 'fship', '100'), (@p0, 'other', '1')", site);
-            Eshop("insert into um_styleprice (site, style, market, pricetype, price) values (@p0, @p1, '', 'CUR', 150)", site, style);
+            string site = NewCode("S", 8);
+            string style = NewCode("0124", 7);
+            Sql("insert into um_channelproperty (site, property, value) values (@p0, 'fship', '100'), (@p0, 'other', '1')", site);
+            Sql("insert into um_styleprice (site, style, market, pricetype, price) values (@p0, @p1, '', 'CUR', 150)", site, style);
 
             // The site's own price 150 stands for the 80 given, and is above the free-shipping 100.
             Assert.Equal("包邮！佐丹奴T恤 ", Tools.Instance.GetTitle(site, "佐丹奴内衣裤运动T恤(新款)", "100", "80", "", style));
@@ -91,9 +72,9 @@ namespace UnionMallSync.Tests
         [Fact]
         public void SettingsMailRolesAndTheJdKeyAreReadPerSite()
         {
-            string site = "S" + Key(8);
-            Eshop("insert into unionmall_control (site, ckey, cvalue) values (@p0, 'DELAY', ' 30 ')", site);
-            Eshop("insert into eshop_emailrole (site, sendtype, email) values (@p0, 'T', 'b@mail.example'), (@p0, 'T', 'a@mail.example'), (@p0, 'F', 'f@mail.example')", site);
+            string site = NewCode("S", 8);
+            Sql("insert into unionmall_control (site, ckey, cvalue) values (@p0, 'DELAY', ' 30 ')", site);
+            Sql("insert into eshop_emailrole (site, sendtype, email) values (@p0, 'T', 'b@mail.example'), (@p0, 'T', 'a@mail.example'), (@p0, 'F', 'f@mail.example')", site);
 
             Assert.Equal("30", Tools.Instance.GetSetting_ByKey(site, "DELAY"));
             Assert.Equal("", Tools.Instance.GetSetting_ByKey(site, "NONE"));
@@ -109,14 +90,14 @@ namespace UnionMallSync.Tests
         [Fact]
         public void SkusAreMappedToTheMallsIdsAndBarcodesToStyles()
         {
-            string site = "S" + Key(8);
-            string code = Key(8);
+            string site = NewCode("S", 8);
+            string code = NewCode("", 8);
             string skun = code + "002" + "0301";
-            string barcode = "69" + Key(11);
-            Eshop("insert into unskun (uksite, ukusku, ukgsku, modifytime) values (@p0, 'OLD', @p1, now() - interval '1 day'), (@p0, 'M-1', @p1, now())", site, skun);
-            Eshop("insert into um_style (style) values (@p0)", code + "002");
-            Eshop("insert into um_skun (skun, style, colrid, sizeid, barcode) values (@p0, @p1, '03', '01', @p2)", skun, code + "002", barcode);
-            Sql("insert into um_style (style) values (@p0)", Tools.tiger0, code + "002");
+            string barcode = NewCode("69", 11);
+            Sql("insert into unskun (uksite, ukusku, ukgsku, modifytime) values (@p0, 'OLD', @p1, now() - interval '1 day'), (@p0, 'M-1', @p1, now())", site, skun);
+            Sql("insert into um_style (style) values (@p0)", code + "002");
+            Sql("insert into um_skun (skun, style, colrid, sizeid, barcode) values (@p0, @p1, '03', '01', @p2)", skun, code + "002", barcode);
+            SqlOn("insert into um_style (style) values (@p0)", Tools.tiger0, code + "002");
 
             Assert.Equal("M-1", Tools.Instance.uniongetsku(site, skun));
             Assert.Equal("NOMALL", Tools.Instance.uniongetsku(site, "NOMALL"));
@@ -127,7 +108,7 @@ namespace UnionMallSync.Tests
             Assert.Equal(code + "002", Tools.Instance.ChangeBarcodeSkun(code));
             Assert.Equal(code + "002" + "0301", Tools.Instance.ChangeBarcodeSkun(code + "0301"));
             Assert.Equal(skun, Tools.Instance.ChangeBarcodeSkun(barcode));
-            string unknown = Key(8);
+            string unknown = NewCode("", 8);
             Assert.Equal(unknown + "001", Tools.Instance.ChangeBarcodeSkun(unknown));
             Assert.Equal(unknown + "001" + "0301", Tools.Instance.ChangeBarcodeSkun(unknown + "0301"));
             Assert.Equal("6900000000000", Tools.Instance.ChangeBarcodeSkun("6900000000000"));
@@ -138,7 +119,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void AStyleIsQueuedForItsSitesHandler()
         {
-            string site = "S" + Key(8);
+            string site = NewCode("S", 8);
 
             Tools.Instance.InsertUnexeh(site, "Product", "UpdateOnhand", "01110000001");
 
@@ -149,27 +130,27 @@ namespace UnionMallSync.Tests
         [Fact]
         public void ColourAndSizeIdsComeFromTheirDigitsTheStyleOrTheSizeName()
         {
-            string style = Key(11);
-            Eshop("insert into um_stylecolor (style, colrname, colrid) values (@p0, '红色', '07')", style);
-            Eshop("insert into um_stylesize (style, sizename, sizeid) values (@p0, 'XL', '14')", style);
+            string style = NewCode("", 11);
+            Sql("insert into um_stylecolor (style, colrname, colrid) values (@p0, '红色', '07')", style);
+            Sql("insert into um_stylesize (style, sizename, sizeid) values (@p0, 'XL', '14')", style);
 
             Assert.Equal("05", Tools.Instance.getColorId(style, "05红"));
             Assert.Equal("07", Tools.Instance.getColorId(style, "红色"));
             Assert.Equal("12", Tools.Instance.getSizeId(style, "12"));
             Assert.Equal("14", Tools.Instance.getSizeId(style, "XL"));
-            Assert.Equal("04", Tools.Instance.getSizeId(Key(11), "XL"));
+            Assert.Equal("04", Tools.Instance.getSizeId(NewCode("", 11), "XL"));
             Assert.Equal("", Tools.Instance.getSizeId(style, "F"));
         }
 
         [Fact]
         public void StyleAttributesGiveGenderPlaceAndBrand()
         {
-            string ladies = Key(11), men = Key(11);
-            Eshop("insert into um_style (style, gender, place, brand) values (@p0, 'Ladies', '3', 'BSX'), (@p1, 'Men', '', '')", ladies, men);
+            string ladies = NewCode("", 11), men = NewCode("", 11);
+            Sql("insert into um_style (style, gender, place, brand) values (@p0, 'Ladies', '3', 'BSX'), (@p1, 'Men', '', '')", ladies, men);
 
             Assert.True(Tools.Instance.CheckStyleGender(ladies));
             Assert.False(Tools.Instance.CheckStyleGender(men));
-            Assert.False(Tools.Instance.CheckStyleGender(Key(11)));
+            Assert.False(Tools.Instance.CheckStyleGender(NewCode("", 11)));
             Assert.Equal(3, Tools.Instance.CheckStylePlace(ladies));
             Assert.Equal(0, Tools.Instance.CheckStylePlace(men));
             Assert.Equal("BSX", Tools.Instance.CheckBrand(ladies));

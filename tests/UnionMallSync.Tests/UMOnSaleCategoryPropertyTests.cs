@@ -6,26 +6,17 @@ using Tiger.Common;
 using UnionMallBll;
 using UnionMallEntity;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
     public class UMOnSaleCategoryPropertyTests
     {
-        private static string NewID(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private static void Exec(string sql, params SqlParameter[] paras)
-        {
-            DBClient.NonQuery(sql, paras, UMTools.tiger13eshopconn);
-        }
-
         [Fact]
         public void PriceOnSaleIsSelectedByItsTypeUntilRemoved()
         {
-            string site = NewID("S");
-            string style = NewID("A");
+            string site = NewID("S", 10);
+            string style = NewID("A", 10);
             string now = DateTime.Now.ToString();
             UMOnSaleBLL.Instance.AddPriceOnSaleByStyle(site, style, "199.00", "", now);
             UMOnSaleBLL.Instance.AddPriceOnSaleByStyle(site, style, "159.00", "promo", now);
@@ -48,8 +39,8 @@ namespace UnionMallSync.Tests
         [Fact]
         public void TagOnChannelIsSelectedUntilRemoved()
         {
-            string channel = NewID("C");
-            string sku = NewID("K");
+            string channel = NewID("C", 10);
+            string sku = NewID("K", 10);
             UMOnSaleBLL.Instance.AddTagSaleOnChannel(channel, sku, "SLTAG");
             UMOnSaleBLL.Instance.AddTagSaleOnChannel(channel, sku, "SLTAG");
             UMOnSaleBLL.Instance.AddTagSaleOnChannel(channel, sku, "SPOST");
@@ -66,7 +57,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void StockOnSaleIsClearedThenReadAgainAndChecked()
         {
-            string channel = NewID("C");
+            string channel = NewID("C", 10);
             UMOnSaleBLL.Instance.SaveOnSaleInvy(channel, "OLD", 7);
             UMOnSaleBLL.Instance.ClearOnSaleInvy(channel);
             UMOnSaleBLL.Instance.SaveOnSaleInvy(channel, "K1", 5, "A");
@@ -87,8 +78,8 @@ namespace UnionMallSync.Tests
         [Fact]
         public void CategoryInsertedIsTheStylesDefaultFoundAgain()
         {
-            string site = NewID("S");
-            string style = NewID("A");
+            string site = NewID("S", 10);
+            string style = NewID("A", 10);
             UMCategoryBLL.Instance.InsertCategory(site, "10", "Women", 0, true, "0");
             UMCategoryBLL.Instance.InsertCategory(site, "1001", "Dresses", 0, false, "10");
             UMCategoryBLL.Instance.InsertCategory(site, "1001", "Renamed", 0, false, "10");
@@ -117,8 +108,8 @@ namespace UnionMallSync.Tests
         [Fact]
         public void PropertyValueInsertedIsReadBackWithItsProperty()
         {
-            string site = NewID("S");
-            string style = NewID("A");
+            string site = NewID("S", 10);
+            string style = NewID("A", 10);
             UMPropertyBLL.Instance.InsertProperty(site, "50", "1627207", "颜色", "0", true, true, false, 1, false, 1, "Y");
             UMPropertyBLL.Instance.InsertProperty(site, "50", "20509", "尺码", "0", true, false, false, 1, false, 2, "N");
             UMPropertyBLL.Instance.InsertProperty(site, "50", "13021751", "货号", "", false, false, false, 4, true, 3, "N");

@@ -5,22 +5,13 @@ using System.Data.SqlClient;
 using Tiger.Common;
 using UnionMallBll;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
     public class UMOrderBLLTests
     {
         private static readonly Random random = new Random();
-
-        private static string NewID(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
-        private static int Exec(string sql, params SqlParameter[] paras)
-        {
-            return DBClient.NonQuery(sql, paras, UMTools.tiger13eshopconn);
-        }
 
         // An ERP order as the order download stores it: header, mall reference, mall and its lines.
         private static string SaveOrder(string status, decimal total, decimal deposit, string dealCode, string site, bool withLines)

@@ -15,6 +15,7 @@ using UnionMallSync.LEFENG;
 using UnionMallSync.M18;
 using UnionMallSync.VIP;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -22,14 +23,6 @@ namespace UnionMallSync.Tests
     // that need no answer from the mall's server, on the database stand-in.
     public class VipLefengHandlerTests
     {
-        private static void Exec(string sql, string conn, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), conn);
-        }
-
         [Fact]
         public void VipPostingWaitsForTheHoldAndTheShopsRunningProcess()
         {
@@ -37,17 +30,17 @@ namespace UnionMallSync.Tests
             // procedure; CheckSyproc2: the shop's (CID26) row in cnselbevo's syproc means not done.
             VIPOrder vip = new VIPOrder();
             string proc = Guid.NewGuid().ToString("N");
-            Exec("delete from syproc_hold", Tools.tiger13eshopconn);
+            ExecOn("delete from syproc_hold", Tools.tiger13eshopconn);
             Assert.False(vip.CheckSyproc1());
-            Exec("insert into syproc_hold (prshop, prproc) values ('CID26', @p)", Tools.tiger13eshopconn, "@p", proc);
+            ExecOn("insert into syproc_hold (prshop, prproc) values ('CID26', @p)", Tools.tiger13eshopconn, "@p", proc);
             Assert.True(vip.CheckSyproc1());
-            Exec("delete from syproc_hold where prproc = @p", Tools.tiger13eshopconn, "@p", proc);
+            ExecOn("delete from syproc_hold where prproc = @p", Tools.tiger13eshopconn, "@p", proc);
 
-            Exec("insert into syproc (prshop, prproc) values ('CID99', @p)", Tools.tiger0, "@p", proc);
+            ExecOn("insert into syproc (prshop, prproc) values ('CID99', @p)", Tools.tiger0, "@p", proc);
             Assert.True(vip.CheckSyproc2());
-            Exec("insert into syproc (prshop, prproc) values ('CID26', @p)", Tools.tiger0, "@p", proc);
+            ExecOn("insert into syproc (prshop, prproc) values ('CID26', @p)", Tools.tiger0, "@p", proc);
             Assert.False(vip.CheckSyproc2());
-            Exec("delete from syproc where prproc = @p", Tools.tiger0, "@p", proc);
+            ExecOn("delete from syproc where prproc = @p", Tools.tiger0, "@p", proc);
             Assert.True(vip.CheckSyproc2());
         }
 
@@ -58,9 +51,9 @@ namespace UnionMallSync.Tests
             // (left out), a return (price negated) and a line whose skun is not 15 long (the order
             // is marked and not booked).
             string po = "PO" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Exec("insert into vip_salestable (po, trandate, skun, settle, qty) select @po, '2026-12-01', 'V' || lpad(g::text, 14, '0'), 10, 1 from generate_series(1, 200) g",
+            ExecOn("insert into vip_salestable (po, trandate, skun, settle, qty) select @po, '2026-12-01', 'V' || lpad(g::text, 14, '0'), 10, 1 from generate_series(1, 200) g",
                 Tools.tiger13eshopconn, "@po", po);
-            Exec("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, '2026-12-01', 'V00000000000301', 7, 0), (@po, '2026-12-01', 'V00000000000302', 30, -2), (@po, '2026-12-01', 'V0302', 5, 1)",
+            ExecOn("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, '2026-12-01', 'V00000000000301', 7, 0), (@po, '2026-12-01', 'V00000000000302', 30, -2), (@po, '2026-12-01', 'V0302', 5, 1)",
                 Tools.tiger13eshopconn, "@po", po);
 
             List<Order> orders = new VIPOrder().GenOrderByAPITable(po, "2026-12-01");
@@ -75,6 +68,42 @@ namespace UnionMallSync.Tests
             Assert.Equal(-55m, orders[1].totalCash);
             Assert.Equal("找不到款号", orders[1].genOrderError);
             Assert.All(orders, o => Assert.Equal("CID26", o.shop));
+        }
+
+        [Fact]
+        public void VipRefundPostsTheSettledDifferenceAndClosesThePeriodWhenTheFiguresAgree()
+        {
+            // Tiger booked 3 units (348) of the PO's sku; the mall's return period settles 2 (232):
+            // the Refund job makes the adjustment order (one return line), posts it as the shop's
+            // sales of yesterday and, the sales, eshop and warehouse figures agreeing, closes the period.
+            string po = NewCode("PO", 12), skun = NewCode("VR", 13), day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            int seqn = new Random().Next(100000, int.MaxValue);
+            ExecOn("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, @d::date, @s, 116, 3)", Tools.tiger13eshopconn, "@po", po, "@d", day, "@s", skun);
+            ExecOn("insert into vip_refundseqn (seqn, type) values (@n, 'N')", Tools.tiger13eshopconn, "@n", seqn);
+            ExecOn("insert into vip_settledetail values (@n, 'N', @po, @s, 2, 232)", Tools.tiger13eshopconn, "@n", seqn, "@po", po, "@s", skun);
+            // No posting of the shop is running (the job would wait for it) and the month's report
+            // has a figure (the job reads it first, without an empty check).
+            ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
+            ExecOn("insert into newonline_shopdata values (@d::date, 'CID26', 0, 0) on conflict do nothing", Tools.tiger0, "@d", day);
+            string flag = DBClient.GetScalar("select value from vip_setting where name = 'downloadOrder'", Tools.tiger13eshopconn).ToString();
+            ExecOn("update vip_setting set value = 'Y' where name = 'downloadOrder'", Tools.tiger13eshopconn);
+            try
+            {
+                Assert.True(new VIPOrder().HandleRequest(Guid.NewGuid(), "VIP", "Order", "Refund", "", null));
+            }
+            finally
+            {
+                ExecOn("update vip_setting set value = @v where name = 'downloadOrder'", Tools.tiger13eshopconn, "@v", flag);
+            }
+
+            DataRow period = DBClient.GetDBData("select txnt, state from vip_refundseqn where seqn = @n and type = 'N'", new[] { new SqlParameter("@n", seqn) }, Tools.tiger13eshopconn).Tables[0].Rows[0];
+            Assert.Equal("VR" + seqn + "-1", period["txnt"]);
+            Assert.Equal("Y", period["state"]);
+            DataRow line = DBClient.GetDBData("select odquty, odfpri, odtype from esordd where odtxnt = @t", new[] { new SqlParameter("@t", period["txnt"]) }, Tools.tiger13eshopconn).Tables[0].Rows[0];
+            Assert.Equal(new object[] { 1, 116m, "R" }, line.ItemArray);
+            DataRow sale = DBClient.GetDBData("select tdcrid, tdsorr, tdquty, tdsubt from crctrd where tdskun = @s and tdtdat = @d::date", new[] { new SqlParameter("@s", skun), new SqlParameter("@d", day) }, Tools.tiger0).Tables[0].Rows[0];
+            Assert.Equal(new object[] { "999", "R", 1, 116m }, sale.ItemArray);
+            Assert.Contains(po, DBClient.GetScalar("select body from vip_mail order by seqn desc limit 1", Tools.tiger13eshopconn).ToString());
         }
 
         [Fact]

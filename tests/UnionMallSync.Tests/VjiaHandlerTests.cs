@@ -1,18 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
-using Tiger.Common;
-using UnionMallBll;
 using UnionMallSync.OKBUYSOP;
 using UnionMallSync.VelreTra;
 using UnionMallSync.VJIA;
 using UnionMallSync.VJIASOP;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
@@ -21,27 +19,6 @@ namespace UnionMallSync.Tests
     // signing and encoding rules the calls rest on and the paths that need no answer.
     public class VjiaHandlerTests
     {
-        private static string NewCode(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
-        }
-
-        private static void Exec(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            DBClient.NonQuery(sql, ps.ToArray(), UMTools.tiger13eshopconn);
-        }
-
-        private static DataTable Rows(string sql, params object[] nameValues)
-        {
-            List<SqlParameter> ps = new List<SqlParameter>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                ps.Add(new SqlParameter((string)nameValues[i], nameValues[i + 1]));
-            return DBClient.GetDBData(sql, ps.ToArray(), UMTools.tiger13eshopconn).Tables[0];
-        }
-
         private static string Hmac(string data, string key)
         {
             using (HMACMD5 hmac = new HMACMD5(Encoding.UTF8.GetBytes(key)))
