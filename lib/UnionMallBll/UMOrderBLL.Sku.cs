@@ -11,11 +11,11 @@ namespace UnionMallBll
     {
         /// <summary>
         /// The ERP sku that the mall's sku maps to (or the code itself when the site keeps it as an ERP
-        /// sku), empty when it is not mapped; deleted mappings (ukunum 9) do not count.
+        /// sku), empty when it is not mapped; deleted mappings (ukunum X) do not count.
         /// </summary>
         public string GetSkunBySite(string mallSku, string site)
         {
-            return Text("select ukgsku from unskun where uksite = @site and (ukusku = @sku or ukgsku = @sku) and ukunum <> 9 and coalesce(ukgsku, '') <> ''"
+            return Text("select ukgsku from unskun where uksite = @site and (ukusku = @sku or ukgsku = @sku) and ukunum <> 'X' and coalesce(ukgsku, '') <> ''"
                 + " order by ukusku = @sku desc, modifytime desc limit 1", P("@site", site), P("@sku", mallSku));
         }
 
@@ -24,7 +24,7 @@ namespace UnionMallBll
         /// </summary>
         public string GetSkunBySiteWithStyleID(string mallSku, string site, out string styleID)
         {
-            DataTable dt = Table("select ukgsku, ukgsty from unskun where uksite = @site and (ukusku = @sku or ukgsku = @sku) and ukunum <> 9 and coalesce(ukgsku, '') <> ''"
+            DataTable dt = Table("select ukgsku, ukgsty from unskun where uksite = @site and (ukusku = @sku or ukgsku = @sku) and ukunum <> 'X' and coalesce(ukgsku, '') <> ''"
                 + " order by ukusku = @sku desc, modifytime desc limit 1", P("@site", site), P("@sku", mallSku));
             styleID = dt.Rows.Count == 0 ? string.Empty : dt.Rows[0]["ukgsty"].ToString().Trim();
             return dt.Rows.Count == 0 ? string.Empty : dt.Rows[0]["ukgsku"].ToString().Trim();
@@ -35,7 +35,7 @@ namespace UnionMallBll
         /// </summary>
         public DataTable GetSkunByMallCode(string mallSku, string site)
         {
-            return Table("select ukgsku, ukusty, ukusku, ukgsty from unskun where uksite = @site and ukusku = @sku and ukunum <> 9", P("@site", site), P("@sku", mallSku));
+            return Table("select ukgsku, ukusty, ukusku, ukgsty from unskun where uksite = @site and ukusku = @sku and ukunum <> 'X'", P("@site", site), P("@sku", mallSku));
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace UnionMallBll
         /// </summary>
         public string GetLongSKU_TW(string goodsNo, string site)
         {
-            return Text("select ukgsku from unskun where uksite = @site and (ukusku = @code or ukgsku = @code) and ukunum <> 9 and length(ukgsku) > 11"
+            return Text("select ukgsku from unskun where uksite = @site and (ukusku = @code or ukgsku = @code) and ukunum <> 'X' and length(ukgsku) > 11"
                 + " order by ukusku = @code desc, modifytime desc limit 1",
                 P("@site", site), P("@code", goodsNo));
         }
@@ -102,8 +102,8 @@ namespace UnionMallBll
         /// </summary>
         public string Lazada_GetSkuByShopSku(string sku, string market, bool reverse)
         {
-            string sql = reverse ? "select ukusku from unskun where uksite = @site and ukgsku = @sku and ukunum <> 9 order by modifytime desc limit 1"
-                : "select ukgsku from unskun where uksite = @site and ukusku = @sku and ukunum <> 9 order by modifytime desc limit 1";
+            string sql = reverse ? "select ukusku from unskun where uksite = @site and ukgsku = @sku and ukunum <> 'X' order by modifytime desc limit 1"
+                : "select ukgsku from unskun where uksite = @site and ukusku = @sku and ukunum <> 'X' order by modifytime desc limit 1";
             return Text(sql, P("@site", "LAZADA_" + market), P("@sku", sku));
         }
 

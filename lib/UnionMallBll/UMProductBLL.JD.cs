@@ -50,7 +50,7 @@ namespace UnionMallBll
         /// </summary>
         public DataSet JD_Getwaid(string styleID)
         {
-            return QuerySet("select distinct ukusty from unskun where ukgsty = @style and coalesce(ukusty, '') <> '' and ukunum <> 9"
+            return QuerySet("select distinct ukusty from unskun where ukgsty = @style and coalesce(ukusty, '') <> '' and ukunum <> 'X'"
                 + " and (upper(uksite) like '%JD%' or upper(uksite) like '%360%') order by ukusty", P("@style", StyleOf(styleID)));
         }
 

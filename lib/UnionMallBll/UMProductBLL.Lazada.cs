@@ -48,7 +48,7 @@ namespace UnionMallBll
         /// </summary>
         public DataSet Lazada_ActiveStyle(string market)
         {
-            return QuerySet("select distinct ukgsty as style from unskun where uksite = @site and ukunum = 0 order by 1", P("@site", LazadaSite(market)));
+            return QuerySet("select distinct ukgsty as style from unskun where uksite = @site and ukunum = '0' order by 1", P("@site", LazadaSite(market)));
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace UnionMallBll
         public DataTable UMProduct_Lazada_UploadSkuWithStyle(string market, string styleID)
         {
             return Query("select s.skun as sku, s.colrid as color, s.onhand from um_skun s where s.style = @style and s.status = 'Y'"
-                + " and not exists (select 1 from unskun u where u.uksite = @site and u.ukgsku = s.skun and u.ukunum <> 9) order by s.skun",
+                + " and not exists (select 1 from unskun u where u.uksite = @site and u.ukgsku = s.skun and u.ukunum <> 'X') order by s.skun",
                 P("@style", StyleOf(styleID)), P("@site", LazadaSite(market)));
         }
 
@@ -82,8 +82,8 @@ namespace UnionMallBll
         {
             return NullIfEmpty(QuerySet("select s.skun as sku, s.colrid as color, u.ukusku as seller_sku, s.onhand, '' as detail, p.enddate as \"endDate\""
                 + " from unskun u join um_skun s on s.skun = u.ukgsku left join lazada_price p on p.style = s.style and p.market = @market"
-                + " where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by s.skun;"
-                + " select distinct s.colrid as color from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by 1",
+                + " where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun;"
+                + " select distinct s.colrid as color from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by 1",
                 P("@site", LazadaSite(market)), P("@market", market), P("@style", StyleOf(styleID))));
         }
 
@@ -93,7 +93,7 @@ namespace UnionMallBll
         public DataTable Lazada_GetInvy(string styleID)
         {
             return NullIfEmpty(Query("select distinct s.colrid as color, s.skun as sku, s.onhand from unskun u join um_skun s on s.skun = u.ukgsku"
-                + " where u.uksite like 'LAZADA%' and u.ukgsty = @style and u.ukunum <> 9 order by s.skun", P("@style", StyleOf(styleID))));
+                + " where u.uksite like 'LAZADA%' and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun", P("@style", StyleOf(styleID))));
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace UnionMallBll
         public DataTable Lazada_GetExistSku(string market, string styleID)
         {
             DataTable dt = Query("select s.colrid as \"colorCode\", max(s.colrname) as \"colorName\", max(s.colrseries) as \"colorType\", '' as property, min(s.skun) as sku,"
-                + " case when count(u.ukgsku) > 0 then 'Y' else 'N' end as exist from um_skun s left join unskun u on u.uksite = @site and u.ukgsku = s.skun and u.ukunum <> 9"
+                + " case when count(u.ukgsku) > 0 then 'Y' else 'N' end as exist from um_skun s left join unskun u on u.uksite = @site and u.ukgsku = s.skun and u.ukunum <> 'X'"
                 + " where s.style = @style group by s.colrid order by s.colrid", P("@site", LazadaSite(market)), P("@style", StyleOf(styleID)));
             foreach (DataRow r in dt.Rows)
             {
@@ -120,8 +120,8 @@ namespace UnionMallBll
         public DataSet Lazada_GetExistSkuInfo(string styleID, string site, string market)
         {
             DataSet ds = QuerySet("select distinct s.colrid as \"colorCode\", s.colrname as \"colorName\", s.colrseries as \"colorFamily\" from unskun u join um_skun s on s.skun = u.ukgsku"
-                + " where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by 1;"
-                + " select s.skun as sku, s.colrid as \"colorCode\", u.ukusku from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by 1",
+                + " where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by 1;"
+                + " select s.skun as sku, s.colrid as \"colorCode\", u.ukusku from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by 1",
                 P("@site", site), P("@style", StyleOf(styleID)));
             return NullIfEmpty(ds);
         }
@@ -145,7 +145,7 @@ namespace UnionMallBll
             return QuerySet("select st.style, coalesce(l.stylename, '') as name, st.brand, st.price from um_style st left join um_stylelang l on l.style = st.style and l.lang = 'EN' where st.style = @style;"
                 + " select s.skun as sku, s.colrid as \"colorCode\", s.sizename as \"sizeName\", s.onhand, s.price from um_skun s where s.style = @style and s.status = 'Y' order by s.skun;"
                 + " select s.colrid as \"colorCode\", max(s.colrname) as \"colorName\", case when count(u.ukgsku) > 0 then 'Y' else 'N' end as exist"
-                + " from um_skun s left join unskun u on u.uksite = @site and u.ukgsku = s.skun and u.ukunum <> 9 where s.style = @style and s.status = 'Y' group by s.colrid order by 1;"
+                + " from um_skun s left join unskun u on u.uksite = @site and u.ukgsku = s.skun and u.ukunum <> 'X' where s.style = @style and s.status = 'Y' group by s.colrid order by 1;"
                 + " select case when not exists (select 1 from um_style where style = @style) then 'unknown style'"
                 + " when not exists (select 1 from um_skun where style = @style and status = 'Y') then 'no sku' else '' end as message;"
                 + " select s.skun as \"errValue\" from um_skun s where s.style = @style and s.status = 'Y' and s.colrname = ''",
@@ -167,7 +167,7 @@ namespace UnionMallBll
         /// </summary>
         public DataTable Lazada_GetMaintainStyleList(string site)
         {
-            return Query("select distinct ukgsty as style from unskun where uksite like @site || '%' and ukunum <> 9 order by 1", P("@site", site));
+            return Query("select distinct ukgsty as style from unskun where uksite like @site || '%' and ukunum <> 'X' order by 1", P("@site", site));
         }
 
         public DataTable Lazada_GetMaintainStyleListNew(string site)
@@ -216,7 +216,7 @@ namespace UnionMallBll
         public DataTable Lazada_GetColorGroup(string site, string market)
         {
             return Query("select u.ukgsty as style, u.ukgsku as \"gioSku\", u.ukusku as \"Lazada SKU\", @market as \"Venture\", u.ukgsty as \"Group Identifier\""
-                + " from unskun u where u.uksite = @site and u.ukunum <> 9 and not exists (select 1 from lazada_colorgroup g where g.site = @site and g.giosku = u.ukgsku) order by u.ukgsku",
+                + " from unskun u where u.uksite = @site and u.ukunum <> 'X' and not exists (select 1 from lazada_colorgroup g where g.site = @site and g.giosku = u.ukgsku) order by u.ukgsku",
                 P("@site", site), P("@market", market));
         }
 
@@ -232,7 +232,7 @@ namespace UnionMallBll
         public DataTable Lazada_GetColorGroupByStyle(string site, string market, string styleID)
         {
             return NullIfEmpty(Query("select u.ukusku as \"Lazada SKU\", @market as \"Venture\", u.ukgsku as \"Seller Name\", u.ukgsty as \"Group Identifier\","
-                + " 'color_family' as \"Group Attribute Name 1\", 'size' as \"Group Attribute Name 2\" from unskun u where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by u.ukgsku",
+                + " 'color_family' as \"Group Attribute Name 1\", 'size' as \"Group Attribute Name 2\" from unskun u where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by u.ukgsku",
                 P("@site", site), P("@market", market), P("@style", StyleOf(styleID))));
         }
 
@@ -272,7 +272,7 @@ namespace UnionMallBll
             return NullIfEmpty(Query("select s.colrid as color, s.skun as sku, coalesce(p.oriprice, st.oriprice::text) as \"originPrice\", coalesce(p.saleprice, st.price::text) as \"salePrice\","
                 + " coalesce(p.saleprice, st.price::text) as \"newPrice\","
                 + " p.enddate as \"endDate\" from unskun u join um_skun s on s.skun = u.ukgsku join um_style st on st.style = s.style"
-                + " left join lazada_price p on p.style = s.style and p.market = @market where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by s.skun",
+                + " left join lazada_price p on p.style = s.style and p.market = @market where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun",
                 P("@market", market), P("@site", LazadaSite(site.ToUpper() == "LAZADA" ? market : site)), P("@style", StyleOf(styleID))));
         }
 

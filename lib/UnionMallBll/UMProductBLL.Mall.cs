@@ -61,7 +61,7 @@ namespace UnionMallBll
             return QuerySet("select substr(q.site, 6) as mkt, q.style from um_styleupload q where q.site like 'EBAY_%' and q.status = 'N' order by 1, 2;"
                 + " select substr(q.site, 6) as mkt, q.style, i.colr, i.url from um_styleupload q join um_styleimage i on i.style = q.style where q.site like 'EBAY_%' and q.status = 'N'"
                 + " order by 1, 2, i.colr, i.seq;"
-                + " select substr(u.uksite, 6) as mkt, s.skun, u.ukusku, s.onhand from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite like 'EBAY_%' and u.ukunum <> 9 order by 1, 2");
+                + " select substr(u.uksite, 6) as mkt, s.skun, u.ukusku, s.onhand from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite like 'EBAY_%' and u.ukunum <> 'X' order by 1, 2");
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace UnionMallBll
         /// </summary>
         public DataSet GenOnsaleStyleByPDD()
         {
-            return QuerySet("select distinct s.style from um_skun s where s.status = 'Y' and s.style in (select ukgsty from unskun where upper(uksite) = 'PDD' and ukunum = 0)"
+            return QuerySet("select distinct s.style from um_skun s where s.status = 'Y' and s.style in (select ukgsty from unskun where upper(uksite) = 'PDD' and ukunum = '0')"
                 + " and not exists (select 1 from unskun u where upper(u.uksite) = 'PDD' and u.ukgsku = s.skun) order by 1");
         }
 

@@ -132,7 +132,7 @@ namespace UnionMallBll
         /// </summary>
         public List<string> LoadSkuIIDList(string site, string code)
         {
-            return Column("select distinct ukusty from unskun where uksite = @site and ukgsku like @code || '%' and coalesce(ukusty, '') <> '' and ukunum <> 9 order by ukusty",
+            return Column("select distinct ukusty from unskun where uksite = @site and ukgsku like @code || '%' and coalesce(ukusty, '') <> '' and ukunum <> 'X' order by ukusty",
                 P("@site", site), P("@code", (code ?? "").Trim()));
         }
 
@@ -210,7 +210,7 @@ namespace UnionMallBll
         /// </summary>
         public DataTable LoadSku(string site, string styleID)
         {
-            return Query("select ukgsku as \"Giosku\", ukusku from unskun where uksite = @site and ukgsty = @style and ukunum <> 9 order by ukgsku", P("@site", site), P("@style", StyleOf(styleID)));
+            return Query("select ukgsku as \"Giosku\", ukusku from unskun where uksite = @site and ukgsty = @style and ukunum <> 'X' order by ukgsku", P("@site", site), P("@style", StyleOf(styleID)));
         }
 
         /// <summary>
@@ -218,7 +218,7 @@ namespace UnionMallBll
         /// </summary>
         public DataTable GetUploadItem(string site, string styleID, string colorID)
         {
-            return Query("select ukgsku as \"SkunID\", ukusku, ukusty from unskun where uksite = @site and ukgsty = @style and ukgsku like @style || @colr || '%' and ukunum <> 9 order by ukgsku",
+            return Query("select ukgsku as \"SkunID\", ukusku, ukusty from unskun where uksite = @site and ukgsty = @style and ukgsku like @style || @colr || '%' and ukunum <> 'X' order by ukgsku",
                 P("@site", site), P("@style", StyleOf(styleID)), P("@colr", colorID ?? ""));
         }
 
@@ -254,7 +254,7 @@ namespace UnionMallBll
         /// </summary>
         public void updatejdAddState(string skunID)
         {
-            Exec("update unskun set ukunum = 0, modifytime = now() where ukgsku = @gsku and ukunum = 1 and (upper(uksite) like '%JD%' or upper(uksite) like '%360%')", P("@gsku", skunID));
+            Exec("update unskun set ukunum = '0', modifytime = now() where ukgsku = @gsku and ukunum = '1' and (upper(uksite) like '%JD%' or upper(uksite) like '%360%')", P("@gsku", skunID));
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace UnionMallBll
         /// </summary>
         public void UpdateUleSkunStatus(string mallSkuID, string state, int qty)
         {
-            Exec("update unskun set ukunum = @num, modifytime = now() where upper(uksite) = 'YOULE' and ukusku = @id", P("@num", state == "Y" ? 0 : 1), P("@id", mallSkuID));
+            Exec("update unskun set ukunum = @num, modifytime = now() where upper(uksite) = 'YOULE' and ukusku = @id", P("@num", state == "Y" ? "0" : "1"), P("@id", mallSkuID));
             Exec("insert into um_iteminvy (site, skun, qty) values ('YOULE', @id, @qty) on conflict (site, skun) do update set qty = excluded.qty, modifytime = now()",
                 P("@id", mallSkuID), P("@qty", qty));
         }
@@ -370,8 +370,8 @@ namespace UnionMallBll
                 return null;
             return QuerySet("select distinct ukusty as prodid, ukusty as \"IID\" from unskun where uksite = @site and ukgsty = @style order by 1;"
                 + " select u.ukusty as prodid, s.skun, u.ukusku as variation_sku, u.ukusku as variation_id, s.onhand as onhd, s.onhand as stock, s.rstamp, u.ukgsku as ssku"
-                + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 9 order by s.skun;"
-                + " select ukgsku as sku from unskun where uksite = @site and ukgsty = @style and ukunum = 1 order by 1", paras);
+                + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun;"
+                + " select ukgsku as sku from unskun where uksite = @site and ukgsty = @style and ukunum = '1' order by 1", paras);
         }
 
         /// <summary>
@@ -381,7 +381,7 @@ namespace UnionMallBll
         public DataTable GetInvy_Aliexpress(string styleID)
         {
             return Query("select s.skun as sku, u.ukusku as \"skuCode\", u.ukusty as id, s.onhand, 'N' as \"USINGJUSHUITAN\" from unskun u join um_skun s on s.skun = u.ukgsku"
-                + " where upper(u.uksite) = 'ALIEXPRESS' and u.ukgsty = @style and u.ukunum <> 9 order by s.skun", P("@style", StyleOf(styleID)));
+                + " where upper(u.uksite) = 'ALIEXPRESS' and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun", P("@style", StyleOf(styleID)));
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace UnionMallBll
         public DataTable GetJDInvyDt()
         {
             return Query("select distinct s.style, s.skun, s.colrname, s.sizename, s.onhand from um_skun s join unskun u on u.ukgsku = s.skun"
-                + " where (upper(u.uksite) like '%JD%' or upper(u.uksite) like '%360%') and u.ukunum <> 9 order by s.skun");
+                + " where (upper(u.uksite) like '%JD%' or upper(u.uksite) like '%360%') and u.ukunum <> 'X' order by s.skun");
         }
 
         /// <summary>
@@ -401,17 +401,17 @@ namespace UnionMallBll
         {
             if (flag == 0)
                 return Query("select q.style as styleid, s.skun, s.onhand from um_styleupload q join um_skun s on s.style = q.style where q.site = @site and q.status = 'N' order by s.skun", P("@site", site));
-            return Query("select s.skun, s.onhand, u.ukusku from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukunum <> 9 order by s.skun", P("@site", site));
+            return Query("select s.skun, s.onhand, u.ukusku from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukunum <> 'X' order by s.skun", P("@site", site));
         }
 
         /// <summary>
         /// The SKUs of a style kept on the site with the mall's ids and the stock less the buffer:
-        /// skun, skunid, ukusku, ukusty, ukunum, onhand, rstamp. status N keeps those on sale (not 9).
+        /// skun, skunid, ukusku, ukusty, ukunum, onhand, rstamp. status N keeps those on sale (not X).
         /// </summary>
         public DataTable UpLoadItem(string site, string styleID, string status, int buffer)
         {
             return Query("select s.skun, s.skun as skunid, u.ukusku, u.ukusty, u.ukunum, greatest(s.onhand - @buffer, 0) as onhand, s.rstamp"
-                + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and (@status <> 'N' or u.ukunum <> 9) order by s.skun",
+                + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and (@status <> 'N' or u.ukunum <> 'X') order by s.skun",
                 P("@site", site), P("@style", StyleOf(styleID)), P("@status", status ?? ""), P("@buffer", buffer));
         }
 
@@ -423,7 +423,7 @@ namespace UnionMallBll
         {
             return Query("select s.skun, s.skun as skunid, coalesce(u.ukusku, '') as ukusku, coalesce(u.ukusty, '') as ukusty, greatest(s.onhand - @buffer, 0) as onhand, s.rstamp"
                 + " from um_skun s left join unskun u on u.uksite = @site and u.ukgsku = s.skun where s.style = @style and s.status = 'Y' and coalesce(u.ukusku, '') = ''"
-                + " and (@status <> 'N' or coalesce(u.ukunum, 0) <> 9) order by s.skun",
+                + " and (@status <> 'N' or coalesce(u.ukunum, '0') <> 'X') order by s.skun",
                 P("@site", site), P("@style", StyleOf(styleID)), P("@status", status ?? ""), P("@buffer", buffer));
         }
 
@@ -441,7 +441,7 @@ namespace UnionMallBll
         public DataTable GetVjiaInvyStyle(string styleID)
         {
             return Query("select s.skun, s.onhand as qty, s.rstamp as timestamp from unskun u join um_skun s on s.skun = u.ukgsku"
-                + " where upper(u.uksite) = 'VJIA' and u.ukunum <> 9 and (@style = '' or s.style = @style) order by s.skun", P("@style", StyleOf(styleID)));
+                + " where upper(u.uksite) = 'VJIA' and u.ukunum <> 'X' and (@style = '' or s.style = @style) order by s.skun", P("@style", StyleOf(styleID)));
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace UnionMallBll
         public DataTable GetYouLeItem(string site, string styleID)
         {
             return Query("select s.skun as skunid, s.skun, s.onhand as newinventory, coalesce(i.qty, 0) as oldinventory, s.rstamp, u.ukusku, u.ukusty from unskun u join um_skun s on s.skun = u.ukgsku"
-                + " left join um_iteminvy i on i.site = u.uksite and i.skun = s.skun where upper(u.uksite) = upper(@site) and u.ukunum <> 9 and (@style = '' or s.style = @style) order by s.skun", P("@site", site), P("@style", StyleOf(styleID)));
+                + " left join um_iteminvy i on i.site = u.uksite and i.skun = s.skun where upper(u.uksite) = upper(@site) and u.ukunum <> 'X' and (@style = '' or s.style = @style) order by s.skun", P("@site", site), P("@style", StyleOf(styleID)));
         }
 
         #endregion

@@ -74,14 +74,14 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// A mall status as unskun keeps it: 0 on sale, 1 not on sale, 9 deleted (X) or cancelled.
+        /// A mall status as unskun keeps it (one character): 0 on sale, 1 not on sale, X deleted or cancelled.
         /// </summary>
-        private static int UnNum(string status)
+        private static string UnNum(string status)
         {
             int n;
-            if (int.TryParse(status, out n))
-                return n;
-            return status == "X" || status == "CANCEL" ? 9 : 1;
+            if (int.TryParse(status, out n) && n >= 0 && n <= 9)
+                return n.ToString();
+            return status == "X" || status == "CANCEL" ? "X" : "1";
         }
     }
 }

@@ -43,6 +43,19 @@ do $$ begin
   end if;
 end $$;
 
+-- A string column compared with a number (MOMO's ukunum = 0): T-SQL turns the string into the
+-- number; a string that is no whole number equals no number here.
+create or replace function tsql_texteqint(s text, n int) returns boolean
+language sql immutable strict as $$ select case when s ~ '^\s*[+-]?\d{1,9}\s*$' then trim(s)::int = n else false end $$;
+create or replace function tsql_textneint(s text, n int) returns boolean
+language sql immutable strict as $$ select not tsql_texteqint(s, n) $$;
+do $$ begin
+  if not exists (select 1 from pg_operator where oprname = '=' and oprleft = 'text'::regtype and oprright = 'int'::regtype) then
+    create operator = (leftarg = text, rightarg = int, function = tsql_texteqint, negator = <>);
+    create operator <> (leftarg = text, rightarg = int, function = tsql_textneint, negator = =);
+  end if;
+end $$;
+
 -- SystemFunction.SaveCacheTable writes a DataTable here under a new cacheid, one row per table row
 -- (rowno from 1 in table order) with the row as a json object of column name to text value; the
 -- procedure that gets the cacheid reads it back, e.g. data->>'skun'.

@@ -104,14 +104,15 @@ create table um_splitcolor (
   primary key (site, splitstyle, splitcolor)
 );
 -- the malls' ids of the SKUs: uksite the site (or channel), ukgsku/ukgsty the ERP SKU and style,
--- ukusku/ukusty the mall's SKU and item ids, ukunum 0 on sale, 1 not on sale, 9 deleted (X)
+-- ukusku/ukusty the mall's SKU and item ids, ukunum a one-character flag: 0 on sale, 1 not on sale,
+-- X deleted (the given SQL compares it with '0' and 'X')
 create table unskun (
   uksite  varchar(50) not null,
   ukusku  varchar(100),
   ukusty  varchar(100),
   ukgsku  varchar(50),
   ukgsty  varchar(50),
-  ukunum  int not null default 0,
+  ukunum  varchar(1) not null default '0',
   ukmemo  varchar(500) not null default '',
   modifytime timestamp not null default now()
 );

@@ -144,10 +144,10 @@ end $$;
 create or replace function JDOffice_TELDATIX_SaveUnSkun(p_outerid varchar, p_jdsku varchar, p_status varchar, p_waid varchar, p_site varchar)
 returns void language plpgsql as $$
 begin
-  update unskun set ukgsku = p_outerid, ukgsty = left(p_outerid, 11), ukusty = p_waid, ukunum = p_status::int, modifytime = now()
+  update unskun set ukgsku = p_outerid, ukgsty = left(p_outerid, 11), ukusty = p_waid, ukunum = p_status, modifytime = now()
   where uksite = p_site and ukusku = p_jdsku;
   if not found then
     insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum)
-    values (p_site, p_jdsku, p_waid, p_outerid, left(p_outerid, 11), p_status::int);
+    values (p_site, p_jdsku, p_waid, p_outerid, left(p_outerid, 11), p_status);
   end if;
 end $$;

@@ -94,11 +94,11 @@ $$;
 create or replace function insertshopeeunskunnew(p_skun varchar, p_itemid varchar, p_site varchar, p_varid varchar)
 returns void language plpgsql as $$
 begin
-  update unskun set ukusty = p_itemid, ukusku = p_varid, ukgsty = left(p_skun, 11), ukunum = 0, modifytime = now()
+  update unskun set ukusty = p_itemid, ukusku = p_varid, ukgsty = left(p_skun, 11), ukunum = '0', modifytime = now()
    where uksite = p_site and ukgsku = p_skun;
   if not found then
     insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum)
-    values (p_site, p_varid, p_itemid, p_skun, left(p_skun, 11), 0);
+    values (p_site, p_varid, p_itemid, p_skun, left(p_skun, 11), '0');
   end if;
 end $$;
 
@@ -167,7 +167,7 @@ create table if not exists eslres1 (
 create or replace function aliexpresssku()
 returns table("GIOSKU" varchar, "AliSKU" varchar) language sql stable as $$
   select distinct ukgsty::varchar, ukusty::varchar from unskun
-   where uksite = 'ALIEXPRESS' and ukunum <> 9 and coalesce(ukusty, '') <> ''
+   where uksite = 'ALIEXPRESS' and ukunum <> 'X' and coalesce(ukusty, '') <> ''
 $$;
 
 -- The receiver's address of an AliExpress order (AliExpressOrder.JstSaveOrderDetailAddress) is
@@ -238,7 +238,7 @@ returns table(casin varchar, invy int, price numeric) language sql stable as $$
     from unskun u
     left join um_skun k on k.skun = u.ukgsku
     left join um_style s on s.style = u.ukgsty
-   where u.uksite in ('AMAZON', 'AMAZON2') and u.ukunum = 0 and coalesce(u.ukusku, '') <> ''
+   where u.uksite in ('AMAZON', 'AMAZON2') and u.ukunum = '0' and coalesce(u.ukusku, '') <> ''
 $$;
 
 -- Lazada (the first API, src/Lazada): the ERP's preset categories of a site (ucprcg Y for a
@@ -297,7 +297,7 @@ $$;
 -- UMProduct_lazada_GetExistSku @styleColor, @site: a SKU of the style + colour already on the site, '' when none
 create or replace function umproduct_lazada_getexistsku(p_stylecolor varchar, p_site varchar)
 returns table("existSku" varchar) language sql stable as $$
-  select coalesce((select ukgsku from unskun where uksite = p_site and ukgsku like p_stylecolor || '%' and ukunum <> 9
+  select coalesce((select ukgsku from unskun where uksite = p_site and ukgsku like p_stylecolor || '%' and ukunum <> 'X'
                     order by ukgsku limit 1), '')::varchar
 $$;
 
@@ -317,17 +317,17 @@ end $$;
 -- UMProduct_Lazada_GetEmptyWaidSku @site: the SKUs on the site still without the mall's SKU id
 create or replace function umproduct_lazada_getemptywaidsku(p_site varchar)
 returns table(sku varchar) language sql stable as $$
-  select ukgsku from unskun where uksite = p_site and coalesce(ukusku, '') = '' and ukunum <> 9 order by ukgsku
+  select ukgsku from unskun where uksite = p_site and coalesce(ukusku, '') = '' and ukunum <> 'X' order by ukgsku
 $$;
 
 -- UMProduct_Lazada_GetAllLazadaMYSku: the SKUs on Lazada MY
 create or replace function umproduct_lazada_getalllazadamysku()
 returns table(sku varchar) language sql stable as $$
-  select ukgsku from unskun where uksite in ('LAZADA', 'LAZADA_MY') and ukunum <> 9 order by ukgsku
+  select ukgsku from unskun where uksite in ('LAZADA', 'LAZADA_MY') and ukunum <> 'X' order by ukgsku
 $$;
 
 -- UMProduct_Lazada_GetEmptyWaidStyle @site: the SKUs (sku, style) on the site still without the mall's item id
 create or replace function umproduct_lazada_getemptywaidstyle(p_site varchar)
 returns table(sku varchar, style varchar) language sql stable as $$
-  select ukgsku, ukgsty from unskun where uksite = p_site and coalesce(ukusty, '') = '' and ukunum <> 9 order by ukgsku
+  select ukgsku, ukgsty from unskun where uksite = p_site and coalesce(ukusty, '') = '' and ukunum <> 'X' order by ukgsku
 $$;

@@ -39,18 +39,18 @@ create or replace function momo_getskulistbyproid(site varchar, prodid varchar)
 returns table(ukusku varchar)
 language sql stable as $$
   select coalesce(nullif(u.ukusku, ''), u.ukgsku)::varchar from unskun u
-  where u.uksite = $1 and u.ukusty = trim($2) and u.ukunum <> 9
+  where u.uksite = $1 and u.ukusty = trim($2) and u.ukunum <> 'X'
   order by u.ukgsku
 $$;
 
 -- es_updateSkuState 'site','state': sets the state of every SKU row of the site (the site's name
--- compared without case, as on SQL Server); D, X and CANCEL are deleted (9), a number is kept as
+-- compared without case, as on SQL Server); D, X and CANCEL are deleted (X), a digit is kept as
 -- it is, anything else is off sale (1).
 create or replace function es_updateskustate(site varchar, state varchar)
 returns void
 language sql as $$
-  update unskun set ukunum = case when upper($2) in ('D', 'X', 'CANCEL') then 9
-                                  when $2 ~ '^[0-9]+$' then $2::int else 1 end,
+  update unskun set ukunum = case when upper($2) in ('D', 'X', 'CANCEL') then 'X'
+                                  when $2 ~ '^[0-9]$' then $2 else '1' end,
                     modifytime = now()
   where lower(uksite) = lower($1)
 $$;

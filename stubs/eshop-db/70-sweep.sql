@@ -90,14 +90,14 @@ $$ language sql stable;
 -- Tools.getSKUPdd: the SKUs of a style that are on sale on PDD.
 create or replace function getOnsaleSKUInDB_PDD(p_style varchar) returns table(ukgsku varchar, ukusku varchar, ukusty varchar) as $$
   select u.ukgsku, u.ukusku, u.ukusty from unskun u
-  where u.uksite = 'PDD' and u.ukgsku like p_style || '%' and u.ukunum = 0
+  where u.uksite = 'PDD' and u.ukgsku like p_style || '%' and u.ukunum = '0'
   order by u.ukgsku
 $$ language sql stable;
 
 -- Tools.Lazada_IsUpload: Y when the SKU (or, with no SKU, the style) is listed on the Lazada
 -- market site (LAZADA_<market>) and not deleted.
 create or replace function UMProduct_Lazada_IsUpload(p_site varchar, p_sku varchar, p_style varchar) returns table(result varchar) as $$
-  select case when exists (select 1 from unskun u where u.uksite = p_site and u.ukunum <> 9
+  select case when exists (select 1 from unskun u where u.uksite = p_site and u.ukunum <> 'X'
                              and (case when p_sku <> '' then u.ukgsku = p_sku else u.ukgsku like p_style || '%' end))
          then 'Y' else 'N' end::varchar
 $$ language sql stable;
@@ -107,7 +107,7 @@ $$ language sql stable;
 create or replace function vj_syncCIA02vjskun() returns void as $$
   insert into vjskun (vjshop, vjgsku, vjjsku, vjname)
   select distinct on (ukgsku) 'CIA02', ukgsku, coalesce(ukusku, ''), left(coalesce(ukusty, ''), 100)
-  from unskun where uksite = 'AMAZON' and ukgsku is not null and ukunum <> 9
+  from unskun where uksite = 'AMAZON' and ukgsku is not null and ukunum <> 'X'
   order by ukgsku, modifytime desc
   on conflict (vjshop, vjgsku) do update set vjjsku = excluded.vjjsku, vjname = excluded.vjname
 $$ language sql;
@@ -173,8 +173,8 @@ $$ language sql;
 -- Tools.UMUpdateSiteOldSkuState: the site's SKUs on sale that were not touched since the date
 -- are taken off sale.
 create or replace function UM_UpOldskuIDState(p_site varchar, p_beginmodifydate timestamp) returns void as $$
-  update unskun set ukunum = 1, modifytime = now()
-  where uksite = p_site and ukunum = 0 and modifytime < p_beginmodifydate
+  update unskun set ukunum = '1', modifytime = now()
+  where uksite = p_site and ukunum = '0' and modifytime < p_beginmodifydate
 $$ language sql;
 
 -- Vjia SOP returns: the lines of a return as the mall gives them (stype S sent out in exchange,

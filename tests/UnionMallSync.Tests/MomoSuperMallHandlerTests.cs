@@ -22,35 +22,35 @@ namespace UnionMallSync.Tests
 
         private void OnLog(object sender, ProcessArgs e) { logged.Add(e); }
 
-        private static void AddSku(string site, string sku, string prodid, string mallSku, int state)
+        private static void AddSku(string site, string sku, string prodid, string mallSku, string state)
         {
             Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty, ukunum) values (@site, @sku, @sty, @usku, @prod, @num)",
                 "@site", site, "@sku", sku, "@sty", sku.Substring(0, 11), "@usku", mallSku, "@prod", prodid, "@num", state);
         }
 
-        private static int State(string sku)
+        private static string State(string sku)
         {
-            return Convert.ToInt32(Scalar("select ukunum from unskun where ukgsku = @sku", "@sku", sku));
+            return Convert.ToString(Scalar("select ukunum from unskun where ukgsku = @sku", "@sku", sku));
         }
 
         [Fact]
         public void MomoOnAndOffSaleMoveOnlyTheProductsRowsInTheOtherState()
         {
             // ShangJia puts the mall product's off-sale rows (1) on sale (0), XiaJia the reverse;
-            // deleted rows (9) and other products stay as they are; each call reports success.
+            // deleted rows (X) and other products stay as they are; each call reports success.
             string prod = NewCode("P"), other = NewCode("P");
             string off = NewCode("S") + "0101", gone = NewCode("S") + "0102", elsewhere = NewCode("S") + "0103";
-            AddSku("MOMO", off, prod, "", 1);
-            AddSku("MOMO", gone, prod, "", 9);
-            AddSku("MOMO", elsewhere, other, "", 1);
+            AddSku("MOMO", off, prod, "", "1");
+            AddSku("MOMO", gone, prod, "", "X");
+            AddSku("MOMO", elsewhere, other, "", "1");
             List<string> errs = new List<string>(), stats = new List<string>(), proms = new List<string>();
             MOMOProduct product = new MOMOProduct();
 
             product.ShangJia(prod, ref errs, ref stats, ref proms);
-            Assert.Equal(new[] { 0, 9, 1 }, new[] { State(off), State(gone), State(elsewhere) });
+            Assert.Equal(new[] { "0", "X", "1" }, new[] { State(off), State(gone), State(elsewhere) });
 
             product.XiaJia(prod, ref errs, ref stats, ref proms);
-            Assert.Equal(new[] { 1, 9, 1 }, new[] { State(off), State(gone), State(elsewhere) });
+            Assert.Equal(new[] { "1", "X", "1" }, new[] { State(off), State(gone), State(elsewhere) });
             Assert.Equal(new[] { prod, prod }, proms);
             Assert.Equal(new[] { "成功", "成功" }, stats);
         }
@@ -60,9 +60,9 @@ namespace UnionMallSync.Tests
         {
             string prod = NewCode("P");
             string withCode = NewCode("S") + "0101", withoutCode = NewCode("S") + "0102", deleted = NewCode("S") + "0103";
-            AddSku("MOMO", withCode, prod, "M-1", 0);
-            AddSku("MOMO", withoutCode, prod, "", 1);
-            AddSku("MOMO", deleted, prod, "M-3", 9);
+            AddSku("MOMO", withCode, prod, "M-1", "0");
+            AddSku("MOMO", withoutCode, prod, "", "1");
+            AddSku("MOMO", deleted, prod, "M-3", "X");
 
             List<string> skus = new MOMOProduct().getSkuFromMOMOID(prod);
 

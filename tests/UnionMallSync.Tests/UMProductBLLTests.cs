@@ -116,7 +116,7 @@ namespace UnionMallSync.Tests
             DataTable ch = Bll.GetSku(channel, style);
             Assert.Equal("sku-1", ch.Rows[0]["ukusku"]);
             Assert.Equal("item-1", ch.Rows[0]["ukusty"]);
-            Assert.Equal(9, Convert.ToInt32(ch.Rows[0]["ukunum"]));
+            Assert.Equal("X", ch.Rows[0]["ukunum"]);
             DataTable st = Bll.GetSku(site, style);
             Assert.Equal("item-2", st.Rows[0]["ukusty"]);
             Assert.Equal("http://item/2", st.Rows[0]["ukmemo"]);
