@@ -3966,6 +3966,7 @@ namespace UnionMallSync
                 PaipaiProduct oPaipaiProduct = new PaipaiProduct();
                 YouLeProduct oYouLeProduct = new YouLeProduct();
 
+                TaobaoOrder oTaobaoOrder = new TaobaoOrder();
                 PaipaiOrder oPaipaiOrder = new PaipaiOrder();
                 PaipaiOnSale oPaipaiOnSale = new PaipaiOnSale();
                 VJIAOrder oVJIAOrder = new VJIAOrder();
@@ -4149,7 +4150,8 @@ namespace UnionMallSync
                 oTaobaoExchange.SetSuccessor(oPaipaiProperty);
                 oPaipaiProperty.SetSuccessor(oTaobaoProduct);
                 oTaobaoProduct.SetSuccessor(oPaipaiProduct);
-                  oPaipaiProduct.SetSuccessor(oPaipaiOrder);
+                  oPaipaiProduct.SetSuccessor(oTaobaoOrder);
+                oTaobaoOrder.SetSuccessor(oPaipaiOrder);
                 oPaipaiOrder.SetSuccessor(oPaipaiOnSale);
                 oPaipaiOnSale.SetSuccessor(oVJIAOrder);
                 oVJIAOrder.SetSuccessor(oYihaodianOrder);

@@ -155,6 +155,33 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void QueuedTaobaoOrderDownloadWithoutTheMallLogsTheReadErrorAndListsTheTradeAgain()
+        {
+            // The oldest row of the "Order" queue, for the Taobao shop's order handler; the mall's
+            // order service is not there, so reading the trade fails.
+            string tid = (BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0) & long.MaxValue).ToString();
+            Guid seq = Guid.NewGuid();
+            Exec("insert into um_execute (sequence, serviceobject, site, object, method, para, createtime) values (@s, 'Order', 'Taobao', 'Order', 'DownLoadTradeDetailNew', @p, now() - interval '200 years')",
+                "@s", seq, "@p", tid);
+            try
+            {
+                new Process().Exec();
+
+                List<string> log = Rows("select message, status from um_executelog where sequence = @s order by id", "@s", seq)
+                    .Rows.Cast<DataRow>().Select(r => r["message"] + "|" + r["status"]).ToList();
+                Assert.Contains("开始处理：TaobaoOrder.DownLoadTradeDetailNew(" + tid + ")|", log);
+                Assert.Contains(log, l => l.StartsWith("提取订单出错:"));
+                // The trade is listed to fetch again; marking it F on the mall fails too: the row is closed F.
+                Assert.Contains(tid, UMOrderBLL.Instance.GetTradeList(TaobaoSetting.UNION_MALL_ID, 1));
+                Assert.Equal("F", Rows("select status from um_execute where sequence = @s", "@s", seq).Rows[0]["status"]);
+            }
+            finally
+            {
+                Exec("delete from um_execute where sequence = @s", "@s", seq);
+            }
+        }
+
+        [Fact]
         public void AfterGenOrderTotalsTheLinesAndReleasesOnlyAPaidOrder()
         {
             string paid = OrderManager.Instance.GenNewUnionMallOrderID("CN");
