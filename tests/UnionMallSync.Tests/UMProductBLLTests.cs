@@ -7,25 +7,13 @@ using System.Linq;
 using Tiger.Common;
 using UnionMallBll;
 using Xunit;
+using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
     public class UMProductBLLTests
     {
         private static readonly UMProductBLL Bll = UMProductBLL.Instance;
-
-        private static string NewCode(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 11 - prefix.Length).ToUpper();
-        }
-
-        private static void Sql(string sql, params object[] values)
-        {
-            SqlParameter[] paras = new SqlParameter[values.Length];
-            for (int i = 0; i < values.Length; i++)
-                paras[i] = new SqlParameter("@p" + i, values[i]);
-            DBClient.NonQuery(sql, paras, UMTools.tiger13eshopconn);
-        }
 
         /// <summary>
         /// A style with tag price 399 and price 299, colours 02 and 01 of sizes M and S (stock 5, 1,
