@@ -4091,6 +4091,7 @@ namespace UnionMallSync
              AlibabaCategory oAlibabaCategory = new AlibabaCategory();
              AlibabaOnSale oAlibabaOnSale = new AlibabaOnSale();
              AlibabaProperty oAlibabaProperty = new AlibabaProperty();
+             AmazonProduct oAmazonProduct = new AmazonProduct();
              BuyQQCategory oBuyQQCategory = new BuyQQCategory();
              BuyQQProperty oBuyQQProperty = new BuyQQProperty();
              DangdangCategory oDangdangCategory = new DangdangCategory();
@@ -4274,7 +4275,8 @@ namespace UnionMallSync
                 oShopeeTeldatixProduct.SetSuccessor(oAlibabaCategory);
                 oAlibabaCategory.SetSuccessor(oAlibabaOnSale);
                 oAlibabaOnSale.SetSuccessor(oAlibabaProperty);
-                oAlibabaProperty.SetSuccessor(oBuyQQCategory);
+                oAlibabaProperty.SetSuccessor(oAmazonProduct);
+                oAmazonProduct.SetSuccessor(oBuyQQCategory);
                 oBuyQQCategory.SetSuccessor(oBuyQQProperty);
                 oBuyQQProperty.SetSuccessor(oDangdangCategory);
                 oDangdangCategory.SetSuccessor(oDangdangProperty);

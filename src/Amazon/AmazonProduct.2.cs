@@ -19,7 +19,7 @@ namespace UnionMallSync.Amazon
     /// <summary>
     /// 亚马逊产品同步
     /// </summary>
-    public class AmazonProduct : ISyncProduct
+    public partial class AmazonProduct : ISyncProduct
     {
         #region 获取产品描述
         /// <summary>

@@ -6,7 +6,6 @@ using Tiger.EShop.BusinessLogic;
 using Tiger.Common;
 using System.IO;
 using System.Data;
-using Tiger.Web.Xml;
 using VJBLL;
 namespace UnionMallSync.Amazon
 {
@@ -14,7 +13,7 @@ namespace UnionMallSync.Amazon
     /// Loads product mapping files into the database, and also holds price conversions for the 1.17
     /// factor.
     /// </summary>
-    public class AmazonProduct : Handler
+    public partial class AmazonProduct : Handler
     {
         public DateTime processTime;
 
@@ -72,31 +71,6 @@ namespace UnionMallSync.Amazon
         }
 
 
-        /// <summary>
-        /// AAY0Z
-        /// </summary>
-        public void gencasin(string mall, string file)
-        {
-            if (System.IO.File.Exists(file))
-            {
-                Log("-----------------------------------------------------------------------------");
-                Log("AMAZONE 读取CASIN文件开始" + file);
-
-                // The table that was read is never passed to the stored procedures below. Only the
-                // mall name is sent.
-                DataTable dt = ConvertDT(file);
-
-                DBClient.ExecuteNonQuery("iasql2_amzcasin", Tools.tiger13eshopconn);
-
-                object[] objArray = new object[2];
-                objArray[0] = mall;
-                // The second slot of the array stays null when it is passed.
-                DBClient.ExecuteNonQuery("amazon_insertcasin", Tools.tiger13eshopconn, objArray);
-
-                Log("AMAZONE 读取CASIN文件结束" + file);
-                Log("-----------------------------------------------------------------------------");
-            }
-        }
 
         /// <summary>
         /// Reads a tab-separated file. The header line gives the column names. An empty file
