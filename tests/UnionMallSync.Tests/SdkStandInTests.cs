@@ -60,6 +60,7 @@ namespace UnionMallSync.Tests
                     }
                     byte[] data = Encoding.UTF8.GetBytes(answer);
                     ctx.Response.StatusCode = status;
+                    ctx.Response.KeepAlive = false;
                     ctx.Response.ContentType = "application/json;charset=utf-8";
                     ctx.Response.OutputStream.Write(data, 0, data.Length);
                     ctx.Response.Close();

@@ -238,6 +238,7 @@ namespace UnionMallSync.Tests
                 HttpListenerContext ctx = listener.GetContext();
                 string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 byte[] data = Encoding.UTF8.GetBytes(answer);
+                ctx.Response.KeepAlive = false;
                 ctx.Response.ContentLength64 = data.Length;
                 ctx.Response.OutputStream.Write(data, 0, data.Length);
                 ctx.Response.Close();

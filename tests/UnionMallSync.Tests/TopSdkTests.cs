@@ -57,6 +57,7 @@ namespace UnionMallSync.Tests
                         Body = r.ReadToEnd();
                     }
                     byte[] data = Encoding.UTF8.GetBytes(answer);
+                    ctx.Response.KeepAlive = false;
                     ctx.Response.ContentType = "application/json;charset=utf-8";
                     ctx.Response.OutputStream.Write(data, 0, data.Length);
                     ctx.Response.Close();
