@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using static UnionMallSync.Tests.TestDb;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// What a job did in one run: its queue row's status and process log, the requests that the mall
+    /// stand-in received and the mails written meanwhile.
+    /// </summary>
+    internal sealed class JobRun
+    {
+        internal object Status;
+        // "message|status" lines, in order.
+        internal List<string> Log;
+        // One JSON object a request: host, path, query, method (the API method name), soapaction, verb, contenttype, body.
+        internal List<JObject> Calls;
+        // "subject\nbody" of each mail, decoded.
+        internal List<string> Mails;
+
+        // The calls of one API method (or SOAPAction's last part).
+        internal List<JObject> CallsTo(string method)
+        {
+            return Calls.Where(c => (string)c["method"] == method).ToList();
+        }
+    }
+
+    /// <summary>
+    /// Runs a job as the program does and gives the mall stand-in (stubs/mall-host) its answers:
+    /// a queue row under ServiceObject "Order" run by new Process().Exec(), as Program runs it.
+    /// </summary>
+    internal static class TestRun
+    {
+        // The mall stand-in's folder (stubs/mall-host/server.py).
+        internal const string MallHost = "/var/lib/mall-host";
+        // The mail pickup folder (app.config mailSettings).
+        internal const string MailFolder = "/tmp/unionmallsync-mail";
+
+        /// <summary>
+        /// Queues one row (site, object, method, para) and runs the queue "Order" through Process.
+        /// </summary>
+        internal static JobRun Run(string site, string obj, string method, string para = "")
+        {
+            Guid seq = Guid.NewGuid();
+            Exec("insert into um_execute (sequence, serviceobject, site, object, method, para, createtime) values (@s, 'Order', @site, @object, @method, @para, now())",
+                "@s", seq, "@site", site, "@object", obj, "@method", method, "@para", para);
+            string calls = Path.Combine(MallHost, "calls.log");
+            long callsFrom = File.Exists(calls) ? new FileInfo(calls).Length : 0;
+            Directory.CreateDirectory(MailFolder);
+            HashSet<string> mailsBefore = new HashSet<string>(Directory.GetFiles(MailFolder));
+
+            try
+            {
+                new Process().Exec();
+            }
+            finally
+            {
+                // The answers were given for this run alone.
+                string answers = Path.Combine(MallHost, "answers");
+                if (Directory.Exists(answers))
+                    Directory.Delete(answers, true);
+            }
+
+            JobRun run = new JobRun();
+            run.Status = Rows("select status from um_execute where sequence = @s", "@s", seq).Rows[0]["status"];
+            run.Log = Rows("select message, status from um_executelog where sequence = @s order by id", "@s", seq)
+                .Rows.Cast<DataRow>().Select(r => r["message"] + "|" + r["status"]).ToList();
+            run.Calls = new List<JObject>();
+            if (File.Exists(calls))
+            {
+                using (FileStream f = new FileStream(calls, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    f.Seek(callsFrom, SeekOrigin.Begin);
+                    string line;
+                    StreamReader reader = new StreamReader(f, Encoding.UTF8);
+                    while ((line = reader.ReadLine()) != null)
+                        if (line.Trim().Length > 0)
+                            run.Calls.Add(JObject.Parse(line));
+                }
+            }
+            run.Mails = Directory.GetFiles(MailFolder).Where(m => !mailsBefore.Contains(m))
+                .OrderBy(m => File.GetLastWriteTimeUtc(m)).Select(m => Mail(File.ReadAllText(m))).ToList();
+            return run;
+        }
+
+        /// <summary>
+        /// The mall stand-in's answer to host + path + API method ("_": the request names none); several
+        /// bodies are served in turn, the last one again after that.
+        /// </summary>
+        internal static void Answer(string host, string path, string method, params string[] bodies)
+        {
+            string folder = Path.Combine(new[] { MallHost, "answers", host.ToLower() }.Concat(path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)).ToArray());
+            Directory.CreateDirectory(folder);
+            foreach (string old in Directory.GetFiles(folder).Where(f => Path.GetFileName(f) == method || Regex.IsMatch(Path.GetFileName(f), "^" + Regex.Escape(method) + @"\.\d+$")))
+                File.Delete(old);
+            if (bodies.Length == 1)
+                File.WriteAllText(Path.Combine(folder, method), bodies[0], new UTF8Encoding(false));
+            else
+                for (int i = 0; i < bodies.Length; i++)
+                    File.WriteAllText(Path.Combine(folder, method + "." + (i + 1)), bodies[i], new UTF8Encoding(false));
+        }
+
+        /// <summary>
+        /// A SOAP 1.1 envelope around the body's XML, as the services of the service references answer.
+        /// </summary>
+        internal static string Soap(string body)
+        {
+            return "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" + body + "</s:Body></s:Envelope>";
+        }
+
+        // A pickup-folder mail as "subject\nbody", its encoded words and base64 body decoded.
+        private static string Mail(string eml)
+        {
+            int split = eml.IndexOf("\r\n\r\n") >= 0 ? eml.IndexOf("\r\n\r\n") : eml.IndexOf("\n\n");
+            string head = eml.Substring(0, split), body = eml.Substring(split).Trim();
+            string subject = Regex.Match(head, @"^Subject: (.*(?:\r?\n[ \t].*)*)", RegexOptions.Multiline).Groups[1].Value;
+            subject = Regex.Replace(subject, @"\r?\n[ \t]", "");
+            subject = Regex.Replace(subject, @"=\?utf-8\?([BQ])\?(.*?)\?=\s*", m => m.Groups[1].Value.ToUpper() == "B"
+                ? Encoding.UTF8.GetString(Convert.FromBase64String(m.Groups[2].Value))
+                : Encoding.UTF8.GetString(Regex.Matches(m.Groups[2].Value.Replace('_', ' '), "=([0-9A-F]{2})|.").Cast<Match>()
+                    .Select(c => c.Groups[1].Success ? Convert.ToByte(c.Groups[1].Value, 16) : (byte)c.Value[0]).ToArray()), RegexOptions.IgnoreCase);
+            if (Regex.IsMatch(head, @"Content-Transfer-Encoding: base64", RegexOptions.IgnoreCase))
+                body = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(body, @"\s", "")));
+            return subject + "\n" + body;
+        }
+    }
+}
