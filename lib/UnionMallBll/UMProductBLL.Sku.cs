@@ -369,7 +369,7 @@ namespace UnionMallBll
             if (!Exists("select 1 from unskun where uksite = @site and ukgsty = @style", paras))
                 return null;
             return QuerySet("select distinct ukusty as prodid, ukusty as \"IID\" from unskun where uksite = @site and ukgsty = @style order by 1;"
-                + " select u.ukusty as prodid, s.skun, u.ukusku as variation_sku, u.ukusku as variation_id, s.onhand as onhd, s.onhand as stock, s.rstamp, u.ukgsku as ssku"
+                + " select u.ukusty as prodid, s.skun, u.ukusku as variation_sku, u.ukusku as variation_id, s.onhand as onhd, s.onhand as stock, s.rstamp, coalesce(nullif(u.ukusku, ''), u.ukgsku) as ssku"
                 + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun;"
                 + " select ukgsku as sku from unskun where uksite = @site and ukgsty = @style and ukunum = '1' order by 1", paras);
         }

@@ -275,9 +275,7 @@ namespace UnionMallSync.MOMO
             webReq.AllowAutoRedirect = true;
 
 
-            // All calls through this method go through a fixed HTTP proxy, so the host must be
-            // able to reach it for any request to succeed.
-            webReq.Proxy = new WebProxy("10.30.16.2:8080");   //加上proxy
+            // All calls through this method go through the proxy setting (app.config defaultProxy).
             // The body is written once, before the retry loop. Retries call GetResponse again on
             // the same request object and do not rebuild or resend the body.
             Stream reqStream = webReq.GetRequestStream();

@@ -2756,8 +2756,6 @@ foreach (JObject i in jobj1)
                 // request without waiting for an interim reply from the server.
                 req.ServicePoint.Expect100Continue = false;
                 req.KeepAlive = false;
-                // A null Proxy bypasses the system proxy settings for this request.
-                req.Proxy = null;
                 req.ContentType = "charset=utf-8";
                 req.ContentLength = length;
                 // This WebProxy object is never assigned to the request, so it has no effect on
