@@ -18,7 +18,7 @@ namespace UnionMallSync.Tests
         // MOMO's supplier API: every call is a JSON body with a doAction, so all share the key "_".
         private const string Scm = "scm.momoshop.com.tw", Goods = "/GoodsServlet.do", Orders = "/OrderServlet.do";
         // Yahoo's SuperMall API: its calls are told apart by path.
-        private const string Yahoo = "tw.ews.mall.yahooapis.com";
+        private const string YahooHost = "tw.ews.mall.yahooapis.com";
 
         // MOMO's {"dataList":[...]} of goods rows: goods code, spec code, the shop's code of the SKU, the mall's stock.
         private static string List(params string[] rows)
@@ -74,7 +74,7 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { code, "1" }, Rows("select ukusty, ukunum from unskun where uksite = 'MOMO' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
-            Assert.Equal("", Sent(Momo(run, "queryGoodsQtyBasic").Single())["entpGoodsNo"]);
+            Assert.Equal("", (string)Sent(Momo(run, "queryGoodsQtyBasic").Single())["entpGoodsNo"]);
         }
 
         [Fact]
@@ -84,6 +84,7 @@ namespace UnionMallSync.Tests
             // 001 has 3 (ERP 7: +4), 002 has 2 (ERP 2: unchanged), 003 is no SKU of the ERP (4: -4, sent in both passes).
             string style = NewCode("S", 10), code = NewCode("G");
             string one = Sku(style, "0101", 7, "MOMO", code), two = Sku(style, "0102", 2, "MOMO", code);
+            // The answers in turn: the two downloads, the stock, then each change's (a row back: done).
             string stock = List(Good(code, "001", Short(one), 3), Good(code, "002", Short(two), 2), Good(code, "003", NewCode("X", 11), 4));
             Answer(Scm, Goods, "_", List(Good(code, "001", Short(one), 3), Good(code, "002", Short(two), 2)), List(), stock, List(Good(code, "001", Short(one), 3)));
 
@@ -91,7 +92,7 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new[] { "00", "11", "" }, Momo(run, "queryGoodsQtyBasic").Select(c => (string)Sent(c)["saleGB"]));
-            Assert.Equal(code, Sent(Momo(run, "queryGoodsQtyBasic")[2])["goodsCode"]);
+            Assert.Equal(code, (string)Sent(Momo(run, "queryGoodsQtyBasic")[2])["goodsCode"]);
             Assert.Equal(new[] { "001:4", "003:-4", "003:-4" }, Momo(run, "changeGoodsQty").Select(c => Sent(c)["goodsdtCode"] + ":" + Sent(c)["addReduceQty"]));
             Assert.Contains(run.Log, l => l.StartsWith(code + "( 002)") && l.Contains("库存没有变化"));
         }
@@ -154,6 +155,81 @@ namespace UnionMallSync.Tests
             Assert.Empty(run.Calls);
         }
 
+        // A MOMO order row (one item): its complete order number (14-character deal code, then the item's own),
+        // the shop's code of the SKU, the quantity and MOMO's buy price; the rows of store pickups carry a store.
+        private static string OrderRow(string no, string sku, int qty, decimal buyPrice, bool store = false)
+        {
+            JObject row = new JObject { ["itemNo"] = "1", ["isRedStr"] = "正常", ["completeOrderNo"] = no, ["remark5VStr"] = "", ["msgNote"] = "", ["orderGbStr"] = "一般訂單",
+                ["msg"] = "", ["lastPricDate"] = "2026/12/01 10:00:00", ["delyHopeDate"] = "", ["receiver"] = "王小明", ["entpGoodsNo"] = sku, ["goodsCode"] = "G1",
+                ["goodsName"] = "T恤", ["goodsDtCode"] = "001", ["goodsDtInfo"] = "M", ["syslast"] = qty.ToString(), ["buyPrice"] = buyPrice.ToString(),
+                ["describeNote"] = "", ["invoiceDate"] = "", ["custId"] = "", ["packYnStr"] = "" };
+            if (store)
+                foreach (string k in new[] { "storeIdName=7-11 台北店", "reason=", "receiverMask=王*明", "custNameMask=王*明", "boxYn=N" })
+                    row[k.Split('=')[0]] = k.Split('=')[1];
+            else
+                foreach (string k in new[] { "scmDelyDate=", "delyGbStr=宅配", "slipNo=", "receiverTel=", "receiverMobile=0912345678", "postNo=100",
+                    "receiverAddr=台北市 中正區 重慶南路1號", "custName=王小明", "invoiceNo=", "claimReason=" })
+                    row[k.Split('=')[0]] = k.Split('=')[1];
+            return row.ToString();
+        }
+
+        // The ERP order saved for a MOMO deal code.
+        private static string OrderOf(string deal)
+        {
+            return (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal);
+        }
+
+        [Fact]
+        public void MomoOrderDownloadSavesHomeDeliveryAndStorePickupOrdersOnceWithTheirItemCodes()
+        {
+            // A home delivery of two items, a store pickup, and an order already saved (skipped).
+            string style = NewCode("S", 10), code = NewCode("G");
+            string one = Sku(style, "0101", 5, "MOMO", code), two = Sku(style, "0102", 5, "MOMO", code);
+            string home = "2026" + new Random().Next(100000000, 999999999) + "0", pickup = home.Substring(0, 13) + "9", saved = home.Substring(0, 13) + "8";
+            string old = NewCode("GIOTW", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohcdat) values (@id, 'V', now())", "@id", old);
+            Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'CREFE', @d), (@id, 'CFROM', 'MOMO')", "@id", old, "@d", saved);
+            Exec("insert into um_suborder (eshopid, dealcode, subcode, site) values (@id, @d, @d || '-001-001-001', 'MOMO')", "@id", old, "@d", saved);
+            Answer(Scm, Orders, "_", List(OrderRow(home + "-001-001-001", Short(one), 2, 85), OrderRow(home + "-002-001-001", Short(two), 1, 170)),
+                List(OrderRow(pickup + "-001-001-001", Short(one), 1, 85, true)), List(OrderRow(saved + "-001-001-001", Short(one), 1, 85, true)));
+
+            JobRun run = Run("MOMO", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            // The three queries (home, store pickup, any store); both codes are known, so no product is looked up.
+            Assert.Equal(3, run.Calls.Count);
+            string id = OrderOf(home);
+            Assert.Equal(new[] { one + ":2:100.00", two + ":1:200.00" }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id order by odskun", "@id", id)
+                .Rows.Cast<DataRow>().Select(r => string.Join(":", r.ItemArray)));
+            Assert.Equal(new[] { home + "-001-001-001", home + "-002-001-001" }, Rows("select subcode from um_suborder where eshopid = @id order by subcode", "@id", id).Rows.Cast<DataRow>().Select(r => r[0]));
+            Assert.Equal("MOMO", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CFROM'", "@id", id));
+            Assert.Equal("Y", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CATCH'", "@id", OrderOf(pickup)));
+            Assert.Equal(1L, Convert.ToInt64(Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", saved)));
+        }
+
+        [Fact]
+        public void MomoOrderCompleteConfirmsEachItemOfAnUnsentOrderWithTheCarrierAndTrackingNumber()
+        {
+            // An ERP order of a MOMO deal (dated 2026-12-01) with two items, sent by 宅急便 (ZJB) under a tracking number.
+            string deal = "20261201" + new Random().Next(100000, 999999), id = NewCode("GIOTW", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohcdat, ohtinv) values (@id, 'V', now(), 'TRK1')", "@id", id);
+            Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'CREFE', @d), (@id, 'CFROM', 'MOMO'), (@id, 'SLEND', 'ZJB'), (@id, 'SLENO', @d)", "@id", id, "@d", deal);
+            Exec("insert into um_suborder (eshopid, dealcode, subcode, site) values (@id, @d, @d || '-001-001-001', 'MOMO'), (@id, @d, @d || '-002-001-001', 'MOMO')", "@id", id, "@d", deal);
+            string confirmed = "{\"resultInfo\":{" + string.Join(",", "undoCnt,undoList,confirmOkCnt,confirmOkList,confirmFailCnt,confirmFailList,saveMsgOkCnt,saveMsgFailCnt,saveMsgFailList,addCounselOkCnt,addCounselFailCnt,addCounselFailList,setZeroOkCnt,setZeroFailCnt,setZeroFailList"
+                .Split(',').Select(k => "\"" + k + "\":\"" + (k == "confirmOkCnt" ? "1" : "") + "\"")) + "}}";
+            Answer(Scm, Orders, "_", List(OrderRow(deal + "-001-001-001", "X", 1, 85)), List(), confirmed);
+
+            JobRun run = Run("MOMO", "Order", "Complete", id);
+
+            Assert.Equal("Y", run.Status);
+            // Still unsent at MOMO, looked up within 14 days of the deal's date.
+            Assert.Equal("2026/11/17", (string)Sent(Momo(run, "unsendCompanyQuery").Single())["company_fr_dd"]);
+            Assert.Equal(new[] { deal + "-001-001-001:宅急便:TRK1", deal + "-002-001-001:宅急便:TRK1" },
+                Momo(run, "unsendCompanyConfirm").Select(c => Sent(c)["completeOrderNo"] + ":" + Sent(c)["delyGbStr"] + ":" + Sent(c)["slipNo"]));
+            Assert.Contains("MOMOOrder Completed(" + id + ")执行成功!|", run.Log);
+            Assert.Equal("自动发货成功!", Scalar("select olrmrk from esordl where oltxnt = @id", "@id", id));
+        }
+
         [Fact]
         public void MomoCategoryDownloadWalksTheFixedTopCategoryFourLevelsDown()
         {
@@ -173,19 +249,139 @@ namespace UnionMallSync.Tests
             string cat = NewCode("C"), other = NewCode("C");
             Func<string, string, string, string, string> index = (c, no, name, items) => "{\"CATEGORY_CODE\":\"" + c + "\",\"INDEX_NO\":\"" + no + "\",\"INDEX_NAME\":\"" + name
                 + "\",\"CHECK_YN\":\"" + (no == "1" ? "0" : "1") + "\",\"ITEM_CONTENT\":\"" + items + "\"}";
-            Answer(Scm.Replace("scm.", "scmapi."), "/api/v1/goods/basic_code/index/D1102.scm", "_",
+            Answer("scmapi.momoshop.com.tw", "/api/v1/goods/basic_code/index/D1102.scm", "_",
                 "[" + index(cat, "9", "顏色", "紅") + "," + index(cat, "1", "尺寸", "S\\tM") + "," + index(cat, "2", "材質", "棉") + "," + index(other, "3", "領型", "圓領") + "]");
 
             JobRun run = Run("MOMO", "Category", "DownLoadPro", "x");
 
             Assert.Equal("Y", run.Status);
-            Assert.Equal("1305300002", Body(run.Calls.Single())["thirdCategoryCode"]);
+            Assert.Equal("1305300002", (string)Body(run.Calls.Single())["thirdCategoryCode"]);
             // category:property:type (2 sale, 1 base):order, the order starting again in each category.
             DataTable props = Rows("select categoryid, propertyid, paramstype, sortorder from um_property where site = 'MOMO_Standard' and categoryid in (@a, @b) order by categoryid = @b, sortorder", "@a", cat, "@b", other);
             Assert.Equal(new[] { cat + ":1:2:1", cat + ":2:1:2", other + ":3:1:1" },
                 props.Rows.Cast<DataRow>().Select(r => string.Join(":", r.ItemArray)));
             Assert.Equal(new[] { "1:S", "2:M" }, Rows("select optionid, name from um_propertyoption where site = 'MOMO_Standard' and categoryid = @a and propertyid = '1' order by sortorder", "@a", cat)
                 .Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1]));
+        }
+
+        // A SuperMall answer: {"Response":{"@Status":"ok", ...}}.
+        private static string Ok(string inner)
+        {
+            return "{\"Response\":{\"@Status\":\"ok\"," + inner + "}}";
+        }
+
+        // A page of GetMainList: the items with one spec each, the shop's code of that spec's SKU; none: the end.
+        private static string Page(params string[] itemSkus)
+        {
+            return Ok("\"TotalCount\":\"9\",\"MainList\":{\"@Count\":\"" + itemSkus.Length + "\",\"Product\":[" + string.Join(",", itemSkus.Select(i => "{\"Main\":{\"@Id\":\"" + i.Split(':')[0]
+                + "\",\"Name\":\"n\",\"SalePrice\":\"1\",\"CostPrice\":\"1\",\"Spec\":[{\"@Id\":\"1\",\"SpecDescription\":\"M\",\"CustomizeId\":\"" + i.Split(':')[1] + "\",\"CurrentStock\":\"1\",\"SaftyStock\":\"0\"}]}}")) + "]}");
+        }
+
+        // GetMain (v3) of an item with its specs "spec id:the shop's code:the mall's stock".
+        private static string Item(string item, params string[] specs)
+        {
+            JObject p = JObject.Parse("{\"ImageList\":{\"Image\":[]},\"LinkAddonList\":\"\",\"LinkFreebieList\":\"\",\"PayTypeIdList\":{\"PayTypeId\":[]},\"ShippingIdList\":{\"ShippingId\":[]},\"SpecDimensionList\":{\"SpecDimension\":[]}}");
+            foreach (string k in "CostPrice,CustomizedMainProductId,MallCategoryId,MarketPrice,MaxBuyNum,ProductStatus,SalePrice,SaleType,SaleTypeInfo,SpecTypeDimension,StoreCategoryList,_ShortDescription,_SpecDimension1,_SpecDimension2,_VideoPath".Split(','))
+                p[k] = "";
+            p["ProductId"] = item;
+            p["SpecList"] = new JObject { ["Spec"] = new JArray(specs.Select(x => x.Split(':')).Select(x => new JObject { ["@Id"] = x[0], ["CustomizedProductId"] = x[1], ["CurrentStock"] = x[2],
+                ["Stock"] = x[2], ["_SpecDescription"] = "", ["DimensionList"] = new JObject { ["Dimension"] = new JArray() } })) };
+            return Ok("\"Product\":" + p.ToString(Newtonsoft.Json.Formatting.None));
+        }
+
+        private static List<string> Yahoo(JobRun run, string path)
+        {
+            return run.Calls.Where(c => (string)c["host"] == YahooHost && (string)c["path"] == "/stauth/" + path).Select(c => (string)c["query"]).ToList();
+        }
+
+        [Fact]
+        public void SuperMallSkuDownloadPagesThroughTheFourStatesAndKeepsOfflineLast()
+        {
+            // An item online (first page, then an empty one), no item low or out of stock, the same item offline.
+            string item = NewCode("P"), mallSku = NewCode("M", 11);
+            Answer(YahooHost, "/stauth/v1/Product/GetMainList", "_", Page(item + ":" + mallSku), Page(), Page(), Page(), Page(item + ":" + mallSku), Page());
+
+            JobRun run = Run("SuperMall", "Product", "DownloadSku", "all");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "Online&Position=1", "Online&Position=101", "OnlineLowstock&Position=1", "OnlineNostock&Position=1", "Offline&Position=1", "Offline&Position=101" },
+                Yahoo(run, "v1/Product/GetMainList").Select(q => q.Split(new[] { "ProductStatus=" }, StringSplitOptions.None)[1].Split(new[] { "&Count" }, StringSplitOptions.None)[0]));
+            Assert.Equal(new object[] { item, "2" }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void SuperMallPendingSkusAreKeptAsNotYetOnline()
+        {
+            string item = NewCode("P"), mallSku = NewCode("M", 11);
+            Answer(YahooHost, "/stauth/v1/Product/GetMainList", "_", Page(item + ":" + mallSku), Page());
+
+            JobRun run = Run("SuperMall", "Product", "GetSkusNoOline");
+
+            Assert.Equal("Y", run.Status);
+            Assert.All(Yahoo(run, "v1/Product/GetMainList"), q => Assert.Contains("ProductStatus=NotOnline&", q));
+            Assert.Equal(new object[] { item, "0" }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void SuperMallStyleStockSendsEachSpecTheChangeToTheErpStock()
+        {
+            // 01 has 3 at the mall, 7 in the ERP: add 4; 02 has 2, the ERP -1 (taken as 0): take 2 off.
+            string style = NewCode("S", 10), item = NewCode("P");
+            string one = Sku(style, "0101", 7, "SuperMall", item), two = Sku(style, "0102", -1, "SuperMall", item);
+            Answer(YahooHost, "/stauth/v3/Product/GetMain", "_", Item(item, "11:" + Short(one) + ":3", "12:" + Short(two) + ":2"));
+            Answer(YahooHost, "/stauth/v1/Product/UpdateStock", "_", Ok("\"ProductId\":\"" + item + "\""));
+
+            JobRun run = Run("SuperMall", "Product", "UpdateOnsaleInvy", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("ProductId=" + item + "&", Yahoo(run, "v3/Product/GetMain").Single());
+            List<string> sent = Yahoo(run, "v1/Product/UpdateStock");
+            Assert.Equal(2, sent.Count);
+            Assert.Contains("&Spec.11.Action=add&Spec.11.Stock=4&Spec.11.ExpectStock=7&", sent[0]);
+            Assert.Contains("&Spec.12.Action=del&Spec.12.Stock=2&Spec.12.ExpectStock=0&", sent[1]);
+        }
+
+        [Fact]
+        public void SuperMallSkuStockSendsOnlyThatSkusSpec()
+        {
+            string style = NewCode("S", 10), item = NewCode("P");
+            string one = Sku(style, "0101", 7, "SuperMall", item), two = Sku(style, "0102", 0, "SuperMall", item);
+            Answer(YahooHost, "/stauth/v3/Product/GetMain", "_", Item(item, "11:" + Short(one) + ":3", "12:" + Short(two) + ":2"));
+            Answer(YahooHost, "/stauth/v1/Product/UpdateStock", "_", Ok("\"ProductId\":\"" + item + "\""));
+
+            JobRun run = Run("SuperMall", "Product", "UpdateOnhand", one);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("&Spec.11.Action=add&Spec.11.Stock=4&Spec.11.ExpectStock=7&", Yahoo(run, "v1/Product/UpdateStock").Single());
+        }
+
+        [Fact]
+        public void SuperMallStockOfACodeNeitherStyleNorSkuIsOnlyLogged()
+        {
+            string code = NewCode("S", 8);
+
+            JobRun run = Run("SuperMall", "Product", "UpdateOnhand", code);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("传入的款号不合法！款号：" + code + "|", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void SuperMallPropertyDownloadAsksForTheDetailOfEachLeafCategory()
+        {
+            // A parent and its leaf; the first detail has no attribute list (skipped), the next one has.
+            string parent = NewCode("C"), leaf = NewCode("C");
+            Exec("insert into um_category (site, categoryid, parentid, isparent) values ('SuperMall', @p, '', true), ('SuperMall', @l, @p, false)", "@p", parent, "@l", leaf);
+            Answer(YahooHost, "/stauth/v1/MallCategory/GetDetail", "_", Ok("\"SuccessList\":{\"CategoryList\":{\"@Count\":\"1\",\"Category\":[{}]}}"),
+                Ok("\"SuccessList\":{\"CategoryList\":{\"@Count\":\"1\",\"Category\":[{\"ProductAttributeList\":{\"ProductAttribute\":[{\"Name\":\"材質\",\"IsMust\":\"Y\",\"Type\":\"1\"}],\"Spec\":[{\"v\":\"1\"}]}}]}}"));
+
+            JobRun run = Run("SuperMall", "Property", "DownLoad");
+
+            Assert.Equal("Y", run.Status);
+            List<string> asked = Yahoo(run, "v1/MallCategory/GetDetail");
+            Assert.Contains(asked, q => q.Contains("CategoryId=" + leaf + "&"));
+            Assert.DoesNotContain(asked, q => q.Contains("CategoryId=" + parent + "&"));
         }
     }
 }
