@@ -42,6 +42,8 @@ namespace UnionMallSync.Tests
             string style = NewCode("Y");
             Guid job = Queue("UpdateOnhand", style, 200);
             Guid missing = Queue("NoSuchMethod", "", 199);
+            // An overloaded method with no parameter: its overload without parameters runs (Yahoo's throws NotSupportedException).
+            Guid overloaded = Queue("UpdateOnhand", "", 198);
 
             try
             {
@@ -58,10 +60,12 @@ namespace UnionMallSync.Tests
                 Assert.Contains(YahooMallSetting.UNION_MALL_NAME + ":" + style + "更新库存结束|Y", Logged(job));
                 Assert.Equal("F", Status(missing));
                 Assert.Contains(Logged(missing), l => l.StartsWith("Error Message:") && l.EndsWith("|F"));
+                Assert.Equal("F", Status(overloaded));
+                Assert.Contains(Logged(overloaded), l => l.StartsWith("Error Message:") && l.Contains(new NotSupportedException().Message));
             }
             finally
             {
-                DBClient.NonQuery("delete from um_execute where sequence in (@a, @b)", new[] { new SqlParameter("@a", job), new SqlParameter("@b", missing) }, UMTools.tiger13eshopconn);
+                DBClient.NonQuery("delete from um_execute where sequence in (@a, @b, @c)", new[] { new SqlParameter("@a", job), new SqlParameter("@b", missing), new SqlParameter("@c", overloaded) }, UMTools.tiger13eshopconn);
             }
         }
     }

@@ -50,8 +50,10 @@ namespace UnionMallSync.Tests
             Guid seq = Guid.NewGuid();
             Exec("insert into um_execute (sequence, serviceobject, site, object, method, para, createtime) values (@s, 'Order', @site, @object, @method, @para, now())",
                 "@s", seq, "@site", site, "@object", obj, "@method", method, "@para", para);
+            // The calls log keeps one run's calls: some calls carry megabytes.
             string calls = Path.Combine(MallHost, "calls.log");
-            long callsFrom = File.Exists(calls) ? new FileInfo(calls).Length : 0;
+            if (File.Exists(calls))
+                File.WriteAllText(calls, "");
             Directory.CreateDirectory(MailFolder);
             HashSet<string> mailsBefore = new HashSet<string>(Directory.GetFiles(MailFolder));
 
@@ -76,7 +78,6 @@ namespace UnionMallSync.Tests
             {
                 using (FileStream f = new FileStream(calls, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    f.Seek(callsFrom, SeekOrigin.Begin);
                     string line;
                     StreamReader reader = new StreamReader(f, Encoding.UTF8);
                     while ((line = reader.ReadLine()) != null)
