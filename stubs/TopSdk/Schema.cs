@@ -220,6 +220,7 @@ namespace Top.Schema.Fields
         internal override void ReadDefaults(XElement e)
         {
             defaultValue = Text(e.Element("default-value"));
+            Value = Text(e.Element("value"));
         }
 
         internal override void WriteValue(XElement e)

@@ -302,6 +302,111 @@ namespace UnionMallSync.Tests
             Assert.Contains("<field id=\"postage_id\" type=\"input\" name=\"模板\"><value>" + TaobaoSetting.PostageID + "</value></field>", xml);
         }
 
+        // A style with its title on the shop, and its item on the mall (in category 16) as the SyncService gives it.
+        private static long TitledItem(string style, string title)
+        {
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TAOBAO', @s, 'Title', @t)", "@s", style, "@t", title);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"price\":\"99.00\"}"));
+            return iid;
+        }
+
+        private const string TitleSchema = "<itemRule><field id=\"title\" name=\"标题\" type=\"input\"/></itemRule>";
+
+        [Fact]
+        public void UpdateDescSendsTheTitleAsAnIncrementalUpdate()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤");
+            long iid = TitledItem(style, title);
+            Sync("TmallItemIncrementUpdateSchemaGet", new TmallItemIncrementUpdateSchemaGetResponse { UpdateItemResult = TitleSchema.Replace("</itemRule>",
+                "<field id=\"update_fields\" name=\"更新字段\" type=\"multiCheck\"/></itemRule>") });
+            Sync("TmallItemSchemaIncrementUpdate", new TmallItemSchemaIncrementUpdateResponse());
+
+            JobRun run = Run("Taobao", "Product", "UpdateDesc", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "TmallItemSchemaIncrementUpdate", "ItemId"));
+            string xml = Sent(run, "TmallItemSchemaIncrementUpdate", "XmlData").Single();
+            Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", xml);
+            Assert.Contains("<value>title</value><value>sell_points</value><value>description</value>", xml);
+            Assert.Contains("更新成功" + style + "|", run.Log);
+        }
+
+        [Fact]
+        public void UpdateCategoryUpdatesTheItemFromItsSchemaAndKeepsTheRule()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤");
+            long iid = TitledItem(style, title);
+            Sync("TmallItemUpdateSchemaGet", new TmallItemUpdateSchemaGetResponse { UpdateItemResult = TitleSchema });
+            Sync("TmallItemSchemaUpdateExecute", new TmallItemSchemaUpdateResponse());
+
+            JobRun run = Run("Taobao", "Product", "UpdateCategory", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "TmallItemSchemaUpdateExecute", "ItemId"));
+            Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", Sent(run, "TmallItemSchemaUpdateExecute", "XmlData").Single());
+            Assert.Equal(TitleSchema, Scalar("select rulexml from um_itemrule where site = 'TAOBAO' and style = @s", "@s", style));
+        }
+
+        [Fact]
+        public void UploadProductAddsTheProductAndThenTheItemOfTheStyle()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TAOBAO', @s, 'Title', @t)", "@s", style, "@t", title);
+            Exec("insert into um_category (site, categoryid, categoryname) values ('TAOBAO', @c, 'T恤')", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TAOBAO', @s, @c)", "@s", style, "@c", cid);
+            Exec("insert into um_categoryrule (categoryid, productrule) values (@c, '<itemRule><field id=\"prop_13021751\" name=\"货号\" type=\"input\"/></itemRule>')", "@c", cid);
+            Sync("TmallProductSchemaAddExecute", new TmallProductSchemaAddResponse { AddProductResult = "<itemRule><field id=\"product_id\" type=\"input\"><value>555</value></field></itemRule>" });
+            Sync("TmallItemAddSchemaGet", new TmallItemAddSchemaGetResponse { AddItemResult = TitleSchema });
+            Sync("TmallItemSchemaAddExecute", new TmallItemSchemaAddResponse());
+
+            JobRun run = Run("Taobao", "Product", "UploadProduct", style + "01");
+
+            Ok(run);
+            Assert.Equal("<itemParam><field id=\"prop_13021751\" type=\"input\" name=\"货号\"><value>" + style.Substring(0, 8) + "</value></field></itemParam>", Sent(run, "TmallProductSchemaAddExecute", "XmlData").Single());
+            Assert.Equal(new[] { cid, "555" }, Sent(run, "TmallItemSchemaAddExecute", "CategoryId").Concat(Sent(run, "TmallItemSchemaAddExecute", "ProductId")));
+            Assert.Contains("<value>" + title + "</value>", Sent(run, "TmallItemSchemaAddExecute", "XmlData").Single());
+            Assert.Equal("555", Scalar("select productid from um_itemrule where site = 'TAOBAO' and style = @s", "@s", style));
+        }
+
+        [Fact]
+        public void UpdateProByStyleNamesTheSizesOfAMensStyleWithTheirBodyMeasures()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, gender, place) values (@s, 'Men', '30')", "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"cid\":16,\"property_alias\":\"20509:28314:小码;20509:28315:中码\"}"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+
+            JobRun run = Run("Taobao", "Product", "UpdateProByStyle", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "20509:28314:小码(165/74A);20509:28315:中码(170/80A);" }, Sent(run, "ItemUpdateExecute2", "PropertyAlias"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
+        }
+
+        [Fact]
+        public void Updateskunid626KeepsTheItemsSkuStockUpdatesTheItemAndRecordsEachSku()
+        {
+            string style = NewCode("S", 10), sku = style + "0101";
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\",\"quantity\":2}]}}"));
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, Cid = 16, Props = "20000:29485", Title = "T恤", Price = "99.00",
+                Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+            Sync("ItemUpdateOldExecute", new ItemUpdateResponse());
+            Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
+
+            JobRun run = Run("Taobao", "Product", "updateskunid626", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateOldExecute", "IID"));
+            Assert.Equal(new[] { style }, Sent(run, "CancelOnhandMovementByStyle", "styleID"));
+            Assert.Equal(new object[] { 2, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = 'TAOBAO' and skuid = @k", "@k", sku).Rows[0].ItemArray);
+            Assert.Equal(new object[] { 3, 2, "Y", style + "更新skunid成功" }, Rows("select ustype, usquty, usstat, usmsg from um_appointsku where usskun = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
         [Fact]
         public void CategoryDownLoadSavesTheShopsOwnCategories()
         {
