@@ -535,7 +535,7 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void DownloadInventorySavesTheSitesStockOnSaleAndMailsTheComparison()
+        public void DownloadInventorySavesTheSitesStockOnSaleInPlaceOfTheOld()
         {
             string style = NewCode("S", 10), sku = style + "0101";
             long iid = NewIid();
