@@ -224,7 +224,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/JDOrderSearch/OrderSearchServiceImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/JDOrderSearch/OrderSearchServiceImplService")]
         public string UnionMallSync_JDOrderSearch_OrderSearchServiceImplService {
             get {
                 return ((string)(this["UnionMallSync_JDOrderSearch_OrderSearchServiceImplService"]));
@@ -234,7 +234,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/JDProductIDSearch/WareIdSearchServiceImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/JDProductIDSearch/WareIdSearchServiceImplService")]
         public string UnionMallSync_JDProductIDSearch_WareIdSearchServiceImplService {
             get {
                 return ((string)(this["UnionMallSync_JDProductIDSearch_WareIdSearchServiceImplService"]));
@@ -244,7 +244,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/JDProductInfoSearch/WareInfoSearchServiceImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/JDProductInfoSearch/WareInfoSearchServiceImplService")]
         public string UnionMallSync_JDProductInfoSearch_WareInfoSearchServiceImplService {
             get {
                 return ((string)(this["UnionMallSync_JDProductInfoSearch_WareInfoSearchServiceImplService"]));
@@ -254,7 +254,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/JDSkuInfoSearch/SkuInfoSearchServiceImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/JDSkuInfoSearch/SkuInfoSearchServiceImplService")]
         public string UnionMallSync_JDSkuInfoSearch_SkuInfoSearchServiceImplService {
             get {
                 return ((string)(this["UnionMallSync_JDSkuInfoSearch_SkuInfoSearchServiceImplService"]));
@@ -264,7 +264,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/JDSkuInfoUpdate/SkuInfoUpdateServiceImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/JDSkuInfoUpdate/SkuInfoUpdateServiceImplService")]
         public string UnionMallSync_JDSkuInfoUpdate_SkuInfoUpdateServiceImplService {
             get {
                 return ((string)(this["UnionMallSync_JDSkuInfoUpdate_SkuInfoUpdateServiceImplService"]));
@@ -274,7 +274,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/MALLHTML/WS")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/MALLHTML/WS")]
         public string UnionMallSync_MALLHTML_WS {
             get {
                 return ((string)(this["UnionMallSync_MALLHTML_WS"]));
@@ -284,7 +284,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/RedBabyOrderService/ExternalSupplyOrderRemoteServiceAxisImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/RedBabyOrderService/ExternalSupplyOrderRemoteServiceAxisImplService")]
         public string UnionMallSync_RedBabyOrderService_ExternalSupplyOrderRemoteServiceAxisImplService {
             get {
                 return ((string)(this["UnionMallSync_RedBabyOrderService_ExternalSupplyOrderRemoteServiceAxisImplService"]));
@@ -294,7 +294,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/RedBabyService/ExternalGoodsStockServiceAxisImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/RedBabyService/ExternalGoodsStockServiceAxisImplService")]
         public string UnionMallSync_RedBabyService_ExternalGoodsStockServiceAxisImplService {
             get {
                 return ((string)(this["UnionMallSync_RedBabyService_ExternalGoodsStockServiceAxisImplService"]));
@@ -304,7 +304,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaGetOrder/GetOrderService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaGetOrder/GetOrderService")]
         public string UnionMallSync_VjiaGetOrder_GetOrderService {
             get {
                 return ((string)(this["UnionMallSync_VjiaGetOrder_GetOrderService"]));
@@ -314,7 +314,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaGetProductInfo/GetProductInfoService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaGetProductInfo/GetProductInfoService")]
         public string UnionMallSync_VjiaGetProductInfo_GetProductInfoService {
             get {
                 return ((string)(this["UnionMallSync_VjiaGetProductInfo_GetProductInfoService"]));
@@ -324,7 +324,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/vjiainvoinfo/GetInvoiceInfoService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/vjiainvoinfo/GetInvoiceInfoService")]
         public string UnionMallSync_vjiainvoinfo_GetInvoiceInfoService {
             get {
                 return ((string)(this["UnionMallSync_vjiainvoinfo_GetInvoiceInfoService"]));
@@ -334,7 +334,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VJIAReturnMakeBill/ReturnMakeBillService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VJIAReturnMakeBill/ReturnMakeBillService")]
         public string UnionMallSync_VJIAReturnMakeBill_ReturnMakeBillService {
             get {
                 return ((string)(this["UnionMallSync_VJIAReturnMakeBill_ReturnMakeBillService"]));
@@ -344,7 +344,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaReturnOrder/GetReTurnFormInfoService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaReturnOrder/GetReTurnFormInfoService")]
         public string UnionMallSync_VjiaReturnOrder_GetReTurnFormInfoService {
             get {
                 return ((string)(this["UnionMallSync_VjiaReturnOrder_GetReTurnFormInfoService"]));
@@ -354,7 +354,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaSendGoods/SupplierSendGoodsConfirm")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaSendGoods/SupplierSendGoodsConfirm")]
         public string UnionMallSync_VjiaSendGoods_SupplierSendGoodsConfirm {
             get {
                 return ((string)(this["UnionMallSync_VjiaSendGoods_SupplierSendGoodsConfirm"]));
@@ -364,7 +364,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaStockOrder/Service")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaStockOrder/Service")]
         public string UnionMallSync_VjiaStockOrder_Service {
             get {
                 return ((string)(this["UnionMallSync_VjiaStockOrder_Service"]));
@@ -374,7 +374,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaStockout/StockoutAndDistribution")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaStockout/StockoutAndDistribution")]
         public string UnionMallSync_VjiaStockout_StockoutAndDistribution {
             get {
                 return ((string)(this["UnionMallSync_VjiaStockout_StockoutAndDistribution"]));
@@ -384,7 +384,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaUploadInvy2/Service")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaUploadInvy2/Service")]
         public string UnionMallSync_VjiaUploadInvy2_Service {
             get {
                 return ((string)(this["UnionMallSync_VjiaUploadInvy2_Service"]));
@@ -394,7 +394,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaUploadInvy3/StorageSyncService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaUploadInvy3/StorageSyncService")]
         public string UnionMallSync_VjiaUploadInvy3_StorageSyncService {
             get {
                 return ((string)(this["UnionMallSync_VjiaUploadInvy3_StorageSyncService"]));
@@ -404,7 +404,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/VjiaUploadInvy/Service")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/VjiaUploadInvy/Service")]
         public string UnionMallSync_VjiaUploadInvy_Service {
             get {
                 return ((string)(this["UnionMallSync_VjiaUploadInvy_Service"]));
@@ -414,7 +414,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/YHDOrder/OrderOperatorServiceAopImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/YHDOrder/OrderOperatorServiceAopImplService")]
         public string UnionMallSync_YHDOrder_OrderOperatorServiceAopImplService {
             get {
                 return ((string)(this["UnionMallSync_YHDOrder_OrderOperatorServiceAopImplService"]));
@@ -424,7 +424,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/YHDProductMerchant/ProductOperatorServiceAopImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/YHDProductMerchant/ProductOperatorServiceAopImplService")]
         public string UnionMallSync_YHDProductMerchant_ProductOperatorServiceAopImplService {
             get {
                 return ((string)(this["UnionMallSync_YHDProductMerchant_ProductOperatorServiceAopImplService"]));
@@ -434,7 +434,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/YHDSettleReport/SettleReportServiceAopImplService")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/YHDSettleReport/SettleReportServiceAopImplService")]
         public string UnionMallSync_YHDsettleReport_SettleReportServiceAopImplService {
             get {
                 return ((string)(this["UnionMallSync_YHDsettleReport_SettleReportServiceAopImplService"]));
