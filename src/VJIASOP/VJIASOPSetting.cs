@@ -13,8 +13,8 @@ namespace UnionMallSync.VJIASOP
 
         public static string publicIdKey = "<RSAKeyValue>\r\n<Modulus>lnh5oST84LhDRr/vA5fvlLpcwapbx3S+83uTOUbZ0WwcGDVpxuy9O9hht1E9wESWDHvltIqpj57PYEtYRVyJvf9KqCTjQJnT+R2W6CKVnWwPR1T0cr1nvSMHwUB68p1pSwnvJJF8cUqkHzIsrMhOFJKrsMut8oH4FL9+/IsT9FE=</Modulus>\r\n<Exponent>AQAB</Exponent>\r\n</RSAKeyValue>";
         public static string PublicKey = "<RSAKeyValue>\r\n<Modulus>nQswOT8AQ9KUB3pCMpcFExAKa905DjDVDzxW8PAqZzGSRqxZqv4+K+r4WGDLn0TBgrrbHbCzNsNQRs5gybG1dwW3Me3+GNF/BI046nXB8AmgjXsFF2hm9MvhK20mm32v0XA9sGfiJ10H5UJfHlMoUIsz9QcJsMMtQrJCGLYr+Uk=</Modulus>\r\n<Exponent>AQAB</Exponent>\r\n</RSAKeyValue>";
-        public static string Key = "YOUR_DES_KEY";
-        public static string IV = "YOUR_DES_IV";
+        public static string Key = "CHANGEME";
+        public static string IV = "CHANGEME";
         public static string SupplierId = "YOUR_SUPPLIER_ID"; 
         public static string SupplierSign = "YOUR_SUPPLIER_SIGN";
         public static string Oper = "Alex Lin";
