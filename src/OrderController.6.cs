@@ -238,9 +238,9 @@ namespace UnionMallSync
             taSal.Update(dtSal);
 
 
-            // INVOC here holds shop, pay date, crid and invoice joined by spaces; the market
-            // overload stores the invoice number alone.
-            Tiger.EShop.BusinessLogic.OrderManager.Instance.SaveOrderPropertye(eshopOrderID, "INVOC", order.shop + " " + DateTime.Parse(order.pay_time).Date + " " + order.crid + " " + invoice);
+            // INVOC holds the invoice number alone, as in the market overload: the handlers that
+            // change or cancel the order's sale later read it back as a number.
+            Tiger.EShop.BusinessLogic.OrderManager.Instance.SaveOrderPropertye(eshopOrderID, "INVOC", invoice.ToString());
 
             SurveyDS.OrderInvoiceDataTable dtInvoice = new SurveyDS.OrderInvoiceDataTable();
             SurveyDS.OrderInvoiceRow drInvoice = dtInvoice.NewOrderInvoiceRow();
