@@ -269,9 +269,10 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void VJIASOPDownAllKeepsTheListedPricesAndSizes()
+        public void VJIASOPDownLoadKeepsTheListedPricesAndSizesAndRemovesNoneWhenAPageFails()
         {
-            string style = NewDigits(11);
+            string style = NewDigits(11), gone = NewDigits(11);
+            Exec("insert into um_onsaleprice (site, styleid, pricetype, price, status) values ('VJIASOP', @s, '', 1, 'Y')", "@s", gone);
             Answer("s.vjia.com", "/-84---1-0-6-1--0-0-0---.html", "_", "pagecount=1<div class=\"list-w productBox\"><ul class=\"clearfix\"><li><div class=\"pro-w proInfoImg\"><a title=\"norverex "
                 + style + " 07 衬衫\"href=\"http://item.vjia.com/" + style + ".html\"></a></div><div class=\"pro-w clearfix proPrice\"><input type=\"hidden\" value=\"129.00\" class=\"sp\" /></div></li></ul></div>");
             Answer("item.vjia.com", "/" + style + ".html", "_", "<li class=\"selSize\"><span class=\"has\">M<em></em></span></li>");
@@ -281,6 +282,9 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.Equal("129.00", Scalar("select price from um_onsaleprice where site = 'VJIASOP' and styleid = @s", "@s", style + "07").ToString());
             Assert.Equal(1L, Scalar("select count(*) from um_tagsale where channel = '6' and skuid = @s and tag = 'SLTAG'", "@s", style + "0702"));
+            // The other listings are not there: nothing is taken off sale.
+            Assert.Equal("Y", Scalar("select status from um_onsaleprice where site = 'VJIASOP' and styleid = @s", "@s", gone));
+            Assert.Contains("V+在售商品列表首页获取失败|F", run.Log);
         }
 
         // ---- VJIASOPProduct ----
