@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -74,9 +73,17 @@ namespace UnionMallSync.Tests
             return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ",=\"" + inv + "\",x,0123456789,名," + sku + ",名,销售,199,99,0.5,,0," + qty + "," + amount + ",0,0,x,72%,a,b,c,d,e";
         }
 
+        // length (up to 16) digits no other test uses.
         private static string NewDigits(int length)
         {
-            return string.Concat(Enumerable.Range(0, length).Select(i => new Random(Guid.NewGuid().GetHashCode()).Next(10)));
+            return string.Concat(Guid.NewGuid().ToByteArray().Select(b => b % 10)).Substring(0, length);
+        }
+
+        // The stock that the run's one stock sync sent (its xmldata, decoded; VJIASOP's key unless VJIA's is given).
+        private static string Sent(JobRun run, bool vjia = false)
+        {
+            string data = System.Text.RegularExpressions.Regex.Match((string)run.Calls.Single()["body"], "<xmldata>(.*?)</xmldata>").Groups[1].Value;
+            return vjia ? Tools.Instance.DesDecode(data, VJIASetting.Key, VJIASetting.IV) : D(data);
         }
 
         // An ERP order of the mall (CFROM) for its mall code (CREFE), with a shipper (SLEND) and an express number.
@@ -223,8 +230,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("VJIA", "Product", "UpdateOnhand", style);
 
             Assert.Equal("Y", run.Status);
-            string sent = System.Text.RegularExpressions.Regex.Match((string)run.Calls.Single()["body"], "<xmldata>(.*?)</xmldata>").Groups[1].Value;
-            Assert.Equal(sku + ",6", Tools.Instance.DesDecode(sent, VJIASetting.Key, VJIASetting.IV));
+            Assert.Equal(sku + ",6", Sent(run, true));
             Assert.Equal(new object[] { 6, "F" }, Rows("select qty, status from um_invylog where channel = 6 and skun = @k", "@k", sku).Rows[0].ItemArray);
             Assert.Empty(run.Mails);
         }
@@ -236,7 +242,6 @@ namespace UnionMallSync.Tests
             Exec("insert into um_followprice (site, sku, mallid, productname, styleid, colorid, colorname, brand, brandname, oriprice, curprice, orimarketprice, reson)"
                 + " values ('VJIA', @s, 'M1', '衬衫', @s, '05', '红', 'G', 'norverex', 199, 99, 299, '清仓')", "@s", style);
             string dir = Files + "PriceFollow/VJIA/";
-            Directory.CreateDirectory(dir);
             DateTime start = DateTime.Now.AddSeconds(-1);
 
             JobRun run = Run("VJIA", "Product", "UpdatePrice");
@@ -313,8 +318,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("VJIASOP", "Product", "UpdateOnhand", style);
 
             Assert.Equal("Y", run.Status);
-            string sent = System.Text.RegularExpressions.Regex.Match((string)run.Calls.Single()["body"], "<xmldata>(.*?)</xmldata>").Groups[1].Value;
-            Assert.Equal(style.Substring(0, 8) + "0501,4|" + style.Substring(0, 8) + "0502,0", D(sent));
+            Assert.Equal(style.Substring(0, 8) + "0501,4|" + style.Substring(0, 8) + "0502,0", Sent(run));
             Assert.Equal(2L, Scalar("select count(*) from um_invylog where channel = 30 and skun like @s || '%' and status = 'Y'", "@s", style));
         }
 
@@ -328,8 +332,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("VJIASOP", "Product", "UpdateSkuInvy", sku);
 
             Assert.Equal("Y", run.Status);
-            string sent = System.Text.RegularExpressions.Regex.Match((string)run.Calls.Single()["body"], "<xmldata>(.*?)</xmldata>").Groups[1].Value;
-            Assert.Equal(style.Substring(0, 8) + "0501,7", D(sent));
+            Assert.Equal(style.Substring(0, 8) + "0501,7", Sent(run));
             Assert.Equal("F", Scalar("select status from um_invylog where channel = 30 and skun = @k", "@k", sku));
         }
 
