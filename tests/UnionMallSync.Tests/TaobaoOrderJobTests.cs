@@ -22,6 +22,30 @@ namespace UnionMallSync.Tests
                 + result + "</" + operation + "Result></" + operation + "Response>");
         }
 
+        private static string NewTid()
+        {
+            return new Random().Next(100000000, 999999999).ToString() + "2";
+        }
+
+        // An ERP order of the Taobao shop for the trade, with its status, express number and more properties (name, value, ...).
+        private static string ErpOrder(string tid, string status, string expressNo, params string[] props)
+        {
+            string id = NewCode("GIOCN", 12);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv) values (@id, @s, @e)", "@id", id, "@s", status, "@e", expressNo);
+            props = new[] { "CFROM", "TAOBAO", "CREFE", tid }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, @p, @v)", "@id", id, "@p", props[i], "@v", props[i + 1]);
+            return id;
+        }
+
+        // The trades that SyncService lists (one page, then none) and its answer to the shipping call.
+        private static void TradesAndSendGoods(params string[] tids)
+        {
+            Answer(SyncHost, SyncPath, "GetTrades", SyncAnswer("GetTrades", "<a:Orders>" + string.Concat(tids.Select(t => "<a:TradeOrder><a:Tid>" + t + "</a:Tid></a:TradeOrder>")) + "</a:Orders>"),
+                SyncAnswer("GetTrades", "<a:Orders/>"));
+            Answer(SyncHost, SyncPath, "SendGoodsTop", Soap("<SendGoodsTopResponse xmlns=\"http://tempuri.org/\"><SendGoodsTopResult/></SendGoodsTopResponse>"));
+        }
+
         [Fact]
         public void DownloadSavesThePendingTradeAsAnErpOrder()
         {
@@ -68,6 +92,103 @@ namespace UnionMallSync.Tests
             Assert.Equal(2, run.CallsTo("GetProcessOrders").Count);
             Assert.Contains("<tid>" + tid + "</tid>", run.CallsTo("SaveProcessOrder").Last()["body"].ToString());
             Assert.Contains("<eid>" + id + "</eid>", run.CallsTo("SaveProcessOrder").Last()["body"].ToString());
+        }
+
+        [Fact]
+        public void CompletedSendsTheExpressNumberOfTheShippedOrder()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "Y", "SF1234567890", "SLEND", "SFE");
+            TradesAndSendGoods(tid);
+
+            JobRun run = Run("Taobao", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains(run.Log, l => l.StartsWith("TaobaoOrder Completed(" + id + ")执行成功"));
+            string body = run.CallsTo("SendGoodsTop").Single()["body"].ToString();
+            Assert.Contains(">SF<", body);
+            Assert.Contains(">SF1234567890<", body);
+            Assert.Contains(">" + tid + "<", body);
+        }
+
+        [Fact]
+        public void CancelClosesTheWaitingOrderThatTaobaoClosed()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "B", null);
+            Answer(SyncHost, SyncPath, "GetOrderDetail", SyncAnswer("GetOrderDetail", "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError><a:Result>"
+                + "{\"trade_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"TRADE_CLOSED_BY_TAOBAO\"}}}</a:Result>"));
+
+            JobRun run = Run("Taobao", "Order", "Cancel");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("I", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", id));
+            Assert.Contains(run.CallsTo("GetOrderDetail"), c => c["body"].ToString().Contains(">" + tid + "<"));
+        }
+
+        [Fact]
+        public void ClearSendGoodShipsAgainTheShippedOrdersOfTheWaitingTrades()
+        {
+            string tid = NewTid();
+            ErpOrder(tid, "Y", "YD1234567890", "SLEND", "YDA");
+            TradesAndSendGoods(tid);
+
+            JobRun run = Run("Taobao", "Order", "ClearSendGood");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(2, run.CallsTo("GetTrades").Count);
+            string body = run.CallsTo("SendGoodsTop").Single()["body"].ToString();
+            Assert.Contains(">YUNDA<", body);
+            Assert.Contains(">" + tid + "<", body);
+        }
+
+        [Fact]
+        public void ReCompletedShipsOnlyTheShippedOrdersWithAnExpressNumber()
+        {
+            string tid = NewTid(), waiting = NewTid();
+            ErpOrder(tid, "Y", "EMS123456789", "SLEND", "EMS");
+            ErpOrder(waiting, "V", "", "SLEND", "EMS");
+            TradesAndSendGoods(tid, waiting);
+
+            JobRun run = Run("Taobao", "Order", "ReCompleted", "WAIT_SELLER_SEND_GOODS");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("开始扫描订单,共:2|", run.Log);
+            Assert.Contains(">" + tid + "<", run.CallsTo("SendGoodsTop").Single()["body"].ToString());
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailNewOnlyReportsATradeAlreadySaved()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "P", null);
+            Answer(SyncHost, SyncPath, "SaveProcessOrder", SyncAnswer("SaveProcessOrder", "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError>"));
+
+            JobRun run = Run("Taobao", "Order", "DownLoadTradeDetailNew", tid);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.CallsTo("GetOrderDetail"));
+            string body = run.CallsTo("SaveProcessOrder").Single()["body"].ToString();
+            Assert.Contains("<eid>" + id + "</eid>", body);
+            Assert.Contains("<estatus>P</estatus>", body);
+        }
+
+        [Fact]
+        public void RefundOrderMarkSavesTheRefundsAskedForAndAgreed()
+        {
+            string asked = NewTid(), agreed = NewTid();
+            Func<string, string, string> refunds = (tid, status) => SyncAnswer("GetRefunds", "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError><a:RefundOrders><a:RefundOrder><a:Response>"
+                + "{\"refund_get_response\":{\"refund\":{\"refund_id\":77" + tid + ",\"tid\":" + tid + ",\"title\":\"T恤\",\"status\":\"" + status + "\"}}}</a:Response></a:RefundOrder></a:RefundOrders>");
+            string none = SyncAnswer("GetRefunds", "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError><a:RefundOrders/>");
+            Answer(SyncHost, SyncPath, "GetRefunds", refunds(asked, "WAIT_SELLER_AGREE"), none, refunds(agreed, "WAIT_BUYER_RETURN_GOODS"), none);
+
+            JobRun run = Run("Taobao", "Order", "RefundOrderMark");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(4, run.CallsTo("GetRefunds").Count);
+            Assert.Equal("R", Scalar("select logtype from um_refundorder where site = 'TAOBAO' and tradeid = @t", "@t", asked));
+            Assert.Equal("77" + agreed, Scalar("select refundid from um_refundorder where site = 'TAOBAO' and tradeid = @t and logtype = 'L'", "@t", agreed));
+            Assert.Equal("WAIT_BUYER_RETURN_GOODS", Scalar("select status from es_taobaorefundmark where tid = @t", "@t", agreed));
         }
     }
 }
