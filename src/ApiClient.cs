@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -141,30 +142,32 @@ namespace UnionMallSync
 
         public string InvokeOpenApi(string url, List<FormField> fields, IDictionary<string, PaipaiFileItems> files = null)
         {
-            SortedDictionary<string, string> para = new SortedDictionary<string, string>(StringComparer.Ordinal);
+            // 同名的表单域（如每个SKU的stockInfo）都发出，按名称排序
+            List<KeyValuePair<string, string>> para = new List<KeyValuePair<string, string>>();
             Dictionary<string, PaipaiFileItems> uploads = new Dictionary<string, PaipaiFileItems>();
             foreach (FormField f in fields)
             {
                 if (f is FileField && File.Exists(f.getValue()))
                     uploads[f.getKey()] = new PaipaiFileItems(f.getValue());
                 else
-                    para[f.getKey()] = f.getValue();
+                    para.Add(new KeyValuePair<string, string>(f.getKey(), f.getValue()));
             }
             if (files != null)
             {
                 foreach (KeyValuePair<string, PaipaiFileItems> kv in files)
                     uploads[kv.Key] = kv.Value;
             }
-            if (!para.ContainsKey("uin"))
-                para["uin"] = uin;
-            para["appOAuthID"] = appOAuthID;
-            para["accessToken"] = accessToken;
-            para["timeStamp"] = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
+            if (!para.Exists(p => p.Key == "uin"))
+                para.Add(new KeyValuePair<string, string>("uin", uin));
+            para.Add(new KeyValuePair<string, string>("appOAuthID", appOAuthID));
+            para.Add(new KeyValuePair<string, string>("accessToken", accessToken));
+            para.Add(new KeyValuePair<string, string>("timeStamp", ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString()));
             lock (random)
             {
-                para["randomValue"] = random.Next(10000, 99999).ToString();
+                para.Add(new KeyValuePair<string, string>("randomValue", random.Next(10000, 99999).ToString()));
             }
-            para["sign"] = Sign(new Uri(url).AbsolutePath, para);
+            para = para.OrderBy(p => p.Key, StringComparer.Ordinal).ToList();
+            para.Add(new KeyValuePair<string, string>("sign", Sign(new Uri(url).AbsolutePath, para)));
 
             if (uploads.Count == 0)
                 return Post(url, "application/x-www-form-urlencoded; charset=utf-8", Encoding.UTF8.GetBytes(BuildQuery(para, true)));
@@ -186,7 +189,7 @@ namespace UnionMallSync
             return Post(url, "multipart/form-data; boundary=" + boundary, body.ToArray());
         }
 
-        private string Sign(string path, IDictionary<string, string> para)
+        private string Sign(string path, IEnumerable<KeyValuePair<string, string>> para)
         {
             string source = "POST&" + Encode(path) + "&" + Encode(BuildQuery(para, false));
             using (HMACSHA1 hmac = new HMACSHA1(Encoding.UTF8.GetBytes(secretOAuthKey + "&")))
@@ -200,7 +203,7 @@ namespace UnionMallSync
             return HttpUtility.UrlEncode(text ?? "", Encoding.UTF8);
         }
 
-        protected static string BuildQuery(IDictionary<string, string> para, bool encode)
+        protected static string BuildQuery(IEnumerable<KeyValuePair<string, string>> para, bool encode)
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, string> kv in para)

@@ -250,5 +250,262 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Log, l => l.Contains("not supported"));
             Assert.Empty(run.Calls);
         }
+
+        private const string Ok = "{\"errorCode\":\"0\",\"errorMessage\":\"\"}";
+
+        // A style in the Paipai category 20501: colour 01 红色 in S (10 in stock) and M (none), tag 299.00, sold at 199.00.
+        private static string PaipaiStyle()
+        {
+            string style = NewCode("P", 10);
+            Exec("insert into um_style (style, oriprice, price, defaultcolr) values (@s, 299, 199, '01')", "@s", style);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'S', 10), (@s || '0102', @s, '01', '红色', '02', 'M', 0)", "@s", style);
+            Exec("insert into um_category (site, categoryid, categoryname, categorytype) values ('PAIPAI', '20501', '女装', 0) on conflict do nothing");
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('PAIPAI', @s, '20501')", "@s", style);
+            return style;
+        }
+
+        // The Paipai item that a local code (style, or style and colour) is listed under.
+        private static void Listed(string code, string itemCode)
+        {
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukunum) values ('PAIPAI', @c, @s, @i, '1')", "@c", code, "@s", code.Substring(0, 11), "@i", itemCode);
+        }
+
+        // The open platform's answers to a stock update of a listed item: its detail, the changes, the state.
+        private static void StockUpdate(string itemCode)
+        {
+            Paipai("/item/getItem.xhtml", "{\"errorCode\":\"0\",\"itemCode\":\"" + itemCode + "\",\"stockList\":[],\"picLin3\":\"\"}");
+            Paipai("/item/modifyItem.xhtml", Ok);
+            Paipai("/item/modifyItemState.xhtml", Ok);
+        }
+
+        [Fact]
+        public void GetSkusKeepsTheItemsOfTheSellerWithTheirState()
+        {
+            string onSale = NewCode("S", 12), inStore = NewCode("S", 12);
+            Items("GIO-" + onSale, "I1" + onSale, "IS_FOR_SALE", "GIO-" + inStore, "I2" + inStore, "IS_IN_STORE");
+
+            JobRun run = Run("Paipai", "Product", "GetSkus", "2");
+
+            Assert.Equal("Y", run.Status);
+            Assert.All(Sent(run, "/item/sellerSearchItemList.xhtml"), f => Assert.Contains("itemState=2", f));
+            Assert.Equal(new object[] { "I1" + onSale, "0" }, Rows("select ukusku, ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @c", "@c", onSale).Rows[0].ItemArray);
+            Assert.Equal(new object[] { "I2" + inStore, "1" }, Rows("select ukusku, ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @c", "@c", inStore).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void GetSkus2KeepsTheItemsByTheirOwnState()
+        {
+            string onSale = NewCode("S", 12), inStore = NewCode("S", 12);
+            Items("GIO-" + onSale, "I1" + onSale, "IS_FOR_SALE", "GIO-" + inStore, "I2" + inStore, "IS_SOLD_OUT");
+
+            JobRun run = Run("Paipai", "Product", "GetSkus2", "10");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("0", Scalar("select ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @c", "@c", onSale));
+            Assert.Equal("1", Scalar("select ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @c", "@c", inStore));
+        }
+
+        [Fact]
+        public void ProductGetOnsalesListSavesTheStockOfTheItemsForSaleOnly()
+        {
+            string style = NewCode("S", 11), sku = style + "0101";
+            Items("GIO-" + style, "P1", "IS_FOR_SALE", "GIO-" + NewCode("S", 11), "P2", "IS_IN_STORE");
+            Paipai("/item/getItem.xhtml", "{\"errorCode\":\"0\",\"stockList\":[{\"stockLocalCode\":\"" + sku + "\",\"stockCount\":\"4\"}]}");
+
+            JobRun run = Run("Paipai", "Product", "GetOnsalesList", "1");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("itemLocalCode=" + style, Sent(run, "/item/getItem.xhtml").Single());
+            Assert.Equal(new object[] { 4, "N" }, Rows("select quantity, status from um_onsaleinvy where channel = '2' and skuid = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void ProductGetOnSaleInvyReplacesTheChannelsStockOnSale()
+        {
+            string old = NewCode("OLD"), sku = NewCode("S", 15);
+            Exec("insert into um_onsaleinvy (channel, skuid, quantity, styleid, status) values ('2', @k, 9, '', 'Y')", "@k", old);
+            Items("GIO-" + sku.Substring(0, 11), "P1", "IS_FOR_SALE");
+            Paipai("/item/getItem.xhtml", "{\"errorCode\":\"0\",\"stockList\":[{\"stockLocalCode\":\"" + sku + "\",\"stockCount\":\"3\"}]}");
+
+            JobRun run = Run("Paipai", "Product", "GetOnSaleInvy", "1");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { sku, 3, "Y" }, Rows("select skuid, quantity, status from um_onsaleinvy where channel = '2'").Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
+        public void PaipaiphotolistKeepsTheFoldersOfTheImageAlbum()
+        {
+            string id = NewCode("D", 8);
+            Paipai("/album/getPaiPaiAlbumList.xhtml", "{\"errorCode\":\"0\",\"directories\":[{\"Name\":\"image\",\"ID\":\"" + id + "\",\"SubDirNum\":\"1\"},{\"Name\":\"doc\",\"ID\":\"X\",\"SubDirNum\":\"0\"}]}",
+                "{\"errorCode\":\"0\",\"directories\":[{\"Name\":\"2026春\",\"ID\":\"" + id + "S\",\"SubDirNum\":\"0\"}]}");
+
+            JobRun run = Run("Paipai", "Product", "paipaiphotolist", "x");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("path=/" + id + "/", Sent(run, "/album/getPaiPaiAlbumList.xhtml")[1]);
+            Assert.Equal(new object[] { "2026春", id }, Rows("select ppname, ppparent from um_paipaipath where ppid = @i", "@i", id + "S").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void StyleUpdateOnhandNewAllSendsTheStockAndPutsTheItemOnSale()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style, item);
+            StockUpdate(item);
+
+            JobRun run = Run("Paipai", "Product", "StyleUpdateOnhand_new_all", style);
+
+            Assert.Equal("Y", run.Status);
+            string sent = Sent(run, "/item/modifyItem.xhtml").Last();
+            Assert.Contains("itemCode=" + item, sent);
+            Assert.Contains("marketPrice=29900", sent);
+            Assert.Contains("[{\"price\":\"19900\",\"num\":\"5\",\"stockId\":\"" + style + "0101\",\"attr\":\"颜色:01红色|尺码:S\"}]", sent);
+            Assert.Contains("itemState=IS_FOR_SALE", Sent(run, "/item/modifyItemState.xhtml").Single());
+            Assert.Equal("0", Scalar("select ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @s", "@s", style));
+            Assert.Equal("Y", Scalar("select status from um_invylog where skun = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void StyleUpdateOnhandNewSendsTheStockOfEachListedColour()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style + "01", item);
+            Paipai("/item/modifyItem.xhtml", Ok);
+            Paipai("/item/modifyItemState.xhtml", Ok);
+
+            JobRun run = Run("Paipai", "Product", "StyleUpdateOnhand_new", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("{\"price\":\"19900\",\"num\":\"8\",\"stockId\":\"" + style + "0101\",\"attr\":\"颜色:红色|尺码:S\"}", Sent(run, "/item/modifyItem.xhtml").Single());
+            Assert.Contains("itemCode=" + item, Sent(run, "/item/modifyItemState.xhtml").Single());
+            Assert.Equal("0", Scalar("select ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @s", "@s", style + "01"));
+        }
+
+        [Theory]
+        [InlineData("FreeShipping", "sellerPayFreight=1")]
+        [InlineData("Shipping", "sellerPayFreight=0")]
+        public void ShippingJobsSetWhoPaysTheFreightAfterTheStock(string method, string freight)
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style, item);
+            StockUpdate(item);
+            Html();
+
+            JobRun run = Run("Paipai", "Product", method, style);
+
+            Assert.Equal("Y", run.Status);
+            string[] sent = Sent(run, "/item/modifyItem.xhtml");
+            Assert.Contains("stockJsonList", sent[0]);
+            Assert.Contains(freight, sent.Last());
+            Assert.Contains("itemCode=" + item, sent.Last());
+        }
+
+        // The maker's page service's detail html of a style.
+        private static void Html()
+        {
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p style='a'&gt;棉(100%)&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+        }
+
+        [Fact]
+        public void UpdateDescSendsTheTitleAndTheDetailPage()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style, item);
+            StockUpdate(item);
+            Paipai("/item/modifyItemDetailInfo.xhtml", Ok);
+            Html();
+
+            JobRun run = Run("Paipai", "Product", "UpdateDesc", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("itemName=", Sent(run, "/item/modifyItem.xhtml").Last());
+            Assert.Contains("detailInfo=<p style=\"a\">棉 100% </p>", Sent(run, "/item/modifyItemDetailInfo.xhtml").Single());
+        }
+
+        [Fact]
+        public void UpdateImageTakesAStyleWithoutPhotosOffSale()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style, item);
+            StockUpdate(item);
+            Html();
+
+            JobRun run = Run("Paipai", "Product", "UpdateImage", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains(style + "没有图片|F", run.Log);
+            Assert.Contains("itemState=IS_IN_STORE", Sent(run, "/item/modifyItemState.xhtml").Last());
+            Assert.Equal("1", Scalar("select ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @s", "@s", style));
+        }
+
+        [Fact]
+        public void UpdatePropertiesSendsTheAttributesAndCategories()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style, item);
+            Exec("insert into um_styleproperty (site, styleid, propertyid, optionid) values ('PAIPAI', @s, '31', '7')", "@s", style);
+            StockUpdate(item);
+            Html();
+
+            JobRun run = Run("Paipai", "Product", "UpdateProperties", style);
+
+            Assert.Equal("Y", run.Status);
+            string sent = Sent(run, "/item/modifyItem.xhtml").Last();
+            Assert.Contains("attr=31:7|", sent);
+            Assert.Contains("classId=20501", sent);
+            Assert.Contains("categoryId=156,", sent);
+        }
+
+        [Fact]
+        public void UploadProductAddsTheStyleThatPaipaiLacks()
+        {
+            string style = PaipaiStyle();
+            Paipai("/item/getItem.xhtml", "{\"errorCode\":\"1\",\"errorMessage\":\"no item\"}");
+            Paipai("/item/addItem.xhtml", "{\"errorCode\":\"0\",\"itemCode\":\"N" + style + "\",\"itemLocalCode\":\"" + style + "\"}");
+            Paipai("/item/modifyItem.xhtml", Ok);
+            Paipai("/item/modifyItemState.xhtml", Ok);
+            Html();
+
+            JobRun run = Run("Paipai", "Product", "UploadProduct", style);
+
+            Assert.Equal("Y", run.Status);
+            string sent = Sent(run, "/item/addItem.xhtml").Single();
+            Assert.Contains("itemLocalCode=" + style, sent);
+            Assert.Contains("\"num\":\"5\",\"stockId\":\"" + style + "0101\"", sent);
+            Assert.Equal("N" + style, Scalar("select ukusku from unskun where uksite = 'PAIPAI' and ukgsku = @s", "@s", style));
+        }
+
+        [Fact]
+        public void CheckstyleSendsTheTitleAndPageOfTheListedColoursOnly()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0201', @s, '02', '蓝色', '01', 'S', 10)", "@s", style);
+            Listed(style + "01", item);
+            Paipai("/item/modifyItem.xhtml", Ok);
+            Paipai("/item/modifyItemDetailInfo.xhtml", Ok);
+
+            JobRun run = Run("Paipai", "Product", "checkstyle", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains(style + "02没有上传|F", run.Log);
+            Assert.Contains("itemCode=" + item, Sent(run, "/item/modifyItem.xhtml").Single());
+            Assert.Contains("itemCode=" + item, Sent(run, "/item/modifyItemDetailInfo.xhtml").Single());
+        }
+
+        [Fact]
+        public void StyleUpdateSizeColorSendsEachSkuOfTheListedColour()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style + "01", item);
+            Paipai("/item/modifyItem.xhtml", Ok);
+
+            JobRun run = Run("Paipai", "Product", "StyleUpdateSizeColor", style);
+
+            Assert.Equal("Y", run.Status);
+            string sent = Sent(run, "/item/modifyItem.xhtml").Single();
+            Assert.Contains("stockInfo=19900,8,颜色:红色|尺码:S," + style + "0101", sent);
+            Assert.Contains("stockInfo=19900,0,颜色:红色|尺码:M," + style + "0102", sent);
+        }
     }
 }
