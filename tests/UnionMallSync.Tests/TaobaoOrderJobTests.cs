@@ -24,7 +24,7 @@ namespace UnionMallSync.Tests
 
         private static string NewTid()
         {
-            return new Random().Next(100000000, 999999999).ToString() + "2";
+            return (100000000 + (Guid.NewGuid().GetHashCode() & 0x3FFFFFFF) % 900000000).ToString() + "2";
         }
 
         // An ERP order of the Taobao shop for the trade, with its status, express number and more properties (name, value, ...).
