@@ -69,9 +69,10 @@ begin
 end
 $$ language plpgsql;
 
--- Tools.GetOrderItemIDs (SuNingOS shipping): the mall's item codes of an ERP order, ; between.
+-- Tools.GetOrderItemIDs (SuNingOS shipping): the mall's item codes of an ERP order, as its download
+-- kept them in the property ITEMS ("A1,A2,").
 create or replace function wepos_getOrderItemIDs(p_orderid varchar) returns table(itemids varchar) as $$
-  select coalesce(string_agg(subcode, ';' order by subcode), '')::varchar from um_suborder where eshopid = p_orderid
+  select coalesce((select oivalu from esordi where oitxnt = p_orderid and oiprop = 'ITEMS' limit 1), '')::varchar
 $$ language sql stable;
 
 -- Tools.getbuyqqorderaddress (BuyQQ, VJIASOP, VANCLSOP): "province|city|district" of a region id
