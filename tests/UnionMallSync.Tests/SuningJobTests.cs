@@ -36,6 +36,12 @@ namespace UnionMallSync.Tests
             return run.Calls.Where(c => (string)c["host"] == "open.suning.com").Select(c => (string)c["body"]).ToArray();
         }
 
+        // The row closed "Y"; else its log tells why.
+        private static void Done(JobRun run)
+        {
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+        }
+
         // ukusku/ukusty/ukunum kept for an ERP code on a site.
         private static string Kept(string site, string code)
         {
@@ -76,7 +82,7 @@ namespace UnionMallSync.Tests
         private static string SopOrder(string sku, string line, string place)
         {
             return Ok("orderGet", "{\"customerName\":\"李四\",\"userName\":\"li@example.com\",\"mobNum\":\"13900000000\",\"orderSaleTime\":\"2026-12-02 09:00:00\","
-                + "\"customerAddress\":\"某路2号\",\"provinceCode\":\"" + place + "\",\"cityCode\":\"" + place + "\",\"orderDetail\":[{\"itemCode\":\"" + sku
+                + "\"customerAddress\":\"某路" + line + "\",\"provinceCode\":\"" + place + "\",\"cityCode\":\"" + place + "\",\"provinceName\":\"广东省\",\"cityName\":\"广州市\",\"districtName\":\"天河区\",\"orderDetail\":[{\"itemCode\":\"" + sku
                 + "\",\"productCode\":\"P2\",\"orderLineNumber\":\"" + line + "\",\"productName\":\"衬衫\",\"saleNum\":\"1\",\"payAmount\":\"90\",\"coupontotalMoney\":\"10\","
                 + "\"vouchertotalMoney\":\"5\",\"transportFee\":\"6\"}]}");
         }
@@ -92,7 +98,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingOS", "Product", "DownloadProductCode", "R9001208");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"categoryCode\":\"R9001208\"", Sent(run)[0]);
             Assert.Contains("\"productName\":\"" + style + "\"", Sent(run)[1]);
             Assert.Equal("P" + style + "//1", Kept("SUNING", style));
@@ -108,7 +114,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingOS", "Product", "UpdateOnhand", style);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             // 7 less the buffer of 2, sent as it is (invType 2) to the one warehouse.
             Assert.Contains("{\"invType\":\"2\",\"commodityList\":[{\"warehouseCode\":\"00001\",\"inventory\":\"5\",\"supplierCommodity\":\"" + sku + "\"}]}", Sent(run)[1]);
         }
@@ -121,7 +127,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingOS", "Product", "UpdateOnhand", sku);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"inventory\":\"0\",\"supplierCommodity\":\"" + sku + "\"", Sent(run).Single());
             Assert.Contains(sku + "在苏宁自营更新库存为0|F", run.Log);
         }
@@ -135,7 +141,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run(site, "Product", "insertUploadIamge", pic);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Equal("", Scalar("select snurl from sn_uploadimage where giourl = @g", "@g", pic));
         }
 
@@ -169,7 +175,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingOS", "Category", "DownLoad");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"categoryName\":\"服饰鞋帽\"", Sent(run).Single());
             Assert.Equal("服饰鞋帽>男装>T恤", Scalar("select categoryname from um_category where site = 'SUNING' and categoryid = @c", "@c", code));
         }
@@ -184,7 +190,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNing", "Order", "Download");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"orderStatus\":\"10\"", Sent(run)[0]);
             string id = OrderOf("SUNING", deal);
             Assert.NotEqual("", id);
@@ -202,7 +208,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNing", "Order", "DownLoadOrderDetail", deal);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Equal(1L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
             Assert.Equal(deal + "L1,", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'ITEMS'", "@id", id));
         }
@@ -216,7 +222,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNing", "Order", "Completed", id);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             string[] sent = Sent(run);
             Assert.Equal(2, sent.Length);
             Assert.Contains("\"orderItemNo\":\"L1\"", sent[0]);
@@ -235,7 +241,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNing", "Order", "ReCompleted", "x");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"orderItemNo\":\"" + shipped + "L1\"", Sent(run).Last());
             Assert.Equal(2, Sent(run).Length);
         }
@@ -247,7 +253,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNing", "Order", "Refund");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"dealStatus\":\"WAIT_SELLER_AGREE\"", Sent(run).Single());
             Assert.Contains("SUNING退款订单总数0|", run.Log);
         }
@@ -267,7 +273,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNing", "Order", "PosAdjustOrder");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("<msg>" + id + "|" + sku + "," + sku + "</msg>", run.CallsTo("POSORDERS").Single()["body"].ToString());
             Assert.Contains("<key>SLEND</key>", run.CallsTo("InsertEsordiByKEY").Single()["body"].ToString());
             Assert.Contains("订单出货完成:" + id + "|", run.Log);
@@ -278,19 +284,22 @@ namespace UnionMallSync.Tests
         [Fact]
         public void SopDownloadSavesEachPaidOrderInTheSuningPlaceOfItsCodes()
         {
-            string deal = NewID("D"), sku = NewCode("N") + "0102", place = NewCode("C", 8);
-            Exec("insert into um_suningcity (scnatn, scpcod, scpnam, sccode, sccnam, scdcod, scdnam) values ('CN', @p, '广东省', @p, '广州市', '', '')", "@p", place);
+            string deal = NewID("D"), sku = NewCode("N") + "0102", place = NewCode("C", 8), prov = NewID("省"), city = NewID("市");
+            int id0 = new Random().Next(100000, 900000000);
+            Exec("insert into um_province (provid, country, provname, shortname) values (@id, 'CN', @p, @p)", "@id", id0, "@p", prov);
+            Exec("insert into um_city (cityid, provid, cityname, shortname) values (@id, @id, @c, @c)", "@id", id0, "@c", city);
+            Exec("insert into um_suningcity (scnatn, scpcod, scpnam, sccode, sccnam, scdcod, scdnam) values ('CN', @k, @p, @k, @c, '', '')", "@k", place, "@p", prov, "@c", city);
             Sn(Ok("queryOrdercode", "{\"orderCode\":[\"" + deal + "\"]}"), SopOrder(sku, deal + "1", place));
 
             JobRun run = Run("SuNingSOP", "Order", "Download");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"orderStatus\":\"10\"", Sent(run)[0]);
             string id = OrderOf("SUNINGSOP", deal);
             Assert.NotEqual("", id);
             // 90 paid and 10 of coupons for one piece.
             Assert.Equal(new object[] { sku, 1, 100m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
-            Assert.Contains("广州市", Scalar("select ohbadr from esordh where ohtxnt = @id", "@id", id).ToString());
+            Assert.Equal(id0, Scalar("select locity from mfloca where loaddr = @a", "@a", "某路" + deal + "1"));
         }
 
         [Fact]
@@ -301,7 +310,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Order", "DownLoadOrderDetail", deal);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Equal("", OrderOf("SUNINGSOP", deal));
             Assert.Contains(run.Mails, m => m.StartsWith("SUNINGSOP拉单出错") && m.Contains(deal));
         }
@@ -315,7 +324,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Order", "Completed", id);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"orderCode\":\"" + deal + "\",\"expressNo\":\"EX9\",\"expressCompanyCode\":\"Y01\",\"orderLineNumbers\":{\"orderLineNumber\":[\"" + deal + "1\"]}", Sent(run)[1]);
             Assert.Contains("标记发货成功|", run.Log);
         }
@@ -330,7 +339,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Order", "ReCompleted", "x");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Equal(3, Sent(run).Length);
             Assert.Contains("\"orderCode\":\"" + shipped + "\",\"expressNo\":\"EX9\"", Sent(run)[2]);
         }
@@ -345,7 +354,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Order", "GenADJSaleSuNing", batch);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             string id = Scalar("select oitxnt from esordi where oiprop = 'ALTER' and oivalu = @b", "@b", batch).ToString();
             Assert.Equal(new object[] { sku, 3, 80m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
             Assert.Equal("C", Scalar("select status from um_invohead where batchid = @b", "@b", batch));
@@ -360,7 +369,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Order", method, para);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains(body, Sent(run).Single());
         }
 
@@ -374,7 +383,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Order", "Getproccitycode");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"nationCode\":\"CN\"", Sent(run)[1]);
             Assert.Equal("杭州市", Scalar("select sccnam from um_suningcity where scnatn = 'CN' and scpcod = @c and scdnam = '西湖区'", "@c", code));
         }
@@ -391,7 +400,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Product", "Downloadskuns");
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Equal(4, Sent(run).Length);
             Assert.Equal("C" + on + "/P" + on + "/0", Kept("SUNINGSOP", on));
             Assert.Equal("C" + off + "/P" + on + "/1", Kept("SUNINGSOP", off));
@@ -407,7 +416,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Product", "UpdateOnhand", sku.Substring(0, 13));
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("{\"productCode\":\"C" + sku + "\",\"destInvNum\":\"7\"}", Sent(run).Single());
             Assert.Equal("Y", Scalar("select status from um_invylog where channel = 39 and skun = @k and qty = 7", "@k", sku));
         }
@@ -422,7 +431,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("SuNingSOP", "Product", "UpdatePricebystyle", sku1);
 
-            Assert.Equal("Y", run.Status);
+            Done(run);
             Assert.Contains("\"price\":\"129.50\"", Sent(run)[0]);
             Assert.Contains("\"price\":\"99.00\"", Sent(run)[1]);
             Assert.Contains(sku1 + "更新价格成功129.50|", run.Log);
