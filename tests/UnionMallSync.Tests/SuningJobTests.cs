@@ -180,6 +180,18 @@ namespace UnionMallSync.Tests
             Assert.Equal("服饰鞋帽>男装>T恤", Scalar("select categoryname from um_category where site = 'SUNING' and categoryid = @c", "@c", code));
         }
 
+        [Fact]
+        public void OsCategoryDownloadThatSuningRefusesIsMailedAndFails()
+        {
+            Sn(Err("biz.handler.data-get:no-result"));
+
+            JobRun run = Run("SuNingOS", "Category", "DownLoad");
+
+            // GetCategory mails the error and gives null, which DownLoad walks.
+            Assert.Equal("F", run.Status);
+            Assert.Contains(run.Mails, m => m.Contains("找不到Category服饰鞋帽"));
+        }
+
         // ---- SuNingOSOrder ----
 
         [Fact]
