@@ -88,13 +88,13 @@ namespace UnionMallBll
         /// The price list followed on the site: sku, pasin, mallid, productName, qty, oriprice,
         /// curprice, whlprice, old_whlprice, new_whlprice, oldprice, newprice, and for a sale's price
         /// list bdate, edate, brand, brandName, styleID, colorID, colorName, orimarketprice,
-        /// marketprice, reson.
+        /// marketprice, reson; for Suning's price letter skun, price (the new supply price), malltype.
         /// </summary>
         public DataTable GetFollowPriceDB(string site)
         {
             return Query("select sku, asin as pasin, mallid, productname as \"productName\", qty, oriprice, curprice, newwhlprice as whlprice, oldwhlprice as old_whlprice,"
                 + " newwhlprice as new_whlprice, oldprice, newprice, bdate, edate, brand, brandname as \"brandName\", styleid as \"styleID\", colorid as \"colorID\","
-                + " colorname as \"colorName\", orimarketprice, marketprice, reson from um_followprice where site = @site order by sku", P("@site", site));
+                + " colorname as \"colorName\", orimarketprice, marketprice, reson, sku as skun, newwhlprice as price, malltype from um_followprice where site = @site order by sku", P("@site", site));
         }
 
         #endregion

@@ -340,7 +340,9 @@ create table um_followprice (
   colorname      varchar(100) not null default '',
   orimarketprice numeric(18,2) not null default 0,
   marketprice    numeric(18,2) not null default 0,
-  reson          varchar(500) not null default ''
+  reson          varchar(500) not null default '',
+  -- the type that the mall lists the price under (SUNINGSOP's price letter)
+  malltype       varchar(50) not null default ''
 );
 -- JD vendor center: applies for audit, the audit queue, the wares, purchase and return orders
 create table jdvc_apply (

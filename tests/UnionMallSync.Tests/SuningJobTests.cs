@@ -434,6 +434,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void SopUpdatePriceWritesThePriceLetterOfTheFollowedPrices()
+        {
+            string sku = NewCode("N") + "0102", folder = "/var/lib/unionmallsync/PriceFollow/SUNINGSOP"; // app.config PriceFollow
+            Exec("insert into um_followprice (site, sku, mallid, productname, newprice, newwhlprice, malltype) values ('SUNINGSOP', @k, 'M1', 'T恤', 99, 60, '常规')", "@k", sku);
+
+            JobRun run = Run("SuNingSOP", "Product", "UpdatePrice");
+
+            Done(run);
+            string letter = System.IO.Directory.GetFiles(folder).OrderBy(f => System.IO.File.GetLastWriteTimeUtc(f)).Last();
+            Assert.Contains("M1," + sku + ",T恤,60.00,常规", System.IO.File.ReadAllText(letter));
+        }
+
+        [Fact]
         public void SopUpdatePricebystyleSendsEachSkusPriceAndMailsARefusal()
         {
             string sku1 = NewCode("N") + "0102", sku2 = sku1.Substring(0, 11) + "0103";
