@@ -132,6 +132,19 @@ namespace UnionMallSync.Tests
             Assert.Contains(sku + "在苏宁自营更新库存为0|F", run.Log);
         }
 
+        [Fact]
+        public void OsUpdateOnhandOfAStyleNotOnSuningListsItAndMailsThatItHasNoCategory()
+        {
+            string style = NewCode("N");
+            Sn(Err("biz.handler.data-get:no-result"));
+
+            JobRun run = Run("SuNingOS", "Product", "UpdateOnhand", style);
+
+            Done(run);
+            Assert.Contains(style + "没有选择苏宁自营Category|F", run.Log);
+            Assert.Contains(run.Mails, m => m.StartsWith("SUNING: itemAdd 没有选择苏宁自营Category") && m.Contains(style));
+        }
+
         [Theory]
         [InlineData("SuNingOS")]
         [InlineData("SuNingSOP")]
