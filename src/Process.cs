@@ -4170,7 +4170,8 @@ namespace UnionMallSync
                 o3GProduct.SetSuccessor(o3GOrder);
                 o3GOrder.SetSuccessor(oBelvaTixOrder);
                 oBelvaTixOrder.SetSuccessor(oEBayOrder);
-                oEBayOrder.SetSuccessor(oJDOnSale);
+                oEBayOrder.SetSuccessor(oEBayProduct);
+                oEBayProduct.SetSuccessor(oJDOnSale);
                 oJDOnSale.SetSuccessor(oTaobaoOnSale);
                 oTaobaoOnSale.SetSuccessor(oVJIAProduct);
                 oVJIAProduct.SetSuccessor(oVJIAOnSale);

@@ -1,0 +1,220 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of eBay, Shopee and Lazada (EBayProduct, ShopeeOrder, ShopeeProduct, LazadaNewProduct,
+    /// LazadaNewOrder), run from the start against the stand-ins.
+    /// </summary>
+    public class EbayShopeeLazadaJobTests
+    {
+        private const string Shopee = "partner.shopeemobile.com";
+
+        // Lazada's host of a market (LazadaSetting.GetLazadaUrlByMarket).
+        private static string LazadaHost(string market)
+        {
+            return market == "MY" ? "api.lazada.com.my" : market == "SG" ? "api.lazada.sg" : market == "TH" ? "api.lazada.co.th" : "api.lazada.co.id";
+        }
+
+        // Lazada's answer to an API call of the market: code 0 and the data.
+        private static void Lazada(string market, string api, params string[] data)
+        {
+            Answer(LazadaHost(market), "/rest" + api, "_", data.Select(d => "{\"code\":\"0\",\"request_id\":\"r1\",\"data\":" + d + "}").ToArray());
+        }
+
+        private static void ShopeeAnswer(string api, params string[] bodies)
+        {
+            Answer(Shopee, "/api/v1" + api, "_", bodies);
+        }
+
+        // The calls to a host whose path ends with the API.
+        private static string[] Sent(JobRun run, string host, string api)
+        {
+            return run.Calls.Where(c => (string)c["host"] == host && ((string)c["path"]).EndsWith(api)).Select(c => Uri.UnescapeDataString(((string)c["query"] + (string)c["body"]).Replace('+', ' '))).ToArray();
+        }
+
+        // A style of SKUs (colour, size, stock) in the ERP; its 11-character id.
+        private static string Style(params object[] skus)
+        {
+            string style = NewCode("E");
+            Exec("insert into um_style (style, oriprice, price) values (@s, 100, 80)", "@s", style);
+            for (int i = 0; i < skus.Length; i += 3)
+                Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@k, @s, @c, @c || '色', @z, 'M', @q)",
+                    "@k", style + skus[i] + skus[i + 1], "@s", style, "@c", skus[i], "@z", skus[i + 1], "@q", skus[i + 2]);
+            return style;
+        }
+
+        [Fact]
+        public void LazadaSkuDownloadKeepsTheShopSkuAndStatusOfEachSku()
+        {
+            string style = NewCode("E");
+            Lazada("SG", "/products/get", "{\"total_products\":\"1\",\"products\":[{\"skus\":[{\"SellerSku\":\"" + style + "0102\",\"ShopSku\":\"S1-" + style + "\",\"Status\":\"active\"},"
+                + "{\"SellerSku\":\"" + style + "0103\",\"ShopSku\":\"S2-" + style + "\",\"Status\":\"inactive\"}]}]}");
+
+            JobRun run = Run("Lazada", "Product", "AutoDownloadSkuByMarket", "SG");
+
+            Assert.Equal("Y", run.Status);
+            DataTable rows = Rows("select ukgsku, ukusku, ukunum from unskun where uksite = 'LAZADA_SG' and ukgsty = @s order by 1", "@s", style);
+            Assert.Equal(new object[] { style + "0102", "S1-" + style, "0" }, rows.Rows[0].ItemArray);
+            Assert.Equal(new object[] { style + "0103", "S2-" + style, "1" }, rows.Rows[1].ItemArray);
+            Assert.Equal(new[] { "inactive", "deleted", "image-missing", "pending", "rejected", "sold-out", "live" },
+                Sent(run, "api.lazada.sg", "/products/get").Select(q => q.Split('&').First(p => p.StartsWith("filter=")).Substring(7)));
+        }
+
+        [Fact]
+        public void LazadaSkuDownloadLogsAnErrorAnswerAndGoesOn()
+        {
+            Answer("api.lazada.com.my", "/rest/products/get", "_", "{\"code\":\"IllegalAccessToken\",\"message\":\"The specified access token is invalid\"}");
+
+            JobRun run = Run("Lazada", "Product", "AutoDownloadSkuByMarket", "MY");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(7, run.Log.Count(l => l.Contains("MY AutoDownloadSkuByMarket 下载商品编码失败") && l.Contains("IllegalAccessToken") && l.EndsWith("|F")));
+        }
+
+        [Fact]
+        public void LazadaSkusNotDownloadedYetAreAskedForBySellerSku()
+        {
+            string style = NewCode("E");
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukunum) values ('LAZADA_MY', @k, @s, '', '1')", "@k", style + "0102", "@s", style);
+            Lazada("MY", "/products/get", "{\"products\":[{\"skus\":[{\"SellerSku\":\"" + style + "0102\",\"ShopSku\":\"S9-" + style + "\",\"Status\":\"active\"}]}]}");
+
+            JobRun run = Run("Lazada", "Product", "LazadaUndownloadSku");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("S9-" + style, Scalar("select ukusku from unskun where uksite = 'LAZADA_MY' and ukgsku = @k", "@k", style + "0102"));
+            Assert.Contains(Sent(run, "api.lazada.com.my", "/products/get"), q => q.Contains("sku_seller_list=[\"" + style + "0102\""));
+        }
+
+        [Fact]
+        public void LazadaStockOfTheMarketsStylesOnSaleIsSentColourByColour()
+        {
+            string style = Style("01", "02", 4, "01", "03", 0, "02", "02", 7);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukunum) select 'LAZADA_TH', skun, style, 'S-' || skun, '0' from um_skun where style = @s", "@s", style);
+            Lazada("TH", "/product/price_quantity/update", "{}");
+
+            JobRun run = Run("Lazada", "Product", "UpdataOnhandByMarket", "TH");
+
+            Assert.Equal("Y", run.Status);
+            string[] sent = Sent(run, "api.lazada.co.th", "/product/price_quantity/update").Where(b => b.Contains(style)).ToArray();
+            Assert.Equal(2, sent.Length);
+            Assert.Contains("<Skus><Sku><SellerSku>" + style + "0102</SellerSku><Quantity>4</Quantity></Sku><Sku><SellerSku>" + style + "0103</SellerSku><Quantity>0</Quantity></Sku></Skus>", sent[0]);
+            Assert.Contains("<Skus><Sku><SellerSku>" + style + "0202</SellerSku><Quantity>7</Quantity></Sku></Skus>", sent[1]);
+        }
+
+        [Fact]
+        public void LazadaStockOfOneSkuIsSentAloneToTheMarketsItIsOn()
+        {
+            string style = Style("01", "02", 4, "01", "03", 6);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukunum) select 'LAZADA_MY', skun, style, 'S-' || skun, '0' from um_skun where style = @s", "@s", style);
+            Lazada("MY", "/product/price_quantity/update", "{}");
+
+            JobRun run = Run("Lazada", "Product", "UpdateOnhand", style + "0103");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("<Skus><Sku><SellerSku>" + style + "0103</SellerSku><Quantity>6</Quantity></Sku></Skus>", Assert.Single(Sent(run, "api.lazada.com.my", "/product/price_quantity/update")));
+            Assert.Contains(run.Log, l => l.StartsWith("LAZADA_SG AutoUpdateOnhand 自动更新库存 " + style + "0103 失败：还没上款"));
+        }
+
+        [Fact]
+        public void LazadaPricesOfTheMarketsStylesOnSaleAreSentWithTheSaleEnd()
+        {
+            string style = Style("01", "02", 4);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukunum) values ('LAZADA_ID', @k, @s, 'S1', '0')", "@k", style + "0102", "@s", style);
+            Exec("insert into lazada_price (style, market, oriprice, saleprice, enddate) values (@s, 'ID', '129.6', '99.4', '2030-06-30 23:00')", "@s", style);
+            Lazada("ID", "/product/price_quantity/update", "{}");
+
+            JobRun run = Run("Lazada", "Product", "UpdatePriceByMarketID", "ID");
+
+            Assert.Equal("Y", run.Status);
+            string sent = Assert.Single(Sent(run, "api.lazada.co.id", "/product/price_quantity/update").Where(b => b.Contains(style)));
+            Assert.Contains("<SellerSku>" + style + "0102</SellerSku><Price>130</Price><SalePrice>99</SalePrice><SaleStartDate>" + DateTime.Now.ToString("yyyy-MM-dd"), sent);
+            Assert.Contains("<SaleEndDate>2030-06-30 23:00</SaleEndDate>", sent);
+        }
+
+        [Fact]
+        public void LazadaFakeStyleTakesTheLazadaPropertiesOfItsSourceStyle()
+        {
+            string source = NewCode("E"), fake = NewCode("F");
+            Exec("insert into um_splitstyle (site, fakestyle, sourcestyle) values ('LAZADA', @f, @s)", "@f", fake, "@s", source);
+            Exec("insert into um_styleproperty (site, styleid, propertyid, optionid, value) values ('LAZADA_MY', @s, 'brand', '7', 'Acme'), ('TAOBAO', @s, '20000', '1', 'x')", "@s", source);
+
+            JobRun run = Run("Lazada", "Product", "CopyLazadaPropertyToFakeStyle", fake);
+
+            Assert.Equal("Y", run.Status);
+            DataTable copied = Rows("select site, propertyid, optionid, value from um_styleproperty where styleid = @f", "@f", fake);
+            Assert.Equal(new object[] { "LAZADA_MY", "brand", "7", "Acme" }, copied.Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
+        public void ShopeeStockOfEveryListingIsSentAfterNewListingsAreRecorded()
+        {
+            string style = Style("01", "02", 4);
+            string item = new Random().Next(100000000, 999999999).ToString();
+            ShopeeAnswer("/items/get", "{\"items\":[{\"item_id\":" + item + "}],\"more\":false}");
+            ShopeeAnswer("/item/get", "{\"item\":{\"item_id\":" + item + ",\"variations\":[{\"variation_id\":77" + item + ",\"variation_sku\":\"" + style + "0102\",\"stock\":1}]}}");
+            ShopeeAnswer("/items/update_variation_stock", "{\"item\":{\"item_id\":" + item + ",\"stock\":4}}");
+
+            JobRun run = Run("Shopee", "Product", "AllUpdateOnhand");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "77" + item, item, "0" }, Rows("select ukusku, ukusty, ukunum from unskun where uksite = 'Shopee' and ukgsku = @k", "@k", style + "0102").Rows[0].ItemArray);
+            Assert.Contains(Sent(run, Shopee, "/items/update_variation_stock"), b => b.Contains("\"item_id\":" + item + ",\"variation_id\":77" + item + ",\"stock\":4,"));
+            Assert.Equal(new object[] { 3, "Y" }, Rows("select qty, status from um_invylog where channel = 53 and skun = @k", "@k", style + "0102").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void ShopeeListingsVariationsAreRecorded()
+        {
+            string style = NewCode("E");
+            ShopeeAnswer("/item/get", "{\"item\":{\"variations\":[{\"variation_id\":501,\"variation_sku\":\"" + style + "0102\"},{\"variation_id\":502,\"variation_sku\":\"" + style + "0103\"}]}}");
+
+            JobRun run = Run("Shopee", "Product", "InsertUnskun", "880011");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("\"item_id\":880011", Assert.Single(Sent(run, Shopee, "/item/get")));
+            DataTable rows = Rows("select ukgsku, ukusku, ukusty from unskun where uksite = 'Shopee' and ukgsty = @s order by 1", "@s", style);
+            Assert.Equal(new object[] { style + "0103", "502", "880011" }, rows.Rows[1].ItemArray);
+        }
+
+        [Fact]
+        public void ShopeeStockAlreadyAsInTheErpIsNotSent()
+        {
+            string style = Style("01", "02", 5);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty, ukunum) values ('Shopee', @k, @s, '61', '9061', '0')", "@k", style + "0102", "@s", style);
+            ShopeeAnswer("/item/get", "{\"item\":{\"variations\":[{\"variation_id\":61,\"variation_sku\":\"" + style + "0102\",\"stock\":5}]}}");
+
+            JobRun run = Run("Shopee", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(Sent(run, Shopee, "/items/update_variation_stock"));
+            Assert.Contains("Shopee库存无需更新:" + style + "0102|", run.Log);
+            Assert.Equal(new object[] { 5, "F", "库存与Shopee后台一致,不更新" }, Rows("select qty, status, message from um_invylog where skun = @k", "@k", style + "0102").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void EbaySheetOfAStyleListsItsColoursSizesAndStock()
+        {
+            string style = Style("01", "02", 20, "01", "03", 15, "02", "02", 11);
+            Exec("update um_style set titleheaden = 'Acme' where style = @s", "@s", style);
+            string folder = "/var/lib/unionmallsync/EBayItem/";
+            string[] before = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
+
+            JobRun run = Run("EBay", "Product", "UploadProduct", style + ",short," + style);
+
+            Assert.Equal("Y", run.Status);
+            string sheet = File.ReadAllText(Directory.GetFiles(folder).Except(before).Single());
+            Assert.Contains("'" + style, sheet);
+            Assert.Contains("01|02", sheet);
+            Assert.Contains("02,03|02", sheet);
+            Assert.Contains("5,5|5", sheet);
+            Assert.Equal(5, Scalar("select qty from um_iteminvy where site = 'EBAY' and skun = @k", "@k", style + "0202"));
+        }
+    }
+}
