@@ -82,7 +82,8 @@ namespace UnionMallBll
         /// <summary>
         /// Makes the return order of a shipped ERP order, once. Table 0 has status: 1 made (tables 1 to 3
         /// follow: the order, its lines with typedesc and amnt, and the return's rhtxnt), 0 the order was
-        /// cancelled or refused, 2 not shipped yet, 3 no such order, 4 returned before (nothing to refund).
+        /// cancelled or refused (its return order is made too, for the refund of a cancel), 2 not shipped
+        /// yet, 3 no such order, 4 returned before (nothing to refund).
         /// </summary>
         public DataSet LAZADA_GetReturnOrderDetail(string orderID, string stockNO, string country)
         {
@@ -103,10 +104,10 @@ namespace UnionMallBll
             head.Columns.Add("status", typeof(string));
             head.Rows.Add(result);
             ds.Tables.Add(head);
-            if (result != "1")
+            if (result != "1" && result != "0")
                 return ds;
             string returnID = "R" + orderID;
-            Exec("insert into um_returnorder (rhtxnt, rhordr, rhstock, rhcntry) values (@rhtxnt, @id, @stock, @country)",
+            Exec("insert into um_returnorder (rhtxnt, rhordr, rhstock, rhcntry) values (@rhtxnt, @id, @stock, @country) on conflict (rhtxnt) do nothing",
                 P("@rhtxnt", returnID), P("@id", orderID), P("@stock", stockNO), P("@country", country));
             DataTable order = Table("select ohtxnt, ohstat, ohfrom, ohcust, ohtamt from esordh where ohtxnt = @id", P("@id", orderID));
             DataTable lines = Table("select odskun, odquty, odamnt as amnt, coalesce(odgtyp, odtype) as odgtyp,"

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using Tiger.EShop.BusinessLogic;
 using Xunit;
 using static UnionMallSync.Tests.TestDb;
 using static UnionMallSync.Tests.TestRun;
@@ -196,6 +197,187 @@ namespace UnionMallSync.Tests
             Assert.Empty(Sent(run, Shopee, "/items/update_variation_stock"));
             Assert.Contains("Shopee库存无需更新:" + style + "0102|", run.Log);
             Assert.Equal(new object[] { 5, "F", "库存与Shopee后台一致,不更新" }, Rows("select qty, status, message from um_invylog where skun = @k", "@k", style + "0102").Rows[0].ItemArray);
+        }
+
+        // An ERP order of a mall order (CREFE) from the site, its lines and properties (name, value, ...).
+        private static string ErpOrder(string status, string deal, string site, params string[] props)
+        {
+            string id = OrderManager.Instance.GenNewUnionMallOrderID("CN");
+            Exec("update esordh set ohstat = @st where ohtxnt = @id", "@st", status, "@id", id);
+            Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'CREFE', @deal), (@id, 'CFROM', @site)", "@id", id, "@deal", deal, "@site", site);
+            for (int i = 0; i < props.Length; i += 2)
+                OrderManager.Instance.SaveOrderPropertye(id, props[i], props[i + 1]);
+            return id;
+        }
+
+        private static int Now()
+        {
+            return (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+        }
+
+        [Fact]
+        public void ShopeeReadyToShipOrderIsSavedWithItsShippingParameters()
+        {
+            string sn = NewCode("SN"), sku = Style("01", "02", 9) + "0102";
+            ShopeeAnswer("/orders/get", "{\"orders\":[{\"ordersn\":\"" + sn + "\",\"order_status\":\"READY_TO_SHIP\"}],\"more\":false}", "{\"orders\":[],\"more\":false}");
+            ShopeeAnswer("/orders/detail", "{\"orders\":[{\"ordersn\":\"" + sn + "\",\"country\":\"TW\",\"cod\":false,\"recipient_address\":{\"name\":\"王小明\",\"phone\":\"0912345678\",\"district\":\"大安區\","
+                + "\"city\":\"台北市\",\"state\":\"台北市\",\"zipcode\":\"106\",\"full_address\":\"106台北市大安區某路1號\"},\"total_amount\":570,\"order_status\":\"READY_TO_SHIP\",\"shipping_carrier\":\"黑貓宅急便\","
+                + "\"payment_method\":\"PAY_CYBERSOURCE\",\"message_to_seller\":\"請盡快\",\"create_time\":" + Now() + ",\"update_time\":" + Now() + ",\"estimated_shipping_fee\":\"0\","
+                + "\"items\":[{\"item_name\":\"T恤\",\"variation_sku\":\"" + sku + "\",\"variation_quantity_purchased\":2,\"variation_original_price\":300,\"variation_discounted_price\":290}]}],\"errors\":[]}");
+            ShopeeAnswer("/orders/my_income", "{\"order\":{\"income_details\":{\"coin\":10,\"voucher\":0,\"credit_card_promotion\":0}}}");
+            ShopeeAnswer("/logistics/init_parameter/get", "{\"pickup\":[\"address_id\",\"pickup_time_id\"]}");
+            ShopeeAnswer("/returns/get", "{\"returns\":[],\"more\":false}");
+
+            JobRun run = Run("Shopee", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderManager.Instance.GetGenedOrderID("Shopee", sn);
+            Assert.Equal("{\"pickup\":[\"address_id\",\"pickup_time_id\"]}", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'SHIPW'", "@id", id));
+            Assert.Equal(new object[] { sku, 2, 290m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal(580m, Scalar("select opamnt from esordp where optxnt = @id", "@id", id));
+            Assert.Contains("\"order_status\":\"CANCELLED\"", Sent(run, Shopee, "/orders/get")[1]);
+        }
+
+        [Fact]
+        public void ShopeeCompletedStartsTheDropoffAndKeepsTheTrackingNumberAndAirwayBill()
+        {
+            string sn = NewCode("SN");
+            string id = ErpOrder("V", sn, "Shopee", "SHIPW", "{\"dropoff\":[\"branch_id\",\"sender_real_name\"]}", "UNAME", "林小姐");
+            ShopeeAnswer("/logistics/branch/get", "{\"branch\":[{\"branch\":7101}]}");
+            ShopeeAnswer("/logistics/init", "{\"tracking_number\":\"TN" + sn + "\"}");
+            ShopeeAnswer("/logistics/airway_bill/get_mass", "{\"result\":{\"airway_bills\":[{\"ordersn\":\"" + sn + "\",\"airway_bill\":\"http://bills.shopee.example/" + sn + ".pdf\"}]}}");
+            Answer("bills.shopee.example", "/" + sn + ".pdf", "_", "%PDF-1.4 bill");
+
+            JobRun run = Run("Shopee", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("\"ordersn\":\"" + sn + "\",\"dropoff\":{\"sender_real_name\":\"林小姐\",\"branch_id\":7101}}", Sent(run, Shopee, "/logistics/init")[0]);
+            Assert.Equal("TN" + sn, Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'SLENO'", "@id", id));
+            Assert.Equal("%PDF-1.4 bill", File.ReadAllText(Path.Combine(Path.GetTempPath(), "ShopeeAirwayBill", id + ".pdf")));
+        }
+
+        [Fact]
+        public void ShopeeCompletedOfAnOrderWithoutShippingWayOnlyLogs()
+        {
+            string id = ErpOrder("V", NewCode("SN"), "Shopee");
+
+            JobRun run = Run("Shopee", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("Shopee发货没有获取发货方式:" + id + "|", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void ShopeeCancelledOrderIsSentAsAReturnOrder()
+        {
+            string id = ErpOrder("I", NewCode("SN"), "Shopee");
+            Exec("insert into esordd (odtxnt, odline, odskun, odquty, odfpri, odamnt, odtype) values (@id, 1, 'A0100101', 2, 50, 100, 'S')", "@id", id);
+            Answer("127.0.0.1", "/UnionMallSync/RefundSiteTW/Service.svc", "SaveReturnOrder", Soap("<SaveReturnOrderResponse xmlns=\"http://tempuri.org/\"><SaveReturnOrderResult xmlns:a=\"http://schemas.datacontract.org/2004/07/\"><a:errmsg/><a:result>true</a:result></SaveReturnOrderResult></SaveReturnOrderResponse>"));
+
+            JobRun run = Run("Shopee", "Order", "CreateRefundByCancel", id);
+
+            Assert.Equal("Y", run.Status);
+            string body = (string)Assert.Single(run.CallsTo("SaveReturnOrder"))["body"];
+            Assert.Contains("<msg>R" + id + ";" + id + ";;;|A0100101,2,100.00,S,13;|</msg>", body);
+            Assert.Contains("<user>Shopee</user><crid>114</crid>", body);
+        }
+
+        [Fact]
+        public void ShopeeIncomeOfAnOrderIsAskedFor()
+        {
+            string sn = NewCode("SN");
+            ShopeeAnswer("/orders/my_income", "{\"order\":{\"income_details\":{\"seller_rebate\":12}}}");
+
+            JobRun run = Run("Shopee", "Order", "GetDiscountNew", sn);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("\"ordersn\":\"" + sn + "\"", Assert.Single(Sent(run, Shopee, "/orders/my_income")));
+        }
+
+        [Fact]
+        public void ShopeeLogisticsOfTheErpOrdersShopeeOrderAreStarted()
+        {
+            string sn = NewCode("SN");
+            string id = ErpOrder("V", sn, "Shopee");
+            ShopeeAnswer("/logistics/init", "{\"tracking_number\":\"\"}");
+
+            JobRun run = Run("Shopee", "Order", "GetTracking_number", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("\"ordersn\":\"" + sn + "\"", Assert.Single(Sent(run, Shopee, "/logistics/init")));
+        }
+
+        [Fact]
+        public void ShopeeTestReadsADescriptionAndAsksNoMall()
+        {
+            JobRun run = Run("Shopee", "Order", "test");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void ShopeeTestPostSendsAProposalToTheReturnPage()
+        {
+            Answer("appsfunc.example", "/YahooMall/return.aspx", "_", "OK");
+
+            JobRun run = Run("Shopee", "Order", "testpost");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("{\"proposalId\":\"5760440\"}", Assert.Single(Sent(run, "appsfunc.example", "/YahooMall/return.aspx")));
+        }
+
+        // The CN warehouse that Lazada orders are shipped to.
+        private static void LazadaWarehouse()
+        {
+            foreach (string[] kv in new[] { new[] { "CNAddress", "某路1号" }, new[] { "CNCity", "上海市" }, new[] { "CNProvince", "上海" }, new[] { "CNArea", "黄浦区" }, new[] { "CNPhone", "13800000000" }, new[] { "CNName", "仓库" } })
+                Exec("insert into um_ordersetting (keys, value) values (@k, @v) on conflict (keys) do update set value = excluded.value", "@k", kv[0], "@v", kv[1]);
+        }
+
+        private static string LazadaOrder(string id, string number)
+        {
+            return "{\"order_id\":\"" + id + "\",\"order_number\":\"" + number + "\",\"remarks\":\"\",\"payment_method\":\"COD\",\"created_at\":\"" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"shipping_fee\":\"5.00\","
+                + "\"address_shipping\":{\"first_name\":\"Ali\",\"last_name\":\"Tan\",\"phone\":\"60123\",\"address1\":\"1 Jalan\",\"post_code\":\"50000\"},\"address_billing\":{\"phone2\":\"60456\"}}";
+        }
+
+        [Fact]
+        public void LazadaPendingOrderIsSavedPackedAndInvoicedOnce()
+        {
+            LazadaWarehouse();
+            string lid = new Random().Next(10000000, 99999999).ToString(), saved = lid + "9", sku = Style("01", "02", 3) + "0102";
+            ErpOrder("V", saved, "LAZADA");
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukunum) values ('LAZADA_MY', @k, left(@k, 11), @shop, '0')", "@k", sku, "@shop", "SHOP-" + sku);
+            Lazada("MY", "/orders/get", "{\"count\":2,\"orders\":[{\"order_id\":\"" + saved + "\"},{\"order_id\":\"" + lid + "\"}]}", "{\"count\":0,\"orders\":[]}");
+            Lazada("MY", "/order/get", LazadaOrder(lid, "N" + lid));
+            Lazada("MY", "/order/items/get", "[{\"order_item_id\":" + lid + "1,\"shop_sku\":\"SHOP-" + sku + "\",\"name\":\"Tee\",\"status\":\"pending\",\"shipping_type\":\"Dropshipping\",\"item_price\":\"59.00\",\"paid_price\":\"49.00\",\"voucher_amount\":\"10.00\"}]");
+            Lazada("MY", "/order/pack", "{}");
+            Lazada("MY", "/order/invoice_number/set", "{\"order_item_id\":" + lid + "1}");
+
+            JobRun run = Run("Lazada", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderManager.Instance.GetGenedOrderID("LAZADA", lid);
+            Assert.Equal(new object[] { sku, 1, 59m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal(new object[] { "N" + lid, "LAZADA_MY" }, Rows("select lazadaorderid, market from um_lazadaorder where gioorderid = @id", "@id", id).Rows[0].ItemArray);
+            Assert.NotNull(Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'THOLD'", "@id", id));
+            Assert.Contains("order_item_ids=[" + lid + "1]", Assert.Single(Sent(run, "api.lazada.com.my", "/order/pack")));
+            Assert.Contains("invoice_number=" + id.Substring(3).Replace("CN", ""), Assert.Single(Sent(run, "api.lazada.com.my", "/order/invoice_number/set")));
+        }
+
+        [Fact]
+        public void LazadaCompletedReadsTheErpOrdersLazadaOrderAgain()
+        {
+            LazadaWarehouse();
+            string id = ErpOrder("V", NewCode("L"), "LAZADA"), lid = new Random().Next(10000000, 99999999).ToString();
+            Exec("insert into um_lazadaorder (gioorderid, lazadaorderid, market) values (@id, @l, 'LAZADA_SG')", "@id", id, "@l", lid);
+            Lazada("SG", "/order/get", LazadaOrder(lid, lid));
+            Lazada("SG", "/order/items/get", "[]");
+
+            JobRun run = Run("Lazada", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("order_id=" + lid, Assert.Single(Sent(run, "api.lazada.sg", "/order/get")));
         }
 
         [Fact]
