@@ -39,9 +39,14 @@ namespace UnionMallBll
             return Text("select gioorderid from um_lazadaorder where lazadaorderid = @id and originalorder is null order by createtime limit 1", P("@id", lazadaOrderID));
         }
 
+        /// <summary>
+        /// Keeps the market of the ERP order, also as its SFROM property (a failed order's market is read there).
+        /// </summary>
         public void Lazada_UpdateOrderMarket(string gioOrderID, string market)
         {
             SaveLazadaOrder(gioOrderID, "market", market);
+            if (Exec("update esordi set oivalu = @market, oicdat = now() where oitxnt = @id and oiprop = 'SFROM'", P("@id", gioOrderID), P("@market", market)) == 0)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'SFROM', @market)", P("@id", gioOrderID), P("@market", market));
         }
 
         public void Lazada_UpdateClientAddress(string gioOrderID, string clientInfo)

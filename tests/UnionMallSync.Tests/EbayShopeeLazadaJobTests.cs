@@ -361,6 +361,9 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { sku, 1, 59m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
             Assert.Equal(new object[] { "N" + lid, "LAZADA_MY" }, Rows("select lazadaorderid, market from um_lazadaorder where gioorderid = @id", "@id", id).Rows[0].ItemArray);
             Assert.NotNull(Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'THOLD'", "@id", id));
+            Assert.Equal("LAZADA_MY", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'SFROM'", "@id", id));
+            // The saved order is read once (the list's detail), the new one twice.
+            Assert.Equal(3, Sent(run, "api.lazada.com.my", "/order/get").Length);
             Assert.Contains("order_item_ids=[" + lid + "1]", Assert.Single(Sent(run, "api.lazada.com.my", "/order/pack")));
             Assert.Contains("invoice_number=" + id.Substring(3).Replace("CN", ""), Assert.Single(Sent(run, "api.lazada.com.my", "/order/invoice_number/set")));
         }
@@ -391,11 +394,13 @@ namespace UnionMallSync.Tests
             JobRun run = Run("EBay", "Product", "UploadProduct", style + ",short," + style);
 
             Assert.Equal("Y", run.Status);
-            string sheet = File.ReadAllText(Directory.GetFiles(folder).Except(before).Single());
-            Assert.Contains("'" + style, sheet);
-            Assert.Contains("01|02", sheet);
-            Assert.Contains("02,03|02", sheet);
-            Assert.Contains("5,5|5", sheet);
+            // A short id is left out and a repeated one exported once: a header and one row.
+            string[] sheet = File.ReadAllLines(Directory.GetFiles(folder).Except(before).Single());
+            Assert.Equal(2, sheet.Length);
+            Assert.Contains("'" + style, sheet[1]);
+            Assert.Contains("01|02", sheet[1]);
+            Assert.Contains("02,03|02", sheet[1]);
+            Assert.Contains("5,5|5", sheet[1]);
             Assert.Equal(5, Scalar("select qty from um_iteminvy where site = 'EBAY' and skun = @k", "@k", style + "0202"));
         }
     }
