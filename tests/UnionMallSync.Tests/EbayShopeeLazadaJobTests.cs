@@ -69,14 +69,16 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void LazadaSkuDownloadLogsAnErrorAnswerAndGoesOn()
+        public void LazadaSkuDownloadOfEveryMarketLogsAnErrorAnswerAndGoesOn()
         {
             Answer("api.lazada.com.my", "/rest/products/get", "_", "{\"code\":\"IllegalAccessToken\",\"message\":\"The specified access token is invalid\"}");
 
-            JobRun run = Run("Lazada", "Product", "AutoDownloadSkuByMarket", "MY");
+            // No para: the overload without parameters.
+            JobRun run = Run("Lazada", "Product", "DownloadSku");
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(7, run.Log.Count(l => l.Contains("MY AutoDownloadSkuByMarket 下载商品编码失败") && l.Contains("IllegalAccessToken") && l.EndsWith("|F")));
+            Assert.Equal(7, Sent(run, "api.lazada.co.id", "/products/get").Length);
         }
 
         [Fact]
