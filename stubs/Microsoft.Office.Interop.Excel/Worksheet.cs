@@ -80,7 +80,9 @@ namespace Microsoft.Office.Interop.Excel
 
         public void SaveAs(string Filename, object FileFormat = null, object Password = null, object WriteResPassword = null, object ReadOnlyRecommended = null, object CreateBackup = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null)
         {
+            // The workbook is then saved under this file, as a later Save shows.
             Write(Path.GetFullPath(Filename));
+            workbook.FullName = Path.GetFullPath(Filename);
         }
 
         internal object GetValue(int row, int column)
