@@ -69,12 +69,11 @@ namespace UnionMallSync
                 Log("开始处理：" + site + obj + "." + method + "(" + param.Trim() + ")");
                 Type t = this.GetType();
                 MethodInfo m = null;
-                // With no parameter, GetMethod matches by name only, and an overloaded name throws
-                // an ambiguous-match error. A missing method leaves m as null, and that error is
-                // caught and logged below.
+                // With no parameter, the overload without parameters is taken. A missing method
+                // leaves m as null, and that error is caught and logged below.
                 if (string.IsNullOrEmpty(param.Trim()))
                 {
-                    m = t.GetMethod(method);
+                    m = t.GetMethod(method, Type.EmptyTypes);
                 }
                 else
                 {
