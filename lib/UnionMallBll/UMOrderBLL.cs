@@ -153,14 +153,14 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// A mall's orders that are paid and not yet shipped (V, P, T) nor held back (HBACK), with
-        /// their mall order ids: ohtxnt, oivalu.
+        /// A mall's (CFROM) or shop's (SFROM) orders that are paid and not yet shipped (V, P, T) nor
+        /// held back (HBACK), with their mall order ids: ohtxnt, oivalu.
         /// </summary>
         public DataTable GetProssedOrder(string site)
         {
             return Table("select h.ohtxnt, r.oivalu from esordh h join esordi r on r.oitxnt = h.ohtxnt and r.oiprop = 'CREFE'"
                 + " where h.ohstat in ('V','P','T')"
-                + " and exists(select 1 from esordi c where c.oitxnt = h.ohtxnt and c.oiprop = 'CFROM' and c.oivalu = @site)"
+                + " and exists(select 1 from esordi c where c.oitxnt = h.ohtxnt and c.oiprop in ('CFROM','SFROM') and c.oivalu = @site)"
                 + " and not exists(select 1 from esordi b where b.oitxnt = h.ohtxnt and b.oiprop = 'HBACK') order by h.ohtxnt", P("@site", site));
         }
 

@@ -66,7 +66,7 @@ returns table(txnt varchar, crefe varchar) language sql as $$
     and exists (select 1 from esordi w where w.oitxnt = h.ohtxnt and w.oiprop = 'JDWAR')
     and exists (select 1 from esordi b where b.oitxnt = h.ohtxnt and b.oiprop = 'HBACK' and b.oivalu = 'Y')
     and (coalesce(h.ohmakt, '') = p_site or coalesce(h.ohfrom, '') = p_site
-         or exists (select 1 from esordi f where f.oitxnt = h.ohtxnt and f.oiprop = 'CFROM' and f.oivalu = p_site)
+         or exists (select 1 from esordi f where f.oitxnt = h.ohtxnt and f.oiprop in ('CFROM', 'SFROM') and f.oivalu = p_site)
          or (p_site = 'JDSOP' and not exists (select 1 from esordi f where f.oitxnt = h.ohtxnt and f.oiprop = 'CFROM')))
   order by h.ohtxnt
 $$;

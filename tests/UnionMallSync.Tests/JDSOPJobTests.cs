@@ -185,5 +185,198 @@ namespace UnionMallSync.Tests
             foreach (string method in new[] { "UpdateCategory", "UpdateProperties", "UpdateImage" })
                 Assert.Equal("F", Run("JDSOP", "Product", method, NewCode("J")).Status);
         }
+
+        // An ERP order of the shop (CFROM JINGDONG, SFROM JDSOP) for the JD order crefe, with more properties.
+        private static string NewOrder(string crefe, string stat, string tinv, params string[] props)
+        {
+            string txnt = NewCode("GIOCN", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv, ohcdat) values (@t, @s, @i, now())", "@t", txnt, "@s", stat, "@i", tinv);
+            props = new[] { "CREFE", crefe, "CFROM", "JINGDONG", "SFROM", "JDSOP" }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@t, @p, @v)", "@t", txnt, "@p", props[i], "@v", props[i + 1]);
+            return txnt;
+        }
+
+        private static string Prop(string txnt, string prop)
+        {
+            return (string)Scalar("select oivalu from esordi where oitxnt = @t and oiprop = @p", "@t", txnt, "@p", prop);
+        }
+
+        // JD's answer to 360buy.order.get: the order in its state, one SKU at 100 (two of them, 10 off by coupon).
+        private static string JdOrder(string deal, string skun, string state, string more = "")
+        {
+            return "{\"order_get_response\":{\"code\":\"0\",\"order\":{\"orderInfo\":{\"order_id\":\"" + deal + "\",\"vender_id\":\"1\",\"pay_type\":\"4-在线支付\","
+                + "\"order_total_price\":\"200.00\",\"order_payment\":\"190.00\",\"order_seller_price\":\"190.00\",\"freight_price\":\"0.00\",\"seller_discount\":\"10.00\","
+                + "\"delivery_type\":\"任意时间\",\"order_state\":\"" + state + "\",\"order_state_remark\":\"\",\"invoice_info\":\"不需要开具发票\",\"order_remark\":\"\","
+                + "\"order_start_time\":\"2026-12-01 10:00:00\",\"order_end_time\":\"\",\"payment_confirm_time\":\"2026-12-01 10:05:00\",\"pin\":\"buyer1\",\"parent_order_id\":\"\"" + more + ","
+                + "\"consignee_info\":{\"fullname\":\"张三\",\"telephone\":\"\",\"mobile\":\"13800000000\",\"full_address\":\"上海黄浦区某路1号\",\"province\":\"上海\",\"city\":\"黄浦区\",\"county\":\"\"},"
+                + "\"item_info_list\":[{\"sku_id\":\"6001\",\"ware_id\":\"5001\",\"jd_price\":\"100.00\",\"sku_name\":\"衬衫\",\"product_no\":\"\",\"gift_point\":\"0\",\"outer_sku_id\":\"" + skun + "\",\"item_total\":\"2\"}],"
+                + "\"coupon_detail_list\":[{\"order_id\":\"" + deal + "\",\"sku_id\":\"6001\",\"coupon_type\":\"20-套装优惠\",\"coupon_price\":\"10.00\"}]}}}}";
+        }
+
+        // JD's answer to 360buy.order.search: the orders of the ids given.
+        private static string JdSearch(params string[] deals)
+        {
+            return "{\"order_search_response\":{\"code\":\"0\",\"order_search\":{\"order_total\":" + deals.Length + ",\"order_info_list\":["
+                + string.Join(",", deals.Select(d => "{\"order_id\":\"" + d + "\",\"order_end_time\":\"2014-02-10 10:00:00\"}")) + "]}}}";
+        }
+
+        private const string PrintData = "{\"order_printdata_response\":{\"order_printdata\":{\"cky2_name\":\"LBP-上海\"}}}";
+
+        // The maker's POS service (POSSite) answering an operation.
+        private static void Pos(string operation, string result = "")
+        {
+            Answer("127.0.0.1", "/UnionMallSync/POSSite/PosService.svc", operation, Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + result + "</" + operation + "Response>"));
+        }
+
+        [Fact]
+        public void DownloadSavesTheOrdersWaitingToShipAsErpOrders()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101";
+            Jd("360buy.order.search", JdSearch(deal));
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
+
+            JobRun run = Run("JDSOP", "Order", "Download");
+
+            Ok(run);
+            string txnt = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal);
+            Assert.Equal("JDSOP", Prop(txnt, "SFROM"));
+            Assert.Equal("JINGDONG", Prop(txnt, "CFROM"));
+            Assert.Equal(new object[] { skun, 2, 95m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @t", "@t", txnt).Rows[0].ItemArray);
+            Assert.Contains("\"order_state\":\"WAIT_SELLER_STOCK_OUT\"", Param(run, "360buy.order.search"));
+        }
+
+        [Fact]
+        public void DownloadLeavesAnOrderAlreadySavedAlone()
+        {
+            string deal = NewID("9", 10);
+            NewOrder(deal, "V", "");
+            Jd("360buy.order.search", JdSearch(deal));
+
+            JobRun run = Run("JDSOP", "Order", "Download");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+            Assert.Empty(run.CallsTo("360buy.order.get"));
+        }
+
+        [Fact]
+        public void CompletedShipsTheOrderWithItsWaybill()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "SF1234567", "SLEND", "SFE", "SLEST", "SFE");
+            Jd("360buy.order.get", JdOrder(deal, "X", "WAIT_SELLER_STOCK_OUT"));
+            Jd("360buy.order.sop.outstorage", "{\"order_sop_outstorage_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDSOP", "Order", "Completed", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":467,\"order_id\":\"" + deal + "\",\"trade_no\":\"" + deal + "\",\"waybill\":\"SF1234567\"}", Param(run, "360buy.order.sop.outstorage"));
+            Assert.Contains(run.Log, l => l.StartsWith("JDSOPOrder Completed(" + txnt + ")执行成功"));
+        }
+
+        [Fact]
+        public void ReCompletedShipsTheSavedOrdersStillWaitingAtJD()
+        {
+            string deal = NewID("9", 10);
+            NewOrder(deal, "Y", "SF7654321", "SLEND", "SFE", "SLEST", "SFE");
+            Jd("360buy.order.search", JdSearch(deal));
+            Jd("360buy.order.get", JdOrder(deal, "X", "WAIT_SELLER_STOCK_OUT"));
+            Jd("360buy.order.sop.outstorage", "{\"order_sop_outstorage_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDSOP", "Order", "ReCompleted", "x");
+
+            Ok(run);
+            Assert.Contains("\"waybill\":\"SF7654321\"", Param(run, "360buy.order.sop.outstorage"));
+        }
+
+        [Fact]
+        public void RemarkSendsTheWaybillOfTheOrderAgain()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "YD0001", "SLEND", "YDA");
+            Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDSOP", "Order", "Remark", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":1327,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"YD0001\"}", Param(run, "360buy.order.sop.waybill.update"));
+            Assert.Contains("JDSOP重新标记快递号成功|", run.Log);
+        }
+
+        [Fact]
+        public void JDStoreOrderPostsTheWarehouseOrderJDShipped()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(1) + "0101";
+            string txnt = NewOrder(deal, "P", "", "JDWAR", "JDWH", "HBACK", "Y");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 2, 190)", "@t", txnt, "@k", skun);
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "FINISHED_L", ",\"store_order\":\"JDWH\",\"waybill\":\"W88\",\"logistics_id\":\"467\""));
+            Pos("POSORDERS", "<POSORDERSResult xmlns:a=\"http://schemas.datacontract.org/2004/07/ECommon\"><a:_Pos>0</a:_Pos></POSORDERSResult>");
+            foreach (string op in new[] { "InsertEsordiByKEY", "MarkRePrintInvNum", "MarkShippingInvNum", "CN_insert_esordl" })
+                Pos(op);
+
+            JobRun run = Run("JDSOP", "Order", "JDStoreOrder");
+
+            Ok(run);
+            Assert.Contains("<msg>" + txnt + "|" + skun + "," + skun + "</msg>", (string)run.CallsTo("POSORDERS")[0]["body"]);
+            Assert.Contains("<value>SFE</value>", (string)run.CallsTo("InsertEsordiByKEY")[0]["body"]);
+            Assert.Contains("<sSinv>W88</sSinv>", (string)run.CallsTo("MarkRePrintInvNum")[0]["body"]);
+            Assert.Contains("订单出货完成:" + txnt + "|", run.Log);
+        }
+
+        [Fact]
+        public void JDStoreReturnOrderRejectsTheOrderAndClosesTheRejection()
+        {
+            string txnt = NewOrder(NewID("9", 10), "Y", ""), el = NewCode("EL");
+            Exec("insert into jd_storereturn (eltxnt, txnt) values (@e, @t)", "@e", el, "@t", txnt);
+            Answer("127.0.0.1", "/UnionMallSync/RefundSite/Service.svc", "RejectOrder", Soap("<RejectOrderResponse xmlns=\"http://tempuri.org/\"><RejectOrderResult xmlns:a=\"http://schemas.datacontract.org/2004/07/\"><a:errmsg/><a:result>true</a:result></RejectOrderResult></RejectOrderResponse>"));
+
+            JobRun run = Run("JDSOP", "Order", "JDStoreReturnOrder");
+
+            Ok(run);
+            Assert.Contains("<orderid>" + txnt + "</orderid>", (string)run.CallsTo("RejectOrder")[0]["body"]);
+            Assert.Equal("Y", Scalar("select closed from jd_storereturn where eltxnt = @e", "@e", el));
+        }
+
+        [Fact]
+        public void RefundFollowsTheExchangesOfTheReturnList()
+        {
+            string deal = NewID("9", 10);
+            Jd("jingdong.vc.return.order.list.page.get", "{\"jingdong_vc_return_order_list_page_get_response\":{\"roResultDto\":{\"totalCount\":1,\"result\":[{\"return_item_list\":\"[{\\\"order_id\\\":\\\"" + deal + "\\\",\\\"attachment_code\\\":\\\"A1\\\"}]\"}]}}}");
+
+            JobRun run = Run("JDSOP", "Order", "Refund");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from es_jdexchangefollow where orderid = @d and code = 'A1'", "@d", deal));
+        }
+
+        [Fact]
+        public void JDOrderHoldHoldsTheOrdersJDLockedOrDeleted()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "V", "");
+            Jd("360buy.order.print.data.get", "{\"order_printdata_response\":{\"order_printdata\":\"\"}}");
+
+            JobRun run = Run("JDSOP", "Order", "JDOrderHold");
+
+            Ok(run);
+            Assert.NotNull(Prop(txnt, "HLOCK"));
+            Assert.NotNull(Prop(txnt, "HBACK"));
+        }
+
+        [Fact]
+        public void JobsThatOnlyAskJDSendTheirRequest()
+        {
+            Jd("360buy.order.get", JdOrder("7001", "X", "WAIT_SELLER_STOCK_OUT"));
+            JobRun run = Run("JDSOP", "Order", "GetOrderDetail", "7001");
+            Ok(run);
+            Assert.Contains("\"order_id\":\"7001\"", Param(run, "360buy.order.get"));
+            Jd("360buy.delivery.logistics.get", "{}");
+            Assert.Single(Run("JDSOP", "Order", "JDGENExpress").CallsTo("360buy.delivery.logistics.get"));
+            Jd("360buy.after.search", "{}");
+            Assert.Single(Run("JDSOP", "Order", "getreturnlist").CallsTo("360buy.after.search"));
+        }
     }
 }
