@@ -318,6 +318,8 @@ namespace UnionMallSync.Tests
                 Pos(op);
 
             JobRun run = Run("JDSOP", "Order", "JDStoreOrder");
+            // Posted, as the POS service marks it.
+            Exec("update esordh set ohstat = 'Y' where ohtxnt = @t", "@t", txnt);
 
             Ok(run);
             Assert.Contains("<msg>" + txnt + "|" + skun + "," + skun + "</msg>", (string)run.CallsTo("POSORDERS")[0]["body"]);
@@ -377,6 +379,124 @@ namespace UnionMallSync.Tests
             Assert.Single(Run("JDSOP", "Order", "JDGENExpress").CallsTo("360buy.delivery.logistics.get"));
             Jd("360buy.after.search", "{}");
             Assert.Single(Run("JDSOP", "Order", "getreturnlist").CallsTo("360buy.after.search"));
+        }
+
+        [Fact]
+        public void DownloadEndTimeKeepsTheEndTimeOfTheFinishedOrders()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "");
+            Jd("360buy.order.search", JdSearch(deal));
+
+            JobRun run = Run("JDSOP", "Order", "DownloadEndTime");
+
+            Ok(run);
+            Assert.Matches("^2014-02-10 +10:00:00$", Prop(txnt, "JDEND"));
+            Assert.Contains("\"start_date\":\"2014-02-01 00:00:00\"", Param(run, "360buy.order.search"));
+            Assert.Contains("\"order_state\":\"FINISHED_L\"", Param(run, "360buy.order.search"));
+        }
+
+        [Fact]
+        public void DownloadParentOrderIDKeepsTheParentOfTheOrder()
+        {
+            string txnt = NewOrder("49312895151", "Y", "");
+            Exec("insert into tmp_order (oivalu) values (@v)", "@v", NewID("9", 10));
+            Jd("360buy.order.get", JdOrder("49312895151", "X", "FINISHED_L", ",\"parent_order_id\":\"4930000001\""));
+
+            JobRun run = Run("JDSOP", "Order", "DownloadParentOrderID");
+
+            Ok(run);
+            Assert.Equal("4930000001", Prop(txnt, "PARID"));
+        }
+
+        [Fact]
+        public void OareaInsertLooksUpTheOrdersWithoutAnAddress()
+        {
+            string deal = NewID("9", 10);
+            NewOrder(deal, "V", "");
+            Answer("127.0.0.1", "/UnionMallSync/JDOrderSearch/OrderSearchServiceImplService", "_",
+                Soap("<ns2:searchOrderInfoByOrderIdResponse xmlns:ns2=\"http://service.jd.example/\"><return><apiResult><success>false</success></apiResult></return></ns2:searchOrderInfoByOrderIdResponse>"));
+
+            JobRun run = Run("JDSOP", "Order", "oareaInsert");
+
+            Ok(run);
+            Assert.Contains(run.CallsTo("_"), c => ((string)c["body"]).Contains(">" + deal + "</orderId>"));
+        }
+
+        [Fact]
+        public void DoPostOrdersPostsTheNewOrdersAsSales()
+        {
+            string skun = NewStyle(1) + "0101", txnt = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 2, 190)", "@t", txnt, "@k", skun);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, nwordn) values (@o, 'x', @t)", "@o", NewCode("GIOCN", 9), "@t", txnt);
+
+            JobRun run = Run("JDSOP", "Order", "DoPostOrders");
+
+            Ok(run);
+            Assert.StartsWith("CID08 ", Prop(txnt, "INVOC"));
+        }
+
+        [Fact]
+        public void DownloaddiffneworderSavesTheChangedOrderAgain()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr) values (@o, @d, 'R1')", "@o", old, "@d", deal);
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
+
+            JobRun run = Run("JDSOP", "Order", "downloaddiffneworder", deal);
+
+            Ok(run);
+            string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
+            Assert.Equal(old, Prop(txnt, "OLDOD"));
+            Assert.Equal("Y", Scalar("select ohstat from esordh where ohtxnt = @t", "@t", txnt));
+            Assert.StartsWith("CID08 ", Prop(txnt, "INVOC"));
+        }
+
+        [Fact]
+        public void GenJDDifforderMainSavesTheDifferenceOrders()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9), ret = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 1, 95)", "@t", ret, "@k", skun);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @d, @r, 5)", "@o", old, "@d", deal, "@r", ret);
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
+
+            JobRun run = Run("JDSOP", "Order", "genJDDifforderMain");
+
+            Ok(run);
+            string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
+            Assert.Equal(ret, Prop(txnt, "RETUN"));
+            Assert.StartsWith("CID08 ", Prop(ret, "INVOC"));
+        }
+
+        [Fact]
+        public void GetOnSaleSkuListSavesWhatIsOnSaleAtJD()
+        {
+            string style = NewStyle(4);
+            Jd("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":1,\"ware_infos\":[{\"ware_id\":\"5101\",\"item_num\":\"" + style + "\",\"ware_status\":\"ON_SALE\"}]}}");
+            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"<p>x</p>\",\"skus\":[{\"sku_id\":\"6101\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"}]}}}");
+
+            JobRun run = Run("JDSOP", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '101' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Equal("159.00", Scalar("select price from um_onsaleprice where site = 'JDSOP' and styleid = @k", "@k", style + "0101"));
+            Assert.Equal(new object[] { "6101", "5101" }, Rows("select ukusku, ukusty from unskun where uksite = '101' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void GetOnSaleSkuListOnlySavesTheStockAndMallIds()
+        {
+            string style = NewStyle(4);
+            Jd("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":1,\"ware_infos\":[{\"ware_id\":\"5201\",\"item_num\":\"" + style + "\"}]}}");
+            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"skus\":[{\"sku_id\":\"6201\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"149.00\",\"stock_num\":\"3\"}]}}}");
+
+            JobRun run = Run("JDSOP", "OnSale", "GetOnSaleSkuListOnly");
+
+            Ok(run);
+            Assert.Equal(3, Scalar("select quantity from um_onsaleinvy where channel = '101' and skuid = @k", "@k", style + "0101"));
+            Assert.Equal(new object[] { "6201", "5201" }, Rows("select ukusku, ukusty from unskun where uksite = 'JDSOP' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
         }
     }
 }
