@@ -475,7 +475,8 @@ namespace UnionMallSync.Tests
         {
             string style = NewStyle(4);
             Jd("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":1,\"ware_infos\":[{\"ware_id\":\"5101\",\"item_num\":\"" + style + "\",\"ware_status\":\"ON_SALE\"}]}}");
-            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"<p>x</p>\",\"skus\":[{\"sku_id\":\"6101\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"}]}}}");
+            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"<p>x</p>\",\"skus\":[{\"sku_id\":\"6101\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"},"
+                + "{\"sku_id\":\"6102\",\"outer_id\":\"X1\",\"jd_price\":\"1.00\",\"stock_num\":\"1\"}]}}}");
 
             JobRun run = Run("JDSOP", "OnSale", "DownLoad");
 
@@ -483,6 +484,9 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '101' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
             Assert.Equal("159.00", Scalar("select price from um_onsaleprice where site = 'JDSOP' and styleid = @k", "@k", style + "0101"));
             Assert.Equal(new object[] { "6101", "5101" }, Rows("select ukusku, ukusty from unskun where uksite = '101' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+            // A SKU JD keeps without the ERP SKU (outer_id) is mailed, not saved.
+            Assert.Contains(run.Mails, m => m.StartsWith("京东 SOP 以下商品需要填写外部SKU") && m.Contains("京东SKU:6102"));
+            Assert.Equal(0L, Scalar("select count(*) from um_onsaleinvy where skuid = 'X1'"));
         }
 
         [Fact]
