@@ -1,9 +1,9 @@
 using System;
 using System.Configuration;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Web;
+using System.Xml.Linq;
 using Xunit;
 using static UnionMallSync.Tests.TestDb;
 using static UnionMallSync.Tests.TestRun;
@@ -20,8 +20,9 @@ namespace UnionMallSync.Tests
         static JDSOPJobTests()
         {
             ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(Process).Assembly.GetType("UnionMallSync.Properties.Settings").GetProperty("Default").GetValue(null);
-            foreach (SettingElement e in ((ClientSettingsSection)ConfigurationManager.GetSection("applicationSettings/UnionMallSync.Properties.Settings")).Settings)
-                settings[e.Name] = e.Value.ValueXml.InnerText;
+            XElement section = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).Root.Element("applicationSettings").Element("UnionMallSync.Properties.Settings");
+            foreach (XElement e in section.Elements("setting"))
+                settings[(string)e.Attribute("name")] = Convert.ChangeType((string)e.Element("value"), settings.Properties[(string)e.Attribute("name")].PropertyType);
         }
 
         // JD's open platform, as JDSOPSetting.Url names it.
