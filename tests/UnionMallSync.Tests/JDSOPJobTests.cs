@@ -1,9 +1,9 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Data.SqlClient;
 using System.Web;
-using System.Xml.Linq;
+using Tiger.Common;
 using Xunit;
 using static UnionMallSync.Tests.TestDb;
 using static UnionMallSync.Tests.TestRun;
@@ -15,16 +15,6 @@ namespace UnionMallSync.Tests
     /// </summary>
     public class JDSOPJobTests
     {
-        // Mono's settings provider in the test host reads the GAC's System.dll.config, not the tests' config: the
-        // program's settings (the service-reference URLs) are given as app.config holds them, as the program reads them.
-        static JDSOPJobTests()
-        {
-            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(Process).Assembly.GetType("UnionMallSync.Properties.Settings").GetProperty("Default").GetValue(null);
-            XElement section = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).Root.Element("applicationSettings").Element("UnionMallSync.Properties.Settings");
-            foreach (XElement e in section.Elements("setting"))
-                settings[(string)e.Attribute("name")] = Convert.ChangeType((string)e.Element("value"), settings.Properties[(string)e.Attribute("name")].PropertyType);
-        }
-
         // JD's open platform, as JDSOPSetting.Url names it.
         private static void Jd(string method, params string[] bodies)
         {
@@ -201,6 +191,13 @@ namespace UnionMallSync.Tests
         private static string Prop(string txnt, string prop)
         {
             return (string)Scalar("select oivalu from esordi where oitxnt = @t and oiprop = @p", "@t", txnt, "@p", prop);
+        }
+
+        // The amount of the sale posted yesterday for an ERP order (its INVOC) at the register crid of shop CID08.
+        private static object Sale(string txnt, string crid)
+        {
+            return DBClient.GetScalar("select thamnt from crctrh where thshop = 'CID08' and thcrid = @c and thinvo = @i and thtdat = @d", new[] {
+                new SqlParameter("@c", crid), new SqlParameter("@i", int.Parse(Prop(txnt, "INVOC"))), new SqlParameter("@d", DateTime.Today.AddDays(-1)) }, Tools.tiger0);
         }
 
         // JD's answer to 360buy.order.get: the order in its state, one SKU at 100 (two of them, 10 off by coupon).
@@ -434,7 +431,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("JDSOP", "Order", "DoPostOrders");
 
             Ok(run);
-            Assert.StartsWith("CID08 ", Prop(txnt, "INVOC"));
+            Assert.Equal(95m, Sale(txnt, "888"));
         }
 
         [Fact]
@@ -451,7 +448,7 @@ namespace UnionMallSync.Tests
             string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
             Assert.Equal(old, Prop(txnt, "OLDOD"));
             Assert.Equal("Y", Scalar("select ohstat from esordh where ohtxnt = @t", "@t", txnt));
-            Assert.StartsWith("CID08 ", Prop(txnt, "INVOC"));
+            Assert.Equal(190m, Sale(txnt, "888"));
         }
 
         [Fact]
@@ -468,7 +465,7 @@ namespace UnionMallSync.Tests
             Ok(run);
             string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
             Assert.Equal(ret, Prop(txnt, "RETUN"));
-            Assert.StartsWith("CID08 ", Prop(ret, "INVOC"));
+            Assert.Equal(-95m, Sale(ret, "999"));
         }
 
         [Fact]
