@@ -28,7 +28,7 @@ namespace UnionMallSync.UDN
         /// <returns></returns>
         public static string PostHttp(string url, string body)
         {
-            // Plain POST through a fixed proxy with a 20-second timeout. Errors are not caught
+            // Plain POST through the proxy setting with a 20-second timeout. Errors are not caught
             // here and propagate to the caller.
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.ContentType = "charset=utf-8";
@@ -36,7 +36,6 @@ namespace UnionMallSync.UDN
             request.Timeout = 20000;
             request.MaximumAutomaticRedirections = 1;
             request.AllowAutoRedirect = true;
-            request.Proxy = new WebProxy("10.30.16.2", 8080);
 
             byte[] buffer = System.Text.Encoding.UTF8.GetBytes(body);
             request.ContentLength = buffer.Length;
@@ -63,7 +62,6 @@ namespace UnionMallSync.UDN
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.ContentLength = data.Length;
-                request.Proxy = new System.Net.WebProxy("10.10.16.2", 8080);
                 Stream stream = request.GetRequestStream();
                 stream.Write(data, 0, data.Length);
                 stream.Close();

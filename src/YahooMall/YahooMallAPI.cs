@@ -100,7 +100,6 @@ namespace UnionMallSync.YahooMall
                 webRequest.Accept = "Application/JSON";
 
 
-                webRequest.Proxy = new WebProxy("10.30.16.2", 8080);
 
                 webRequest.Headers.Add("api-token", YahooMallSetting.Token);
                 webRequest.Headers.Add("api-signature", signature);
@@ -154,7 +153,6 @@ namespace UnionMallSync.YahooMall
                 webRequest.Accept = "Application/JSON";
 
 
-                webRequest.Proxy = new WebProxy("10.30.16.2", 8080);
 
                 webRequest.Headers.Add("api-token", YahooMallSetting.Token);
                 webRequest.Headers.Add("api-signature", signature);
@@ -230,7 +228,6 @@ namespace UnionMallSync.YahooMall
             httpWebRequest.Headers.Add("api-keyversion", "1");
             httpWebRequest.Headers.Add("api-supplierid", YahooMallSetting.supplierId);
 
-            httpWebRequest.Proxy = new WebProxy("10.30.16.2", 8080);
             try
             {
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();

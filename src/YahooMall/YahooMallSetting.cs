@@ -9,8 +9,8 @@ namespace UnionMallSync.YahooMall
         public static string Token = "YOUR_SUPPLIER_TOKEN";
 
         public static string supplierId = "YOUR_SUPPLIER_ID";
-        public static string KeyValue = "YOUR_KEY_VALUE";
-        public static string KeyIV = "YOUR_KEY_IV";
+        public static string KeyValue = "Q0hBTkdFTUVDSEFOR0VNRQ==";
+        public static string KeyIV = "Q0hBTkdFTUVDSEFOR0VNRQ==";
         public static string SaltKey = "YOUR_SALT_KEY";
 
         /// <summary>
