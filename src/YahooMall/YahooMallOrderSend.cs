@@ -100,9 +100,9 @@ namespace UnionMallSync.YahooMall
                     #region 标记处相关信息
                     JArray ddjs = (JArray)jo["SuccessfulOrders"];
                     string ShipmentNo = ddjs[0]["ShipmentNo"].ToString();
-                    string ShipDate = ddjs[0]["ShipDate"].ToString();
-                    // Only the date part before "T" is kept, for example 2020-01-02T10:00:00
-                    // becomes 2020-01-02.
+                    string ShipDate = ddjs[0]["ShipDate"].ToString(Newtonsoft.Json.Formatting.None).Trim('"');
+                    // Only the date part before "T" of the date as sent (its JSON form) is kept,
+                    // for example 2020-01-02T10:00:00 becomes 2020-01-02.
                     ShipDate = ShipDate.Substring(0, ShipDate.IndexOf("T"));
                     string BarCode = string.Empty;
                     string BarCodes = string.Empty;

@@ -94,5 +94,182 @@ namespace UnionMallSync.Tests
             Assert.Null(Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CATCH'", "@id", third));
             Assert.Equal(store, Scalar("select subcode from um_suborder where eshopid = @id", "@id", pickup));
         }
+
+        // An ERP order of Yahoo order codes (sub codes) with its status; a store pickup's has CATCH.
+        private static string ErpOrder(string status, bool pickup, params string[] codes)
+        {
+            string id = NewCode("GIOTW", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohcdat) values (@id, @st, now())", "@id", id, "@st", status);
+            Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'CREFE', @d), (@id, 'CFROM', 'Yahoo')", "@id", id, "@d", codes[0]);
+            if (pickup)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'CATCH', 'Y')", "@id", id);
+            foreach (string code in codes)
+                Exec("insert into um_suborder (eshopid, dealcode, subcode, site) values (@id, @d, @c, 'Yahoo')", "@id", id, "@d", codes[0], "@c", code);
+            return id;
+        }
+
+        private static string Prop(string id, string prop)
+        {
+            return (string)Scalar("select oivalu from esordi where oitxnt = @id and oiprop = @p", "@id", id, "@p", prop);
+        }
+
+        [Fact]
+        public void YahooCompletedConfirmsAStorePickupsCodesAndKeepsItsShipment()
+        {
+            string one = NewCode("RM", 13), two = NewCode("RM", 13);
+            string id = ErpOrder("Y", true, one, two);
+            Yahoo("StoreDelivery/ConfirmOrders", "{\"ResponseCode\":\"00000\",\"SuccessfulOrders\":[{\"ShipmentNo\":\"SH1\",\"ShipDate\":\"2026-12-02T10:00:00\",\"BarCode\":\"B1\"},"
+                + "{\"ShipmentNo\":\"SH1\",\"ShipDate\":\"2026-12-02T10:00:00\",\"BarCode\":\"B2\"}]}");
+
+            JobRun run = Run("YahooMall", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("[{\"OrderCode\":\"" + one + "\",\"PackageNo\":1},{\"OrderCode\":\"" + two + "\",\"PackageNo\":1}]", Sent(run, "StoreDelivery/ConfirmOrders").Single());
+            Assert.Equal(new[] { "SH1", "B1", "B1|B2|", "2026-12-02" }, new[] { "MAENO", "BARCO", "BARCS", "SNDTM" }.Select(p => Prop(id, p)));
+        }
+
+        [Fact]
+        public void YahooCompletedOfAnUnfinishedOrderConfirmsNothing()
+        {
+            string id = ErpOrder("V", false, NewCode("RM", 13));
+
+            JobRun run = Run("YahooMall", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("订单未完成,不允许标记发货|", run.Log);
+            Assert.Empty(run.Calls);
+            Assert.Null(Prop(id, "MAENO"));
+        }
+
+        [Fact]
+        public void YahooShippersJobAsksForTheHomeDeliveryShippers()
+        {
+            Yahoo("HomeDelivery/GetAvailableShippers", "{\"Shippers\":[]}");
+
+            JobRun run = Run("YahooMall", "Order", "GetShippers");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("", Sent(run, "HomeDelivery/GetAvailableShippers").Single());
+        }
+
+        [Fact]
+        public void YahooCompleteOrderDownloadAsksForTheShippingOrdersOfFiftyDaysAgoAndSavesNone()
+        {
+            string code = NewCode("RM", 13);
+            Yahoo("StoreDelivery/GetShippingOrders", "{\"Orders\":[" + YahooOrder(code, "ABCDEFGH0101", 174, 1, "台北門市") + "]}");
+
+            JobRun run = Run("YahooMall", "Order", "downloadCompleteOrder");
+
+            Assert.Equal("Y", run.Status);
+            Assert.StartsWith("{\"TransferDateStart\":\"" + DateTime.Now.AddDays(-55).ToString("yyyy-MM-dd"), Sent(run, "StoreDelivery/GetShippingOrders").Single());
+            Assert.Null(OrderOf(code));
+        }
+
+        [Fact]
+        public void YahooErrorOrderJobForgetsTheCodesOfOrdersNotSaved()
+        {
+            string failed = NewCode("RM", 13), saved = NewCode("RM", 13);
+            ErpOrder("V", false, failed);
+            Exec("insert into esordd (odtxnt, odskun) values (@id, 'SKU')", "@id", ErpOrder("V", false, saved));
+
+            JobRun run = Run("YahooMall", "Order", "dealWithErrorOrder");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(0L, Convert.ToInt64(Scalar("select count(*) from um_suborder where subcode = @c", "@c", failed)));
+            Assert.Equal(1L, Convert.ToInt64(Scalar("select count(*) from um_suborder where subcode = @c", "@c", saved)));
+        }
+
+        [Fact]
+        public void YahooStockJobOfAStyleNeverUploadedThereCallsNothing()
+        {
+            JobRun run = Run("YahooMall", "Product", "UpdateOnhand", NewCode("S", 10));
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.Calls);
+        }
+
+        [Theory]
+        [InlineData("DownloadSku")]
+        [InlineData("FreeShipping")]
+        [InlineData("Shipping")]
+        [InlineData("UpdateCategory")]
+        [InlineData("UpdateDesc")]
+        [InlineData("UpdateImage")]
+        [InlineData("UpdateImageByProp")]
+        [InlineData("UpdatePrice")]
+        [InlineData("UpdateProperties")]
+        [InlineData("UploadProduct")]
+        public void YahooProductJobsNoLongerUsedFailTheRow(string method)
+        {
+            JobRun run = Run("YahooMall", "Product", method, NewCode("S", 10));
+
+            Assert.Equal("F", run.Status);
+            Assert.Contains(run.Log, l => l.Contains("Specified method is not supported") && l.EndsWith("|F"));
+            Assert.Empty(run.Calls);
+        }
+
+        // UDN's supplier API: form posts, told apart by path.
+        private const string Udn = "spm.udn.com";
+
+        private static string UdnProducts(int pages, params string[] codes)
+        {
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><exchange><info><totalPage>" + pages + "</totalPage></info><productList>"
+                + string.Concat(codes.Select(c => "<product><pdbarco>" + c + "</pdbarco><chlitpdno>N" + c + "</chlitpdno></product>")) + "</productList></exchange>";
+        }
+
+        [Fact]
+        public void UdnSkuDownloadKeepsTheMallsNumberOfEveryProductOfEachPage()
+        {
+            string one = NewCode("U", 11), two = NewCode("U", 11);
+            Answer(Udn, "/spm/ProductQuery.do", "_", UdnProducts(2, one), UdnProducts(2, two));
+
+            JobRun run = Run("UDN", "Product", "DownloadSku");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "vndxuid=YOUR_VENDOR_ID&page=1&pdsts=U", "vndxuid=YOUR_VENDOR_ID&page=2&pdsts=U" }, run.Calls.Select(c => (string)c["body"]));
+            Assert.Equal(new object[] { "N" + one, "0" }, Rows("select ukusku, ukunum from unskun where uksite = 'UDN' and ukgsku = @k", "@k", one).Rows[0].ItemArray);
+            Assert.Equal("N" + two, Scalar("select ukusku from unskun where uksite = 'UDN' and ukgsku = @k", "@k", two));
+        }
+
+        [Fact]
+        public void UdnStockOfASkuSendsItsStockUnderTheVendorsCode()
+        {
+            string style = NewCode("S", 10), sku = Sku(style, "0102", 6, "UDN", ""), code = sku.Substring(0, 8) + "0102";
+            Answer(Udn, "/spm/SupplyChainManagement.do", "_", "OK");
+
+            JobRun run = Run("UDN", "Product", "UpdateOnhand", sku);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("type=2&vndxuid=YOUR_VENDOR_ID&orgprodid=" + code.Substring(0, 10) + "&specnm=&pdbarco=" + code + "&qty=6", (string)run.Calls.Single()["body"]);
+            Assert.Equal(new object[] { 6, "Y" }, Rows("select qty, status from um_invylog where skun = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void UdnStockOfASkuWithoutStockRecordSetsZeroAndTakesTheMallsNoRecordAsDone()
+        {
+            string sku = NewCode("S", 14);
+            Answer(Udn, "/spm/SupplyChainManagement.do", "_", "S05 no such product");
+
+            JobRun run = Run("UDN", "Product", "UpdateOnhand", sku);
+
+            Assert.Equal("Y", run.Status);
+            Assert.EndsWith("&qty=0", (string)run.Calls.Single()["body"]);
+            Assert.Equal(new object[] { 0, "Y", "没有库存记录，更新为0" }, Rows("select qty, status, message from um_invylog where skun = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void UdnPriceJobSendsTheTagPriceSalePriceAndItsEightySevenPercentForEachItem()
+        {
+            string style = NewCode("S", 10), item = NewCode("I", 8);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 1290, 999)", "@s", style);
+            Sku(style, "0101", 1, "UDN", item);
+            Answer(Udn, "/spm/ProductDataExchange.do", "_", "Success");
+
+            JobRun run = Run("UDN", "Product", "UpdatePrice", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("act=changePrice&vndxuid=YOUR_VENDOR_ID&changePriceXml=<?xml version=\"1.0\" encoding=\"UTF-8\"?><PriceChangeList><PriceChange><Orgprodid>" + item
+                + "</Orgprodid><Orgpr>1290</Orgpr><Preferpr>999</Preferpr><Instockpr>869.13</Instockpr></PriceChange></PriceChangeList>", (string)run.Calls.Single()["body"]);
+        }
     }
 }
