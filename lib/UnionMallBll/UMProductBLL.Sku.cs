@@ -347,7 +347,8 @@ namespace UnionMallBll
         /// <summary>
         /// The stock of a style's SKUs uploaded to a Taiwan site: table 0 the items (prodid, IID), table 1
         /// the SKUs (skun, prodid, onhd, ssku the SKU as the mall lists it), table 2 the SKUs taken off
-        /// sale there (sku), whose stock is left alone; null when the style was never uploaded there.
+        /// sale there (sku), whose stock is left alone; null when the style was never uploaded there. The
+        /// site's name is compared without case, as the ERP compares it.
         /// </summary>
         public DataSet GetStyleWSInvy_TW(string styleID, string site)
         {
@@ -366,12 +367,12 @@ namespace UnionMallBll
         private static DataSet StyleInvySet(string styleID, string site)
         {
             SqlParameter[] paras = new SqlParameter[] { P("@site", site), P("@style", StyleOf(styleID)) };
-            if (!Exists("select 1 from unskun where uksite = @site and ukgsty = @style", paras))
+            if (!Exists("select 1 from unskun where upper(uksite) = upper(@site) and ukgsty = @style", paras))
                 return null;
-            return QuerySet("select distinct ukusty as prodid, ukusty as \"IID\" from unskun where uksite = @site and ukgsty = @style order by 1;"
+            return QuerySet("select distinct ukusty as prodid, ukusty as \"IID\" from unskun where upper(uksite) = upper(@site) and ukgsty = @style order by 1;"
                 + " select u.ukusty as prodid, s.skun, u.ukusku as variation_sku, u.ukusku as variation_id, s.onhand as onhd, s.onhand as stock, s.rstamp, coalesce(nullif(u.ukusku, ''), u.ukgsku) as ssku"
-                + " from unskun u join um_skun s on s.skun = u.ukgsku where u.uksite = @site and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun;"
-                + " select ukgsku as sku from unskun where uksite = @site and ukgsty = @style and ukunum = '1' order by 1", paras);
+                + " from unskun u join um_skun s on s.skun = u.ukgsku where upper(u.uksite) = upper(@site) and u.ukgsty = @style and u.ukunum <> 'X' order by s.skun;"
+                + " select ukgsku as sku from unskun where upper(uksite) = upper(@site) and ukgsty = @style and ukunum = '1' order by 1", paras);
         }
 
         /// <summary>

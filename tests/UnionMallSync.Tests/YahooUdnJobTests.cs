@@ -232,12 +232,14 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UdnStockOfASkuSendsItsStockUnderTheVendorsCode()
+        public void UdnStockOfAllSkusSendsEachSkusStockUnderTheVendorsCode()
         {
-            string style = NewCode("S", 10), sku = Sku(style, "0102", 6, "UDN", ""), code = sku.Substring(0, 8) + "0102";
+            // The ERP keeps UDN's SKUs under the site udn; the 12-character codes (the mall's own) are left out.
+            string style = NewCode("S", 10), sku = Sku(style, "0102", 6, "udn", ""), code = sku.Substring(0, 8) + "0102";
+            Exec("insert into unskun (uksite, ukgsku, ukgsty) values ('udn', @k, @s)", "@k", NewCode("U", 11), "@s", style);
             Answer(Udn, "/spm/SupplyChainManagement.do", "_", "OK");
 
-            JobRun run = Run("UDN", "Product", "UpdateOnhand", sku);
+            JobRun run = Run("UDN", "Product", "UpdateOnhand");
 
             Assert.Equal("Y", run.Status);
             Assert.Equal("type=2&vndxuid=YOUR_VENDOR_ID&orgprodid=" + code.Substring(0, 10) + "&specnm=&pdbarco=" + code + "&qty=6", (string)run.Calls.Single()["body"]);
