@@ -64,13 +64,13 @@ namespace UnionMallBll
 
         /// <summary>
         /// The style's colours, sizes and SKUs (tables 0, 1, 2) and LeFeng's sale properties of the
-        /// style's category (table 3: lftype 1 the colour, 2 the size, lflfid its id, lfname its name).
+        /// style's category (table 3: lftype 0 the colour, 1 the size, lflfid its id, lfname its name).
         /// </summary>
         public DataSet GetLeFengProductProps(string styleID)
         {
             DataSet ds = new DataSet();
             AddSkuTables(ds, "LEFENG", styleID);
-            DataTable props = DBClient.GetDBData("select case when p.iscolorproperty = 'Y' then '1' else '2' end as lftype, p.propertyid as lflfid, p.propertyname as lfname"
+            DataTable props = DBClient.GetDBData("select case when p.iscolorproperty = 'Y' then '0' else '1' end as lftype, p.propertyid as lflfid, p.propertyname as lfname"
                 + " from um_property p join um_stylecategory c on c.site = p.site and c.categoryid = p.categoryid and c.categorytype = 0"
                 + " where p.site = 'LEFENG' and c.styleid = @style and p.issalesproperty = 'Y' order by p.sortorder, p.propertyid",
                 new SqlParameter[] { new SqlParameter("@style", StyleOf(styleID)) }, UMTools.tiger13eshopconn).Tables[0];

@@ -171,5 +171,128 @@ namespace UnionMallSync.Tests
             Assert.Equal("F", run.Status);
             Assert.Contains(run.Log, l => l.Contains("NotSupportedException") || l.Contains("not supported"));
         }
+
+        // An ERP style (tag price 299, price 199) with SKUs of colour 01 (红色) in sizes 01 (M) and 02 (L), their stock given.
+        private static string Style(int m, int l)
+        {
+            string style = NewCode("F", 10);
+            Exec("insert into um_style (style, brand, oriprice, price) values (@s, 'KID', 299, 199)", "@s", style);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', @m), (@s || '0102', @s, '01', '红色', '02', 'L', @l)",
+                "@s", style, "@m", m, "@l", l);
+            return style;
+        }
+
+        private const string LfSkuList = "{\"sku_list_response\":{\"msg\":\"成功\",\"total_page\":\"1\",\"item\":[{\"product_id\":\"P7\",\"sku_id\":\"S1\",\"shop_sku_id\":\"{0}0101\"},{\"product_id\":\"P7\",\"sku_id\":\"S2\",\"shop_sku_id\":\"{0}0102\"}]}}";
+
+        private const string Photos = @"C:\LeFengfile\MainProduct";
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int rmdir(string path);
+
+        private static object[] MallIds(string site, string skun)
+        {
+            return Rows("select ukusku, ukusty, ukunum from unskun where uksite = @site and ukgsku = @k", "@site", site, "@k", skun).Rows[0].ItemArray;
+        }
+
+        [Fact]
+        public void LefengSkuDownloadKeepsTheMallsSkuAndProductIds()
+        {
+            string style = NewCode("F", 10);
+            Lf("lefeng.item.sku.list", LfSkuList.Replace("{0}", style));
+
+            JobRun run = Run("LEFENG", "Product", "DownloadSku", "ALL");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "S2", "P7", "0" }, MallIds("LEFENG", style + "0102"));
+            Assert.Null(Form(run.CallsTo("lefeng.item.sku.list")[0])["p_id"]);
+        }
+
+        [Fact]
+        public void LefengUploadProductAddsTheProductWithItsSkusAndPutsItOnSale()
+        {
+            // The style in Lefeng's category (its sale properties: colour 大红色, sizes M and L), with a title.
+            string style = Style(3, 0), cat = new Random().Next(10000, 99999999).ToString();
+            Exec("insert into um_category (site, categoryid, categoryname) values ('LEFENG', @c, 'T恤')", "@c", cat);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('LEFENG', @s, @c)", "@s", style, "@c", cat);
+            Exec("insert into um_property (site, categoryid, propertyid, propertyname, issalesproperty, iscolorproperty, sortorder) values"
+                + " ('LEFENG', @c, 'C9', '大红色', 'Y', 'Y', 1), ('LEFENG', @c, 'Z1', 'M', 'Y', 'N', 2), ('LEFENG', @c, 'Z2', 'L', 'Y', 'N', 3)", "@c", cat);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('LEFENG', @s, 'Title', '童装T恤')", "@s", style);
+            Lf("lefeng.item.product.add", "{\"product_vo_response\":{\"code\": \"0\",\"msg\": \"成功\",\"product_vo\":{\"id\":\"P7\"}}}");
+            Lf("lefeng.item.sku.add", "{\"sku_vo_response\":{\"message\": \"成功\",\"pid\":\"P7\"}}");
+            Lf("lefeng.item.sku.list", LfSkuList.Replace("{0}", style));
+            Lf("lefeng.item.product.up", "{\"common_response\":{\"code\": \"0\",\"msg\": \"成功\"}}");
+
+            // The machine's photo folder: Mono makes its Windows path one name, that the build's globs can't take.
+            System.IO.Directory.CreateDirectory(Photos);
+            JobRun run;
+            try { run = Run("LEFENG", "Product", "UploadProduct", style); }
+            finally { rmdir(Photos); }
+
+            Assert.Equal("Y", run.Status);
+            NameValueCollection add = Form(run.CallsTo("lefeng.item.product.add").Single());
+            Assert.Equal(new[] { cat, style, "童装T恤", "4708225", "19900", "29900", "3§" + style + "0101§C9§Z1" },
+                new[] { add["p_directory_id"], add["p_shop_product_id"], add["name"], add["p_brand_id"], add["lefeng_price"], add["market_price"], add["sku_value"] });
+            Assert.Equal("0§" + style + "0102§C9§Z2", Form(run.CallsTo("lefeng.item.sku.add").Single())["sku_value"]);
+            Assert.Equal(new object[] { "S1", "P7", "0" }, MallIds("LEFENG", style + "0101"));
+            Assert.Equal("P7", Form(run.CallsTo("lefeng.item.product.up").Single())["p_id"]);
+        }
+
+        [Fact]
+        public void LefengUploadProductOfAStyleWithoutCategoryStopsAndMails()
+        {
+            string style = Style(1, 1);
+
+            JobRun run = Run("LEFENG", "Product", "UploadProduct", style);
+
+            Assert.Contains(style + "没有选择乐蜂网Category|F", run.Log);
+            Assert.Contains(run.Mails, m => m.StartsWith("乐峰 更新商品" + style));
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void LefengStockJobSendsEachSkusStockLessTheBufferAndLogsIt()
+        {
+            // Stock 5 and 1 less the buffer of 2: 3 and 0; the mall refuses the second.
+            string style = Style(5, 1);
+            Lf("lefeng.item.quantity.update", "{\"inventory_response\":{\"code\":\"0\"}}", "{\"inventory_response\":{\"code\":\"1\",\"msg\":\"失败\"}}");
+
+            JobRun run = Run("LEFENG", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { style + "0101:3", style + "0102:0" }, run.CallsTo("lefeng.item.quantity.update").Select(c => Form(c)["outerid_quantities"]));
+            DataTable log = Rows("select qty, status from um_invylog where channel = 44 and skun like @s || '%' order by skun", "@s", style);
+            Assert.Equal(new object[] { 3, "Y", 0, "F" }, log.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray));
+            Assert.Contains(run.Mails, m => m.StartsWith("LEFENG更新库存出错") && m.Contains(style + "0102"));
+        }
+
+        [Fact]
+        public void LefengPriceJobSendsEachSkusPriceAndTheTagPriceInCents()
+        {
+            string style = Style(1, 1);
+            Lf("lefeng.item.price.update", "{\"price_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("LEFENG", "Product", "UpdatePrice", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { style + "0101:19900:29900", style + "0102:19900:29900" },
+                run.CallsTo("lefeng.item.price.update").Select(c => Form(c)).Select(f => f["sku_outer_ids"] + ":" + f["lefeng_prices"] + ":" + f["market_prices"]));
+        }
+
+        [Fact]
+        public void LefengDescJobSendsTheStylesDescriptionToItsProduct()
+        {
+            string style = NewCode("F", 10);
+            Exec("insert into um_stylelang (style, lang, styledesc) values (@s, 'CN', '纯棉')", "@s", style);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty) values ('LEFENG', @s, @s, '', 'P7')", "@s", style);
+            Lf("lefeng.item.product.update", "{\"product_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("LEFENG", "Product", "UpdateDesc", style);
+
+            Assert.Equal("Y", run.Status);
+            NameValueCollection sent = Form(run.CallsTo("lefeng.item.product.update").Single());
+            Assert.Equal("P7", sent["p_id"]);
+            Assert.Contains("纯棉", sent["description"]);
+            Assert.Contains("更新" + style + "内页成功|", run.Log);
+        }
     }
 }
