@@ -294,5 +294,173 @@ namespace UnionMallSync.Tests
             Assert.Contains("纯棉", sent["description"]);
             Assert.Contains("更新" + style + "内页成功|", run.Log);
         }
+
+        [Fact]
+        public void LefengCategoryDownloadKeepsTheShopsCategoriesUnderTheirParents()
+        {
+            string top = NewCode("D", 8), child = NewCode("D", 8);
+            Lf("lefeng.item.init.directory", "{\"directory_response\":{\"shop_direcory_vos\":[{\"id\":\"" + top + "\",\"name\":\"上衣\"}],"
+                + "\"item\":[{\"pid\":\"" + top + "\",\"child_directory\":[{\"id\":\"" + child + "\",\"name\":\"T恤\"}]}]}}");
+
+            JobRun run = Run("LEFENG", "Category", "DownLoad");
+
+            Assert.Equal("Y", run.Status);
+            DataTable cats = Rows("select categoryid, categoryname, parentid from um_category where site = 'LEFENG' and categorytype = 1 and categoryid in (@a, @b) order by parentid", "@a", top, "@b", child);
+            Assert.Equal(new object[] { top, "上衣", "", child, "T恤", top }, cats.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray));
+        }
+
+        // Beibei's open API: one gateway, its calls told apart by their method field.
+        private const string Beibei = "api.open.beibei.com", Gateway = "/outer_api/out_gateway/route.html";
+
+        private static void Bb(string method, params string[] bodies)
+        {
+            Answer(Beibei, Gateway, method, bodies);
+        }
+
+        // A page of Beibei's order (or refund) list: count 0 ends the paging.
+        private static string BbList(params string[] rows)
+        {
+            return "{\"success\":true,\"count\":" + rows.Length + ",\"data\":[" + string.Join(",", rows) + "]}";
+        }
+
+        // beibei.outer.trade.order.detail.get of an order of two units of the SKU (89 each) and 10 freight.
+        private static string BbDetail(string sku, string status = "1", string total = "188.00")
+        {
+            return "{\"success\":true,\"data\":{\"user\":\"bb@example.com\",\"nick\":\"bb'one\",\"receiver_name\":\"李四\",\"remark\":\"\",\"status\":\"" + status + "\","
+                + "\"create_time\":\"2026-12-01 10:00:00\",\"pay_time\":\"2026-12-01 10:05:00\",\"receiver_address\":\"上海 上海市 黄浦区 某路1号\",\"receiver_phone\":\"13900000000\","
+                + "\"total_fee\":\"" + total + "\",\"shipping_fee\":\"10.00\",\"item\":[{\"total_fee\":\"178.00\",\"num\":\"2\",\"outer_id\":\"" + sku + "\",\"sku_id\":\"77\"}]}}";
+        }
+
+        [Fact]
+        public void BeibeiDownloadSavesTheListedOrderAsAnErpOrder()
+        {
+            string oid = NewDeal(), sku = NewSku();
+            Bb("beibei.outer.trade.order.get", BbList("{\"oid\":\"" + oid + "\"}"), BbList());
+            Bb("beibei.outer.trade.order.detail.get", BbDetail(sku));
+
+            JobRun run = Run("BEIBEI", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string order = OrderManager.Instance.GetGenedOrderID("BEIBEI", oid);
+            Assert.Equal(new object[] { sku, 2, 89m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", order).Rows.Cast<DataRow>().Single().ItemArray);
+            Assert.Equal("bb one", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'UNAME'", "@id", order));
+            Assert.Equal(oid, Form(run.CallsTo("beibei.outer.trade.order.detail.get").Single())["oid"]);
+            Assert.Equal(new[] { "1", "2" }, run.CallsTo("beibei.outer.trade.order.get").Select(c => Form(c)["page_no"]));
+        }
+
+        [Fact]
+        public void BeibeiOrderDetailWhoseTotalIsNotItsLinesAndFreightIsMailedNotSaved()
+        {
+            string oid = NewDeal();
+            Bb("beibei.outer.trade.order.detail.get", BbDetail(NewSku(), "1", "190.00"));
+
+            JobRun run = Run("BEIBEI", "Order", "DownLoadTradeDetailNew", oid);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("", OrderManager.Instance.GetGenedOrderID("BEIBEI", oid));
+            Assert.Contains(run.Mails, m => m.StartsWith("BEIBEI 提取订单出错") && m.Contains(oid + " 金额不对"));
+        }
+
+        // An ERP order of a Beibei order shipped by SF express.
+        private static string BbShipped(string oid, string stat = "Y")
+        {
+            string order = ErpOrder("BEIBEI", oid, stat, "SF7654321");
+            OrderManager.Instance.SaveOrderPropertye(order, "SLEND", "SFE");
+            return order;
+        }
+
+        [Fact]
+        public void BeibeiCompletedShipsTheOrderWithTheExpressCompanyAndNumber()
+        {
+            string oid = NewDeal(), order = BbShipped(oid);
+            Bb("beibei.outer.trade.order.detail.get", BbDetail(NewSku()));
+            Bb("beibei.outer.trade.logistics.ship", "{\"success\":true}");
+
+            JobRun run = Run("BEIBEI", "Order", "Completed", order);
+
+            Assert.Equal("Y", run.Status);
+            NameValueCollection sent = Form(run.CallsTo("beibei.outer.trade.logistics.ship").Single());
+            Assert.Equal(new[] { oid, "shunfeng", "SF7654321" }, new[] { sent["oid"], sent["company"], sent["out_sid"] });
+            Assert.Contains("BEIBEIOrder Completed(" + order + ")执行成功!|", run.Log);
+        }
+
+        [Fact]
+        public void BeibeiReCompletedShipsTheListedOrdersShippedInTheErp()
+        {
+            string oid = NewDeal(), waiting = NewDeal();
+            BbShipped(oid);
+            BbShipped(waiting, "B");
+            Bb("beibei.outer.trade.order.get", BbList("{\"oid\":\"" + oid + "\"}", "{\"oid\":\"" + waiting + "\"}"), BbList());
+            Bb("beibei.outer.trade.order.detail.get", BbDetail(NewSku()));
+            Bb("beibei.outer.trade.logistics.ship", "{\"success\":true}");
+
+            JobRun run = Run("BEIBEI", "Order", "ReCompleted", "x");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(oid, Form(run.CallsTo("beibei.outer.trade.logistics.ship").Single())["oid"]);
+        }
+
+        [Fact]
+        public void BeibeiRefundOrderMarkNotesEachRefundOfTheOrder()
+        {
+            string oid = NewDeal();
+            Bb("beibei.outer.refunds.get", BbList("{\"oid\":\"" + oid + "\",\"id\":\"1\",\"iid\":\"R9\",\"title\":\"T恤\"}"), BbList());
+
+            JobRun run = Run("BEIBEI", "Order", "RefundOrderMark");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("顾客申请退款 退款单号:R9 宝贝名称:T恤", Scalar("select remark from um_refundorder where tradeid = @t", "@t", oid));
+        }
+
+        [Fact]
+        public void BeibeiGetExpressCompanyAsksForTheCompaniesWithASignedCall()
+        {
+            Bb("beibei.outer.logistics.company.get", "{\"success\":true,\"data\":[]}");
+
+            JobRun run = Run("BEIBEI", "Order", "getExpressCompany");
+
+            Assert.Equal("Y", run.Status);
+            NameValueCollection sent = Form(run.CallsTo("beibei.outer.logistics.company.get").Single());
+            Assert.Equal(new[] { "json", "1.0", "YOUR_SESSION_KEY" }, new[] { sent["format"], sent["version"], sent["session"] });
+            Assert.Matches("^[0-9A-F]{32}$", sent["sign"]);
+        }
+
+        // A Beibei item of the style with its SKUs (the SKU ids K + the shop's code).
+        private static string BbItem(string style, params string[] skus)
+        {
+            return "{\"iid\":\"I" + style + "\",\"goods_num\":\"" + style + "\",\"sku\":[" + string.Join(",", skus.Select(k => "{\"id\":\"K" + k + "\",\"outer_id\":\"" + k + "\"}")) + "]}";
+        }
+
+        [Fact]
+        public void BeibeiSkuDownloadKeepsTheItemsOfTheWarehouseThenOfTheShelves()
+        {
+            string style = NewCode("B", 10), stored = style + "0101", onSale = style + "0102";
+            Bb("beibei.outer.item.warehouse.get", BbList(BbItem(style, stored)));
+            Bb("beibei.outer.item.onsale.get", BbList(BbItem(style, onSale)));
+
+            JobRun run = Run("BEIBEI", "Product", "DownloadSku");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "K" + stored, "I" + style, "1" }, MallIds("62", stored));
+            Assert.Equal(new object[] { "K" + onSale, "I" + style, "0" }, MallIds("62", onSale));
+            Assert.Equal("I" + style, MallIds("BEIBEI", style)[0]);
+        }
+
+        [Fact]
+        public void BeibeiStockJobSendsTheStockLessBufferAndHoldAndZeroForSkusTheErpHasNot()
+        {
+            // Stock 5 less the buffer of 3 and the 1 the mall holds: 1; the mall's other SKU is no ERP SKU: 0.
+            string style = Style(5, 0), sku = style + "0101", other = NewCode("B", 14);
+            Exec("update um_skun set status = 'N' where skun = @k", "@k", style + "0102");
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusty) values ('BEIBEI', @k, @s, 'I7')", "@k", sku, "@s", style);
+            Bb("beibei.outer.item.get", "{\"success\":true,\"data\":{\"iid\":\"I7\",\"goods_num\":\"" + style + "\",\"skus\":[{\"outer_id\":\"" + sku + "\",\"hold_num\":\"1\"},{\"outer_id\":\"" + other + "\",\"hold_num\":\"0\"}]}}");
+            Bb("beibei.outer.item.qty.update", "{\"success\":true}");
+
+            JobRun run = Run("BEIBEI", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "I7:" + sku + ":1", "I7:" + other + ":0" }, run.CallsTo("beibei.outer.item.qty.update").Select(c => Form(c)).Select(f => f["iid"] + ":" + f["outer_id"] + ":" + f["qty"]));
+            Assert.Equal(new object[] { 1, "Y" }, Rows("select qty, status from um_invylog where channel = 62 and skun = @k", "@k", sku).Rows[0].ItemArray);
+        }
     }
 }
