@@ -65,9 +65,12 @@ namespace UnionMallSync.Tests
             return id;
         }
 
+        // A mall's order id (one Random: two made at once may give the same numbers).
+        private static readonly Random Numbers = new Random();
+
         private static string NewDeal()
         {
-            return new Random().Next(100000000, 999999999).ToString();
+            return Numbers.Next(100000000, 999999999).ToString();
         }
 
         [Fact]
@@ -169,7 +172,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("LEFENG", obj, method, para);
 
             Assert.Equal("F", run.Status);
-            Assert.Contains(run.Log, l => l.Contains("NotSupportedException") || l.Contains("not supported"));
+            Assert.Contains(run.Log, l => l.Contains("Specified method is not supported") && l.EndsWith("|F"));
         }
 
         // An ERP style (tag price 299, price 199) with SKUs of colour 01 (红色) in sizes 01 (M) and 02 (L), their stock given.
@@ -211,7 +214,7 @@ namespace UnionMallSync.Tests
         public void LefengUploadProductAddsTheProductWithItsSkusAndPutsItOnSale()
         {
             // The style in Lefeng's category (its sale properties: colour 大红色, sizes M and L), with a title.
-            string style = Style(3, 0), cat = new Random().Next(10000, 99999999).ToString();
+            string style = Style(3, 0), cat = NewDeal();
             Exec("insert into um_category (site, categoryid, categoryname) values ('LEFENG', @c, 'T恤')", "@c", cat);
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('LEFENG', @s, @c)", "@s", style, "@c", cat);
             Exec("insert into um_property (site, categoryid, propertyid, propertyname, issalesproperty, iscolorproperty, sortorder) values"
