@@ -16,14 +16,15 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The colours (tcolor, tcsname, tcolordesc), the sizes (tsize, tsizecode, tsizedesc) and
+        /// The colours (tcolor, tcsname, tcsnam, tcolordesc, tspstyle Y for the style's default colour), the sizes (tsize, tsizecode, tsizedesc) and
         /// the SKUs on sale (tsku, skucolor, skusize, opric the tag price, npric the price sold at,
         /// invy the stock) of the style, as three tables added to the set.
         /// </summary>
         private static void AddSkuTables(DataSet ds, string site, string styleID)
         {
             SqlParameter[] paras = new SqlParameter[] { new SqlParameter("@site", site), new SqlParameter("@style", StyleOf(styleID)) };
-            string sql = "select distinct k.colrid as tcolor, k.colrname as tcsname, k.colrname as tcolordesc from um_skun k where k.style = @style and k.status = 'Y' order by k.colrid;"
+            string sql = "select distinct k.colrid as tcolor, k.colrname as tcsname, k.colrname as tcolordesc, k.colrname as tcsnam,"
+                + " case when k.colrid = (select s.defaultcolr from um_style s where s.style = k.style) then 'Y' else 'N' end as tspstyle from um_skun k where k.style = @style and k.status = 'Y' order by k.colrid;"
                 + " select distinct k.sizeid as tsize, k.sizename as tsizecode, coalesce(nullif(k.sizenameen, ''), k.sizename) as tsizedesc from um_skun k where k.style = @style and k.status = 'Y' order by k.sizeid;"
                 + " select k.skun as tsku, k.colrid as skucolor, k.sizeid as skusize,"
                 + " coalesce((select p.price from um_styleprice p where p.site = @site and p.style = k.style and p.pricetype = 'ORI' and p.market = ''), s.oriprice) as opric,"

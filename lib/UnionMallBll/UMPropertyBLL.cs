@@ -293,11 +293,13 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The style's property values on the site by name: prprop the property name, proptn the value.
+        /// The style's property values on the site by name: prprop the property name, proptn the value,
+        /// propcd the property's id, prtncd the option's id (4: a value of text).
         /// </summary>
         public DataTable GetALIEXPRESSProductProps(string styleID, string site)
         {
-            return Query("select s.propertyid as prpid, coalesce(p.propertyname, '') as prprop, coalesce(s.optionid, '') as prptid, coalesce(o.name, s.value, '') as proptn"
+            return Query("select s.propertyid as prpid, coalesce(p.propertyname, '') as prprop, coalesce(s.optionid, '') as prptid, coalesce(o.name, s.value, '') as proptn,"
+                + " s.propertyid as propcd, case when coalesce(s.optionid, '') = '' then '4' else s.optionid end as prtncd"
                 + " from um_styleproperty s left join um_stylecategory c on c.site = s.site and c.styleid = s.styleid and c.categorytype = 0"
                 + " left join um_property p on p.site = s.site and p.categoryid = c.categoryid and p.propertyid = s.propertyid"
                 + " left join um_propertyoption o on o.site = s.site and o.categoryid = c.categoryid and o.propertyid = s.propertyid and o.optionid = s.optionid"

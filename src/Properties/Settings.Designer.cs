@@ -274,7 +274,7 @@ namespace UnionMallSync.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/UnionMallSync/MALLHTML/WS")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/UnionMallSync/MALLHTML/WS")]
         public string UnionMallSync_MALLHTML_WS {
             get {
                 return ((string)(this["UnionMallSync_MALLHTML_WS"]));

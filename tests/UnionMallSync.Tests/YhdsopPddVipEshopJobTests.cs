@@ -1,0 +1,190 @@
+using System;
+using System.Data;
+using System.Linq;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of Yihaodian SOP's products (YHDSOPProduct), run from the start against the stand-ins.
+    /// </summary>
+    public class YhdsopProductJobTests
+    {
+        // The open platform's router (YHDSOPSetting.serverUrl): every call is keyed by its method field.
+        private static void Yhd(string method, params string[] answers)
+        {
+            Answer("openapi.yhd.com", "/app/api/rest/router", method, answers);
+        }
+
+        private const string Ok = "{\"response\":{\"errorCount\":0,\"updateCount\":1}}";
+
+        // A style with SKUs of colour 01, sizes 01 and 02, each with the mall's product id given.
+        private static string Style(int onhand, string productID)
+        {
+            string style = NewCode("Y", 10);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 199, 99)", "@s", style);
+            foreach (string size in new[] { "01", "02" })
+            {
+                Exec("insert into um_skun (skun, style, colrid, sizeid, price, onhand) values (@k, @s, '01', @z, 89, @o)", "@k", style + "01" + size, "@s", style, "@z", size, "@o", onhand);
+                if (productID != null)
+                    Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku) values ('YHDSOP', @k, @s, @p)", "@k", style + "01" + size, "@s", style, "@p", productID);
+            }
+            return style;
+        }
+
+        [Fact]
+        public void DownloadSkuKeepsTheAttributesOfEachCategoryWithTheirValues()
+        {
+            string cid = NewCode("C");
+            Exec("insert into um_category (site, categoryid, categoryname) values ('YHDSOP', @c, 'T恤')", "@c", cid);
+            Yhd("yhd.category.attribute.get", "{\"response\":{\"errorCount\":0,\"categoryAttributeInfoList\":{\"categoryAttributeInfo\":[{\"attributeId\":77,\"attributeName\":\"材质\","
+                + "\"isMustEnter\":\"0\",\"editType\":\"2\",\"attributeItemInfoList\":{\"attributeItemInfo\":[{\"itemId\":701,\"itemLabel\":\"棉\"}]}}]}}}");
+
+            JobRun run = Run("YHDSOP", "Product", "DownloadSku", "all");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains(run.CallsTo("yhd.category.attribute.get"), c => c["body"].ToString().Contains("categoryId=" + cid));
+            Assert.Equal(new object[] { "材质", "Y", 2 }, Rows("select propertyname, issalesproperty, paramstype from um_property where site = 'YHDSOP' and categoryid = @c and propertyid = '77'", "@c", cid).Rows[0].ItemArray);
+            Assert.Equal("棉", Scalar("select name from um_propertyoption where site = 'YHDSOP' and categoryid = @c and propertyid = '77' and optionid = '701'", "@c", cid));
+        }
+
+        [Fact]
+        public void DownSkunKeepsTheMallIdsOfEachSkuAndMailsACodeThatIsNoSku()
+        {
+            string style = NewCode("Y", 10), sku = style + "0102";
+            Exec("insert into eshop_emailrole values ('YHDSOP', 'F', 'shop@example.com'), ('YHDSOP', 'T', 'staff@example.com') on conflict do nothing");
+            Yhd("yhd.serial.products.search", "{\"response\":{\"errorCount\":0,\"totalCount\":1,\"serialProductList\":{\"serialProduct\":[{\"productCode\":\"P1\",\"productId\":9001}]}}}");
+            Yhd("yhd.serial.product.get", "{\"response\":{\"errorCount\":0,\"serialChildProdList\":{\"serialChildProd\":["
+                + "{\"outerId\":\"" + sku + "\",\"productId\":9002,\"canSale\":1,\"prodDetailUrl\":\"http://item.yhd.com/item/9002\"},"
+                + "{\"outerId\":\"ABC\",\"productId\":9003,\"canSale\":1,\"prodDetailUrl\":\"http://item.yhd.com/item/9003\"}]}}}");
+
+            JobRun run = Run("YHDSOP", "Product", "DownSKUN", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("outerIdList=" + style, run.CallsTo("yhd.serial.products.search")[0]["body"].ToString());
+            Assert.Contains("productId=9001", run.CallsTo("yhd.serial.product.get")[0]["body"].ToString());
+            Assert.Equal(new object[] { "9002", "9001", "0", "9002" }, Rows("select ukusku, ukusty, ukunum, ukmemo from unskun where uksite = 'YHDSOP' and ukgsku = @k", "@k", sku).Rows[0].ItemArray);
+            Assert.Contains(run.Mails, m => m.StartsWith("YHDSOP上款出错") && m.Contains("SKUN:ABC"));
+        }
+
+        [Fact]
+        public void ShelvesdownTakesTheStyleOffSale()
+        {
+            string style = NewCode("Y", 10);
+            Exec("insert into yhd_salestyle (style, status) values (@s, 'Y')", "@s", style);
+            Yhd("yhd.product.shelvesdown.update", Ok);
+
+            JobRun run = Run("YHDSOP", "Product", "Shelvesdown", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("outerId=" + style, run.CallsTo("yhd.product.shelvesdown.update").Single()["body"].ToString());
+            Assert.Equal("N", Scalar("select status from yhd_salestyle where style = @s", "@s", style));
+        }
+
+        [Fact]
+        public void SyncSkunTakesOffSaleTheListedStylesNotOnSale()
+        {
+            string onSale = NewCode("Y", 10), off = NewCode("Y", 10);
+            Exec("insert into yhd_salestyle (style, status) values (@s, 'Y')", "@s", onSale);
+            Yhd("yhd.serial.products.search", "{\"response\":{\"errorCount\":0,\"totalCount\":2,\"serialProductList\":{\"serialProduct\":["
+                + "{\"productCode\":\"P1\",\"productId\":1,\"outerId\":\"" + onSale + "\"},{\"productCode\":\"P2\",\"productId\":2,\"outerId\":\"" + off + "\"}]}}}");
+            Yhd("yhd.product.shelvesdown.update", Ok);
+
+            JobRun run = Run("YHDSOP", "Product", "SyncSKUN");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("outerId=" + off, run.CallsTo("yhd.product.shelvesdown.update").Single()["body"].ToString());
+        }
+
+        [Fact]
+        public void UpdateDescSendsTheStylesPageFromTheHtmlService()
+        {
+            string style = NewCode("Y", 10);
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;page of " + style + "&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            Yhd("yhd.product.update", Ok);
+
+            JobRun run = Run("YHDSOP", "Product", "UpdateDesc", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains(style, run.CallsTo("GetHtml").Single()["body"].ToString());
+            string body = Uri.UnescapeDataString(run.CallsTo("yhd.product.update").Single()["body"].ToString());
+            Assert.Contains("productDescription=<p>page of " + style + "</p>", body);
+            Assert.Contains("更新内页成功" + style + "|", run.Log);
+        }
+
+        [Fact]
+        public void UpdateOnhandSendsEachProductsStockLessTheBufferAndLogsIt()
+        {
+            string style = Style(7, "555");
+            Yhd("yhd.serial.products.stock.update", Ok);
+
+            JobRun run = Run("YHDSOP", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            string body = Uri.UnescapeDataString(run.CallsTo("yhd.serial.products.stock.update").Single()["body"].ToString());
+            Assert.Contains("outerStockList=" + style + "0101:21615:5," + style + "0102:21615:5,", body);
+            Assert.Contains("productId=555", body);
+            Assert.Equal(2L, Convert.ToInt64(Scalar("select count(*) from um_invylog where channel = 37 and skun like @s || '%' and status = 'Y' and qty = 5", "@s", style)));
+        }
+
+        [Fact]
+        public void UpdatePriceSendsEachSkusPriceAndTheTagPrice()
+        {
+            string style = Style(0, null);
+            Yhd("yhd.product.price.update", Ok);
+
+            JobRun run = Run("YHDSOP", "Product", "UpdatePrice", style);
+
+            Assert.Equal("Y", run.Status);
+            string body = Uri.UnescapeDataString(run.CallsTo("yhd.product.price.update")[1]["body"].ToString());
+            Assert.Contains("outerId=" + style + "0102", body);
+            Assert.Contains("price=89.00", body);
+            Assert.Contains("marketPrice=199.00", body);
+        }
+
+        [Fact]
+        public void UploadProductListsANewStyleWithItsColoursSizesAndPropertiesAndKeepsItsIds()
+        {
+            string style = NewCode("Y", 10), cid = new Random().Next(100000, int.MaxValue).ToString();
+            Exec("insert into um_style (style, brand, defaultcolr, oriprice, price, sgrossweight) values (@s, 'KID', '01', 199, 99, 0.5)", "@s", style);
+            foreach (string size in new[] { "S", "M" })
+                Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, price, onhand) values (@k, @s, '01', '红', @z, @z, 89, 5)", "@k", style + "01" + size + "0", "@s", style, "@z", size);
+            Exec("insert into um_category (site, categoryid) values ('YHDSOP', @c)", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('YHDSOP', @s, @c)", "@s", style, "@c", cid);
+            Exec("insert into um_styleproperty (site, styleid, propertyid, value) values ('YHDSOP', @s, '88', '纯棉')", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('YHDSOP', @s, 'Title', '童装T恤')", "@s", style);
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>page</GetHtmlResult></GetHtmlResponse>"));
+            Yhd("yhd.serial.products.search", "{\"response\":{\"errorCount\":0,\"totalCount\":0,\"serialProductList\":{\"serialProduct\":[]}}}",
+                "{\"response\":{\"errorCount\":0,\"totalCount\":1,\"serialProductList\":{\"serialProduct\":[{\"productCode\":\"P1\",\"productId\":7001}]}}}");
+            Yhd("yhd.category.serial.attribute.get", "{\"response\":{\"errorCount\":0,\"serialAttributeInfoList\":{\"serialAttributeInfo\":["
+                + "{\"attributeId\":11,\"attributeName\":\"颜色\",\"attributeItemInfoList\":{\"attributeItemInfo\":[{\"itemId\":1101,\"itemLabel\":\"红色\"}]}},"
+                + "{\"attributeId\":12,\"attributeName\":\"尺码\",\"attributeItemInfoList\":{\"attributeItemInfo\":[{\"itemId\":1201,\"itemLabel\":\"S\"},{\"itemId\":1202,\"itemLabel\":\"M\"}]}}]}}}");
+            Yhd("yhd.serial.product.add", Ok);
+            Yhd("yhd.serial.product.img.upload", Ok);
+            Yhd("yhd.products.verify.submit", Ok);
+            Yhd("yhd.serial.product.get", "{\"response\":{\"errorCount\":0,\"serialChildProdList\":{\"serialChildProd\":[{\"outerId\":\"" + style + "01S0\",\"productId\":7002,\"canSale\":0,\"prodDetailUrl\":\"x\"}]}}}");
+
+            // The machine's folder of the colour pictures, there since the first run (Mono can't set a new folder's
+            // attributes); under Mono one folder of that name, kept in a working folder that no build looks into.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "umsync-yhdsop")).FullName;
+            System.IO.Directory.CreateDirectory(@"C:\YHDSOPfile\MainProduct");
+            JobRun run;
+            try { run = Run("YHDSOP", "Product", "UploadProduct", style); }
+            finally { Environment.CurrentDirectory = cwd; }
+
+            Assert.Equal("Y", run.Status);
+            string add = Uri.UnescapeDataString(run.CallsTo("yhd.serial.product.add").Single()["body"].ToString());
+            Assert.Contains("categoryId=" + cid + "&", add);
+            Assert.Contains("brandId=978080&", add);
+            Assert.Contains("productCname=童装T恤&", add);
+            Assert.Contains("prodAttributeItemInfoList={\"attributeId\": \"88\",\"attributeValue\": \"纯棉\"}&", add);
+            Assert.Contains("serialAttributesInfoList=1101:红:1202:199.00:89.00:5:" + style + "01M0:1,1101:红:1201:199.00:89.00:5:" + style + "01S0:0&", add);
+            Assert.Contains("virtualStockNum=10&", add);
+            Assert.Contains("outerIdList=" + style, run.CallsTo("yhd.products.verify.submit").Single()["body"].ToString());
+            Assert.Equal("1", Scalar("select ukunum from unskun where uksite = 'YHDSOP' and ukgsku = @k and ukusku = '7002'", "@k", style + "01S0"));
+        }
+    }
+}
