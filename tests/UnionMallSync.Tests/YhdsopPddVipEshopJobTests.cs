@@ -187,4 +187,151 @@ namespace UnionMallSync.Tests
             Assert.Equal("1", Scalar("select ukunum from unskun where uksite = 'YHDSOP' and ukgsku = @k and ukusku = '7002'", "@k", style + "01S0"));
         }
     }
+
+    /// <summary>
+    /// The jobs of PDD's products and orders (PDDProduct, PDDOrder), run from the start against the stand-ins.
+    /// </summary>
+    public class PddJobTests
+    {
+        // PDD's open platform: every call goes to one router and names no method field, so its
+        // answers are served in turn.
+        private static void Pdd(params string[] answers)
+        {
+            Answer("gw-api.pinduoduo.com", "/api/router", "_", answers);
+        }
+
+        private static string Style(int onhand)
+        {
+            string style = NewCode("P", 10);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 199, 99)", "@s", style);
+            foreach (string size in new[] { "01", "02" })
+                Exec("insert into um_skun (skun, style, colrid, sizeid, price, onhand) values (@k, @s, '01', @z, 89, @o)", "@k", style + "01" + size, "@s", style, "@z", size, "@o", onhand);
+            return style;
+        }
+
+        [Fact]
+        public void DownloadSkuKeepsEachSkuOnSaleWithItsPricesAndStock()
+        {
+            string sku = NewCode("P", 14);
+            string list = "{\"goods_list_get_response\":{\"total_count\":1,\"goods_list\":[{\"goods_id\":5001}]}}";
+            Pdd(list, list, "{\"goods_info_get_response\":{\"goods_info\":{\"sku_list\":[{\"group_price\":\"59.00\",\"single_price\":\"69.00\",\"outer_id\":\"" + sku + "\",\"sku_id\":8001,\"sku_quantity\":7}]}}}");
+
+            JobRun run = Run("PDD", "Product", "DownloadSku", "all");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("type=pdd.goods.list.get", run.Calls[1]["query"].ToString());
+            Assert.Contains("\"goods_id\":\"5001\"", run.Calls[2]["body"].ToString());
+            Assert.Equal(new object[] { sku.Substring(0, 11), "5001", 69m, 59m, 7 },
+                Rows("select styleid, skuid, unitprice, groupprice, stock from um_pddonsale where goodsno = @k and mallskuid = '8001'", "@k", sku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void SearchAsksForTheGoodsOfTheOuterId()
+        {
+            Pdd("{\"goods_list_get_response\":{\"total_count\":0,\"goods_list\":[]}}");
+
+            JobRun run = Run("PDD", "Product", "Search", "P1234567890");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("\"type\":\"pdd.goods.list.get\",\"outer_id\":\"P1234567890\"", run.Calls.Single()["body"].ToString());
+        }
+
+        [Fact]
+        public void UpdateOnhandSendsEachSkusStockLessTheBuffer()
+        {
+            string style = Style(7);
+            Pdd("{\"sku_stock_update_response\":{\"is_success\":true}}");
+
+            JobRun run = Run("PDD", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(2, run.Calls.Count);
+            Assert.Contains("\"type\":\"pdd.goods.sku.stock.update\",\"outer_id\":\"" + style + "0102\",\"quantity\":\"5\"", run.Calls[1]["body"].ToString());
+        }
+
+        [Fact]
+        public void UpdateOnhandOfASkuTheShopDoesNotSellSendsNothing()
+        {
+            string skun = NewCode("P", 14);
+
+            JobRun run = Run("PDD", "Product", "UpdateOnhand", skun);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.Calls);
+            Assert.Contains(skun + "在拼多多更新库存Error,数据库没有该款在该商城的上款记录|", run.Log);
+        }
+
+        // PDD's answer to pdd.order.information.get: two of a SKU at 100, 20 off, 10 postage.
+        private static string PddOrder(string deal, string skun)
+        {
+            return "{\"order_info_get_response\":{\"order_info\":{\"order_sn\":\"" + deal + "\",\"receiver_name\":\"张三\",\"receiver_phone\":\"13800000000\",\"pay_type\":\"WEIXIN\","
+                + "\"created_time\":\"2026-12-01 10:00:00\",\"confirm_time\":\"2026-12-01 10:05:00\",\"address\":\"某路1号\",\"province\":\"上海市\",\"city\":\"上海市\",\"town\":\"黄浦区\","
+                + "\"item_list\":[{\"outer_id\":\"" + skun + "\",\"goods_price\":100,\"goods_name\":\"T恤\",\"sku_id\":8001,\"goods_count\":2}],"
+                + "\"pay_amount\":\"190.00\",\"discount_amount\":\"20.00\",\"postage\":\"10.00\",\"goods_amount\":\"210.00\",\"seller_discount\":\"20.00\",\"capital_free_discount\":\"\",\"platform_discount\":\"\"}}}";
+        }
+
+        [Fact]
+        public void DownLoadOrderDetailSavesTheOrderOnceAsAnErpOrder()
+        {
+            string deal = NewID("26", 14), skun = Style(5) + "0101";
+            Pdd(PddOrder(deal, skun));
+
+            JobRun run = Run("PDD", "Order", "DownLoadOrderDetail", deal);
+            Pdd(PddOrder(deal, skun));
+            JobRun again = Run("PDD", "Order", "DownLoadOrderDetail", deal);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("Y", again.Status);
+            Assert.Contains("\"order_sn\":\"" + deal + "\"", run.Calls.Single()["body"].ToString());
+            DataTable order = Rows("select h.ohtxnt, h.ohcust from esordh h join esordi i on i.oitxnt = h.ohtxnt and i.oiprop = 'CREFE' and i.oivalu = @d", "@d", deal);
+            string id = order.Rows.Cast<DataRow>().Single()["ohtxnt"].ToString();
+            Assert.Equal("13800000000@selbevo.com.cn", order.Rows[0]["ohcust"]);
+            Assert.Equal(new object[] { skun, 2, 100m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal("PDD", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CFROM'", "@id", id));
+            Assert.Equal("WEIXIN", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'PTYPE'", "@id", id));
+        }
+
+        // An ERP order of the shop for the PDD order, shipped under the tracking number by the express given.
+        private static string ErpOrder(string deal, string stat, string tinv, string express)
+        {
+            string txnt = NewCode("GIOCN", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv, ohcdat) values (@t, @s, @i, now())", "@t", txnt, "@s", stat, "@i", tinv);
+            string[] props = { "CREFE", deal, "CFROM", "PDD", "SLEND", express };
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@t, @p, @v)", "@t", txnt, "@p", props[i], "@v", props[i + 1]);
+            return txnt;
+        }
+
+        [Fact]
+        public void CompletedSendsTheTrackingNumberUnderTheExpressCompanysId()
+        {
+            string deal = NewID("26", 14), tinv = NewID("SF", 10);
+            string txnt = ErpOrder(deal, "V", tinv, "SFE");
+            Pdd("{\"logistics_online_send_response\":{\"is_success\":true}}");
+
+            JobRun run = Run("PDD", "Order", "Completed", txnt);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("\"type\":\"pdd.logistics.online.send\",\"order_sn\":\"" + deal + "\",\"logistics_id\":\"44\",\"tracking_number\":\"" + tinv + "\"", run.Calls.Single()["body"].ToString());
+            Assert.Contains("PDDOrder Completed(" + txnt + ")执行成功!|", run.Log);
+        }
+
+        [Fact]
+        public void PosAdjustOrderSendsTheOrdersUnitsToTheTillsAndMarksItShipped()
+        {
+            string skun = Style(5) + "0101", txnt = ErpOrder(NewID("26", 14), "P", "", "SFE");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odfpri, odtype) values (@t, @k, 2, 100, 'S')", "@t", txnt, "@k", skun);
+            string pos = "/UnionMallSync/POSSite/PosService.svc";
+            Answer("127.0.0.1", pos, "POSORDERS", Soap("<POSORDERSResponse xmlns=\"http://tempuri.org/\"><POSORDERSResult xmlns:a=\"http://schemas.datacontract.org/2004/07/ECommon\"><a:_Pos>0</a:_Pos></POSORDERSResult></POSORDERSResponse>"));
+            Answer("127.0.0.1", pos, "InsertEsordiByKEY", Soap("<InsertEsordiByKEYResponse xmlns=\"http://tempuri.org/\"/>"));
+            Answer("127.0.0.1", pos, "CN_insert_esordl", Soap("<CN_insert_esordlResponse xmlns=\"http://tempuri.org/\"/>"));
+
+            JobRun run = Run("PDD", "Order", "PosAdjustOrder", txnt);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("<msg>" + txnt + "|" + skun + "," + skun + "</msg>", run.CallsTo("POSORDERS").Single()["body"].ToString());
+            Assert.Contains("<key>SLEND</key>", run.CallsTo("InsertEsordiByKEY").Single()["body"].ToString());
+            Assert.Contains("订单出货完成:" + txnt + "|", run.Log);
+        }
+    }
 }
