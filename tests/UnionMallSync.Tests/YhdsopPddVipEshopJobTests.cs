@@ -334,4 +334,154 @@ namespace UnionMallSync.Tests
             Assert.Contains("订单出货完成:" + txnt + "|", run.Log);
         }
     }
+
+    /// <summary>
+    /// The jobs of VIP's orders (VIPOrder), run from the start against the database stand-in: VIP's
+    /// orders and settlements come from the ERP's procedures; the sales go to the shop CID26.
+    /// </summary>
+    public class VipOrderJobTests
+    {
+        private static readonly string Yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+
+        // The shop's sales lines of a sku posted to cnselbevo: till, sale or return, units.
+        private static DataTable Sales(string skun)
+        {
+            return Tiger.Common.DBClient.GetDBData("select tdcrid, tdsorr, tdquty from crctrd where tdskun = @s order by tdsorr",
+                new[] { new System.Data.SqlClient.SqlParameter("@s", skun) }, Tools.tiger0).Tables[0];
+        }
+
+        // An ERP order paid yesterday with lines (sku, type S or R, units, price).
+        private static string ErpOrder(params object[] lines)
+        {
+            string txnt = NewCode("GIOCN", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohcdat, ohpdat) values (@t, 'V', @d::date, @d::date)", "@t", txnt, "@d", Yesterday);
+            for (int i = 0; i < lines.Length; i += 4)
+                Exec("insert into esordd (odtxnt, odskun, odtype, odquty, odfpri) values (@t, @k, @y, @q, @p)", "@t", txnt, "@k", lines[i], "@y", lines[i + 1], "@q", lines[i + 2], "@p", lines[i + 3]);
+            return txnt;
+        }
+
+        [Fact]
+        public void DownloadOrderByProcBooksEachPoAsAnOrderAndItsSalesAndClosesThePo()
+        {
+            string po = NewCode("PO", 12), skun = NewCode("VD", 13);
+            Exec("insert into vip_po (po, trandate) values (@po, @d::date)", "@po", po, "@d", Yesterday);
+            Exec("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, @d::date, @s, 116, 2)", "@po", po, "@d", Yesterday, "@s", skun);
+            // No posting of the shop is running (the job waits for it to end).
+            TestDb.ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
+
+            JobRun run = Run("VIP", "Order", "DownloadOrderByProc");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("Y", Scalar("select state from vip_po where po = @po", "@po", po));
+            string deal = DateTime.Today.AddDays(-1).ToString("yyyyMMdd") + po + " 1";
+            string id = Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal).ToString();
+            Assert.Equal(new object[] { skun, 2, 116m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal(id, Scalar("select orderid from vip_datad where po = @po", "@po", po));
+            Assert.Equal(new object[] { "888", "S", 2 }, Sales(skun).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void DownLoadOrderTigerPostsTheAdjustmentOrdersSalesAndReturnsApart()
+        {
+            string sold = NewCode("VS", 13), returned = NewCode("VR", 13);
+            string txnt = ErpOrder(sold, "S", 1, 116m, returned, "R", 2, 50m);
+
+            JobRun run = Run("VIP", "Order", "DownLoadOrder_tiger", txnt);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "999", "S", 1 }, Sales(sold).Rows[0].ItemArray);
+            Assert.Equal(new object[] { "999", "R", 2 }, Sales(returned).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void DownLoadPromoOrderTigerPostsThePromotionFeeOrdersSales()
+        {
+            string skun = NewCode("VP", 13);
+            string txnt = ErpOrder(skun, "S", 1, 30m);
+
+            JobRun run = Run("VIP", "Order", "DownLoadPromoOrder_tiger", txnt);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "111", "S", 1 }, Sales(skun).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void DownLoadPromoOrderTigerOfAnOrderWithoutLinesPostsNothing()
+        {
+            JobRun run = Run("VIP", "Order", "DownLoadPromoOrder_tiger", ErpOrder());
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("VIP唯品会拉单开始:订单数量总计:0|", run.Log);
+        }
+
+        [Fact]
+        public void RefundPostsTheSettledDifferenceOfAReturnPeriodAndClosesIt()
+        {
+            string po = NewCode("PO", 12), skun = NewCode("VR", 13);
+            int seqn = new Random().Next(100000, int.MaxValue);
+            Exec("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, @d::date, @s, 116, 3)", "@po", po, "@d", Yesterday, "@s", skun);
+            Exec("insert into vip_refundseqn (seqn, type) values (@n, 'N')", "@n", seqn);
+            Exec("insert into vip_settledetail values (@n, 'N', @po, @s, 2, 232)", "@n", seqn, "@po", po, "@s", skun);
+            TestDb.ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
+            TestDb.ExecOn("insert into newonline_shopdata values (@d::date, 'CID26', 0, 0) on conflict do nothing", Tools.tiger0, "@d", Yesterday);
+            // The day's orders are booked (the flag the refunds wait for).
+            object flag = Scalar("select value from vip_setting where name = 'downloadOrder'");
+            Exec("update vip_setting set value = 'Y' where name = 'downloadOrder'");
+            JobRun run;
+            try { run = Run("VIP", "Order", "Refund"); }
+            finally { Exec("update vip_setting set value = @v where name = 'downloadOrder'", "@v", flag); }
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "VR" + seqn + "-1", "Y" }, Rows("select txnt, state from vip_refundseqn where seqn = @n and type = 'N'", "@n", seqn).Rows[0].ItemArray);
+            Assert.Equal(new object[] { "999", "R", 1 }, Sales(skun).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void PostOrderFillsYesterdaysEshopSalesAndReleasesTheHeldPosting()
+        {
+            string skun = NewCode("VO", 13), txnt = ErpOrder(skun, "S", 2, 50m);
+            Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@t, 'CFROM', 'VIP')", "@t", txnt);
+            Exec("insert into syproc_hold (prshop) values ('CID26')");
+            TestDb.ExecOn("insert into syproc (prshop) values ('CID26')", Tools.tiger0);
+
+            JobRun run = Run("VIP", "Order", "postOrder");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "VIP", 2, 100m }, Rows("select cfrom, qty, sales from olap.eshopsales where txnt = @t", "@t", txnt).Rows[0].ItemArray);
+            Assert.Equal(0L, Convert.ToInt64(Tiger.Common.DBClient.GetScalar("select count(*) from syproc where prshop = 'CID26'", Tools.tiger0)));
+            Exec("delete from syproc_hold where prshop = 'CID26'");
+        }
+
+        [Fact]
+        public void InsertTiger7MakesYesterdaysFiguresOfEachShop()
+        {
+            string shop = NewCode("S", 8);
+            TestDb.SqlOn("insert into crctrh (thtdat, thshop, thcrid, thinvo) values (@p0::date, @p1, '1', 1)", Tools.tiger0, Yesterday, shop);
+            TestDb.SqlOn("insert into crctrd (tdtdat, tdshop, tdcrid, tdinvo, tdsorr, tdskun, tdquty, tdsubt) values (@p0::date, @p1, '1', 1, 'S', 'X', 3, 300)", Tools.tiger0, Yesterday, shop);
+
+            JobRun run = Run("VIP", "Order", "insertTiger7");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { 3, 300m }, Tiger.Common.DBClient.GetDBData("select qty, sales from newonline_shopdata where shop = @s",
+                new[] { new System.Data.SqlClient.SqlParameter("@s", shop) }, Tools.tiger0).Tables[0].Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void VipWriteMailSendsYesterdaysSalesWithThePeriodsAdjusted()
+        {
+            string po = NewCode("PO", 12), txnt = NewCode("VR", 10);
+            int seqn = new Random().Next(100000, int.MaxValue);
+            Exec("insert into vip_refundseqn (seqn, type, txnt, state) values (@n, 'N', @t, 'P')", "@n", seqn, "@t", txnt);
+            Exec("insert into vip_adjust values (@n, 'N', @t, @po, 'X', 3, 348, 2, 232, -1, -116, 40)", "@n", seqn, "@t", txnt, "@po", po);
+
+            JobRun run = Run("VIP", "Order", "VIPWriteMail");
+            // The period is closed again, so that no later refund run takes it.
+            Exec("update vip_refundseqn set state = 'Y' where seqn = @n", "@n", seqn);
+
+            Assert.Equal("Y", run.Status);
+            DataRow mail = Rows("select title, body from vip_mail order by seqn desc limit 1").Rows[0];
+            Assert.StartsWith("唯品会" + Yesterday + "销售 共计:", mail["title"].ToString());
+            Assert.Contains(">" + seqn + "</th><th style=\"width:100px;border:1px solid black;\">" + po + "</th>", mail["body"].ToString());
+        }
+    }
 }
