@@ -484,4 +484,46 @@ namespace UnionMallSync.Tests
             Assert.Contains(">" + seqn + "</th><th style=\"width:100px;border:1px solid black;\">" + po + "</th>", mail["body"].ToString());
         }
     }
+
+    /// <summary>
+    /// The jobs of the web shop's orders (EshopOrder): the cloud database (appSettings DataAzure) is
+    /// the ERP's stand-in itself, so each order it gives is already stored here.
+    /// </summary>
+    public class EshopOrderJobTests
+    {
+        [Fact]
+        public void DownloadFinishesTheRequestedOrderAndLogsTheMarketsOrdersOnce()
+        {
+            string market = NewCode("K"), requested = NewCode("GIO"), marketOrder = NewCode("GIO");
+            Exec("insert into azure_market (ammakt) values (@m)", "@m", market);
+            foreach (string id in new[] { requested, marketOrder })
+            {
+                Exec("insert into esordh (ohtxnt, ohstat, ohmakt, ohcdat) values (@id, 'V', @m, now())", "@id", id, "@m", market);
+                Exec("insert into esordp (optxnt, opamnt, oppaym) values (@id, 99, 'ATM')", "@id", id);
+            }
+            Exec("insert into azure_userrequireorder (urtxnt) values (@id)", "@id", requested);
+
+            JobRun run = Run("Eshop", "Order", "Download");
+            JobRun again = Run("Eshop", "Order", "downloadorder");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("Y", again.Status);
+            Assert.Contains("完成:" + requested + "|", run.Log);
+            Assert.Equal("Y", Scalar("select urstat from azure_userrequireorder where urtxnt = @id", "@id", requested));
+            Assert.Equal(1L, Convert.ToInt64(Scalar("select count(*) from esordh where ohtxnt = @id", "@id", requested)));
+            Assert.Equal(1L, Convert.ToInt64(Scalar("select count(*) from azure_downloadlog where orderid = @id and status = 'V' and ptyp = 'ATM'", "@id", marketOrder)));
+        }
+
+        [Fact]
+        public void TestDownloadReadsTheOrderFromTheCloudAndCopiesNoPointsWhereItHasNone()
+        {
+            string id = NewCode("GIO");
+            Exec("insert into esordh (ohtxnt, ohstat, ohcdat) values (@id, 'V', now())", "@id", id);
+
+            JobRun run = Run("Eshop", "Order", "testDownload", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(0L, Convert.ToInt64(Scalar("select count(*) from azure_orderpoint where ptval1 = @id", "@id", id)));
+        }
+    }
 }
