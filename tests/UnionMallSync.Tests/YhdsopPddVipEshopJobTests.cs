@@ -1,5 +1,8 @@
 using System;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using Xunit;
 using static UnionMallSync.Tests.TestDb;
@@ -259,6 +262,55 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.Empty(run.Calls);
             Assert.Contains(skun + "在拼多多更新库存Error,数据库没有该款在该商城的上款记录|", run.Log);
+        }
+
+        // Runs a sheet job in a working folder of its own, the shares \\files.example\... being
+        // /files.example/... (MONO_IOMAP) and D:\ the folder D: in the working folder; gives the sheet's text.
+        private static string Sheet(string style, string method, string sheet)
+        {
+            string cwd = Environment.CurrentDirectory, work = Path.Combine(Path.GetTempPath(), "umsync-pdd");
+            Directory.CreateDirectory(Path.Combine(work, "D:/PDDProduct/补色补码"));
+            Directory.CreateDirectory("/files.example/workpage/PDD");
+            string photos = Directory.CreateDirectory("/files.example/productphoto/" + style).FullName;
+            Environment.CurrentDirectory = work;
+            try
+            {
+                Assert.Equal("Y", Run("PDD", "Product", method, style).Status);
+                return File.ReadAllText(Path.Combine(work, "D:/PDDProduct/" + sheet + style + ".xlsx"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                Directory.Delete(photos);
+            }
+        }
+
+        [Fact]
+        public void UploadProductWritesTheNewListingsSheetAndKeepsItsSkus()
+        {
+            string style = Style(5);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('PDD', @s, 'Title', '拼团T恤')", "@s", style);
+
+            string sheet = Sheet(style, "UploadProduct", "");
+
+            Assert.Contains("商品标题,拼团T恤", sheet);
+            Assert.Contains("商品市场价,199", sheet);
+            Assert.Contains("商家编码," + style, sheet);
+            Assert.Contains("总库存,10", sheet);
+            Assert.Equal(2L, Convert.ToInt64(Scalar("select count(*) from unskun where uksite = 'PDD' and ukgsku like @s || '%' and ukunum = '0'", "@s", style)));
+        }
+
+        [Fact]
+        public void GetStyleColorAddExcelWritesTheSheetOfTheSkusNotListedYet()
+        {
+            string style = Style(5);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukunum) values ('PDD', @k, @s, '0')", "@k", style + "0101", "@s", style);
+
+            string sheet = Sheet(style, "GetStyleColorAddExcel", "补色补码/");
+
+            Assert.Contains("商家编码," + style, sheet);
+            Assert.Contains("总库存,5", sheet);
+            Assert.Equal("0", Scalar("select ukunum from unskun where uksite = 'PDD' and ukgsku = @k", "@k", style + "0102"));
         }
 
         // PDD's answer to pdd.order.information.get: two of a SKU at 100, 20 off, 10 postage.
