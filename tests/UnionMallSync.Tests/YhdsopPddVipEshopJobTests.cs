@@ -172,8 +172,8 @@ namespace UnionMallSync.Tests
             // The machine's folder of the colour pictures, there since the first run (Mono can't set a new folder's
             // attributes); under Mono one folder of that name, kept in a working folder that no build looks into.
             string cwd = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "umsync-yhdsop")).FullName;
-            System.IO.Directory.CreateDirectory(@"C:\YHDSOPfile\MainProduct");
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "umsync-yhdsop")).FullName;
+            Directory.CreateDirectory(@"C:\YHDSOPfile\MainProduct");
             JobRun run;
             try { run = Run("YHDSOP", "Product", "UploadProduct", style); }
             finally { Environment.CurrentDirectory = cwd; }
@@ -343,6 +343,26 @@ namespace UnionMallSync.Tests
             Assert.Equal("WEIXIN", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'PTYPE'", "@id", id));
         }
 
+        [Fact]
+        public void DownloadSavesTheShippedOrdersAndKeepsTheirRefunds()
+        {
+            string deal = NewID("26", 14), skun = Style(5) + "0101", refund = NewID("R", 10);
+            Exec("insert into eshop_emailrole values ('PDD', 'F', 'shop@example.com'), ('PDD', 'T', 'staff@example.com') on conflict do nothing");
+            Pdd("{\"order_sn_list_get_response\":{\"total_count\":1,\"order_sn_list\":[{\"order_sn\":\"" + deal + "\"}]}}", PddOrder(deal, skun),
+                "{\"refund_increment_get_response\":{\"total_count\":1,\"refund_list\":[{\"order_sn\":\"" + deal + "\",\"id\":\"" + refund + "\",\"order_amount\":\"190.00\","
+                + "\"confirm_time\":\"2026-12-01 10:05:00\",\"after_sales_status\":\"1\",\"after_sales_type\":\"1\",\"refund_amount\":\"95.00\",\"goods_name\":\"T恤\","
+                + "\"updated_time\":\"2026-12-02 10:00:00\",\"sku_id\":\"8001\",\"outer_id\":\"" + skun + "\",\"after_sale_reason\":\"不想要了\",\"goods_number\":\"1\","
+                + "\"created_time\":\"2026-12-02 09:00:00\",\"goods_id\":\"5001\",\"receiver_name\":\"张三\",\"receiver_phone\":\"13800000000\",\"tracking_number\":\"\"}]}}");
+
+            JobRun run = Run("PDD", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("\"type\":\"pdd.order.number.list.get\",\"page\":\"1\",\"order_status\":\"1\"", run.Calls[0]["body"].ToString());
+            Assert.NotNull(Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+            Assert.Equal(new object[] { deal, 95m, "不想要了" }, Rows("select orderid, amount, reason from um_aftersale where site = 'PDD' and afterid = @r", "@r", refund).Rows[0].ItemArray);
+            Assert.Contains(run.Mails, m => m.StartsWith("PDD 退款订单" + deal));
+        }
+
         // An ERP order of the shop for the PDD order, shipped under the tracking number by the express given.
         private static string ErpOrder(string deal, string stat, string tinv, string express)
         {
@@ -395,11 +415,16 @@ namespace UnionMallSync.Tests
     {
         private static readonly string Yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
 
+        // Rows of cnselbevo (the sales and the warehouse's figures), @p the value given.
+        private static DataTable Core(string sql, string value)
+        {
+            return Tiger.Common.DBClient.GetDBData(sql, new[] { new System.Data.SqlClient.SqlParameter("@p", value) }, Tools.tiger0).Tables[0];
+        }
+
         // The shop's sales lines of a sku posted to cnselbevo: till, sale or return, units.
         private static DataTable Sales(string skun)
         {
-            return Tiger.Common.DBClient.GetDBData("select tdcrid, tdsorr, tdquty from crctrd where tdskun = @s order by tdsorr",
-                new[] { new System.Data.SqlClient.SqlParameter("@s", skun) }, Tools.tiger0).Tables[0];
+            return Core("select tdcrid, tdsorr, tdquty from crctrd where tdskun = @p order by tdsorr", skun);
         }
 
         // An ERP order paid yesterday with lines (sku, type S or R, units, price).
@@ -419,7 +444,7 @@ namespace UnionMallSync.Tests
             Exec("insert into vip_po (po, trandate) values (@po, @d::date)", "@po", po, "@d", Yesterday);
             Exec("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, @d::date, @s, 116, 2)", "@po", po, "@d", Yesterday, "@s", skun);
             // No posting of the shop is running (the job waits for it to end).
-            TestDb.ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
+            ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
 
             JobRun run = Run("VIP", "Order", "DownloadOrderByProc");
 
@@ -474,8 +499,8 @@ namespace UnionMallSync.Tests
             Exec("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, @d::date, @s, 116, 3)", "@po", po, "@d", Yesterday, "@s", skun);
             Exec("insert into vip_refundseqn (seqn, type) values (@n, 'N')", "@n", seqn);
             Exec("insert into vip_settledetail values (@n, 'N', @po, @s, 2, 232)", "@n", seqn, "@po", po, "@s", skun);
-            TestDb.ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
-            TestDb.ExecOn("insert into newonline_shopdata values (@d::date, 'CID26', 0, 0) on conflict do nothing", Tools.tiger0, "@d", Yesterday);
+            ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
+            ExecOn("insert into newonline_shopdata values (@d::date, 'CID26', 0, 0) on conflict do nothing", Tools.tiger0, "@d", Yesterday);
             // The day's orders are booked (the flag the refunds wait for).
             object flag = Scalar("select value from vip_setting where name = 'downloadOrder'");
             Exec("update vip_setting set value = 'Y' where name = 'downloadOrder'");
@@ -494,13 +519,13 @@ namespace UnionMallSync.Tests
             string skun = NewCode("VO", 13), txnt = ErpOrder(skun, "S", 2, 50m);
             Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@t, 'CFROM', 'VIP')", "@t", txnt);
             Exec("insert into syproc_hold (prshop) values ('CID26')");
-            TestDb.ExecOn("insert into syproc (prshop) values ('CID26')", Tools.tiger0);
+            ExecOn("insert into syproc (prshop) values ('CID26')", Tools.tiger0);
 
             JobRun run = Run("VIP", "Order", "postOrder");
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { "VIP", 2, 100m }, Rows("select cfrom, qty, sales from olap.eshopsales where txnt = @t", "@t", txnt).Rows[0].ItemArray);
-            Assert.Equal(0L, Convert.ToInt64(Tiger.Common.DBClient.GetScalar("select count(*) from syproc where prshop = 'CID26'", Tools.tiger0)));
+            Assert.Empty(Core("select * from syproc where prshop = @p", "CID26").Rows);
             Exec("delete from syproc_hold where prshop = 'CID26'");
         }
 
@@ -508,14 +533,13 @@ namespace UnionMallSync.Tests
         public void InsertTiger7MakesYesterdaysFiguresOfEachShop()
         {
             string shop = NewCode("S", 8);
-            TestDb.SqlOn("insert into crctrh (thtdat, thshop, thcrid, thinvo) values (@p0::date, @p1, '1', 1)", Tools.tiger0, Yesterday, shop);
-            TestDb.SqlOn("insert into crctrd (tdtdat, tdshop, tdcrid, tdinvo, tdsorr, tdskun, tdquty, tdsubt) values (@p0::date, @p1, '1', 1, 'S', 'X', 3, 300)", Tools.tiger0, Yesterday, shop);
+            SqlOn("insert into crctrh (thtdat, thshop, thcrid, thinvo) values (@p0::date, @p1, '1', 1)", Tools.tiger0, Yesterday, shop);
+            SqlOn("insert into crctrd (tdtdat, tdshop, tdcrid, tdinvo, tdsorr, tdskun, tdquty, tdsubt) values (@p0::date, @p1, '1', 1, 'S', 'X', 3, 300)", Tools.tiger0, Yesterday, shop);
 
             JobRun run = Run("VIP", "Order", "insertTiger7");
 
             Assert.Equal("Y", run.Status);
-            Assert.Equal(new object[] { 3, 300m }, Tiger.Common.DBClient.GetDBData("select qty, sales from newonline_shopdata where shop = @s",
-                new[] { new System.Data.SqlClient.SqlParameter("@s", shop) }, Tools.tiger0).Tables[0].Rows[0].ItemArray);
+            Assert.Equal(new object[] { 3, 300m }, Core("select qty, sales from newonline_shopdata where shop = @p", shop).Rows[0].ItemArray);
         }
 
         [Fact]
