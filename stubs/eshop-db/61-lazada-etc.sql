@@ -216,6 +216,20 @@ create table amsaled (
   adnpri numeric(18,2) not null default 0
 );
 
+-- Amazon: the lines of the IT (invoice) files read in (nitah) and their journals (nitah_master),
+-- emptied by AmazonProduct.DataBase before the next files
+create table nitah (
+  njline varchar(50) not null default '',
+  njnumb varchar(50) not null default '',
+  nprodc varchar(50) not null default '',
+  namnt numeric(18,2) not null default 0,
+  nunits int not null default 0
+);
+create table nitah_master (
+  njnumb varchar(50) not null default '',
+  ntdate timestamp
+);
+
 -- amazon_getsalesdata @txnt: the lines of a sales report: skun, qty, npri (net price)
 create or replace function amazon_getsalesdata(p_txnt varchar)
 returns table(skun varchar, qty int, npri numeric) language sql stable as $$

@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of Amazon (its sales reports, EDI purchase orders, listing pages and product files),
+    /// Wish (its merchant API) and the TELDATIX Shopee shop, run from the start against the stand-ins.
+    /// </summary>
+    public class AmazonWishJobTests
+    {
+        // A style of 11 characters with SKUs (colour 2 + size 2): code, colour name, size name, stock.
+        private static string Style(params string[] skus)
+        {
+            string style = NewCode("W", 10);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
+            for (int i = 0; i < skus.Length; i += 4)
+                Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand, price) values (@k, @s, left(@c, 2), @cn, right(@c, 2), @sn, @q, 99)",
+                    "@k", style + skus[i], "@s", style, "@c", skus[i], "@cn", skus[i + 1], "@sn", skus[i + 2], "@q", int.Parse(skus[i + 3]));
+            return style;
+        }
+
+        [Fact]
+        public void AmazonProductDataBaseEmptiesTheItFileTables()
+        {
+            Exec("insert into nitah (njnumb) values ('J1'); insert into nitah_master (njnumb) values ('J1')");
+
+            JobRun run = Run("Amazon", "Product", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(0L, Scalar("select count(*) from nitah"));
+            Assert.Equal(0L, Scalar("select count(*) from nitah_master"));
+        }
+
+        [Theory]
+        [InlineData("Upload", "")]
+        [InlineData("GetOnSaleInvy", "A01")]
+        [InlineData("GetRate", "")]
+        [InlineData("GetLogisticsTrace", "1")]
+        [InlineData("DownloadInventory", "TELDATIX")]
+        public void AmazonOnSaleFailsWhatTheMallDoesNotSupport(string method, string para)
+        {
+            JobRun run = Run("Amazon", "OnSale", method, para);
+
+            Assert.Equal("F", run.Status);
+            Assert.Contains(run.Log, l => l.Contains("Specified method is not supported"));
+        }
+
+        [Fact]
+        public void AmazonDownPriceBySkuKeepsThePriceOfEachProductPage()
+        {
+            string one = NewCode("B0"), two = NewCode("B0");
+            Exec("insert into um_onsaleprice (site, styleid, price) values ('AMAZON', @a, '1'), ('AMAZON2', @b, '1')", "@a", one, "@b", two);
+            Answer("www.amazon.cn", "/gp/product/" + one + "/ref=twister_dp_update", "_", "<span id=\"actualPriceValue\"><b class=\"priceLarge\">￥199.00</b></span>");
+            Answer("www.amazon.cn", "/gp/product/" + two + "/ref=twister_dp_update", "_", "<span id=\"actualPriceValue\"><b class=\"priceLarge\">￥ 88.50 - ￥ 99.00</b></span>");
+
+            JobRun run = Run("Amazon", "OnSale", "downPriceBySku");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("199.00", Scalar("select price from um_onsaleprice where site = 'AMAZON' and styleid = @a", "@a", one));
+            Assert.Equal("88.50", Scalar("select price from um_onsaleprice where site = 'AMAZON2' and styleid = @b", "@b", two));
+        }
+
+        [Fact]
+        public void AmazonUploadProductWritesTheStyleDescriptionPage()
+        {
+            string style = Style("0101", "白色", "S", "5");
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'CN', '短袖T恤', '纯棉短袖')", "@s", style);
+
+            JobRun run = Run("Amazon", "Product", "UploadProduct", style);
+
+            Assert.Equal("Y", run.Status);
+            string page = Path.Combine("/var/lib/unionmallsync/AmazonItem", DateTime.Today.ToString("yyyyMMdd"), style + ".html");
+            Assert.Contains("纯棉短袖", File.ReadAllText(page));
+        }
+
+        [Fact]
+        public void AmazonCreateProductShoesWritesTheCatalogFeedOfTheStyle()
+        {
+            string style = Style("0101", "白色", "M", "7", "0102", "白色", "L", "0");
+            Directory.CreateDirectory("D:/UnionMall/AmazonItem");
+
+            JobRun run = Run("Amazon", "Product", "createproductshoes", style);
+
+            Assert.Equal("Y", run.Status);
+            string feed = File.ReadAllText("D:/UnionMall/AmazonItem/" + style + ".xml");
+            Assert.Contains("<articleNumber>" + style + "</articleNumber>", feed);
+            Assert.Contains("<vendorSku>" + style + "0101</vendorSku>", feed);
+            Assert.Contains("<priceWithCurrency>299</priceWithCurrency>", feed);
+        }
+
+        [Fact]
+        public void AmazonUpdatePriceWritesTheFollowedPricesSheet()
+        {
+            string sku = NewCode("P");
+            Exec("insert into um_followprice (site, sku, asin, mallid, productname, qty, oldprice, curprice, newwhlprice, newprice) values ('AMAZON', @k, 'PA1', 'CA1', 'T恤', 3, 120, 110, 80, 70)", "@k", sku);
+
+            JobRun run = Run("Amazon", "Product", "UpdatePrice");
+
+            Assert.Equal("Y", run.Status);
+            string sheet = Directory.GetFiles("/var/lib/unionmallsync/PriceFollow", "*.xls", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTimeUtc).Last();
+            Assert.Contains("PA1,CA1,T恤,3,80.00,120.00,70.00,110.00,10.00", File.ReadAllText(sheet));
+        }
+        [Fact]
+        public void AmazonDownLoadOrder2SavesEachSalesReportAsAnOrderAndMailsABadSku()
+        {
+            string good = NewCode("T"), bad = NewCode("T"), sku = NewCode("A", 14);
+            Exec("insert into amsale (astxnt, ascrid) values (@g, '5'), (@b, '5')", "@g", good, "@b", bad);
+            Exec("insert into amsaled (adtxnt, adskun, adquty, adnpri) values (@g, @k, 2, 50), (@g, @k, 1, 80), (@b, 'SHORT', 1, 10)", "@g", good, "@b", bad, "@k", sku);
+
+            JobRun run = Run("Amazon", "Order", "DownLoadOrder2");
+
+            Assert.Equal("Y", run.Status);
+            object id = Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", good + "_1");
+            Assert.Equal(new object[] { sku, 3, 60m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Null(Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", bad + "_1"));
+            Assert.Contains(run.Mails, m => m.StartsWith("VIP唯品会 运行拉单时出错") && m.Contains("SHORT"));
+            Assert.Contains(run.Log, l => l.Contains(bad + "_1:找不到款号|F"));
+        }
+
+        // A listing item of the Amazon search pages: its product page and the 11-digit style in its title.
+        private static string Item(string page, string style)
+        {
+            return "<div class=\"data\"><h3 class=\"title\"><a class=\"title\" href=\"http://www.amazon.cn/dp/" + page + "\" target=\"_blank\">SELBEVO T恤 " + style
+                + "</a></h3><span class=\"price addon\"> ￥99.00</span></div>";
+        }
+
+        [Fact]
+        public void AmazonDownAllTagsTheListedSkusAndUntagsTheOthers()
+        {
+            string style = new Random().Next(100000, 999999) + "00000", gone = NewCode("G0000", 11);
+            Exec("insert into um_stylecolor (style, colrname, colrid) values (@s, '黑色', '09')", "@s", style);
+            Exec("insert into um_tagsale (channel, skuid, tag) values ('12', @g, 'SLTAG')", "@g", gone);
+            Exec("insert into um_onsaleprice (site, styleid, price) values ('AMAZON', @g, '9')", "@g", gone.Substring(0, 11));
+            Answer("www.amazon.cn", "/s/ref=sr_pg_noss", "_", "resultCount" + Item("T1", style));
+            Answer("www.amazon.cn", "/dp/T1", "_", "<input type=\"hidden\" name=\"variationDimensionValue.color_size\" value=\"黑色,M\"/>"
+                + "var initialColorImages = colorImages[defaultColor];colorImages = {\"09\":[{\"main\":[\"http://img.example/09.jpg\"]}]};");
+
+            JobRun run = Run("Amazon", "OnSale", "downAll");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(1L, Scalar("select count(*) from um_tagsale where channel = '12' and skuid = @k and tag = 'SLTAG'", "@k", style + "0902"));
+            Assert.Equal(0L, Scalar("select count(*) from um_tagsale where skuid = @g", "@g", gone));
+            Assert.Equal("N", Scalar("select status from um_onsaleprice where site = 'AMAZON' and styleid = @g", "@g", gone.Substring(0, 11)));
+            Assert.Equal("http://img.example/09.jpg", Scalar("select imageurl from um_amazonstyleimage where styleid = @s and colorid = '09'", "@s", style));
+        }
+
+        [Fact]
+        public void AmazonDownLoadRecordsWhereTheStylesShowInTheCategories()
+        {
+            string style = new Random().Next(100000, 999999) + "00001";
+            string cate = "/gp/search/rh=n:2152154051&page=";
+            Answer("www.amazon.cn", cate + "0", "_", "<h2 >类别</h2><ul><li>T恤</li></ul><a href=\"/more1\"><span class=\"refinementLink seeMore\">更多</span></a>");
+            Answer("www.amazon.cn", "/more1", "_", "SELBEVO");
+            Answer("www.amazon.cn", cate + "1", "_", "resultCount");
+            Answer("www.amazon.cn", cate + "1&page=1", "_", Item("C1", "11111111111") + Item("C2", style));
+
+            JobRun run = Run("Amazon", "OnSale", "DownLoad");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "女装", 1, 2 }, Rows("select categoryid, page, rank from um_catetagsale where channel = '12' and styleid = @s", "@s", style).Rows[0].ItemArray);
+        }
+    }
+}
