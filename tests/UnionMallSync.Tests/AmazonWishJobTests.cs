@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Specialized;
+using System.Data;
 using System.IO;
 using System.Linq;
+using System.Web;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static UnionMallSync.Tests.TestDb;
 using static UnionMallSync.Tests.TestRun;
@@ -163,6 +167,179 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { "女装", 1, 2 }, Rows("select categoryid, page, rank from um_catetagsale where channel = '12' and styleid = @s", "@s", style).Rows[0].ItemArray);
+        }
+        // Wish's merchant API: the answers to one endpoint in turn, and the forms it was sent.
+        private static void Wish(string path, params string[] answers)
+        {
+            Answer("merchant.wish.com", "/api/v1/" + path, "_", answers);
+        }
+
+        private static NameValueCollection[] Sent(JobRun run, string path)
+        {
+            return run.Calls.Where(c => (string)c["path"] == "/api/v1/" + path).Select(c => HttpUtility.ParseQueryString(c["body"].ToString())).ToArray();
+        }
+
+        [Fact]
+        public void WishDownloadSkuKeepsTheIdsOfTheProductsAndVariants()
+        {
+            string style = NewCode("W", 10);
+            Wish("product/multi-get", "{\"code\":0,\"data\":[{\"Product\":{\"id\":\"P" + style + "\",\"parent_sku\":\"" + style + "\",\"variants\":["
+                + "{\"Variant\":{\"sku\":\"" + style + "0101\",\"id\":\"V1\",\"enabled\":\"False\"}},{\"Variant\":{\"sku\":\"" + style + "0102\",\"id\":\"V2\",\"enabled\":\"True\"}}]}}]}",
+                "{\"code\":0,\"data\":[]}");
+
+            JobRun run = Run("Wish", "Product", "DownloadSku");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "0", "100", "200", "300", "400", "500", "600", "700", "800", "900" }, Sent(run, "product/multi-get").Select(f => f["start"]));
+            Assert.Equal("P" + style + " P" + style + " 0|V1 P" + style + " 1|V2 P" + style + " 0", string.Join("|", Rows("select ukusku || ' ' || ukusty || ' ' || ukunum from unskun where uksite = '52' and ukgsty = @s order by ukgsku", "@s", style)
+                .Rows.Cast<DataRow>().Select(r => r[0])));
+        }
+
+        [Fact]
+        public void WishAddItemCreatesTheProductAndItsVariantsRetryingWishsSizeName()
+        {
+            string white = NewID("白"), big = NewID("大");
+            string style = Style("0101", white, "M", "9", "0102", white, big, "3");
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'EN', 'Tee', 'Cotton tee'), (@s, 'CN', 'T恤', '')", "@s", style);
+            Exec("insert into um_wishname (kind, name, wishname) values ('COLOR', @w, 'White'), ('SIZE', @b, 'Large')", "@w", white, "@b", big);
+            Wish("product/add", "{\"code\":0,\"data\":{}}");
+            Wish("variant/add", "{\"code\":1000,\"data\":2231}", "{\"code\":0,\"data\":{}}");
+
+            JobRun run = Run("Wish", "Product", "addItem", style);
+
+            Assert.Equal("Y", run.Status);
+            NameValueCollection product = Sent(run, "product/add").Single();
+            Assert.Equal(new[] { "T恤" + style.Substring(0, 8), "Cotton tee", style, style + "0101", "White", "M", "4", "99.00", "299", "SELBEVO", "2" },
+                new[] { "name", "description", "parent_sku", "sku", "color", "size", "inventory", "price", "msrp", "brand", "shipping" }.Select(k => product[k]));
+            Assert.Equal(new[] { big, "Large" }, Sent(run, "variant/add").Select(f => f["size"]));
+        }
+
+        [Fact]
+        public void WishUpdateDescSendsTheTitleDescriptionAndTags()
+        {
+            string style = Style("0101", "白色", "M", "9");
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'EN', 'Tee', 'Soft\r\ncotton')", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('WISH', @s, 'Title', 'Cotton Tee')", "@s", style);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku) values ('WISH', @s, @s, 'P77')", "@s", style);
+            Wish("product/update", "{\"code\":0,\"data\":{}}");
+
+            JobRun run = Run("Wish", "Product", "UpdateDesc", style);
+
+            Assert.Equal("Y", run.Status);
+            NameValueCollection form = Sent(run, "product/update").Single();
+            Assert.Equal(new[] { "P77", style, "Cotton Tee", "Soft\ncotton", "otton Tee" }, new[] { "id", "parent_sku", "name", "description", "tags" }.Select(k => form[k]));
+        }
+
+        [Fact]
+        public void WishUpdateImageSendsTheStyleImagesAndFailsOnAnErrorCode()
+        {
+            string style = Style("0101", "白色", "M", "9");
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku) values ('WISH', @s, @s, 'P78')", "@s", style);
+            Exec("insert into um_styleimage (style, colr, seq, url) values (@s, '01', 1, 'http://img.example/w1.jpg')", "@s", style);
+            Wish("product/update", "{\"code\":1004,\"data\":\"no image\"}");
+
+            JobRun run = Run("Wish", "Product", "UpdateImage", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("<img src=\"http://img.example/w1.jpg\" />", Sent(run, "product/update").Single()["extra_images"]);
+            Assert.Contains(run.Log, l => l.StartsWith("更新图片失败") && l.EndsWith("|F"));
+        }
+
+        [Fact]
+        public void WishUpdateOnhandSendsTheStockAndAddsTheVariantWishLacks()
+        {
+            string white = NewID("白");
+            string style = Style("0101", white, "M", "9", "0102", white, "L", "8");
+            Exec("insert into um_wishname (kind, name, wishname) values ('COLOR', @w, 'White')", "@w", white);
+            Wish("variant/update-inventory", "{\"code\":0,\"data\":{}}", "{\"code\":1000,\"data\":2016}");
+            Wish("variant/add", "{\"code\":0,\"data\":{}}");
+
+            JobRun run = Run("Wish", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "4", "3" }, Sent(run, "variant/update-inventory").Select(f => f["inventory"]));
+            Assert.Equal("Y", Scalar("select status from um_invylog where channel = 52 and skun = @k", "@k", style + "0101"));
+            NameValueCollection add = Sent(run, "variant/add").Single();
+            Assert.Equal(new[] { style, style + "0102", "White", "L", "3" }, new[] { "parent_sku", "sku", "color", "size", "inventory" }.Select(k => add[k]));
+        }
+
+        [Fact]
+        public void WishUpdatePriceSendsEachSkusPrice()
+        {
+            string style = Style("0101", "白色", "M", "9", "0102", "白色", "L", "8");
+            Exec("insert into um_styleprice (site, style, pricetype, price) values ('WISH', @k, 'CUR', 25)", "@k", style + "0102");
+            Wish("variant/update", "{\"code\":0,\"data\":{}}");
+
+            JobRun run = Run("Wish", "Product", "UpdatePrice", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { style + "0101 99.00", style + "0102 25.00" }, Sent(run, "variant/update").Select(f => f["sku"] + " " + f["price"]));
+        }
+        // The Shopee API of the TELDATIX shop: the answers to one call (item/get, items/get, ...) in turn.
+        private static void Shopee(string path, params string[] answers)
+        {
+            Answer("partner.shopeemobile.com", "/api/v1/" + path, "_", answers);
+        }
+
+        private static JObject[] Posted(JobRun run, string path)
+        {
+            return run.Calls.Where(c => (string)c["path"] == "/api/v1/" + path).Select(c => JObject.Parse(c["body"].ToString())).ToArray();
+        }
+
+        // An item of the shop as item/get gives it: SKU, variation id, stock, ...
+        private static string ShopeeItem(params string[] variations)
+        {
+            string json = "";
+            for (int i = 0; i < variations.Length; i += 3)
+                json += (json == "" ? "" : ",") + "{\"variation_sku\":\"" + variations[i] + "\",\"variation_id\":" + variations[i + 1] + ",\"stock\":" + variations[i + 2] + "}";
+            return "{\"item\":{\"variations\":[" + json + "]}}";
+        }
+
+        [Fact]
+        public void ShopeeTeldatixUpdateOnhandSendsTheStockThatDiffersFromTheShops()
+        {
+            string style = Style("0101", "白色", "M", "9", "0102", "白色", "L", "4");
+            long item = new Random().Next(100000000, 999999999);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusty, ukusku) values ('ShopeeTeldatix', @a, @s, @i, '71'), ('ShopeeTeldatix', @b, @s, @i, '72')",
+                "@a", style + "0101", "@b", style + "0102", "@s", style, "@i", item.ToString());
+            Shopee("item/get", ShopeeItem(style + "0101", "71", "2", style + "0102", "72", "4"));
+            Shopee("items/update_variation_stock", "{\"item\":{\"item_id\":" + item + "}}");
+
+            JobRun run = Run("ShopeeTeldatix", "Product", "UpdateOnhand", style + "01");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(item, (long)Posted(run, "item/get").Single()["item_id"]);
+            JObject sent = Posted(run, "items/update_variation_stock").Single();
+            Assert.Equal(new long[] { item, 71, 9 }, new[] { "item_id", "variation_id", "stock" }.Select(k => (long)sent[k]));
+            Assert.Equal("7 Y|4 F 库存与Shopee后台一致,不更新", string.Join("|", Rows("select qty || ' ' || status || rtrim(' ' || message) from um_invylog where channel = 54 and skun like @s || '%' order by skun", "@s", style).Rows.Cast<DataRow>().Select(r => r[0])));
+        }
+
+        [Fact]
+        public void ShopeeTeldatixInsertUnskunKeepsTheIdsOfTheItemsVariations()
+        {
+            string style = NewCode("W", 10);
+            Shopee("item/get", ShopeeItem(style + "0101", "81", "1", style + "0102", "82", "1"));
+
+            JobRun run = Run("ShopeeTeldatix", "Product", "InsertUnskun", "123456");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("81 123456|82 123456", string.Join("|", Rows("select ukusku || ' ' || ukusty from unskun where uksite = 'ShopeeTeldatix' and ukgsty = @s order by ukgsku", "@s", style).Rows.Cast<DataRow>().Select(r => r[0])));
+        }
+
+        [Fact]
+        public void ShopeeTeldatixAllUpdateOnhandKeepsTheNewItemsAndSendsTheirStock()
+        {
+            string style = Style("0101", "白色", "M", "6");
+            long item = new Random().Next(100000000, 999999999);
+            Shopee("items/get", "{\"items\":[{\"item_id\":" + item + "}],\"more\":false}");
+            Shopee("item/get", ShopeeItem(style + "0101", "91", "1"));
+            Shopee("items/update_variation_stock", "{\"item\":{}}");
+
+            JobRun run = Run("ShopeeTeldatix", "Product", "AllUpdateOnhand");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(item.ToString(), Scalar("select ukusty from unskun where uksite = 'ShopeeTeldatix' and ukgsku = @k", "@k", style + "0101"));
+            Assert.Contains(Posted(run, "items/update_variation_stock"), p => (long)p["item_id"] == item && (long)p["variation_id"] == 91 && (long)p["stock"] == 6);
         }
     }
 }
