@@ -341,5 +341,97 @@ namespace UnionMallSync.Tests
             Assert.Equal(item.ToString(), Scalar("select ukusty from unskun where uksite = 'ShopeeTeldatix' and ukgsku = @k", "@k", style + "0101"));
             Assert.Contains(Posted(run, "items/update_variation_stock"), p => (long)p["item_id"] == item && (long)p["variation_id"] == 91 && (long)p["stock"] == 6);
         }
+        // An EDI folder of the server, D:\UnionMall\amazonedi\<step>\<shop>\, emptied: under MONO_IOMAP the
+        // program lists it by its Windows name and reads and writes its files by that name with '/' for '\',
+        // so both names are one folder here. Returns the folder of the shop AAY0Z by the second name.
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int symlink(string target, string link);
+
+        private static string Edi(string step)
+        {
+            foreach (string shop in new[] { "GZWYM", "AAY0Z" })
+            {
+                string dir = Path.GetFullPath("D:/UnionMall/amazonedi/" + step + "/" + shop);
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+                Directory.CreateDirectory(dir);
+                string windows = @"D:\UnionMall\amazonedi\" + step + @"\" + shop + @"\";
+                if (!Directory.Exists(windows))
+                    symlink(dir, windows);
+            }
+            return "D:/UnionMall/amazonedi/" + step + "/AAY0Z/";
+        }
+
+        // A purchase order of the Amazon vendor shop in the ERP: its lines' SKUs, 2 ordered each.
+        private static string Po(params string[] skus)
+        {
+            string po = NewCode("PO");
+            Exec("insert into esamzp (appono, apshop) values (@po, 'CIA02')", "@po", po);
+            for (int i = 0; i < skus.Length; i++)
+                Exec("insert into esamzd (adpono, adline, adskun, adquty) values (@po, @l, @k, 2)", "@po", po, "@l", i + 1, "@k", skus[i]);
+            return po;
+        }
+
+        // An answer file the EDI link sends, without the blanks between its tags.
+        private static string Flat(string file)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), @">\s+<", "><");
+        }
+
+        [Fact]
+        public void AmazonDownloadPOReadsThePurchaseOrdersAndTheAsinMappings()
+        {
+            string po = NewCode("PO"), sku = NewCode("A", 14), fresh = Edi("NEW");
+            Edi("COMFIRM");
+            string ok = Edi("OK");
+            File.WriteAllText(fresh + "采购单1.xml", "<PurchaseOrder><PurchaseOrderNumber>" + po + "</PurchaseOrderNumber><Item><SKU>" + sku + "</SKU><Quantity>3</Quantity><Price>45.50</Price></Item></PurchaseOrder>");
+            File.WriteAllText(fresh + "PCMapping_AAY0Z_1.txt", "P_ASIN\tASIN\tEAN\nPA9\tCA9\t" + sku + "\n");
+
+            JobRun run = Run("Amazon", "Order", "DownloadPO");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "CIA02", "采购单1.xml", "N" }, Rows("select apshop, apfile, apstat from esamzp where appono = @po", "@po", po).Rows[0].ItemArray);
+            Assert.Equal(new object[] { sku, 3, 45.50m }, Rows("select adskun, adquty, adpric from esamzd where adpono = @po", "@po", po).Rows[0].ItemArray);
+            Assert.True(File.Exists("D:/UnionMall/amazonedi/COMFIRM/AAY0Z/" + po + ".XML"));
+            Assert.Contains(run.Mails, m => m.StartsWith("AMAZONE下载PO单完成" + po));
+            Assert.Equal(new object[] { "CA9", "PA9" }, Rows("select ukusku, ukusty from unskun where uksite = 'AMAZON2' and ukgsku = @k", "@k", sku).Rows[0].ItemArray);
+            Assert.True(File.Exists(ok + "PCMapping_AAY0Z_1.txt"));
+        }
+
+        [Fact]
+        public void AmazonComfirmPOAcknowledgesTheErpSkusAndSendsTheOrderOnToShipping()
+        {
+            string sku = NewCode("A", 14), confirm = Edi("COMFIRM"), po = Po(sku, "NOSUCHSKU"), none = Po("NOSUCHSKU");
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, left(@k, 11), '01', '01', 'A')", "@k", sku);
+            string ship = Edi("SENGDGOODS"), ok = Edi("OK"), answers = Edi("OUT");
+            File.WriteAllText(confirm + po + ".XML", "");
+            File.WriteAllText(confirm + none + ".XML", "");
+
+            JobRun run = Run("Amazon", "Order", "ComfirmPO");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("C 2 0|R 0", string.Join("|", new[] { po, none }.Select(p => Scalar("select apstat || ' ' || string_agg(adaqty::text, ' ' order by adline) from esamzp join esamzd on adpono = appono where appono = @p group by apstat", "@p", p))));
+            Assert.Contains("<SKU>" + sku + "</SKU><Quantity>2</Quantity>", Flat(answers + "POA_" + po + ".xml"));
+            Assert.True(File.Exists(ship + po + ".XML"));
+            Assert.True(File.Exists(ok + none + ".XML"));
+            Assert.Contains(run.Mails, m => m.StartsWith("AMAZONE发送POA完成") && m.Contains(po));
+        }
+
+        [Fact]
+        public void AmazonSendComfirmPOSendsTheShippingNoticeOfTheAcceptedLines()
+        {
+            string sku = NewCode("A", 14), ship = Edi("SENGDGOODS"), po = Po(sku);
+            Exec("update esamzd set adaqty = 2 where adpono = @po", "@po", po);
+            string ok = Edi("OK"), answers = Edi("OUT");
+            File.WriteAllText(ship + po + ".XML", "");
+
+            JobRun run = Run("Amazon", "Order", "SendComfirmPO");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("S", Scalar("select apstat from esamzp where appono = @po", "@po", po));
+            Assert.Contains("<SKU>" + sku + "</SKU><Quantity>2</Quantity>", Flat(answers + "ASN_" + po + ".xml"));
+            Assert.True(File.Exists(ok + po + ".XML"));
+            Assert.Contains(run.Mails, m => m.StartsWith("AMAZON发送发货确认PO单完成"));
+        }
     }
 }
