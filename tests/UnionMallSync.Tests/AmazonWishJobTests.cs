@@ -28,8 +28,14 @@ namespace UnionMallSync.Tests
             return style;
         }
 
+        // The first column of the rows, joined by "|".
+        private static string Joined(string sql, params object[] nameValues)
+        {
+            return string.Join("|", Rows(sql, nameValues).Rows.Cast<DataRow>().Select(r => r[0]));
+        }
+
         [Fact]
-        public void AmazonProductDataBaseEmptiesTheItFileTables()
+        public void AmazonProductDownloadEmptiesTheItFileTables()
         {
             Exec("insert into nitah (njnumb) values ('J1'); insert into nitah_master (njnumb) values ('J1')");
 
@@ -106,9 +112,10 @@ namespace UnionMallSync.Tests
             JobRun run = Run("Amazon", "Product", "UpdatePrice");
 
             Assert.Equal("Y", run.Status);
-            string sheet = Directory.GetFiles("/var/lib/unionmallsync/PriceFollow", "*.xls", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTimeUtc).Last();
+            string sheet = Directory.GetFiles("/var/lib/unionmallsync/PriceFollow/AMAZON").OrderBy(File.GetLastWriteTimeUtc).Last();
             Assert.Contains("PA1,CA1,T恤,3,80.00,120.00,70.00,110.00,10.00", File.ReadAllText(sheet));
         }
+
         [Fact]
         public void AmazonDownLoadOrder2SavesEachSalesReportAsAnOrderAndMailsABadSku()
         {
@@ -168,6 +175,7 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { "女装", 1, 2 }, Rows("select categoryid, page, rank from um_catetagsale where channel = '12' and styleid = @s", "@s", style).Rows[0].ItemArray);
         }
+
         // Wish's merchant API: the answers to one endpoint in turn, and the forms it was sent.
         private static void Wish(string path, params string[] answers)
         {
@@ -191,8 +199,7 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new[] { "0", "100", "200", "300", "400", "500", "600", "700", "800", "900" }, Sent(run, "product/multi-get").Select(f => f["start"]));
-            Assert.Equal("P" + style + " P" + style + " 0|V1 P" + style + " 1|V2 P" + style + " 0", string.Join("|", Rows("select ukusku || ' ' || ukusty || ' ' || ukunum from unskun where uksite = '52' and ukgsty = @s order by ukgsku", "@s", style)
-                .Rows.Cast<DataRow>().Select(r => r[0])));
+            Assert.Equal("P" + style + " P" + style + " 0|V1 P" + style + " 1|V2 P" + style + " 0", Joined("select ukusku || ' ' || ukusty || ' ' || ukunum from unskun where uksite = '52' and ukgsty = @s order by ukgsku", "@s", style));
         }
 
         [Fact]
@@ -311,7 +318,7 @@ namespace UnionMallSync.Tests
             Assert.Equal(item, (long)Posted(run, "item/get").Single()["item_id"]);
             JObject sent = Posted(run, "items/update_variation_stock").Single();
             Assert.Equal(new long[] { item, 71, 9 }, new[] { "item_id", "variation_id", "stock" }.Select(k => (long)sent[k]));
-            Assert.Equal("7 Y|4 F 库存与Shopee后台一致,不更新", string.Join("|", Rows("select qty || ' ' || status || rtrim(' ' || message) from um_invylog where channel = 54 and skun like @s || '%' order by skun", "@s", style).Rows.Cast<DataRow>().Select(r => r[0])));
+            Assert.Equal("7 Y|4 F 库存与Shopee后台一致,不更新", Joined("select qty || ' ' || status || rtrim(' ' || message) from um_invylog where channel = 54 and skun like @s || '%' order by skun", "@s", style));
         }
 
         [Fact]
@@ -323,7 +330,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("ShopeeTeldatix", "Product", "InsertUnskun", "123456");
 
             Assert.Equal("Y", run.Status);
-            Assert.Equal("81 123456|82 123456", string.Join("|", Rows("select ukusku || ' ' || ukusty from unskun where uksite = 'ShopeeTeldatix' and ukgsty = @s order by ukgsku", "@s", style).Rows.Cast<DataRow>().Select(r => r[0])));
+            Assert.Equal("81 123456|82 123456", Joined("select ukusku || ' ' || ukusty from unskun where uksite = 'ShopeeTeldatix' and ukgsty = @s order by ukgsku", "@s", style));
         }
 
         [Fact]
