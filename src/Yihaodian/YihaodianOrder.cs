@@ -440,7 +440,7 @@ namespace UnionMallSync.Yihaodian
             // not numeric.
             int orderid = int.Parse(OrderManager.Instance.GetDTOrderProperty(OrderID).FindByOrderIDKey(OrderID, "YHDID").Value.Trim());
             string erpshipno = MyController.GetExpressNo(OrderID);
-            string shipname = MyController.GetShipCompanyName(erpshipno, "");
+            string shipname = MyController.GetShipCompanyName(OrderID, "");
             string shipid = string.Empty;
             // The supplier code depends only on whether the carrier name contains "EMS".
             if (shipname.Contains("EMS"))
