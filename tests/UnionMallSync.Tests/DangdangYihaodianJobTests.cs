@@ -385,5 +385,218 @@ namespace UnionMallSync.Tests
             Assert.Equal("99", Scalar("select price from um_onsaleprice where site = 'YIHAODIAN' and styleid = @s and pricetype = '' and status = 'Y'", "@s", sku));
             Assert.Equal("", Tags("8", gone));
         }
+            // ---- DangdangProduct ----
+
+        // The folder D:\UnionMall\DangDangItem that DangdangProduct names: under Mono the folder D: in the working folder.
+        private const string DdFolder = "D:/UnionMall/DangDangItem";
+
+        // A style of two SKUs (01 01: 7 in stock, 01 02: 3) at 159 (tag 199) in a Dangdang category with the sale
+        // properties colour and size; listed: on Dangdang as item I+style, its SKUs' ids S1, S2.
+        private static string DdStyle(bool listed, bool category = true)
+        {
+            string style = NewCode("D", 10), catg = new Random().Next(100000, 999999).ToString();
+            Exec("insert into um_style (style, brand, oriprice, price, defaultcolr) values (@s, 'GIO', 199, 159, '01')", "@s", style);
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'CN', 'T恤', '好')", "@s", style);
+            Skun(style + "0101", 7);
+            Skun(style + "0102", 3);
+            Exec("update um_skun set colrname = '白', sizename = 'S', price = 159 where style = @s", "@s", style);
+            if (category)
+            {
+                Exec("insert into um_category (site, categoryid, categoryname, categorytype) values ('DANGDANG', @c, 'T恤', 0)", "@c", catg);
+                Exec("insert into um_stylecategory (site, styleid, categoryid, categorytype) values ('DANGDANG', @s, @c, 0)", "@s", style, "@c", catg);
+                Exec("insert into um_property (site, categoryid, propertyid, propertyname, issalesproperty, sortorder) values ('DANGDANG', @c, '501', '颜色', 'Y', 1), ('DANGDANG', @c, '503', '尺码', 'Y', 2)", "@c", catg);
+            }
+            if (listed)
+                Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty, ukunum) values ('DANGDANG', @s || '0101', @s, 'S1', 'I' || @s, '0'), ('DANGDANG', @s || '0102', @s, 'S2', 'I' || @s, '0')", "@s", style);
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;desc&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            return style;
+        }
+
+        [Fact]
+        public void DangdangUploadProductAddsTheStyleNotOnDangdangWithItsSkus()
+        {
+            string style = DdStyle(false);
+            Dd("dangdang.items.list.get", "<r></r>");
+            Dd("dangdang.item.add", "<r>发布商品成功</r>");
+            Dd("dangdang.items.publiccolumns.set", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UploadProduct", style);
+
+            Done(run);
+            Assert.Contains("bar_code=" + style, (string)run.CallsTo("dangdang.items.list.get").First()["query"]);
+            string sent = (string)run.CallsTo("dangdang.item.add").Single()["body"];
+            Assert.Equal(new[] { style, "199", "5", "159.00", style + "0101" }, Sent(run.CallsTo("dangdang.item.add").Single(), "itemBarcode", "marketPrice", "stockCount", "unitPrice", "outerItemID"));
+            Assert.Contains("<stockCount>1</stockCount><unitPrice>159.00</unitPrice><outerItemID>" + style + "0102<", sent);
+            Assert.Single(run.CallsTo("dangdang.items.publiccolumns.set"));
+        }
+
+        [Fact]
+        public void DangdangUploadProductOfAStyleWithoutDangdangCategoryMailsIt()
+        {
+            string style = DdStyle(false, false);
+
+            JobRun run = Run("Dangdang", "Product", "UploadProduct", style);
+
+            Done(run);
+            Assert.Contains(run.Log, l => l == style + "没有选择当当商城Category|F");
+            Assert.Contains(run.Mails, m => m.StartsWith("当当 更新商品" + style + "时出错\n"));
+            Assert.Empty(run.Calls.Where(c => (string)c["host"] == "api.open.dangdang.com"));
+        }
+
+        [Fact]
+        public void DangdangUpdateDescSendsTheListedItemsDetail()
+        {
+            string style = DdStyle(true);
+            Dd("dangdang.item.detail.update", "<r>发布商品成功</r>");
+            Dd("dangdang.items.publiccolumns.set", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdateDesc", style);
+
+            Done(run);
+            Assert.Equal(new[] { "I" + style, style, "5", "159.00", style + "0101" }, Sent(run.CallsTo("dangdang.item.detail.update").Single(), "itemID", "itemBarcode", "stockCount", "unitPrice", "outerItemID"));
+            Assert.Contains("<itemDetail><![CDATA[<p>desc</p>]]></itemDetail>", (string)run.CallsTo("dangdang.item.detail.update").Single()["body"]);
+        }
+
+        [Fact]
+        public void DangdangUpdateImageOfTheListedItemMailsThatItsPhotosAreMissing()
+        {
+            string style = DdStyle(true);
+
+            JobRun run = Run("Dangdang", "Product", "UpdateImage", style);
+
+            Done(run);
+            Assert.Contains(run.Mails, m => m.StartsWith("当当 更新商品" + style + "图片时出错\n"));
+            Assert.Empty(run.CallsTo("dangdang.items.pics.set"));
+        }
+
+        [Fact]
+        public void DangdangUpdatePublicColumnsPutsTheListedItemInTheTop8()
+        {
+            string style = DdStyle(true);
+            Dd("dangdang.items.publiccolumns.set", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdateCategory", style);
+
+            Done(run);
+            Assert.Contains("<itemID>I" + style + "</itemID><publicColumnList>top8>>0</publicColumnList>", (string)run.CallsTo("dangdang.items.publiccolumns.set").Single()["body"]);
+        }
+
+        [Fact]
+        public void DangdangUpdateOnhandSendsTheSkusStock()
+        {
+            string style = DdStyle(true);
+            Dd("dangdang.item.stock.update", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdateOnhand", style + "0101");
+
+            Done(run);
+            Assert.Contains("oit=" + style + "0101", (string)run.CallsTo("dangdang.item.stock.update").Single()["query"]);
+            Assert.Contains("stk=5", (string)run.CallsTo("dangdang.item.stock.update").Single()["query"]);
+            Assert.Equal(5, Scalar("select qty from um_iteminvy where site = 'DANGDANG' and skun = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void DangdangUpdatePriceSendsThePricesOfTheListedStyle()
+        {
+            string style = DdStyle(true);
+            Dd("dangdang.items.price.update", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdatePrice", style + "0101");
+
+            Done(run);
+            string sent = (string)run.CallsTo("dangdang.items.price.update").Single()["body"];
+            Assert.Equal(new[] { style + "0101", "159.00" }, Sent(run.CallsTo("dangdang.items.price.update").Single(), "outerItemID", "unitPrice"));
+            Assert.Contains("<outerItemID>" + style + "0102</outerItemID>", sent);
+        }
+
+        [Fact]
+        public void DangdangUpdatePriceItemsTriesAgainOnceAndMailsTheRefusal()
+        {
+            string style = DdStyle(true);
+            Dd("dangdang.items.price.update", "<r>系统繁忙</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdatePriceItems", style);
+
+            Done(run);
+            Assert.Equal(2, run.CallsTo("dangdang.items.price.update").Count);
+            Assert.Contains(run.Log, l => l == "更新商品" + style + "价格时出错|F");
+            Assert.Contains(run.Mails, m => m.StartsWith("当当 更新商品" + style + "价格时出错\n"));
+        }
+
+        [Fact]
+        public void DangdangUpdatePriceItemSendsEachListedSkusPrice()
+        {
+            string style = DdStyle(true);
+            Answer("api.dangdang.com", "/v2/updateItemsInfo.php", "_", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdatePriceItem", style);
+
+            Done(run);
+            Assert.Equal(2, run.Calls.Count(c => (string)c["path"] == "/v2/updateItemsInfo.php"));
+            Assert.Contains(run.Calls, c => ((string)c["query"]).Contains("marketPrice=199&oit=" + style + "0102&pr=159.00&"));
+        }
+
+        [Fact]
+        public void DangdangDownloadSkuKeepsTheSkusOfTheItemsOnAndOffSale()
+        {
+            string on = NewCode("N", 14), off = NewCode("F", 14);
+            Dd("dangdang.items.list.get", "<r><totalInfo><pageTotal>1</pageTotal></totalInfo><ItemsList><ItemInfo><itemID>I" + on + "</itemID></ItemInfo><ItemInfo><itemID>I" + off + "</itemID></ItemInfo></ItemsList></r>");
+            Dd("dangdang.item.get", "<r><ItemDetail><itemState>上架</itemState><SpecilaItemInfo><outerItemID>" + on + "</outerItemID><subItemID>S" + on + "</subItemID></SpecilaItemInfo></ItemDetail></r>",
+                "<r><ItemDetail><itemState>下架</itemState><SpecilaItemInfo><outerItemID>" + off + "</outerItemID><subItemID>S" + off + "</subItemID></SpecilaItemInfo></ItemDetail></r>");
+
+            JobRun run = Run("Dangdang", "Product", "DownloadSku", "all");
+
+            Done(run);
+            Assert.Contains("datatype=8990", (string)run.CallsTo("dangdang.items.list.get").First()["query"]);
+            Assert.Equal("S" + on + "/0", Kept("DANGDANG", on));
+            Assert.Equal("S" + off + "/1", Kept("DANGDANG", off));
+            Assert.Equal("I" + on, Scalar("select ukusty from unskun where uksite = 'DANGDANG' and ukgsku = @k", "@k", on));
+        }
+
+        [Theory]
+        [InlineData("SaveUploadStyleXml")]
+        [InlineData("SaveUpdateStyleXml")]
+        public void DangdangSaveStyleXmlKeepsTheItemAndSkuIdsOfDangdangsAnswer(string method)
+        {
+            string sku = NewCode("X", 14);
+            JobRun run = Run("Dangdang", "Product", method, "  <?xml version=\"1.0\"?><r><Result><ItemsIDList>- <ItemIDInfo><itemID>I" + sku + "</itemID><SpecialItemInfo><outerItemID>" + sku
+                + "</outerItemID><subItemID>S" + sku + "</subItemID></SpecialItemInfo></ItemIDInfo></ItemsIDList></Result></r>");
+
+            Done(run);
+            Assert.Equal("S" + sku + "/0", Kept("DANGDANG", sku));
+            Assert.Equal("I" + sku, Scalar("select ukusty from unskun where uksite = 'DANGDANG' and ukgsku = @k", "@k", sku));
+        }
+
+        [Fact]
+        public void DangdangSetpublicsectionPutsEveryItemOnSaleInTheTop8()
+        {
+            System.IO.Directory.CreateDirectory(DdFolder);
+            Dd("dangdang.items.list.get", "<r><totalInfo><pageTotal>1</pageTotal></totalInfo><ItemsList><ItemInfo><itemID>11</itemID></ItemInfo><ItemInfo><itemID>12</itemID></ItemInfo></ItemsList></r>");
+            Dd("dangdang.items.publiccolumns.set", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "Setpublicsection");
+
+            Done(run);
+            Assert.All(run.CallsTo("dangdang.items.list.get"), c => Assert.Contains("its=9999", (string)c["query"]));
+            string sent = (string)run.CallsTo("dangdang.items.publiccolumns.set").Single()["body"];
+            Assert.Contains("<itemID>11</itemID>", sent);
+            Assert.Contains("<publicColumnList>top8&gt;&gt;0</publicColumnList>", sent);
+            Assert.Contains("<itemID>12</itemID>", sent);
+        }
+
+        [Fact]
+        public void DangdangSetCODWritesTheCashOnDeliveryFileOfTheItemsWithout()
+        {
+            System.IO.Directory.CreateDirectory(DdFolder);
+            Answer("api.dangdang.com", "/v2/searchItems.php", "_", "<r><totalInfo><pageTotal>1</pageTotal></totalInfo><ItemsList><ItemInfo><itemID>21</itemID></ItemInfo><ItemInfo><itemID>22</itemID></ItemInfo></ItemsList></r>");
+
+            JobRun run = Run("Dangdang", "Product", "DangDangSetCOD");
+
+            Done(run);
+            Assert.Equal(2, run.Calls.Count(c => ((string)c["query"]).Contains("is_cod=9995&its=9999&p=1&")));
+            string file = System.IO.File.ReadAllText(DdFolder + "/COD.xml");
+            Assert.Contains("<itemID>21</itemID>", file);
+            Assert.Contains("<itemID>22</itemID>", file);
+        }
     }
 }
