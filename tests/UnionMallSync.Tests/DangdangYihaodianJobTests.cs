@@ -85,7 +85,7 @@ namespace UnionMallSync.Tests
                 : "<errInfos><errorCode>E1</errorCode><errorDes>" + error + "</errorDes><pkInfo>1</pkInfo></errInfos><errorCount>1</errorCount><updateCount>0</updateCount>");
         }
 
-        // A listing of getProductMerchant's answers: id, productId, outerId, name, code, canSale.
+        // A listing of getProductMerchant's answer (its productId: id + 1).
         private static string YMerchant(long id, string outerId, string name, string code, int canSale = 1)
         {
             return "<productMerchantList><canSale>" + canSale + "</canSale><id>" + id + "</id><outerId>" + outerId + "</outerId><productCname>" + name + "</productCname><productCode>" + code
@@ -120,8 +120,7 @@ namespace UnionMallSync.Tests
         {
             string paid = NewCode("9", 9), unpaid = NewCode("8", 9), sku = NewCode("D", 14);
             Dd("dangdang.orders.list.get", DdList(paid, unpaid), DdList(paid, unpaid), DdList());
-            Answer("api.open.dangdang.com", "/openapi/rest", "dangdang.order.details.get",
-                DdOrder(paid, "101", "顾客下单|2026-12-01 10:00:00;顾客已付款|2026-12-01 10:05:00", "货到付款", sku),
+            Dd("dangdang.order.details.get", DdOrder(paid, "101", "顾客下单|2026-12-01 10:00:00;顾客已付款|2026-12-01 10:05:00", "货到付款", sku),
                 DdOrder(unpaid, "101", "顾客下单|2026-12-01 10:00:00", "网银", sku));
 
             JobRun run = Run("Dangdang", "Order", "Download");
@@ -135,7 +134,8 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Log, l => l.StartsWith("DangDang付款时间为空:" + unpaid));
             Assert.Contains(run.CallsTo("dangdang.orders.list.get"), c => ((string)c["query"]).Contains("os=-100"));
         }
-            [Fact]
+
+        [Fact]
         public void DangdangCompletedSendsTheExpressOfTheShippedOrder()
         {
             string dd = NewCode("9", 9), sku = NewCode("D", 14);
@@ -203,7 +203,8 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { dd, "已发货", "2026-12-02 09:00:00", "网银" },
                 Rows("select mallorderid, status, statustime, remark from um_mallorderstatus where eshopid = @id and site = 'DANGDANG'", "@id", id).Rows[0].ItemArray);
         }
-            [Fact]
+
+        [Fact]
         public void DangdangOnSaleDownLoadTagsTheListedSkusAndUntagsTheGoneOnes()
         {
             string sku = NewCode("D", 12) + "01", gone = NewCode("G", 14), item = new Random().Next(10000000, 99999999).ToString();
@@ -211,7 +212,7 @@ namespace UnionMallSync.Tests
             Exec("insert into um_stylesize (style, sizename, sizeid) values (@s, 'M', '02')", "@s", sku.Substring(0, 11));
             Exec("insert into um_tagsale (channel, skuid, tag) values ('4', @k, 'SLTAG')", "@k", gone);
             Answer("shop.dangdang.com", "/5081", "_", "<span><a href=\"#\">1</a></span><span class=\"next\"><div class=\"shop_photo_item\"><h3><a href=\"http://product.dangdang.com/" + item
-                + ".html\" target=\"_blank\" title=\"T 12345678\" >T</a></h3></div><div class=\"turn_bottom\">");
+                + ".html\" target=\"_blank\" title=\"T 12345678\" >T</a></h3><h3><a href=\"http://product.dangdang.com/1" + item + ".html\" target=\"_blank\" title=\"T 12345678\" >T</a></h3></div><div class=\"turn_bottom\">");
             Answer("product.dangdang.com", "/" + item + ".html", "_", "<script language=\"javascript\">var prdJson =[{\"prdid\":\"1\",\"color\":\"01 white\",\"size\":\"M\",\"salePrice\":\"89.00\"}]</script>");
 
             JobRun run = Run("Dangdang", "OnSale", "DownLoad");
@@ -221,6 +222,8 @@ namespace UnionMallSync.Tests
             Assert.Equal("89.00", Scalar("select price from um_onsaleprice where site = 'DANGDANG' and styleid = @s and status = 'Y'", "@s", sku.Substring(0, 11) + "0102"));
             Assert.Equal("", Tags("4", gone));
             Assert.Contains("p=1", (string)run.Calls.First()["query"]);
+            // The item that no SKU of the shop maps to is skipped.
+            Assert.DoesNotContain(run.Calls, c => (string)c["path"] == "/1" + item + ".html");
         }
 
         // Dangdang's category list: one category with an attribute of two options (X is none) and the sale attributes colour and size.
@@ -314,7 +317,7 @@ namespace UnionMallSync.Tests
 
             Done(run);
             Assert.Equal(new[] { "1756", "4321", "SF12345678" }, Sent(run.Calls.Single(), "deliverySupplier", "id", "merchantExpressNbr"));
-            Assert.Equal("更新订单物流信息失败SF12345678,订单状态错误 1", string.Join(",", Rows("select olrmrk from esordl where oltxnt = @id order by olcdat, olrmrk desc", "@id", id).Rows.Cast<DataRow>().Select(r => r[0])));
+            Assert.Equal("更新订单物流信息失败SF12345678,订单状态错误 1", string.Join(",", Rows("select olrmrk from esordl where oltxnt = @id order by olcdat", "@id", id).Rows.Cast<DataRow>().Select(r => r[0])));
         }
 
         [Fact]
@@ -371,12 +374,14 @@ namespace UnionMallSync.Tests
         [Fact]
         public void YihaodianOnSaleDownLoadTagsTheListedSkusAtTheirPrice()
         {
-            string sku = NewCode("Y", 14), gone = NewCode("G", 14), code = new Random().Next(100000, 999999).ToString();
+            string sku = NewCode("Y", 14), gone = NewCode("G", 14), code = new Random().Next(100000, 999999).ToString(), style = new Random().Next(10000, 99999) + "123456";
             Exec("insert into unskun (uksite, ukusku, ukgsku, ukunum) values ('YIHAODIAN', @c, @k, '0')", "@c", code, "@k", sku);
             Exec("insert into um_tagsale (channel, skuid, tag) values ('8', @k, 'SLTAG')", "@k", gone);
             Answer("search.yihaodian.com", "/s/c0-b0-a-s1-v0-p1-price-k佐丹奴", "_", "<li class=\"latestnewtotalpage\">共1页</li><a id=\"pdlink2_1\" href=\"http://www.yihaodian.com/product/" + code + "\" target=\"_blank\" title=\"T\"");
             Answer("www.yihaodian.com", "/product/" + code, "_", "<input id=\"product_C1_S1\" type=\"hidden\" value=\"1\"/> <input id=\"product_1_name\" value=\"T恤\" type=\"hidden\"/> <input id=\"product_1_code\" value=\"" + code
-                + "\" type=\"hidden\"/> <input id=\"product_1_listPrice\" value=\"99\" type=\"hidden\"/><input type=\"hidden\" id=\"size_map_C1\" value=\"S1;\"/>");
+                + "\" type=\"hidden\"/> <input id=\"product_1_listPrice\" value=\"99\" type=\"hidden\"/><input type=\"hidden\" id=\"size_map_C1\" value=\"S1;\"/>"
+                + "<input id=\"product_C2_S2\" type=\"hidden\" value=\"2\"/> <input id=\"product_2_name\" value=\"T " + style + "\" type=\"hidden\"/> <input id=\"product_2_code\" value=\"1"
+                + code + "\" type=\"hidden\"/> <input id=\"product_2_listPrice\" value=\"50\" type=\"hidden\"/>");
 
             JobRun run = Run("Yihaodian", "OnSale", "DownLoad");
 
@@ -384,8 +389,11 @@ namespace UnionMallSync.Tests
             Assert.Equal("SLTAG", Tags("8", sku));
             Assert.Equal("99", Scalar("select price from um_onsaleprice where site = 'YIHAODIAN' and styleid = @s and pricetype = '' and status = 'Y'", "@s", sku));
             Assert.Equal("", Tags("8", gone));
+            // A colour and size that the page's size map doesn't pair is not on sale.
+            Assert.Equal("", Tags("8", style));
         }
-            // ---- DangdangProduct ----
+
+        // ---- DangdangProduct ----
 
         // The folder D:\UnionMall\DangDangItem that DangdangProduct names: under Mono the folder D: in the working folder.
         private const string DdFolder = "D:/UnionMall/DangDangItem";
