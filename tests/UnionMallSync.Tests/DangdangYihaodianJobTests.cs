@@ -307,6 +307,21 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Log, l => l.StartsWith("更新订单物流信息成功1234567890123"));
         }
 
+        // Order steps that Yihaodian doesn't support: the row fails with the reason.
+        [Theory]
+        [InlineData("SaveOrder", "")]
+        [InlineData("Cancel", "")]
+        [InlineData("Refund", "")]
+        [InlineData("GotAPayment", "GIOCN1")]
+        [InlineData("VerifyOrder", "GIOCN1")]
+        public void YihaodianOrderStepsItDoesNotSupportFail(string method, string para)
+        {
+            JobRun run = Run("Yihaodian", "Order", method, para);
+
+            Assert.Equal("F", run.Status);
+            Assert.Contains(run.Log, l => l.Contains(new NotSupportedException().Message) && l.EndsWith("|F"));
+        }
+
         [Fact]
         public void YihaodianCompletedLogsTheShipmentYihaodianRefused()
         {
