@@ -10,12 +10,15 @@ namespace Tiger.Web
     /// <summary>
     /// A browser session with a mall's back office (the maker's Tiger.Web.SimpleProxy), written from
     /// its callers: Init posts the login form, then GetResource and PostData ask for pages with the
-    /// cookies that the session was given. The callers read and close the responses.
+    /// cookies that the session was given. The callers read the responses; as a browser leaves a
+    /// page, the session closes the last response when it asks for the next page (the login's
+    /// response, that callers only test for null, would hold its connection otherwise).
     /// </summary>
     public class SimpleProxy
     {
         private readonly CookieContainer cookies = new CookieContainer();
         private string referer;
+        private HttpWebResponse last;
 
         /// <summary>
         /// The cookies of the session.
@@ -76,6 +79,8 @@ namespace Tiger.Web
 
         private HttpWebRequest CreateRequest(string url, int timeout)
         {
+            if (last != null)
+                last.Close();
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.CookieContainer = cookies;
             request.Timeout = timeout;
@@ -103,6 +108,7 @@ namespace Tiger.Web
             }
             cookies.Add(response.Cookies);
             referer = response.ResponseUri.ToString();
+            last = response;
             return response;
         }
     }
