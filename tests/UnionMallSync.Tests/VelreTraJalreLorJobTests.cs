@@ -42,6 +42,7 @@ namespace UnionMallSync.Tests
             Enumerable.Reverse(BitConverter.GetBytes(offset * 60)).ToArray().CopyTo(zone, 44);
             string file = Path.Combine(Path.GetTempPath(), NewID("zone"));
             File.WriteAllBytes(file, zone);
+            string tz = Environment.GetEnvironmentVariable("TZ");
             Environment.SetEnvironmentVariable("TZ", file);
             TimeZoneInfo.ClearCachedData();
             try
@@ -50,7 +51,7 @@ namespace UnionMallSync.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("TZ", null);
+                Environment.SetEnvironmentVariable("TZ", tz);
                 TimeZoneInfo.ClearCachedData();
                 File.Delete(file);
             }
@@ -138,7 +139,7 @@ namespace UnionMallSync.Tests
             Api(Velre, "confirmOrders", "null");
             Api(Velre, "confirmDelivery", "null", 5);
 
-            JobRun run = Run("VelreTra", "Order", "Completed", id);
+            JobRun run = Run("VelreTra", "Order", "SendGood", id);
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(order, (string)Sent(run, "confirmOrders")[0]["orderId"]);
@@ -170,12 +171,14 @@ namespace UnionMallSync.Tests
             string style = NewCode("S", 10), sku = style + "0501";
             Exec("insert into um_style (style, brand) values (@s, 'G')", "@s", style);
             Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '05', '01', 6)", "@k", sku, "@s", style);
-            Api(Velre, "updateStock", "null");
+            Api(Velre, "updateStock", "null", 3);
 
             JobRun run = Run("VelreTra", "Product", "UpdateOnhand", style);
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { sku, 4 }, new object[] { (string)Sent(run, "updateStock")[0]["sku"], (int)Sent(run, "updateStock")[0]["quantity"] });
+            // The platform's refusal is logged.
+            Assert.Contains("updateStock: refused|", run.Log);
         }
 
         [Fact]
@@ -184,27 +187,41 @@ namespace UnionMallSync.Tests
             string style = NewCode("S", 10), sku = style + "0501";
             Exec("insert into um_style (style, brand) values (@s, 'BLS')", "@s", style);
             Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '05', '01', 1)", "@k", sku, "@s", style);
-            Api(Jalre, "updateStock", "null");
+            Api(Jalre, "updateStock", "null", 3);
 
             JobRun run = Run("JalreLor", "Product", "UpdateOnhand", style);
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(Jalre, (string)run.Calls.Single()["host"]);
             Assert.Equal(0, (int)Sent(run, "updateStock")[0]["quantity"]);
+            Assert.Contains("updateStock: refused|", run.Log);
         }
 
-        [Fact]
-        public void VelreTraUpdatePriceWritesTheFollowedPricesToASheet()
+        // The sheet of followed prices that UpdatePrice of the site's handler wrote into the folder.
+        private static string PriceSheet(string site, string folder)
         {
             string style = NewCode("S", 10);
             Exec("insert into um_followprice (site, sku, productname, oriprice, curprice, oldwhlprice, newwhlprice) values ('VELRETRA', @s, '衬衫', 199, 99, 80, 70)", "@s", style);
             DateTime start = DateTime.Now.AddSeconds(-1);
 
-            JobRun run = Run("VelreTra", "Product", "UpdatePrice");
+            JobRun run = Run(site, "Product", "UpdatePrice");
 
             Assert.Equal("Y", run.Status);
-            string sheet = File.ReadAllText(new DirectoryInfo("/var/lib/unionmallsync/PriceFollow/VELRETRA/").GetFiles().Single(f => f.LastWriteTime >= start).FullName);
+            string sheet = File.ReadAllText(new DirectoryInfo("/var/lib/unionmallsync/PriceFollow/" + folder + "/").GetFiles().Single(f => f.LastWriteTime >= start).FullName);
             Assert.Contains(style, sheet);
+            return sheet;
+        }
+
+        [Fact]
+        public void VelreTraUpdatePriceWritesTheFollowedPricesToASheet()
+        {
+            Assert.Contains("okbuy现供价", PriceSheet("VelreTra", "VELRETRA"));
+        }
+
+        [Fact]
+        public void JalreLorUpdatePriceWritesVelreTrasFollowedPricesToItsOwnSheet()
+        {
+            Assert.Contains("70", PriceSheet("JalreLor", "JALRELOR"));
         }
 
         // ---- JalreLorOrder ----
