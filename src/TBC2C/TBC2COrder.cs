@@ -1887,7 +1887,7 @@ namespace UnionMallSync.TBC2C
                     catch (Exception ex)
                     {
                         //生单失败时标记拉单失败，避免丢失对应关系后重复生单
-                        Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TaobaoSetting.UNION_MALL_NAME, TaobaoSetting.UNION_MALL_ID, TaobaoSetting.APP_KEY);
+                        Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TBC2CSetting.UNION_MALL_NAME, TBC2CSetting.UNION_MALL_ID, TBC2CSetting.APP_KEY);
                         processMsg = TBC2CSetting.UNION_MALL_ID + "拉单错误信息 " + order.deal_code + " " + ex.Message;
                         err = new Response();
                         err.IsError = true;

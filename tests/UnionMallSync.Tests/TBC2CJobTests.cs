@@ -270,6 +270,23 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownLoadTradeDetailQimenMarksATradeThatCannotBeSavedFailedOnTheShop()
+        {
+            string tid = NewTid(), sku;
+            string trade = PaidTrade(tid, out sku).Replace("2026-12-01 10:00:00", "yesterday");
+            Qimen("selbevo.order.getorddetail", "{\"IsError\":false,\"Result\":" + Newtonsoft.Json.JsonConvert.ToString(trade) + "}");
+            Qimen("selbevo.qimen.saveprocessorder", "{\"IsError\":false}");
+
+            JobRun run = Run("TBC2C", "Order", "DownLoadTradeDetailQimen", tid);
+
+            Ok(run);
+            string body = Body(run, "selbevo.qimen.saveprocessorder");
+            Assert.Contains("eid=&estatus=F&nick=" + Uri.EscapeDataString("佐丹奴掌柜"), body);
+            Assert.Contains("tid=" + tid, body);
+            Assert.Contains(run.Mails, m => m.Contains(" DownLoadTradeDetailQimen err TBC2C拉单错误信息 " + tid));
+        }
+
+        [Fact]
         public void DownLoadTradeDetailQimenPushOnlyMarksATradeAlreadyShipped()
         {
             string tid = NewTid();
