@@ -1,0 +1,183 @@
+using System;
+using System.Linq;
+using System.Web;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of the JD BM shop and the JD flash-sale shop (JDBM and JDFLASH order, product and
+    /// on-sale handlers), run from the start against the stand-ins.
+    /// </summary>
+    public class JDBMJDFlashJobTests
+    {
+        // JD's open platform as JDBMSetting.Url names it.
+        private static void Bm(string method, params string[] bodies)
+        {
+            Answer("gw.api.360buy.com", "/routerjson", method, bodies);
+        }
+
+        // JD's open platform as JDFLASHSetting.Url names it.
+        private static void Flash(string method, params string[] bodies)
+        {
+            Answer("api.jd.com", "/routerjson", method, bodies);
+        }
+
+        private static void Ok(JobRun run)
+        {
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+        }
+
+        // The 360buy_param_json of the i-th call to a JD method.
+        private static string Param(JobRun run, string method, int i = 0)
+        {
+            return HttpUtility.ParseQueryString((string)run.CallsTo(method)[i]["query"])["360buy_param_json"];
+        }
+
+        // A style (11 characters) with one SKU per stock given: colour 01, sizes 01, 02, ...
+        private static string NewStyle(params int[] onhands)
+        {
+            string style = NewCode("J");
+            Sql("insert into um_style (style, oriprice, price) values (@p0, 199, 159)", style);
+            for (int i = 0; i < onhands.Length; i++)
+                Sql("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@p0 || '010' || @p1, @p0, '01', '黑色', '0' || @p1, 'S' || @p1, @p2)", style, (i + 1).ToString(), onhands[i]);
+            return style;
+        }
+
+        // An ERP order of the shop (CFROM JINGDONG, SFROM site) for the JD order crefe, with more properties.
+        private static string NewOrder(string site, string crefe, string stat, string tinv, params string[] props)
+        {
+            string txnt = NewCode("GIOCN", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv, ohcdat) values (@t, @s, @i, now())", "@t", txnt, "@s", stat, "@i", tinv);
+            props = new[] { "CREFE", crefe, "CFROM", "JINGDONG", "SFROM", site }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@t, @p, @v)", "@t", txnt, "@p", props[i], "@v", props[i + 1]);
+            return txnt;
+        }
+
+        private static string Prop(string txnt, string prop)
+        {
+            return (string)Scalar("select oivalu from esordi where oitxnt = @t and oiprop = @p", "@t", txnt, "@p", prop);
+        }
+
+        // JD's answer to 360buy.order.get: the order in its state, one SKU at 100 (two of them, 10 off by coupon).
+        private static string JdOrder(string deal, string skun, string state)
+        {
+            return "{\"order_get_response\":{\"code\":\"0\",\"order\":{\"orderInfo\":{\"order_id\":\"" + deal + "\",\"vender_id\":\"1\",\"pay_type\":\"4-在线支付\","
+                + "\"order_total_price\":\"200.00\",\"order_payment\":\"190.00\",\"order_seller_price\":\"190.00\",\"freight_price\":\"0.00\",\"seller_discount\":\"10.00\","
+                + "\"delivery_type\":\"任意时间\",\"order_state\":\"" + state + "\",\"order_state_remark\":\"\",\"invoice_info\":\"不需要开具发票\",\"order_remark\":\"\","
+                + "\"order_start_time\":\"2026-12-01 10:00:00\",\"order_end_time\":\"\",\"payment_confirm_time\":\"2026-12-01 10:05:00\",\"pin\":\"buyer1\","
+                + "\"consignee_info\":{\"fullname\":\"张三\",\"telephone\":\"\",\"mobile\":\"13800000000\",\"full_address\":\"上海黄浦区某路1号\",\"province\":\"上海\",\"city\":\"黄浦区\",\"county\":\"\"},"
+                + "\"item_info_list\":[{\"sku_id\":\"6001\",\"ware_id\":\"5001\",\"jd_price\":\"100.00\",\"sku_name\":\"衬衫\",\"product_no\":\"\",\"gift_point\":\"0\",\"outer_sku_id\":\"" + skun + "\",\"item_total\":\"2\"}],"
+                + "\"coupon_detail_list\":[{\"order_id\":\"" + deal + "\",\"sku_id\":\"6001\",\"coupon_type\":\"20-套装优惠\",\"coupon_price\":\"10.00\"}]}}}}";
+        }
+
+        // JD's answer to 360buy.order.search: the orders of the ids given.
+        private static string JdSearch(params string[] deals)
+        {
+            return "{\"order_search_response\":{\"code\":\"0\",\"order_search\":{\"order_total\":" + deals.Length + ",\"order_info_list\":["
+                + string.Join(",", deals.Select(d => "{\"order_id\":\"" + d + "\",\"order_end_time\":\"2014-02-10 10:00:00\"}")) + "]}}}";
+        }
+
+        private const string PrintData = "{\"order_printdata_response\":{\"order_printdata\":{\"cky2_name\":\"LBP-上海\"}}}";
+
+        [Fact]
+        public void JDBMDownloadSavesTheOrdersWaitingToShipAsErpOrders()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101";
+            Bm("360buy.order.search", JdSearch(deal));
+            Bm("360buy.order.print.data.get", PrintData);
+            Bm("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
+
+            JobRun run = Run("JDBM", "Order", "Download");
+
+            Ok(run);
+            string txnt = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal);
+            Assert.Equal("JDBM", Prop(txnt, "SFROM"));
+            Assert.Equal(new object[] { skun, 2, 95m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @t", "@t", txnt).Rows[0].ItemArray);
+            Assert.Contains("\"order_state\":\"WAIT_SELLER_STOCK_OUT\"", Param(run, "360buy.order.search"));
+        }
+
+        [Fact]
+        public void JDBMDownloadLeavesAnOrderAlreadySavedAlone()
+        {
+            string deal = NewID("9", 10);
+            NewOrder("JDBM", deal, "V", "");
+            Bm("360buy.order.search", JdSearch(deal));
+
+            JobRun run = Run("JDBM", "Order", "Download");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+            Assert.Empty(run.CallsTo("360buy.order.get"));
+        }
+
+        [Fact]
+        public void JDBMCompletedShipsTheOrderWithItsWaybill()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder("JDBM", deal, "Y", "SF1234567", "SLEND", "SFE");
+            Bm("360buy.order.get", JdOrder(deal, "X", "WAIT_SELLER_STOCK_OUT"));
+            Bm("360buy.order.sop.outstorage", "{\"order_sop_outstorage_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBM", "Order", "Completed", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":467,\"order_id\":\"" + deal + "\",\"trade_no\":\"" + deal + "\",\"waybill\":\"SF1234567\"}", Param(run, "360buy.order.sop.outstorage"));
+            Assert.Contains(run.Log, l => l.StartsWith("JDBMOrder Completed(" + txnt + ")执行成功"));
+        }
+
+        [Fact]
+        public void JDBMReCompletedShipsTheSavedOrdersStillWaitingAtJD()
+        {
+            string deal = NewID("9", 10);
+            NewOrder("JDBM", deal, "Y", "SF7654321", "SLEND", "SFE");
+            Bm("360buy.order.search", JdSearch(deal));
+            Bm("360buy.order.get", JdOrder(deal, "X", "WAIT_SELLER_STOCK_OUT"));
+            Bm("360buy.order.sop.outstorage", "{\"order_sop_outstorage_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBM", "Order", "ReCompleted", "x");
+
+            Ok(run);
+            Assert.Contains("\"waybill\":\"SF7654321\"", Param(run, "360buy.order.sop.outstorage"));
+        }
+
+        [Fact]
+        public void JDBMDownloadEndTimeKeepsTheEndTimeOfTheFinishedOrders()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder("JDBM", deal, "Y", "");
+            Bm("360buy.order.search", JdSearch(deal));
+
+            JobRun run = Run("JDBM", "Order", "DownloadEndTime");
+
+            Ok(run);
+            Assert.Equal("2014-02-10 10:00:00", Prop(txnt, "JDEND"));
+            Assert.Contains("\"order_state\":\"FINISHED_L\"", Param(run, "360buy.order.search"));
+        }
+
+        [Fact]
+        public void JDBMRefundFollowsTheExchangesOfTheReturnList()
+        {
+            string deal = NewID("9", 10);
+            Bm("360buy.after.search", "{\"after_search_response\":{\"after\":{\"total_num\":\"1\",\"return_infos\":[{\"return_item_list\":[{\"order_id\":\"" + deal + "\",\"attachment_code\":\"A1\"}]}]}}}");
+
+            JobRun run = Run("JDBM", "Order", "Refund");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from es_jdexchangefollow where orderid = @d and code = 'A1'", "@d", deal));
+        }
+
+        [Fact]
+        public void JDBMJobsThatOnlyAskJDSendTheirRequest()
+        {
+            Bm("360buy.delivery.logistics.get", "{}");
+            Assert.Single(Run("JDBM", "Order", "JDGENExpress").CallsTo("360buy.delivery.logistics.get"));
+            JobRun run = Run("JDBM", "Order", "VerifyOrder", "x");
+            Ok(run);
+            Assert.Empty(run.Calls);
+        }
+    }
+}
