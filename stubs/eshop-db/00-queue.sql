@@ -15,6 +15,6 @@ create table um_executelog (
   id       serial primary key,
   sequence uuid not null,
   message  text,
-  status   varchar(10),
+  status   varchar(100),
   logtime  timestamp not null default now()
 );

@@ -179,5 +179,112 @@ namespace UnionMallSync.Tests
             Ok(run);
             Assert.Empty(run.Calls);
         }
+            // The SKU kept on the site under the mall's SKU id (and ware id).
+        private static void Kept(string site, string skun, string mallSku, string ware = "")
+        {
+            Sql("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty) values (@p0, @p1, substr(@p1, 1, 11), @p2, @p3)", site, skun, mallSku, ware);
+        }
+
+        [Fact]
+        public void JDBMSaveJDIDByStyleKeepsTheMallSkuAndWareIds()
+        {
+            string style = NewStyle(3);
+            Kept("JDBM", style + "0101", "");
+            Bm("360buy.sku.custom.get", "{\"sku_custom_get_response\":{\"code\":\"0\",\"sku\":{\"sku_id\":\"9001\",\"ware_id\":\"8001\"}}}");
+
+            JobRun run = Run("JDBM", "Product", "saveJDIDByStyle", style);
+
+            Ok(run);
+            Assert.Contains("\"outer_id\":\"" + style + "0101\"", Param(run, "360buy.sku.custom.get"));
+            Assert.Equal(new object[] { "9001", "8001", "0" }, Rows("select ukusku, ukusty, ukunum from unskun where uksite = 'JDBM' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void JDBMDownloadSkuKeepsTheMallSkuIdsOfTheQueuedStyles()
+        {
+            string style = NewStyle(3);
+            Kept("JDBM", style + "0101", "");
+            Sql("insert into um_styleupload (site, style) values ('JDBM', @p0)", style);
+            Bm("360buy.sku.custom.get", "{\"sku_custom_get_response\":{\"code\":\"0\",\"sku\":{\"sku_id\":\"9002\",\"ware_id\":\"8002\"}}}");
+
+            JobRun run = Run("JDBM", "Product", "DownloadSku");
+
+            Ok(run);
+            Assert.Equal("9002", Scalar("select ukusku from unskun where uksite = 'JDBM' and ukgsku = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void JDBMUpdateOnhandSendsTheStockLessTheBuffer()
+        {
+            string style = NewStyle(7);
+            Kept("JDBM", style + "0101", "7001");
+            Bm("360buy.sku.stock.update", "{\"ware_sku_stock_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBM", "Product", "UpdateOnhand", style);
+
+            Ok(run);
+            Assert.Equal("{\"outer_id\":\"" + style + "0101\",\"quantity\":\"5\",\"sku_id\":\"7001\"}", Param(run, "360buy.sku.stock.update"));
+            Assert.Equal(5, Scalar("select qty from um_iteminvy where site = 'JDBM' and skun = @k", "@k", style + "0101"));
+            Assert.Equal("Y", Scalar("select status from um_invylog where channel = 45 and skun = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void JDBMUpdateOnhandOfASkuJDRefusesLogsTheRefusal()
+        {
+            string skun = NewStyle(4) + "0101";
+            Kept("JDBM", skun, "7002");
+            Bm("360buy.sku.stock.update", "{\"error_response\":{\"code\":\"10100\",\"zh_desc\":\"该sku不属于这个商家\"}}");
+
+            JobRun run = Run("JDBM", "Product", "UpdateOnhand", skun);
+
+            Assert.Contains("\"quantity\":\"2\"", Param(run, "360buy.sku.stock.update"));
+            Assert.Equal("F", Scalar("select status from um_invylog where channel = 45 and skun = @k", "@k", skun));
+            Assert.Empty(run.Mails);
+        }
+
+        [Fact]
+        public void JDBMUpdateDescSendsTheMallHtmlToEachWare()
+        {
+            string style = NewStyle(1);
+            Kept("JDBM", style + "0101", "4001", "3001");
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "Get360BuyAllHtml",
+                Soap("<Get360BuyAllHtmlResponse xmlns=\"http://tempuri.org/\"><Get360BuyAllHtmlResult>&lt;p class=\"a\"&gt;#1&lt;/p&gt;</Get360BuyAllHtmlResult></Get360BuyAllHtmlResponse>"));
+            Bm("360buy.ware.update", "{\"ware_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBM", "Product", "UpdateDesc", style);
+
+            Ok(run);
+            Assert.Contains("<site>JINGDONG</site>", (string)run.CallsTo("Get360BuyAllHtml")[0]["body"]);
+            Assert.Equal("{\"ware_id\": 3001,\"notes\":\"<p class='a'>1</p>\"}", Param(run, "360buy.ware.update"));
+        }
+
+        [Fact]
+        public void JDBMProductJobsTheShopDoesNotSupportFailTheirRow()
+        {
+            foreach (string method in new[] { "FreeShipping", "Shipping", "UpdatePrice", "UpdateImageByProp" })
+                Assert.Equal("F", Run("JDBM", "Product", method).Status);
+            foreach (string method in new[] { "UpdateCategory", "UpdateProperties", "UpdateImage", "UploadProduct" })
+                Assert.Equal("F", Run("JDBM", "Product", method, NewCode("J")).Status);
+        }
+            [Fact]
+        public void JDBMOnSaleDownLoadSavesWhatIsOnSaleAtThePromotionPrice()
+        {
+            string style = NewStyle(4);
+            Bm("jingdong.seller.promotion.list", "{\"jingdong_seller_promotion_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promotion_v_o_s\":[{\"promo_id\":\"77\"}]}}");
+            Bm("jingdong.seller.promotion.sku.list", "{\"jingdong_seller_promotion_sku_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promo_sku_v_o_s\":[{\"sku_id\":\"6101\",\"promo_price\":\"139.00\"}]}}");
+            Bm("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":1,\"ware_infos\":[{\"ware_id\":\"5101\",\"item_num\":\"" + style + "\"}]}}");
+            Bm("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"<p>x</p>\",\"skus\":[{\"sku_id\":\"6101\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"},"
+                + "{\"sku_id\":\"6102\",\"outer_id\":\"X1\",\"jd_price\":\"1.00\",\"stock_num\":\"1\"}]}}}");
+
+            JobRun run = Run("JDBM", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Contains("\"promo_id\":\"77\"", Param(run, "jingdong.seller.promotion.sku.list"));
+            Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '45' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Equal("139.00", Scalar("select price from um_onsaleprice where site = 'JDBM' and styleid = @k", "@k", style + "0101"));
+            Assert.Equal(new object[] { "6101", "5101" }, Rows("select ukusku, ukusty from unskun where uksite = 'JDBM' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+            // A SKU JD keeps without the ERP SKU (outer_id) is mailed, not saved.
+            Assert.Contains(run.Mails, m => m.StartsWith("JDBM 以下商品需要填写外部SKU") && m.Contains("京东SKU:6102"));
+        }
     }
 }
