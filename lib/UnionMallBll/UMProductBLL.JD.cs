@@ -113,11 +113,11 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The audits still to be checked: style, auditId, auditType.
+        /// The audits still to be checked: style, auditId, auditType, modifydate.
         /// </summary>
         public DataTable JDVC_CheckAuditQueue()
         {
-            return Query("select style, auditid as \"auditId\", audittype as \"auditType\" from jdvc_auditqueue where done = 'N' order by createtime");
+            return Query("select style, auditid as \"auditId\", audittype as \"auditType\", modifydate from jdvc_auditqueue where done = 'N' order by createtime");
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace UnionMallBll
         /// </summary>
         public void JDVC_UpdateAuditQueue(string styleID, string auditID, string state, string done)
         {
-            Exec("update jdvc_auditqueue set state = @state, done = @done where style = @style and auditid = @auditid",
+            Exec("update jdvc_auditqueue set state = @state, done = @done, modifydate = now() where style = @style and auditid = @auditid",
                 P("@state", state), P("@done", done), P("@style", styleID), P("@auditid", auditID));
         }
 
@@ -209,17 +209,17 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// Forgets a return order, before it is saved again.
+        /// Forgets the lines of a return order, before they are saved again (its head is saved first).
         /// </summary>
         public void JDVC_ClearReturnData(string returnID)
         {
-            Exec("delete from jdvc_returnhead where returnid = @id; delete from jdvc_returndetail where returnid = @id", P("@id", returnID));
+            Exec("delete from jdvc_returndetail where returnid = @id", P("@id", returnID));
         }
 
         public void JDVC_SaveReturnHead(string returnID, string returnNo, string deliverCenter, string stockName, string address, short totalNum, string code,
             string stateName, string provider, string createDate)
         {
-            Exec("insert into jdvc_returnhead values (@id, @no, @center, @stock, @address, @total, @code, @state, @provider, @created)",
+            Exec("delete from jdvc_returnhead where returnid = @id; insert into jdvc_returnhead values (@id, @no, @center, @stock, @address, @total, @code, @state, @provider, @created)",
                 P("@id", returnID), P("@no", returnNo), P("@center", deliverCenter), P("@stock", stockName), P("@address", address), P("@total", (int)totalNum),
                 P("@code", code), P("@state", stateName), P("@provider", provider), P("@created", createDate));
         }

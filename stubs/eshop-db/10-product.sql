@@ -361,7 +361,8 @@ create table jdvc_auditqueue (
   code       varchar(20) not null default '',
   state      varchar(20) not null default '',
   done       varchar(1) not null default 'N',
-  createtime timestamp not null default now()
+  createtime timestamp not null default now(),
+  modifydate timestamp not null default now()
 );
 create table jdvc_ware (
   skuid    varchar(100) not null,

@@ -286,5 +286,129 @@ namespace UnionMallSync.Tests
             // A SKU JD keeps without the ERP SKU (outer_id) is mailed, not saved.
             Assert.Contains(run.Mails, m => m.StartsWith("JDBM 以下商品需要填写外部SKU") && m.Contains("京东SKU:6102"));
         }
+            [Fact]
+        public void JDFlashCompletedShipsTheOrderWithItsWaybill()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder("JDFLASH", deal, "Y", "YT1234567", "SLEND", "YTO");
+            Flash("360buy.order.get", JdOrder(deal, "X", "WAIT_SELLER_STOCK_OUT"));
+            Flash("360buy.order.sop.outstorage", "{\"order_sop_outstorage_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDFLASH", "Order", "Completed", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":463,\"order_id\":\"" + deal + "\",\"trade_no\":\"" + deal + "\",\"waybill\":\"YT1234567\"}", Param(run, "360buy.order.sop.outstorage"));
+            Assert.Contains(run.Log, l => l.StartsWith("JDFLASHOrder Completed(" + txnt + ")执行成功"));
+        }
+
+        [Fact]
+        public void JDFlashCompletedLeavesAnOrderJDShippedAlready()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder("JDFLASH", deal, "Y", "YT1", "SLEND", "YTO");
+            Flash("360buy.order.get", JdOrder(deal, "X", "FINISHED_L"));
+
+            JobRun run = Run("JDFLASH", "Order", "Completed", txnt);
+
+            Ok(run);
+            Assert.Contains("JDFLASH发货状态:" + txnt + "已经出库|", run.Log);
+            Assert.Empty(run.CallsTo("360buy.order.sop.outstorage"));
+        }
+
+        [Fact]
+        public void JDFlashReCompletedShipsTheSavedOrdersStillWaitingAtJD()
+        {
+            string deal = NewID("9", 10);
+            NewOrder("JDFLASH", deal, "Y", "SF7654321", "SLEND", "SFE");
+            Flash("360buy.order.search", JdSearch(deal));
+            Flash("360buy.order.get", JdOrder(deal, "X", "WAIT_SELLER_STOCK_OUT"));
+            Flash("360buy.order.sop.outstorage", "{\"order_sop_outstorage_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDFLASH", "Order", "ReCompleted", "x");
+
+            Ok(run);
+            Assert.Contains("\"waybill\":\"SF7654321\"", Param(run, "360buy.order.sop.outstorage"));
+        }
+
+        [Fact]
+        public void JDFlashDownloadEndTimeKeepsTheEndTimeOfTheFinishedOrders()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder("JDFLASH", deal, "Y", "");
+            Flash("360buy.order.search", JdSearch(deal));
+
+            JobRun run = Run("JDFLASH", "Order", "DownloadEndTime");
+
+            Ok(run);
+            Assert.Equal("2014-02-10 10:00:00", Prop(txnt, "JDEND"));
+            Assert.Contains("\"start_date\":\"2014-02-01 00:00:00\"", Param(run, "360buy.order.search"));
+        }
+
+        [Fact]
+        public void JDFlashRefundFollowsTheExchangesOfTheReturnList()
+        {
+            string deal = NewID("9", 10);
+            Flash("360buy.after.search", "{\"after_search_response\":{\"after\":{\"total_num\":\"1\",\"return_infos\":[{\"return_item_list\":[{\"order_id\":\"" + deal + "\",\"attachment_code\":\"A2\"}]}]}}}");
+
+            JobRun run = Run("JDFLASH", "Order", "Refund");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from es_jdexchangefollow where orderid = @d and code = 'A2'", "@d", deal));
+        }
+
+        [Fact]
+        public void JDFlashJobsThatOnlyAskJDSendTheirRequest()
+        {
+            Flash("360buy.delivery.logistics.get", "{}");
+            Assert.Single(Run("JDFLASH", "Order", "JDGENExpress").CallsTo("360buy.delivery.logistics.get"));
+            Flash("jingdong.vc.searchbrandperformanceinfo", "{}");
+            JobRun run = Run("JDFLASH", "Order", "Download");
+            Ok(run);
+            Assert.Equal("{\"searchType\":\"2\",\"daysCode\":\"1\",\"pageIndex\":\"1\",\"pageSize\":\"10\"}", Param(run, "jingdong.vc.searchbrandperformanceinfo"));
+        }
+
+        // A vendor-centre ware of an ERP SKU.
+        private static void VcWare(string waid, string skun)
+        {
+            Exec("insert into jdvc_ware (skuid, sku, waid, wareid) values (@w, @k, @w, @w)", "@w", waid, "@k", skun);
+        }
+
+        [Fact]
+        public void JDFlashGetPurchaseOrderActionSavesThePurchaseOrdersAndTheirLines()
+        {
+            string po = NewID("PO"), waid = NewID("W"), skun = NewStyle(1) + "0101";
+            VcWare(waid, skun);
+            Flash("jingdong.vc.getpurchaseorderlist", "{\"jingdong_vc_getpurchaseorderlist_responce\":{\"code\":\"0\",\"jos_order_result_dto\":{\"record_count\":\"1\",\"purchase_order_list\":[{\"order_id\":\"" + po
+                + "\",\"created_date\":\"1479047596000\",\"state\":\"1\",\"state_name\":\"新订单\",\"status\":\"1\",\"total_price\":\"300.00\"}]}}}");
+            Flash("jingdong.vc.getdetailbyorderid", "{\"jingdong_vc_getdetailbyorderid_responce\":{\"code\":\"0\",\"jos_detail_result_dto\":{\"purchase_allocation_detail_list\":[{\"ware_id\":\"" + waid
+                + "\",\"confirm_num\":\"3\",\"actual_num\":\"3\",\"purchase_price\":\"100.00\",\"totoal_price\":\"300.00\"},{\"ware_id\":\"W0\",\"confirm_num\":\"1\"}]}}}");
+
+            JobRun run = Run("JDFLASH", "Order", "GetPurchaseOrderAction");
+
+            Ok(run);
+            Assert.Contains("\"order_id\":\"" + po + "\"", Param(run, "jingdong.vc.getdetailbyorderid"));
+            Assert.Equal(new object[] { "300.00", DateTimeOffset.FromUnixTimeMilliseconds(1479047596000).LocalDateTime.ToString("yyyy-MM-dd HH:mm:ss") },
+                Rows("select totalprice, createddate from jdvc_purchasehead where orderid = @o", "@o", po).Rows[0].ItemArray);
+            // A line of a ware the ERP doesn't know is left out.
+            Assert.Equal(new object[] { skun, "3", "100.00" }, Rows("select giosku, confirmnum, purchaseprice from jdvc_purchasedetail where orderid = @o", "@o", po).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
+        public void JDFlashGetReturnOrderActionSavesTheReturnOrdersAndTheirLines()
+        {
+            string ret = NewID("R"), waid = NewID("W"), skun = NewStyle(1) + "0101";
+            VcWare(waid, skun);
+            Flash("jingdong.vc.return.order.list.page.get", "{\"jingdong_vc_return_order_list_page_get_responce\":{\"code\":\"0\",\"roResultDto\":{\"recordCount\":\"1\",\"roDtoList\":[{\"returnId\":\"" + ret
+                + "\",\"createDate\":\"1479047596000\",\"stockName\":\"上海仓\",\"totalNum\":\"2\",\"returnStateName\":\"已完成\"}]}}}");
+            Flash("jingdong.vc.get.return.order.detail", "{\"jingdong_vc_get_return_order_detail_responce\":{\"code\":\"0\",\"detailResultDto\":{\"detailDtoList\":[{\"bizCode\":\"B1\",\"wareId\":\"" + waid
+                + "\",\"factNum\":\"2\",\"returnsNum\":\"2\",\"returnsPrice\":\"90.00\",\"totalPrice\":\"180.00\"}]}}}");
+
+            JobRun run = Run("JDFLASH", "Order", "GetReturnOrderAction");
+
+            Ok(run);
+            Assert.Contains("\"returnStates\":\"18\"", Param(run, "jingdong.vc.return.order.list.page.get"));
+            Assert.Equal(new object[] { "上海仓", 2 }, Rows("select stockname, totalnum from jdvc_returnhead where returnid = @r", "@r", ret).Rows[0].ItemArray);
+            Assert.Equal(new object[] { skun, "2", "180.00" }, Rows("select giosku, returnsnum, totalprice from jdvc_returndetail where returnid = @r", "@r", ret).Rows[0].ItemArray);
+        }
     }
 }
