@@ -410,5 +410,74 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { "上海仓", 2 }, Rows("select stockname, totalnum from jdvc_returnhead where returnid = @r", "@r", ret).Rows[0].ItemArray);
             Assert.Equal(new object[] { skun, "2", "180.00" }, Rows("select giosku, returnsnum, totalprice from jdvc_returndetail where returnid = @r", "@r", ret).Rows[0].ItemArray);
         }
+            // The jos_result_dto of a vendor-centre method's answer.
+        private static void Vc(string method, string dto, params string[] more)
+        {
+            Flash(method, new[] { dto }.Concat(more).Select(d => "{\"" + method.Replace(".", "_") + "_responce\":{\"code\":\"0\",\"jos_result_dto\":" + d + "}}").ToArray());
+        }
+
+        [Fact]
+        public void JDFlashGetOnsaleStyleKeepsTheWaresOfEachVendorCentreCategory()
+        {
+            string skun = NewStyle(1) + "0101", ware = NewID("8", 8);
+            Vc("jingdong.vc.item.categories.find", "{\"is_success\":true,\"result\":[{\"id\":\"1349\"}]}");
+            Vc("jingdong.vc.item.products.find", "{\"is_success\":true,\"result\":[{\"ware_id\":\"" + ware + "\",\"sale_state\":\"1\",\"is_gaea\":\"0\"},{\"ware_id\":\"7\",\"sale_state\":\"1\",\"is_gaea\":\"0\"}]}", "{\"is_success\":true,\"result\":[]}");
+            // The second ware's product JD fails to give is left out.
+            Vc("jingdong.vc.item.product.get", "{\"is_success\":true,\"single_obj\":{\"full_category_name1\":\"服饰---男装---衬衫\",\"cid1\":\"1349\",\"name\":\"衬衫\",\"wareId\":\"" + ware
+                + "\",\"skuList\":[{\"itemNum\":\"" + skun + "\",\"skuId\":\"" + ware + "1\"}]}}", "{\"is_success\":false}");
+
+            JobRun run = Run("JDFLASH", "OnSale", "GetOnsaleStyle");
+
+            Ok(run);
+            Assert.Contains("\"category_id\": \"1349\"", Param(run, "jingdong.vc.item.products.find"));
+            Assert.Equal(new object[] { ware + "1", ware, "男装", "1349" }, Rows("select waid, wareid, cate2, cid from jdvc_ware where sku = @k", "@k", skun).Rows[0].ItemArray);
+            Assert.Equal(2, run.CallsTo("jingdong.vc.item.product.get").Count);
+            Assert.Equal(0L, Scalar("select count(*) from jdvc_ware where wareid = '7'"));
+        }
+
+        [Fact]
+        public void JDFlashCheckAuditQueueKeepsTheWaresOfAnApprovedApply()
+        {
+            string style = NewStyle(1), apply = NewID("A"), ware = NewID("8", 8);
+            Exec("insert into jdvc_auditqueue (style, auditid, audittype) values (@s, @a, 'Update')", "@s", style, "@a", apply);
+            Vc("jingdong.vc.item.product.apply.get", "{\"is_success\":true,\"single_obj\":{\"state\":\"306\",\"product_info\":{\"ware_id\":\"" + ware + "\",\"itemNum\":\"" + style
+                + "\",\"name\":\"衬衫\",\"full_category_name1\":\"服饰---男装---衬衫\",\"cid1\":\"1349\",\"skuList\":[{\"skuId\":\"" + ware + "1\",\"itemNum\":\"" + style + "0101\"}]}}}");
+
+            JobRun run = Run("JDFLASH", "Product", "CheckAuditQueue");
+
+            Ok(run);
+            Assert.Contains("\"applyId\": \"" + apply + "\"", Param(run, "jingdong.vc.item.product.apply.get"));
+            Assert.Equal(new object[] { ware + "1", ware }, Rows("select waid, wareid from jdvc_ware where sku = @k", "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Equal(new object[] { "306", "Y" }, Rows("select state, done from jdvc_auditqueue where auditid = @a", "@a", apply).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void JDFlashCheckAuditQueueForgetsAnApplyJDDoesNotKnow()
+        {
+            string style = NewStyle(1), apply = NewID("A");
+            Exec("insert into jdvc_auditqueue (style, auditid, audittype) values (@s, @a, 'NewStyle')", "@s", style, "@a", apply);
+            Exec("insert into jdvc_apply (style, applyid, applytype) values (@s, @a, 'NewStyle')", "@s", style, "@a", apply);
+            Vc("jingdong.vc.item.product.apply.get", "{\"is_success\":true,\"result_message\":\"无查询结果\"}");
+
+            JobRun run = Run("JDFLASH", "Product", "CheckAuditQueue");
+
+            Ok(run);
+            Assert.Equal(0L, Scalar("select count(*) from jdvc_apply where applyid = @a", "@a", apply));
+        }
+
+        [Fact]
+        public void JDFlashDownloadSkuAsksForTheRequisitionsTheAppliesAndTheWares()
+        {
+            Vc("jingdong.vc.getrequisitiondetailbywareid", "{\"is_success\":true}");
+            JobRun run = Run("JDFLASH", "OnSale", "GetVCDeliveryDistinctList");
+            Ok(run);
+            Assert.Single(run.CallsTo("jingdong.vc.getrequisitiondetailbywareid"));
+
+            Vc("jingdong.vc.getrequisitiondetailbywareid", "{\"is_success\":true}");
+            Vc("jingdong.vc.item.categories.find", "{\"is_success\":true,\"result\":[]}");
+            run = Run("JDFLASH", "Product", "DownloadSku", "x");
+            Ok(run);
+            Assert.Single(run.CallsTo("jingdong.vc.item.categories.find"));
+        }
     }
 }
