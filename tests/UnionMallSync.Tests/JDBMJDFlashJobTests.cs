@@ -479,5 +479,46 @@ namespace UnionMallSync.Tests
             Ok(run);
             Assert.Single(run.CallsTo("jingdong.vc.item.categories.find"));
         }
+            [Fact]
+        public void JDFlashSaveJDIDByStyleKeepsTheMallSkuAndWareIds()
+        {
+            string style = NewStyle(3);
+            Kept("JDFLASH", style + "0101", "");
+            Flash("360buy.sku.custom.get", "{\"sku_custom_get_response\":{\"code\":\"0\",\"sku\":{\"sku_id\":\"9101\",\"ware_id\":\"8101\"}}}");
+
+            JobRun run = Run("JDFLASH", "Product", "saveJDIDByStyle", style);
+
+            Ok(run);
+            Assert.Equal(new object[] { "9101", "8101" }, Rows("select ukusku, ukusty from unskun where uksite = 'JDFLASH' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void JDFlashUpdateOnhandSendsTheStockLessTheBuffer()
+        {
+            string style = NewStyle(6);
+            Kept("JDFLASH", style + "0101", "9102");
+            Flash("360buy.sku.stock.update", "{\"ware_sku_stock_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDFLASH", "Product", "UpdateOnhand", style);
+
+            Ok(run);
+            Assert.Equal("{\"outer_id\":\"" + style + "0101\",\"quantity\":\"4\",\"sku_id\":\"9102\"}", Param(run, "360buy.sku.stock.update"));
+            Assert.Equal("Y", Scalar("select status from um_invylog where channel = 102 and skun = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void JDFlashUpdateDescSendsTheMallHtmlToEachWare()
+        {
+            string style = NewStyle(1);
+            Kept("JDFLASH", style + "0101", "4101", "3101");
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "Get360BuyAllHtml",
+                Soap("<Get360BuyAllHtmlResponse xmlns=\"http://tempuri.org/\"><Get360BuyAllHtmlResult>&lt;p&gt;d&lt;/p&gt;</Get360BuyAllHtmlResult></Get360BuyAllHtmlResponse>"));
+            Flash("360buy.ware.update", "{\"ware_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDFLASH", "Product", "UpdateDesc", style);
+
+            Ok(run);
+            Assert.Equal("{\"ware_id\": 3101,\"notes\":\"<p>d</p>\"}", Param(run, "360buy.ware.update"));
+        }
     }
 }
