@@ -46,12 +46,12 @@ namespace UnionMallBll
         #endregion
 
         /// <summary>
-        /// The JD ware ids of a style on the JD sites: ukusty.
+        /// The JD ware ids of a style on the JD sites (JINGDONG the men's shop): ukusty.
         /// </summary>
         public DataSet JD_Getwaid(string styleID)
         {
             return QuerySet("select distinct ukusty from unskun where ukgsty = @style and coalesce(ukusty, '') <> '' and ukunum <> 'X'"
-                + " and (upper(uksite) like '%JD%' or upper(uksite) like '%360%') order by ukusty", P("@style", StyleOf(styleID)));
+                + " and (upper(uksite) like '%JD%' or upper(uksite) like '%360%' or upper(uksite) = 'JINGDONG') order by ukusty", P("@style", StyleOf(styleID)));
         }
 
         #region vendor center: applies and audit queue
