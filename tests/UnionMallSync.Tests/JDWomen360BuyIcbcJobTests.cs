@@ -371,6 +371,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void BuyDownloadOnlyShipsAnOrderAlreadySaved()
+        {
+            string deal = NewID("9", 10);
+            NewOrder(deal, "V", "", "CFROM", "JINGDONG");
+            JdOrders(deal, NewStyle(1) + "0101");
+
+            JobRun run = Run("_360BUY", "Order", "Download");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+            Assert.Contains("\"trade_no\":\"R" + deal + "\"", Param(run, "360buy.order.lbp.outstorage"));
+        }
+
+        [Fact]
         public void BuyJDOrderHoldHoldsTheOrdersJDLockedOrDeleted()
         {
             string txnt = NewOrder(NewID("9", 10), "P", "", "CFROM", "JINGDONG");
@@ -413,6 +427,12 @@ namespace UnionMallSync.Tests
 
         #endregion
 
+        // n random digits.
+        private static string Digits(int n)
+        {
+            return new string(NewCode("", n).Select(c => char.IsDigit(c) ? c : (char)('0' + c - 'A')).ToArray());
+        }
+
         #region JD on sale
 
         // JD's answers to the listing of the wares on sale: one ware of the style, with its SKU and one JD keeps
@@ -429,9 +449,8 @@ namespace UnionMallSync.Tests
         [Fact]
         public void JDWomenDownLoadSavesWhatIsOnSaleAndTheCategoryRanks()
         {
-            string style = NewStyle(4), ware = NewCode("", 6).Replace("A", "1").Replace("B", "2").Replace("C", "3").Replace("D", "4").Replace("E", "5").Replace("F", "6");
+            string style = NewStyle(4), ware = Digits(6), digits = Digits(8);
             JdWares(style, ware);
-            string digits = new string(style.Where(char.IsDigit).ToArray()).PadRight(8, '7').Substring(0, 8);
             string page = "<span class=\"text\">…</span><a href=\"p\" >1</a><li sku='1'><div class='p-img'>i</div><div class='p-name'><a href='x'>Selbevo衬衫" + digits + "<font></font></a></div></li>";
             Answer("www.360buy.com", "/products/1315-1343-1354-0-0-0-0-0-0-0-1-1-1.html", "_", "");
             File.WriteAllBytes(MallHost + "/answers/www.360buy.com/products/1315-1343-1354-0-0-0-0-0-0-0-1-1-1.html/_", System.Text.Encoding.GetEncoding(936).GetBytes(page));
@@ -449,7 +468,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void BuyDownLoadSavesWhatIsOnSale()
         {
-            string style = NewStyle(4), ware = new string(NewCode("", 6).Select(c => char.IsDigit(c) ? c : '5').ToArray());
+            string style = NewStyle(4), ware = Digits(6);
             JdWares(style, ware);
 
             JobRun run = Run("_360BUY", "OnSale", "DownLoad");
@@ -458,6 +477,7 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '11' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
             Assert.Equal(new object[] { "6" + ware, ware, "0" }, MallIds("JINGDONG", style + "0101"));
             Assert.Equal("129.00", Scalar("select price from um_onsaleprice where site = 'JINGDONG' and styleid = @k", "@k", style + "0101"));
+            Assert.Contains(run.Mails, m => m.StartsWith("京东 以下商品需要填写外部SKU") && m.Contains("京东SKU:7" + ware));
         }
 
         #endregion
