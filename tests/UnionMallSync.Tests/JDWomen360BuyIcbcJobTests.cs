@@ -47,16 +47,19 @@ namespace UnionMallSync.Tests
             Sql("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty) values (@p0, @p1, substr(@p1, 1, 11), @p2, @p3)", site, skun, mallSku, ware);
         }
 
+        // The mall's SKU id, ware id and status kept for a SKU on a site.
         private static object[] MallIds(string site, string skun)
         {
             return Rows("select ukusku, ukusty, ukunum from unskun where uksite = @s and ukgsku = @k", "@s", site, "@k", skun).Rows[0].ItemArray;
         }
 
+        // JD's answer to 360buy.sku.custom.get with the SKU given ("" none).
         private static string SkuGot(string sku)
         {
             return "{\"sku_custom_get_response\":{\"code\":\"0\",\"sku\":" + sku + "}}";
         }
 
+        // The maker's MALLHTML service answering the JD description of a style.
         private static void Html()
         {
             Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "Get360BuyAllHtml",
@@ -280,6 +283,7 @@ namespace UnionMallSync.Tests
             return "{\"after_search_response\":{\"after\":{\"total_num\":1,\"return_infos\":[{\"return_item_list\":[{\"order_id\":\"" + deal + "\",\"attachment_code\":\"A1\"}]}]}}}";
         }
 
+        // JD's order search service (JDOrderSearch) finding no order.
         private static void NoAddress(string deal)
         {
             Answer("127.0.0.1", "/UnionMallSync/JDOrderSearch/OrderSearchServiceImplService", "_",
