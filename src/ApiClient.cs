@@ -145,7 +145,8 @@ namespace UnionMallSync
             // 同名的表单域（如每个SKU的stockInfo）都发出，按名称排序
             List<KeyValuePair<string, string>> para = new List<KeyValuePair<string, string>>();
             Dictionary<string, PaipaiFileItems> uploads = new Dictionary<string, PaipaiFileItems>();
-            foreach (FormField f in fields)
+            // 导航类目等调用只在 URL 里带参数，fields 为 null
+            foreach (FormField f in fields ?? new List<FormField>())
             {
                 if (f is FileField && File.Exists(f.getValue()))
                     uploads[f.getKey()] = new PaipaiFileItems(f.getValue());

@@ -313,7 +313,7 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The property value (pid:vid) of a SKU's colour (type 1) or size (type 2) in the category,
+        /// The property value (pid:vid|) of a SKU's colour (type 1) or size (type 2) in the category,
         /// by the SKU's colour or size name; "" when the category has no such value.
         /// </summary>
         public string GetPropsBuyQQ(string skunID, int type, string categoryID)
@@ -323,12 +323,12 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The property value (pid:vid) named so of the colour (type 1) or size (type 2) property of
+        /// The property value (pid:vid|) named so of the colour (type 1) or size (type 2) property of
         /// the category; "" when there is none.
         /// </summary>
         public string GetPropsBuyQQ(string categoryID, string name, int type, string skunID)
         {
-            return Text("select o.propertyid || ':' || o.optionid from um_propertyoption o join um_property p on p.site = o.site and p.categoryid = o.categoryid and p.propertyid = o.propertyid"
+            return Text("select o.propertyid || ':' || o.optionid || '|' from um_propertyoption o join um_property p on p.site = o.site and p.categoryid = o.categoryid and p.propertyid = o.propertyid"
                 + " where o.categoryid = @cate and p.issalesproperty = 'Y' and (p.iscolorproperty = 'Y') = (@type = 1) and (o.name = @name or o.alias = @name) limit 1",
                 P("@cate", categoryID), P("@type", type), P("@name", name ?? ""));
         }
