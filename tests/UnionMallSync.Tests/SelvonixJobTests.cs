@@ -1,0 +1,327 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Data.SqlClient;
+using System.Web;
+using Tiger.Common;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of the JD SOP BSX shop (site JDBSX: SELVONIXOrder, SELVONIXProduct, SELVONIXOnSale,
+    /// SELVONIXStatement), run from the start against the stand-ins.
+    /// </summary>
+    public class SelvonixJobTests
+    {
+        // JD's open platform, as SELVONIXSetting.Url names it.
+        private static void Jd(string method, params string[] bodies)
+        {
+            Answer("api.jd.com", "/routerjson", method, bodies);
+        }
+
+        private static void Ok(JobRun run)
+        {
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+        }
+
+        // The 360buy_param_json of the i-th call to a JD method.
+        private static string Param(JobRun run, string method, int i = 0)
+        {
+            return HttpUtility.ParseQueryString((string)run.CallsTo(method)[i]["query"])["360buy_param_json"];
+        }
+
+        // A style (11 characters) with one SKU per stock given: colour 01, sizes 01, 02, ...
+        private static string NewStyle(params int[] onhands)
+        {
+            string style = NewCode("J");
+            Sql("insert into um_style (style, oriprice, price) values (@p0, 199, 159)", style);
+            for (int i = 0; i < onhands.Length; i++)
+                Sql("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@p0 || '010' || @p1, @p0, '01', '黑色', '0' || @p1, 'S' || @p1, @p2)", style, (i + 1).ToString(), onhands[i]);
+            return style;
+        }
+
+        // The SKU kept on JDBSX under the mall's SKU id (and ware id).
+        private static void Kept(string skun, string mallSku, string ware = "")
+        {
+            Sql("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty) values ('JDBSX', @p0, substr(@p0, 1, 11), @p1, @p2)", skun, mallSku, ware);
+        }
+
+        // An ERP order of the shop (CFROM JINGDONG, SFROM JDBSX) for the JD order crefe, with more properties.
+        private static string NewOrder(string crefe, string stat, string tinv, params string[] props)
+        {
+            string txnt = NewCode("GIOCN", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv, ohcdat) values (@t, @s, @i, now())", "@t", txnt, "@s", stat, "@i", tinv);
+            props = new[] { "CREFE", crefe, "CFROM", "JINGDONG", "SFROM", "JDBSX" }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@t, @p, @v)", "@t", txnt, "@p", props[i], "@v", props[i + 1]);
+            return txnt;
+        }
+
+        private static string Prop(string txnt, string prop)
+        {
+            return (string)Scalar("select oivalu from esordi where oitxnt = @t and oiprop = @p", "@t", txnt, "@p", prop);
+        }
+
+        // The amount of the sale posted yesterday for an ERP order (its INVOC) at the register crid of shop CID08.
+        private static object Sale(string txnt, string crid)
+        {
+            return DBClient.GetScalar("select thamnt from crctrh where thshop = 'CID08' and thcrid = @c and thinvo = @i and thtdat = @d", new[] {
+                new SqlParameter("@c", crid), new SqlParameter("@i", int.Parse(Prop(txnt, "INVOC"))), new SqlParameter("@d", DateTime.Today.AddDays(-1)) }, Tools.tiger0);
+        }
+
+        // JD's answer to 360buy.order.get: the order in its state, one SKU at 100 (two of them, 10 off by coupon).
+        private static string JdOrder(string deal, string skun, string state, string more = "")
+        {
+            return "{\"order_get_response\":{\"code\":\"0\",\"order\":{\"orderInfo\":{\"order_id\":\"" + deal + "\",\"vender_id\":\"1\",\"pay_type\":\"4-在线支付\","
+                + "\"order_total_price\":\"200.00\",\"order_payment\":\"190.00\",\"order_seller_price\":\"190.00\",\"freight_price\":\"0.00\",\"seller_discount\":\"10.00\","
+                + "\"delivery_type\":\"任意时间\",\"order_state\":\"" + state + "\",\"order_state_remark\":\"\",\"invoice_info\":\"不需要开具发票\",\"order_remark\":\"\","
+                + "\"order_start_time\":\"2026-12-01 10:00:00\",\"order_end_time\":\"\",\"payment_confirm_time\":\"2026-12-01 10:05:00\",\"pin\":\"buyer1\",\"parent_order_id\":\"\"" + more + ","
+                + "\"consignee_info\":{\"fullname\":\"张三\",\"telephone\":\"\",\"mobile\":\"13800000000\",\"full_address\":\"上海黄浦区某路1号\",\"province\":\"上海\",\"city\":\"黄浦区\",\"county\":\"\"},"
+                + "\"item_info_list\":[{\"sku_id\":\"6001\",\"ware_id\":\"5001\",\"jd_price\":\"100.00\",\"sku_name\":\"衬衫\",\"product_no\":\"\",\"gift_point\":\"0\",\"outer_sku_id\":\"" + skun + "\",\"item_total\":\"2\"}],"
+                + "\"coupon_detail_list\":[{\"order_id\":\"" + deal + "\",\"sku_id\":\"6001\",\"coupon_type\":\"20-套装优惠\",\"coupon_price\":\"10.00\"}]}}}}";
+        }
+
+        // JD's answer to 360buy.order.search: the orders of the ids given.
+        private static string JdSearch(params string[] deals)
+        {
+            return "{\"order_search_response\":{\"code\":\"0\",\"order_search\":{\"order_total\":" + deals.Length + ",\"order_info_list\":["
+                + string.Join(",", deals.Select(d => "{\"order_id\":\"" + d + "\",\"order_end_time\":\"2014-02-10 10:00:00\"}")) + "]}}}";
+        }
+
+        private const string PrintData = "{\"order_printdata_response\":{\"order_printdata\":{\"cky2_name\":\"LBP-上海\"}}}";
+
+        // The maker's POS service (POSSite) answering an operation.
+        private static void Pos(string operation, string result = "")
+        {
+            Answer("127.0.0.1", "/UnionMallSync/POSSite/PosService.svc", operation, Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + result + "</" + operation + "Response>"));
+        }
+
+        [Fact]
+        public void DownloadSavesTheOrdersWaitingToShipAsErpOrders()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101";
+            Jd("360buy.order.search", JdSearch(deal));
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
+
+            JobRun run = Run("JDBSX", "Order", "Download");
+
+            Ok(run);
+            string txnt = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal);
+            Assert.Equal("JDBSX", Prop(txnt, "SFROM"));
+            Assert.Equal("JINGDONG", Prop(txnt, "CFROM"));
+            Assert.Equal(new object[] { skun, 2, 95m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @t", "@t", txnt).Rows[0].ItemArray);
+            Assert.Contains("\"order_state\":\"WAIT_SELLER_STOCK_OUT,FINISHED_L,TRADE_CANCELED\"", Param(run, "360buy.order.search"));
+        }
+
+        [Fact]
+        public void DownloadLeavesAnOrderAlreadySavedAlone()
+        {
+            string deal = NewID("9", 10);
+            NewOrder(deal, "V", "");
+            Jd("360buy.order.search", JdSearch(deal));
+
+            JobRun run = Run("JDBSX", "Order", "Download");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+            Assert.Empty(run.CallsTo("360buy.order.get"));
+        }
+
+        [Fact]
+        public void CompletedShipsTheOrderWithItsWaybill()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "SF1234567", "SLEND", "SFE", "SLEST", "SFE");
+            Jd("360buy.order.get", JdOrder(deal, "X", "WAIT_SELLER_STOCK_OUT"));
+            Jd("360buy.order.sop.outstorage", "{\"order_sop_outstorage_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBSX", "Order", "Completed", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":467,\"order_id\":\"" + deal + "\",\"trade_no\":\"" + deal + "\",\"waybill\":\"SF1234567\"}", Param(run, "360buy.order.sop.outstorage"));
+            Assert.Contains(run.Log, l => l.StartsWith("JDSOPOrder Completed(" + txnt + ")执行成功"));
+        }
+
+        [Fact]
+        public void RemarkSendsTheWaybillOfTheOrderAgain()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "YD0001", "SLEND", "YDA");
+            Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBSX", "Order", "Remark", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":1327,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"YD0001\"}", Param(run, "360buy.order.sop.waybill.update"));
+            Assert.Contains("JDSOP重新标记快递号成功|", run.Log);
+        }
+
+        [Fact]
+        public void JDStoreOrderPostsTheWarehouseOrderJDShipped()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(1) + "0101";
+            string txnt = NewOrder(deal, "P", "", "JDWAR", "JDWH", "HBACK", "Y");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 2, 190)", "@t", txnt, "@k", skun);
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "FINISHED_L", ",\"store_order\":\"JDWH\",\"waybill\":\"W88\",\"logistics_id\":\"463\""));
+            Pos("POSORDERS", "<POSORDERSResult xmlns:a=\"http://schemas.datacontract.org/2004/07/ECommon\"><a:_Pos>0</a:_Pos></POSORDERSResult>");
+            foreach (string op in new[] { "InsertEsordiByKEY", "MarkRePrintInvNum", "MarkShippingInvNum", "CN_insert_esordl" })
+                Pos(op);
+
+            JobRun run = Run("JDBSX", "Order", "JDStoreOrder");
+
+            Ok(run);
+            Assert.Contains("<msg>" + txnt + "|" + skun + "," + skun + "</msg>", (string)run.CallsTo("POSORDERS")[0]["body"]);
+            Assert.Contains("<value>YTO</value>", (string)run.CallsTo("InsertEsordiByKEY")[0]["body"]);
+            Assert.Contains("<sSinv>W88</sSinv>", (string)run.CallsTo("MarkRePrintInvNum")[0]["body"]);
+            Assert.Contains("订单出货完成:" + txnt + "|", run.Log);
+        }
+
+        [Fact]
+        public void JDStoreReturnOrderRejectsTheOrderAndClosesTheRejection()
+        {
+            string txnt = NewOrder(NewID("9", 10), "Y", ""), el = NewCode("EL");
+            Exec("insert into jd_storereturn (eltxnt, txnt) values (@e, @t)", "@e", el, "@t", txnt);
+            Answer("127.0.0.1", "/UnionMallSync/RefundSite/Service.svc", "RejectOrder", Soap("<RejectOrderResponse xmlns=\"http://tempuri.org/\"><RejectOrderResult xmlns:a=\"http://schemas.datacontract.org/2004/07/\"><a:errmsg/><a:result>true</a:result></RejectOrderResult></RejectOrderResponse>"));
+
+            JobRun run = Run("JDBSX", "Order", "JDStoreReturnOrder");
+
+            Ok(run);
+            Assert.Contains("<orderid>" + txnt + "</orderid>", (string)run.CallsTo("RejectOrder")[0]["body"]);
+            Assert.Equal("Y", Scalar("select closed from jd_storereturn where eltxnt = @e", "@e", el));
+        }
+
+        [Fact]
+        public void RefundCancelsTheOrdersWhoseRefundJDApplies()
+        {
+            string deal = NewID("9", 10), txnt = NewOrder(deal, "V", "");
+            Jd("jingdong.pop.afs.soa.refundapply.queryPageList", "{\"jingdong_pop_afs_soa_refundapply_queryPageList_responce\":{\"queryResult\":{\"totalCount\":1,\"result\":[{\"orderId\":\"" + deal + "\",\"id\":\"1\",\"status\":\"1\"}]}}}");
+
+            JobRun run = Run("JDBSX", "Order", "Refund");
+
+            Ok(run);
+            Assert.Equal("I", Scalar("select ohstat from esordh where ohtxnt = @t", "@t", txnt));
+            Assert.Equal("{\"pageIndex\":\"1\",\"pageSize\":\"10\"}", Param(run, "jingdong.pop.afs.soa.refundapply.queryPageList", 1));
+        }
+
+        [Fact]
+        public void JDOrderHoldHoldsTheOrdersJDLockedOrDeleted()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "V", "");
+            Jd("360buy.order.print.data.get", "{\"order_printdata_response\":{\"order_printdata\":\"\"}}");
+
+            JobRun run = Run("JDBSX", "Order", "JDOrderHold");
+
+            Ok(run);
+            Assert.NotNull(Prop(txnt, "HLOCK"));
+            Assert.NotNull(Prop(txnt, "HBACK"));
+        }
+
+        [Fact]
+        public void JobsThatOnlyAskJDSendTheirRequest()
+        {
+            Jd("360buy.order.get", JdOrder("7001", "X", "WAIT_SELLER_STOCK_OUT"));
+            JobRun run = Run("JDBSX", "Order", "GetOrderDetail", "7001");
+            Ok(run);
+            Assert.Contains("\"order_id\":\"7001\"", Param(run, "360buy.order.get"));
+            Jd("360buy.delivery.logistics.get", "{}");
+            Assert.Single(Run("JDBSX", "Order", "JDGENExpress").CallsTo("360buy.delivery.logistics.get"));
+            Jd("360buy.after.search", "{}");
+            Assert.Single(Run("JDBSX", "Order", "getreturnlist").CallsTo("360buy.after.search"));
+        }
+
+        [Fact]
+        public void DownloadEndTimeKeepsTheEndTimeOfTheFinishedOrders()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "");
+            Jd("360buy.order.search", JdSearch(deal));
+
+            JobRun run = Run("JDBSX", "Order", "DownloadEndTime");
+
+            Ok(run);
+            Assert.Matches("^2014-02-10 +10:00:00$", Prop(txnt, "JDEND"));
+            Assert.Contains("\"start_date\":\"2014-02-01 00:00:00\"", Param(run, "360buy.order.search"));
+        }
+
+        [Fact]
+        public void DownloadParentOrderIDKeepsTheParentOfTheOrder()
+        {
+            string txnt = NewOrder("49312895151", "Y", "");
+            Exec("insert into tmp_order (oivalu) values (@v)", "@v", NewID("9", 10));
+            Jd("360buy.order.get", JdOrder("49312895151", "X", "FINISHED_L", ",\"parent_order_id\":\"4930000002\""));
+
+            JobRun run = Run("JDBSX", "Order", "DownloadParentOrderID");
+
+            Ok(run);
+            Assert.Equal("4930000002", Prop(txnt, "PARID"));
+        }
+
+        [Fact]
+        public void OareaInsertLooksUpTheOrdersWithoutAnAddress()
+        {
+            string deal = NewID("9", 10);
+            NewOrder(deal, "V", "");
+            Answer("127.0.0.1", "/UnionMallSync/JDOrderSearch/OrderSearchServiceImplService", "_",
+                Soap("<ns2:searchOrderInfoByOrderIdResponse xmlns:ns2=\"http://service.jd.example/\"><return><apiResult><success>false</success></apiResult></return></ns2:searchOrderInfoByOrderIdResponse>"));
+
+            JobRun run = Run("JDBSX", "Order", "oareaInsert");
+
+            Ok(run);
+            Assert.Contains(run.CallsTo("_"), c => ((string)c["body"]).Contains(">" + deal + "</orderId>") && ((string)c["body"]).Contains(">34407</venderId>"));
+        }
+
+        [Fact]
+        public void DoPostOrdersPostsTheNewOrdersAsSales()
+        {
+            string skun = NewStyle(1) + "0101", txnt = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 2, 180)", "@t", txnt, "@k", skun);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, nwordn) values (@o, 'x', @t)", "@o", NewCode("GIOCN", 9), "@t", txnt);
+
+            JobRun run = Run("JDBSX", "Order", "DoPostOrders");
+
+            Ok(run);
+            Assert.Equal(90m, Sale(txnt, "888"));
+        }
+
+        [Fact]
+        public void DownloaddiffneworderSavesTheChangedOrderAgain()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr) values (@o, @d, 'R2')", "@o", old, "@d", deal);
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
+
+            JobRun run = Run("JDBSX", "Order", "downloaddiffneworderMain");
+
+            Ok(run);
+            string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
+            Assert.Equal(old, Prop(txnt, "OLDOD"));
+            Assert.Equal("JDBSX", Prop(txnt, "SFROM"));
+            Assert.Equal("Y", Scalar("select ohstat from esordh where ohtxnt = @t", "@t", txnt));
+            Assert.Equal(190m, Sale(txnt, "888"));
+        }
+
+        [Fact]
+        public void GenJDDifforderMainSavesTheDifferenceOrders()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9), ret = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 1, 85)", "@t", ret, "@k", skun);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @d, @r, 5)", "@o", old, "@d", deal, "@r", ret);
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
+
+            JobRun run = Run("JDBSX", "Order", "genJDDifforderMain");
+
+            Ok(run);
+            string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
+            Assert.Equal(ret, Prop(txnt, "RETUN"));
+            Assert.Equal(-85m, Sale(ret, "999"));
+        }
+    }
+}
