@@ -58,7 +58,7 @@ namespace UnionMallSync.SELVONIX
         //2018.2.7 更新sop仓初始化的库存
         public void AutoDownloadSku()
         {
-            List<SopTELDATIXWaidModel> list = new List<SopTELDATIXWaidModel>();
+            List<SopTELDATIXWaidModel> list = GetOnSaleList();
             SELVONIXAPI jdsopAPI = new SELVONIXAPI();
             foreach (SopTELDATIXWaidModel model in list)
             {

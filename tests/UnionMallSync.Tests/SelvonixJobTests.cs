@@ -323,5 +323,194 @@ namespace UnionMallSync.Tests
             Assert.Equal(ret, Prop(txnt, "RETUN"));
             Assert.Equal(-85m, Sale(ret, "999"));
         }
+
+        // JD's answer to jingdong.sku.read.searchSkuList: the SKU ids of a ware given, the last one on sale (status 1), the others off sale (2).
+        private static string SkuList(string ware, string outer, params string[] skus)
+        {
+            return "{\"jingdong_sku_read_searchSkuList_responce\":{\"code\":\"0\",\"page\":{\"totalItem\":" + skus.Length + ",\"data\":["
+                + string.Join(",", skus.Select((k, i) => "{\"skuId\":" + k + ",\"wareId\":" + ware + ",\"outerId\":\"" + outer + "\",\"status\":" + (i == skus.Length - 1 ? 1 : 2) + "}")) + "]}}}";
+        }
+
+        [Fact]
+        public void AutoDownloadSkuKeepsTheSkusOfTheWaresOnSale()
+        {
+            string skun = NewStyle(1) + "0101";
+            Jd("jingdong.ware.read.searchWare4Valid", "{\"jingdong_ware_read_searchWare4Valid_responce\":{\"code\":\"0\",\"page\":{\"totalItem\":1,\"data\":[{\"wareId\":5301,\"wareStatus\":8,\"categoryId\":1349,\"itemNum\":\"" + skun.Substring(0, 11) + "\",\"title\":\"衬衫\"}]}}}");
+            Jd("jingdong.sku.read.searchSkuList", SkuList("5301", skun, "6301"));
+
+            JobRun run = Run("JDBSX", "Product", "AutoDownloadSku");
+
+            Ok(run);
+            Assert.Contains("\"wareStatusValue\":8", Param(run, "jingdong.ware.read.searchWare4Valid"));
+            Assert.Contains("\"wareId\":\"5301\"", Param(run, "jingdong.sku.read.searchSkuList"));
+            Assert.Equal(new object[] { "6301", "5301", "0" }, Rows("select ukusku, ukusty, ukunum from unskun where uksite = 'JDBSX' and ukgsku = @k", "@k", skun).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void SaveJDIDByStyleKeepsTheMallSkuIdOnSale()
+        {
+            string skun = NewStyle(3) + "0101";
+            Kept(skun, "");
+            Jd("jingdong.sku.read.searchSkuList", SkuList("8001", skun, "9001", "9002"));
+
+            JobRun run = Run("JDBSX", "Product", "saveJDIDByStyle", skun.Substring(0, 11));
+
+            Ok(run);
+            Assert.Equal("{\"outId\":\"" + skun + "\"}", Param(run, "jingdong.sku.read.searchSkuList"));
+            // The SKU on sale is kept as the one on sale (0), the other as off sale (1).
+            Assert.Equal(new object[] { "9002", "8001", "0" }, Rows("select ukusku, ukusty, ukunum from unskun where uksite = 'JDBSX' and ukgsku = @k", "@k", skun).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void DownloadSkuKeepsTheMallSkuIdsOfTheQueuedStyles()
+        {
+            string skun = NewStyle(3) + "0101";
+            Kept(skun, "");
+            Sql("insert into um_styleupload (site, style) values ('JDBSX', @p0)", skun.Substring(0, 11));
+            Jd("jingdong.sku.read.searchSkuList", SkuList("8002", skun, "9003"));
+
+            JobRun run = Run("JDBSX", "Product", "DownloadSku");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from unskun where uksite = 'JDBSX' and ukgsku = @k and ukusku = '9003'", "@k", skun));
+        }
+
+        [Fact]
+        public void UpdateOnhandSendsTheStyleStockLessTheBuffer()
+        {
+            string style = NewStyle(7);
+            Kept(style + "0101", "7001");
+            Jd("jingdong.stock.write.updateSkuStock", "{\"jingdong_stock_write_updateSkuStock_responce\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBSX", "Product", "UpdateOnhand", style);
+
+            Ok(run);
+            Assert.Equal("{\"skuId\":\"7001\",\"stockNum\":\"5\",\"storeId\":\"0\"}", Param(run, "jingdong.stock.write.updateSkuStock"));
+            Assert.Equal(5, Scalar("select qty from um_iteminvy where site = 'JDBSX' and skun = @k", "@k", style + "0101"));
+            Assert.Equal("Y", Scalar("select status from um_invylog where channel = 70 and skun = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void UpdateOnhandOfASkuTheMallDoesNotKnowOnlyLogsIt()
+        {
+            string skun = NewStyle(4) + "0101";
+            Kept(skun, "");
+            Jd("jingdong.sku.read.searchSkuList", "{\"jingdong_sku_read_searchSkuList_responce\":{\"code\":\"0\",\"page\":{\"totalItem\":0}}}");
+
+            JobRun run = Run("JDBSX", "Product", "UpdateOnhand", skun);
+
+            Ok(run);
+            Assert.Contains(run.Log, l => l.StartsWith("京东上没有找到该sku") && l.Contains(skun));
+            Assert.Empty(run.CallsTo("jingdong.stock.write.updateSkuStock"));
+        }
+
+        [Fact]
+        public void UpdateOnhandAddKeepsTheMallIdsAndTheMallStock()
+        {
+            string skun = NewStyle(9) + "0101";
+            Jd("jingdong.sku.read.searchSkuList", SkuList("5001", skun, "6001"));
+            Jd("jingdong.stock.read.findSkuStock", "{\"jingdong_stock_read_findSkuStock_responce\":{\"skuStocks\":[{\"skuId\":6001,\"stockNum\":12}]}}");
+
+            JobRun run = Run("JDBSX", "Product", "UpdateOnhandAdd", skun);
+
+            Ok(run);
+            Assert.Equal(new object[] { "6001", "5001" }, Rows("select ukusku, ukusty from unskun where uksite = 'JDBSX' and ukgsku = @k", "@k", skun).Rows[0].ItemArray);
+            Assert.Contains("\"skuId\":\"6001\"", Param(run, "jingdong.stock.read.findSkuStock"));
+            Assert.Equal(12, Scalar("select qty from um_iteminvy where site = 'JD' and skun = @k", "@k", skun));
+        }
+
+        // The maker's mall HTML service answering Get360BuyAllHtml.
+        private static void Html(string html)
+        {
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "Get360BuyAllHtml", Soap("<Get360BuyAllHtmlResponse xmlns=\"http://tempuri.org/\"><Get360BuyAllHtmlResult>" + html + "</Get360BuyAllHtmlResult></Get360BuyAllHtmlResponse>"));
+        }
+
+        [Fact]
+        public void UpdateDescSendsTheMallHtmlToEachWare()
+        {
+            string style = NewStyle(1);
+            Kept(style + "0101", "4001", "3001");
+            Html("&lt;p class=\"a\"&gt;#1&lt;/p&gt;");
+            Jd("360buy.ware.update", "{\"ware_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBSX", "Product", "UpdateDesc", style);
+
+            Ok(run);
+            Assert.Contains("<styleID>" + style + "</styleID>", (string)run.CallsTo("Get360BuyAllHtml")[0]["body"]);
+            Assert.Equal("{\"ware_id\": 3001,\"notes\":\"<p class='a'>1</p>\"}", Param(run, "360buy.ware.update"));
+        }
+
+        // A file the job wrote under the day's folder of JINDONGItem.
+        private static string[] ItemFile(string name)
+        {
+            return File.ReadAllLines("/var/lib/unionmallsync/JINDONGItem/" + DateTime.Today.ToString("yyyyMMdd") + "\\" + name);
+        }
+
+        [Fact]
+        public void SaveItemWritesTheStyleSheetForTheMall()
+        {
+            string style = NewStyle(2, 0);
+            Sql("insert into um_stylelang (style, lang, stylename) values (@p0, 'CN', '衬衫')", style);
+            Html("desc");
+
+            JobRun run = Run("JDBSX", "Product", "SaveItem", style);
+
+            Ok(run);
+            string line = ItemFile(style + ".CSV")[1];
+            Assert.Equal(style + "01|\tExamplebrand/衬衫" + style.Substring(0, 8) + "黑色\t01|\t黑色\t199\t159.00\t", line.Substring(0, line.IndexOf("\\\\")));
+            Assert.EndsWith("\tS1-2;S2-0;\tdesc\t", line);
+        }
+
+        [Fact]
+        public void UploadProductWritesTheStyleWorkbookForTheMall()
+        {
+            string style = NewStyle(6);
+            Html("desc");
+
+            JobRun run = Run("JDBSX", "Product", "UploadProduct", style);
+
+            Ok(run);
+            Assert.Contains(",S1,6,," + style + "0101", ItemFile(style + ".xls")[1]);
+        }
+
+        [Fact]
+        public void OnSaleDownLoadSavesWhatIsOnSaleAtThePromotionPrice()
+        {
+            string style = NewStyle(4);
+            Jd("jingdong.seller.promotion.list", "{\"jingdong_seller_promotion_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promotion_v_o_s\":[{\"promo_id\":\"78\"}]}}");
+            Jd("jingdong.seller.promotion.sku.list", "{\"jingdong_seller_promotion_sku_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promo_sku_v_o_s\":[{\"sku_id\":\"6401\",\"promo_price\":\"129.00\"}]}}");
+            Jd("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":1,\"ware_infos\":[{\"ware_id\":\"5401\",\"item_num\":\"" + style + "\"}]}}");
+            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"<p>x</p>\",\"skus\":[{\"sku_id\":\"6401\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"},"
+                + "{\"sku_id\":\"6402\",\"outer_id\":\"X1\",\"jd_price\":\"1.00\",\"stock_num\":\"1\"}]}}}");
+
+            JobRun run = Run("JDBSX", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Contains("\"promo_id\":\"78\"", Param(run, "jingdong.seller.promotion.sku.list"));
+            Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '70' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Equal("129.00", Scalar("select price from um_onsaleprice where site = 'JDBSX' and styleid = @k", "@k", style + "0101"));
+            Assert.Equal(new object[] { "6401", "5401" }, Rows("select ukusku, ukusty from unskun where uksite = 'JDBSX' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+            // A SKU JD keeps without the ERP SKU (outer_id) is mailed, not saved.
+            Assert.Contains(run.Mails, m => m.StartsWith("京东 SOP 以下商品需要填写外部SKU") && m.Contains("京东SKU:6402"));
+        }
+
+        [Fact]
+        public void StatementGetListImportsTheReturnFilesOfTheFolder()
+        {
+            string dir = "/var/lib/unionmallsync/JINGDONGStatement/", order = NewID("9", 10), name = "退货" + order + ".csv";
+            string period = DateTime.Now.AddMonths(-1).ToString("yyyyMM"), done = "(已完成)" + period + name;
+            string row = "1,," + order + ",-12.50,1,2,,12.50,,,,,J0101,衬衫 12.50,x";
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(dir + name, new[] { "a,b,订单号,京东价,e,f,g,结算金额,i,j,k,l,商品编号,描述,o,单价", row, row });
+            // A file imported already is left alone.
+            File.WriteAllLines(dir + "(已完成)" + name, new[] { "订单号", "X" + order });
+
+            JobRun run = Run("JDBSX", "Statement", "GetList");
+            File.Delete(dir + done);
+            File.Delete(dir + "(已完成)" + name);
+
+            Ok(run);
+            Assert.Equal(new object[] { "JINGDONGReturn", 2, 25m }, Rows("select stype, qty, amount from um_invodetail where site = '360BUY' and batchid = @p and orderid like @o", "@p", period, "@o", "%" + order).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+        }
     }
 }
