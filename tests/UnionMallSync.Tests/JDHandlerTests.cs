@@ -45,8 +45,8 @@ namespace UnionMallSync.Tests
         public void SelvonixHandlersAnswerTheJDBSXQueueRows()
         {
             SELVONIXProduct product = new SELVONIXProduct();
-            // Matched: the method runs (no ware to read), or is missing and the row fails.
-            Assert.True(product.HandleRequest(Guid.NewGuid(), "JDBSX", "Product", "AutoDownloadSku", "", OnLog));
+            // Matched: the method runs (one with nothing to do), or is missing and the row fails.
+            Assert.True(product.HandleRequest(Guid.NewGuid(), "JDBSX", "Product", "FreeShipping", "", OnLog));
             Assert.False(product.HandleRequest(Guid.NewGuid(), "JDBSX", "Product", "NoSuchMethod", "", OnLog));
             Assert.Contains(logged, l => l.ProcessMessage.StartsWith("开始处理：JDBSXProduct.NoSuchMethod"));
             // The class's own name is not a site: the row passes on (and with no successor, succeeds).
