@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml;
+using Top.Api.Domain;
+using Top.Api.Response;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of the MIBERA shop (a Taobao shop: MIBERAOrder, MIBERAProduct, MIBERACategory,
+    /// MIBERAOnSale), run from the start against the stand-ins.
+    /// </summary>
+    public class MIBERAJobTests
+    {
+        // Taobao's open platform and the maker's SyncService (service reference tmallsync).
+        private const string TopHost = "gw.api.taobao.com", TopPath = "/router/rest";
+        private const string SyncHost = "127.0.0.1", SyncPath = "/UnionMallSync/tmallsync/SyncService.svc";
+
+        private static readonly Random Rnd = new Random();
+
+        private static long NewIid()
+        {
+            lock (Rnd)
+                return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
+        }
+
+        private static void Top(string api, params string[] json)
+        {
+            Answer(TopHost, TopPath, api, json);
+        }
+
+        // The SyncService's answers to an operation: each result as the service's data contract serializer writes it.
+        private static void Sync(string operation, params object[] results)
+        {
+            Answer(SyncHost, SyncPath, operation, results.Select(r =>
+            {
+                StringBuilder xml = new StringBuilder();
+                using (XmlWriter w = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                    new DataContractSerializer(r.GetType(), operation + "Result", "http://tempuri.org/").WriteObject(w, r);
+                return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + xml + "</" + operation + "Response>");
+            }).ToArray());
+        }
+
+        private static tmallsync.GetItemResponse StoredItem(string itemJson)
+        {
+            return new tmallsync.GetItemResponse { ItemResponse = "{\"item_seller_get_response\":{\"item\":" + itemJson + "}}" };
+        }
+
+        // An item of the style on the shop, known to the ERP by its SKU mapping (unskun).
+        private static long MallItem(string style)
+        {
+            long iid = NewIid();
+            Exec("insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum) values ('MIBERA', @k, @i, @g, @s, '0')",
+                "@k", NewID("K"), "@i", iid.ToString(), "@g", style + "0101", "@s", style);
+            return iid;
+        }
+
+        // The values of an element (whatever its prefix) in the requests of an operation, XML text decoded.
+        private static string[] Sent(JobRun run, string operation, string element)
+        {
+            return run.CallsTo(operation).SelectMany(c => Regex.Matches(c["body"].ToString(), "<(?:\\w+:)?" + element + ">([^<]*)<").Cast<Match>())
+                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
+        }
+
+        // The items on sale (first page, the later ones empty), none in store, and the SKUs.
+        private static void Listed(Item item, params Sku[] skus)
+        {
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { item } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
+            Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
+            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = skus.ToList() });
+        }
+
+        private static void Ok(JobRun run)
+        {
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+        }
+
+        private static string Now()
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        }
+
+        [Fact]
+        public void DownloadSkuKeepsTheMallIdsOfTheItemsAndTheirSkus()
+        {
+            string style = NewCode("S", 10);
+            long iid = NewIid();
+            Sync("GetItems", new tmallsync.GetItemsResponse { Count = 1, Items = new[] { StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style
+                + "\",\"approve_status\":\"instock\",\"created\":\"" + Now() + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"sku_id\":5}]}}") } });
+
+            JobRun run = Run("MIBERA", "Product", "DownloadSku", "ALL");
+
+            Ok(run);
+            Assert.Equal(new object[] { iid.ToString(), "1" }, Rows("select ukusku, ukunum from unskun where uksite = 'MIBERA' and ukgsku = @s", "@s", style).Rows[0].ItemArray);
+            Assert.Equal(new object[] { style, iid.ToString(), "5", "1" }, Rows("select ukgsty, ukusty, ukusku, ukunum from unskun where uksite = '57' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void ItemInstockTakesTheStylesItemOnSaleOff()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"onsale\"}"));
+            Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());
+
+            JobRun run = Run("MIBERA", "Product", "iteminstock", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateDelistingExecute", "NumIid"));
+            Assert.Contains(style + " 商品下架成功|", run.Log);
+        }
+
+        [Fact]
+        public void ItemOnsaleListsTheWarehousedItemWithItsSkusStock()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"instock\",\"skus\":{\"sku\":[{\"quantity\":3},{\"quantity\":5}]}}"));
+            Sync("ItemUpdateListingExecute", new ItemUpdateListingResponse());
+
+            JobRun run = Run("MIBERA", "Product", "itemonsale", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "8" }, Sent(run, "ItemUpdateListingExecute", "Num"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateListingExecute", "NumIid"));
+        }
+
+        [Fact]
+        public void UpdatePriceSendsTheItemAtItsCheapestSkuPrice()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, price) values (@s, 299)", "@s", style);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, price) values (@k, @s, '01', '01', 259), (@j, @s, '01', '02', 279)", "@k", style + "0101", "@j", style + "0102", "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"title\":\"T恤\",\"price\":\"299.00\",\"desc\":\"\",\"property_alias\":\"\","
+                + "\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"properties\":\"1627207:28341\",\"quantity\":2},{\"outer_id\":\"" + style + "0102\",\"properties\":\"1627207:28342\",\"quantity\":4}]}}"));
+            Sync("ItemUpdateOldExecute", new ItemUpdateResponse());
+            Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
+
+            JobRun run = Run("MIBERA", "Product", "UpdatePrice", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "259.00" }, Sent(run, "ItemUpdateOldExecute", "price"));
+            Assert.Equal(new[] { "259.00,279.00" }, Sent(run, "ItemUpdateOldExecute", "skuPrices"));
+            Assert.Equal(new[] { "2,4" }, Sent(run, "ItemUpdateOldExecute", "skuQutys"));
+            Assert.Equal(new[] { style }, Sent(run, "CancelOnhandMovementByStyle", "styleID"));
+        }
+
+        [Fact]
+        public void UpdatePriceOfAStyleBarredFromPriceUpdatesSendsNothing()
+        {
+            string style = NewCode("S", 10);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('MIBERA', @s, 'updateprice', 'Y')", "@s", style);
+
+            JobRun run = Run("MIBERA", "Product", "UpdatePrice", style);
+
+            Ok(run);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void UpdateOnhandOfASkuSendsItsStockLessTheBufferAndWhatTheMallHolds()
+        {
+            string style = NewCode("S", 10), sku = style + "0102";
+            long iid = MallItem(style);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '01', '02', 10)", "@k", sku, "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\"}]}}"));
+            Top("taobao.skus.custom.get", "{\"skus_custom_get_response\":{\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\",\"with_hold_quantity\":2}]}}}");
+            Top("taobao.item.quantity.update", "{\"item_quantity_update_response\":{\"item\":{\"num_iid\":" + iid + "}}}");
+
+            JobRun run = Run("MIBERA", "Product", "UpdateOnhand", sku);
+
+            Ok(run);
+            // 10 on hand, less the buffer of 3 and the 2 the mall holds.
+            string body = string.Join("\n", run.CallsTo("taobao.item.quantity.update").Select(c => c["body"].ToString()));
+            Assert.Contains("quantity=5", body);
+            Assert.Contains("outer_id=" + sku, body);
+            Assert.Equal(new object[] { 5, "Y" }, Rows("select qty, status from um_invylog where channel = 57 and skun = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
+        // The item of a style as the SyncService gives it, its update schema with the freight fields, and the answer to its update.
+        private static void FreightSchema(string style, long iid)
+        {
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":50000671}"));
+            Sync("TmallItemUpdateSchemaGet", new TmallItemUpdateSchemaGetResponse { UpdateItemResult = "<itemRule><field id=\"freight_payer\" name=\"运费\" type=\"singleCheck\"><options>"
+                + "<option displayName=\"卖家\" value=\"2\"/><option displayName=\"买家\" value=\"1\"/></options></field><field id=\"postage_id\" name=\"模板\" type=\"input\"/></itemRule>" });
+            Sync("TmallItemSchemaUpdateExecute", new TmallItemSchemaUpdateResponse());
+        }
+
+        [Fact]
+        public void FreeShippingUpdatesTheItemWithoutAPostageTemplate()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            FreightSchema(style, iid);
+
+            JobRun run = Run("MIBERA", "Product", "FreeShipping", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "TmallItemSchemaUpdateExecute", "ItemId"));
+            Assert.Contains("<field id=\"postage_id\" type=\"input\" name=\"模板\"><value>0</value></field>", Sent(run, "TmallItemSchemaUpdateExecute", "XmlData").Single());
+        }
+
+        [Fact]
+        public void ShippingUpdatesTheItemWithTheShopsPostageTemplate()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            FreightSchema(style, iid);
+
+            JobRun run = Run("MIBERA", "Product", "Shipping", style);
+
+            Ok(run);
+            string xml = Sent(run, "TmallItemSchemaUpdateExecute", "XmlData").Single();
+            Assert.Contains("<field id=\"freight_payer\" type=\"singleCheck\" name=\"运费\"><value>1</value></field>", xml);
+            Assert.Contains("<field id=\"postage_id\" type=\"input\" name=\"模板\"><value>2031225050</value></field>", xml);
+        }
+
+        [Fact]
+        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
+            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+
+            JobRun run = Run("MIBERA", "Product", "UpdateImage", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+        }
+
+        [Fact]
+        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
+                ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
+            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+
+            JobRun run = Run("MIBERA", "Product", "UpdateImageByProp", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+        }
+
+        [Fact]
+        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Listed(new Item { NumIid = iid, OuterId = style });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+
+            JobRun run = Run("MIBERA", "Product", "UpdateSkuImageByProp");
+
+            Ok(run);
+            Assert.Equal(new[] { "31" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "NumIid"));
+        }
+
+        // A style with its title on the shop, and its item on the mall (in category 16) as the SyncService gives it.
+        private static long TitledItem(string style, string title)
+        {
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 99, 99)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('MIBERA', @s, 'Title', @t)", "@s", style, "@t", title);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"price\":\"99.00\"}"));
+            return iid;
+        }
+
+        private const string TitleSchema = "<itemRule><field id=\"title\" name=\"标题\" type=\"input\"/></itemRule>";
+
+        [Fact]
+        public void UpdateDescSendsTheTitleAsAnIncrementalUpdate()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤");
+            long iid = TitledItem(style, title);
+            Sync("TmallItemIncrementUpdateSchemaGet", new TmallItemIncrementUpdateSchemaGetResponse { UpdateItemResult = TitleSchema.Replace("</itemRule>",
+                "<field id=\"update_fields\" name=\"更新字段\" type=\"multiCheck\"/></itemRule>") });
+            Sync("TmallItemSchemaIncrementUpdate", new TmallItemSchemaIncrementUpdateResponse());
+
+            JobRun run = Run("MIBERA", "Product", "UpdateDesc", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "TmallItemSchemaIncrementUpdate", "ItemId"));
+            string xml = Sent(run, "TmallItemSchemaIncrementUpdate", "XmlData").Single();
+            Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", xml);
+            Assert.Contains("<value>title</value><value>sell_points</value><value>description</value>", xml);
+        }
+    }
+}
