@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
@@ -82,6 +83,14 @@ namespace UnionMallSync.Tests
         private static void Ok(JobRun run)
         {
             Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+        }
+
+        // Runs a product job of a style that has its (empty) folder on the photo server (under Mono: /photoserver.example).
+        private static JobRun RunWithPhotos(string method, string style, string para)
+        {
+            string photos = Directory.CreateDirectory("/photoserver.example/productphoto/" + style).FullName;
+            try { return Run("MIBERA", "Product", method, para); }
+            finally { Directory.Delete(photos); }
         }
 
         private static string Now()
@@ -277,7 +286,7 @@ namespace UnionMallSync.Tests
             long iid = MallItem(style);
             Exec("insert into um_style (style, oriprice, price) values (@s, 99, 99)", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('MIBERA', @s, 'Title', @t)", "@s", style, "@t", title);
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"price\":\"99.00\"}"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"price\":\"99.00\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
             return iid;
         }
 
@@ -299,6 +308,51 @@ namespace UnionMallSync.Tests
             string xml = Sent(run, "TmallItemSchemaIncrementUpdate", "XmlData").Single();
             Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", xml);
             Assert.Contains("<value>title</value><value>sell_points</value><value>description</value>", xml);
+        }
+
+        // UpdateProperties runs the same update as UpdateCategory.
+        [Theory]
+        [InlineData("UpdateCategory")]
+        [InlineData("UpdateProperties")]
+        public void UpdateCategorySendsTheTitlePropertiesAndSuggestionsOfTheItemInItsCategory(string job)
+        {
+            string style = NewCode("S", 10), title = NewID("T恤"), cid = "16";
+            long iid = TitledItem(style, title);
+            Exec("insert into um_category (site, categoryid, categoryname) select 'MIBERA', @c, 'T恤' where not exists (select 1 from um_category where site = 'MIBERA' and categoryid = @c and categorytype = 0)", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('MIBERA', @s, @c)", "@s", style, "@c", cid);
+            Answer(SyncHost, "/UnionMallSync/MALLHTML/WS", "GetTaoBaoSuggestStyles", Soap("<GetTaoBaoSuggestStylesResponse xmlns=\"http://tempuri.org/\"><GetTaoBaoSuggestStylesResult>搭配\n推荐</GetTaoBaoSuggestStylesResult></GetTaoBaoSuggestStylesResponse>"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+
+            JobRun run = RunWithPhotos(job, style, style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
+            Assert.Equal(new[] { title }, Sent(run, "ItemUpdateExecute2", "title"));
+            Assert.Equal(new[] { style.Substring(0, 8) + ",EULA/尤娜" }, Sent(run, "ItemUpdateExecute2", "InputStr"));
+        }
+
+        [Fact]
+        public void UploadProductAddsTheProductAndThenTheItemOfTheStyle()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
+            long iid = NewIid();
+            Exec("insert into um_style (style, oriprice, price) values (@s, 398, 199)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('MIBERA', @s, 'Title', @t)", "@s", style, "@t", title);
+            Exec("insert into um_category (site, categoryid, categoryname) values ('MIBERA', @c, 'T恤')", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('MIBERA', @s, @c)", "@s", style, "@c", cid);
+            Answer(SyncHost, "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;详情&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            Sync("ProductAddExecute2", new ProductAddResponse { Product = new Product { ProductId = 555 } });
+            Sync("ItemAddExecute2", new ItemAddResponse { Item = new Item { NumIid = iid, OuterId = style } });
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, Cid = long.Parse(cid), Props = "", Title = title, Price = "199.00",
+                Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+
+            JobRun run = RunWithPhotos("UploadProduct", style, style + "01");
+
+            Ok(run);
+            Assert.Equal(new[] { "199.00" }, Sent(run, "ProductAddExecute2", "price"));
+            Assert.Equal(new[] { cid, "555", title }, Sent(run, "ItemAddExecute2", "cid_must").Concat(Sent(run, "ItemAddExecute2", "productId")).Concat(Sent(run, "ItemAddExecute2", "title_must")));
+            Assert.Equal(new[] { "<p>详情</p>" }, Sent(run, "ItemAddExecute2", "desc_must"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemSellerGetExecute", "NumIid"));
         }
     }
 }
