@@ -113,30 +113,36 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { style, iid.ToString(), "5", "1" }, Rows("select ukgsty, ukusty, ukusku, ukunum from unskun where uksite = '57' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
         }
 
-        [Fact]
-        public void ItemInstockTakesTheStylesItemOnSaleOff()
+        // UpdateInstock only calls iteminstock.
+        [Theory]
+        [InlineData("iteminstock")]
+        [InlineData("UpdateInstock")]
+        public void ItemInstockTakesTheStylesItemOnSaleOff(string job)
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"onsale\"}"));
             Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());
 
-            JobRun run = Run("MIBERA", "Product", "iteminstock", style);
+            JobRun run = Run("MIBERA", "Product", job, style);
 
             Ok(run);
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateDelistingExecute", "NumIid"));
             Assert.Contains(style + " 商品下架成功|", run.Log);
         }
 
-        [Fact]
-        public void ItemOnsaleListsTheWarehousedItemWithItsSkusStock()
+        // UpdateOnsale only calls itemonsale.
+        [Theory]
+        [InlineData("itemonsale")]
+        [InlineData("UpdateOnsale")]
+        public void ItemOnsaleListsTheWarehousedItemWithItsSkusStock(string job)
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"instock\",\"skus\":{\"sku\":[{\"quantity\":3},{\"quantity\":5}]}}"));
             Sync("ItemUpdateListingExecute", new ItemUpdateListingResponse());
 
-            JobRun run = Run("MIBERA", "Product", "itemonsale", style);
+            JobRun run = Run("MIBERA", "Product", job, style);
 
             Ok(run);
             Assert.Equal(new[] { "8" }, Sent(run, "ItemUpdateListingExecute", "Num"));
@@ -353,6 +359,140 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { cid, "555", title }, Sent(run, "ItemAddExecute2", "cid_must").Concat(Sent(run, "ItemAddExecute2", "productId")).Concat(Sent(run, "ItemAddExecute2", "title_must")));
             Assert.Equal(new[] { "<p>详情</p>" }, Sent(run, "ItemAddExecute2", "desc_must"));
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemSellerGetExecute", "NumIid"));
+        }
+
+        [Fact]
+        public void CategoryDownLoadSavesTheShopsOwnCategories()
+        {
+            long cid = NewIid();
+            Top("taobao.sellercats.list.get", "{\"sellercats_list_get_response\":{\"seller_cats\":{\"seller_cat\":[{\"cid\":" + cid + ",\"name\":\"春装\",\"parent_cid\":0}]}}}");
+
+            JobRun run = Run("MIBERA", "Category", "DownLoad");
+
+            Ok(run);
+            Assert.Equal(new object[] { "春装", 1, "Y" }, Rows("select categoryname, categorytype, isroot from um_category where site = 'MIBERA' and categoryid = @c", "@c", cid.ToString()).Rows[0].ItemArray);
+            Assert.Contains("nick=" + Uri.EscapeDataString(MIBERA.MIBERASetting.UNION_MALL_NAME), run.CallsTo("taobao.sellercats.list.get").Single()["body"].ToString());
+        }
+
+        [Fact]
+        public void CategoryDownLoadWithAnErrorAnswerSavesNothing()
+        {
+            Top("taobao.sellercats.list.get", "{\"error_response\":{\"code\":27,\"msg\":\"Invalid session\"}}");
+
+            JobRun run = Run("MIBERA", "Category", "DownLoad");
+
+            Ok(run);
+            Assert.Contains("Taobao GetSellerCat error msg:Invalid session; error code: 27|F", run.Log);
+        }
+
+        [Fact]
+        public void OnSaleDownLoadSavesThePriceTheShopPageShowsForEachItemOnSale()
+        {
+            string style = NewCode("S", 10);
+            Sync("GetItems", new tmallsync.GetItemsResponse { Count = 1, Items = new[] { StoredItem("{\"num_iid\":1,\"outer_id\":\"" + style + "\"}") } });
+            Answer("shop.example", "/category.htm", "_", "<html>\n\t<span class=\"after-discount\"><span class=\"symbol\">&yen;</span>\n<span class=\"value\">129.00</span></span></html>");
+
+            JobRun run = Run("MIBERA", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal("129.00", Scalar("select price from um_onsaleprice where site = 'MIBERA' and styleid = @s", "@s", style));
+            Assert.Equal("keyword=" + style.Substring(0, 8), run.Calls.Single(c => (string)c["host"] == "shop.example")["query"].ToString().Split('&').Last());
+        }
+
+        [Fact]
+        public void GetOnSaleInvyOfAStyleSavesTheStockOfItsSkus()
+        {
+            string style = NewCode("S", 10), sku = style + "0101";
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\",\"quantity\":6}]}}"));
+
+            JobRun run = Run("MIBERA", "OnSale", "GetOnSaleInvy", style);
+
+            Ok(run);
+            Assert.Equal(new object[] { 6, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = '57' and skuid = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void GetOnSaleInvyBysiteSavesTheStockOnSaleUnderTheSiteAndDelistsAnItemWithoutSkus()
+        {
+            string style = NewCode("S", 10), bare = NewCode("S", 10), site = NewID("X", 8);
+            long iid = MallItem(style), bareIid = MallItem(bare);
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { new Item { NumIid = iid, OuterId = style }, new Item { NumIid = bareIid, OuterId = bare } } },
+                new ItemsOnsaleGetResponse { Items = new List<Item>() });
+            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = new List<Sku>() });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"quantity\":2}]}}"),
+                StoredItem("{\"num_iid\":" + bareIid + ",\"outer_id\":\"" + bare + "\",\"skus\":{\"sku\":[]}}"));
+            Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());
+
+            JobRun run = Run("MIBERA", "OnSale", "GetOnSaleInvyBysite", site);
+
+            Ok(run);
+            Assert.Equal(new object[] { 2, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = @c and skuid = @k", "@c", site, "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Equal(new[] { bareIid.ToString() }, Sent(run, "ItemUpdateDelistingExecute", "NumIid"));
+        }
+
+        [Fact]
+        public void GetOnSaleInvybySkuSavesTheSkusStockOnSale()
+        {
+            string sku = NewCode("K", 14);
+            Sync("SkusCustomGetExecute2", new SkusCustomGetResponse { Skus = new List<Sku> { new Sku { OuterId = sku, Quantity = 5 } } });
+
+            JobRun run = Run("MIBERA", "OnSale", "GetOnSaleInvybySku", sku);
+
+            Ok(run);
+            Assert.Equal(5, Scalar("select quantity from um_onsaleinvy where channel = '57' and skuid = @k", "@k", sku));
+            Assert.Equal(new[] { sku }, Sent(run, "SkusCustomGetExecute2", "OuterId"));
+        }
+
+        // GetRate of all orders only reads the rates.
+        [Theory]
+        [InlineData("GetTradeRate", "")]
+        [InlineData("GetRate", "ALL")]
+        public void GetTradeRateSavesTheRatesOfTheLastTwoDays(string job, string para)
+        {
+            long tid = NewIid();
+            Sync("TraderatesGetExcute", new TraderatesGetResponse { HasNext = true });
+            Top("taobao.traderates.get", "{\"traderates_get_response\":{\"trade_rates\":{\"trade_rate\":[{\"tid\":" + tid + ",\"oid\":2,\"role\":\"buyer\",\"nick\":\"n1\",\"result\":\"good\","
+                + "\"created\":\"2026-12-01 10:00:00\",\"rated_nick\":\"shop\",\"item_title\":\"T-shirt\",\"item_price\":\"59.00\",\"content\":\"好\",\"num_iid\":3,\"valid_score\":true}]},\"has_next\":false}}");
+
+            JobRun run = Run("MIBERA", "OnSale", job, para);
+
+            Ok(run);
+            Assert.Equal(new object[] { "3", "Y", "good", 59m, "好" }, Rows("select numiid, validscore, result, itemprice, content from um_traderate where channel = 57 and tid = @t and oid = '2'", "@t", tid.ToString()).Rows[0].ItemArray);
+            Assert.Contains("page_no=1", run.CallsTo("taobao.traderates.get").Single()["body"].ToString());
+        }
+
+        // GetLogisticsTrace of all orders runs the same search.
+        [Theory]
+        [InlineData("SearchLogisticsTrace", "")]
+        [InlineData("GetLogisticsTrace", "ALL")]
+        public void SearchLogisticsTraceSavesTheTraceOfEachWaitingOrder(string job, string para)
+        {
+            long tid = NewIid();
+            string order = NewID("O");
+            Exec("insert into um_logisticstrace (channel, orderid, tid) values (57, @o, @t)", "@o", order, "@t", tid.ToString());
+            Top("taobao.logistics.trace.search", "{\"logistics_trace_search_response\":{\"out_sid\":\"SF100\",\"company_name\":\"顺丰\",\"trace_list\":{\"transit_step_info\":["
+                + "{\"status_time\":\"2026-12-01 10:00:00\",\"status_desc\":\"已揽收\"},{\"status_time\":\"2026-12-02 10:00:00\",\"status_desc\":\"已签收\"}]}}}");
+
+            JobRun run = Run("MIBERA", "OnSale", job, para);
+
+            Ok(run);
+            Assert.Equal(new object[] { "SF100", "顺丰", "对方已签收", "Y" }, Rows("select outsid, companyname, delivered, status from um_logisticstrace where orderid = @o", "@o", order).Rows[0].ItemArray);
+            Assert.Equal(2L, Scalar("select count(*) from um_logisticstracelist where orderid = @o", "@o", order));
+        }
+
+        [Fact]
+        public void GetLogisticsTraceOfATradeSavesItsTrace()
+        {
+            long tid = NewIid();
+            Top("taobao.logistics.trace.search", "{\"logistics_trace_search_response\":{\"out_sid\":\"YT200\",\"company_name\":\"圆通\",\"trace_list\":{\"transit_step_info\":["
+                + "{\"status_time\":\"2026-12-01 10:00:00\",\"status_desc\":\"运输中\"}]}}}");
+
+            JobRun run = Run("MIBERA", "OnSale", "GetLogisticsTrace", tid.ToString());
+
+            Ok(run);
+            Assert.Equal(new object[] { "YT200", "圆通", "" }, Rows("select outsid, companyname, delivered from um_logisticstrace where channel = 57 and tid = @t", "@t", tid.ToString()).Rows[0].ItemArray);
+            Assert.Contains("tid=" + tid, run.CallsTo("taobao.logistics.trace.search").Single()["body"].ToString());
         }
     }
 }
