@@ -494,5 +494,231 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { "YT200", "圆通", "" }, Rows("select outsid, companyname, delivered from um_logisticstrace where channel = 57 and tid = @t", "@t", tid.ToString()).Rows[0].ItemArray);
             Assert.Contains("tid=" + tid, run.CallsTo("taobao.logistics.trace.search").Single()["body"].ToString());
         }
+
+        private static string NewTid()
+        {
+            return (100000000 + (Guid.NewGuid().GetHashCode() & 0x3FFFFFFF) % 900000000).ToString() + "7";
+        }
+
+        // An ERP order of the shop for the trade, with its status, express number and more properties (name, value, ...).
+        private static string ErpOrder(string tid, string status, string expressNo, params string[] props)
+        {
+            string id = NewCode("GIOCN", 12);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv) values (@id, @s, @e)", "@id", id, "@s", status, "@e", expressNo);
+            props = new[] { "CFROM", "MIBERA", "CREFE", tid }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, @p, @v)", "@id", id, "@p", props[i], "@v", props[i + 1]);
+            return id;
+        }
+
+        // The ERP order saved for the trade.
+        private static DataRow SavedOrder(string tid)
+        {
+            return Rows("select h.* from esordh h join esordi i on i.oitxnt = h.ohtxnt and i.oiprop = 'CREFE' and i.oivalu = @tid"
+                + " join esordi f on f.oitxnt = h.ohtxnt and f.oiprop = 'CFROM' and f.oivalu = 'MIBERA'", "@tid", tid).Rows.Cast<DataRow>().Single();
+        }
+
+        // A trade waiting to be shipped, as the mall's JSON gives it: 2 of a SKU (its style and the receiver's places in the ERP) for 178 plus 10 post.
+        private static string PaidTrade(string tid, out string sku)
+        {
+            sku = NewCode("A", 14);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", sku.Substring(0, 11));
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, @c, @z, 'A')", "@k", sku, "@s", sku.Substring(0, 11), "@c", sku.Substring(11, 2), "@z", sku.Substring(13, 2));
+            int place;
+            lock (Rnd)
+                place = Rnd.Next(100000, 900000000);
+            string prov = NewID("省"), city = NewID("市");
+            Exec("insert into um_province (provid, country, provname, shortname) values (@id, 'CN', @p, @p)", "@id", place, "@p", prov);
+            Exec("insert into um_city (cityid, provid, cityname, shortname) values (@id, @id, @c, @c)", "@id", place, "@c", city);
+            Exec("insert into um_district (distid, cityid, distname) values (@id, @id, '黄浦区')", "@id", place);
+            Exec("insert into espaym (pmmakt, pmpaym, pmname, pmseqn) select 'CN', 'ALIPAY', '支付宝支付', 1 where not exists (select 1 from espaym where pmmakt = 'CN' and pmpaym = 'ALIPAY')");
+            return "{\"trade_fullinfo_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"WAIT_SELLER_SEND_GOODS\",\"type\":\"fixed\","
+                + "\"buyer_nick\":\"buyer\",\"buyer_email\":\"one@example.com\",\"buyer_alipay_no\":\"a1@example.com\",\"created\":\"2026-12-01 10:00:00\",\"pay_time\":\"2026-12-01 10:05:00\","
+                + "\"payment\":\"178.00\",\"post_fee\":\"10.00\",\"cod_fee\":\"0.00\",\"receiver_name\":\"张三\",\"receiver_state\":\"" + prov + "\",\"receiver_city\":\"" + city + "\","
+                + "\"receiver_district\":\"黄浦区\",\"receiver_address\":\"某路1号\",\"receiver_mobile\":\"13800000000\",\"receiver_zip\":\"200000\","
+                + "\"orders\":{\"order\":[{\"iid\":\"" + tid + "\",\"num\":2,\"title\":\"T-shirt\",\"payment\":\"168.00\",\"divide_order_fee\":\"168.00\",\"total_fee\":\"168.00\","
+                + "\"outer_sku_id\":\"" + sku + "\",\"status\":\"WAIT_SELLER_SEND_GOODS\"}]}}}}";
+        }
+
+        private static tmallsync.GetOrderDetailResponse Detail(string json)
+        {
+            return new tmallsync.GetOrderDetailResponse { Result = json };
+        }
+
+        [Fact]
+        public void DownloadSavesThePendingTradeAsAnErpOrderAndReportsIt()
+        {
+            string tid = NewTid(), sku;
+            string trade = PaidTrade(tid, out sku);
+            Sync("GetProcessOrders", new[] { new tmallsync.GetProcessOrdersResponse { Tid = long.Parse(tid) } }, new tmallsync.GetProcessOrdersResponse[0]);
+            Sync("GetOrderDetail", Detail(trade));
+            Sync("SaveProcessOrder", new tmallsync.GetSaveResponse());
+            // The marked trades that the first ten minutes of each hour look for: none.
+            Top("taobao.trades.sold.increment.get", "{\"trades_sold_increment_get_response\":{\"total_results\":0}}");
+
+            JobRun run = Run("MIBERA", "Order", "Download");
+
+            Ok(run);
+            DataRow order = SavedOrder(tid);
+            string id = order["ohtxnt"].ToString();
+            Assert.Equal(new object[] { "one@example.com", 168m }, new[] { order["ohcust"], order["ohtamt"] });
+            Assert.Equal(new object[] { sku, 2, 84m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows.Cast<DataRow>().Single().ItemArray);
+            Assert.Equal(new object[] { id, "Y", 1 }, Rows("select eshopid, status, step from um_tradeid where site = 'MIBERA' and tradeid = @t", "@t", tid).Rows[0].ItemArray);
+            Assert.Equal(new[] { tid, id }, Sent(run, "SaveProcessOrder", "tid").Concat(Sent(run, "SaveProcessOrder", "eid")));
+            Assert.Equal(3, run.CallsTo("GetProcessOrders").Count);
+        }
+
+        [Fact]
+        public void SaveOrderSavesTheTradesThatFailedBefore()
+        {
+            string tid = NewTid(), sku;
+            Sync("GetOrderDetail", Detail(PaidTrade(tid, out sku)));
+            Exec("insert into um_tradeid (site, tradeid, status) values ('MIBERA', @t, 'F')", "@t", tid);
+
+            JobRun run = Run("MIBERA", "Order", "SaveOrder");
+
+            Ok(run);
+            Assert.Equal(new object[] { SavedOrder(tid)["ohtxnt"], "Y" }, Rows("select eshopid, status from um_tradeid where site = 'MIBERA' and tradeid = @t", "@t", tid).Rows[0].ItemArray);
+            Assert.Contains(run.CallsTo("GetOrderDetail"), c => c["body"].ToString().Contains(">" + tid + "<"));
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailNewOnlyReportsATradeAlreadySaved()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "P", null);
+            Sync("SaveProcessOrder", new tmallsync.GetSaveResponse());
+
+            JobRun run = Run("MIBERA", "Order", "DownLoadTradeDetailNew", tid);
+
+            Ok(run);
+            Assert.Empty(run.CallsTo("GetOrderDetail"));
+            Assert.Equal(new[] { id, "P" }, Sent(run, "SaveProcessOrder", "eid").Concat(Sent(run, "SaveProcessOrder", "estatus")));
+        }
+
+        // The trades that SyncService lists (one page, then none) and its answer to the shipping call.
+        private static void TradesAndSendGoods(params string[] tids)
+        {
+            Sync("GetTrades", new tmallsync.Trade_FullinfosGetResponse { Orders = tids.Select(t => new tmallsync.TradeOrder { Tid = long.Parse(t), JDPModified = "2026-01-01 10:00:00" }).ToArray() },
+                new tmallsync.Trade_FullinfosGetResponse { Orders = new tmallsync.TradeOrder[0] });
+            Sync("SendGoodsTop", new LogisticsOfflineSendResponse());
+        }
+
+        [Fact]
+        public void CompletedSendsTheExpressNumberOfTheShippedOrder()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "Y", "SF1234567890", "SLEND", "SFE");
+            TradesAndSendGoods(tid);
+
+            JobRun run = Run("MIBERA", "Order", "Completed", id);
+
+            Ok(run);
+            Assert.Contains(run.Log, l => l.StartsWith("MIBERAOrder Completed(" + id + ")执行成功"));
+            Assert.Equal(new[] { "SF", "SF1234567890", tid }, new[] { "CompanyCode", "OutSid", "Tid" }.SelectMany(e => Sent(run, "SendGoodsTop", e)));
+        }
+
+        [Fact]
+        public void CompletedShipsNoReturnOrder()
+        {
+            string id = ErpOrder(NewTid(), "Y", "SF1234567890", "SLEND", "SFE", "RETUN", "Y");
+
+            JobRun run = Run("MIBERA", "Order", "Completed", id);
+
+            Ok(run);
+            Assert.Contains("退换货单不执行发货:Y|", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void CancelClosesTheWaitingOrderThatTaobaoClosed()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "B", null);
+            Sync("GetOrderDetail", Detail("{\"trade_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"TRADE_CLOSED_BY_TAOBAO\"}}}"));
+
+            JobRun run = Run("MIBERA", "Order", "Cancel");
+
+            Ok(run);
+            Assert.Equal("I", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", id));
+            Assert.Contains(run.CallsTo("GetOrderDetail"), c => c["body"].ToString().Contains(">" + tid + "<"));
+        }
+
+        [Fact]
+        public void CancelOrderClosesTheUnpaidTradeOnTheMall()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "B", null);
+            Sync("GetOrderDetail", Detail("{\"trade_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"WAIT_BUYER_PAY\"}}}"));
+            Sync("TradeClose", new tmallsync.Trade_CloseResponse { JsonResponse = "{\"trade_close_response\":{\"trade\":{\"tid\":" + tid + "}}}" });
+
+            JobRun run = Run("MIBERA", "Order", "CancelOrder", id);
+
+            Ok(run);
+            Assert.Equal(new[] { tid, "买家不想买了" }, Sent(run, "TradeClose", "tid").Concat(Sent(run, "TradeClose", "closeReason")));
+            Assert.Contains(run.Mails, m => m.StartsWith("TBBSX取消订单\nTBBSX取消订单程序:取消订单操作成功" + id));
+        }
+
+        [Fact]
+        public void ClearSendGoodShipsAgainTheShippedOrdersOfTheWaitingTrades()
+        {
+            string tid = NewTid();
+            ErpOrder(tid, "Y", "YD1234567890", "SLEND", "YDA");
+            TradesAndSendGoods(tid);
+
+            JobRun run = Run("MIBERA", "Order", "ClearSendGood");
+
+            Ok(run);
+            Assert.Equal(2, run.CallsTo("GetTrades").Count);
+            Assert.Equal(new[] { "YUNDA", tid }, Sent(run, "SendGoodsTop", "CompanyCode").Concat(Sent(run, "SendGoodsTop", "Tid")));
+        }
+
+        [Fact]
+        public void ReCompletedShipsOnlyTheShippedOrdersWithAnExpressNumber()
+        {
+            string tid = NewTid(), waiting = NewTid();
+            ErpOrder(tid, "Y", "EMS123456789", "SLEND", "EMS");
+            ErpOrder(waiting, "V", "", "SLEND", "EMS");
+            TradesAndSendGoods(tid, waiting);
+
+            JobRun run = Run("MIBERA", "Order", "ReCompleted", "WAIT_SELLER_SEND_GOODS");
+
+            Ok(run);
+            Assert.Contains("开始扫描订单,共:2|", run.Log);
+            Assert.Equal(new[] { tid }, Sent(run, "SendGoodsTop", "Tid"));
+        }
+
+        [Fact]
+        public void RedownloadPutsBackTheTradesNotSavedThatAnHourLeftUnchanged()
+        {
+            string saved = NewTid(), old = NewTid(), recent = NewTid();
+            ErpOrder(saved, "V", null);
+            Sync("GetTrades", new tmallsync.Trade_FullinfosGetResponse { Orders = new[] { saved, old }.Select(t => new tmallsync.TradeOrder { Tid = long.Parse(t), JDPModified = DateTime.Now.AddHours(-2).ToString("yyyy-MM-dd HH:mm:ss") })
+                .Concat(new[] { new tmallsync.TradeOrder { Tid = long.Parse(recent), JDPModified = Now() } }).ToArray() }, new tmallsync.Trade_FullinfosGetResponse { Orders = new tmallsync.TradeOrder[0] });
+            Sync("SaveProcessOrder", new tmallsync.GetSaveResponse());
+
+            JobRun run = Run("MIBERA", "Order", "redownload", "ALL");
+
+            Ok(run);
+            Assert.Equal(new[] { old, "W" }, Sent(run, "SaveProcessOrder", "tid").Concat(Sent(run, "SaveProcessOrder", "estatus")));
+        }
+
+        [Fact]
+        public void RefundOrderMarkSavesTheRefundsAskedForAndAgreed()
+        {
+            string asked = NewTid(), agreed = NewTid();
+            Func<string, string, tmallsync.GetRefundsResponse> refunds = (tid, status) => new tmallsync.GetRefundsResponse { RefundOrders = new[] { new tmallsync.RefundOrder { Response =
+                "{\"refund_get_response\":{\"refund\":{\"refund_id\":77" + tid + ",\"tid\":" + tid + ",\"title\":\"T恤\",\"status\":\"" + status + "\"}}}" } } };
+            tmallsync.GetRefundsResponse none = new tmallsync.GetRefundsResponse { RefundOrders = new tmallsync.RefundOrder[0] };
+            Sync("GetRefunds", refunds(asked, "WAIT_SELLER_AGREE"), none, refunds(agreed, "WAIT_BUYER_RETURN_GOODS"), none);
+
+            JobRun run = Run("MIBERA", "Order", "RefundOrderMark");
+
+            Ok(run);
+            Assert.Equal(4, run.CallsTo("GetRefunds").Count);
+            Assert.Equal("R", Scalar("select logtype from um_refundorder where site = 'MIBERA' and tradeid = @t", "@t", asked));
+            Assert.Equal("77" + agreed, Scalar("select refundid from um_refundorder where site = 'MIBERA' and tradeid = @t and logtype = 'L'", "@t", agreed));
+            Assert.Equal("WAIT_BUYER_RETURN_GOODS", Scalar("select status from es_taobaorefundmark where tid = @t", "@t", agreed));
+        }
     }
 }
