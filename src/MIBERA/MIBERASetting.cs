@@ -26,7 +26,7 @@ namespace UnionMallSync.MIBERA
 
         public static string UNION_MALL_FATER = "TAOBAO";
 
-        public static string UNION_MALL_NAME = "ExampleShop";
+        public static string UNION_MALL_NAME = "bsx旗舰店";
 
         public static string UNION_MALL_CHANNEL = "57";
 

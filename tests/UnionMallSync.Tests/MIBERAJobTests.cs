@@ -8,6 +8,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using Newtonsoft.Json.Linq;
 using Top.Api.Domain;
 using Top.Api.Response;
 using Xunit;
@@ -719,6 +720,72 @@ namespace UnionMallSync.Tests
             Assert.Equal("R", Scalar("select logtype from um_refundorder where site = 'MIBERA' and tradeid = @t", "@t", asked));
             Assert.Equal("77" + agreed, Scalar("select refundid from um_refundorder where site = 'MIBERA' and tradeid = @t and logtype = 'L'", "@t", agreed));
             Assert.Equal("WAIT_BUYER_RETURN_GOODS", Scalar("select status from es_taobaorefundmark where tid = @t", "@t", agreed));
+        }
+
+        // The Qimen gateway of the shop (MIBERASetting.QimenUrl): its JSON answers to an API, served in turn.
+        private static void Qimen(string api, params string[] json)
+        {
+            Answer("2usrc429eg.api.taobao.com", "/router/qm", api, json);
+        }
+
+        // The gateway's answer: a success with its result data.
+        private static string QimenResult(JObject data)
+        {
+            return new JObject { ["response"] = new JObject { ["success"] = true, ["resultData"] = data } }.ToString();
+        }
+
+        private static string QimenBody(JobRun run, string api)
+        {
+            return Uri.UnescapeDataString(string.Join("\n", run.CallsTo(api).Select(c => c["body"].ToString())));
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailQimenSavesTheTradeAndReportsItToTheGateway()
+        {
+            string tid = NewTid(), sku;
+            Qimen("selbevo.order.getorddetail", QimenResult(new JObject { ["IsError"] = false, ["Result"] = PaidTrade(tid, out sku) }));
+            Qimen("selbevo.qimen.saveprocessorder", QimenResult(new JObject { ["IsError"] = false }));
+
+            JobRun run = Run("MIBERA", "Order", "DownLoadTradeDetailQimen", tid);
+
+            Ok(run);
+            string id = SavedOrder(tid)["ohtxnt"].ToString();
+            Assert.Equal(new object[] { sku, 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows.Cast<DataRow>().Single().ItemArray);
+            Assert.Equal("Y", Scalar("select status from um_tradeid where site = 'MIBERA' and tradeid = @t", "@t", tid));
+            Assert.Contains("parameters=" + tid + "&", QimenBody(run, "selbevo.order.getorddetail"));
+            string saved = QimenBody(run, "selbevo.qimen.saveprocessorder");
+            Assert.Contains("tid=" + tid + "&", saved);
+            Assert.Contains("eid=" + id + "&", saved);
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailQimenPushOnlyReadsTheTradeThatIsNotSaved()
+        {
+            string tid = NewTid(), sku;
+            Qimen("selbevo.order.getorddetail", QimenResult(new JObject { ["IsError"] = false, ["Result"] = PaidTrade(tid, out sku) }));
+
+            JobRun run = Run("MIBERA", "Order", "DownLoadTradeDetailQimenPush", tid);
+
+            Ok(run);
+            Assert.Contains("parameters=" + tid + "&", QimenBody(run, "selbevo.order.getorddetail"));
+            Assert.Equal(0L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @t", "@t", tid));
+        }
+
+        [Fact]
+        public void CancelOrderQimenClosesTheUnpaidTradeThroughTheGateway()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "B", null);
+            Qimen("selbevo.order.getorddetail", QimenResult(new JObject { ["IsError"] = false, ["Result"] = "{\"trade_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"WAIT_BUYER_PAY\"}}}" }));
+            Qimen("selbevo.qimen.tradeclose", QimenResult(new JObject { ["JsonResponse"] = "{\"trade_close_response\":{\"trade\":{\"tid\":" + tid + "}}}" }));
+
+            JobRun run = Run("MIBERA", "Order", "CancelOrderQimen", id);
+
+            Ok(run);
+            string close = QimenBody(run, "selbevo.qimen.tradeclose");
+            Assert.Contains("tid=" + tid + "&", close);
+            Assert.Contains("close_reason=买家不想买了", close);
+            Assert.Contains(run.Mails, m => m.StartsWith("TBBSX取消订单\nTBBSX取消订单程序:取消订单操作成功" + id));
         }
     }
 }
