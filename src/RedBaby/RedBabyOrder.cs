@@ -395,7 +395,7 @@ namespace UnionMallSync.RedBaby
             Log("RedBaby发货程序开始:" + eshopID);
             string unionMallOrderID = MyController.GetUnionMallOrderID(eshopID);//联盟订单号
             string sendOrderCode = MyController.GetExpressNo(eshopID);//快递单号
-            string sendOrderCompany = MyController.GetShipCompanyName(sendOrderCode, "");//快递公司
+            string sendOrderCompany = MyController.GetShipCompanyName(eshopID, "");//快递公司
             string deliveryCompanyCode ="";
             // Only these two courier names map to marketplace codes. Any other name stops the
             // shipment and leaves a process-log note, so no shipping message is sent.

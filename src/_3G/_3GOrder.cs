@@ -404,7 +404,7 @@ namespace UnionMallSync._3G
                 if (status == "2")
                 {
                     deliveryno = MyController.GetExpressNo(OrderId);
-                    logiscompCode = MyController.GetShipCompanyName(deliveryno, "");
+                    logiscompCode = MyController.GetShipCompanyName(OrderId, "");
                 }
                 body += string.Format(@"<LogisticOperator>{0}</LogisticOperator>", logiscompCode);
                 body += string.Format(@"<LogisticId>{0}</LogisticId>", deliveryno);
