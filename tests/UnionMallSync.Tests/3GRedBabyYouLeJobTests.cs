@@ -267,15 +267,18 @@ namespace UnionMallSync.Tests
         [Fact]
         public void ThreeGStatementGetListImportsTheNewStatementFilesAndMarksThemDone()
         {
-            string folder = "/var/lib/unionmallsync/_3GStatement/", name = NewCode("B") + ".txt", deal = NewDeal();
+            string folder = "/var/lib/unionmallsync/_3GStatement/", name = NewCode("B") + ".txt", done = "(已完成)" + NewCode("B") + ".txt", deal = NewDeal();
             Directory.CreateDirectory(folder);
             File.WriteAllText(folder + name, "订单号\t商品编码\t数量\t结算金额\n" + deal + "\tK0101\t2\t178.00\n");
+            File.WriteAllText(folder + done, "订单号\t数量\n" + deal + "\t2\n");
 
             JobRun run = Run("_3G", "Statement", "GetList");
 
             Done(run);
             Assert.Equal(new object[] { "K0101", 2, 178m }, Rows("select skun, qty, amount from um_invodetail where site = '3G' and batchid = @b and orderid = @d", "@b", name, "@d", deal).Rows[0].ItemArray);
             Assert.True(File.Exists(folder + "(已完成)" + name));
+            // A file marked done before is left alone.
+            Assert.Equal(0L, Scalar("select count(*) from um_invodetail where batchid = @b", "@b", done));
         }
 
         #endregion
@@ -441,6 +444,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void YouLeCategoryDownLoadSavesNothingOfAFailedAnswer()
+        {
+            Answer(Ule, "/api/catergory/getAllCatergories.do", "_", "{\"returnCode\":\"0001\",\"returnMessage\":\"签名错误\"}");
+            long before = Convert.ToInt64(Scalar("select count(*) from um_category where site = 'YOULE'"));
+
+            JobRun run = Run("YouLe", "Category", "DownLoad");
+
+            Done(run);
+            Assert.Equal(before, Convert.ToInt64(Scalar("select count(*) from um_category where site = 'YOULE'")));
+        }
+
+        [Fact]
         public void YouLeDownloadSkuKeepsTheStockOfTheListedSkus()
         {
             string style = Style(4);
@@ -482,6 +497,20 @@ namespace UnionMallSync.Tests
             Assert.Contains("itemSalePrice=159", body);
             Assert.Equal("0", Scalar("select ukusku from unskun where uksite = 'YOULE' and ukgsku = @s", "@s", style));
             Assert.Equal(5, Invy("YOULE", style + "0102"));
+        }
+
+        [Fact]
+        public void YouLeUploadProductOfTheQueueWritesTheDaysSheet()
+        {
+            string style = UleStyle(5), folder = Directory.CreateDirectory("/var/lib/unionmallsync/ULEItem/").FullName;
+            Exec("insert into um_styleupload (site, style) values ('YOULE', @s)", "@s", style);
+
+            JobRun run = RunIn(style, "YouLe", "Product", "UploadProduct");
+
+            Done(run);
+            string sheet = File.ReadAllText(folder + DateTime.Today.ToString("yyyyMMdd") + ".CSV", System.Text.Encoding.Unicode);
+            Assert.Contains(style + "|\t01|\t01色 01 黑色\t01|\tM1\t" + style + "0101|\t2|\t199\t159\t", sheet);
+            Assert.Equal("Y", Scalar("select status from um_styleupload where site = 'YOULE' and style = @s", "@s", style));
         }
 
         [Fact]
