@@ -242,10 +242,10 @@ namespace UnionMallSync.Tests
         [Fact]
         public void ThreeGVerifyOrderLooksUpNothingWhenTheLoginIsNotTaken()
         {
-            string deal = NewDeal(), id = ErpOrder("3G", deal, "Y");
+            string deal = NewDeal();
             Answer(Mall3G, "/GGMallWeb/Global/Account/Login", "_", "<html>登录</html>");
 
-            JobRun run = RunIn(null, "_3G", "Order", "VerifyOrder", id + "_" + deal);
+            JobRun run = RunIn(null, "_3G", "Order", "VerifyOrder", NewCode("GIOCN", 11) + "_" + deal);
 
             Done(run);
             Assert.Equal("membername=selbevo&password=YOUR_PASSWORD&validCode=false", (string)run.Calls.Single()["body"]);
