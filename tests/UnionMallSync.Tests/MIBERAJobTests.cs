@@ -555,7 +555,7 @@ namespace UnionMallSync.Tests
             Sync("GetOrderDetail", Detail(trade));
             Sync("SaveProcessOrder", new tmallsync.GetSaveResponse());
             // The marked trades that the first ten minutes of each hour look for: none.
-            Top("taobao.trades.sold.increment.get", "{\"trades_sold_increment_get_response\":{\"total_results\":0}}");
+            Top("taobao.trades.sold.increment.get", "{\"trades_sold_increment_get_response\":{\"total_results\":0,\"trades\":{\"trade\":[]}}}");
 
             JobRun run = Run("MIBERA", "Order", "Download");
 
