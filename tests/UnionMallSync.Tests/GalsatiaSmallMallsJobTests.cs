@@ -1,7 +1,10 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Web;
+using Tiger.Common;
 using Tiger.EShop.BusinessLogic;
 using UnionMallSync.ALIPAY;
 using Xunit;
@@ -152,6 +155,117 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("F", run.Status);
             Assert.Contains(run.Log, l => l.Contains(new NotSupportedException().Message) && l.EndsWith("|F"));
+        }
+        // An order paid on the day with its bill, pay method and properties (name, value, ...); its id has 16 characters.
+        private static string PaidOrder(decimal amount, decimal ship, string pay, params string[] props)
+        {
+            string id = "GIOCN" + Numbers.Next(100000000, 999999999) + "16";
+            Exec("insert into esordh (ohtxnt, ohstat, ohcdat, ohpdat) values (@id, 'A', now(), '2026-12-01 10:00')", "@id", id);
+            Exec("insert into esordp (optxnt, opamnt, opship, opcoup, oppaym) values (@id, @a, @s, 0, @p)", "@id", id, "@a", amount, "@s", ship, "@p", pay);
+            for (int i = 0; i < props.Length; i += 2)
+                OrderManager.Instance.SaveOrderPropertye(id, props[i], props[i + 1]);
+            return id;
+        }
+
+        private static void Shell(string command)
+        {
+            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", "-c \"" + command + "\"") { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
+        [Fact]
+        public void BelvaTixGotAPaymentUploadsThePointsOfThePaidOrderAndKeepsTheAcceptedTransaction()
+        {
+            string id = PaidOrder(128.5m, 10m, "ALIPAY", "PNMBR", "M2026");
+            // The partner's client certificate in the BelvaTix folder (made here: the stand-in asks for none).
+            Shell("cd /var/lib/unionmallsync && mkdir -p BelvaTix && cd BelvaTix && [ -s EAI_partner_public_pro.pfx ] || { openssl req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -subj /CN=BelvaTix -days 3650"
+                + " && openssl pkcs12 -export -in c.pem -inkey k.pem -out EAI_partner_public_pro.pfx -passout pass:CERT_PASSWORD -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1; rm -f k.pem c.pem; } 2>/dev/null");
+            Answer("points-gateway.example", "/invoke/wm.tn/receive", "_", "<PropertySet><SiebelMessage><ErrorCode>00</ErrorCode><ErrorMessage>OK</ErrorMessage>"
+                + "<ListOfPoints><SerrorCode>00</SerrorCode><SerrorMsg/><TransNum>" + id + "101500</TransNum></ListOfPoints></SiebelMessage></PropertySet>");
+
+            JobRun run = Run("BelvaTix", "Order", "GotAPayment", id);
+
+            Assert.Equal("Y", run.Status);
+            string body = (string)run.Calls.Single()["body"];
+            Assert.Contains("<BasePoints>118.5</BasePoints>", body);
+            Assert.Contains("<MemberCode>M2026</MemberCode>", body);
+            Assert.Contains("<OrderId>" + id + "</OrderId>", body);
+            Assert.Contains("<TransDate>2026-12-01</TransDate>", body);
+            Assert.Equal(id + "101500", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'PNAPT'", "@id", id));
+            Assert.Equal("已经增加合作方积分", Scalar("select olrmrk from esordl where oltxnt = @id", "@id", id));
+        }
+
+        [Fact]
+        public void BelvaTixGotAPaymentSendsNothingForPointsUploadedBefore()
+        {
+            string id = PaidOrder(50m, 0m, "ALIPAY", "PNMBR", "M2026", "PNAPT", "X");
+
+            JobRun run = Run("BelvaTix", "Order", "GotAPayment", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.Calls);
+            Assert.Contains(id + "合作方积分已经上传过|", run.Log);
+        }
+
+        // A 15-digit SKU of a new style (M18's sheets name it by digits).
+        private static string DigitSku()
+        {
+            string sku = Numbers.Next(10000000, 99999999).ToString() + Numbers.Next(1000000, 9999999);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", sku.Substring(0, 11));
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, @c, @z, 'A')", "@k", sku, "@s", sku.Substring(0, 11), "@c", sku.Substring(11, 2), "@z", sku.Substring(13, 2));
+            return sku;
+        }
+
+        // M18's day sheet (an html table saved as .xls, GB2312) with one line shipped and returned: (sku, shipped, amount, returned, amount).
+        private static string M18Sheet(DateTime day, string sku, int shipped, decimal shipAmount, int returned, decimal returnAmount)
+        {
+            string folder = "/var/lib/unionmallsync/M18File";
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, day.ToString("yyyyMMdd") + ".xls");
+            string cells = string.Concat(new object[] { "P-A01-" + sku.Substring(0, 4), sku, "T-shirt " + sku.Substring(0, 11), "红", "M", shipped, shipAmount, returned, returnAmount }.Select(c => "<td>" + c + "</td>"));
+            File.WriteAllText(file, "<meta charset=\"gb2312\">\n<html><table><tr><th>产品编号</th><th>供应商商品编号</th><th>产品名称</th><th>颜色</th><th>尺码</th><th>发货数量</th><th>发货金额</th><th>退货数量</th><th>退货金额</th></tr>"
+                + "<tr>" + cells + "</tr></table></html>", Encoding.GetEncoding("GB2312"));
+            return folder;
+        }
+
+        [Fact]
+        public void M18DownloadSavesTheDaysSalesAndReturnsAsOrdersWithTheirSales()
+        {
+            DateTime day = DateTime.Today.AddDays(-1);
+            string sku = DigitSku(), folder = M18Sheet(day, sku, 2, 180m, 1, 90m);
+            string sale = day.ToString("yyyy-MM-dd") + " CID03  S", back = day.ToString("yyyy-MM-dd") + " CID03  R";
+
+            JobRun run = Run("M18", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderManager.Instance.GetGenedOrderID("M18", sale), rid = OrderManager.Instance.GetGenedOrderID("M18", back);
+            Assert.Equal(new object[] { sku, 2, 90m, "S" }, Rows("select odskun, odquty, odfpri, odtype from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal(new object[] { sku, 1, 90m, "R" }, Rows("select odskun, odquty, odfpri, odtype from esordd where odtxnt = @id", "@id", rid).Rows[0].ItemArray);
+            object invoice = Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'INVOC'", "@id", id);
+            Assert.Equal(180m, DBClient.GetScalar("select thamnt from crctrh where thshop = 'CID03' and thcrid = '999' and thtdat = @d and thinvo = @i",
+                new[] { new System.Data.SqlClient.SqlParameter("@d", day), new System.Data.SqlClient.SqlParameter("@i", int.Parse(invoice.ToString())) }, Tools.tiger0));
+            Assert.Single(Directory.GetFiles(folder, "(已完成)" + day.ToString("yyyyMMdd") + "_*.xls"));
+        }
+
+        [Fact]
+        public void M18ModifyCancelsTheDaysSavedSaleAndSavesItAgain()
+        {
+            DateTime day = DateTime.Today.AddDays(-2);
+            string sku = DigitSku(), deal = day.ToString("yyyy-MM-dd") + " CID03  S", old = ErpOrder("M18", deal);
+            int invoice = Numbers.Next(100000, 999999);
+            OrderManager.Instance.SaveOrderPropertye(old, "INVOC", invoice.ToString());
+            SqlOn("insert into crctrh (thtdat, thshop, thcrid, thinvo) values (@p0, 'CID03', '999', @p1)", Tools.tiger0, day, invoice);
+            M18Sheet(day, sku, 3, 270m, 0, 0m);
+
+            JobRun run = Run("M18", "Order", "Modify");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("X", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", old));
+            Assert.Equal("Y", DBClient.GetScalar("select thvoid from crctrh where thshop = 'CID03' and thcrid = '999' and thinvo = @p0", new[] { new System.Data.SqlClient.SqlParameter("@p0", invoice) }, Tools.tiger0));
+            object id = Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d and oitxnt <> @old", "@d", deal, "@old", old);
+            Assert.Equal(new object[] { sku, 3, 90m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
         }
     }
 }
