@@ -267,5 +267,57 @@ namespace UnionMallSync.Tests
             object id = Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d and oitxnt <> @old", "@d", deal, "@old", old);
             Assert.Equal(new object[] { sku, 3, 90m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
         }
+
+        [Fact]
+        public void DordedorCheckphotoCopiesTheColoursPhotosToItsSplitStyle()
+        {
+            string style = NewCode("D", 10), split = NewCode("S", 10);
+            Exec("insert into essplt (spstyl, spskun, sporig) values (@s, @s || '01M', @n || '05M')", "@s", style, "@n", split);
+            // The photo share \\photohost.example\... is /photohost.example/... here (MONO_IOMAP).
+            string photos = Directory.CreateDirectory("/photohost.example/productphoto/" + style).FullName;
+            string sources = Directory.CreateDirectory("/photohost.example/PhotoSource/" + style).FullName;
+            File.WriteAllText(Path.Combine(photos, "01_front.jpg"), "f");
+            File.WriteAllText(Path.Combine(photos, "02_front.jpg"), "o");
+            File.WriteAllText(Path.Combine(sources, "phcolr01_a.jpg"), "s");
+            try
+            {
+                JobRun run = Run("DORDEDOR", "Product", "checkphoto", style + "01");
+
+                Assert.Equal("Y", run.Status);
+                Assert.Equal(new[] { "05_front.jpg" }, Directory.GetFiles("/photohost.example/productphoto/" + split).Select(Path.GetFileName));
+                Assert.Equal("s", File.ReadAllText("/photohost.example/PhotoSource/" + split + "/phcolr05_a.jpg"));
+                Assert.Equal("01_front", Scalar("select filename from mfstyi where stycolr = @s", "@s", style + "01"));
+                Assert.Empty(run.Mails);
+            }
+            finally
+            {
+                foreach (string s in new[] { style, split })
+                    foreach (string root in new[] { "/photohost.example/productphoto/", "/photohost.example/PhotoSource/" })
+                        if (Directory.Exists(root + s))
+                            Directory.Delete(root + s, true);
+            }
+        }
+
+        [Fact]
+        public void DordedorCheckphotoMailsAStyleOfTheWrongLength()
+        {
+            JobRun run = Run("DORDEDOR", "Product", "checkphoto", "ABC123");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("款号不正确:ABC123|F", run.Log);
+            Assert.Contains(run.Mails, m => m.StartsWith("拆款自动冲图出错") && m.Contains("ABC123"));
+        }
+
+        [Fact]
+        public void DordedorGenContentChatKeepsTheStylesSizeChartHtml()
+        {
+            string style = NewCode("D", 10);
+            Exec("insert into um_stylelang (style, lang, styledesc) values (@s, 'SC', '<p>尺码 ''S''</p>')", "@s", style);
+
+            JobRun run = Run("DORDEDOR", "Product", "GenContentChat", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("<p>尺码 'S'</p>", Scalar("select html from es_customsizechat where style = @s and lang = 'CN'", "@s", style));
+        }
     }
 }
