@@ -14,7 +14,7 @@ namespace UnionMallSync.Galsatia
         public static string Access_Token = "YOUR_ACCESS_TOKEN";
 
         //图片FTP
-        public static string FtpHost = "ftp.galsatia.example";
+        public static string FtpHost = System.Configuration.ConfigurationManager.AppSettings["GalsatiaFtpHost"];
         public static string FtpUser = "YOUR_FTP_USER";
         public static string FtpPassword = "YOUR_FTP_PASSWORD";
     }

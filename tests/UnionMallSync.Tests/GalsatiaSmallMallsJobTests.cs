@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using Tiger.Common;
+using Newtonsoft.Json.Linq;
 using Tiger.EShop.BusinessLogic;
 using UnionMallSync.ALIPAY;
 using Xunit;
@@ -318,6 +319,116 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Equal("<p>尺码 'S'</p>", Scalar("select html from es_customsizechat where style = @s and lang = 'CN'", "@s", style));
+        }
+
+        // Galsatia's supplier API: its calls told apart by path and verb.
+        private const string Gal = "api.galsatia.example";
+
+        // A style on Galsatia (ZOUXIU): colour 01 in sizes M and L, colour 02 in L, stock 20, 10 and 5 (less the buffer 8), and its prices.
+        private static string GalStyle()
+        {
+            string style = NewCode("Z", 10);
+            Exec("insert into um_style (style, oriprice, price, titlehead) values (@s, 299, 199, '春季')", "@s", style);
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'CN', 'T恤', '<p>\"棉\"</p>')", "@s", style);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, barcode, onhand) values (@s || '0102', @s, '01', '红', '02', '中码', @s || 'B1', 20),"
+                + " (@s || '0103', @s, '01', '红', '03', '大码', @s || 'B2', 10), (@s || '0203', @s, '02', '蓝', '03', '大码', @s || 'B3', 5)", "@s", style);
+            Exec("insert into um_styleprice (site, style, pricetype, price) values ('ZOUXIU', @s, '0', 120), ('ZOUXIU', @s, '1', 259.5), ('ZOUXIU', @s, '2', 299)", "@s", style);
+            return style;
+        }
+
+        private static JArray Sent(JObject call)
+        {
+            return JArray.Parse((string)call["body"]);
+        }
+
+        private static JObject GalCall(JobRun run, string verb, string path)
+        {
+            return run.Calls.Single(c => (string)c["verb"] == verb && (string)c["path"] == path);
+        }
+
+        [Fact]
+        public void GalsatiaUpdatePricePutsTheThreePricesOfEachSku()
+        {
+            string style = GalStyle();
+            Answer(Gal, "/api/supplier/item/price", "_", "{}");
+
+            JobRun run = Run("ZouGalsatia", "Product", "UpdatePrice", style);
+
+            Assert.Equal("Y", run.Status);
+            JArray sent = Sent(GalCall(run, "PUT", "/api/supplier/item/price"));
+            Assert.Equal(new[] { style + "0102", style + "0103", style + "0203" }, sent.Select(i => (string)i["itemId"]));
+            Assert.Equal(new[] { "120", "299", "260" }, new[] { (string)sent[0]["supplyPrice"], (string)sent[0]["marketPrice"], (string)sent[0]["sellPrice"] });
+        }
+
+        [Fact]
+        public void GalsatiaUpdatePriceOfAStyleWithNoSkusSendsNothing()
+        {
+            JobRun run = Run("ZouGalsatia", "Product", "UpdatePrice", NewCode("Z", 10));
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void GalsatiaUpdateOnhandPutsTheStylesStockAndAddsItsNewSkus()
+        {
+            string style = GalStyle();
+            Answer(Gal, "/api/supplier/item/stock", "_", "{}");
+            Answer(Gal, "/api/supplier/item", "_", "{}");
+
+            JobRun run = Run("ZouGalsatia", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "12", "2", "0" }, Sent(GalCall(run, "PUT", "/api/supplier/item/stock")).Select(i => (string)i["stock"]));
+            Assert.Equal(3L, Scalar("select count(*) from um_invylog where channel = 47 and skun like @s || '%' and status = 'Y'", "@s", style));
+            JToken added = Sent(GalCall(run, "POST", "/api/supplier/item"))[0];
+            Assert.Equal(new[] { style + "0102", style, "01 红", "M", "12", style + "B1" }, new[] { "itemId", "productId", "itemColor", "itemSize", "stock", "barcode" }.Select(k => (string)added[k]));
+            Assert.Equal(12, Scalar("select qty from um_iteminvy where site = 'ZOUXIU' and skun = @s", "@s", style + "0102"));
+            Assert.Equal(3, Sent(GalCall(run, "PUT", "/api/supplier/item")).Count);
+        }
+
+        [Fact]
+        public void GalsatiaUploadProductPostsTheStyleWithItsSkus()
+        {
+            string style = GalStyle();
+            Answer(Gal, "/api/supplier/product", "_", "{}");
+
+            JobRun run = Run("ZouGalsatia", "Product", "UploadProduct", style);
+
+            Assert.Equal("Y", run.Status);
+            JToken product = Sent(GalCall(run, "POST", "/api/supplier/product")).Single();
+            Assert.Equal(new[] { style, "春季T恤" + style.Substring(0, 8), "Selbevo-norverex", "120", "<div><p>'棉'</p></div>" },
+                new[] { "productId", "productName", "brandNameZhs", "supplyPrice", "productDesc" }.Select(k => (string)product[k]));
+            Assert.Equal(3, ((JArray)product["xopSupplierItems"]).Count);
+            Assert.Equal(2, Scalar("select qty from um_iteminvy where site = 'ZOUXIU' and skun = @s", "@s", style + "0103"));
+        }
+
+        [Fact]
+        public void GalsatiaUpdateProductPutsTheStyleWithItsSkusBarcodes()
+        {
+            string style = GalStyle();
+            Answer(Gal, "/api/supplier/product", "_", "{}");
+
+            JobRun run = Run("ZouGalsatia", "Product", "UpdateProduct", style);
+
+            Assert.Equal("Y", run.Status);
+            JToken product = Sent(GalCall(run, "PUT", "/api/supplier/product")).Single();
+            Assert.Equal(style, (string)product["productId"]);
+            Assert.Equal(new[] { style + "B1", style + "B2", style + "B3" }, product["itemBaseVos"].Select(i => (string)i["barcode"]));
+        }
+
+        [Fact]
+        public void GalsatiaConvertProductHtmlWritesTheStylesDescriptionAndItsPicture()
+        {
+            string style = GalStyle(), folder = "/var/lib/unionmallsync/GalsatiaProduct";
+
+            JobRun run = Run("ZouGalsatia", "Product", "ConvertProductHtml", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("<div><p>'棉'</p></div>", File.ReadAllText(Path.Combine(folder, style, style + ".html")));
+            // The picture: Image.Save (libgdiplus) takes its path as written, MONO_IOMAP or not.
+            Assert.Contains(Directory.GetFiles(folder), f => f.EndsWith(style + "\\" + style + ".jpg"));
+            Shell("rm -rf " + folder + "/" + style + "*");
         }
     }
 }
