@@ -430,5 +430,73 @@ namespace UnionMallSync.Tests
             Assert.Contains(Directory.GetFiles(folder), f => f.EndsWith(style + "\\" + style + ".jpg"));
             Shell("rm -rf " + folder + "/" + style + "*");
         }
+
+        // Galsatia's picture FTP (stubs/galsatia-ftp, app.config GalsatiaFtpHost), started when it isn't listening: its folder.
+        private static string Ftp()
+        {
+            try { new System.Net.Sockets.TcpClient("127.0.0.1", 2121).Close(); }
+            catch (System.Net.Sockets.SocketException)
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "stubs/galsatia-ftp/start")))
+                    dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+                Shell("bash " + dir + "/stubs/galsatia-ftp/start >/dev/null");
+            }
+            return Directory.CreateDirectory("/var/lib/galsatia-ftp/files/SELBEVO").Parent.FullName;
+        }
+
+        // The style's photos on the share \\fileserver.example\productphoto (here /fileserver.example/productphoto, MONO_IOMAP):
+        // two of colour 01 (the main one _1_2_1_), one of colour 02; the job runs, then the photos go.
+        private static JobRun WithPhotos(string style, string method)
+        {
+            string photos = Directory.CreateDirectory("/fileserver.example/productphoto/" + style).FullName;
+            foreach (string name in new[] { "01_1_2_1_1000_1000.jpg", "01_1_3_1_1000_1000.jpg", "02_1_2_1_1000_1000.jpg" })
+                File.WriteAllText(Path.Combine(photos, name), name);
+            try
+            {
+                return Run("ZouGalsatia", "Product", method, style);
+            }
+            finally
+            {
+                Directory.Delete(photos, true);
+            }
+        }
+
+        [Fact]
+        public void GalsatiaUpdateItemsAddsTheNewSkusAndPutsTheirPhotosOnTheFtpAndTheirUrls()
+        {
+            string style = GalStyle(), ftp = Ftp();
+            Answer(Gal, "/api/supplier/item", "_", "{}");
+            Answer(Gal, "/api/supplier/item/image", "_", "{}");
+
+            JobRun run = WithPhotos(style, "UpdateItems");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(3, Sent(GalCall(run, "POST", "/api/supplier/item")).Count);
+            Assert.Equal("02_1_2_1_1000_1000.jpg", File.ReadAllText(Path.Combine(ftp, "SELBEVO", style, "02_1_2_1_1000_1000.jpg")));
+            JArray urls = Sent(GalCall(run, "PUT", "/api/supplier/item/image"));
+            Assert.Equal(new[] { style + "0102|1", style + "0102|0", style + "0103|1", style + "0103|0", style + "0203|1" }, urls.Select(u => u["itemId"] + "|" + u["imageType"]));
+            Assert.EndsWith("/" + style + "/01_1_3_1_1000_1000.jpg", (string)urls[1]["url"]);
+            Assert.Equal(3, Sent(GalCall(run, "PUT", "/api/supplier/item")).Count);
+        }
+
+        [Fact]
+        public void GalsatiaUpdateImageUploadsEachColoursPhotosThroughOneSkuAndLinksTheOthersToThem()
+        {
+            string style = GalStyle(), ftp = Ftp();
+            // Where the mall keeps the pictures uploaded through the first SKU of colour 01.
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(ftp, style + "0102")).FullName, "m1.jpg"), "m");
+            Answer(Gal, "/api/supplier/item/image", "_", "{}");
+
+            JobRun run = WithPhotos(style, "UpdateImage");
+
+            Assert.Equal("Y", run.Status);
+            var uploads = run.Calls.Where(c => (string)c["verb"] == "POST").Select(c => (string)c["body"]).ToList();
+            Assert.Equal(3, uploads.Count);
+            Assert.Contains("name=\"itemId\"\r\n\r\n" + style + "0203\r\n", uploads[2]);
+            Assert.Contains("filename=\"02_1_2_1_1000_1000.jpg\"", uploads[2]);
+            JArray links = Sent(GalCall(run, "PUT", "/api/supplier/item/image"));
+            Assert.Equal(new[] { style + "0103|1|/" + style + "0102/m1.jpg", style + "0103|0" }, links.Select(u => u["itemId"] + "|" + u["imageType"] + ((string)u["imageType"] == "1" ? "|" + u["url"] : "")));
+        }
     }
 }
