@@ -66,6 +66,8 @@ namespace UnionMallSync.Tests
             DataTable line = Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", order);
             Assert.Equal(new object[] { sku, 2, 79.5m }, line.Rows.Cast<DataRow>().Single().ItemArray);
             Assert.Equal(before, OrderManager.Instance.GetGenedOrderID("YOHO", saved));
+            // The fixed address got the call as the proxy's: the stand-in served it.
+            Assert.Equal("203.0.113.10", (string)run.Calls.Single()["host"]);
             var sent = HttpUtility.ParseQueryString((string)run.Calls.Single()["query"]);
             Assert.Equal(new[] { "getorderlist", "194,195", "1", "0" }, new[] { sent["itype"], sent["brandid"], sent["orderstatus"], sent["ordertype"] });
         }
@@ -100,6 +102,19 @@ namespace UnionMallSync.Tests
             Assert.Equal(7, Scalar("select quantity from um_onsaleinvy where channel = '32' and skuid = @s and status = 'Y'", "@s", code.Substring(0, 8) + "001" + code.Substring(8)));
             Assert.Equal(new[] { "1", "1" }, run.Calls.Select(c => HttpUtility.ParseQueryString((string)c["query"])["page_index"]));
             Assert.Equal("2", HttpUtility.ParseQueryString((string)run.Calls[0]["query"])["commodity_status"]);
+        }
+
+        [Fact]
+        public void YouGouStockDownloadThatYouGouRefusesLeavesTheChannelEmpty()
+        {
+            UnionMallBll.UMOnSaleBLL.Instance.SaveOnSaleInvy("32", NewCode("U", 14), 3, "");
+            Answer("open.yougou.com", "/bms/api.sc", "yougou.inventory.query", "{\"yougou_inventory_query_response\":{\"code\":\"403\"}}");
+
+            JobRun run = Run("YouGou", "OnSale", "DownloadOnsaleInvy");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Single(run.Calls);
+            Assert.Equal(0L, Scalar("select count(*) from um_onsaleinvy where channel = '32'"));
         }
 
         // Alipay's answer to the logistics call: flat, signed over its ord_id fields with the key.
@@ -248,6 +263,19 @@ namespace UnionMallSync.Tests
             Assert.Equal(180m, DBClient.GetScalar("select thamnt from crctrh where thshop = 'CID03' and thcrid = '999' and thtdat = @d and thinvo = @i",
                 new[] { new System.Data.SqlClient.SqlParameter("@d", day), new System.Data.SqlClient.SqlParameter("@i", int.Parse(invoice.ToString())) }, Tools.tiger0));
             Assert.Single(Directory.GetFiles(folder, "(已完成)" + day.ToString("yyyyMMdd") + "_*.xls"));
+        }
+
+        [Fact]
+        public void M18DownloadMailsALineNoSkuMapsTo()
+        {
+            DateTime day = DateTime.Today.AddDays(-3);
+            M18Sheet(day, "ABCDEFGHIJKLMNO", 1, 99m, 0, 0m);
+
+            JobRun run = Run("M18", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("", OrderManager.Instance.GetGenedOrderID("M18", day.ToString("yyyy-MM-dd") + " CID03  S"));
+            Assert.Contains(run.Mails, m => m.StartsWith("M18拉单错误信息") && m.Contains("找不到产品编号为：P-A01-ABCD 的对应款号"));
         }
 
         [Fact]
