@@ -4,8 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Web;
-using Tiger.Common;
 using Newtonsoft.Json.Linq;
+using Tiger.Common;
 using Tiger.EShop.BusinessLogic;
 using UnionMallSync.ALIPAY;
 using Xunit;
@@ -23,9 +23,9 @@ namespace UnionMallSync.Tests
         private static readonly Random Numbers = new Random();
 
         // A 15-character SKU of a new style with a tag price.
-        private static string NewSku(string prefix = "G")
+        private static string NewSku()
         {
-            string sku = NewCode(prefix, 14);
+            string sku = NewCode("G", 14);
             Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", sku.Substring(0, 11));
             Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, @c, @z, 'A')", "@k", sku, "@s", sku.Substring(0, 11), "@c", sku.Substring(11, 2), "@z", sku.Substring(13, 2));
             return sku;
