@@ -118,7 +118,7 @@ namespace UnionMallSync.Galsatia
                 foreach (string str7 in files)
                 {
                     // The first two characters of the file name are taken as the colour code.
-                    string item = SystemFunction.Left(str7.Replace(path, ""), 2);
+                    string item = SystemFunction.Left(Path.GetFileName(str7), 2);
                     if (!list.Contains(item))
                     {
                         list.Add(item);
@@ -134,7 +134,7 @@ namespace UnionMallSync.Galsatia
                     int num = 0;
                     foreach (string str7 in files)
                     {
-                        if (str7.Contains(path + str9))
+                        if (Path.GetFileName(str7).StartsWith(str9))
                         {
                             num++;
                             Tools.Instance.CopyFile(str7, destFileName, destFileName + "ori" + num.ToString() + ".jpg");

@@ -509,6 +509,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void GalsatiaGetStyleImgCopiesEachColoursPhotosAndWritesTheDescription()
+        {
+            string style = GalStyle(), folder = "/var/lib/unionmallsync/GalsatiaProduct/" + style;
+
+            JobRun run = WithPhotos(style, "GetStyleImg");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "01_1_2_1_1000_1000.jpg", "01_1_3_1_1000_1000.jpg" }, Directory.GetFiles(folder + "/" + style + "01").Select(File.ReadAllText).OrderBy(s => s));
+            Assert.Equal("02_1_2_1_1000_1000.jpg", File.ReadAllText(folder + "/" + style + "02/ori1.jpg"));
+            Assert.Contains("<div><p>'棉'</p></div>", File.ReadAllText(folder + "/" + style + ".html"));
+            Shell("rm -rf " + folder + "*");
+        }
+
+        [Fact]
         public void GalsatiaUpdateImageUploadsEachColoursPhotosThroughOneSkuAndLinksTheOthersToThem()
         {
             string style = GalStyle(), ftp = Ftp();
