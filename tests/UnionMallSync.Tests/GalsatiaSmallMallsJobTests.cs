@@ -459,17 +459,9 @@ namespace UnionMallSync.Tests
             Shell("rm -rf " + folder + "/" + style + "*");
         }
 
-        // Galsatia's picture FTP (stubs/galsatia-ftp, app.config GalsatiaFtpHost), started when it isn't listening: its folder.
+        // Galsatia's picture FTP (stubs/galsatia-ftp, started with the mall stand-in; app.config GalsatiaFtpHost): its folder.
         private static string Ftp()
         {
-            try { new System.Net.Sockets.TcpClient("127.0.0.1", 2121).Close(); }
-            catch (System.Net.Sockets.SocketException)
-            {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "stubs/galsatia-ftp/start")))
-                    dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-                Shell("bash " + dir + "/stubs/galsatia-ftp/start >/dev/null");
-            }
             return Directory.CreateDirectory("/var/lib/galsatia-ftp/files/SELBEVO").Parent.FullName;
         }
 
