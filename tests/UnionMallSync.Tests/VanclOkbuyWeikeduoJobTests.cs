@@ -1,0 +1,220 @@
+using System;
+using System.Data;
+using System.Linq;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of VANCLSOP, OKBUYSOP and WEIKEDUO, run from the start against the stand-ins.
+    /// </summary>
+    public class VanclOkbuyWeikeduoJobTests
+    {
+        // A SKU (15 characters) of a new style with a tag price.
+        private static string NewSku()
+        {
+            string sku = NewCode("A", 14);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", sku.Substring(0, 11));
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, @c, @z, 'A')", "@k", sku, "@s", sku.Substring(0, 11), "@c", sku.Substring(11, 2), "@z", sku.Substring(13, 2));
+            return sku;
+        }
+
+        // An ERP order of the mall (CFROM) for its mall code (CREFE), with its status, courier (SLEND), express number and more properties.
+        private static string ErpOrder(string mall, string code, string status, string expressNo, params string[] props)
+        {
+            string id = NewCode("GIOCN", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohmakt, ohtinv, ohcdat) values (@id, @s, 'CN', @no, now())", "@id", id, "@s", status, "@no", expressNo);
+            props = new[] { "CFROM", mall, "CREFE", code, "SLEND", "SFE" }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, @p, @v)", "@id", id, "@p", props[i], "@v", props[i + 1]);
+            return id;
+        }
+
+        // The ERP order made for the mall's order.
+        private static string OrderOf(string mall, string code)
+        {
+            return Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID(mall, code);
+        }
+
+        // The form fields that a host got on a path, one string a call.
+        private static string[] Sent(JobRun run, string host, string path)
+        {
+            return run.Calls.Where(c => (string)c["host"] == host && (string)c["path"] == path)
+                .Select(c => Uri.UnescapeDataString(c["body"].ToString().Replace('+', ' '))).ToArray();
+        }
+
+        // ---- WEIKEDUO ----
+
+        private const string Weigou = "api.weigou.qq.com", DealList = "/wgwdeal/wgQueryDealList.xhtml", Mark = "/wgwdeal/wgMarkShipping.xhtml";
+
+        // A page of deals that the deal list gives, then an empty page.
+        private static void Deals(params string[] deals)
+        {
+            Answer(Weigou, DealList, "_", "<r><errorCode>0</errorCode><dealList><dealListVo>" + string.Concat(deals.Select(d => "<o2ODealBean><dealCode>" + d
+                + "</dealCode><receiver><name>张三</name></receiver><buyerUin>10001</buyerUin><logistics><mailFee>1000</mailFee></logistics><dealPayFeeTotal>18800</dealPayFeeTotal>"
+                + "<disCreateTime>2026-12-01 10:00:00</disCreateTime></o2ODealBean>")) + "</dealListVo></dealList></r>",
+                "<r><errorCode>0</errorCode><dealList><dealListVo/></dealList></r>");
+        }
+
+        // The detail of a deal in a state: two of the SKU at 89.00, paid 188.00 by Tenpay, a discount when given.
+        private static void DealDetail(string state, string sku, string discount = "")
+        {
+            Answer(Weigou, "/wgwdeal/wgQueryDealDetail.xhtml", "_", "<r><errorCode>0</errorCode><dealDetail><dealState>" + state + "</dealState><buyerUin>10001</buyerUin>"
+                + "<shipFee>1000</shipFee><disTotalPay>18800</disTotalPay><disDealGenTime>2026-12-01 10:00:00</disDealGenTime><buyerRemark>快点</buyerRemark><dealNote>好</dealNote>"
+                + "<payType>1</payType><disDealPayTime>2026-12-01 10:05:00</disDealPayTime><shipTypeDesc>快递</shipTypeDesc><recv><name>张三</name>"
+                + "<address>广东省 深圳市 南山区 科技路1号</address><recvInfo>张三 13800000000 科技路1号</recvInfo><mobile>13800000000</mobile><phone></phone><postCode>518000</postCode></recv>"
+                + "<trades><tradeDetail><itemCode>I1</itemCode><stockLoCode>" + sku + "</stockLoCode><buyNum>2</buyNum><price>8900</price><tilte>T恤</tilte></tradeDetail></trades>"
+                + "<dealPayFeeTotal>18800</dealPayFeeTotal><discountFee>" + discount + "</discountFee><commissionPayFee></commissionPayFee></dealDetail></r>");
+        }
+
+        [Fact]
+        public void WeikeduoDownloadSavesTheWaitingDealAsAnErpOrder()
+        {
+            string deal = NewCode("W", 12), sku = NewSku();
+            Deals(deal);
+            DealDetail("61", sku);
+
+            JobRun run = Run("WEIKEDUO", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderOf("WEIKEDUO", deal);
+            Assert.Equal("10001@qq.com", Scalar("select ohcust from esordh where ohtxnt = @id", "@id", id));
+            Assert.Equal(new object[] { sku, 2, 89m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            string[] lists = Sent(run, Weigou, DealList);
+            Assert.Contains("dealState=61", lists[0]);
+            Assert.Contains(lists, l => l.Contains("dealState=70"));
+            Assert.Contains("dealState=73", lists.Last());
+        }
+
+        [Fact]
+        public void WeikeduoSaveOrderOfADiscountedDealSavesNothing()
+        {
+            string deal = NewCode("W", 12);
+            DealDetail("61", NewSku(), "-500");
+
+            JobRun run = Run("WEIKEDUO", "Order", "SaveOrder", deal);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(OrderOf("WEIKEDUO", deal));
+            Assert.Contains("微客多调用API失败错误信息：" + deal + ":订单存在优惠金额,请程序员核实销售是计算正确|F", run.Log);
+        }
+
+        [Fact]
+        public void WeikeduoSaveOrderSavesOneDeal()
+        {
+            string deal = NewCode("W", 12), sku = NewSku();
+            DealDetail("61", sku);
+
+            JobRun run = Run("WEIKEDUO", "Order", "SaveOrder", deal);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(sku, Scalar("select odskun from esordd where odtxnt = @id", "@id", OrderOf("WEIKEDUO", deal)));
+        }
+
+        [Fact]
+        public void WeikeduoCanclOrderCancelsTheOrderOfACancelledDeal()
+        {
+            string deal = NewCode("W", 12), id = ErpOrder("WEIKEDUO", deal, "B", null);
+            Deals(deal);
+
+            JobRun run = Run("WEIKEDUO", "Order", "CanclOrder");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("I", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", id));
+            Assert.NotNull(Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CANCL'", "@id", id));
+            Assert.Contains("timeType=CREATE", Sent(run, Weigou, DealList)[0]);
+        }
+
+        [Fact]
+        public void WeikeduoCompletedMarksTheDealShipped()
+        {
+            string deal = NewCode("W", 12), id = ErpOrder("WEIKEDUO", deal, "Y", "SF1234567890");
+            DealDetail("61", "X");
+            Answer(Weigou, Mark, "_", "<r><errorCode>0</errorCode></r>");
+
+            JobRun run = Run("WEIKEDUO", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            string sent = Sent(run, Weigou, Mark).Single();
+            Assert.Contains("dealCode=" + deal, sent);
+            Assert.Contains("wuliuCompany=顺丰速运", sent);
+            Assert.Contains("wuliuCode=SF1234567890", sent);
+            Assert.Contains("recvAddr=张三 13800000000 科技路1号", sent);
+            Assert.Contains("发货成功:" + id + "|", run.Log);
+        }
+
+        [Fact]
+        public void WeikeduoSendGoodOfAReturnOrderSendsNothing()
+        {
+            string id = ErpOrder("WEIKEDUO", NewCode("W", 12), "Y", "SF1", "RETUN", "R1");
+
+            JobRun run = Run("WEIKEDUO", "Order", "sendGood", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.Calls);
+            Assert.Contains("退换货单不执行发货:R1|", run.Log);
+        }
+
+        [Fact]
+        public void WeikeduoReCompletedShipsTheShippedOrdersOfTheWaitingDeals()
+        {
+            string deal = NewCode("W", 12), id = ErpOrder("WEIKEDUO", deal, "Y", "SF1234567890");
+            Deals(deal);
+            DealDetail("61", "X");
+            Answer(Weigou, Mark, "_", "<r><errorCode>0</errorCode></r>");
+
+            JobRun run = Run("WEIKEDUO", "Order", "ReCompleted", "x");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("dealCode=" + deal, Sent(run, Weigou, Mark).Single());
+            Assert.Contains("订单:" + id + "|", run.Log);
+        }
+
+        [Fact]
+        public void WeikeduoGetStandCategorySavesTheNavigationTreeUnderItsParents()
+        {
+            string top = NewCode("8", 8), leaf = NewCode("7", 8);
+            Func<string, string, string, string> node = (nid, name, isClass) => "{\"errorCode\":0,\"errorMessage\":\"\",\"childList\":[{\"navigationId\":\"" + nid
+                + "\",\"navigationName\":\"" + name + "\",\"isClass\":\"" + isClass + "\",\"navProp\":\"\"}]}";
+            Answer("api.paipai.com", "/attr/getNavigationChildList.xhtml", "_", node(top, "女装", "0"), node(leaf, "连衣裙", "1"));
+
+            JobRun run = Run("WEIKEDUO", "Category", "DownLoad");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("navigationId=500788", Sent(run, "api.paipai.com", "/attr/getNavigationChildList.xhtml")[0]);
+            DataTable saved = Rows("select categoryid, parentid from um_category where site = 'WEIKEDUO' and categorytype = 0 and categoryid in (@a, @b) order by categoryname", "@a", top, "@b", leaf);
+            Assert.Equal(new object[] { top, "500788" }, saved.Rows[0].ItemArray);
+            Assert.Equal(new object[] { leaf, top }, saved.Rows[1].ItemArray);
+        }
+
+        [Fact]
+        public void WeikeduoGetCustomerCategorySavesTheShopCategories()
+        {
+            string id = NewCode("9", 8);
+            Answer("api.paipai.com", "/shop/getShopCategoryList.xhtml", "_", "try{getShopCategoryListSuccess({\"errorCode\":0,\"shopCategoryList\":[{\"categoryId\":\"" + id
+                + "\",\"parentId\":0,\"desc\":\"男装\"}]});}catch(e1){try{getShopCategoryListFail(e1);}catch(e2){}}");
+
+            JobRun run = Run("WEIKEDUO", "Category", "GetCustomerCategory");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "男装", 1, "0" }, Rows("select categoryname, categorytype, parentid from um_category where site = 'WEIKEDUO' and categoryid = @id", "@id", id).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void WeikeduoPropertyDownLoadSavesTheAttributesAndOptionsOfTheStandardCategories()
+        {
+            string cat = NewCode("6", 8), attr = NewCode("A", 6);
+            Exec("insert into um_category (site, categoryid, categoryname, categorytype) values ('WEIKEDUO', @c, '裤子', 0)", "@c", cat);
+            Answer("api.paipai.com", "/attr/getAttributeList.xhtml", "_", "{\"errorCode\":0,\"attrList\":[{\"attrId\":\"" + attr + "\",\"attrName\":\"材质\",\"necessary\":\"1\",\"saleAttr\":\"0\",\"useType\":\"UT_CHECKBOX\"}]}");
+            Answer("api.paipai.com", "/attr/getAttrOptionList.xhtml", "_", "{\"errorCode\":0,\"optionList\":[{\"optionId\":\"5\",\"optionValue\":\"棉\"}]}");
+
+            JobRun run = Run("WEIKEDUO", "Property", "DownLoad");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("材质", Scalar("select propertyname from um_property where site = 'WEIKEDUO' and categoryid = @c and propertyid = @a", "@c", cat, "@a", attr));
+            Assert.Equal("棉", Scalar("select name from um_propertyoption where site = 'WEIKEDUO' and categoryid = @c and propertyid = @a and optionid = '5'", "@c", cat, "@a", attr));
+        }
+    }
+}
