@@ -45,6 +45,106 @@ namespace UnionMallSync.Tests
                 .Select(c => Uri.UnescapeDataString(c["body"].ToString().Replace('+', ' '))).ToArray();
         }
 
+        // ---- OKBUYSOP ----
+
+        private const string OkbuyHost = "platform.velretra.com";
+
+        // The supplier api's answers to a path, in turn: each the result (JSON) signed under a storefront's key
+        // (the main one's unless TELDATIX's is given), or null: a refusal (ErrorCode 1, unsigned).
+        private static void Okbuy(string path, bool teldatix, params string[] results)
+        {
+            Answer(OkbuyHost, "/supplier/api/" + path, "_", results.Select(r => {
+                string date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                if (r == null)
+                    return "{\"ErrorCode\":\"1\",\"SignDate\":\"" + date + "\",\"Result\":\"\",\"Sign\":\"\"}";
+                System.Security.Cryptography.HMACMD5 hmac = new System.Security.Cryptography.HMACMD5(System.Text.Encoding.UTF8.GetBytes(teldatix ? OKBUYSOP.OKBUYSOPSetting.TELDATIXSign_key : OKBUYSOP.OKBUYSOPSetting.GIOSign_key));
+                string sign = string.Concat(hmac.ComputeHash(System.Text.Encoding.UTF8.GetBytes("SignDate=" + date + ",Result=" + r)).Select(b => b.ToString("x2")));
+                return new Newtonsoft.Json.Linq.JObject(new Newtonsoft.Json.Linq.JProperty("ErrorCode", "0"), new Newtonsoft.Json.Linq.JProperty("SignDate", date),
+                    new Newtonsoft.Json.Linq.JProperty("Result", r), new Newtonsoft.Json.Linq.JProperty("Sign", sign)).ToString();
+            }).ToArray());
+        }
+
+        // The detail of an order: paid or not, two of the SKU (lines at 100 and 78), total 188 less 10 added.
+        private static string OkbuyOrder(string code, string sku, string paid = "1")
+        {
+            return "{\"OrderList\":[{\"OrderCode\":\"" + code + "\",\"IsPaid\":\"" + paid + "\",\"AddressName\":\"张三\",\"PhoneNumber\":\"13800000000\",\"OrderDate\":\"2026-12-01 10:00:00\","
+                + "\"PayDT\":\"2026-12-01 10:05:00\",\"ZipCode\":\"518000\",\"Address\":\"科技路1号\",\"AddressCity\":\"深圳市\",\"AddressProvince\":\"广东省\",\"AddressArea\":\"南山区\","
+                + "\"TotalAmount\":\"188\",\"AddPr\":\"10\",\"Products\":[{\"BarCode\":\"" + sku + "\",\"Number\":\"1\",\"TruePrice\":\"100\"},{\"BarCode\":\"" + sku + "\",\"Number\":\"1\",\"TruePrice\":\"78\"}]}]}";
+        }
+
+        // The Request (JSON) that the run's calls to a path sent, one a call.
+        private static Newtonsoft.Json.Linq.JObject[] OkbuySent(JobRun run, string path)
+        {
+            return run.Calls.Where(c => (string)c["path"] == "/supplier/api/" + path).Select(c => Newtonsoft.Json.Linq.JObject.Parse(
+                System.Web.HttpUtility.ParseQueryString((string)c["body"])["Request"])).ToArray();
+        }
+
+        [Fact]
+        public void OkbuyDownloadSavesTheUndeliveredOrders()
+        {
+            string code = NewCode("OK", 10), sku = NewSku();
+            string list = "{\"PageCount\":\"1\",\"OrderList\":[{\"OrderCode\":\"" + code + "\"}]}";
+            Okbuy("undeliveredorder", false, list, list, null);
+            Okbuy("getOdrDetailInfo", false, OkbuyOrder(code, sku));
+            Okbuy("getDiffCatsOdrLists", false, (string)null);
+
+            JobRun run = Run("OKBUYSOP", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderOf("OKBUYSOP", code);
+            Assert.Equal(178m, Scalar("select ohtamt from esordh where ohtxnt = @id", "@id", id));
+            Assert.Equal(new object[] { sku, 2, 89m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal(code, (string)OkbuySent(run, "getOdrDetailInfo").Single()["OrderCode"]);
+            Assert.Equal("2", (string)OkbuySent(run, "getDiffCatsOdrLists")[0]["OrderStatus"]);
+            Assert.Contains("BSX等待拉单数量:0|", run.Log);
+        }
+
+        [Fact]
+        public void OkbuySaveOrderDetailOfAnUnpaidOrderMailsAndSavesNothing()
+        {
+            string code = NewCode("OK", 10);
+            Okbuy("getOdrDetailInfo", false, OkbuyOrder(code, NewSku(), "0"));
+
+            JobRun run = Run("OKBUYSOP", "Order", "SaveOrderDetail", code);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(OrderOf("OKBUYSOP", code));
+            Assert.Contains(run.Mails, m => m.StartsWith("OKBUYSOP拉单出错\n") && m.Contains("该订单还没有支付") && m.Contains(code));
+        }
+
+        [Fact]
+        public void OkbuySaveOrderDetailTELDATIXSavesTheOrderOfTheSecondStorefront()
+        {
+            string code = NewCode("OK", 10), sku = NewSku();
+            Okbuy("getOdrDetailInfo", true, OkbuyOrder(code, sku));
+
+            JobRun run = Run("OKBUYSOP", "Order", "SaveOrderDetailTELDATIX", code);
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderOf("OKBUYSOP", code);
+            Assert.Equal(sku, Scalar("select odskun from esordd where odtxnt = @id", "@id", id));
+            Assert.Equal("OKBUYSOPBSX", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'SFROM'", "@id", id));
+            Assert.Contains("UserId=" + OKBUYSOP.OKBUYSOPSetting.TELDATIXPid, Uri.UnescapeDataString((string)run.Calls.Single()["body"]));
+        }
+
+        [Fact]
+        public void OkbuyCompletedConfirmsTheDeliveryOfTheItems()
+        {
+            string code = NewCode("OK", 10), sku = NewSku(), id = ErpOrder("OKBUYSOP", code, "Y", "SF1234567890", "SFROM", "OKBUYSOPBSX");
+            Okbuy("getOdrDetailInfo", true, OkbuyOrder(code, sku));
+            Okbuy("confirmdelivery", true, "{\"Result\":\"1\"}");
+
+            JobRun run = Run("OKBUYSOP", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Newtonsoft.Json.Linq.JObject sent = OkbuySent(run, "confirmdelivery").Single();
+            Assert.Equal(code, (string)sent["OrderCode"]);
+            Assert.Equal(2, (int)sent["BarCode"][sku]);
+            Assert.Equal("顺丰", (string)sent["DeliveryCorpName"]);
+            Assert.Equal("SF1234567890", (string)sent["DeliverySheetCode"]);
+            Assert.Contains("标记发货成功|", run.Log);
+        }
+
         // ---- WEIKEDUO ----
 
         private const string Weigou = "api.weigou.qq.com", DealList = "/wgwdeal/wgQueryDealList.xhtml", Mark = "/wgwdeal/wgMarkShipping.xhtml";
