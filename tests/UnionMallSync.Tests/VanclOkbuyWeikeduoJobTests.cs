@@ -45,6 +45,55 @@ namespace UnionMallSync.Tests
                 .Select(c => Uri.UnescapeDataString(c["body"].ToString().Replace('+', ' '))).ToArray();
         }
 
+        // ---- VANCLSOP ----
+
+        // A value as VANCLSOP's services give and take it (DES under the shop's key), and back.
+        private static string E(string s) { return Tools.Instance.Encode(s, VANCL.VANCLSOPSetting.Key, VANCL.VANCLSOPSetting.IV); }
+        private static string D(string s) { return Tools.Instance.DesDecode(s, VANCL.VANCLSOPSetting.Key, VANCL.VANCLSOPSetting.IV); }
+
+        // The stock service's answer (its own namespace and result element).
+        private static void Storage(string result)
+        {
+            Answer("127.0.0.1", "/UnionMallSync/VjiaUploadInvy3/StorageSyncService", "_", Soap("<StorageSyncResponse xmlns=\"http://mock.interface.optimus.insyn.acsi.synacorp.com/\"><StorageSyncResure>"
+                + System.Security.SecurityElement.Escape(result) + "</StorageSyncResure></StorageSyncResponse>"));
+        }
+
+        // The stock that the run's one stock sync sent (its xmldata, decoded).
+        private static string StockSent(JobRun run)
+        {
+            return D(System.Text.RegularExpressions.Regex.Match((string)run.Calls.Single()["body"], "<xmldata>(.*?)</xmldata>").Groups[1].Value);
+        }
+
+        [Fact]
+        public void VanclUpdateOnhandOfAStyleSendsTheStockOfItsSkus()
+        {
+            string style = NewCode("S", 10);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@s || '0501', @s, '05', '01', 6), (@s || '0502', @s, '05', '02', 1)", "@s", style);
+            Storage("<result><resultcode>0</resultcode></result>");
+
+            JobRun run = Run("VANCLSOP", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(style.Substring(0, 8) + "0501,4|" + style.Substring(0, 8) + "0502,0", StockSent(run));
+            Assert.Contains(">" + VANCL.VANCLSOPSetting.SupplierId + "</supplierId>", (string)run.Calls.Single()["body"]);
+            Assert.Equal(2L, Scalar("select count(*) from um_invylog where channel = 31 and skun like @s || '%' and status = 'Y'", "@s", style));
+        }
+
+        [Fact]
+        public void VanclUpdateSkuInvySendsOneSkusStockAndMailsARefusal()
+        {
+            string style = NewCode("S", 10), sku = style + "0501";
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '05', '01', 9), (@s || '0502', @s, '05', '02', 1)", "@k", sku, "@s", style);
+            Storage("<result><resultcode>1</resultcode><resultmsg>失败</resultmsg></result>");
+
+            JobRun run = Run("VANCLSOP", "Product", "UpdateSkuInvy", sku);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(style.Substring(0, 8) + "0501,7", StockSent(run));
+            Assert.Equal("F", Scalar("select status from um_invylog where channel = 31 and skun = @k", "@k", sku));
+            Assert.Contains(run.Mails, m => m.StartsWith("VANCLSOP同步库存错误信息\n"));
+        }
+
         // ---- OKBUYSOP ----
 
         private const string OkbuyHost = "platform.velretra.com";
