@@ -4024,6 +4024,7 @@ namespace UnionMallSync
                 BuyQQProduct oBuyQQProduct = new BuyQQProduct();
                 BuyQQOrder oBuyQQOrder = new BuyQQOrder();
                 VANCLSOPProduct oVanclDalmetoProduct = new VANCLSOPProduct();
+                VANCLSOPOrder oVanclDalmetoOrder = new VANCLSOPOrder();
                 VJIASOPProduct oVJIADalmetoProduct = new VJIASOPProduct();
                 VJIASOPOrder oVJIADalmetoOrder = new VJIASOPOrder();
                 VJIASOPOnSale oVJIADalmetoOnSale = new VJIASOPOnSale();
@@ -4205,7 +4206,8 @@ namespace UnionMallSync
                 oSELVONIXDalmetoOnSale.SetSuccessor(oJalreLorOnSale);
                 oJalreLorOnSale.SetSuccessor(oBuyQQOrder);
                 oBuyQQOrder.SetSuccessor(oVanclDalmetoProduct);
-                oVanclDalmetoProduct.SetSuccessor(oVJIADalmetoProduct);
+                oVanclDalmetoProduct.SetSuccessor(oVanclDalmetoOrder);
+                oVanclDalmetoOrder.SetSuccessor(oVJIADalmetoProduct);
                 oVJIADalmetoProduct.SetSuccessor(oVJIADalmetoOrder);
                 oVJIADalmetoOrder.SetSuccessor(oVJIADalmetoOnSale);
                 oVJIADalmetoOnSale.SetSuccessor(oJUMEIOrder);

@@ -424,7 +424,7 @@ namespace UnionMallSync.VANCL
                             try
                             {
                                 StringBuilder sb = new StringBuilder(string.Join(",", "", tradeid, VANCLSOPSetting.ProcessFinishStat, "已处理", "", "", System.DateTime.Now));
-                                p_result = Tiger.Common.DBClient.GetDBData("vjia_savecloseorder '" + EscapeSql(VANCLSOPSetting.UNION_MALL_ID) + "','" + EscapeSql(tradeid) + "',N'" + EscapeSql(VANCLSOPSetting.ProcessFinishStat) + "',N'已处理','','','" + System.DateTime.Now + "'");
+                                p_result = Tiger.Common.DBClient.GetDBData("vjia_savecloseorder '" + EscapeSql(VANCLSOPSetting.UNION_MALL_ID) + "','" + EscapeSql(tradeid) + "',N'" + EscapeSql(VANCLSOPSetting.ProcessFinishStat) + "',N'已处理','','','" + System.DateTime.Now + "'").Tables[0].Rows[0][0].ToString();
                             }
                             catch (Exception ex)
                             {

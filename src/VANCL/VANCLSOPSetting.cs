@@ -82,6 +82,26 @@ namespace UnionMallSync.VANCL
         /// 访问授权码
         /// </summary>
         public static string access_token = "YOUR_ACCESS_TOKEN";
+
+        /// <summary>
+        /// 订单保存(VANCLSOPOrder.DownLoadTradeDetail): 目录、单据模板、仓库、渠道、店铺、销售商城
+        /// </summary>
+        public static string UNION_MALL_PATH = "";
+        public static string BillTemplet = "";
+        public static string WareHouse = "";
+        public static string VANCLONLYSKUNO = "";
+        public static string UNION_MALL_CHANNEL = "31";
+        public static string POST_SHOP = "";
+        public static string UNION_MALL_ID_SALE = "VANCLSOP";
+        /// <summary>
+        /// 发票方式: 默认物理发票，63 不需要
+        /// </summary>
+        public static int DealSendTypeId = 0;
+        /// <summary>
+        /// 订单处理状态: 处理完成、出错
+        /// </summary>
+        public static string ProcessFinishStat = "处理完成";
+        public static string ErrorOrderStat = "处理出错";
         #endregion
 
 

@@ -80,6 +80,28 @@ returns table(site varchar, dealcode varchar, stat varchar) as $$
   returning e.site, e.dealcode, e.stat
 $$ language sql;
 
+-- The mall orders that were saved and closed (processed): their state, result and two remarks, and when.
+create table vjcloseorder (
+  site       varchar(20) not null,
+  dealcode   varchar(100) not null,
+  stat       varchar(200) not null default '',
+  result     varchar(200) not null default '',
+  remark1    varchar(200) not null default '',
+  remark2    varchar(200) not null default '',
+  closetime  varchar(50) not null default '',
+  primary key (site, dealcode)
+);
+
+-- VANCLSOPOrder.DownLoadTradeDetail (an order that needs no invoice): its state, as saved.
+create or replace function vjia_savecloseorder(p_site varchar, p_code varchar, p_stat varchar, p_result varchar, p_remark1 varchar, p_remark2 varchar, p_time varchar)
+returns table(stat varchar) as $$
+  insert into vjcloseorder as c (site, dealcode, stat, result, remark1, remark2, closetime)
+  values (p_site, p_code, p_stat, p_result, p_remark1, p_remark2, p_time)
+  on conflict (site, dealcode) do update
+    set stat = excluded.stat, result = excluded.result, remark1 = excluded.remark1, remark2 = excluded.remark2, closetime = excluded.closetime
+  returning c.stat
+$$ language sql;
+
 -- Vjia's sale lines as VJIAOrder reads them from the mall's sale file (es_office_saveVjiaSaleDate):
 -- status S sold, R returned.
 create table vjiasaledata (

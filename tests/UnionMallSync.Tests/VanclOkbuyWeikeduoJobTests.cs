@@ -94,6 +94,129 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Mails, m => m.StartsWith("VANCLSOP同步库存错误信息\n"));
         }
 
+        // The answers of a Vjia SOAP service (the mall's services), one a call in turn.
+        private static void Svc(string service, string op, params string[] results)
+        {
+            Answer("127.0.0.1", "/UnionMallSync/" + service, op, results.Select(r => Soap("<" + op + "Response xmlns=\"http://tempuri.org/\"><" + op + "Result>"
+                + System.Security.SecurityElement.Escape(r) + "</" + op + "Result></" + op + "Response>")).ToArray());
+        }
+
+        // <tag>value</tag> for each pair.
+        private static string X(params string[] pairs)
+        {
+            return string.Concat(Enumerable.Range(0, pairs.Length / 2).Select(i => "<" + pairs[2 * i] + ">" + pairs[2 * i + 1] + "</" + pairs[2 * i] + ">"));
+        }
+
+        // A service's answer: its result code and detail.
+        private static string Result(string code, string detail)
+        {
+            return "<result>" + X("resultcode", code) + "<resultdetail>" + detail + "</resultdetail></result>";
+        }
+
+        // A page of the mall's orders (GetOrderByTime), then none.
+        private static void VanclOrders(params string[] codes)
+        {
+            Svc("VjiaGetOrder/GetOrderService", "GetOrderByTime", Result("0", "<orderlist>" + string.Concat(codes.Select(c => "<order>" + X("orderid", E(c), "orderstatusname", E("待发货")) + "</order>"))
+                + "</orderlist>"), Result("1", ""));
+        }
+
+        // The detail of a mall order (GetFormCodeInfo): two of the SKU at 89, no invoice.
+        private static void VanclDetail(string sku, string status = "待发货")
+        {
+            Svc("VjiaGetOrder/GetOrderService", "GetFormCodeInfo", Result("0", "<order>" + X("username", E("张三"), "transferprice", E("10"), "totalprice", E("178"), "unpaidprice", E("0"),
+                "orderdistributetime", E(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")), "comment", E(""), "paymenttype", E("在线支付"), "userphone", E("13800000000"), "usertel", E(""),
+                "postalcode", E("200000"), "address", E("上海（1）上海市（2）黄浦区（3）某路1号"), "areaid", E("0"), "needinvoice", E("false"), "orderstatusname", E(status),
+                "companyname", E("顺丰速运"), "dispatchno", E("SF300")) + "<orderdetail>" + X("sku", E("SK"), "barcode", E(sku), "qty", E("2"), "price", E("89"), "productname", E("T恤")) + "</orderdetail></order>"));
+        }
+
+        [Fact]
+        public void VanclDownloadSavesTheNewOrders()
+        {
+            string code = NewCode("VC"), sku = NewSku();
+            VanclOrders(code);
+            VanclDetail(sku);
+
+            JobRun run = Run("VANCLSOP", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderOf("VANCLSOP", code);
+            Assert.Equal(new object[] { sku, 2, 89m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal("13800000000@selbevo.com", Scalar("select ohcust from esordh where ohtxnt = @id", "@id", id));
+            Assert.Contains(">CANCELED<", (string)run.CallsTo("GetOrderByTime").Last()["body"]);
+        }
+
+        [Fact]
+        public void VanclDownLoadTradeDetailSavesTheOrderAndClosesItWhenItNeedsNoInvoice()
+        {
+            string code = NewCode("VC"), sku = NewSku();
+            VanclDetail(sku);
+
+            JobRun run = Run("VANCLSOP", "Order", "DownLoadTradeDetail", code);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(sku, Scalar("select odskun from esordd where odtxnt = @id", "@id", OrderOf("VANCLSOP", code)));
+            Assert.Equal(new object[] { "处理完成", "已处理" }, Rows("select stat, result from vjcloseorder where site = 'VANCLSOP' and dealcode = @c", "@c", code).Rows[0].ItemArray);
+            Assert.Contains(System.Security.SecurityElement.Escape(E(code)), (string)run.CallsTo("GetFormCodeInfo").Single()["body"]);
+        }
+
+        [Fact]
+        public void VanclDownLoadTradeDetailOfASavedOrderSavesNoOther()
+        {
+            string code = NewCode("VC");
+            ErpOrder("VANCLSOP", code, "B", null);
+            VanclDetail(NewSku());
+
+            JobRun run = Run("VANCLSOP", "Order", "DownLoadTradeDetail", code);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(1L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @c", "@c", code));
+            Assert.Empty(Rows("select 1 from vjcloseorder where dealcode = @c", "@c", code).Rows);
+        }
+
+        [Fact]
+        public void VanclCompletedConfirmsTheShipmentToTheMall()
+        {
+            string code = NewCode("VC"), id = ErpOrder("VANCLSOP", code, "Y", "SF100");
+            Svc("VjiaSendGoods/SupplierSendGoodsConfirm", "SendGoodsConfirm", Result("0", ""));
+
+            JobRun run = Run("VANCLSOP", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            string body = (string)run.CallsTo("SendGoodsConfirm").Single()["body"];
+            Assert.Contains(System.Security.SecurityElement.Escape(E(code)), body);
+            Assert.Contains(">顺丰速运<", body);
+            Assert.Contains(">SF100<", body);
+        }
+
+        [Fact]
+        public void VanclGetReturnOrderSavesTheMallsReturnsAndExchanges()
+        {
+            string code = NewCode("VC");
+            Svc("VjiaReturnOrder/GetReTurnFormInfoService", "GetReturnFormInfoBysupplierID", Result("0", X("allordernum", "1") + "<order>" + X("orderid", E(code))
+                + "<accept>" + X("acceptid", E("AC1")) + "<acceptdetail>" + X("direction", E("退回商品"), "reason", E("尺码不合")) + "</acceptdetail></accept>"
+                + "<accept>" + X("acceptid", E("AC2")) + "<acceptdetail>" + X("direction", E("换出商品"), "reason", E("换色")) + "</acceptdetail></accept></order>"));
+
+            JobRun run = Run("VANCLSOP", "Order", "GetReturnOrder");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("R", Scalar("select rtype from vjexchange where site = 'VANCLSOP' and oldcode = @c and acceptid = 'AC1'", "@c", code));
+            Assert.Equal("C", Scalar("select rtype from vjexchange where site = 'VANCLSOP' and oldcode = @c and acceptid = 'AC2'", "@c", code));
+        }
+
+        [Fact]
+        public void VanclSaveSendOrderKeepsTheDeliveryStateOfTheOrders()
+        {
+            string code = NewCode("VC");
+            VanclOrders(code);
+            VanclDetail("A", "配送在途");
+
+            JobRun run = Run("VANCLSOP", "Order", "SaveSendOrder", "SE");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "配送在途", "SF300", "顺丰速运" }, Rows("select stat, expressno, company from vjexpress where site = 'VANCLSOP' and dealcode = @c", "@c", code).Rows[0].ItemArray);
+            Assert.Contains(">SE<", (string)run.CallsTo("GetOrderByTime")[0]["body"]);
+        }
+
         // ---- OKBUYSOP ----
 
         private const string OkbuyHost = "platform.velretra.com";
