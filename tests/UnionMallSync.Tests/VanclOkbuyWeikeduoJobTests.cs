@@ -475,12 +475,23 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void WeikeduoPropertyDownLoadSavesTheAttributesAndOptionsOfTheStandardCategories()
+        public void WeikeduoGetCustomerCategoryOfARefusalSavesNothing()
+        {
+            Answer("api.paipai.com", "/shop/getShopCategoryList.xhtml", "_", "{\"errorCode\":5,\"shopCategoryList\":[{\"categoryId\":\"X1\",\"parentId\":0,\"desc\":\"无\"}]}");
+
+            JobRun run = Run("WEIKEDUO", "Category", "GetCustomerCategory");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(Rows("select 1 from um_category where site = 'WEIKEDUO' and categoryid = 'X1'").Rows);
+        }
+
+        [Fact]
+        public void WeikeduoPropertyDownLoadSavesTheAttributesAndOptionsPastTheUinComplaint()
         {
             string cat = NewCode("6", 8), attr = NewCode("A", 6);
             Exec("insert into um_category (site, categoryid, categoryname, categorytype) values ('WEIKEDUO', @c, '裤子', 0)", "@c", cat);
             Answer("api.paipai.com", "/attr/getAttributeList.xhtml", "_", "{\"errorCode\":0,\"attrList\":[{\"attrId\":\"" + attr + "\",\"attrName\":\"材质\",\"necessary\":\"1\",\"saleAttr\":\"0\",\"useType\":\"UT_CHECKBOX\"}]}");
-            Answer("api.paipai.com", "/attr/getAttrOptionList.xhtml", "_", "{\"errorCode\":0,\"optionList\":[{\"optionId\":\"5\",\"optionValue\":\"棉\"}]}");
+            Answer("api.paipai.com", "/attr/getAttrOptionList.xhtml", "_", "uin:[Invalidfieldvalueforfield\"uin\".];{\"errorCode\":0,\"optionList\":[{\"optionId\":\"5\",\"optionValue\":\"棉\"}]}");
 
             JobRun run = Run("WEIKEDUO", "Property", "DownLoad");
 
