@@ -317,6 +317,22 @@ namespace UnionMallSync.Tests
             Assert.Contains("标记发货成功|", run.Log);
         }
 
+        [Fact]
+        public void OkbuyReCompletedConfirmsTheDeliveryOfTheShippedUndeliveredOrders()
+        {
+            string code = NewCode("OK", 10), id = ErpOrder("OKBUYSOP", code, "Y", "SF1234567890");
+            string list = "{\"PageCount\":\"1\",\"OrderList\":[{\"OrderCode\":\"" + code + "\"}]}";
+            Okbuy("undeliveredorder", false, list, list, null);
+            Okbuy("getOdrDetailInfo", false, OkbuyOrder(code, NewSku()));
+            Okbuy("confirmdelivery", false, "{\"Result\":\"1\"}");
+
+            JobRun run = Run("OKBUYSOP", "Order", "ReCompleted", "x");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(code, (string)OkbuySent(run, "confirmdelivery").Single()["OrderCode"]);
+            Assert.Contains("OKBUYSOP发货程序结束:" + id + "|", run.Log);
+        }
+
         // ---- WEIKEDUO ----
 
         private const string Weigou = "api.weigou.qq.com", DealList = "/wgwdeal/wgQueryDealList.xhtml", Mark = "/wgwdeal/wgMarkShipping.xhtml";
