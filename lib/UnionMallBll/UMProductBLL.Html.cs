@@ -32,6 +32,14 @@ namespace UnionMallBll
             DataTable images = Query("select i.url, coalesce(m.newurl, '') as newurl from um_styleimage i left join um_imagemap m on m.site = @site and m.srcurl = i.url"
                 + " where i.style = @style and (@colr = '' or i.colr in (@colr, '')) and i.market in ('', @site) order by i.colr, i.seq",
                 P("@site", site), P("@style", StyleOf(styleID)), P("@colr", colorID ?? ""));
+            // A site's mobile detail (site_MOBILE) is its images alone: their files, '|'-separated.
+            if (site.EndsWith("_MOBILE"))
+            {
+                List<string> files = new List<string>();
+                foreach (DataRow r in images.Rows)
+                    files.Add(r["url"].ToString());
+                return string.Join("|", files.ToArray());
+            }
             StringBuilder html = new StringBuilder();
             html.Append("<div>").Append(text).Append("</div>");
             foreach (DataRow r in images.Rows)

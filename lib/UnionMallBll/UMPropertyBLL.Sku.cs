@@ -18,7 +18,7 @@ namespace UnionMallBll
         /// <summary>
         /// The colours (tcolor, tcsname, tcolordesc), the sizes (tsize, tsizecode, tsizedesc) and
         /// the SKUs on sale (tsku, skucolor, skusize, opric the tag price, npric the price sold at,
-        /// invy the stock) of the style, as three tables added to the set.
+        /// invy the stock, timesp its stock stamp) of the style, as three tables added to the set.
         /// </summary>
         private static void AddSkuTables(DataSet ds, string site, string styleID)
         {
@@ -28,7 +28,7 @@ namespace UnionMallBll
                 + " select k.skun as tsku, k.colrid as skucolor, k.sizeid as skusize,"
                 + " coalesce((select p.price from um_styleprice p where p.site = @site and p.style = k.style and p.pricetype = 'ORI' and p.market = ''), s.oriprice) as opric,"
                 + " coalesce((select p.price from um_styleprice p where p.site = @site and p.style = k.style and p.pricetype = 'CUR' and p.market = ''), nullif(k.price, 0), s.price) as npric,"
-                + " k.onhand as invy from um_skun k join um_style s on s.style = k.style where k.style = @style and k.status = 'Y' order by k.colrid, k.sizeid";
+                + " k.onhand as invy, k.rstamp as timesp from um_skun k join um_style s on s.style = k.style where k.style = @style and k.status = 'Y' order by k.colrid, k.sizeid";
             DataSet rows = DBClient.GetDBData(sql, paras, UMTools.tiger13eshopconn);
             while (rows.Tables.Count > 0)
             {
