@@ -82,9 +82,7 @@ namespace UnionMallSync.Alibaba
                 try
                 {
                     Log("第" + i.ToString() + "个," + olist[i]);
-                    // The lookup uses the "TAOBAO" site code, not AlibabaSetting.UNION_MALL_ID as
-                    // the download does.
-                    string orderid = OrderManager.Instance.GetGenedOrderID("TAOBAO", olist[i]);
+                    string orderid = OrderManager.Instance.GetGenedOrderID(AlibabaSetting.UNION_MALL_ID, olist[i]);
                     if (!string.IsNullOrEmpty(orderid))
                     {
                         OrderDS.OrderHeaderDataTable dt2 = OrderManager.Instance.GetDTOrderHeader(orderid);

@@ -1856,7 +1856,7 @@ namespace UnionMallSync.Alibaba
                         string offerStatuts = (string)aProduct["offerStatus"];
                         string offerid = (string)aProduct["offerId"];
 
-                        JArray skunarr = JArray.Parse(((string)aProduct["skuarr"]).ToString());
+                        JArray skunarr = JArray.Parse(aProduct["skuarr"].ToString());
                         List<JObject> skunMall = new List<JObject>();
                         foreach (JObject chid in (JArray)skunarr)
                         {
@@ -2003,7 +2003,7 @@ namespace UnionMallSync.Alibaba
                         string offerStatuts = (string)aProduct["offerStatus"];
                         string offerid = (string)aProduct["offerId"];
 
-                        JArray skunarr = JArray.Parse(((string)aProduct["skuarr"]).ToString());
+                        JArray skunarr = JArray.Parse(aProduct["skuarr"].ToString());
                         List<JObject> skunMall = new List<JObject>();
                         IDictionary<string,string> colorvalue = new Dictionary<string,string>();
                         IDictionary<string, long> colorPic = new Dictionary<string, long>();
@@ -2198,7 +2198,7 @@ namespace UnionMallSync.Alibaba
 
                         // This update rebuilds the full listing from local data for every stored
                         // offer of the style. A style with no listing is uploaded new instead.
-                        JArray skunarr = JArray.Parse(((string)aProduct["skuarr"]).ToString());
+                        JArray skunarr = JArray.Parse(aProduct["skuarr"].ToString());
 
                         //更新属性
                         Updateproduct(styleid, offerid);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -398,6 +399,321 @@ namespace UnionMallSync.Tests
             Assert.Contains("aeopAeProductPropertys=[{\"attrNameId\":\"2\",\"attrValueId\":\"201457533\"}]", post);
             Assert.Contains("\"ipmSkuStock\":3,\"skuStock\":false,", post);
             Assert.Equal(product, Scalar("select ukusku from unskun where uksite = 'ALIEXPRESS' and ukgsku = @s", "@s", style));
+        }
+    }
+    /// <summary>
+    /// The jobs of Alibaba's 1688 (orders, products, categories, properties) run from the start against the stand-ins.
+    /// </summary>
+    public class AlibabaJobTests
+    {
+        // 1688's open platform: one path an API, the app key last; the calls name no method.
+        private const string AliHost = "gw.open.1688.com";
+
+        private static string Ali(string api)
+        {
+            return "/openapi/" + api + "/YOUR_APP_KEY";
+        }
+
+        // The calls of one API (its last part), without the token refreshes that go before each.
+        private static List<JObject> CallsTo(JobRun run, string api)
+        {
+            return run.Calls.Where(c => ((string)c["path"]).Contains("/" + api + "/")).ToList();
+        }
+
+        private static string Form(JObject call)
+        {
+            return Uri.UnescapeDataString(((string)call["body"]).Replace('+', ' '));
+        }
+
+        private static string NewId()
+        {
+            return "6" + new Random(Guid.NewGuid().GetHashCode()).Next(100000000, 999999999);
+        }
+
+        // A 1688 result whose toReturn is JSON text, as the offer APIs give it.
+        private static string Result(string toReturn, string more = "")
+        {
+            return "{\"result\":{\"success\":true," + more + "\"toReturn\":\"" + toReturn.Replace("\"", "\\\"") + "\"}}";
+        }
+
+        // offer.get's answer: the offer of the style, its status, and its specs (cargo number, spec id, stock on 1688).
+        private static void Offer(string offer, string style, string status, params string[] specs)
+        {
+            string children = string.Join(",", Enumerable.Range(0, specs.Length / 3).Select(i => "{\"cargoNumber\":\"" + specs[3 * i] + "\",\"specId\":\"" + specs[3 * i + 1] + "\",\"canBookCount\":" + specs[3 * i + 2] + "}"));
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/offer.get"), "_", Result("[{\"offerId\":" + offer + ",\"offerStatus\":\"" + status + "\",\"productFeatureList\":[{\"fid\":3216,\"value\":\"01 红色\"},{\"fid\":1398,\"value\":\"" + style + "\"}],"
+                + "\"skuArray\":[{\"children\":[" + children + "]}]}]"));
+        }
+
+        // A style for 1688: colour 01 红色 in S (10 in stock) and M (3), tag price 299, sold at 199, in the category with colour 3216 and size 450, listed as offer.
+        private static string Style(string offer)
+        {
+            string style = NewCode("A", 10), cate = new Random(Guid.NewGuid().GetHashCode()).Next(100000, 999999999).ToString();
+            Exec("insert into um_style (style, defaultcolr, oriprice, price) values (@s, '01', 299, 199)", "@s", style);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'S', 10), (@s || '0102', @s, '01', '红色', '02', 'M', 3)", "@s", style);
+            Exec("insert into um_category (site, categoryid) values ('1688', @c)", "@c", cate);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('1688', @s, @c)", "@s", style, "@c", cate);
+            Exec("insert into um_property (site, categoryid, propertyid, propertyname, issalesproperty, iscolorproperty) values ('1688', @c, '3216', '颜色', 'Y', 'Y'), ('1688', @c, '450', '尺码', 'Y', '')", "@c", cate);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('1688', @s, 'Title', '红色连衣裙')", "@s", style);
+            if (offer != null)
+                Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusty) values ('1688', @s, @s, @o)", "@s", style, "@o", offer);
+            return style;
+        }
+
+        [Fact]
+        public void GetSkunsKeepsTheOfferOfTheStyleAndTheSpecOfEachSku()
+        {
+            string offer = NewId(), style = NewCode("A", 10);
+            Offer(offer, style, "online", style + "0101", "sp1" + offer, "5", "", "sp2" + offer, "1");
+
+            JobRun run = Run("Alibaba", "Product", "GetSkuns", offer);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains("offerId=" + offer, Form(CallsTo(run, "offer.get").Single()));
+            Assert.Equal(offer, Scalar("select ukusku from unskun where uksite = '1688' and ukgsku = @s", "@s", style));
+            Assert.Equal(new object[] { "sp1" + offer, offer, "0" }, Rows("select ukusku, ukusty, ukunum from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101").Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
+        public void DownloadSkuReadsTheOffersOfEveryPageButTheDeletedOnes()
+        {
+            string online = NewId(), deleted = NewId(), style = NewCode("A", 10);
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/offer.getAllOfferList"), "_",
+                Result("[{\"offerId\":" + online + ",\"offerStatus\":\"outdated\"},{\"offerId\":" + deleted + ",\"offerStatus\":\"deleted\"}]", "\"total\":2,"), "{\"result\":{\"total\":0}}");
+            Offer(online, style, "outdated", style + "0101", "sp" + online, "5");
+
+            JobRun run = Run("Alibaba", "Product", "DownloadSku", "ALL");
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal(2, CallsTo(run, "offer.getAllOfferList").Count);
+            Assert.Contains("offerId=" + online, Form(CallsTo(run, "offer.get").Single()));
+            Assert.Equal("1", Scalar("select ukunum from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void UpdateOnhandOfAStyleSendsEachSpecTheChangeToTheErpStockLessTheBuffer()
+        {
+            string offer = NewId(), style = Style(offer);
+            Offer(offer, style, "online", style + "0101", "sp1", "5", style + "0102", "sp2", "2");
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.modifyStock"), "_", "{\"success\":true}");
+
+            JobRun run = Run("Alibaba", "Product", "UpdateOnhand", style);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            List<string> sent = CallsTo(run, "alibaba.product.modifyStock").Select(Form).ToList();
+            Assert.Equal(2, sent.Count);
+            Assert.Contains("\"skuId\": \"sp1\",\n      \"stockChange\": 2", sent[0]);
+            Assert.Contains("\"skuId\": \"sp2\",\n      \"stockChange\": -2", sent[1]);
+            Assert.Contains("\"productId\": \"" + offer + "\"", sent[0]);
+            Assert.Equal(7, Scalar("select qty from um_invylog where channel = 61 and skun = @k and status = 'Y'", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void UpdateOnhandOfAStyleNeverListedOnlySaysSo()
+        {
+            string style = NewCode("A", 10);
+
+            JobRun run = Run("Alibaba", "Product", "UpdateOnhand", style);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains(style + "在数据库没有上款记录|", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void UploadproductTestPostsTheFixedOfferWithTheStylesProperties()
+        {
+            string style = Style(null);
+            Exec("insert into um_styleproperty (site, styleid, propertyid, value) values ('1688', @s, '346', '棉')", "@s", style);
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.add"), "_", "{\"success\":true}");
+
+            JobRun run = Run("Alibaba", "Product", "uploadproduct_test", style);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            string body = Form(CallsTo(run, "alibaba.product.add").Single());
+            Assert.Contains("categoryID=1031890&", body);
+            Assert.Contains("\"attributeID\": 346,", body);
+            Assert.Contains("\"value\": \"棉\"", body);
+        }
+
+        // The trade's detail as 1688 gives it: two pieces of a spec at 95 each (190 paid for them), 10 carriage, 200 paid in all.
+        private static string Trade(string tid, string status, string spec, string sku)
+        {
+            return "{\"orderModel\":{\"id\":" + tid + ",\"buyerAlipayId\":\"buyer@example.com\",\"buyerLoginId\":\"buyer'one\",\"status\":\"" + status + "\",\"gmtCreate\":\"20261201100000000+0800\","
+                + "\"toArea\":\"浙江省 杭州市 西湖区 文三路1号\",\"toFullName\":\"王五\",\"toMobile\":\"13900000000\",\"toPost\":\"310000\",\"sumPayment\":20000,\"tradeType\":\"common\",\"carriage\":1000,"
+                + "\"orderEntries\":[{\"tbId\":\"E" + tid + "\",\"priceAfterPromotion\":9500,\"actualPaidFee\":19000,\"amountWithDiscountAndPromotion\":19000,\"quantity\":2,\"specId\":\"" + spec + "\",\"skuProductNumber\":\"" + sku + "\",\"productNumber\":\"P1\"}]}}";
+        }
+
+        private static void Trades(params string[] tids)
+        {
+            Answer(AliHost, Ali("param2/2/cn.alibaba.open/trade.order.list.get"), "_",
+                "{\"orderListResult\":{\"count\":" + tids.Length + ",\"modelList\":[" + string.Join(",", tids.Select(t => "{\"id\":" + t + "}")) + "]}}", "{\"orderListResult\":{\"count\":0}}");
+        }
+
+        // An ERP order of 1688 for the trade, with its status, express number and more properties (name, value, ...).
+        private static string ErpOrder(string tid, string status, string expressNo, params string[] props)
+        {
+            string id = NewCode("GIOCN", 12);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv) values (@id, @s, @e)", "@id", id, "@s", status, "@e", expressNo);
+            props = new[] { "CFROM", "1688", "CREFE", tid }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, @p, @v)", "@id", id, "@p", props[i], "@v", props[i + 1]);
+            return id;
+        }
+
+        private static string Saved(string tid)
+        {
+            return (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @t", "@t", tid);
+        }
+
+        [Fact]
+        public void DownloadSavesTheTradeWaitingForShipment()
+        {
+            string tid = NewId(), sku = NewCode("A", 14), spec = "sp" + tid;
+            Exec("insert into unskun (uksite, ukgsku, ukusku) values ('1688', @k, @sp)", "@k", sku, "@sp", spec);
+            Trades(tid);
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/trade.order.detail.get"), "_", Trade(tid, "WAIT_SELLER_SEND", spec, sku));
+
+            JobRun run = Run("Alibaba", "Order", "Download");
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            string id = Saved(tid);
+            Assert.Equal("1688", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CFROM'", "@id", id));
+            Assert.Equal(new object[] { sku, 2, 95m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal(new object[] { id, "Y", 1 }, Rows("select eshopid, status, step from um_tradeid where site = '1688' and tradeid = @t", "@t", tid).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailNewHoldsATradeNotYetPaid()
+        {
+            string tid = NewId(), sku = NewCode("A", 14);
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/trade.order.detail.get"), "_", Trade(tid, "WAIT_BUYER_PAY", "sp" + tid, sku));
+
+            JobRun run = Run("Alibaba", "Order", "DownLoadTradeDetailNew", tid);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            string id = Saved(tid);
+            Assert.Equal("Y", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'WAITP'", "@id", id));
+            Assert.Equal(sku, Scalar("select odskun from esordd where odtxnt = @id", "@id", id));
+            Assert.Equal("D", Scalar("select status from um_tradeid where site = '1688' and tradeid = @t", "@t", tid));
+        }
+
+        [Fact]
+        public void DownloadOfATradeWhoseAmountsDisagreeMailsItAndSavesNothing()
+        {
+            string tid = NewId();
+            Trades(tid);
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/trade.order.detail.get"), "_", Trade(tid, "WAIT_SELLER_SEND", "sp", "A1").Replace("\"carriage\":1000", "\"carriage\":900"));
+
+            JobRun run = Run("Alibaba", "Order", "downloadorder");
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Null(Saved(tid));
+            Assert.Contains(run.Mails, m => m.StartsWith("1688提取订单出错") && m.Contains(tid + " 金额不对"));
+        }
+
+        // 1688's answers to a shipment: the trade's entries, then the offline send.
+        private static void Shipment(string tid)
+        {
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/trade.order.detail.get"), "_", Trade(tid, "WAIT_SELLER_SEND", "sp", "A1"));
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/e56.logistics.offline.send"), "_", "{\"resultCode\":\"success\"}");
+        }
+
+        [Fact]
+        public void CompletedSendsTheExpressNumberForTheTradesEntries()
+        {
+            string tid = NewId(), id = ErpOrder(tid, "Y", "3100123456789", "SLEND", "YDA");
+            Shipment(tid);
+
+            JobRun run = Run("Alibaba", "Order", "Completed", id);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains("AlibabaOrder Completed(" + id + ")执行成功!|", run.Log);
+            string body = Form(CallsTo(run, "e56.logistics.offline.send").Single());
+            Assert.Contains("orderId=" + tid + "&orderEntryIds=E" + tid + "&", body);
+            Assert.Contains("logisticsCompanyId=4&logisticsBillNo=3100123456789&", body);
+        }
+
+        [Fact]
+        public void CompletedOfAReturnOrderShipsNothing()
+        {
+            string id = ErpOrder(NewId(), "Y", "3100123456789", "SLEND", "YDA", "RETUN", "R1");
+
+            JobRun run = Run("Alibaba", "Order", "Completed", id);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains("退换货单不执行发货:R1|", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void ReCompletedShipsTheShippedOrdersOfTheWaitingTrades()
+        {
+            string tid = NewId(), picking = NewId();
+            ErpOrder(tid, "Y", "SF1234567890", "SLEND", "SFE");
+            ErpOrder(picking, "P", "SF1234567891", "SLEND", "SFE");
+            Trades(tid, picking);
+            Shipment(tid);
+
+            JobRun run = Run("Alibaba", "Order", "ReCompleted", "x");
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains("开始扫描订单,共:2|", run.Log);
+            Assert.Contains("orderId=" + tid + "&", Form(CallsTo(run, "e56.logistics.offline.send").Single()));
+        }
+
+        [Fact]
+        public void GetExpressCompanyAsksForTheCarriersOfTheLine()
+        {
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/e56.logistics.companies.get"), "_", "{\"result\":{\"total\":0}}");
+
+            JobRun run = Run("Alibaba", "Order", "GetExpressCompany");
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains("serviceType=ZX", Form(CallsTo(run, "e56.logistics.companies.get").Single()));
+        }
+
+        [Fact]
+        public void CategoryDownLoadKeepsTheTreeUnder10166()
+        {
+            string parent = NewId(), leaf = NewId();
+            Func<string, string, string, string> list = (id, up, isLeaf) => "{\"result\":{\"total\":1,\"toReturn\":[{\"catsName\":\"类" + id + "\",\"catsId\":" + id + ",\"parentCats\":[{\"parentCatsId\":" + up + "}],\"leaf\":" + isLeaf + "}]}}";
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/category.getCatListByParentId"), "_", list(parent, "10166", "false"), list(leaf, parent, "true"));
+
+            JobRun run = Run("Alibaba", "Category", "DownLoad");
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal(new object[] { "类" + parent, true, "10166" }, Rows("select categoryname, isparent, parentid from um_category where site = '1688' and categoryid = @c", "@c", parent).Rows[0].ItemArray);
+            Assert.Equal(new object[] { "类" + leaf, false, parent }, Rows("select categoryname, isparent, parentid from um_category where site = '1688' and categoryid = @c", "@c", leaf).Rows[0].ItemArray);
+            Assert.Contains("parentCategoryID=" + parent, Form(CallsTo(run, "category.getCatListByParentId")[1]));
+        }
+
+        [Fact]
+        public void GetProductPropertyKeepsTheCategorysAttributesAndTheirValues()
+        {
+            string cate = NewId();
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/productAttributes.get"), "_", "{\"result\":{\"total\":2,\"toReturn\":["
+                + "{\"name\":\"主面料颜色\",\"fid\":3216,\"specAttr\":false,\"required\":true,\"showType\":\"1\",\"order\":1,\"valueIds\":[21,22],\"values\":[\"红\",\"黑\"]},"
+                + "{\"name\":\"货号\",\"fid\":1398,\"specAttr\":false,\"required\":true,\"showType\":\"0\",\"order\":2}]}}");
+
+            JobRun run = Run("Alibaba", "Property", "GetProductProperty", cate);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains("categoryID=" + cate, Form(CallsTo(run, "productAttributes.get").Single()));
+            Assert.Equal(new object[] { "3216", "Y", 1 }, Rows("select propertyid, iscolorproperty, paramstype from um_property where site = '1688' and categoryid = @c order by sortorder", "@c", cate).Rows[0].ItemArray);
+            Assert.Equal("21:红,22:黑", Scalar("select string_agg(optionid || ':' || name, ',' order by sortorder) from um_propertyoption where site = '1688' and categoryid = @c and propertyid = '3216'", "@c", cate));
+            Assert.Equal("货号", Scalar("select name from um_propertyoption where site = '1688' and categoryid = @c and propertyid = '1398' and optionid = '1398'", "@c", cate));
+        }
+
+        [Fact]
+        public void GetSalesPropertyAsksForTheCategorysTradeAttributes()
+        {
+            string cate = NewId();
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/tradeAttributes.get"), "_", "{\"result\":{\"total\":0}}");
+
+            JobRun run = Run("Alibaba", "Property", "GetSalesProperty", cate);
+
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Contains("categoryID=" + cate, Form(CallsTo(run, "tradeAttributes.get").Single()));
         }
     }
 }
