@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -40,7 +42,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "Download");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string id = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @o", "@o", oid);
             Assert.Equal("ALIEXPRESS", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CFROM'", "@id", id));
             Assert.Equal("WYW", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'SLEST'", "@id", id));
@@ -85,7 +87,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "sendGood", id);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string body = run.Calls.Single(c => ((string)c["path"]).Contains("api.sellerShipment"))["body"].ToString();
             Assert.Contains("outRef=" + oid, body);
             Assert.Contains("serviceName=CAINIAO_STANDARD", body);
@@ -116,7 +118,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "ReCompleted", "x");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("outRef=" + shipped, run.Calls.Single(c => ((string)c["path"]).Contains("api.sellerShipment"))["body"].ToString());
         }
 
@@ -127,7 +129,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "HandleCancelOrder", oid);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Equal("V", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", id));
             Assert.NotNull(Prop(id, "CANCL"));
             Assert.NotNull(Prop(id, "HBACK"));
@@ -149,7 +151,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "JstDownloadCancelOrder");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("status=Cancelled", (string)run.CallsTo("jst.orders.query").Single()["query"]);
             Assert.NotNull(Prop(id, "CANCL"));
             Assert.Equal("Y", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", id));
@@ -168,7 +170,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "JstDownloadOrder");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Equal(2, run.CallsTo("jst.orders.query").Count);
             string id = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @o", "@o", oid);
             Assert.Equal("ann1@selbevo.com", Scalar("select ohcust from esordh where ohtxnt = @id", "@id", id));
@@ -183,7 +185,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "JstDownloadSourceOrder");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("so_ids=700660797801365", (string)run.CallsTo("jst.orders.source.query").Single()["query"]);
         }
 
@@ -196,7 +198,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", method);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Equal(body, (string)run.CallsTo(api).Single()["body"]);
         }
 
@@ -208,7 +210,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("AliExpress", "Order", "JstCompletedOrder", id);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("自动发货成功，订单：" + id + "|", run.Log);
             string body = (string)run.CallsTo("orders.sent.plate").Single()["body"];
             Assert.Contains("\"so_id\":\"" + oid + "\"", body);
@@ -293,7 +295,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("ALiExpress", "Product", "LoadInvy", site);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             int products = run.Calls.Count(c => ((string)c["path"]).Contains("api.findAeProductById"));
             Assert.Equal(7 * products, Scalar("select quantity from um_onsaleinvy where channel = @c and skuid = @k", "@c", site, "@k", style + "0101"));
         }
@@ -308,7 +310,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("ALiExpress", "Product", "UpdateCategory", "x");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Equal(8 + 2, run.Calls.Count);
             Assert.Equal(parent.Substring(1), Scalar("select parentid from um_category where site = 'ALIEXPRESS' and categoryid = @c", "@c", leaf.Substring(1)));
             Assert.Equal("00000343", Scalar("select parentid from um_category where site = 'ALIEXPRESS' and categoryid = @c", "@c", parent.Substring(1)));
@@ -325,7 +327,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("ALiExpress", "Product", "UpdateProperties", "x");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains(run.Calls, c => ((string)c["path"]).Contains("api.getAttributesResultByCateId") && Form(c).Contains("cateId=" + full));
             Assert.Equal("2", Scalar("select string_agg(propertyid, ',') from um_property where site = 'ALIEXPRESS' and categoryid = @c", "@c", shortId));
             Assert.Equal("201457533", Scalar("select optionid from um_propertyoption where site = 'ALIEXPRESS' and categoryid = @c", "@c", shortId));
@@ -339,7 +341,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("ALiExpress", "Product", "UpdateOnhand", style);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains(style + "系统没有匹配全球速卖通sku|", run.Log);
             Assert.Empty(run.Calls);
         }
@@ -355,7 +357,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = RunInFolder("updateInvy", style);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string edit = Form(Call(run, "api.editAeProduct"));
             Assert.Contains("productId=" + product, edit);
             Assert.Contains("\"ipmSkuStock\":10,\"skuStock\":true,\"aeopSKUProperty\":[{\"propertyValueId\":771,", edit);
@@ -376,7 +378,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("ALiExpress", "Product", "updateInvyOnly", style);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string body = Form(Call(run, "api.editMutilpleSkuStocks"));
             Assert.Contains("skuStocks={\"771:1\":10,\"771:2\":3}", body);
             Assert.Contains("全球速卖通:" + style + "更新库存成功|", run.Log);
@@ -391,7 +393,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = RunInFolder("UploadProduct", style);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string post = Form(Call(run, "api.postAeProduct"));
             Assert.Contains("categoryId=200000345&", post);
             Assert.Contains("productPrice=199.00&", post);
@@ -423,6 +425,12 @@ namespace UnionMallSync.Tests
         private static string Form(JObject call)
         {
             return Uri.UnescapeDataString(((string)call["body"]).Replace('+', ' '));
+        }
+
+        // One field of a form body.
+        private static string Field(JObject call, string name)
+        {
+            return Uri.UnescapeDataString(((string)call["body"]).Split('&').Single(f => f.StartsWith(name + "=")).Substring(name.Length + 1).Replace('+', ' '));
         }
 
         private static string NewId()
@@ -467,7 +475,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Product", "GetSkuns", offer);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("offerId=" + offer, Form(CallsTo(run, "offer.get").Single()));
             Assert.Equal(offer, Scalar("select ukusku from unskun where uksite = '1688' and ukgsku = @s", "@s", style));
             Assert.Equal(new object[] { "sp1" + offer, offer, "0" }, Rows("select ukusku, ukusty, ukunum from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101").Rows.Cast<DataRow>().Single().ItemArray);
@@ -483,7 +491,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Product", "DownloadSku", "ALL");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Equal(2, CallsTo(run, "offer.getAllOfferList").Count);
             Assert.Contains("offerId=" + online, Form(CallsTo(run, "offer.get").Single()));
             Assert.Equal("1", Scalar("select ukunum from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101"));
@@ -498,7 +506,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Product", "UpdateOnhand", style);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             List<string> sent = CallsTo(run, "alibaba.product.modifyStock").Select(Form).ToList();
             Assert.Equal(2, sent.Count);
             Assert.Contains("\"skuId\": \"sp1\",\n      \"stockChange\": 2", sent[0]);
@@ -514,7 +522,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Product", "UpdateOnhand", style);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains(style + "在数据库没有上款记录|", run.Log);
             Assert.Empty(run.Calls);
         }
@@ -528,11 +536,97 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Product", "uploadproduct_test", style);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string body = Form(CallsTo(run, "alibaba.product.add").Single());
             Assert.Contains("categoryID=1031890&", body);
             Assert.Contains("\"attributeID\": 346,", body);
             Assert.Contains("\"value\": \"棉\"", body);
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int rename(string from, string to);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int unlink(string path);
+
+        // Runs a product job of the style with its pictures on the photo share \\photos.example\productphoto\<style>: colour
+        // 01's views 1 to 5 (small JPEGs), at /photos.example/... where MONO_IOMAP takes System.IO, and under their whole
+        // backslashed names in a working folder, where System.Drawing (libgdiplus, which MONO_IOMAP doesn't map) opens them
+        // (renamed through libc: System.IO would map such a name).
+        private static JobRun RunWithPhotos(string method, string style)
+        {
+            string cwd = Environment.CurrentDirectory, work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unionmallsync-1688")).FullName;
+            string share = Directory.CreateDirectory("/photos.example/productphoto/" + style).FullName;
+            using (Bitmap b = new Bitmap(100, 100))
+                for (int i = 1; i <= 5; i++)
+                {
+                    string name = "01_1_2_" + i + "_1000_1000.jpg";
+                    b.Save(Path.Combine(share, name), ImageFormat.Jpeg);
+                    b.Save(Path.Combine(work, name), ImageFormat.Jpeg);
+                    rename(Path.Combine(work, name), work + @"/\\photos.example\productphoto\" + style + @"\" + name);
+                }
+            Environment.CurrentDirectory = work;
+            try
+            {
+                return Run("Alibaba", "Product", method, style);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                Directory.Delete(share, true);
+                for (int i = 1; i <= 5; i++)
+                    unlink(work + @"/\\photos.example\productphoto\" + style + @"\01_1_2_" + i + "_1000_1000.jpg");
+            }
+        }
+
+        // 1688's answers to the picture uploads: the style's album, then the picture's address.
+        private static void Uploads(string style)
+        {
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/ibank.album.create"), "_", Result("[{\"albumId\":\"AL" + style + "\"}]"));
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/ibank.image.upload"), "_", Result("[{\"url\":\"img/ibank/" + style + ".jpg\"}]"));
+        }
+
+        [Fact]
+        public void UploadproductListsTheStyleWithItsPicturesAndKeepsTheNewOffer()
+        {
+            string offer = NewId(), style = Style(null);
+            Uploads(style);
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/offer.new"), "_", Result("[\"" + offer + "\"]"));
+            Offer(offer, style, "online", style + "0101", "sp" + offer, "7");
+
+            JobRun run = RunWithPhotos("uploadproduct", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(5, CallsTo(run, "ibank.image.upload").Count);
+            Assert.Equal("AL" + style, Scalar("select pppath from um_productalbum where ppsite = '1688' and ppstyl = @s", "@s", style));
+            JObject sent = JObject.Parse(Field(CallsTo(run, "offer.new").Single(), "offer"));
+            Assert.Equal("红色连衣裙", (string)sent["subject"]);
+            Assert.Equal("1:299.00", (string)sent["priceRanges"]);
+            Assert.Equal(Enumerable.Repeat("http://cbu01.alicdn.com/img/ibank/" + style + ".jpg", 5), sent["imageUriList"].Select(u => (string)u));
+            Assert.Equal(new[] { 7, 0 }, sent["skuList"].Select(k => (int)k["amountOnSale"]));
+            Assert.Equal("01 红色", (string)sent["productFeatures"]["3216"]);
+            Assert.Equal("sp" + offer, Scalar("select ukusku from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void UpdatePropertiesSendsTheListedOfferWholeAgain()
+        {
+            string offer = NewId(), style = Style(offer);
+            Offer(offer, style, "online", style + "0101", "sp1", "5", style + "0102", "sp2", "2");
+            Uploads(style);
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.edit"), "_", "{\"productID\":" + offer + "}");
+
+            JobRun run = RunWithPhotos("UpdateProperties", style);
+
+            Assert.Equal("Y", run.Status);
+            JObject edit = CallsTo(run, "alibaba.product.edit").Single();
+            Assert.Equal(offer, Field(edit, "productID"));
+            JObject info = JObject.Parse(Field(edit, "productInfo"));
+            Assert.Equal("online", (string)info["status"]);
+            Assert.Equal(5, info["image"]["images"].Count());
+            Assert.Equal("199.00", (string)info["saleInfo"]["priceRanges"][0]["price"]);
+            Assert.Equal("S", (string)info["skuInfos"][0]["attributes"][0]["attributeValue"]);
+            Assert.Equal(2, CallsTo(run, "offer.get").Count);
         }
 
         // The trade's detail as 1688 gives it: two pieces of a spec at 95 each (190 paid for them), 10 carriage, 200 paid in all.
@@ -575,7 +669,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Order", "Download");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string id = Saved(tid);
             Assert.Equal("1688", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CFROM'", "@id", id));
             Assert.Equal(new object[] { sku, 2, 95m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
@@ -590,7 +684,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Order", "DownLoadTradeDetailNew", tid);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             string id = Saved(tid);
             Assert.Equal("Y", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'WAITP'", "@id", id));
             Assert.Equal(sku, Scalar("select odskun from esordd where odtxnt = @id", "@id", id));
@@ -606,7 +700,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Order", "downloadorder");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Null(Saved(tid));
             Assert.Contains(run.Mails, m => m.StartsWith("1688提取订单出错") && m.Contains(tid + " 金额不对"));
         }
@@ -626,7 +720,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Order", "Completed", id);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("AlibabaOrder Completed(" + id + ")执行成功!|", run.Log);
             string body = Form(CallsTo(run, "e56.logistics.offline.send").Single());
             Assert.Contains("orderId=" + tid + "&orderEntryIds=E" + tid + "&", body);
@@ -640,7 +734,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Order", "Completed", id);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("退换货单不执行发货:R1|", run.Log);
             Assert.Empty(run.Calls);
         }
@@ -656,7 +750,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Order", "ReCompleted", "x");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("开始扫描订单,共:2|", run.Log);
             Assert.Contains("orderId=" + tid + "&", Form(CallsTo(run, "e56.logistics.offline.send").Single()));
         }
@@ -668,7 +762,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Order", "GetExpressCompany");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("serviceType=ZX", Form(CallsTo(run, "e56.logistics.companies.get").Single()));
         }
 
@@ -681,7 +775,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Category", "DownLoad");
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { "类" + parent, true, "10166" }, Rows("select categoryname, isparent, parentid from um_category where site = '1688' and categoryid = @c", "@c", parent).Rows[0].ItemArray);
             Assert.Equal(new object[] { "类" + leaf, false, parent }, Rows("select categoryname, isparent, parentid from um_category where site = '1688' and categoryid = @c", "@c", leaf).Rows[0].ItemArray);
             Assert.Contains("parentCategoryID=" + parent, Form(CallsTo(run, "category.getCatListByParentId")[1]));
@@ -697,7 +791,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Property", "GetProductProperty", cate);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("categoryID=" + cate, Form(CallsTo(run, "productAttributes.get").Single()));
             Assert.Equal(new object[] { "3216", "Y", 1 }, Rows("select propertyid, iscolorproperty, paramstype from um_property where site = '1688' and categoryid = @c order by sortorder", "@c", cate).Rows[0].ItemArray);
             Assert.Equal("21:红,22:黑", Scalar("select string_agg(optionid || ':' || name, ',' order by sortorder) from um_propertyoption where site = '1688' and categoryid = @c and propertyid = '3216'", "@c", cate));
@@ -712,7 +806,7 @@ namespace UnionMallSync.Tests
 
             JobRun run = Run("Alibaba", "Property", "GetSalesProperty", cate);
 
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+            Assert.Equal("Y", run.Status);
             Assert.Contains("categoryID=" + cate, Form(CallsTo(run, "tradeAttributes.get").Single()));
         }
     }
