@@ -767,18 +767,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void CategoryDownLoadKeepsTheTreeUnder10166()
+        public void CategoryDownLoadKeepsTheTreeUnder10166AsFarAsItGoes()
         {
-            string parent = NewId(), leaf = NewId();
-            Func<string, string, string, string> list = (id, up, isLeaf) => "{\"result\":{\"total\":1,\"toReturn\":[{\"catsName\":\"类" + id + "\",\"catsId\":" + id + ",\"parentCats\":[{\"parentCatsId\":" + up + "}],\"leaf\":" + isLeaf + "}]}}";
-            Answer(AliHost, Ali("param2/1/cn.alibaba.open/category.getCatListByParentId"), "_", list(parent, "10166", "false"), list(leaf, parent, "true"));
+            string parent = NewId(), child = NewId();
+            Func<string, string, string> list = (id, up) => "{\"result\":{\"total\":1,\"toReturn\":[{\"catsName\":\"类" + id + "\",\"catsId\":" + id + ",\"parentCats\":[{\"parentCatsId\":" + up + "}],\"leaf\":false}]}}";
+            // The child is no leaf, but 1688 lists no category under it.
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/category.getCatListByParentId"), "_", list(parent, "10166"), list(child, parent), "{\"result\":{\"total\":0}}");
 
             JobRun run = Run("Alibaba", "Category", "DownLoad");
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { "类" + parent, true, "10166" }, Rows("select categoryname, isparent, parentid from um_category where site = '1688' and categoryid = @c", "@c", parent).Rows[0].ItemArray);
-            Assert.Equal(new object[] { "类" + leaf, false, parent }, Rows("select categoryname, isparent, parentid from um_category where site = '1688' and categoryid = @c", "@c", leaf).Rows[0].ItemArray);
-            Assert.Contains("parentCategoryID=" + parent, Form(CallsTo(run, "category.getCatListByParentId")[1]));
+            Assert.Equal(new object[] { "类" + child, true, parent }, Rows("select categoryname, isparent, parentid from um_category where site = '1688' and categoryid = @c", "@c", child).Rows[0].ItemArray);
+            Assert.Equal(new[] { "10166", parent, child }, CallsTo(run, "category.getCatListByParentId").Select(c => Field(c, "parentCategoryID")));
         }
 
         [Fact]
