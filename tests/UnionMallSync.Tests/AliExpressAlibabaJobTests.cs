@@ -497,6 +497,11 @@ namespace UnionMallSync.Tests
             Assert.Equal("1", Scalar("select ukunum from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101"));
         }
 
+        private static JObject StockChange(JObject call)
+        {
+            return JObject.Parse(Field(call, "productStockChange"));
+        }
+
         [Fact]
         public void UpdateOnhandOfAStyleSendsEachSpecTheChangeToTheErpStockLessTheBuffer()
         {
@@ -507,12 +512,23 @@ namespace UnionMallSync.Tests
             JobRun run = Run("Alibaba", "Product", "UpdateOnhand", style);
 
             Assert.Equal("Y", run.Status);
-            List<string> sent = CallsTo(run, "alibaba.product.modifyStock").Select(Form).ToList();
-            Assert.Equal(2, sent.Count);
-            Assert.Contains("\"skuId\": \"sp1\",\n      \"stockChange\": 2", sent[0]);
-            Assert.Contains("\"skuId\": \"sp2\",\n      \"stockChange\": -2", sent[1]);
-            Assert.Contains("\"productId\": \"" + offer + "\"", sent[0]);
+            List<JObject> sent = CallsTo(run, "alibaba.product.modifyStock").Select(StockChange).ToList();
+            Assert.Equal(new[] { "sp1:2", "sp2:-2" }, sent.Select(c => c["skuStocks"][0]["skuId"] + ":" + c["skuStocks"][0]["stockChange"]));
+            Assert.Equal(offer, (string)sent[0]["productId"]);
             Assert.Equal(7, Scalar("select qty from um_invylog where channel = 61 and skun = @k and status = 'Y'", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void UpdateOnhandOfASkuSendsOnlyItsSpecTheChange()
+        {
+            string offer = NewId(), style = Style(offer);
+            Offer(offer, style, "online", style + "0101", "sp1", "5", style + "0102", "sp2", "2");
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.modifyStock"), "_", "{\"success\":true}");
+
+            JobRun run = Run("Alibaba", "Product", "UpdateOnhand", style + "0102");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(-2, (int)StockChange(CallsTo(run, "alibaba.product.modifyStock").Single())["skuStocks"][0]["stockChange"]);
         }
 
         [Fact]
