@@ -88,7 +88,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("AliExpress", "Order", "sendGood", id);
 
             Assert.Equal("Y", run.Status);
-            string body = run.Calls.Single(c => ((string)c["path"]).Contains("api.sellerShipment"))["body"].ToString();
+            string body = Form(Call(run, "api.sellerShipment"));
             Assert.Contains("outRef=" + oid, body);
             Assert.Contains("serviceName=CAINIAO_STANDARD", body);
             Assert.Contains("logisticsNo=LP00123456789", body);
@@ -119,7 +119,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("AliExpress", "Order", "ReCompleted", "x");
 
             Assert.Equal("Y", run.Status);
-            Assert.Contains("outRef=" + shipped, run.Calls.Single(c => ((string)c["path"]).Contains("api.sellerShipment"))["body"].ToString());
+            Assert.Contains("outRef=" + shipped, Form(Call(run, "api.sellerShipment")));
         }
 
         [Fact]
@@ -224,6 +224,7 @@ namespace UnionMallSync.Tests
             return Uri.UnescapeDataString(((string)call["body"]).Replace('+', ' '));
         }
 
+        // The one call of an API.
         private static JObject Call(JobRun run, string api)
         {
             return run.Calls.Single(c => ((string)c["path"]).Contains("/" + api + "/"));
@@ -279,6 +280,7 @@ namespace UnionMallSync.Tests
                 + "\"packageHeight\":5,\"grossWeight\":\"0.500\",\"aeopAeProductPropertys\":[{\"attrNameId\":2,\"attrValueId\":201457533}],\"wsValidNum\":30,\"productStatusType\":\"onSelling\"}");
         }
 
+        // The style on AliExpress: its product id kept as the mall's SKU and item of the style.
         private static string Listed(string style)
         {
             string product = "32" + (Guid.NewGuid().GetHashCode() & 0x3FFFFFFF).ToString("D9");
