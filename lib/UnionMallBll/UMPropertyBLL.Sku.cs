@@ -16,14 +16,15 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The colours (tcolor, tcsname, tcolordesc), the sizes (tsize, tsizecode, tsizedesc) and
+        /// The colours (tcolor, tcsname, tcsnam, tcolordesc, tspstyle Y for the style's default colour), the sizes (tsize, tsizecode, tsizedesc) and
         /// the SKUs on sale (tsku, skucolor, skusize, opric the tag price, npric the price sold at,
         /// invy the stock, timesp its stock stamp) of the style, as three tables added to the set.
         /// </summary>
         private static void AddSkuTables(DataSet ds, string site, string styleID)
         {
             SqlParameter[] paras = new SqlParameter[] { new SqlParameter("@site", site), new SqlParameter("@style", StyleOf(styleID)) };
-            string sql = "select distinct k.colrid as tcolor, k.colrname as tcsname, k.colrname as tcolordesc from um_skun k where k.style = @style and k.status = 'Y' order by k.colrid;"
+            string sql = "select distinct k.colrid as tcolor, k.colrname as tcsname, k.colrname as tcolordesc, k.colrname as tcsnam,"
+                + " case when k.colrid = (select s.defaultcolr from um_style s where s.style = k.style) then 'Y' else 'N' end as tspstyle from um_skun k where k.style = @style and k.status = 'Y' order by k.colrid;"
                 + " select distinct k.sizeid as tsize, k.sizename as tsizecode, coalesce(nullif(k.sizenameen, ''), k.sizename) as tsizedesc from um_skun k where k.style = @style and k.status = 'Y' order by k.sizeid;"
                 + " select k.skun as tsku, k.colrid as skucolor, k.sizeid as skusize,"
                 + " coalesce((select p.price from um_styleprice p where p.site = @site and p.style = k.style and p.pricetype = 'ORI' and p.market = ''), s.oriprice) as opric,"
@@ -64,13 +65,13 @@ namespace UnionMallBll
 
         /// <summary>
         /// The style's colours, sizes and SKUs (tables 0, 1, 2) and LeFeng's sale properties of the
-        /// style's category (table 3: lftype 1 the colour, 2 the size, lflfid its id, lfname its name).
+        /// style's category (table 3: lftype 0 the colour, 1 the size, lflfid its id, lfname its name).
         /// </summary>
         public DataSet GetLeFengProductProps(string styleID)
         {
             DataSet ds = new DataSet();
             AddSkuTables(ds, "LEFENG", styleID);
-            DataTable props = DBClient.GetDBData("select case when p.iscolorproperty = 'Y' then '1' else '2' end as lftype, p.propertyid as lflfid, p.propertyname as lfname"
+            DataTable props = DBClient.GetDBData("select case when p.iscolorproperty = 'Y' then '0' else '1' end as lftype, p.propertyid as lflfid, p.propertyname as lfname"
                 + " from um_property p join um_stylecategory c on c.site = p.site and c.categoryid = p.categoryid and c.categorytype = 0"
                 + " where p.site = 'LEFENG' and c.styleid = @style and p.issalesproperty = 'Y' order by p.sortorder, p.propertyid",
                 new SqlParameter[] { new SqlParameter("@style", StyleOf(styleID)) }, UMTools.tiger13eshopconn).Tables[0];
