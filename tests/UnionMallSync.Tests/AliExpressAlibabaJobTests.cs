@@ -390,6 +390,8 @@ namespace UnionMallSync.Tests
         public void UploadProductListsTheNewStyleAndKeepsItsProductId()
         {
             string style = AeStyle(), product = "33" + new Random().Next(100000000, 999999999);
+            // A material written as text, and a brand: the category's brand SELBEVO is sent for it.
+            Exec("insert into um_styleproperty (site, styleid, propertyid, optionid, value) values ('ALIEXPRESS', @s, '10', '', '棉'), ('ALIEXPRESS', @s, '2', '9', 'x')", "@s", style);
             AeAttributes();
             Answer(AeHost, Ae("api.postAeProduct"), "_", "{\"success\":true,\"productId\":" + product + "}");
 
@@ -400,7 +402,7 @@ namespace UnionMallSync.Tests
             Assert.Contains("categoryId=200000345&", post);
             Assert.Contains("productPrice=199.00&", post);
             Assert.Contains("keyword=dress&", post);
-            Assert.Contains("aeopAeProductPropertys=[{\"attrNameId\":\"2\",\"attrValueId\":\"201457533\"}]", post);
+            Assert.Equal("[{\"attrNameId\": \"10\",\"attrValue\": \"棉\"},{\"attrNameId\": \"2\",\"attrValueId\": \"201457533\"}]", post.Split('&').Single(f => f.StartsWith("aeopAeProductPropertys=")).Substring(23));
             Assert.Contains("\"ipmSkuStock\":3,\"skuStock\":false,", post);
             Assert.Equal(product, Scalar("select ukusku from unskun where uksite = 'ALIEXPRESS' and ukgsku = @s", "@s", style));
         }
