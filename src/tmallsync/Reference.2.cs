@@ -25,11 +25,11 @@ namespace UnionMallSync.tmallsync {
         
         /// <remarks/>
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        BUYER = 0,
+        BUYER = 1,
         
         /// <remarks/>
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        SELLER = 1,
+        SELLER = 0,
         
         /// <remarks/>
         [System.Runtime.Serialization.EnumMemberAttribute()]

@@ -295,5 +295,326 @@ namespace UnionMallSync.Tests
             Assert.Equal("F", run.Status);
             Assert.Contains(run.Log, l => l.Contains(new NotSupportedException().Message) && l.EndsWith("|F"));
         }
+
+        // The item of a style as the SyncService's GetItem gives it: the mall's item JSON.
+        private static tmallsync.GetItemResponse StoredItem(string itemJson)
+        {
+            return new tmallsync.GetItemResponse { ItemResponse = "{\"item_seller_get_response\":{\"item\":" + itemJson + "}}" };
+        }
+
+        // An item of the style on the shop, known to the ERP by its mall id (unskun).
+        private static long MallItem(string style)
+        {
+            long iid = NewIid();
+            Exec("insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum) values ('TBUL', @k, @i, @g, @s, '0')",
+                "@k", NewID("K"), "@i", iid.ToString(), "@g", style + "0101", "@s", style);
+            return iid;
+        }
+
+        // The items on sale (first page, the later ones empty), none in store, and the SKUs.
+        private static void Listed(Item item, params Sku[] skus)
+        {
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { item } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
+            Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
+            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = skus.ToList() });
+        }
+
+        [Fact]
+        public void DownloadSkuKeepsTheMallIdsOfTheShopsItemsAndTheirSkus()
+        {
+            string style = NewCode("S", 10);
+            long iid = NewIid();
+            Sync("GetItems", new tmallsync.GetItemsResponse { Count = 1, Items = new[] { StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"created\":\""
+                + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"sku_id\":5}]}}") } });
+
+            JobRun run = Run("TBUL", "Product", "DownloadSku", "ALL");
+
+            Ok(run);
+            Assert.Equal(new object[] { iid.ToString(), "0" }, Rows("select ukusku, ukunum from unskun where uksite = 'TBUL' and ukgsku = @s", "@s", style).Rows[0].ItemArray);
+            Assert.Equal(new object[] { style, iid.ToString(), "5" }, Rows("select ukgsty, ukusty, ukusku from unskun where uksite = '49' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Contains("eula官方旗舰店", Body(run, "GetItems"));
+        }
+
+        // UpdateInstock only calls iteminstock.
+        [Theory]
+        [InlineData("iteminstock")]
+        [InlineData("UpdateInstock")]
+        public void ItemInstockTakesTheStylesItemOnSaleOffAndLeavesTheOneInStore(string job)
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Exec("insert into unskun (uksite, ukusty, ukgsku) values ('TBUL', @i, @g)", "@i", (iid + 1).ToString(), "@g", style + "0102");
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"onsale\"}"), StoredItem("{\"num_iid\":" + (iid + 1) + ",\"approve_status\":\"instock\"}"));
+            Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());
+
+            JobRun run = Run("TBUL", "Product", job, style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateDelistingExecute", "NumIid"));
+            Assert.Contains(style + " 商品下架成功|", run.Log);
+        }
+
+        // UpdateOnsale only calls itemonsale.
+        [Theory]
+        [InlineData("itemonsale")]
+        [InlineData("UpdateOnsale")]
+        public void ItemOnsaleListsTheWarehousedItemWithItsSkusStock(string job)
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"instock\",\"skus\":{\"sku\":[{\"quantity\":3},{\"quantity\":5}]}}"));
+            Sync("ItemUpdateListingExecute", new ItemUpdateListingResponse());
+
+            JobRun run = Run("TBUL", "Product", job, style);
+
+            Ok(run);
+            Assert.Equal(new[] { "8" }, Sent(run, "ItemUpdateListingExecute", "Num"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateListingExecute", "NumIid"));
+        }
+
+        [Theory]
+        [InlineData("FreeShipping", "SELLER", "0")]
+        [InlineData("Shipping", "BUYER", "1353886350")]
+        public void ShippingJobsUpdateWhoPaysTheFreightOfTheStylesItem(string job, string payer, string postage)
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\"}"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+
+            JobRun run = Run("TBUL", "Product", job, style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString(), payer, postage }, Sent(run, "ItemUpdateExecute2", "numIID_Must").Concat(Sent(run, "ItemUpdateExecute2", "freight_payer")).Concat(Sent(run, "ItemUpdateExecute2", "postage_id")));
+        }
+
+        [Fact]
+        public void UpdatePriceSendsTheItemAtItsCheapestSkuPrice()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, price) values (@s, 299)", "@s", style);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, price) values (@k, @s, '01', '01', 259), (@j, @s, '01', '02', 279)", "@k", style + "0101", "@j", style + "0102", "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"title\":\"T恤\",\"price\":\"299.00\",\"desc\":\"\",\"property_alias\":\"\","
+                + "\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"properties\":\"1627207:28341\",\"quantity\":2},{\"outer_id\":\"" + style + "0102\",\"properties\":\"1627207:28342\",\"quantity\":4}]}}"));
+            Sync("ItemUpdateOldExecute", new ItemUpdateResponse());
+            Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
+
+            JobRun run = Run("TBUL", "Product", "UpdatePrice", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "259.00", "259.00,279.00", "2,4" }, Sent(run, "ItemUpdateOldExecute", "price").Concat(Sent(run, "ItemUpdateOldExecute", "skuPrices")).Concat(Sent(run, "ItemUpdateOldExecute", "skuQutys")));
+        }
+
+        [Fact]
+        public void UpdateOnhandOfASkuSendsItsStockLessWhatTheShopHoldsBack()
+        {
+            string style = NewCode("S", 10), sku = style + "0102";
+            long iid = MallItem(style);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '01', '02', 10)", "@k", sku, "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\"}]}}"));
+            Top("taobao.skus.custom.get", "{\"skus_custom_get_response\":{\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\",\"with_hold_quantity\":2}]}}}");
+            Top("taobao.item.quantity.update", "{\"item_quantity_update_response\":{\"item\":{\"num_iid\":" + iid + "}}}");
+
+            JobRun run = Run("TBUL", "Product", "UpdateOnhand", sku);
+
+            Ok(run);
+            // 10 on hand, less the buffer of 3 that the job keeps and the 2 the shop holds back.
+            string body = Body(run, "taobao.item.quantity.update");
+            Assert.Contains("quantity=5", body);
+            Assert.Contains("num_iid=" + iid, body);
+            Assert.Equal(new object[] { 5, "Y" }, Rows("select qty, status from um_invylog where channel = 49 and skun = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
+            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+
+            JobRun run = Run("TBUL", "Product", "UpdateImage", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+        }
+
+        [Fact]
+        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
+                ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
+            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+
+            JobRun run = Run("TBUL", "Product", "UpdateImageByProp", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+        }
+
+        [Fact]
+        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Listed(new Item { NumIid = iid, OuterId = style });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+
+            JobRun run = Run("TBUL", "Product", "UpdateSkuImageByProp");
+
+            Ok(run);
+            Assert.Equal(new[] { "31", iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "Id").Concat(Sent(run, "ItemPropimgDeleteExecute2", "NumIid")));
+        }
+
+        [Fact]
+        public void UpdateDescSendsTheTitleAsAnIncrementalUpdate()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤");
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 99, 99)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBUL', @s, 'Title', @t)", "@s", style, "@t", title);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"price\":\"99.00\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
+            Sync("TmallItemIncrementUpdateSchemaGet", new TmallItemIncrementUpdateSchemaGetResponse { UpdateItemResult = "<itemRule><field id=\"title\" name=\"标题\" type=\"input\"/>"
+                + "<field id=\"update_fields\" name=\"更新字段\" type=\"multiCheck\"/></itemRule>" });
+            Sync("TmallItemSchemaIncrementUpdate", new TmallItemSchemaIncrementUpdateResponse());
+
+            JobRun run = Run("TBUL", "Product", "UpdateDesc", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "TmallItemSchemaIncrementUpdate", "ItemId"));
+            string xml = Sent(run, "TmallItemSchemaIncrementUpdate", "XmlData").Single();
+            Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", xml);
+        }
+
+        [Fact]
+        public void UploadProductOfAStyleWithoutCategoryOnTheShopSaysSoAndAddsNothing()
+        {
+            string style = NewCode("S", 10);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+
+            JobRun run = Run("TBUL", "Product", "UploadProduct", style + "01");
+
+            Ok(run);
+            Assert.Contains(style + "没有选择eula官方旗舰店Category|F", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void OnSaleDownLoadSavesThePriceTheShopPageShowsForEachItemOnSale()
+        {
+            string style = NewCode("S", 10);
+            Sync("GetItems", new tmallsync.GetItemsResponse { Count = 1, Items = new[] { StoredItem("{\"num_iid\":1,\"outer_id\":\"" + style + "\"}") } });
+            Answer("store.example", "/category.htm", "_", "<html>\n\t<span class=\"after-discount\"><span class=\"symbol\">&yen;</span>\n<span class=\"value\">129.00</span></span></html>");
+
+            JobRun run = Run("TBUL", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal("129.00", Scalar("select price from um_onsaleprice where site = 'TBUL' and styleid = @s", "@s", style));
+            Assert.Equal("keyword=" + style.Substring(0, 8), run.Calls.Single(c => (string)c["host"] == "store.example")["query"].ToString().Split('&').Last());
+        }
+
+        // GetOnSaleInvy of a style runs GetOnSaleInvybyStyle.
+        [Theory]
+        [InlineData("GetOnSaleInvy")]
+        [InlineData("GetOnSaleInvybyStyle")]
+        public void GetOnSaleInvyOfAStyleSavesTheStockOnSaleOfItsSkus(string job)
+        {
+            string style = NewCode("S", 10), bare = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"quantity\":4}]}}"));
+
+            JobRun run = Run("TBUL", "OnSale", job, style);
+
+            Ok(run);
+            Assert.Equal(new object[] { 4, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = '49' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void GetOnSaleInvyOfAllDelistsTheItemOnSaleWithoutSkus()
+        {
+            string style = NewCode("S", 10), old = NewCode("K", 14);
+            long iid = MallItem(style);
+            Exec("insert into um_onsaleinvy (channel, skuid, quantity) values ('49', @k, 2)", "@k", old);
+            Listed(new Item { NumIid = iid, OuterId = style });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"skus\":{\"sku\":[]}}"));
+            Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());
+
+            JobRun run = Run("TBUL", "OnSale", "GetOnSaleInvy", "ALL");
+
+            Ok(run);
+            Assert.Equal(0L, Scalar("select count(*) from um_onsaleinvy where skuid = @k", "@k", old));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateDelistingExecute", "NumIid"));
+        }
+
+        // GetOnSaleInvy of a SKU runs GetOnSaleInvybySku.
+        [Theory]
+        [InlineData("GetOnSaleInvy")]
+        [InlineData("GetOnSaleInvybySku")]
+        public void GetOnSaleInvybySkuSavesTheSkusStockOnSale(string job)
+        {
+            string sku = NewCode("K", 14);
+            Sync("SkusCustomGetExecute2", new SkusCustomGetResponse { Skus = new List<Sku> { new Sku { OuterId = sku, Quantity = 5 } } });
+
+            JobRun run = Run("TBUL", "OnSale", job, sku);
+
+            Ok(run);
+            Assert.Equal(5, Scalar("select quantity from um_onsaleinvy where channel = '49' and skuid = @k", "@k", sku));
+            Assert.Equal(new[] { sku }, Sent(run, "SkusCustomGetExecute2", "OuterId"));
+        }
+
+        // GetRate of all orders only reads the rates.
+        [Theory]
+        [InlineData("GetTradeRate", "")]
+        [InlineData("GetRate", "ALL")]
+        public void GetTradeRateSavesTheRatesOfTheLastTwoDays(string job, string para)
+        {
+            long tid = NewIid();
+            Sync("TraderatesGetExcute", new TraderatesGetResponse { HasNext = true });
+            Top("taobao.traderates.get", "{\"traderates_get_response\":{\"trade_rates\":{\"trade_rate\":[{\"tid\":" + tid + ",\"oid\":2,\"role\":\"buyer\",\"nick\":\"n1\",\"result\":\"good\","
+                + "\"created\":\"2026-12-01 10:00:00\",\"rated_nick\":\"shop\",\"item_title\":\"T-shirt\",\"item_price\":\"59.00\",\"content\":\"好\",\"num_iid\":3,\"valid_score\":true}]},\"has_next\":false}}");
+
+            JobRun run = Run("TBUL", "OnSale", job, para);
+
+            Ok(run);
+            Assert.Equal(new object[] { "3", "Y", "good", 59m, "好" }, Rows("select numiid, validscore, result, itemprice, content from um_traderate where channel = 49 and tid = @t and oid = '2'", "@t", tid.ToString()).Rows[0].ItemArray);
+        }
+
+        // GetLogisticsTrace of all orders runs the same search.
+        [Theory]
+        [InlineData("SearchLogisticsTrace", "")]
+        [InlineData("GetLogisticsTrace", "ALL")]
+        public void SearchLogisticsTraceSavesTheTraceOfEachWaitingOrder(string job, string para)
+        {
+            long tid = NewIid();
+            string order = NewID("O");
+            Exec("insert into um_logisticstrace (channel, orderid, tid) values (49, @o, @t)", "@o", order, "@t", tid.ToString());
+            Top("taobao.logistics.trace.search", "{\"logistics_trace_search_response\":{\"out_sid\":\"SF100\",\"company_name\":\"顺丰\",\"trace_list\":{\"transit_step_info\":["
+                + "{\"status_time\":\"2026-12-01 10:00:00\",\"status_desc\":\"已揽收\"},{\"status_time\":\"2026-12-02 10:00:00\",\"status_desc\":\"已签收\"}]}}}");
+
+            JobRun run = Run("TBUL", "OnSale", job, para);
+
+            Ok(run);
+            Assert.Equal(new object[] { "SF100", "顺丰", "对方已签收", "Y" }, Rows("select outsid, companyname, delivered, status from um_logisticstrace where orderid = @o", "@o", order).Rows[0].ItemArray);
+            Assert.Equal(2L, Scalar("select count(*) from um_logisticstracelist where orderid = @o", "@o", order));
+        }
+
+        [Fact]
+        public void GetLogisticsTraceOfATradeSavesItsTrace()
+        {
+            long tid = NewIid();
+            Top("taobao.logistics.trace.search", "{\"logistics_trace_search_response\":{\"out_sid\":\"YT200\",\"company_name\":\"圆通\",\"trace_list\":{\"transit_step_info\":["
+                + "{\"status_time\":\"2026-12-01 10:00:00\",\"status_desc\":\"运输中\"}]}}}");
+
+            JobRun run = Run("TBUL", "OnSale", "GetLogisticsTrace", tid.ToString());
+
+            Ok(run);
+            Assert.Equal(new object[] { "YT200", "圆通", "" }, Rows("select outsid, companyname, delivered from um_logisticstrace where channel = 49 and tid = @t", "@t", tid.ToString()).Rows[0].ItemArray);
+            Assert.Contains("tid=" + tid, Body(run, "taobao.logistics.trace.search"));
+        }
     }
 }
