@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
@@ -489,6 +490,60 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "TmallItemSchemaIncrementUpdate", "ItemId"));
             string xml = Sent(run, "TmallItemSchemaIncrementUpdate", "XmlData").Single();
             Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", xml);
+        }
+
+        // Runs a product job of a style that has its (empty) folder on the photo server (under Mono: /photoserver.example).
+        private static JobRun RunWithPhotos(string method, string style, string para)
+        {
+            string photos = Directory.CreateDirectory("/photoserver.example/productphoto/" + style).FullName;
+            try { return Run("TBUL", "Product", method, para); }
+            finally { Directory.Delete(photos); }
+        }
+
+        // UpdateProperties runs the same update as UpdateCategory.
+        [Theory]
+        [InlineData("UpdateCategory")]
+        [InlineData("UpdateProperties")]
+        public void UpdateCategorySendsTheTitleAndBrandOfTheItemInItsCategory(string job)
+        {
+            string style = NewCode("S", 10), title = NewID("T恤"), cid = "16";
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 99, 99)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBUL', @s, 'Title', @t)", "@s", style, "@t", title);
+            Exec("insert into um_category (site, categoryid, categoryname) select 'TBUL', @c, 'T恤' where not exists (select 1 from um_category where site = 'TBUL' and categoryid = @c and categorytype = 0)", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBUL', @s, @c)", "@s", style, "@c", cid);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"props\":\"\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
+            Answer(SyncHost, "/UnionMallSync/MALLHTML/WS", "GetTaoBaoSuggestStyles", Soap("<GetTaoBaoSuggestStylesResponse xmlns=\"http://tempuri.org/\"><GetTaoBaoSuggestStylesResult>搭配\n推荐</GetTaoBaoSuggestStylesResult></GetTaoBaoSuggestStylesResponse>"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+
+            JobRun run = RunWithPhotos(job, style, style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString(), title, style.Substring(0, 8) + ",SOLDARIO/torvano" }, Sent(run, "ItemUpdateExecute2", "numIID_Must").Concat(Sent(run, "ItemUpdateExecute2", "title"))
+                .Concat(Sent(run, "ItemUpdateExecute2", "InputStr")));
+        }
+
+        [Fact]
+        public void UploadProductAddsTheProductAndThenTheItemOfTheStyleInItsCategory()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
+            long iid = NewIid();
+            Exec("insert into um_style (style, oriprice, price) values (@s, 398, 199)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBUL', @s, 'Title', @t)", "@s", style, "@t", title);
+            Exec("insert into um_category (site, categoryid, categoryname) values ('TBUL', @c, 'T恤')", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBUL', @s, @c)", "@s", style, "@c", cid);
+            Answer(SyncHost, "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;详情&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            Sync("ProductAddExecute2", new ProductAddResponse { Product = new Product { ProductId = 555 } });
+            Sync("ItemAddExecute2", new ItemAddResponse { Item = new Item { NumIid = iid, OuterId = style } });
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, Cid = long.Parse(cid), Props = "", Title = title, Price = "199.00",
+                Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+
+            JobRun run = RunWithPhotos("UploadProduct", style, style + "01");
+
+            Ok(run);
+            Assert.Equal(new[] { "199.00" }, Sent(run, "ProductAddExecute2", "price"));
+            Assert.Equal(new[] { cid, "555", title, "<p>详情</p>" }, Sent(run, "ItemAddExecute2", "cid_must").Concat(Sent(run, "ItemAddExecute2", "productId"))
+                .Concat(Sent(run, "ItemAddExecute2", "title_must")).Concat(Sent(run, "ItemAddExecute2", "desc_must")));
         }
 
         [Fact]
