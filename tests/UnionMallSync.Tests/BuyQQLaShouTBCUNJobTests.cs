@@ -33,12 +33,6 @@ namespace UnionMallSync.Tests
                 .Select(c => c["query"] + "&" + Uri.UnescapeDataString(c["body"].ToString().Replace('+', ' '))).ToArray();
         }
 
-        // The row closed "Y" (else the process log tells why).
-        private static void Ok(JobRun run)
-        {
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
-        }
-
         // A navigation node as the open platform's XML lists it.
         private static string Nav(string id, string name, string isClass)
         {
@@ -345,18 +339,6 @@ namespace UnionMallSync.Tests
         private static string NewTid()
         {
             return Rnd.Next(100000000, 999999999).ToString() + "7";
-        }
-
-        // The SyncService's answers to an operation: each result as the service's data contract serializer writes it.
-        private static void Sync(string operation, params object[] results)
-        {
-            Answer(SyncHost, SyncPath, operation, results.Select(r =>
-            {
-                StringBuilder xml = new StringBuilder();
-                using (XmlWriter w = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
-                    new DataContractSerializer(r.GetType(), operation + "Result", "http://tempuri.org/").WriteObject(w, r);
-                return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + xml + "</" + operation + "Response>");
-            }).ToArray());
         }
 
         private static string SyncResult(string operation, string result)

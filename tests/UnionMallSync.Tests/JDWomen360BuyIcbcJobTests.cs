@@ -20,11 +20,6 @@ namespace UnionMallSync.Tests
             Answer("gw.api.360buy.com", "/routerjson", method, bodies);
         }
 
-        private static void Ok(JobRun run)
-        {
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
-        }
-
         // The 360buy_param_json of the i-th call to a JD method.
         private static string Param(JobRun run, string method, int i = 0)
         {

@@ -40,18 +40,6 @@ namespace UnionMallSync.Tests
             Answer(TopHost, TopPath, api, json);
         }
 
-        // The SyncService's answers to an operation: each result as the service's data contract serializer writes it.
-        private static void Sync(string operation, params object[] results)
-        {
-            Answer(SyncHost, SyncPath, operation, results.Select(r =>
-            {
-                StringBuilder xml = new StringBuilder();
-                using (XmlWriter w = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
-                    new DataContractSerializer(r.GetType(), operation + "Result", "http://tempuri.org/").WriteObject(w, r);
-                return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + xml + "</" + operation + "Response>");
-            }).ToArray());
-        }
-
         // The item of a style as the SyncService's GetItem gives it: the mall's item JSON.
         private static tmallsync.GetItemResponse StoredItem(string itemJson)
         {
@@ -67,13 +55,6 @@ namespace UnionMallSync.Tests
             return iid;
         }
 
-        // The values of an element (whatever its prefix) in the requests of an operation, XML text decoded.
-        private static string[] Sent(JobRun run, string operation, string element)
-        {
-            return run.CallsTo(operation).SelectMany(c => Regex.Matches(c["body"].ToString(), "<(?:\\w+:)?" + element + ">([^<]*)<").Cast<Match>())
-                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
-        }
-
         // The item that the mall lists on sale (its first page; the later ones empty), with its SKUs; none in store.
         private static void Listed(Item item, params Sku[] skus)
         {
@@ -86,12 +67,6 @@ namespace UnionMallSync.Tests
         private static void AllItems(params string[] itemJsons)
         {
             Sync("GetItems", new tmallsync.GetItemsResponse { Count = itemJsons.Length, Items = itemJsons.Select(StoredItem).ToArray() });
-        }
-
-        // The row closed "Y" (else the process log tells why).
-        private static void Ok(JobRun run)
-        {
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
         }
 
         private static string Now()

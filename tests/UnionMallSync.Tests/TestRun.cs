@@ -3,9 +3,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Newtonsoft.Json.Linq;
+using Xunit;
 using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
@@ -113,6 +117,38 @@ namespace UnionMallSync.Tests
         internal static string Soap(string body)
         {
             return "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" + body + "</s:Body></s:Envelope>";
+        }
+
+        /// <summary>
+        /// The SyncService's answers to an operation (service reference tmallsync): each result as the
+        /// service's data contract serializer writes it.
+        /// </summary>
+        internal static void Sync(string operation, params object[] results)
+        {
+            Answer("127.0.0.1", "/UnionMallSync/tmallsync/SyncService.svc", operation, results.Select(r =>
+            {
+                StringBuilder xml = new StringBuilder();
+                using (XmlWriter w = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                    new DataContractSerializer(r.GetType(), operation + "Result", "http://tempuri.org/").WriteObject(w, r);
+                return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + xml + "</" + operation + "Response>");
+            }).ToArray());
+        }
+
+        /// <summary>
+        /// The values of an element (whatever its prefix) in the run's requests of an operation, XML text decoded.
+        /// </summary>
+        internal static string[] Sent(JobRun run, string operation, string element)
+        {
+            return run.CallsTo(operation).SelectMany(c => Regex.Matches(c["body"].ToString(), "<(?:\\w+:)?" + element + ">([^<]*)<").Cast<Match>())
+                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
+        }
+
+        /// <summary>
+        /// The row closed "Y" (else the process log tells why).
+        /// </summary>
+        internal static void Ok(JobRun run)
+        {
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
         }
 
         // A pickup-folder mail as "subject\nbody", its encoded words and base64 body decoded.
