@@ -35,10 +35,9 @@ namespace UnionMallSync.TALRIBEX
         }
 
         /// <summary>
-        /// Shared error accumulator passed by ref into every operation. It starts null, so helpers
-        /// that call errmsg.Contains throw until something assigns it.
+        /// Shared error accumulator passed by ref into every operation.
         /// </summary>
-        string Errmsg = null;
+        string Errmsg = string.Empty;
 
         //更新仓库
         public void DownloadSku(string type)

@@ -202,42 +202,33 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 5, "Y" }, Rows("select qty, status from um_invylog where channel = 48 and skun = @k", "@k", sku).Rows[0].ItemArray);
         }
 
-        // The item of a style as the SyncService gives it, its update schema with the freight fields, and the answer to its update.
-        private static void FreightSchema(string style, long iid)
-        {
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":50000671}"));
-            Sync("TmallItemUpdateSchemaGet", new TmallItemUpdateSchemaGetResponse { UpdateItemResult = "<itemRule><field id=\"freight_payer\" name=\"运费\" type=\"singleCheck\"><options>"
-                + "<option displayName=\"卖家\" value=\"2\"/><option displayName=\"买家\" value=\"1\"/></options></field><field id=\"postage_id\" name=\"模板\" type=\"input\"/></itemRule>" });
-            Sync("TmallItemSchemaUpdateExecute", new TmallItemSchemaUpdateResponse());
-        }
-
         [Fact]
-        public void FreeShippingUpdatesTheItemWithoutAPostageTemplate()
+        public void FreeShippingUpdatesTheItemAsFreightPaidBySeller()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
-            FreightSchema(style, iid);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\"}"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
 
             JobRun run = Run("TALRIBEX", "Product", "FreeShipping", style);
 
             Ok(run);
-            Assert.Equal(new[] { iid.ToString() }, Sent(run, "TmallItemSchemaUpdateExecute", "ItemId"));
-            Assert.Contains("<field id=\"postage_id\" type=\"input\" name=\"模板\"><value>0</value></field>", Sent(run, "TmallItemSchemaUpdateExecute", "XmlData").Single());
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
+            Assert.Equal(new[] { "SELLER", "0" }, Sent(run, "ItemUpdateExecute2", "freight_payer").Concat(Sent(run, "ItemUpdateExecute2", "postage_id")));
         }
 
         [Fact]
-        public void ShippingUpdatesTheItemWithTheShopsPostageTemplate()
+        public void ShippingUpdatesTheItemAsFreightPaidByBuyerWithThePostageTemplate()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
-            FreightSchema(style, iid);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\"}"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
 
             JobRun run = Run("TALRIBEX", "Product", "Shipping", style);
 
             Ok(run);
-            string xml = Sent(run, "TmallItemSchemaUpdateExecute", "XmlData").Single();
-            Assert.Contains("<field id=\"freight_payer\" type=\"singleCheck\" name=\"运费\"><value>1</value></field>", xml);
-            Assert.Contains("<field id=\"postage_id\" type=\"input\" name=\"模板\"><value>2031225050</value></field>", xml);
+            Assert.Equal(new[] { "BUYER", "1300502080" }, Sent(run, "ItemUpdateExecute2", "freight_payer").Concat(Sent(run, "ItemUpdateExecute2", "postage_id")));
         }
 
         [Fact]
@@ -292,7 +283,7 @@ namespace UnionMallSync.Tests
             long iid = MallItem(style);
             Exec("insert into um_style (style, oriprice, price) values (@s, 99, 99)", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TALRIBEX', @s, 'Title', @t)", "@s", style, "@t", title);
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"price\":\"99.00\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"props\":\"20000:86875590\",\"price\":\"99.00\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
             return iid;
         }
 
@@ -334,31 +325,29 @@ namespace UnionMallSync.Tests
             Ok(run);
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
             Assert.Equal(new[] { title }, Sent(run, "ItemUpdateExecute2", "title"));
-            Assert.Equal(new[] { style.Substring(0, 8) + ",EULA/尤娜" }, Sent(run, "ItemUpdateExecute2", "InputStr"));
+            Assert.Equal(new[] { style.Substring(0, 8) + ",Selbevo/norverex" }, Sent(run, "ItemUpdateExecute2", "InputStr"));
         }
 
         [Fact]
         public void UploadProductAddsTheProductAndThenTheItemOfTheStyle()
         {
             string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
-            long iid = NewIid();
-            Exec("insert into um_style (style, oriprice, price) values (@s, 398, 199)", "@s", style);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TALRIBEX', @s, 'Title', @t)", "@s", style, "@t", title);
             Exec("insert into um_category (site, categoryid, categoryname) values ('TALRIBEX', @c, 'T恤')", "@c", cid);
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TALRIBEX', @s, @c)", "@s", style, "@c", cid);
-            Answer(SyncHost, "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;详情&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
-            Sync("ProductAddExecute2", new ProductAddResponse { Product = new Product { ProductId = 555 } });
-            Sync("ItemAddExecute2", new ItemAddResponse { Item = new Item { NumIid = iid, OuterId = style } });
-            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, Cid = long.Parse(cid), Props = "", Title = title, Price = "199.00",
-                Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+            Exec("insert into um_categoryrule (categoryid, productrule) values (@c, '<itemRule><field id=\"prop_13021751\" name=\"货号\" type=\"input\"/></itemRule>')", "@c", cid);
+            Sync("TmallProductSchemaAddExecute", new TmallProductSchemaAddResponse { AddProductResult = "<itemRule><field id=\"product_id\" type=\"input\"><value>555</value></field></itemRule>" });
+            Sync("TmallItemAddSchemaGet", new TmallItemAddSchemaGetResponse { AddItemResult = TitleSchema });
+            Sync("TmallItemSchemaAddExecute", new TmallItemSchemaAddResponse());
 
-            JobRun run = RunWithPhotos("UploadProduct", style, style + "01");
+            JobRun run = Run("TALRIBEX", "Product", "UploadProduct", style + "01");
 
             Ok(run);
-            Assert.Equal(new[] { "199.00" }, Sent(run, "ProductAddExecute2", "price"));
-            Assert.Equal(new[] { cid, "555", title }, Sent(run, "ItemAddExecute2", "cid_must").Concat(Sent(run, "ItemAddExecute2", "productId")).Concat(Sent(run, "ItemAddExecute2", "title_must")));
-            Assert.Equal(new[] { "<p>详情</p>" }, Sent(run, "ItemAddExecute2", "desc_must"));
-            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemSellerGetExecute", "NumIid"));
+            Assert.Equal(new[] { "86875590" }, Sent(run, "TmallProductSchemaAddExecute", "BrandId"));
+            Assert.Equal(new[] { cid, "555" }, Sent(run, "TmallItemSchemaAddExecute", "CategoryId").Concat(Sent(run, "TmallItemSchemaAddExecute", "ProductId")));
+            Assert.Contains("<value>" + title + "</value>", Sent(run, "TmallItemSchemaAddExecute", "XmlData").Single());
+            Assert.Equal("555", Scalar("select productid from um_itemrule where site = 'TALRIBEX' and style = @s", "@s", style));
         }
 
         [Fact]
