@@ -239,7 +239,7 @@ namespace UnionMallSync.Tests
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
 
-            JobRun run = Run("TALRIBEX", "Product", "UpdateImage", style);
+            JobRun run = RunWithPhotos("UpdateImage", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
@@ -255,7 +255,7 @@ namespace UnionMallSync.Tests
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
 
-            JobRun run = Run("TALRIBEX", "Product", "UpdateImageByProp", style);
+            JobRun run = RunWithPhotos("UpdateImageByProp", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
