@@ -174,6 +174,7 @@ namespace UnionMallSync.Tests
         public void UpdatePriceOfAStyleBarredFromPriceUpdatesSendsNothing()
         {
             string style = NewCode("S", 10);
+            MallItem(style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TALRIBEX', @s, 'updateprice', 'Y')", "@s", style);
 
             JobRun run = Run("TALRIBEX", "Product", "UpdatePrice", style);
