@@ -39,18 +39,6 @@ namespace UnionMallSync.Tests
             Answer(TopHost, TopPath, api, json);
         }
 
-        // The SyncService's answers to an operation: each result as the service's data contract serializer writes it.
-        private static void Sync(string operation, params object[] results)
-        {
-            Answer(SyncHost, SyncPath, operation, results.Select(r =>
-            {
-                StringBuilder xml = new StringBuilder();
-                using (XmlWriter w = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
-                    new DataContractSerializer(r.GetType(), operation + "Result", "http://tempuri.org/").WriteObject(w, r);
-                return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + xml + "</" + operation + "Response>");
-            }).ToArray());
-        }
-
         private static tmallsync.GetItemResponse StoredItem(string itemJson)
         {
             return new tmallsync.GetItemResponse { ItemResponse = "{\"item_seller_get_response\":{\"item\":" + itemJson + "}}" };
@@ -65,24 +53,12 @@ namespace UnionMallSync.Tests
             return iid;
         }
 
-        // The values of an element (whatever its prefix) in the requests of an operation, XML text decoded.
-        private static string[] Sent(JobRun run, string operation, string element)
-        {
-            return run.CallsTo(operation).SelectMany(c => Regex.Matches(c["body"].ToString(), "<(?:\\w+:)?" + element + ">([^<]*)<").Cast<Match>())
-                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
-        }
-
         // The items on sale (first page, the later ones empty), none in store, and the SKUs.
         private static void Listed(Item item, params Sku[] skus)
         {
             Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { item } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
             Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
             Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = skus.ToList() });
-        }
-
-        private static void Ok(JobRun run)
-        {
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
         }
 
         // Runs a product job of a style that has its (empty) folder on the photo server (under Mono: /photoserver.example).
