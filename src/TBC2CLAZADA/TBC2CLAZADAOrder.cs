@@ -1855,7 +1855,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     {
                         // On failure the trade is reported as F, staff are mailed, the process row
                         // is marked F, and the tid is recorded as failed.
-                        UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TaobaoSetting.UNION_MALL_NAME, TaobaoSetting.UNION_MALL_ID, TaobaoSetting.APP_KEY);
+                        UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TBC2CLAZADASetting.UNION_MALL_NAME, TBC2CLAZADASetting.UNION_MALL_ID, TBC2CLAZADASetting.APP_KEY);
                         processMsg = TBC2CLAZADASetting.UNION_MALL_ID + "拉单错误信息 " + order.deal_code + " " + ex.Message;
                         err = new Response();
                         err.IsError = true;

@@ -88,6 +88,12 @@ namespace UnionMallSync.Taobao
                     _appSercet = TaobaoSetting.GetSecretBySQL(UnionMallSync.TBC2C.TBC2CSetting.UNION_MALL_ID);
                     _qClient = new QimenCloud.Api.DefaultQimenCloudClient(TOP_INTERFACE_URL, AppKey, AppSercet);
                     break;
+                case "恒岳掌柜":
+                    _top_INTERFACE_URL = UnionMallSync.TBC2CLAZADA.TBC2CLAZADASetting.QimenUrl;
+                    _appKey = UnionMallSync.TBC2CLAZADA.TBC2CLAZADASetting.APP_KEY;
+                    _appSercet = TaobaoSetting.GetSecretBySQL(UnionMallSync.TBC2CLAZADA.TBC2CLAZADASetting.UNION_MALL_ID);
+                    _qClient = new QimenCloud.Api.DefaultQimenCloudClient(TOP_INTERFACE_URL, AppKey, AppSercet);
+                    break;
                 case "bsx旗舰店":
                     _top_INTERFACE_URL = MIBERA.MIBERASetting.QimenUrl;
                     _appKey = MIBERA.MIBERASetting.APP_KEY;

@@ -1,0 +1,392 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.Serialization;
+using System.Security;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml;
+using Newtonsoft.Json;
+using Top.Api.Domain;
+using Top.Api.Response;
+using Xunit;
+using static UnionMallSync.Tests.TestDb;
+using static UnionMallSync.Tests.TestRun;
+
+namespace UnionMallSync.Tests
+{
+    /// <summary>
+    /// The jobs of the Taobao C2C shop kept for Lazada (TBC2CLAZADAOrder, TBC2CLAZADAProduct,
+    /// TBC2CLAZADAOnSale: the shop 恒岳掌柜 under the mall id TBC2C) and of RalvaTra, run from the start
+    /// against the stand-ins: the maker's SyncService (tmallsync), the Qimen gateway, Taobao's gateway.
+    /// </summary>
+    public class TBC2CLazadaRalvaTraJobTests
+    {
+        private const string Site = "TBC2CLAZADA", Shop = "恒岳掌柜";
+        private const string SyncHost = "127.0.0.1", SyncPath = "/UnionMallSync/tmallsync/SyncService.svc";
+        // TBC2CLAZADASetting.QimenUrl
+        private const string QimenHost = "2usrc429eg.api.taobao.com", QimenPath = "/router/qm";
+
+        private static readonly Random Rnd = new Random();
+
+        private static string NewTid()
+        {
+            return Rnd.Next(100000000, 999999999).ToString() + "5";
+        }
+
+        private static long NewIid()
+        {
+            return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
+        }
+
+        // The SyncService's answers to an operation: each result as the service's data contract serializer writes it.
+        private static void Sync(string operation, params object[] results)
+        {
+            Answer(SyncHost, SyncPath, operation, results.Select(r =>
+            {
+                StringBuilder xml = new StringBuilder();
+                using (XmlWriter w = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                    new DataContractSerializer(r.GetType(), operation + "Result", "http://tempuri.org/").WriteObject(w, r);
+                return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + xml + "</" + operation + "Response>");
+            }).ToArray());
+        }
+
+        // A SyncService result written out (its members with the prefix a:).
+        private static string SyncResult(string operation, string result)
+        {
+            return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\"><" + operation + "Result xmlns:a=\"http://schemas.datacontract.org/2004/07/TMallSyncService\" xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\">"
+                + result + "</" + operation + "Result></" + operation + "Response>");
+        }
+
+        private const string Saved = "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError>";
+
+        // The Qimen gateway's answers to an API: each its resultData (JSON), the call a success.
+        private static void Qimen(string api, params string[] resultData)
+        {
+            Answer(QimenHost, QimenPath, api, resultData.Select(d => "{\"response\":{\"success\":true,\"resultData\":" + d + "}}").ToArray());
+        }
+
+        // Taobao's open platform (TOP_INTERFACE_URL): its JSON answers to an API, in turn.
+        private static void Top(string api, params string[] json)
+        {
+            Answer("gw.api.taobao.com", "/router/rest", api, json);
+        }
+
+        // The values of an element (whatever its prefix) in the requests of an operation, XML text decoded.
+        private static string[] Sent(JobRun run, string operation, string element)
+        {
+            return run.CallsTo(operation).SelectMany(c => Regex.Matches(c["body"].ToString(), "<(?:\\w+:)?" + element + ">([^<]*)<").Cast<Match>())
+                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
+        }
+
+        private static string Body(JobRun run, string method)
+        {
+            return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
+        }
+
+        // The row closed "Y" (else the process log tells why).
+        private static void Ok(JobRun run)
+        {
+            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
+        }
+
+        // An ERP order of the mall id TBC2C for the trade, with its status, express number and more properties (name, value, ...).
+        private static string ErpOrder(string tid, string status, string expressNo, params string[] props)
+        {
+            string id = NewCode("GIOCN", 12);
+            Exec("insert into esordh (ohtxnt, ohstat, ohtinv) values (@id, @s, @e)", "@id", id, "@s", status, "@e", expressNo);
+            props = new[] { "CFROM", "TBC2C", "CREFE", tid }.Concat(props).ToArray();
+            for (int i = 0; i < props.Length; i += 2)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, @p, @v)", "@id", id, "@p", props[i], "@v", props[i + 1]);
+            return id;
+        }
+
+        // A paid trade of one line (2 of a new SKU for 178 + 10 freight) as the mall's trade JSON, and the SKU's ERP rows.
+        private static string PaidTrade(string tid, out string sku)
+        {
+            sku = NewCode("A", 14);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", sku.Substring(0, 11));
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, @c, @z, 'A')", "@k", sku, "@s", sku.Substring(0, 11), "@c", sku.Substring(11, 2), "@z", sku.Substring(13, 2));
+            Exec("insert into espaym (pmmakt, pmpaym, pmname, pmseqn) select 'CN', 'ALIPAY', '支付宝支付', 1 where not exists (select 1 from espaym where pmmakt = 'CN' and pmpaym = 'ALIPAY')");
+            return "{\"trade_fullinfo_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"WAIT_SELLER_SEND_GOODS\",\"type\":\"fixed\",\"buyer_nick\":\"buyer\",\"buyer_email\":\"lzd@example.com\","
+                + "\"buyer_alipay_no\":\"a1@example.com\",\"created\":\"2026-12-01 10:00:00\",\"pay_time\":\"2026-12-01 10:05:00\",\"payment\":\"188.00\",\"post_fee\":\"10.00\",\"cod_fee\":\"0.00\","
+                + "\"receiver_name\":\"张三\",\"receiver_state\":\"上海\",\"receiver_city\":\"上海市\",\"receiver_district\":\"黄浦区\",\"receiver_address\":\"某路1号\",\"receiver_mobile\":\"13800000000\","
+                + "\"orders\":{\"order\":[{\"num\":2,\"title\":\"T-shirt\",\"payment\":\"178.00\",\"divide_order_fee\":\"178.00\",\"outer_sku_id\":\"" + sku + "\",\"status\":\"WAIT_SELLER_SEND_GOODS\"}]}}}}";
+        }
+
+        // The ERP order saved for the trade (its id), with its amount and line.
+        private static string SavedOrder(string tid, string sku)
+        {
+            DataTable order = Rows("select h.ohtxnt, h.ohtamt from esordh h join esordi i on i.oitxnt = h.ohtxnt and i.oiprop = 'CREFE' and i.oivalu = @tid"
+                + " join esordi f on f.oitxnt = h.ohtxnt and f.oiprop = 'CFROM' and f.oivalu = 'TBC2C'", "@tid", tid);
+            Assert.Equal(178m, order.Rows.Cast<DataRow>().Single()["ohtamt"]);
+            string id = order.Rows[0]["ohtxnt"].ToString();
+            Assert.Equal(new object[] { sku, 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            return id;
+        }
+
+        // The trades that SyncService lists (one page, then none) and its answer to the shipping call.
+        private static void TradesAndSendGoods(params string[] tids)
+        {
+            Answer(SyncHost, SyncPath, "GetTrades", SyncResult("GetTrades", "<a:Orders>" + string.Concat(tids.Select(t => "<a:TradeOrder><a:JDPModified>2020-01-01 10:00:00</a:JDPModified><a:Tid>" + t + "</a:Tid></a:TradeOrder>")) + "</a:Orders>"),
+                SyncResult("GetTrades", "<a:Orders/>"));
+            Answer(SyncHost, SyncPath, "SendGoodsTop", Soap("<SendGoodsTopResponse xmlns=\"http://tempuri.org/\"><SendGoodsTopResult/></SendGoodsTopResponse>"));
+        }
+
+        [Fact]
+        public void DownloadSavesThePendingTradeOfTheShopAsAnErpOrder()
+        {
+            string tid = NewTid(), sku;
+            string trade = PaidTrade(tid, out sku);
+            Answer(SyncHost, SyncPath, "GetProcessOrders", SyncResult("GetProcessOrders", "<a:GetProcessOrdersResponse><a:Tid>" + tid + "</a:Tid></a:GetProcessOrdersResponse>"), SyncResult("GetProcessOrders", ""));
+            Answer(SyncHost, SyncPath, "GetOrderDetail", SyncResult("GetOrderDetail", Saved + "<a:Result>" + SecurityElement.Escape(trade) + "</a:Result>"));
+            Answer(SyncHost, SyncPath, "SaveProcessOrder", SyncResult("SaveProcessOrder", Saved));
+
+            JobRun run = Run(Site, "Order", "Download");
+
+            Ok(run);
+            string id = SavedOrder(tid, sku);
+            Assert.Contains(Shop, Body(run, "GetProcessOrders"));
+            Assert.Contains(Shop, Body(run, "GetOrderDetail"));
+            Assert.Contains("<eid>" + id + "</eid>", Body(run, "SaveProcessOrder"));
+        }
+
+        [Fact]
+        public void CompletedSendsTheExpressNumberOfTheShippedOrder()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "Y", "SF1234567890", "SLEND", "SFE");
+            TradesAndSendGoods();
+
+            JobRun run = Run(Site, "Order", "Completed", id);
+
+            Ok(run);
+            Assert.Contains(run.Log, l => l.StartsWith("TBC2COrder Completed(" + id + ")执行成功"));
+            string body = Body(run, "SendGoodsTop");
+            Assert.Contains(">SF1234567890<", body);
+            Assert.Contains(">" + tid + "<", body);
+        }
+
+        [Fact]
+        public void CompletedDoesNotShipAnExchangeOrder()
+        {
+            string id = ErpOrder(NewTid(), "Y", "SF1234567890", "SLEND", "SFE", "RORDR", "X1");
+
+            JobRun run = Run(Site, "Order", "Completed", id);
+
+            Ok(run);
+            Assert.Contains("退换货单不执行发货:X1|", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void CancelClosesTheWaitingOrderThatTaobaoClosed()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "B", null);
+            Answer(SyncHost, SyncPath, "GetOrderDetail", SyncResult("GetOrderDetail", Saved + "<a:Result>{\"trade_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"TRADE_CLOSED_BY_TAOBAO\"}}}</a:Result>"));
+
+            JobRun run = Run(Site, "Order", "Cancel");
+
+            Ok(run);
+            Assert.Equal("I", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", id));
+            Assert.Contains("TBC2C关闭订单成功！订单:" + id + "|", run.Log);
+            Assert.Contains(Shop, Body(run, "GetOrderDetail"));
+        }
+
+        [Fact]
+        public void ReCompletedShipsOnlyTheShippedOrdersWithAnExpressNumber()
+        {
+            string tid = NewTid(), waiting = NewTid();
+            ErpOrder(tid, "Y", "EMS123456789", "SLEND", "EMS");
+            ErpOrder(waiting, "V", "", "SLEND", "EMS");
+            TradesAndSendGoods(tid, waiting);
+
+            JobRun run = Run(Site, "Order", "ReCompleted", "WAIT_SELLER_SEND_GOODS");
+
+            Ok(run);
+            Assert.Contains("开始扫描订单,共:2|", run.Log);
+            Assert.Contains(Shop, Body(run, "GetTrades"));
+            Assert.Contains(">" + tid + "<", Body(run, "SendGoodsTop"));
+            Assert.DoesNotContain(waiting, Body(run, "SendGoodsTop"));
+        }
+
+        [Fact]
+        public void RedownloadHandsBackThePaidTradesThatHaveNoErpOrder()
+        {
+            string tid = NewTid(), saved = NewTid();
+            ErpOrder(saved, "P", null);
+            TradesAndSendGoods(tid, saved);
+            Answer(SyncHost, SyncPath, "SaveProcessOrder", SyncResult("SaveProcessOrder", Saved));
+
+            JobRun run = Run(Site, "Order", "redownload", "ALL");
+
+            Ok(run);
+            string body = Body(run, "SaveProcessOrder");
+            Assert.Contains("<tid>" + tid + "</tid>", body);
+            Assert.Contains("<estatus>W</estatus>", body);
+            Assert.Contains(Shop, body);
+            Assert.DoesNotContain(saved, body);
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailNewOnlyReportsATradeAlreadySaved()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "T", null);
+            Answer(SyncHost, SyncPath, "SaveProcessOrder", SyncResult("SaveProcessOrder", Saved));
+
+            JobRun run = Run(Site, "Order", "DownLoadTradeDetailNew", tid);
+
+            Ok(run);
+            Assert.Empty(run.CallsTo("GetOrderDetail"));
+            string body = Body(run, "SaveProcessOrder");
+            Assert.Contains("<eid>" + id + "</eid>", body);
+            Assert.Contains("<estatus>T</estatus>", body);
+        }
+
+        [Fact]
+        public void RefundOrderMarkSavesTheRefundsAskedForAndAgreed()
+        {
+            string asked = NewTid(), agreed = NewTid();
+            Func<string, string, string> refunds = (tid, status) => SyncResult("GetRefunds", Saved + "<a:RefundOrders><a:RefundOrder><a:Response>"
+                + "{\"refund_get_response\":{\"refund\":{\"refund_id\":66" + tid + ",\"tid\":" + tid + ",\"title\":\"T恤\",\"status\":\"" + status + "\"}}}</a:Response></a:RefundOrder></a:RefundOrders>");
+            string none = SyncResult("GetRefunds", Saved + "<a:RefundOrders/>");
+            Answer(SyncHost, SyncPath, "GetRefunds", refunds(asked, "WAIT_SELLER_AGREE"), none, refunds(agreed, "WAIT_BUYER_RETURN_GOODS"), none);
+
+            JobRun run = Run(Site, "Order", "RefundOrderMark");
+
+            Ok(run);
+            Assert.Equal("R", Scalar("select logtype from um_refundorder where site = 'TBC2C' and tradeid = @t", "@t", asked));
+            Assert.Equal("66" + agreed, Scalar("select refundid from um_refundorder where site = 'TBC2C' and tradeid = @t and logtype = 'L'", "@t", agreed));
+            Assert.Equal("WAIT_BUYER_RETURN_GOODS", Scalar("select status from es_taobaorefundmark where tid = @t", "@t", agreed));
+            Assert.Contains(Shop, Body(run, "GetRefunds"));
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailQimenSavesTheTradeAndMarksItWithTheOrder()
+        {
+            string tid = NewTid(), sku;
+            string trade = PaidTrade(tid, out sku);
+            Qimen("selbevo.order.getorddetail", "{\"IsError\":false,\"Result\":" + JsonConvert.ToString(trade) + "}");
+            Qimen("selbevo.qimen.saveprocessorder", "{\"IsError\":false}");
+
+            JobRun run = Run(Site, "Order", "DownLoadTradeDetailQimen", tid);
+
+            Ok(run);
+            string id = SavedOrder(tid, sku);
+            string body = Body(run, "selbevo.qimen.saveprocessorder");
+            Assert.Contains("eid=" + id, body);
+            Assert.Contains("nick=" + Uri.EscapeDataString(Shop), body);
+            Assert.Contains("nick=" + Uri.EscapeDataString(Shop), Body(run, "selbevo.order.getorddetail"));
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailQimenMarksATradeThatCannotBeSavedFailedOnTheShop()
+        {
+            string tid = NewTid(), sku;
+            string trade = PaidTrade(tid, out sku).Replace("2026-12-01 10:00:00", "yesterday");
+            Qimen("selbevo.order.getorddetail", "{\"IsError\":false,\"Result\":" + JsonConvert.ToString(trade) + "}");
+            Qimen("selbevo.qimen.saveprocessorder", "{\"IsError\":false}");
+
+            JobRun run = Run(Site, "Order", "DownLoadTradeDetailQimen", tid);
+
+            Ok(run);
+            string body = Body(run, "selbevo.qimen.saveprocessorder");
+            Assert.Contains("eid=&estatus=F&nick=" + Uri.EscapeDataString(Shop), body);
+            Assert.Contains("tid=" + tid, body);
+            Assert.Contains(run.Mails, m => m.Contains(" DownLoadTradeDetailQimen err TBC2C拉单错误信息 " + tid));
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailQimenPushOnlyMarksATradeAlreadyShipped()
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "Y", "SF1");
+            Qimen("selbevo.qimen.saveprocessorder", "{\"IsError\":false}");
+
+            JobRun run = Run(Site, "Order", "DownLoadTradeDetailQimenPush", tid);
+
+            Ok(run);
+            Assert.Empty(run.CallsTo("selbevo.order.getorddetail"));
+            string body = Body(run, "selbevo.qimen.saveprocessorder");
+            Assert.Contains("eid=" + id, body);
+            Assert.Contains("estatus=Y", body);
+        }
+
+        [Fact]
+        public void RefundOrderMarkQimenSavesTheRefundsAskedForAndAgreed()
+        {
+            string asked = NewTid(), agreed = NewTid();
+            Func<string, string, string> refunds = (tid, status) => "{\"IsError\":false,\"RefundOrders\":[{\"Response\":" + JsonConvert.ToString(
+                "{\"refund_get_response\":{\"refund\":{\"refund_id\":55" + tid + ",\"tid\":" + tid + ",\"title\":\"T恤\",\"status\":\"" + status + "\"}}}") + "}]}";
+            string none = "{\"IsError\":false,\"RefundOrders\":[]}";
+            Qimen("selbevo.qimen.getrefunds", refunds(asked, "WAIT_SELLER_AGREE"), none, refunds(agreed, "WAIT_BUYER_RETURN_GOODS"), none);
+
+            JobRun run = Run(Site, "Order", "RefundOrderMarkQimen");
+
+            Ok(run);
+            Assert.Equal("R", Scalar("select logtype from um_refundorder where site = 'TBC2C' and tradeid = @t", "@t", asked));
+            Assert.Equal("55" + agreed, Scalar("select refundid from um_refundorder where site = 'TBC2C' and tradeid = @t and logtype = 'L'", "@t", agreed));
+            Assert.Contains("r_status=WAIT_SELLER_AGREE", Body(run, "selbevo.qimen.getrefunds"));
+        }
+
+        // The item of a style as the SyncService's GetItem gives it: the mall's item JSON.
+        private static tmallsync.GetItemResponse StoredItem(string itemJson)
+        {
+            return new tmallsync.GetItemResponse { ItemResponse = "{\"item_get_response\":{\"item\":" + itemJson + "}}" };
+        }
+
+        // An item of the style on the shop, known to the ERP by its mall id (unskun).
+        private static long MallItem(string style)
+        {
+            long iid = NewIid();
+            Exec("insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum) values ('TBC2C', @k, @i, @g, @s, '0')",
+                "@k", NewID("K"), "@i", iid.ToString(), "@g", style + "0101", "@s", style);
+            return iid;
+        }
+
+        [Fact]
+        public void GetOnSaleInvyOfAStyleSavesTheStockOnSaleOfItsSkus()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"quantity\":4}]}}"));
+
+            JobRun run = Run(Site, "OnSale", "GetOnSaleInvy", style);
+
+            Ok(run);
+            Assert.Equal(new object[] { 4, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = '51' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Contains(Shop, Body(run, "GetItem"));
+        }
+
+        [Fact]
+        public void GetOnSaleInvyOfNeitherAStyleNorAllDoesNothing()
+        {
+            JobRun run = Run(Site, "OnSale", "GetOnSaleInvy", NewCode("K", 14));
+
+            Ok(run);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void GetOnSaleInvyBysiteSavesTheStockOfTheItemsOnSaleUnderTheSite()
+        {
+            string style = NewCode("S", 10), site = NewID("", 6), old = NewCode("K", 14);
+            long iid = MallItem(style);
+            Exec("insert into um_onsaleinvy (channel, skuid, quantity) values ('51', @k, 2)", "@k", old);
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { new Item { NumIid = iid, OuterId = style } } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
+            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = new List<Sku>() });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0102\",\"quantity\":6}]}}"));
+
+            JobRun run = Run(Site, "OnSale", "GetOnSaleInvyBysite", site);
+
+            Ok(run);
+            Assert.Equal(new object[] { 6, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = @c and skuid = @k", "@c", site, "@k", style + "0102").Rows[0].ItemArray);
+            Assert.Equal(0L, Scalar("select count(*) from um_onsaleinvy where skuid = @k", "@k", old));
+        }
+    }
+}
