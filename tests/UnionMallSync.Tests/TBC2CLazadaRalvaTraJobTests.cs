@@ -350,6 +350,204 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownloadSkuKeepsTheMallIdsOfTheShopsItemsAndTheirSkus()
+        {
+            string style = NewCode("S", 10);
+            long iid = NewIid();
+            Sync("GetItems", new tmallsync.GetItemsResponse { Count = 1, Items = new[] { StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"instock\",\"created\":\""
+                + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"skus\":{\"sku\":[{\"outer_id\":\"" + style + "0101\",\"sku_id\":5}]}}") } });
+
+            JobRun run = Run(Site, "Product", "DownloadSku", "ALL");
+
+            Ok(run);
+            Assert.Equal(new object[] { iid.ToString(), "1" }, Rows("select ukusku, ukunum from unskun where uksite = 'TBC2C' and ukgsku = @s", "@s", style).Rows[0].ItemArray);
+            Assert.Equal(new object[] { style, iid.ToString(), "5", "1" }, Rows("select ukgsty, ukusty, ukusku, ukunum from unskun where uksite = '51' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
+            Assert.Contains(Shop, Body(run, "GetItems"));
+        }
+
+        [Fact]
+        public void UpdatePriceSendsNoPriceAndSaysSo()
+        {
+            string style = NewCode("S", 10);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+
+            JobRun run = Run(Site, "Product", "UpdatePrice", style);
+
+            Ok(run);
+            Assert.Contains("不能更新价格|", run.Log);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void UpdateInstockTakesTheStylesItemOnSaleOffAndLeavesTheOneInStore()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Exec("insert into unskun (uksite, ukusty, ukgsku) values ('TBC2C', @i, @g)", "@i", (iid + 1).ToString(), "@g", style + "0102");
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"onsale\"}"), StoredItem("{\"num_iid\":" + (iid + 1) + ",\"approve_status\":\"instock\"}"));
+            Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());
+
+            JobRun run = Run(Site, "Product", "UpdateInstock", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateDelistingExecute", "NumIid"));
+            Assert.Contains(Shop, Body(run, "ItemUpdateDelistingExecute"));
+        }
+
+        [Fact]
+        public void UpdateOnsaleListsTheWarehousedItemWithItsSkusStock()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"instock\",\"skus\":{\"sku\":[{\"quantity\":3},{\"quantity\":5}]}}"));
+            Sync("ItemUpdateListingExecute", new ItemUpdateListingResponse());
+
+            JobRun run = Run(Site, "Product", "UpdateOnsale", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "8" }, Sent(run, "ItemUpdateListingExecute", "Num"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateListingExecute", "NumIid"));
+            Assert.Contains(style + "商品上架成功|", run.Log);
+        }
+
+        [Fact]
+        public void FreeShippingUpdatesEveryItemOnSaleAsFreightPaidBySeller()
+        {
+            long iid = NewIid();
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { new Item { NumIid = iid, OuterId = NewCode("S", 10) } } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
+            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = new List<Sku>() });
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+
+            JobRun run = Run(Site, "Product", "FreeShipping");
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
+            Assert.Equal(new[] { "SELLER" }, Sent(run, "ItemUpdateExecute2", "freight_payer"));
+            Assert.Equal(new[] { "0" }, Sent(run, "ItemUpdateExecute2", "postage_id"));
+        }
+
+        [Fact]
+        public void ShippingUpdatesTheItemAsFreightPaidByBuyerWithThePostageTemplate()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\"}"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+
+            JobRun run = Run(Site, "Product", "Shipping", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
+            Assert.Equal(new[] { "BUYER" }, Sent(run, "ItemUpdateExecute2", "freight_payer"));
+            Assert.Equal(new[] { "1355634" }, Sent(run, "ItemUpdateExecute2", "postage_id"));
+        }
+
+        [Fact]
+        public void UpdateOnhandOfASkuSendsItsStockLessWhatTheShopHoldsBack()
+        {
+            string style = NewCode("S", 10), sku = style + "0102";
+            long iid = MallItem(style);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '01', '02', 10)", "@k", sku, "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\"}]}}"));
+            Top("taobao.skus.custom.get", "{\"skus_custom_get_response\":{\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\",\"with_hold_quantity\":2}]}}}");
+            Top("taobao.item.quantity.update", "{\"item_quantity_update_response\":{\"item\":{\"num_iid\":" + iid + "}}}");
+
+            JobRun run = Run(Site, "Product", "UpdateOnhand", sku);
+
+            Ok(run);
+            string body = Body(run, "taobao.item.quantity.update");
+            // 10 on hand, less the buffer of 3 that the job keeps and the 2 the shop holds back.
+            Assert.Contains("quantity=5", body);
+            Assert.Contains("outer_id=" + sku, body);
+            Assert.Contains("num_iid=" + iid, body);
+            Assert.Equal(new object[] { 5, "Y" }, Rows("select qty, status from um_invylog where channel = 51 and skun = @k", "@k", sku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
+            Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":12}}}");
+
+            JobRun run = Run(Site, "Product", "UpdateImage", style);
+
+            Ok(run);
+            string[] deleted = run.CallsTo("taobao.item.img.delete").Select(c => Regex.Match(c["body"].ToString(), @"(?:^|&)id=(\d+)").Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "12", "13" }, deleted);
+        }
+
+        [Fact]
+        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
+                ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
+            Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":22}}}");
+
+            JobRun run = Run(Site, "Product", "UpdateImageByProp", style);
+
+            Ok(run);
+            Assert.Contains("id=22", Body(run, "taobao.item.img.delete"));
+            Assert.Single(run.CallsTo("taobao.item.img.delete"));
+        }
+
+        [Fact]
+        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { new Item { NumIid = iid, OuterId = style } } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
+            Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
+            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = new List<Sku>() });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+
+            JobRun run = Run(Site, "Product", "UpdateSkuImageByProp");
+
+            Ok(run);
+            Assert.Equal(new[] { "31" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "NumIid"));
+        }
+
+        [Fact]
+        public void UpdateDescSendsTheTitleAndThePageOfTheStyle()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤");
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBC2C', @s, 'Title', @t)", "@s", style, "@t", title);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\"}"));
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;棉&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            Top("taobao.item.update", "{\"item_update_response\":{\"item\":{\"num_iid\":" + iid + "}}}");
+
+            JobRun run = Run(Site, "Product", "UpdateDesc", style);
+
+            Ok(run);
+            string body = Body(run, "taobao.item.update");
+            Assert.Contains("num_iid=" + iid, body);
+            Assert.Contains("title=" + Uri.EscapeDataString(title), body);
+            Assert.Contains("desc=" + Uri.EscapeDataString("<p>棉</p>"), body);
+        }
+
+        [Fact]
+        public void UploadProductOfAStyleWithoutCategoryOnTheShopSaysSoAndAddsNothing()
+        {
+            string style = NewCode("S", 10);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+
+            JobRun run = Run(Site, "Product", "UploadProduct", style + "01");
+
+            Ok(run);
+            Assert.Contains(run.Log, l => l.StartsWith(style) && l.EndsWith("|F"));
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
         public void GetOnSaleInvyOfAStyleSavesTheStockOnSaleOfItsSkus()
         {
             string style = NewCode("S", 10);
