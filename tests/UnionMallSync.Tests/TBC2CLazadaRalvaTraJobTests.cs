@@ -586,5 +586,117 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 6, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = @c and skuid = @k", "@c", site, "@k", style + "0102").Rows[0].ItemArray);
             Assert.Equal(0L, Scalar("select count(*) from um_onsaleinvy where skuid = @k", "@k", old));
         }
+        // RalvaTra's shop pages: the search lists its pages, then its items; an item's page names its style, colour, price and sizes.
+        private const string RalvaHost = "www.ralvatra100.com";
+
+        [Fact]
+        public void RalvaTraDownLoadTagsTheSkusOnSaleWithTheirPriceAndUntagsTheRest()
+        {
+            string style = Rnd.Next(10000, 99999) + "" + Rnd.Next(100000, 999999), old = NewCode("K", 14);
+            Exec("insert into um_stylecolor (style, colrname, colrid) values (@s, '黑色', '07')", "@s", style);
+            Exec("insert into um_tagsale (channel, skuid, tag) values ('19', @k, 'SLTAG')", "@k", old);
+            Exec("insert into um_onsaleprice (site, styleid, price) values ('RALVATRA100', @k, '99')", "@k", old);
+            Answer(RalvaHost, "/ecmall/search/search.do", "_", "<div>共1页</div>", "<h6><a href=\"/ecmall/product/" + style + ".htm\" target=\"_blank\">T恤</a></h6>");
+            Func<string, string> spec = n => "specNames[specIndex]=\"" + n + "\";\n maxPOQ[specIndex]=5;\n minPOQ[specIndex]=1;\n hotSaleInventory[specIndex]=0;\n inventory[specIndex]=9;\n soldInventory[specIndex]=0;\n specIndex++;\n haveInventory=true;\n";
+            Answer(RalvaHost, "/ecmall/product/" + style + ".htm", "_", "<h1>T恤 " + style + " (黑色)</h1><div class=\"infocontent-price\">会员价：<b>￥129.00</b></div><script>"
+                + spec("黑色-M(02)") + spec("黑色-均码") + "</script>");
+
+            JobRun run = Run("RalvaTra", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal(new object[] { style + "0702" }, Rows("select skuid from um_tagsale where channel = '19' and skuid like @s", "@s", style + "%").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+            Assert.Equal("129", Scalar("select price from um_onsaleprice where site = 'RALVATRA100' and styleid = @k and status = 'Y'", "@k", style + "0702"));
+            Assert.Equal(0L, Scalar("select count(*) from um_tagsale where skuid = @k", "@k", old));
+            Assert.Equal("N", Scalar("select status from um_onsaleprice where site = 'RALVATRA100' and styleid = @k", "@k", old));
+        }
+
+        // A one-page PDF of the lines: a Type0 font whose ToUnicode map gives each character its code.
+        private static byte[] Pdf(params string[] lines)
+        {
+            List<char> chars = string.Concat(lines).Distinct().ToList();
+            Func<string, string> hex = t => "<" + string.Concat(t.Select(c => (chars.IndexOf(c) + 1).ToString("X4"))) + ">";
+            string content = "BT /F1 10 Tf 14 TL 50 800 Td " + string.Join(" T* ", lines.Select(l => hex(l) + " Tj")) + " ET";
+            string cmap = "/CIDInit /ProcSet findresource begin 12 dict begin begincmap /CMapName /U def 1 begincodespacerange <0000> <FFFF> endcodespacerange "
+                + chars.Count + " beginbfchar " + string.Concat(chars.Select((c, i) => "<" + (i + 1).ToString("X4") + "> <" + ((int)c).ToString("X4") + "> ")) + "endbfchar endcmap CMapName currentdict /CMap defineresource pop end end";
+            string[] objs = { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>",
+                "<</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]/Resources<</Font<</F1 5 0 R>>>>/Contents 4 0 R>>",
+                "<</Length " + content.Length + ">>stream\n" + content + "\nendstream",
+                "<</Type/Font/Subtype/Type0/BaseFont/F/Encoding/Identity-H/DescendantFonts[6 0 R]/ToUnicode 7 0 R>>",
+                "<</Type/Font/Subtype/CIDFontType2/BaseFont/F/CIDSystemInfo<</Registry(Adobe)/Ordering(Identity)/Supplement 0>>/FontDescriptor 8 0 R/DW 1000>>",
+                "<</Length " + cmap.Length + ">>stream\n" + cmap + "\nendstream",
+                "<</Type/FontDescriptor/FontName/F/Flags 4/FontBBox[0 0 1000 1000]/ItalicAngle 0/Ascent 1000/Descent 0/CapHeight 1000/StemV 80>>" };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<int> offsets = new List<int>();
+            for (int i = 0; i < objs.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objs[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 " + (objs.Length + 1) + "\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+            pdf.Append("trailer\n<</Size " + (objs.Length + 1) + "/Root 1 0 R>>\nstartxref\n" + xref + "\n%%EOF");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        // A batch of RalvaTra (app.config RalvaTraOrder): the delivery note of the deal (one ware, 2 of it) and the PO that prices the ware as the SKU.
+        private static string RalvaBatch(string deal, string po, string sku)
+        {
+            string batch = Path.Combine("/var/lib/unionmallsync/RalvaTraOrder", NewID("B"));
+            Directory.CreateDirectory(batch);
+            File.WriteAllBytes(Path.Combine(batch, po + " 发货单.pdf"), Pdf("订单号: " + deal, "收货人姓名: 张三", "地址: 上海 上海市 黄浦区 某路1号", "邮编: 200001", "手机: 13800000000",
+                "电话: 021-12345678", "备注: 请尽快", "1 4455667788 T恤 2 件"));
+            File.WriteAllBytes(Path.Combine(batch, "耀点100." + po + ".pdf"), Pdf("4455667788 T恤 " + sku + " 129.00 2"));
+            return batch;
+        }
+
+        [Fact]
+        public void RalvaTraDownloadSavesTheDeliveryNoteOfTheBatchAsAnErpOrder()
+        {
+            string deal = Rnd.Next(10000000, 99999999).ToString(), po = "PO" + Rnd.Next(100000, 999999), sku = Rnd.Next(10000, 99999) + "" + Rnd.Next(100000, 999999) + "0102";
+            Exec("insert into um_style (style, oriprice) values (@s, 129)", "@s", sku.Substring(0, 11));
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, '01', '02', 'A')", "@k", sku, "@s", sku.Substring(0, 11));
+            Exec("insert into um_codreference (onlineorderid, ponumber, cod) values (@d, @p, 258)", "@d", deal, "@p", po);
+            string batch = RalvaBatch(deal, po, sku);
+            try
+            {
+                JobRun run = Run("RalvaTra", "Order", "Download");
+
+                Ok(run);
+                DataTable order = Rows("select h.ohtxnt, h.ohtamt from esordh h join esordi i on i.oitxnt = h.ohtxnt and i.oiprop = 'CREFE' and i.oivalu = @d", "@d", deal);
+                Assert.Equal(258m, order.Rows.Cast<DataRow>().Single()["ohtamt"]);
+                string id = order.Rows[0]["ohtxnt"].ToString();
+                Assert.Equal(new object[] { sku, 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+                Assert.Equal("127", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'Level'", "@id", id));
+                Assert.True(File.Exists(Path.Combine(batch + "(已完成)", po + " 发货单(已完成).pdf")));
+            }
+            finally
+            {
+                foreach (string d in new[] { batch, batch + "(已完成)" })
+                    if (Directory.Exists(d))
+                        Directory.Delete(d, true);
+            }
+        }
+
+        [Fact]
+        public void RalvaTraDownloadOfADeliveryNoteWithoutItsCodReferenceMailsItAndSavesNothing()
+        {
+            string deal = Rnd.Next(10000000, 99999999).ToString(), po = "PO" + Rnd.Next(100000, 999999);
+            string batch = RalvaBatch(deal, po, "123456789010102");
+            try
+            {
+                JobRun run = Run("RalvaTra", "Order", "Download");
+
+                Ok(run);
+                Assert.Contains(run.Mails, m => m.StartsWith("耀点拉单出错") && m.Contains("订单号:" + deal) && m.Contains("订单COD获取失败"));
+                Assert.Equal(0L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+                Assert.True(File.Exists(Path.Combine(batch + "(已完成)", po + " 发货单.pdf")));
+            }
+            finally
+            {
+                foreach (string d in new[] { batch, batch + "(已完成)" })
+                    if (Directory.Exists(d))
+                        Directory.Delete(d, true);
+            }
+        }
     }
 }
