@@ -564,6 +564,32 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UploadProductAddsTheItemOfTheStyleInItsCategoryOnSale()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
+            long iid = NewIid();
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBC2C', @s, 'Title', @t)", "@s", style, "@t", title);
+            Exec("insert into um_category (site, categoryid, categoryname) values ('TBC2C', @c, 'T恤')", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBC2C', @s, @c)", "@s", style, "@c", cid);
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;棉&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            Sync("ItemAddExecute2", new ItemAddResponse { Item = new Item { NumIid = iid, OuterId = style + "01" } });
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style + "01", Cid = long.Parse(cid), Props = "", Title = title, Price = "99.00",
+                Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+
+            string photos = Directory.CreateDirectory("/photohost.example/productphoto/" + style).FullName;
+            JobRun run;
+            try { run = Run(Site, "Product", "UploadProduct", style + "01"); }
+            finally { Directory.Delete(photos); }
+
+            Ok(run);
+            Assert.Equal(new[] { cid, title, "99.00", style + "01" }, new[] { "cid_must", "title_must", "price_must", "outerId" }.SelectMany(e => Sent(run, "ItemAddExecute2", e)));
+            Assert.Equal(new[] { "<p>棉</p>" }, Sent(run, "ItemAddExecute2", "desc_must"));
+            Assert.Contains(Shop, Body(run, "ItemAddExecute2"));
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemSellerGetExecute", "NumIid"));
+        }
+
+        [Fact]
         public void UploadProductOfAStyleWithoutCategoryOnTheShopSaysSoAndAddsNothing()
         {
             string style = NewCode("S", 10);
