@@ -25,7 +25,7 @@ namespace UnionMallSync.Tests
     {
         // Taobao's open platform and the maker's SyncService (service reference tmallsync).
         private const string TopHost = "gw.api.taobao.com", TopPath = "/router/rest";
-        private const string SyncHost = "127.0.0.1", SyncPath = "/UnionMallSync/tmallsync/SyncService.svc";
+        private const string SyncHost = "127.0.0.1";
 
         private static readonly Random Rnd = new Random();
 

@@ -42,18 +42,6 @@ namespace UnionMallSync.Tests
             return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
         }
 
-        // The SyncService's answers to an operation: each result as the service's data contract serializer writes it.
-        private static void Sync(string operation, params object[] results)
-        {
-            Answer(SyncHost, SyncPath, operation, results.Select(r =>
-            {
-                StringBuilder xml = new StringBuilder();
-                using (XmlWriter w = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
-                    new DataContractSerializer(r.GetType(), operation + "Result", "http://tempuri.org/").WriteObject(w, r);
-                return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\">" + xml + "</" + operation + "Response>");
-            }).ToArray());
-        }
-
         // A SyncService result written out (its members with the prefix a:).
         private static string SyncResult(string operation, string result)
         {
@@ -75,22 +63,9 @@ namespace UnionMallSync.Tests
             Answer("gw.api.taobao.com", "/router/rest", api, json);
         }
 
-        // The values of an element (whatever its prefix) in the requests of an operation, XML text decoded.
-        private static string[] Sent(JobRun run, string operation, string element)
-        {
-            return run.CallsTo(operation).SelectMany(c => Regex.Matches(c["body"].ToString(), "<(?:\\w+:)?" + element + ">([^<]*)<").Cast<Match>())
-                .Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
-        }
-
         private static string Body(JobRun run, string method)
         {
             return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
-        }
-
-        // The row closed "Y" (else the process log tells why).
-        private static void Ok(JobRun run)
-        {
-            Assert.True("Y".Equals(run.Status), string.Join("\n", run.Log));
         }
 
         // An ERP order of the mall id TBC2C for the trade, with its status, express number and more properties (name, value, ...).
