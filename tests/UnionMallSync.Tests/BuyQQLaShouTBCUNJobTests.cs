@@ -341,18 +341,7 @@ namespace UnionMallSync.Tests
             return Rnd.Next(100000000, 999999999).ToString() + "7";
         }
 
-        private static string SyncResult(string operation, string result)
-        {
-            return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\"><" + operation + "Result xmlns:a=\"http://schemas.datacontract.org/2004/07/TMallSyncService\" xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\">"
-                + result + "</" + operation + "Result></" + operation + "Response>");
-        }
-
         private const string Saved = "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError>";
-
-        private static string Body(JobRun run, string method)
-        {
-            return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
-        }
 
         // The trades that SyncService lists (one page, then none) and its answer to the shipping call.
         private static void TradesAndSendGoods(params string[] tids)

@@ -20,12 +20,6 @@ namespace UnionMallSync.Tests
             Answer("gw.api.360buy.com", "/routerjson", method, bodies);
         }
 
-        // The 360buy_param_json of the i-th call to a JD method.
-        private static string Param(JobRun run, string method, int i = 0)
-        {
-            return HttpUtility.ParseQueryString((string)run.CallsTo(method)[i]["query"])["360buy_param_json"];
-        }
-
         // A style (11 characters) with one SKU per stock given: colour 01, sizes 01, 02, ...
         private static string NewStyle(params int[] onhands)
         {

@@ -69,11 +69,6 @@ namespace UnionMallSync.Tests
             finally { Directory.Delete(photos); }
         }
 
-        private static string Now()
-        {
-            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-        }
-
         [Fact]
         public void DownloadSkuKeepsTheMallIdsOfTheItemsAndTheirSkus()
         {

@@ -44,11 +44,6 @@ namespace UnionMallSync.Tests
             Answer(QimenHost, QimenPath, api, resultData.Select(d => "{\"response\":{\"success\":true,\"resultData\":" + d + "}}").ToArray());
         }
 
-        private static string Body(JobRun run, string method)
-        {
-            return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
-        }
-
         // An ERP order of the shop for the trade, with its status, express number and more properties (name, value, ...).
         private static string ErpOrder(string tid, string status, string expressNo, params string[] props)
         {
@@ -82,12 +77,6 @@ namespace UnionMallSync.Tests
             string id = order.Rows[0]["ohtxnt"].ToString();
             Assert.Equal(new object[] { sku, 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
             return id;
-        }
-
-        private static string SyncResult(string operation, string result)
-        {
-            return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\"><" + operation + "Result xmlns:a=\"http://schemas.datacontract.org/2004/07/TMallSyncService\" xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\">"
-                + result + "</" + operation + "Result></" + operation + "Response>");
         }
 
         private const string Saved = "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError>";
@@ -298,11 +287,6 @@ namespace UnionMallSync.Tests
         private static void Top(string api, params string[] json)
         {
             Answer("gw.api.taobao.com", "/router/rest", api, json);
-        }
-
-        private static string Now()
-        {
-            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         // The item of a style as the SyncService's GetItem gives it: the mall's item JSON.

@@ -42,13 +42,6 @@ namespace UnionMallSync.Tests
             return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
         }
 
-        // A SyncService result written out (its members with the prefix a:).
-        private static string SyncResult(string operation, string result)
-        {
-            return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\"><" + operation + "Result xmlns:a=\"http://schemas.datacontract.org/2004/07/TMallSyncService\" xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\">"
-                + result + "</" + operation + "Result></" + operation + "Response>");
-        }
-
         private const string Saved = "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError>";
 
         // The Qimen gateway's answers to an API: each its resultData (JSON), the call a success.
@@ -61,11 +54,6 @@ namespace UnionMallSync.Tests
         private static void Top(string api, params string[] json)
         {
             Answer("gw.api.taobao.com", "/router/rest", api, json);
-        }
-
-        private static string Body(JobRun run, string method)
-        {
-            return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
         }
 
         // An ERP order of the mall id TBC2C for the trade, with its status, express number and more properties (name, value, ...).

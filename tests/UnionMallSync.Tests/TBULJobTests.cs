@@ -51,11 +51,6 @@ namespace UnionMallSync.Tests
             Answer("gw.api.taobao.com", "/router/rest", api, json);
         }
 
-        private static string Body(JobRun run, string method)
-        {
-            return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
-        }
-
         // An ERP order of the shop for the trade, with its status, express number and more properties (name, value, ...).
         private static string ErpOrder(string tid, string status, string expressNo, params string[] props)
         {

@@ -69,16 +69,6 @@ namespace UnionMallSync.Tests
             Sync("GetItems", new tmallsync.GetItemsResponse { Count = itemJsons.Length, Items = itemJsons.Select(StoredItem).ToArray() });
         }
 
-        private static string Now()
-        {
-            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-        }
-
-        private static string Body(JobRun run, string method)
-        {
-            return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
-        }
-
         [Fact]
         public void DownloadSkuKeepsTheMallIdsOfTheItemsAndTheirSkus()
         {

@@ -135,6 +135,39 @@ namespace UnionMallSync.Tests
         }
 
         /// <summary>
+        /// A SyncService answer whose result is the data contract's XML as given.
+        /// </summary>
+        internal static string SyncResult(string operation, string result)
+        {
+            return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\"><" + operation + "Result xmlns:a=\"http://schemas.datacontract.org/2004/07/TMallSyncService\" xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\">"
+                + result + "</" + operation + "Result></" + operation + "Response>");
+        }
+
+        /// <summary>
+        /// The bodies of the run's requests of an API method, one a line.
+        /// </summary>
+        internal static string Body(JobRun run, string method)
+        {
+            return string.Join("\n", run.CallsTo(method).Select(c => c["body"].ToString()));
+        }
+
+        /// <summary>
+        /// The JSON parameters (360buy_param_json) of the run's i-th request of a JD API method.
+        /// </summary>
+        internal static string Param(JobRun run, string method, int i = 0)
+        {
+            return System.Web.HttpUtility.ParseQueryString((string)run.CallsTo(method)[i]["query"])["360buy_param_json"];
+        }
+
+        /// <summary>
+        /// The machine's time as the malls write it.
+        /// </summary>
+        internal static string Now()
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+        }
+
+        /// <summary>
         /// The values of an element (whatever its prefix) in the run's requests of an operation, XML text decoded.
         /// </summary>
         internal static string[] Sent(JobRun run, string operation, string element)
