@@ -13,8 +13,6 @@ namespace UnionMallSync._3G
     {
         private CookieContainer _cookies = null;
 
-        private HttpWebResponse _last = null;
-
         private DSACryptoServiceProvider privateDsa = new DSACryptoServiceProvider();
 
         private static DSACryptoServiceProvider publicDsa;
@@ -235,11 +233,7 @@ namespace UnionMallSync._3G
             try
             {
                 _cookies = null;
-                // Under Mono a reply read to its end keeps its connection until it is closed: the
-                // last one is closed before the next message.
-                if (_last != null) _last.Close();
                 response = PostData(uri, parameters, enc);
-                _last = response;
             }
             catch (Exception)
             {
