@@ -28,12 +28,6 @@ namespace UnionMallSync.Tests
 
         private static readonly Random Rnd = new Random();
 
-        private static long NewIid()
-        {
-            lock (Rnd)
-                return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
-        }
-
         private static void Top(string api, params string[] json)
         {
             Answer(TopHost, TopPath, api, json);
@@ -51,14 +45,6 @@ namespace UnionMallSync.Tests
             Exec("insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum) values ('TALRIBEX', @k, @i, @g, @s, '0')",
                 "@k", NewID("K"), "@i", iid.ToString(), "@g", style + "0101", "@s", style);
             return iid;
-        }
-
-        // The items on sale (first page, the later ones empty), none in store, and the SKUs.
-        private static void Listed(Item item, params Sku[] skus)
-        {
-            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { item } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
-            Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
-            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = skus.ToList() });
         }
 
         // Runs a product job of a style that has its (empty) folder on the photo server (under Mono: /photoserver.example).

@@ -33,11 +33,6 @@ namespace UnionMallSync.Tests
             return Rnd.Next(100000000, 999999999).ToString() + "3";
         }
 
-        private static long NewIid()
-        {
-            return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
-        }
-
         // The Qimen gateway's answers to an API: each its resultData (JSON), the call a success.
         private static void Qimen(string api, params string[] resultData)
         {

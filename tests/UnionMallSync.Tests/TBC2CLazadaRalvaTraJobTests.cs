@@ -37,11 +37,6 @@ namespace UnionMallSync.Tests
             return Rnd.Next(100000000, 999999999).ToString() + "5";
         }
 
-        private static long NewIid()
-        {
-            return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
-        }
-
         private const string Saved = "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError>";
 
         // The Qimen gateway's answers to an API: each its resultData (JSON), the call a success.

@@ -33,11 +33,6 @@ namespace UnionMallSync.Tests
             return Rnd.Next(100000000, 999999999).ToString() + "4";
         }
 
-        private static long NewIid()
-        {
-            return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
-        }
-
         // The SyncService's answers to an operation, each result's members written out.
         private static void SyncXml(string operation, params string[] results)
         {
@@ -280,14 +275,6 @@ namespace UnionMallSync.Tests
             Exec("insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum) values ('TBUL', @k, @i, @g, @s, '0')",
                 "@k", NewID("K"), "@i", iid.ToString(), "@g", style + "0101", "@s", style);
             return iid;
-        }
-
-        // The items on sale (first page, the later ones empty), none in store, and the SKUs.
-        private static void Listed(Item item, params Sku[] skus)
-        {
-            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { item } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
-            Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
-            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = skus.ToList() });
         }
 
         [Fact]

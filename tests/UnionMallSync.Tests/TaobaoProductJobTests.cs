@@ -27,12 +27,6 @@ namespace UnionMallSync.Tests
         private const string TopHost = "gw.api.taobao.com", TopPath = "/router/rest";
         private const string SyncHost = "127.0.0.1";
 
-        private static readonly Random Rnd = new Random();
-
-        private static long NewIid()
-        {
-            return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
-        }
 
         // The open platform's JSON answers to an API, served in turn.
         private static void Top(string api, params string[] json)
@@ -53,14 +47,6 @@ namespace UnionMallSync.Tests
             Exec("insert into unskun (uksite, ukusku, ukusty, ukgsku, ukgsty, ukunum) values ('TAOBAO', @k, @i, @g, @s, '0')",
                 "@k", NewID("K"), "@i", iid.ToString(), "@g", style + "0101", "@s", style);
             return iid;
-        }
-
-        // The item that the mall lists on sale (its first page; the later ones empty), with its SKUs; none in store.
-        private static void Listed(Item item, params Sku[] skus)
-        {
-            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { item } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
-            Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
-            Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = skus.ToList() });
         }
 
         // The shop's items as the SyncService's GetItems pages them: one page of the mall's item JSONs.

@@ -10,6 +10,8 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using TopDomain = Top.Api.Domain;
+using TopResponse = Top.Api.Response;
 using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
@@ -141,6 +143,27 @@ namespace UnionMallSync.Tests
         {
             return Soap("<" + operation + "Response xmlns=\"http://tempuri.org/\"><" + operation + "Result xmlns:a=\"http://schemas.datacontract.org/2004/07/TMallSyncService\" xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\">"
                 + result + "</" + operation + "Result></" + operation + "Response>");
+        }
+
+        private static readonly Random Rnd = new Random();
+
+        /// <summary>
+        /// A new Taobao item id (num_iid).
+        /// </summary>
+        internal static long NewIid()
+        {
+            lock (Rnd)
+                return Rnd.Next(100000000, 999999999) * 100L + Rnd.Next(100);
+        }
+
+        /// <summary>
+        /// The SyncService's items on sale: the item alone (then an empty page), none in the warehouse, and its SKUs.
+        /// </summary>
+        internal static void Listed(TopDomain.Item item, params TopDomain.Sku[] skus)
+        {
+            Sync("ItemsOnsaleGetExecute2", new TopResponse.ItemsOnsaleGetResponse { Items = new List<TopDomain.Item> { item } }, new TopResponse.ItemsOnsaleGetResponse { Items = new List<TopDomain.Item>() });
+            Sync("ItemsInventoryGetExecute2", new TopResponse.ItemsInventoryGetResponse { Items = new List<TopDomain.Item>() });
+            Sync("ItemSkusGetExecute2", new TopResponse.ItemSkusGetResponse { Skus = skus.ToList() });
         }
 
         /// <summary>
