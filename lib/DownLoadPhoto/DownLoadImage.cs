@@ -126,7 +126,8 @@ namespace DownLoadPhoto
                 if (type == 2)
                 {
                     string png = Path.Combine(Path.GetDirectoryName(srcPath), name + ".png");
-                    bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                    using (FileStream fs = new FileStream(png, FileMode.Create, FileAccess.Write))
+                        bmp.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
                     return png;
                 }
                 string destPath = MadePath(srcPath, name);

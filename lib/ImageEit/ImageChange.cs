@@ -147,7 +147,9 @@ namespace ImageEit
             string dir = Path.GetDirectoryName(Path.GetFullPath(destPath));
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
-            img.Save(destPath, jpeg, ep);
+            // Through a stream that System.IO opens: MONO_IOMAP maps its path, libgdiplus would take it as written.
+            using (FileStream fs = new FileStream(destPath, FileMode.Create, FileAccess.Write))
+                img.Save(fs, jpeg, ep);
         }
     }
 }

@@ -110,7 +110,7 @@ namespace Tiger.Common
                     using (WebClient client = new WebClient())
                         return Image.FromStream(new MemoryStream(client.DownloadData(address)));
                 }
-                return Image.FromFile(address);
+                return Image.FromStream(new MemoryStream(File.ReadAllBytes(address)));
             }
             catch
             {

@@ -200,6 +200,23 @@ namespace UnionMallSync.Tests
         }
 
         /// <summary>
+        /// Small JPEG photos of a style on a photo share as MONO_IOMAP maps it (\\host\share is /host/share):
+        /// the folder share\style with the named files, each a picture of its own; returns the folder.
+        /// </summary>
+        internal static string Photos(string share, string style, params string[] names)
+        {
+            string folder = Directory.CreateDirectory(share.Replace('\\', '/').TrimStart('/').Insert(0, "/") + "/" + style).FullName;
+            for (int i = 0; i < names.Length; i++)
+                using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(40, 40))
+                {
+                    using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b))
+                        g.Clear(System.Drawing.Color.FromArgb(40 * i % 256, 90, 160));
+                    b.Save(Path.Combine(folder, names[i]), System.Drawing.Imaging.ImageFormat.Jpeg);
+                }
+            return folder;
+        }
+
+        /// <summary>
         /// The row closed "Y" (else the process log tells why).
         /// </summary>
         internal static void Ok(JobRun run)
