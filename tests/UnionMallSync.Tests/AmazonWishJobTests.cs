@@ -440,5 +440,42 @@ namespace UnionMallSync.Tests
             Assert.True(File.Exists(ok + po + ".XML"));
             Assert.Contains(run.Mails, m => m.StartsWith("AMAZON发送发货确认PO单完成"));
         }
+
+        [Fact]
+        public void AmazonDownloadEDIAcknowledgesTheNewPurchaseOrderAndShipsItOnTheNextRun()
+        {
+            string po = NewCode("PO"), sku = NewCode("A", 14), fresh = Edi("NEW");
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, left(@k, 11), '01', '01', 'A')", "@k", sku);
+            Edi("COMFIRM");
+            string ship = Edi("SENGDGOODS"), ok = Edi("OK"), answers = Edi("OUT");
+            File.WriteAllText(fresh + "采购单2.xml", "<PurchaseOrder><PurchaseOrderNumber>" + po + "</PurchaseOrderNumber><Item><SKU>" + sku + "</SKU><Quantity>4</Quantity><Price>30</Price></Item></PurchaseOrder>");
+
+            JobRun run = Run("Amazon", "Order", "DownloadEDI", "x");
+
+            Ok(run);
+            Assert.Equal("C 4", Scalar("select apstat || ' ' || adaqty from esamzp join esamzd on adpono = appono where appono = @po", "@po", po));
+            Assert.Contains("<SKU>" + sku + "</SKU><Quantity>4</Quantity>", Flat(answers + "POA_" + po + ".xml"));
+            Assert.False(File.Exists(answers + "ASN_" + po + ".xml"));
+            Assert.True(File.Exists(ship + po + ".XML"));
+
+            JobRun next = Run("Amazon", "Order", "DownloadEDI", "x");
+
+            Ok(next);
+            Assert.Equal("S", Scalar("select apstat from esamzp where appono = @po", "@po", po));
+            Assert.Contains("<SKU>" + sku + "</SKU><Quantity>4</Quantity>", Flat(answers + "ASN_" + po + ".xml"));
+            Assert.True(File.Exists(ok + po + ".XML"));
+        }
+
+        [Fact]
+        public void AmazonProductDataBaseEmptiesTheItFileTables()
+        {
+            Exec("insert into nitah (njnumb) values ('J2'); insert into nitah_master (njnumb) values ('J2')");
+
+            JobRun run = Run("Amazon", "Product", "DataBase");
+
+            Ok(run);
+            Assert.Equal(0L, Scalar("select count(*) from nitah"));
+            Assert.Equal(0L, Scalar("select count(*) from nitah_master"));
+        }
     }
 }

@@ -282,6 +282,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void LefengUpdatepricesLogsAndMailsThePriceTheMallRefuses()
+        {
+            string style = Style(1, 1);
+            Lf("lefeng.item.price.update", "{\"price_update_response\":{\"code\":\"0\"}}", "{\"price_update_response\":{\"code\":\"1\",\"msg\":\"失败\"}}");
+
+            JobRun run = Run("LEFENG", "Product", "Updateprices", style);
+
+            Ok(run);
+            Assert.Equal(new[] { style + "0101:19900", style + "0102:19900" }, run.CallsTo("lefeng.item.price.update").Select(c => Form(c)).Select(f => f["sku_outer_ids"] + ":" + f["lefeng_prices"]));
+            Assert.Contains(run.Log, l => l.StartsWith("更新:" + style + "0101成功") && l.EndsWith("|"));
+            Assert.Contains(run.Log, l => l.StartsWith("更新:" + style + "0102失败") && l.EndsWith("|F"));
+            Assert.Contains(run.Mails, m => m.StartsWith("LEFENG更新价格出错") && m.Contains(style + "0102"));
+        }
+
+        [Fact]
         public void LefengDescJobSendsTheStylesDescriptionToItsProduct()
         {
             string style = NewCode("F", 10);

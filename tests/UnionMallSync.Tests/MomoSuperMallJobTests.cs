@@ -322,6 +322,24 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { item, "0" }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
         }
 
+        [Theory]
+        [InlineData("GetSkusOnline", "Online", "1")]
+        [InlineData("GetSkuOnlineLowstock", "OnlineLowstock", "1")]
+        [InlineData("GetSkuOnlineNostock", "OnlineNostock", "1")]
+        [InlineData("GetSkusOffline", "Offline", "2")]
+        public void SuperMallSkusOfOneStateArePagedAndKeptWithTheirState(string method, string state, string kept)
+        {
+            string item = NewCode("P"), mallSku = NewCode("M", 11);
+            Answer(YahooHost, "/stauth/v1/Product/GetMainList", "_", Page(item + ":" + mallSku), Page());
+
+            JobRun run = Run("SuperMall", "Product", method);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "ProductStatus=" + state + "&Position=1&", "ProductStatus=" + state + "&Position=101&" },
+                Yahoo(run, "v1/Product/GetMainList").Select(q => System.Text.RegularExpressions.Regex.Match(q, "ProductStatus=[^&]*&Position=[^&]*&").Value));
+            Assert.Equal(new object[] { item, kept }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
+        }
+
         [Fact]
         public void SuperMallStyleStockSendsEachSpecTheChangeToTheErpStock()
         {
@@ -353,6 +371,20 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Contains("&Spec.11.Action=add&Spec.11.Stock=4&Spec.11.ExpectStock=7&", Yahoo(run, "v1/Product/UpdateStock").Single());
+        }
+
+        [Fact]
+        public void SuperMallUpdateOnsaleSKUInvyTakesOffWhatTheMallHasOverTheErpStock()
+        {
+            string style = NewCode("S", 10), item = NewCode("P");
+            string one = Sku(style, "0101", 2, "SuperMall", item), two = Sku(style, "0102", 0, "SuperMall", item);
+            Answer(YahooHost, "/stauth/v3/Product/GetMain", "_", Item(item, "11:" + Short(one) + ":5", "12:" + Short(two) + ":2"));
+            Answer(YahooHost, "/stauth/v1/Product/UpdateStock", "_", Ok("\"ProductId\":\"" + item + "\""));
+
+            JobRun run = Run("SuperMall", "Product", "UpdateOnsaleSKUInvy", one);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("&Spec.11.Action=del&Spec.11.Stock=3&Spec.11.ExpectStock=2&", Yahoo(run, "v1/Product/UpdateStock").Single());
         }
 
         [Fact]

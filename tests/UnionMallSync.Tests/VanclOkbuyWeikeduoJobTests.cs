@@ -94,6 +94,21 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Mails, m => m.StartsWith("VANCLSOP同步库存错误信息\n"));
         }
 
+        [Fact]
+        public void VanclUpdateStyleInvySendsTheStockOfTwentySkusInCallsOfNineteen()
+        {
+            string style = NewCode("S", 10);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) select @s || '05' || lpad(n::text, 2, '0'), @s, '05', lpad(n::text, 2, '0'), n + 2 from generate_series(1, 20) n", "@s", style);
+            Storage("<result><resultcode>0</resultcode></result>");
+
+            JobRun run = Run("VANCLSOP", "Product", "UpdateStyleInvy", style);
+
+            Assert.Equal("Y", run.Status);
+            string[] sent = run.Calls.Select(c => D(System.Text.RegularExpressions.Regex.Match((string)c["body"], "<xmldata>(.*?)</xmldata>").Groups[1].Value)).ToArray();
+            Assert.Equal(new[] { string.Join("|", Enumerable.Range(1, 19).Select(n => style.Substring(0, 8) + "05" + n.ToString("00") + "," + n)), style.Substring(0, 8) + "0520,20" }, sent);
+            Assert.Equal(20L, Scalar("select count(*) from um_invylog where channel = 31 and skun like @s || '%' and status = 'Y'", "@s", style));
+        }
+
         // The answers of a Vjia SOAP service (the mall's services), one a call in turn.
         private static void Svc(string service, string op, params string[] results)
         {

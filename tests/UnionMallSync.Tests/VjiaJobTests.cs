@@ -336,6 +336,20 @@ namespace UnionMallSync.Tests
             Assert.Equal("F", Scalar("select status from um_invylog where channel = 30 and skun = @k", "@k", sku));
         }
 
+        [Fact]
+        public void VJIASOPUpdateStyleInvySendsTheStockOfTwentySkusInCallsOfNineteen()
+        {
+            string style = NewCode("S", 10);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) select @s || '05' || lpad(n::text, 2, '0'), @s, '05', lpad(n::text, 2, '0'), n + 2 from generate_series(1, 20) n", "@s", style);
+            Storage("<result><resultcode>0</resultcode></result>");
+
+            JobRun run = Run("VJIASOP", "Product", "UpdateStyleInvy", style);
+
+            Assert.Equal("Y", run.Status);
+            string[] sent = run.Calls.Select(c => D(System.Text.RegularExpressions.Regex.Match((string)c["body"], "<xmldata>(.*?)</xmldata>").Groups[1].Value)).ToArray();
+            Assert.Equal(new[] { string.Join("|", Enumerable.Range(1, 19).Select(n => style.Substring(0, 8) + "05" + n.ToString("00") + "," + n)), style.Substring(0, 8) + "0520,20" }, sent);
+        }
+
         // ---- VJIASOPOrder ----
 
         // The detail of a mall order (GetFormCodeInfo): one line of the SKU.
