@@ -62,6 +62,23 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void GetStandCategoryXmlSavesTheAllowedRootAndItsLevelsUnderTheirParents()
+        {
+            string second = NewCode("8", 8), third = NewCode("8", 8), fourth = NewCode("8", 8);
+            BuyQQ("/attr/getNavigationChildList.xhtml", Navs(Nav("1000240", "童装", "0")), Navs(Nav(second, "女童", "0")), Navs(Nav(third, "裙装", "0")), Navs(Nav(fourth, "半身裙", "1")));
+
+            JobRun run = Run("BuyQQ", "Category", "GetStandCategory_xml");
+
+            Ok(run);
+            Assert.Contains("navigationId=" + third, Sent(run, "/attr/getNavigationChildList.xhtml")[3]);
+            Func<string, object[]> saved = id => Rows("select categoryname, parentid from um_category where site = 'BuyQQ' and categoryid = @c", "@c", id).Rows[0].ItemArray;
+            Assert.Equal(new object[] { "童装", "0" }, saved("1000240"));
+            Assert.Equal(new object[] { "女童", "1000240" }, saved(second));
+            Assert.Equal(new object[] { "裙装", second }, saved(third));
+            Assert.Equal(new object[] { "半身裙", third }, saved(fourth));
+        }
+
+        [Fact]
         public void GetStandCategoryWalksTheJsonTreeOfTheAllowedRoots()
         {
             string leaf = NewCode("7", 8);

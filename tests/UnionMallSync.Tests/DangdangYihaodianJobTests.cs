@@ -387,6 +387,26 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void YihaodianUpdateAllInvySendsTheStockOfTheStylesToUpdate()
+        {
+            string style = NewCode("Y", 10), sku = style + "0101", code = NewCode("C", 8);
+            // The job takes every SKU of the shop flagged 1 (its answers come in call order): here this style's alone.
+            Exec("update unskun set ukunum = '0' where uksite = 'YIHAODIAN' and ukunum = '1'");
+            Skun(sku, 9);
+            Exec("insert into unskun (uksite, ukusku, ukgsku, ukunum) values ('YIHAODIAN', @c, @k, '1')", "@c", code, "@k", sku);
+            YhdProducts(Yr("product", "getProductMerchant", "<errorCount>0</errorCount>" + YMerchant(21, sku, "T恤", code)),
+                Yr("product", "updateProductStock", "<errorCount>0</errorCount><updateCount>1</updateCount>"));
+
+            JobRun run = Run("Yihaodian", "Product", "updateAllInvy");
+
+            Done(run);
+            Assert.Equal(2, run.Calls.Count);
+            Assert.Equal(new[] { code }, Sent(run.Calls[0], "productCode"));
+            Assert.Equal(new[] { sku, "6" }, Sent(run.Calls[1], "outerId", "productMerchantStockNum"));
+            Assert.Equal(6, Scalar("select qty from um_iteminvy where site = 'YIHAODIAN' and skun = @k", "@k", sku));
+        }
+
+        [Fact]
         public void YihaodianOnSaleDownLoadTagsTheListedSkusAtTheirPrice()
         {
             string sku = NewCode("Y", 14), gone = NewCode("G", 14), code = new Random().Next(100000, 999999).ToString(), style = new Random().Next(10000, 99999) + "123456";

@@ -292,6 +292,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void RemarkOrderTakesJDsAlreadyShippedAnswerAsDone()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "SF0002", "SLEND", "SFE");
+            Jd("360buy.order.sop.waybill.update", "{\"error_response\":{\"code\":\"10400\",\"zh_desc\":\"订单已经出库\"}}");
+
+            JobRun run = Run("JDSOP", "Order", "RemarkOrder", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":467,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"SF0002\"}", Param(run, "360buy.order.sop.waybill.update"));
+            Assert.Contains("JDSOP重新标记快递号成功|", run.Log);
+            Assert.Empty(run.Mails);
+        }
+
+        [Fact]
         public void JDStoreOrderPostsTheWarehouseOrderJDShipped()
         {
             string deal = NewID("9", 10), skun = NewStyle(1) + "0101";

@@ -150,6 +150,22 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void RemarkOrderLogsAndMailsTheWaybillJDRefuses()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "EMS0003", "SLEND", "EMS");
+            string refused = "{\"error_response\":{\"code\":\"10401\",\"zh_desc\":\"运单号不合法\"}}";
+            Jd("360buy.order.sop.waybill.update", refused);
+
+            JobRun run = Run("JDBSX", "Order", "RemarkOrder", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":465,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"EMS0003\"}", Param(run, "360buy.order.sop.waybill.update"));
+            Assert.Contains("JDSOP重新标记快递号错误!" + refused + "|F", run.Log);
+            Assert.Contains(run.Mails, m => m.StartsWith("JDSOP 运行Remark方法时出错\n") && m.Contains("商城订单编号= " + deal));
+        }
+
+        [Fact]
         public void JDStoreOrderPostsTheWarehouseOrderJDShipped()
         {
             string deal = NewID("9", 10), skun = NewStyle(1) + "0101";

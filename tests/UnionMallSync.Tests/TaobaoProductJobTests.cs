@@ -417,6 +417,27 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void GetAllExchangeDetailListSavesTheShopsExchangeUnderItsParentOrder()
+        {
+            long dispute = NewIid(), alipay = NewIid();
+            string sku = NewCode("E", 14), mallSku = NewID("M"), newSku = NewCode("E", 14), mallNewSku = NewID("M"), parent = NewCode("GIOCN", 9);
+            Exec("insert into unskun (uksite, ukusku, ukgsku) values ('MIBERA', @m, @k), ('MIBERA', @n, @j)", "@m", mallSku, "@k", sku, "@n", mallNewSku, "@j", newSku);
+            Exec("insert into um_tradeid (site, tradeid, eshopid, status) values ('MIBERA', @t, @e, 'Y')", "@t", alipay.ToString(), "@e", parent);
+            Top("tmall.exchange.receive.get",
+                "{\"tmall_exchange_receive_get_response\":{\"results\":{\"exchange\":[{\"dispute_id\":" + dispute + "}]},\"has_next\":false}}",
+                "{\"tmall_exchange_receive_get_response\":{\"has_next\":false}}");
+            Top("tmall.exchange.get", "{\"tmall_exchange_get_response\":{\"result\":{\"success\":true,\"exchange\":{\"dispute_id\":" + dispute + ",\"biz_order_id\":78,\"alipay_no\":" + alipay
+                + ",\"num\":2,\"price\":\"89.00\",\"created\":\"2026-12-01 10:00:00\",\"bought_sku\":\"" + mallSku + "\",\"exchange_sku\":\"" + mallNewSku + "\"}}}}");
+
+            JobRun run = Run("Taobao", "Exchange", "GetAllExchangeDetailList", "MIBERA");
+
+            Ok(run);
+            Assert.Equal(9, run.CallsTo("tmall.exchange.receive.get").Count);
+            DataTable rows = Rows("select rdstat, tbbill, tigersku, exchangesku, num, price, created, cfrom from um_tbexchange where rddptn = @d", "@d", dispute.ToString());
+            Assert.Equal(new object[] { "1", parent, sku, newSku, 2L, 89m, new DateTime(2026, 12, 1, 10, 0, 0), "MIBERA" }, rows.Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
         public void TestExpressPrintsTheRecommendedCompanies()
         {
             Top("taobao.logistics.companies.get", "{\"logistics_companies_get_response\":{\"logistics_companies\":{\"logistics_company\":[{\"id\":101,\"code\":\"YTO\",\"name\":\"圆通\"}]}}}");

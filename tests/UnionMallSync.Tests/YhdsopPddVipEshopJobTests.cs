@@ -299,6 +299,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void GetUploadProductExcelOfASplitStyleSellsItAtItsPriceUnderItsOwnCode()
+        {
+            string style = Style(5), source = NewCode("P", 10);
+            Exec("insert into um_splitstyle (site, fakestyle, sourcestyle, defaultprice) values ('PDD', @s, @o, 259)", "@s", style, "@o", source);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('PDD', @s, 'Title', '拼团T恤 ' || @t)", "@s", style, "@t", source.Substring(0, 8));
+
+            string sheet = Sheet(style, "GetUploadProductExcel", "");
+
+            Assert.Contains("商品标题,拼团T恤 " + style.Substring(0, 8) + ",", sheet);
+            Assert.Contains("商品市场价,259,", sheet);
+            Assert.Equal(2L, Convert.ToInt64(Scalar("select count(*) from unskun where uksite = 'PDD' and ukgsku like @s || '%' and ukunum = '0'", "@s", style)));
+        }
+
+        [Fact]
         public void GetStyleColorAddExcelWritesTheSheetOfTheSkusNotListedYet()
         {
             string style = Style(5);
@@ -509,6 +523,27 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { "VR" + seqn + "-1", "Y" }, Rows("select txnt, state from vip_refundseqn where seqn = @n and type = 'N'", "@n", seqn).Rows[0].ItemArray);
             Assert.Equal(new object[] { "999", "R", 1 }, Sales(skun).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void DownloadRefundOrderByProcPostsThePromotionFeeOfAPeriodAndClosesIt()
+        {
+            string po = NewCode("PO", 12), skun = NewCode("VF", 13);
+            int seqn = new Random().Next(100000, int.MaxValue);
+            Exec("insert into vip_salestable (po, trandate, skun, settle, qty) values (@po, @d::date, @s, 116, 2)", "@po", po, "@d", Yesterday, "@s", skun);
+            Exec("insert into vip_refundseqn (seqn, type) values (@n, 'Y')", "@n", seqn);
+            Exec("insert into vip_settledetail values (@n, 'Y', @po, @s, 2, 200)", "@n", seqn, "@po", po, "@s", skun);
+            ExecOn("delete from syproc where prshop = 'CID26'", Tools.tiger0);
+            ExecOn("insert into newonline_shopdata values (@d::date, 'CID26', 0, 0) on conflict do nothing", Tools.tiger0, "@d", Yesterday);
+            object flag = Scalar("select value from vip_setting where name = 'downloadOrder'");
+            Exec("update vip_setting set value = 'Y' where name = 'downloadOrder'");
+            JobRun run;
+            try { run = Run("VIP", "Order", "DownloadRefundOrderByProc"); }
+            finally { Exec("update vip_setting set value = @v where name = 'downloadOrder'", "@v", flag); }
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { "VP" + seqn + "-1", "Y" }, Rows("select txnt, state from vip_refundseqn where seqn = @n and type = 'Y'", "@n", seqn).Rows[0].ItemArray);
+            Assert.Equal(new object[] { new object[] { "111", "R", 2 }, new object[] { "111", "S", 2 } }, Sales(skun).Rows.Cast<DataRow>().Select(r => r.ItemArray).ToArray());
         }
 
         [Fact]
