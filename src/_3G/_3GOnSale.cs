@@ -125,18 +125,18 @@ namespace UnionMallSync._3G
                                 {
                                     if (i < totalpage)
                                     {
-                                        DateTime time = DateTime.Parse(match2.Groups[4].Value.Trim());
+                                        DateTime time = DateTime.Parse(match2.Groups[5].Value.Trim());
                                         if (starttime > time)
                                         {
                                             i = endpage > totalpage ? totalpage - 1 : endpage - 1;
                                             break;
                                         }
                                     }
-                                    string skuid = match2.Groups[1].Value.Trim();
+                                    string skuid = match2.Groups[2].Value.Trim();
                                     if (!prodids.Contains(skuid))
                                     {
-                                        string pid = match2.Groups[2].Value.Trim();
-                                        string purl = "http://mall.3g.cn" + match2.Groups[3].Value.Trim();
+                                        string pid = match2.Groups[3].Value.Trim();
+                                        string purl = "http://mall.3g.cn" + match2.Groups[4].Value.Trim();
                                         string pdtl = GetPage(purl);
                                         Match matchskun = productSkunList.Match(pdtl);
                                         if (matchskun.Success)

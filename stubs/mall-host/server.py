@@ -18,6 +18,13 @@ Layout of its folder (STATE, /var/lib/mall-host unless MALL_HOST_DIR says otherw
                                      the last one again after that
 The API method name is the request's `method` field (query, form or multipart part), else the last
 part of its SOAPAction, else "_". No answer file: 404 with one line of text.
+An answer file is served with status 200 as it is, unless its first line is `HTTP <status>`: then
+header lines (`Name: value`) follow up to an empty line, and the rest is the body (its Content-Type
+guessed as for any answer unless a header names it). A redirect, with no body:
+  HTTP 302
+  Location: http://mall.3g.cn/GGMallWeb/Supplier/SupplierNotice
+  Set-Cookie: session=1; Path=/
+The client then asks the stand-in for the Location's URL: the answer file of that host and path.
 ca/, certs/: the CA and the certificates made for the hosts asked for.
 """
 import glob
@@ -164,14 +171,22 @@ class Handler(BaseHTTPRequestHandler):
             self.reply(404, "text/plain; charset=utf-8",
                        ("no answer for %s %s %s\n" % (host, url.path, method)).encode("utf-8"))
             return
+        status, headers = 200, []
+        m = re.match(rb"HTTP (\d{3})[ \t]*\r?\n((?:[^\r\n]+(?:\r?\n|\Z))*)(?:\r?\n|\Z)", answer)
+        if m:
+            status, answer = int(m.group(1)), answer[m.end():]
+            headers = [(k.strip(), v.strip()) for k, _, v in (h.decode("utf-8").partition(":") for h in m.group(2).splitlines())]
         head = answer.lstrip()[:1]
         ctype = "text/xml; charset=utf-8" if head == b"<" else \
             "application/json; charset=utf-8" if head in (b"{", b"[") else "text/plain; charset=utf-8"
-        self.reply(200, ctype, answer)
+        self.reply(status, ctype, answer, headers)
 
-    def reply(self, status, ctype, data):
+    def reply(self, status, ctype, data, headers=()):
         self.send_response(status)
-        self.send_header("Content-Type", ctype)
+        for k, v in headers:
+            self.send_header(k, v)
+        if not any(k.lower() == "content-type" for k, v in headers):
+            self.send_header("Content-Type", ctype)
         self.send_header("Content-Length", str(len(data)))
         self.send_header("Connection", "close")
         self.end_headers()

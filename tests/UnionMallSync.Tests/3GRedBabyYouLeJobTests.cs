@@ -237,31 +237,64 @@ namespace UnionMallSync.Tests
             Assert.Contains("3G订单" + id + "状态通知失败查无订单|F", run.Log);
         }
 
-        // 3G's back office lets a login in by taking it to its notices (a redirect): a login page that
-        // doesn't, as the stand-in answers, leaves the job there.
-        [Fact]
-        public void ThreeGVerifyOrderLooksUpNothingWhenTheLoginIsNotTaken()
+        // 3G's back office lets a login in by taking it to its notices (a redirect).
+        private static void G3Login(string path)
         {
-            string deal = NewDeal();
-            Answer(Mall3G, "/GGMallWeb/Global/Account/Login", "_", "<html>登录</html>");
-
-            JobRun run = RunIn(null, "_3G", "Order", "VerifyOrder", NewCode("GIOCN", 11) + "_" + deal);
-
-            Done(run);
-            Assert.Equal("membername=selbevo&password=YOUR_PASSWORD&validCode=false", (string)run.Calls.Single()["body"]);
-            Assert.Equal(0L, Scalar("select count(*) from um_mallorderstatus where mallorderid = @d", "@d", deal));
+            Answer(Mall3G, path, "_", Redirect("http://mall.3g.cn/GGMallWeb/Supplier/SupplierNotice"));
+            Answer(Mall3G, "/GGMallWeb/Supplier/SupplierNotice", "_", "<html>公告</html>");
         }
 
         [Fact]
-        public void ThreeGOnSaleDownLoadStopsWhenTheLoginIsNotTaken()
+        public void ThreeGVerifyOrderSavesTheStateAndRemarkOfTheBackOfficesOrder()
         {
-            Answer(Mall3G, "/GGMallWeb/Global/Account/login", "_", "<html>登录</html>");
+            string deal = NewDeal(), id = NewCode("GIOCN", 11);
+            G3Login("/GGMallWeb/Global/Account/Login");
+            Answer(Mall3G, "/GGMallWeb/Global/Order/Sort", "_", "<table>\n<tr class=\"r\"><td>1</td><td>" + deal + "</td><td>张三</td><td class=\"m\">188</td><td>a</td><td>b</td><td>c</td><td>d</td><td>e</td>"
+                + "<td class=\"p\">f</td><td>g</td>\n<td><a href=\"/GGMallWeb/Global/Order/Detail/" + deal + "\" target=\"_blank\">查看</a></td><td>已发货</td></tr>\n</table>");
+            Answer(Mall3G, "/GGMallWeb/Global/Order/Detail/" + deal, "_", "<div>\n<br /><p>2026-12-02 10:00由<b>selbevo</b>添加</p><p class=\"r\"><img src=\"r.gif\" alt=\"备注\"/>请尽快发货</p>\n</div>");
 
-            JobRun run = RunIn(null, "_3G", "OnSale", "downAll");
+            JobRun run = Run("_3G", "Order", "VerifyOrder", id + "_" + deal);
 
             Done(run);
-            Assert.Equal("/GGMallWeb/Global/Account/login", (string)run.Calls.Single()["path"]);
-            Assert.Contains("3G后台登录失败|F", run.Log);
+            Assert.Equal("OrderSort.SortType=1&OrderSort.SortText=" + deal + "&PageInfo.CurrentPage=1&PageInfo.PageSize=20", (string)run.Calls[2]["body"]);
+            Assert.Equal(new object[] { id, "已发货", "2026-12-02 10:00", "请尽快发货" },
+                Rows("select eshopid, status, statustime, remark from um_mallorderstatus where site = '3G' and mallorderid = @d", "@d", deal).Rows[0].ItemArray);
+        }
+
+        // A page of 3G's product list (共10页) with the row of a style: its 3G id, price, page and time of change.
+        private static string G3Products(string style, string price, string time)
+        {
+            return "<p>共10页</p><table class=\"content_list\" cellspacing=\"0\">\n<tr><td>1</td><td><a href=\"#\">G" + style + "</a></td><td>x</td><td>x</td><td>" + style + "</td><td>x</td><td>x</td><td>x</td><td>x</td>"
+                + "<td>" + price + "</td><td><a href=\"/GGMallWeb/Global/product/Edit/" + style + "\" target=\"_blank\">编辑</a></td><td>" + time + "</td><td>x</td><td>x</td></tr>\n</table>";
+        }
+
+        // A style's page: the stock and SKU of each of its rows.
+        private static string G3Product(string style, params int[] stocks)
+        {
+            return "<table class=\"content_list\" cellspacing=\"0\">\n" + string.Concat(stocks.Select((n, i) => "<tr><td>M" + i + "</td><td><input type=\"text\" value=\"" + n + "\" /></td>"
+                + "<td><input type=\"hidden\" value=\"" + style + "010" + (i + 1) + "\" /></td><td>x</td></tr>\n")) + "</table>";
+        }
+
+        [Fact]
+        public void ThreeGOnSaleDownAllTagsTheSkusInStockOfTheListedStylesAndUntagsTheRest()
+        {
+            string a = NewCode("S", 10), b = NewCode("S", 10), gone = NewCode("S", 10);
+            Exec("insert into um_tagsale (channel, skuid, tag) values ('16', @k, 'SLTAG')", "@k", gone + "0101");
+            Exec("insert into um_onsaleprice (site, styleid, price) values ('3G', @s, '99')", "@s", gone);
+            G3Login("/GGMallWeb/Global/Account/login");
+            // The first walk reads the ten pages; the second reads page 1, whose style changed before the job began, then the
+            // last page, where the style b has come.
+            Answer(Mall3G, "/GGMallWeb/Global/product/Sort", "_", Enumerable.Repeat(G3Products(a, "159.00", "2020-01-01 10:00:00"), 13).Concat(new[] { G3Products(b, "169.00", Now()) }).ToArray());
+            Answer(Mall3G, "/GGMallWeb/Global/product/Edit/" + a, "_", G3Product(a, 5, 0));
+            Answer(Mall3G, "/GGMallWeb/Global/product/Edit/" + b, "_", G3Product(b, 2));
+
+            JobRun run = Run("_3G", "OnSale", "downAll");
+
+            Done(run);
+            Func<string, object> tagged = k => Scalar("select count(*) from um_tagsale where channel = '16' and skuid = @k", "@k", k);
+            Assert.Equal(new object[] { 1L, 0L, 1L, 0L }, new[] { a + "0101", a + "0102", b + "0101", gone + "0101" }.Select(tagged).ToArray());
+            Func<string, object> price = st => Scalar("select price || status from um_onsaleprice where site = '3G' and styleid = @s", "@s", st);
+            Assert.Equal(new object[] { "159.00Y", "169.00Y", "99N" }, new[] { a, b, gone }.Select(price).ToArray());
         }
 
         [Fact]
@@ -637,6 +670,28 @@ namespace UnionMallSync.Tests
             Done(run);
             Assert.Single(run.Calls);
             Assert.Contains("YouLe后台登录失败|F", run.Log);
+        }
+
+        [Fact]
+        public void YouLeOnSaleDownLoadTagsTheListedSkusKeepsTheirStylesPriceAndUntagsWhatTheMallHasNot()
+        {
+            string seller = "merchant2.ule.tom.com", style = NewCode("S", 10), gone = NewCode("S", 10);
+            Exec("insert into um_tagsale (channel, skuid, tag) values ('5', @k, 'SLTAG')", "@k", gone + "0101");
+            Exec("insert into um_onsaleprice (site, styleid, price) values ('YOULE', @s, '99')", "@s", gone);
+            // The back office lets a login in by sending it on to a page of its session.
+            Answer(seller, "//seller/validateLogin.do", "_", Redirect("http://merchant2.ule.tom.com/seller/index.do;jsessionid=A1B2"));
+            Answer(seller, "/seller/index.do;jsessionid=A1B2", "_", "<html>欢迎</html>");
+            string list = "<div>共 1 页</div><table>\n<tbody><tr><td >1</td><td ><a href=\"http://merchant2.ule.tom.com/mitem/itemView.do?id=7\" target=\"_blank\">T恤</a></td><td >x</td>"
+                + "<!-- <td >x</td> --><td >" + style + "0101</td><td >x</td><td >x</td><td >x</td><td >x</td><td class=\"s\">出售中</td><td class=\"o\"></td></tr></tbody>\n</table>";
+            Answer(seller, "/mitem/merchantItemSearch.do", "searchItemList", list, list, "<p>没有符合条件的商品</p>");
+            Answer(seller, "/mitem/itemView.do", "_", "<span class=\"totalPrice bigNum red\">159.00</span>");
+
+            JobRun run = Run("YouLe", "OnSale", "DownLoad");
+
+            Done(run);
+            Assert.Equal(new object[] { 1L, 0L }, new[] { style + "0101", gone + "0101" }.Select(k => Scalar("select count(*) from um_tagsale where channel = '5' and skuid = @k", "@k", k)).ToArray());
+            Assert.Equal(new object[] { "159.00Y", "99N" }, new[] { style, gone }.Select(s => Scalar("select price || status from um_onsaleprice where site = 'YOULE' and styleid = @s", "@s", s)).ToArray());
+            Assert.Contains("&sku=" + gone + "0101&", (string)run.CallsTo("searchItemList").Last()["query"]);
         }
 
         #endregion

@@ -239,5 +239,13 @@ namespace UnionMallSync.Tests
                 body = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(body, @"\s", "")));
             return subject + "\n" + body;
         }
+
+        /// <summary>
+        /// An answer that sends the client on to the url (status 302, stubs/mall-host/server.py).
+        /// </summary>
+        internal static string Redirect(string url)
+        {
+            return "HTTP 302\nLocation: " + url + "\n\n";
+        }
     }
 }
