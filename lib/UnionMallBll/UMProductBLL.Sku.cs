@@ -128,11 +128,14 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The mall's item ids of a style (or SKU) on the site.
+        /// The mall's item ids of a style (or SKU) on the site: those kept beside its SKUs (ukusty)
+        /// and the one kept for the style's own code (ukusku of the row whose code is the style),
+        /// where GetSku(site, item's outer id, item id, status) keeps a mall's item.
         /// </summary>
         public List<string> LoadSkuIIDList(string site, string code)
         {
-            return Column("select distinct ukusty from unskun where uksite = @site and ukgsku like @code || '%' and coalesce(ukusty, '') <> '' and ukunum <> 'X' order by ukusty",
+            return Column("select ukusty from unskun where uksite = @site and ukgsku like @code || '%' and coalesce(ukusty, '') <> '' and ukunum <> 'X'"
+                + " union select ukusku from unskun where uksite = @site and ukgsku like @code || '%' and ukgsku = ukgsty and coalesce(ukusku, '') <> '' and ukunum <> 'X' order by 1",
                 P("@site", site), P("@code", (code ?? "").Trim()));
         }
 

@@ -4138,7 +4138,7 @@ namespace UnionMallSync.JDSOP
                 item.skun = retorder.Rows[i]["odskun"].ToString();
                 item.item_Count = Convert.ToInt32(retorder.Rows[i]["odquty"].ToString());
                 // odamnt is a line total, so it is divided by quantity to get the unit price. For
-                // example, 90 for 3 gives 30. totalCash then adds unit prices, not line totals.
+                // example, 90 for 3 gives 30.
                 item.item_RetailPrice = Convert.ToDecimal(retorder.Rows[i]["odamnt"].ToString()) / item.item_Count;
                 neworderitem.Add(item);
             }
@@ -4146,7 +4146,7 @@ namespace UnionMallSync.JDSOP
             order.totalCash = decimal.Zero;
             foreach (OrderItem oi in neworderitem)
             {
-                order.totalCash += oi.item_RetailPrice;
+                order.totalCash += oi.item_RetailPrice * oi.item_Count;
             }
             order.eshopOrderID = orderid;
             order.buyer_name = "Vjia@buyers.example";

@@ -4037,7 +4037,6 @@ namespace UnionMallSync.SELVONIX
                 oitemp.skun = dt1.Rows[i1]["odskun"].ToString();
                 oitemp.item_Count = Convert.ToInt32(dt1.Rows[i1]["odquty"].ToString());
                 // odamnt is a line total, so it is divided by quantity to get a unit price.
-                // totalCash then adds unit prices, not line totals.
                 oitemp.item_RetailPrice = Convert.ToDecimal(dt1.Rows[i1]["odamnt"].ToString()) / oitemp.item_Count;
                 oilist.Add(oitemp);
             }
@@ -4045,7 +4044,7 @@ namespace UnionMallSync.SELVONIX
             order1.totalCash = 0.00m;
             foreach (OrderItem o1 in oilist)
             {
-                order1.totalCash = order1.totalCash + o1.item_RetailPrice;
+                order1.totalCash = order1.totalCash + o1.item_RetailPrice * o1.item_Count;
             }
             order1.eshopOrderID = orderid;
             order1.buyer_name = "Vjia@e-shop.example";

@@ -475,7 +475,6 @@ namespace UnionMallSync.VelreTra
             DateTime date = DateTime.Now;
             date = date.AddDays(-1);
             string endDate = date.ToString("yyyy-MM-dd");
-            endDate = "2013-08-20";
             string beginDate = endDate;
             string url = "http://partner.velretra.com/supplier/main/sale";
             string html = GetHtml(url);

@@ -626,6 +626,15 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { 7, 0 }, sent["skuList"].Select(k => (int)k["amountOnSale"]));
             Assert.Equal("01 红色", (string)sent["productFeatures"]["3216"]);
             Assert.Equal("sp" + offer, Scalar("select ukusku from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101"));
+
+            // UpdateOnhand of the style then finds the offer kept (and lists no second one).
+            Offer(offer, style, "online", style + "0101", "sp" + offer, "7");
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.modifyStock"), "_", "{\"success\":true}");
+            run = Run("Alibaba", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(CallsTo(run, "offer.new"));
+            Assert.Equal(offer, (string)StockChange(CallsTo(run, "alibaba.product.modifyStock").Single())["productId"]);
         }
 
         [Fact]

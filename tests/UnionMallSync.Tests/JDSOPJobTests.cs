@@ -410,7 +410,7 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void DoPostOrdersPostsTheNewOrdersAsSales()
+        public void DoPostOrdersPostsTheNewOrdersAsSalesWhoseHeaderIsTheSumOfTheirLines()
         {
             string skun = NewStyle(1) + "0101", txnt = NewOrder(NewID("9", 10), "Y", "");
             Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 2, 190)", "@t", txnt, "@k", skun);
@@ -419,7 +419,10 @@ namespace UnionMallSync.Tests
             JobRun run = Run("JDSOP", "Order", "DoPostOrders");
 
             Ok(run);
-            Assert.Equal(95m, Sale(txnt, "888"));
+            // posorder: the header is the line total of 2 (the unit price 95 times 2), as its detail row.
+            Assert.Equal(190m, Sale(txnt, "888"));
+            Assert.Equal(190m, DBClient.GetScalar("select sum(tdsubt) from crctrd where tdshop = 'CID08' and tdcrid = '888' and tdinvo = @i and tdtdat = @d", new[] {
+                new SqlParameter("@i", int.Parse(Prop(txnt, "INVOC"))), new SqlParameter("@d", DateTime.Today.AddDays(-1)) }, Tools.tiger0));
         }
 
         [Fact]

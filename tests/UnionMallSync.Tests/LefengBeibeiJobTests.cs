@@ -437,7 +437,7 @@ namespace UnionMallSync.Tests
         [Fact]
         public void BeibeiSkuDownloadKeepsTheItemsOfTheWarehouseThenOfTheShelves()
         {
-            string style = NewCode("B", 10), stored = style + "0101", onSale = style + "0102";
+            string style = Style(5, 0), stored = style + "0101", onSale = style + "0102";
             Bb("beibei.outer.item.warehouse.get", BbList(BbItem(style, stored)));
             Bb("beibei.outer.item.onsale.get", BbList(BbItem(style, onSale)));
 
@@ -447,6 +447,14 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { "K" + stored, "I" + style, "1" }, MallIds("62", stored));
             Assert.Equal(new object[] { "K" + onSale, "I" + style, "0" }, MallIds("62", onSale));
             Assert.Equal("I" + style, MallIds("BEIBEI", style)[0]);
+
+            // UpdateOnhand of the style then sends its stock to the item kept.
+            Bb("beibei.outer.item.get", "{\"success\":true,\"data\":{\"iid\":\"I" + style + "\",\"goods_num\":\"" + style + "\",\"skus\":[{\"outer_id\":\"" + stored + "\",\"hold_num\":\"0\"}]}}");
+            Bb("beibei.outer.item.qty.update", "{\"success\":true}");
+            run = Run("BEIBEI", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "I" + style }, run.CallsTo("beibei.outer.item.qty.update").Select(c => Form(c)["iid"]));
         }
 
         [Fact]

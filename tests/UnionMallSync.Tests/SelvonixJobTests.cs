@@ -266,7 +266,7 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void DoPostOrdersPostsTheNewOrdersAsSales()
+        public void DoPostOrdersPostsTheNewOrdersAsSalesWhoseHeaderIsTheSumOfTheirLines()
         {
             string skun = NewStyle(1) + "0101", txnt = NewOrder(NewID("9", 10), "Y", "");
             Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 2, 180)", "@t", txnt, "@k", skun);
@@ -275,7 +275,10 @@ namespace UnionMallSync.Tests
             JobRun run = Run("JDBSX", "Order", "DoPostOrders");
 
             Ok(run);
-            Assert.Equal(90m, Sale(txnt, "888"));
+            // posorder: the header is the line total of 2 (the unit price 90 times 2), as its detail row.
+            Assert.Equal(180m, Sale(txnt, "888"));
+            Assert.Equal(180m, DBClient.GetScalar("select sum(tdsubt) from crctrd where tdshop = 'CID08' and tdcrid = '888' and tdinvo = @i and tdtdat = @d", new[] {
+                new SqlParameter("@i", int.Parse(Prop(txnt, "INVOC"))), new SqlParameter("@d", DateTime.Today.AddDays(-1)) }, Tools.tiger0));
         }
 
         [Fact]

@@ -300,7 +300,7 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void DownloadSkuKeepsTheMallIdsOfTheShopsItemsAndTheirSkus()
+        public void DownloadSkuKeepsTheMallIdsOfTheShopsItemsAndTheirSkusWhereIteminstockFindsThem()
         {
             string style = NewCode("S", 10);
             long iid = NewIid();
@@ -313,6 +313,14 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { iid.ToString(), "0" }, Rows("select ukusku, ukunum from unskun where uksite = 'TBC2C' and ukgsku = @s", "@s", style).Rows[0].ItemArray);
             Assert.Equal(new object[] { style, iid.ToString(), "5" }, Rows("select ukgsty, ukusty, ukusku from unskun where uksite = '51' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
             Assert.Contains("佐丹奴掌柜", Body(run, "GetItems"));
+
+            // The next job of the style finds the item that DownloadSku kept.
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"onsale\"}"));
+            Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());
+            run = Run("TBC2C", "Product", "iteminstock", style);
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateDelistingExecute", "NumIid"));
         }
 
         [Fact]
@@ -332,7 +340,9 @@ namespace UnionMallSync.Tests
         public void IteminstockTakesTheStylesItemOnSaleOffAndLeavesTheOneInStore()
         {
             string style = NewCode("S", 10);
-            long iid = MallItem(style);
+            long iid = NewIid();
+            // The item as DownloadSku keeps it (the style's row), and one kept beside a SKU.
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukunum) values ('TBC2C', @s, @s, @i, '0')", "@s", style, "@i", iid.ToString());
             Exec("insert into unskun (uksite, ukusty, ukgsku) values ('TBC2C', @i, @g)", "@i", (iid + 1).ToString(), "@g", style + "0102");
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"onsale\"}"), StoredItem("{\"num_iid\":" + (iid + 1) + ",\"approve_status\":\"instock\"}"));
             Sync("ItemUpdateDelistingExecute", new ItemUpdateDelistingResponse());

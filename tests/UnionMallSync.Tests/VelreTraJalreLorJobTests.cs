@@ -109,7 +109,7 @@ namespace UnionMallSync.Tests
             string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 0");
             Assert.Equal(new object[] { code + "0020599", 2, 50m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
             Assert.Equal(saved, Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " R 0"));
-            Assert.Contains("filter%5bstart%5d=2013-08-20", (string)run.Calls.First(c => (string)c["verb"] == "POST" && (string)c["path"] == "/supplier/main/sale/f")["body"]);
+            Assert.Contains("filter%5bstart%5d=" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), (string)run.Calls.First(c => (string)c["verb"] == "POST" && (string)c["path"] == "/supplier/main/sale/f")["body"]);
             Assert.Contains(run.Mails, m => m.StartsWith("VELRETRAOKBUY拉单完成"));
         }
 
