@@ -852,7 +852,7 @@ namespace UnionMallSync
             {
                 FilePac.StartInfo.FileName = "Winrar.exe";
                 FilePac.StartInfo.CreateNoWindow = true;
-                FilePac.StartInfo.Arguments = "a -ep1 -ibck -o+ " + rarName + " " + fileName;
+                FilePac.StartInfo.Arguments = ("a -ep1 -ibck -o+ " + rarName + " " + fileName).Replace('\\', Path.DirectorySeparatorChar);
                 FilePac.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 FilePac.Start();
                 FilePac.WaitForExit();
@@ -873,7 +873,7 @@ namespace UnionMallSync
             {
                 FilePac.StartInfo.FileName = "Winrar.exe";
                 FilePac.StartInfo.CreateNoWindow = true;
-                FilePac.StartInfo.Arguments = "e -ibck " + rarName + " " + filePath + " -y";
+                FilePac.StartInfo.Arguments = ("e -ibck " + rarName + " " + filePath + " -y").Replace('\\', Path.DirectorySeparatorChar);
                 FilePac.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 FilePac.Start();
                 FilePac.WaitForExit();

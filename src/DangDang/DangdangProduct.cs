@@ -1616,7 +1616,7 @@ namespace UnionMallSync.DangDang
                         sbuilder.Append("<specialAttributeValue>" + strSPE.specialAttributeValue + "</specialAttributeValue>");
                         // Picture names are sent relative to the photo folder because the files
                         // are packed next to the XML in the same archive.
-                        string itempic = strSPE.ItemPic.Replace(@"\\photohost.example\productphoto\" + item.model + @"\", "");
+                        string itempic = Path.GetFileName(strSPE.ItemPic);
                         sbuilder.Append("<ItemPic>" + itempic + "</ItemPic>");
                         sbuilder.Append("</SpecialPicInfo>");
                     }

@@ -493,6 +493,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DangdangUpdateImageUploadsTheStylesPhotosPackedWithTheirXml()
+        {
+            string style = DdStyle(true);
+            Photos(@"\\photohost.example\productphoto", style, "XX_2_0_1_0500_0500.jpg", "XX_2_0_2_0500_0500.jpg", "01_2_1_1_0500_0500.jpg");
+            Dd("dangdang.items.pics.set", "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdateImage", style);
+
+            Done(run);
+            string sent = (string)run.CallsTo("dangdang.items.pics.set").Single()["body"];
+            Assert.Contains("filename=\"" + style + ".rar\"", sent);
+            Assert.Contains("<itemID>I" + style + "</itemID><productPic1>XX_2_0_1_0500_0500.jpg</productPic1><productPic2>XX_2_0_2_0500_0500.jpg</productPic2><productPic3>01_2_1_1_0500_0500.jpg</productPic3><productPic4></productPic4>", sent);
+            Assert.Contains("<ItemPic>01_2_1_1_0500_0500.jpg</ItemPic>", sent);
+            // The archive (the Winrar stand-in's zip) lists the XML and the photos.
+            string listing = sent.Substring(sent.IndexOf("PK\u0001\u0002"));
+            Assert.All(new[] { "PHOTO_" + style + ".XML", "XX_2_0_1_0500_0500.jpg", "XX_2_0_2_0500_0500.jpg", "01_2_1_1_0500_0500.jpg" }, n => Assert.Contains(n, listing));
+        }
+
+        [Fact]
         public void DangdangUpdatePublicColumnsPutsTheListedItemInTheTop8()
         {
             string style = DdStyle(true);

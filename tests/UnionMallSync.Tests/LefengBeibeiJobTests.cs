@@ -187,7 +187,7 @@ namespace UnionMallSync.Tests
 
         private const string LfSkuList = "{\"sku_list_response\":{\"msg\":\"成功\",\"total_page\":\"1\",\"item\":[{\"product_id\":\"P7\",\"sku_id\":\"S1\",\"shop_sku_id\":\"{0}0101\"},{\"product_id\":\"P7\",\"sku_id\":\"S2\",\"shop_sku_id\":\"{0}0102\"}]}}";
 
-        private const string Photos = @"C:\LeFengfile\MainProduct";
+        private const string MainProduct = @"C:\LeFengfile\MainProduct";
 
         [System.Runtime.InteropServices.DllImport("libc")]
         private static extern int rmdir(string path);
@@ -224,12 +224,14 @@ namespace UnionMallSync.Tests
             Lf("lefeng.item.sku.add", "{\"sku_vo_response\":{\"message\": \"成功\",\"pid\":\"P7\"}}");
             Lf("lefeng.item.sku.list", LfSkuList.Replace("{0}", style));
             Lf("lefeng.item.product.up", "{\"common_response\":{\"code\": \"0\",\"msg\": \"成功\"}}");
+            Lf("lefeng.item.image.upload", "{\"common_response\":{\"code\": \"0\",\"msg\": \"成功\"}}");
+            Photos(@"\\fileserver.example\productphoto", style, "01_2_0_3_0800_0800_B2C.jpg", "01_2_0_1_0800_0800_B2C.jpg");
 
             // The machine's photo folder: Mono makes its Windows path one name, that the build's globs can't take.
-            System.IO.Directory.CreateDirectory(Photos);
+            System.IO.Directory.CreateDirectory(MainProduct);
             JobRun run;
             try { run = Run("LEFENG", "Product", "UploadProduct", style); }
-            finally { rmdir(Photos); }
+            finally { rmdir(MainProduct); }
 
             Assert.Equal("Y", run.Status);
             NameValueCollection add = Form(run.CallsTo("lefeng.item.product.add").Single());
@@ -238,6 +240,12 @@ namespace UnionMallSync.Tests
             Assert.Equal("0§" + style + "0102§C9§Z2", Form(run.CallsTo("lefeng.item.sku.add").Single())["sku_value"]);
             Assert.Equal(new object[] { "S1", "P7", "0" }, MallIds("LEFENG", style + "0101"));
             Assert.Equal("P7", Form(run.CallsTo("lefeng.item.product.up").Single())["p_id"]);
+            // Each SKU's colour photos: the special shot, the cut shot, then every shot of the colour again.
+            string[] images = run.CallsTo("lefeng.item.image.upload").Select(c => string.Join("|", System.Text.RegularExpressions.Regex.Matches((string)c["body"], "name=\"(?:sku_id|image_name)\"\r\n.*\r\n\r\n(.*)\r\n|filename=\"(.*)\"")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value + m.Groups[2].Value))).ToArray();
+            Assert.Equal(new[] { "S1|1|01_2_0_3_0800_0800_B2C.jpg", "S1|2|01_2_0_1_0800_0800_B2C.jpg" }, images.Take(2));
+            Assert.Equal(new[] { "01_2_0_1_0800_0800_B2C.jpg", "01_2_0_3_0800_0800_B2C.jpg" }, images.Skip(2).Take(2).Select(i => i.Substring(5)).OrderBy(f => f));
+            Assert.Equal(new[] { 8, 4 }, new[] { images.Length, images.Count(i => i.StartsWith("S2|")) });
         }
 
         [Fact]

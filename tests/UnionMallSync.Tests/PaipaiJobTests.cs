@@ -440,6 +440,26 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateImageUploadsTheStylesPhotosAndPutsItOnSale()
+        {
+            string style = PaipaiStyle(), item = NewCode("I");
+            Listed(style, item);
+            StockUpdate(item);
+            Html();
+            Photos(@"\\photos.example\productphoto", style, "01_2_1_3_0800_0800.jpg", "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800_B2C.jpg");
+            Paipai("/item/modifyItemPic.xhtml", Ok);
+
+            JobRun run = Run("Paipai", "Product", "UpdateImage", style);
+
+            Assert.Equal("Y", run.Status);
+            string[] sent = Sent(run, "/item/modifyItemPic.xhtml");
+            Assert.Equal(3, sent.Length);
+            Assert.Contains("filename=\"01_2_1_3_0800_0800.jpg\"", sent[0]);
+            Assert.All(new[] { "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800_B2C.jpg" }, f => Assert.Single(sent.Skip(1), c => c.Contains("filename=\"" + f + "\"")));
+            Assert.Contains("itemState=IS_FOR_SALE", Sent(run, "/item/modifyItemState.xhtml").Last());
+        }
+
+        [Fact]
         public void UpdatePropertiesSendsTheAttributesAndCategories()
         {
             string style = PaipaiStyle(), item = NewCode("I");
