@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -576,15 +574,12 @@ namespace UnionMallSync.Tests
         private static JobRun RunWithPhotos(string method, string style)
         {
             string cwd = Environment.CurrentDirectory, work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unionmallsync-1688")).FullName;
-            string share = Directory.CreateDirectory("/photos.example/productphoto/" + style).FullName;
-            using (Bitmap b = new Bitmap(100, 100))
-                for (int i = 1; i <= 5; i++)
-                {
-                    string name = "01_1_2_" + i + "_1000_1000.jpg";
-                    b.Save(Path.Combine(share, name), ImageFormat.Jpeg);
-                    b.Save(Path.Combine(work, name), ImageFormat.Jpeg);
-                    rename(Path.Combine(work, name), work + @"/\\photos.example\productphoto\" + style + @"\" + name);
-                }
+            string share = Photos(@"\\photos.example\productphoto", style, Enumerable.Range(1, 5).Select(i => "01_1_2_" + i + "_1000_1000.jpg").ToArray());
+            foreach (string name in Directory.GetFiles(share).Select(Path.GetFileName))
+            {
+                File.Copy(Path.Combine(share, name), Path.Combine(work, name), true);
+                rename(Path.Combine(work, name), work + @"/\\photos.example\productphoto\" + style + @"\" + name);
+            }
             Environment.CurrentDirectory = work;
             try
             {
@@ -647,6 +642,25 @@ namespace UnionMallSync.Tests
             Assert.Equal("199.00", (string)info["saleInfo"]["priceRanges"][0]["price"]);
             Assert.Equal("S", (string)info["skuInfos"][0]["attributes"][0]["attributeValue"]);
             Assert.Equal(2, CallsTo(run, "offer.get").Count);
+        }
+
+        [Fact]
+        public void UpdateOnhandOfAStyleWithASkuTheOfferLacksSendsTheOfferWholeAgain()
+        {
+            string offer = NewId(), style = Style(offer);
+            Offer(offer, style, "online", style + "0101", "sp1", "5");
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.modifyStock"), "_", "{\"success\":true}");
+            Uploads(style);
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.edit"), "_", "{\"productID\":" + offer + "}");
+
+            JobRun run = RunWithPhotos("UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(2, (int)StockChange(CallsTo(run, "alibaba.product.modifyStock").Single())["skuStocks"][0]["stockChange"]);
+            Assert.Equal(5, CallsTo(run, "ibank.image.upload").Count);
+            JObject info = JObject.Parse(Field(CallsTo(run, "alibaba.product.edit").Single(), "productInfo"));
+            Assert.Equal(Enumerable.Repeat("img/ibank/" + style + ".jpg", 5), info["image"]["images"].Select(u => (string)u));
+            Assert.Equal(new[] { "S", "M" }, info["skuInfos"].Select(k => (string)k["attributes"][0]["attributeValue"]));
         }
 
         // The trade's detail as 1688 gives it: two pieces of a spec at 95 each (190 paid for them), 10 carriage, 200 paid in all.

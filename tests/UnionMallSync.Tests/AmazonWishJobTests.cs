@@ -238,16 +238,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void WishUpdateImageSendsTheStyleImagesAndFailsOnAnErrorCode()
+        public void WishUpdateImageSendsTheStylePhotoAndImagesAndFailsOnAnErrorCode()
         {
             string style = Style("0101", "白色", "M", "9");
             Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku) values ('WISH', @s, @s, 'P78')", "@s", style);
             Exec("insert into um_styleimage (style, colr, seq, url) values (@s, '01', 1, 'http://img.example/w1.jpg')", "@s", style);
+            Photos(@"\\photos.example\productphoto", style, "01_2_1_1_1000_1000.jpg", "01_2_0_3_1000_1000.jpg");
             Wish("product/update", "{\"code\":1004,\"data\":\"no image\"}");
 
             JobRun run = Run("Wish", "Product", "UpdateImage", style);
 
             Assert.Equal("Y", run.Status);
+            Assert.Equal("http://images.shop.example/productphoto/" + style + "/01_2_0_3_1000_1000.jpg", Sent(run, "product/update").Single()["main_image"]);
             Assert.Contains("<img src=\"http://img.example/w1.jpg\" />", Sent(run, "product/update").Single()["extra_images"]);
             Assert.Contains(run.Log, l => l.StartsWith("更新图片失败") && l.EndsWith("|F"));
         }
