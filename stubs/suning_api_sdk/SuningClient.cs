@@ -50,11 +50,23 @@ namespace suning_api_sdk
 
         /// <summary>
         /// Uploads the request's file as multipart form data (part picFileData); the sign covers
-        /// the Base64 of the file's bytes in place of a JSON body.
+        /// the Base64 of the file's bytes in place of a JSON body. A file that can't be read (the
+        /// listing hands on photo paths that may be empty) is reported in respError, as a network
+        /// failure is, and nothing is sent.
         /// </summary>
         public T MultiPartExecute<T>(SuningRequest<T> request) where T : SuningResponse, new()
         {
-            byte[] file = request.GetFileData();
+            byte[] file;
+            try
+            {
+                file = request.GetFileData();
+            }
+            catch (Exception e)
+            {
+                T failed = new T();
+                failed.respError = new ResponseError("sys.error.file:failure", e.Message);
+                return failed;
+            }
             string boundary = "----" + DateTime.Now.Ticks.ToString("x");
             HttpWebRequest req = CreateRequest(request.GetAppMethod(), Convert.ToBase64String(file));
             req.ContentType = "multipart/form-data;boundary=" + boundary;

@@ -561,36 +561,19 @@ namespace UnionMallSync.Tests
             Assert.Contains("\"value\": \"棉\"", body);
         }
 
-        [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int rename(string from, string to);
-
-        [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int unlink(string path);
-
         // Runs a product job of the style with its pictures on the photo share \\photos.example\productphoto\<style>: colour
-        // 01's views 1 to 5 (small JPEGs), at /photos.example/... where MONO_IOMAP takes System.IO, and under their whole
-        // backslashed names in a working folder, where System.Drawing (libgdiplus, which MONO_IOMAP doesn't map) opens them
-        // (renamed through libc: System.IO would map such a name).
+        // 01's views 1 to 5, where System.IO (Photos) and System.Drawing (RunDrawing) open them.
         private static JobRun RunWithPhotos(string method, string style)
         {
-            string cwd = Environment.CurrentDirectory, work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unionmallsync-1688")).FullName;
-            string share = Photos(@"\\photos.example\productphoto", style, Enumerable.Range(1, 5).Select(i => "01_1_2_" + i + "_1000_1000.jpg").ToArray());
-            foreach (string name in Directory.GetFiles(share).Select(Path.GetFileName))
-            {
-                File.Copy(Path.Combine(share, name), Path.Combine(work, name), true);
-                rename(Path.Combine(work, name), work + @"/\\photos.example\productphoto\" + style + @"\" + name);
-            }
-            Environment.CurrentDirectory = work;
+            string[] names = Enumerable.Range(1, 5).Select(i => "01_1_2_" + i + "_1000_1000.jpg").ToArray();
+            string share = Photos(@"\\photos.example\productphoto", style, names);
             try
             {
-                return Run("Alibaba", "Product", method, style);
+                return RunDrawing(() => Run("Alibaba", "Product", method, style), names.Select(n => @"\\photos.example\productphoto\" + style + @"\" + n).ToArray());
             }
             finally
             {
-                Environment.CurrentDirectory = cwd;
                 Directory.Delete(share, true);
-                for (int i = 1; i <= 5; i++)
-                    unlink(work + @"/\\photos.example\productphoto\" + style + @"\01_1_2_" + i + "_1000_1000.jpg");
             }
         }
 

@@ -145,6 +145,32 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Mails, m => m.StartsWith("SUNING: itemAdd 没有选择苏宁自营Category") && m.Contains(style));
         }
 
+        [Fact]
+        public void OsUpdateOnhandOfAStyleNotOnSuningListsItWithItsPhotos()
+        {
+            string style = NewCode("N");
+            Exec("insert into um_style (style, defaultcolr, oriprice, price) values (@s, '01', 299, 199)", "@s", style);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'S', 9)", "@s", style);
+            Exec("insert into um_category (site, categoryid, categoryname, categorytype) values ('SUNING', 'R9001208', '女装', 0) on conflict do nothing");
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('SUNING', @s, 'R9001208')", "@s", style);
+            Photos(@"\\fileserver.example\productphoto", style, "01_2_0_3_1000_1000.jpg", "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            // Suning's answers in turn: the style is not there; the five pictures of the style, the category's modules, the SKU's picture; the listing.
+            string[] pics = Enumerable.Range(1, 6).Select(i => Ok("addNPic", "{\"picUrl\":\"http://uimgproxy.suning.cn/p" + i + ".jpg\"}")).ToArray();
+            Sn(new[] { Err("biz.handler.data-get:no-result") }.Concat(pics.Take(5)).Concat(new[] { Ok("getModuleTemplet", "{\"module\":[]}"), pics[5], Ok("addItem", "{\"applyCode\":\"A1\"}") }).ToArray());
+
+            // The main picture, made on the share from the model's photo, is opened by System.Drawing.
+            JobRun run = RunDrawing(() => Run("SuNingOS", "Product", "UpdateOnhand", style), @"\\fileserver.example\productphoto\" + style + @"\01_2_0_3_0800_0800.jpg");
+
+            Done(run);
+            string[] sent = Sent(run);
+            Assert.Equal(9, sent.Length);
+            Assert.Contains("filename=\"01_2_0_3_0800_0800.jpg\"", sent[1]);
+            Assert.Contains("filename=\"01_1_2_1_0800_0800_B2C.jpg\"", sent[7]);
+            Assert.Contains("\"itemCode\":\"" + style + "\",\"supplierImg1Url\":\"http://uimgproxy.suning.cn/p1.jpg\",\"supplierImg2Url\":\"http://uimgproxy.suning.cn/p2.jpg\"", sent[8]);
+            Assert.Contains("\"supplierImg5Url\":\"http://uimgproxy.suning.cn/p5.jpg\"", sent[8]);
+            Assert.Contains("{\"itemCodeX\":\"" + style + "0101\",\"supplierImgAUrl\":\"http://uimgproxy.suning.cn/p6.jpg\"", sent[8]);
+        }
+
         [Theory]
         [InlineData("SuNingOS")]
         [InlineData("SuNingSOP")]

@@ -239,5 +239,43 @@ namespace UnionMallSync.Tests
                 body = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(body, @"\s", "")));
             return subject + "\n" + body;
         }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int rename(string from, string to);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int unlink(string path);
+
+        /// <summary>
+        /// Runs a job in a working folder of its own that holds pictures under the whole Windows names given (\\host\share\...):
+        /// System.Drawing's path calls (Image.FromFile) hand the name to libgdiplus, which MONO_IOMAP doesn't map, and it
+        /// opens it there. Each is a copy of the share's file as MONO_IOMAP maps it (see Photos), or a small JPEG where the
+        /// job makes that file itself (named through libc: System.IO would map the name).
+        /// </summary>
+        internal static JobRun RunDrawing(Func<JobRun> run, params string[] windowsNames)
+        {
+            string cwd = Environment.CurrentDirectory, work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unionmallsync-drawing")).FullName;
+            foreach (string name in windowsNames)
+            {
+                string mapped = "/" + name.Replace('\\', '/').TrimStart('/'), copy = Path.Combine(work, "copy.jpg");
+                if (File.Exists(mapped))
+                    File.Copy(mapped, copy, true);
+                else
+                    using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(40, 40))
+                        b.Save(copy, System.Drawing.Imaging.ImageFormat.Jpeg);
+                rename(copy, work + "/" + name);
+            }
+            Environment.CurrentDirectory = work;
+            try
+            {
+                return run();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                foreach (string name in windowsNames)
+                    unlink(work + "/" + name);
+            }
+        }
     }
 }
