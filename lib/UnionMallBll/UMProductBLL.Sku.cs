@@ -295,7 +295,8 @@ namespace UnionMallBll
                 s.SizeNameSC = r["sizenamesc"].ToString();
                 s.Barcode = r["barcode"].ToString();
                 s.AllowIn = (bool)r["allowin"];
-                s.Status = r["status"].ToString();
+                // The callers mark in Status the SKUs that a mall's listing holds; empty: not found there (yet).
+                s.Status = string.Empty;
                 s.TimeStamp = (Guid)r["rstamp"];
                 s.SkuItemID = r["ukusku"].ToString();
                 list.Add(s);

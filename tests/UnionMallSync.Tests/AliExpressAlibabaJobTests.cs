@@ -642,7 +642,7 @@ namespace UnionMallSync.Tests
             Assert.Equal(2, (int)StockChange(CallsTo(run, "alibaba.product.modifyStock").Single())["skuStocks"][0]["stockChange"]);
             Assert.Equal(5, CallsTo(run, "ibank.image.upload").Count);
             JObject info = JObject.Parse(Field(CallsTo(run, "alibaba.product.edit").Single(), "productInfo"));
-            Assert.Equal(Enumerable.Repeat("img/ibank/" + style + ".jpg", 5), info["image"]["images"].Select(u => (string)u));
+            Assert.Equal(Enumerable.Repeat("http://cbu01.alicdn.com/img/ibank/" + style + ".jpg", 5), info["image"]["images"].Select(u => (string)u));
             Assert.Equal(new[] { "S", "M" }, info["skuInfos"].Select(k => (string)k["attributes"][0]["attributeValue"]));
         }
 
