@@ -141,6 +141,24 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void ThreeGUploadProductOfAColourNotYetOn3GSendsItsPhotos()
+        {
+            string style = Style(5);
+            Category("3G", style, "301", 0, "T恤");
+            Photos(@"\\photos.example\productphoto", style, "01_2_0_1_0500_0500.jpg", "01_1_2_1_0500_0500.jpg", "01_1_2_2_0500_0500.jpg");
+            Answer(Mall3G, "/CommService/ProductImport.ashx", "_", G3("Y"));
+
+            JobRun run = RunIn(null, "_3G", "Product", "UploadProduct", style);
+
+            Done(run);
+            string msg = Msg(run, 0);
+            Assert.Contains("<Thumbnail>http://images.shop.example/productphoto/" + style + "/01_2_0_1_0500_0500.jpg</Thumbnail>", msg);
+            // The colour's other photos, under their path on this machine (the code names the file it found).
+            Assert.Equal(new[] { "01_1_2_1_0500_0500.jpg", "01_1_2_2_0500_0500.jpg" }, System.Text.RegularExpressions.Regex.Matches(msg, "<picture index=\"\\d\">/photos.example/productphoto/" + style + "/([^<]*)</picture>")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).OrderBy(f => f));
+        }
+
+        [Fact]
         public void ThreeGUploadProductOfAStyleWithoutACategorySendsNothing()
         {
             string style = Style(5);
