@@ -1626,7 +1626,7 @@ namespace UnionMallSync.YahooMall
         /// <returns></returns>
         public static DataTable OpenCSV(string filePath)
         {
-            Encoding encoding = Encoding.ASCII;
+            Encoding encoding = Encoding.UTF8;
             DataTable dt = new DataTable();
             FileStream fs = new FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             StreamReader sr = new StreamReader(fs, encoding);

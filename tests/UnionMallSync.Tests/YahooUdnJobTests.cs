@@ -57,6 +57,26 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 4, "Y" }, Rows("select qty, status from um_invylog where skun = @k", "@k", same).Rows[0].ItemArray);
         }
 
+        [Fact]
+        public void YahooGetAllItemKeepsTheProductNumberOfEachSupplierNumberOfTheExport()
+        {
+            // The export of all items, on Yahoo's file server, that the maker's callback page was told of.
+            string head = NewCode("G", 7), url = "https://tw.scm.yahooapis.com/scmapi/export/" + head + ".csv";
+            Photos(@"\\fileserver.example\materiel", "syncYahoo");
+            Yahoo("Supplier/GetSupplierProduct", "{\"ResponseCode\":\"00000\"}");
+            Answer(Scm, "/scmapi/export/" + head + ".csv", "_", "商品序號,供應商料號\r\n7001," + head + "0102\r\n7002," + head + "01\r\n");
+            Exec("insert into yahoo_itemexport (content) values (@c)", "@c", "{\"FileList\":[\"" + url + "\"]}");
+
+            JobRun run = Run("YahooMall", "Product", "GetYahooAllItem");
+
+            Ok(run);
+            string asked = Sent(run, "Supplier/GetSupplierProduct").Single();
+            Assert.Contains("\"ProductDateEnd\":\"" + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + "\",\"CallbackURL\":\"http://appsfunc.selbevo.example/YahooMall/GetAllItemReturn.aspx\"", asked);
+            // A supplier number of 12: the style's first 8, 001 and the last 4; others are left out.
+            Assert.Equal(new object[] { head + "0010102", "7001", "7001", "0" },
+                Rows("select ukgsku, ukusku, ukusty, ukunum from unskun where uksite = 'YahooMall' and ukgsku like @h || '%'", "@h", head).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+        }
+
         // A Yahoo order of one product: its code, receiver, the SKU as the supplier's number, price and
         // quantity; store pickups name the store, the others an address.
         private static string YahooOrder(string code, string supplierNo, decimal price, int qty, string store = null, string address = null)
