@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -563,39 +561,19 @@ namespace UnionMallSync.Tests
             Assert.Contains("\"value\": \"棉\"", body);
         }
 
-        [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int rename(string from, string to);
-
-        [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int unlink(string path);
-
         // Runs a product job of the style with its pictures on the photo share \\photos.example\productphoto\<style>: colour
-        // 01's views 1 to 5 (small JPEGs), at /photos.example/... where MONO_IOMAP takes System.IO, and under their whole
-        // backslashed names in a working folder, where System.Drawing (libgdiplus, which MONO_IOMAP doesn't map) opens them
-        // (renamed through libc: System.IO would map such a name).
+        // 01's views 1 to 5, where System.IO (Photos) and System.Drawing (RunDrawing) open them.
         private static JobRun RunWithPhotos(string method, string style)
         {
-            string cwd = Environment.CurrentDirectory, work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unionmallsync-1688")).FullName;
-            string share = Directory.CreateDirectory("/photos.example/productphoto/" + style).FullName;
-            using (Bitmap b = new Bitmap(100, 100))
-                for (int i = 1; i <= 5; i++)
-                {
-                    string name = "01_1_2_" + i + "_1000_1000.jpg";
-                    b.Save(Path.Combine(share, name), ImageFormat.Jpeg);
-                    b.Save(Path.Combine(work, name), ImageFormat.Jpeg);
-                    rename(Path.Combine(work, name), work + @"/\\photos.example\productphoto\" + style + @"\" + name);
-                }
-            Environment.CurrentDirectory = work;
+            string[] names = Enumerable.Range(1, 5).Select(i => "01_1_2_" + i + "_1000_1000.jpg").ToArray();
+            string share = Photos(@"\\photos.example\productphoto", style, names);
             try
             {
-                return Run("Alibaba", "Product", method, style);
+                return RunDrawing(() => Run("Alibaba", "Product", method, style), names.Select(n => @"\\photos.example\productphoto\" + style + @"\" + n).ToArray());
             }
             finally
             {
-                Environment.CurrentDirectory = cwd;
                 Directory.Delete(share, true);
-                for (int i = 1; i <= 5; i++)
-                    unlink(work + @"/\\photos.example\productphoto\" + style + @"\01_1_2_" + i + "_1000_1000.jpg");
             }
         }
 
@@ -656,6 +634,25 @@ namespace UnionMallSync.Tests
             Assert.Equal("199.00", (string)info["saleInfo"]["priceRanges"][0]["price"]);
             Assert.Equal("S", (string)info["skuInfos"][0]["attributes"][0]["attributeValue"]);
             Assert.Equal(2, CallsTo(run, "offer.get").Count);
+        }
+
+        [Fact]
+        public void UpdateOnhandOfAStyleWithASkuTheOfferLacksSendsTheOfferWholeAgain()
+        {
+            string offer = NewId(), style = Style(offer);
+            Offer(offer, style, "online", style + "0101", "sp1", "5");
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.modifyStock"), "_", "{\"success\":true}");
+            Uploads(style);
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.edit"), "_", "{\"productID\":" + offer + "}");
+
+            JobRun run = RunWithPhotos("UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(2, (int)StockChange(CallsTo(run, "alibaba.product.modifyStock").Single())["skuStocks"][0]["stockChange"]);
+            Assert.Equal(5, CallsTo(run, "ibank.image.upload").Count);
+            JObject info = JObject.Parse(Field(CallsTo(run, "alibaba.product.edit").Single(), "productInfo"));
+            Assert.Equal(Enumerable.Repeat("http://cbu01.alicdn.com/img/ibank/" + style + ".jpg", 5), info["image"]["images"].Select(u => (string)u));
+            Assert.Equal(new[] { "S", "M" }, info["skuInfos"].Select(k => (string)k["attributes"][0]["attributeValue"]));
         }
 
         // The trade's detail as 1688 gives it: two pieces of a spec at 95 each (190 paid for them), 10 carriage, 200 paid in all.
