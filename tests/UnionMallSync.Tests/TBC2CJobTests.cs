@@ -495,6 +495,40 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UploadProductAddsTheItemOfTheStyleWithItsMainPhotoAndUploadsItsOtherPhotos()
+        {
+            string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
+            long iid = NewIid();
+            Exec("insert into um_style (style, oriprice, defaultcolr) values (@s, 99, '01')", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBC2C', @s, 'Title', @t)", "@s", style, "@t", title);
+            Exec("insert into um_category (site, categoryid, categoryname) values ('TBC2C', @c, 'T恤')", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBC2C', @s, @c)", "@s", style, "@c", cid);
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;棉&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "UploadImageByChannel", Soap("<UploadImageByChannelResponse xmlns=\"http://tempuri.org/\"><UploadImageByChannelResult>http://img.example/" + style + ".jpg</UploadImageByChannelResult></UploadImageByChannelResponse>"));
+            Answer("gw.api.taobao.com", "/router/rest", "taobao.item.add", "{\"item_add_response\":{\"item\":{\"num_iid\":" + iid + "}}}");
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style + "01", Cid = long.Parse(cid), Props = "", Title = title, Price = "99.00",
+                Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+            Sync("ItemUpdateOldExecute", new ItemUpdateResponse());
+            Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
+            string share = @"\\imagesrv.example\productphoto";
+            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            Photos(@"\\files.example\productphoto", style, "SS_0800_1200.jpg");
+
+            JobRun run = InPhotoFolder(new[] { share + "\\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run("TBC2C", "Product", "UploadProduct", style + "01"));
+
+            // The main photo goes with the item (and to the picture space for its address); views 2 to 4 (as the share
+            // lists them) and the style's SS photo follow at positions 2 to 5, each as a copy of its own.
+            Assert.Equal(new[] { "01_1_2_1_1000_1000.jpg" }, Files(run, "taobao.item.add"));
+            Assert.Contains("name=\"pic_path\"\r\nContent-Type: text/plain\r\n\r\nhttp://img.example/" + style + ".jpg\r\n", Body(run, "taobao.item.add"));
+            Assert.Equal(new[] { share + "\\" + style + @"\01_1_2_1_1000_1000.jpg" }, Sent(run, "UploadImageByChannel", "filePath"));
+            Assert.Equal(new[] { "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position"));
+            string[] files = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.All(files.Take(3), f => Assert.Matches(@"^01_1_2_[2-4]_1000_1000\d+\.jpg$", f));
+            Assert.Matches(@"^SS_0800_1200\d+\.jpg$", files[3]);
+        }
+
+        [Fact]
         public void UploadProductOfAStyleWithoutCategoryOnTheShopSaysSoAndAddsNothing()
         {
             string style = NewCode("S", 10);

@@ -150,7 +150,7 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        public void UpdateImageReplacesAllButTheMainPictureOfTheStylesItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
@@ -158,42 +158,70 @@ namespace UnionMallSync.Tests
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
 
-            JobRun run = Run("Taobao", "Product", "UpdateImage", style);
+            JobRun run = RunWithPhotos(style, () => Run("Taobao", "Product", "UpdateImage", style));
 
             Ok(run);
             Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            PhotosUploaded(run, iid);
         }
 
         [Fact]
-        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        public void UpdateImageByPropReplacesAllButTheMainPictureOfEachItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
 
-            JobRun run = Run("Taobao", "Product", "UpdateImageByProp", style);
+            JobRun run = RunWithPhotos(style, () => Run("Taobao", "Product", "UpdateImageByProp", style));
 
             Ok(run);
             Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            PhotosUploaded(run, iid);
+        }
+
+        // Runs a picture job with colour 01's views 1 to 4 of the style on the photo share, and the main picture made of
+        // view 1 where Image.FromFile reads it (InPhotoFolder); the mall takes each upload.
+        private static JobRun RunWithPhotos(string style, Func<JobRun> job)
+        {
+            Photos(@"\\photoserver.example\productphoto", style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            Top("taobao.item.img.upload", "{\"item_img_upload_response\":{\"item_img\":{\"id\":51}}}");
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
+            return InPhotoFolder(new[] { @"\\photoserver.example\productphoto\" + style + @"\01_1_2_1_0800_0800_B2C.jpg" }, job);
+        }
+
+        // The item's five pictures, each uploaded once: the main one (view 1) to the open platform, views 2, 3 and 4
+        // (3 and 4: two views, as the share lists them) and view 1 again through the SyncService.
+        private static void PhotosUploaded(JobRun run, long iid)
+        {
+            Assert.Equal(new[] { "01_1_2_1_0800_0800_B2C.jpg" }, Files(run, "taobao.item.img.upload"));
+            Assert.Contains("name=\"num_iid\"\r\nContent-Type: text/plain\r\n\r\n" + iid + "\r\n", Body(run, "taobao.item.img.upload"));
+            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.Equal(new[] { "01_1_2_2_0800_0800.jpg", "01_1_2_1_0800_0800.jpg" }, new[] { sent[0], sent[3] });
+            Assert.Equal(4, sent.Length);
+            Assert.Equal(2, sent.Skip(1).Take(2).Distinct().Count(f => Regex.IsMatch(f, @"^01_1_2_[1-4]_1000_1000\.jpg$")));
         }
 
         [Fact]
-        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        public void UpdateSkuImageByPropReplacesTheColourPicturesOfTheItemsOnSaleWithEachColoursPhoto()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Photos(@"\\photoserver.example\productphoto", style, "01_1_2_6_1000_1000.jpg", "02_1_2_6_1000_1000.jpg");
             Listed(new Item { NumIid = iid, OuterId = style });
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:01 Black;1627207:28342:02 Red;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Top("taobao.item.propimg.upload", "{\"item_propimg_upload_response\":{\"prop_img\":{\"id\":41}}}");
 
             JobRun run = Run("Taobao", "Product", "UpdateSkuImageByProp");
 
             Ok(run);
             Assert.Equal(new[] { "31" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
-            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "NumIid"));
+            Assert.Equal(new[] { "01_1_2_6_0800_0800_B2C.jpg", "02_1_2_6_0800_0800_B2C.jpg" }, Files(run, "taobao.item.propimg.upload"));
+            Assert.Contains("1627207:28342", (string)run.CallsTo("taobao.item.propimg.upload")[1]["body"]);
         }
 
         [Fact]

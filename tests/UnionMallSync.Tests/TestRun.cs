@@ -239,5 +239,46 @@ namespace UnionMallSync.Tests
                 body = Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(body, @"\s", "")));
             return subject + "\n" + body;
         }
+
+        /// <summary>
+        /// The file names of the files posted (multipart parts) in the run's requests of an API method, in order.
+        /// </summary>
+        internal static string[] Files(JobRun run, string method)
+        {
+            return run.CallsTo(method).SelectMany(c => Regex.Matches(c["body"].ToString(), "filename=\"([^\"]*)\"").Cast<Match>())
+                .Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int rename(string from, string to);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int unlink(string path);
+
+        /// <summary>
+        /// Runs the job in a working folder of its own that holds a small photo under each whole Windows path given
+        /// (\\host\share\style\name): src's own System.Drawing path calls (Image.FromFile) reach libgdiplus, which
+        /// MONO_IOMAP doesn't map, and take such a path as one file name in the working folder (renamed through libc:
+        /// System.IO would map the name).
+        /// </summary>
+        internal static JobRun InPhotoFolder(string[] windowsPaths, Func<JobRun> job)
+        {
+            string cwd = Environment.CurrentDirectory;
+            string work = Photos(Path.GetTempPath(), "unionmallsync-" + Guid.NewGuid().ToString("N"), windowsPaths.Select((p, i) => i + ".jpg").ToArray());
+            for (int i = 0; i < windowsPaths.Length; i++)
+                rename(Path.Combine(work, i + ".jpg"), work + "/" + windowsPaths[i]);
+            Environment.CurrentDirectory = work;
+            try
+            {
+                return job();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                foreach (string p in windowsPaths)
+                    unlink(work + "/" + p);
+                Directory.Delete(work);
+            }
+        }
     }
 }
