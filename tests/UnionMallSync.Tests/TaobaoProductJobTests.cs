@@ -329,22 +329,29 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UploadProductAddsTheProductAndThenTheItemOfTheStyle()
+        public void UploadProductAddsTheProductWithItsMainPhotoAndThenTheItemOfTheStyle()
         {
             string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
             Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TAOBAO', @s, 'Title', @t)", "@s", style, "@t", title);
             Exec("insert into um_category (site, categoryid, categoryname) values ('TAOBAO', @c, 'T恤')", "@c", cid);
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TAOBAO', @s, @c)", "@s", style, "@c", cid);
-            Exec("insert into um_categoryrule (categoryid, productrule) values (@c, '<itemRule><field id=\"prop_13021751\" name=\"货号\" type=\"input\"/></itemRule>')", "@c", cid);
+            Exec("insert into um_categoryrule (categoryid, productrule) values (@c, '<itemRule><field id=\"prop_13021751\" name=\"货号\" type=\"input\"/><field id=\"product_images\" type=\"complex\"><fields><field id=\"product_image_0\" type=\"input\"/></fields></field></itemRule>')", "@c", cid);
+            Top("taobao.picture.upload", "{\"picture_upload_response\":{\"picture\":{\"picture_id\":61,\"picture_path\":\"https://img.example/" + style + ".jpg\"}}}");
             Sync("TmallProductSchemaAddExecute", new TmallProductSchemaAddResponse { AddProductResult = "<itemRule><field id=\"product_id\" type=\"input\"><value>555</value></field></itemRule>" });
             Sync("TmallItemAddSchemaGet", new TmallItemAddSchemaGetResponse { AddItemResult = TitleSchema });
             Sync("TmallItemSchemaAddExecute", new TmallItemSchemaAddResponse());
 
-            JobRun run = Run("Taobao", "Product", "UploadProduct", style + "01");
+            string share = @"\\photoserver.example\productphoto", main = share + @"\" + style + @"\0_1_2_1_0800_0800_B2C.jpg";
+            Photos(share, style, "0_1_2_1_1000_1000.jpg");
+            // The picture upload reads the made photo under the image host's name put before the share path.
+            Photos(@"\\imagehost.example\photoserver.example\productphoto", style, "0_1_2_1_0800_0800_B2C.jpg");
+            JobRun run = InPhotoFolder(new[] { main }, () => Run("Taobao", "Product", "UploadProduct", style + "01"));
 
             Ok(run);
-            Assert.Equal("<itemParam><field id=\"prop_13021751\" type=\"input\" name=\"货号\"><value>" + style.Substring(0, 8) + "</value></field></itemParam>", Sent(run, "TmallProductSchemaAddExecute", "XmlData").Single());
+            Assert.Equal(new[] { "0_1_2_1_0800_0800_B2C.jpg" }, Files(run, "taobao.picture.upload"));
+            Assert.Equal("<itemParam><field id=\"prop_13021751\" type=\"input\" name=\"货号\"><value>" + style.Substring(0, 8) + "</value></field><field id=\"product_images\" type=\"complex\"><complex-values>"
+                + "<field id=\"product_image_0\" type=\"input\"><value>https://img.example/" + style + ".jpg</value></field></complex-values></field></itemParam>", Sent(run, "TmallProductSchemaAddExecute", "XmlData").Single());
             Assert.Equal(new[] { cid, "555" }, Sent(run, "TmallItemSchemaAddExecute", "CategoryId").Concat(Sent(run, "TmallItemSchemaAddExecute", "ProductId")));
             Assert.Contains("<value>" + title + "</value>", Sent(run, "TmallItemSchemaAddExecute", "XmlData").Single());
             Assert.Equal("555", Scalar("select productid from um_itemrule where site = 'TAOBAO' and style = @s", "@s", style));
