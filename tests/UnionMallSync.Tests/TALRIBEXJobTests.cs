@@ -47,12 +47,23 @@ namespace UnionMallSync.Tests
             return iid;
         }
 
-        // Runs a product job of a style that has its (empty) folder on the photo server (under Mono: /photoserver.example).
+        // Runs a product job of a style (default colour 01) with colour 01's views 1 to 4 on the photo share, the main
+        // picture made of view 1 also where Image.FromFile reads it (InPhotoFolder).
         private static JobRun RunWithPhotos(string method, string style, string para)
         {
-            string photos = Directory.CreateDirectory("/photoserver.example/productphoto/" + style).FullName;
-            try { return Run("TALRIBEX", "Product", method, para); }
-            finally { Directory.Delete(photos); }
+            string share = @"\\photoserver.example\productphoto";
+            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            return InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_0800_0800_B2C.jpg" }, () => Run("TALRIBEX", "Product", method, para));
+        }
+
+        // The item's five pictures, each uploaded once through the SyncService: the main one (view 1), views 2, 3 and 4
+        // (3 and 4: two views, as the share lists them) and view 1 again.
+        private static void PhotosUploaded(JobRun run)
+        {
+            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.Equal(new[] { "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800.jpg", "01_1_2_1_0800_0800.jpg" }, new[] { sent[0], sent[1], sent[4] });
+            Assert.Equal(2, sent.Skip(2).Take(2).Distinct().Count(f => Regex.IsMatch(f, @"^01_1_2_[1-4]_1000_1000\.jpg$")));
+            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position"));
         }
 
         [Fact]
@@ -190,56 +201,65 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        public void UpdateImageReplacesAllButTheMainPictureOfTheStylesItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
             JobRun run = RunWithPhotos("UpdateImage", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            PhotosUploaded(run);
         }
 
         [Fact]
-        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        public void UpdateImageByPropReplacesAllButTheMainPictureOfEachItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
             JobRun run = RunWithPhotos("UpdateImageByProp", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            PhotosUploaded(run);
         }
 
         [Fact]
-        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        public void UpdateSkuImageByPropReplacesTheColourPicturesOfTheItemsOnSaleWithEachColoursPhoto()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Photos(@"\\photoserver.example\productphoto", style, "01_1_2_6_1000_1000.jpg", "02_1_2_6_1000_1000.jpg");
             Listed(new Item { NumIid = iid, OuterId = style });
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:01 Black;1627207:28342:02 Red;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemPropimgUploadExecute2", new ItemPropimgUploadResponse());
 
             JobRun run = Run("TALRIBEX", "Product", "UpdateSkuImageByProp");
 
             Ok(run);
             Assert.Equal(new[] { "31" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
-            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "NumIid"));
+            Assert.Equal(new[] { "01_1_2_6_0800_0800_B2C.jpg", "02_1_2_6_0800_0800_B2C.jpg" }, Sent(run, "ItemPropimgUploadExecute2", "FileName"));
+            Assert.Equal(new[] { "1627207:28341", "1627207:28342" }, Sent(run, "ItemPropimgUploadExecute2", "properties_Must"));
         }
 
         // A style with its title on the shop, and its item on the mall (in category 16) as the SyncService gives it.
         private static long TitledItem(string style, string title)
         {
             long iid = MallItem(style);
-            Exec("insert into um_style (style, oriprice, price) values (@s, 99, 99)", "@s", style);
+            Exec("insert into um_style (style, oriprice, price, defaultcolr) values (@s, 99, 99, '01')", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TALRIBEX', @s, 'Title', @t)", "@s", style, "@t", title);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"props\":\"20000:86875590\",\"price\":\"99.00\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
             return iid;
@@ -287,21 +307,29 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UploadProductAddsTheProductAndThenTheItemOfTheStyle()
+        public void UploadProductAddsTheProductWithItsMainPhotoAndThenTheItemOfTheStyle()
         {
             string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
             Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TALRIBEX', @s, 'Title', @t)", "@s", style, "@t", title);
             Exec("insert into um_category (site, categoryid, categoryname) values ('TALRIBEX', @c, 'T恤')", "@c", cid);
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TALRIBEX', @s, @c)", "@s", style, "@c", cid);
-            Exec("insert into um_categoryrule (categoryid, productrule) values (@c, '<itemRule><field id=\"prop_13021751\" name=\"货号\" type=\"input\"/></itemRule>')", "@c", cid);
+            Exec("insert into um_categoryrule (categoryid, productrule) values (@c, '<itemRule><field id=\"prop_13021751\" name=\"货号\" type=\"input\"/><field id=\"product_images\" type=\"complex\"><fields><field id=\"product_image_0\" type=\"input\"/></fields></field></itemRule>')", "@c", cid);
+            Answer(TopHost, TopPath, "taobao.picture.upload", "{\"picture_upload_response\":{\"picture\":{\"picture_id\":61,\"picture_path\":\"https://img.example/" + style + ".jpg\"}}}");
             Sync("TmallProductSchemaAddExecute", new TmallProductSchemaAddResponse { AddProductResult = "<itemRule><field id=\"product_id\" type=\"input\"><value>555</value></field></itemRule>" });
             Sync("TmallItemAddSchemaGet", new TmallItemAddSchemaGetResponse { AddItemResult = TitleSchema });
             Sync("TmallItemSchemaAddExecute", new TmallItemSchemaAddResponse());
 
-            JobRun run = Run("TALRIBEX", "Product", "UploadProduct", style + "01");
+            // The product's picture: the style's photo of colour "0" (as the product schema asks for it), made on the share
+            // and read by Image.FromFile (InPhotoFolder); the picture upload reads the made photo under the image host's name.
+            string share = @"\\photoserver.example\productphoto";
+            Photos(share, style, "0_1_2_1_1000_1000.jpg");
+            Photos(@"\\imagehost.example\photoserver.example\productphoto", style, "0_1_2_1_0800_0800_B2C.jpg");
+            JobRun run = InPhotoFolder(new[] { share + @"\" + style + @"\0_1_2_1_0800_0800_B2C.jpg" }, () => Run("TALRIBEX", "Product", "UploadProduct", style + "01"));
 
             Ok(run);
+            Assert.Equal(new[] { "0_1_2_1_0800_0800_B2C.jpg" }, Files(run, "taobao.picture.upload"));
+            Assert.Contains("<field id=\"product_image_0\" type=\"input\"><value>https://img.example/" + style + ".jpg</value></field>", Sent(run, "TmallProductSchemaAddExecute", "XmlData").Single());
             Assert.Equal(new[] { "86875590" }, Sent(run, "TmallProductSchemaAddExecute", "BrandId"));
             Assert.Equal(new[] { cid, "555" }, Sent(run, "TmallItemSchemaAddExecute", "CategoryId").Concat(Sent(run, "TmallItemSchemaAddExecute", "ProductId")));
             Assert.Contains("<value>" + title + "</value>", Sent(run, "TmallItemSchemaAddExecute", "XmlData").Single());
