@@ -385,48 +385,58 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        public void UpdateImageReplacesAllButTheMainPictureOfTheStylesItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
-            JobRun run = Run("TBUL", "Product", "UpdateImage", style);
+            JobRun run = RunWithPhotos("UpdateImage", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            PhotosUploaded(run);
         }
 
         [Fact]
-        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        public void UpdateImageByPropReplacesAllButTheMainPictureOfEachItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
-            JobRun run = Run("TBUL", "Product", "UpdateImageByProp", style);
+            JobRun run = RunWithPhotos("UpdateImageByProp", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            PhotosUploaded(run);
         }
 
         [Fact]
-        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        public void UpdateSkuImageByPropReplacesTheColourPicturesOfTheItemsOnSaleWithEachColoursPhoto()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Photos(@"\\photoserver.example\productphoto", style, "01_1_2_6_1000_1000.jpg", "02_1_2_6_1000_1000.jpg");
             Listed(new Item { NumIid = iid, OuterId = style });
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:01 Black;1627207:28342:02 Red;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemPropimgUploadExecute2", new ItemPropimgUploadResponse());
 
             JobRun run = Run("TBUL", "Product", "UpdateSkuImageByProp");
 
             Ok(run);
             Assert.Equal(new[] { "31", iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "Id").Concat(Sent(run, "ItemPropimgDeleteExecute2", "NumIid")));
+            Assert.Equal(new[] { "01_1_2_6_0800_0800_B2C.jpg", "02_1_2_6_0800_0800_B2C.jpg" }, Sent(run, "ItemPropimgUploadExecute2", "FileName"));
+            Assert.Equal(new[] { "1627207:28341", "1627207:28342" }, Sent(run, "ItemPropimgUploadExecute2", "properties_Must"));
         }
 
         [Fact]
@@ -449,12 +459,23 @@ namespace UnionMallSync.Tests
             Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", xml);
         }
 
-        // Runs a product job of a style that has its (empty) folder on the photo server (under Mono: /photoserver.example).
+        // Runs a product job of a style (default colour 01) with colour 01's views 1 to 4 on the photo share, the main
+        // picture made of view 1 also where Image.FromFile reads it (InPhotoFolder).
         private static JobRun RunWithPhotos(string method, string style, string para)
         {
-            string photos = Directory.CreateDirectory("/photoserver.example/productphoto/" + style).FullName;
-            try { return Run("TBUL", "Product", method, para); }
-            finally { Directory.Delete(photos); }
+            string share = @"\\photoserver.example\productphoto";
+            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            return InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_0800_0800_B2C.jpg" }, () => Run("TBUL", "Product", method, para));
+        }
+
+        // The item's five pictures, each uploaded once through the SyncService: the main one (view 1), views 2, 3 and 4
+        // (3 and 4: two views, as the share lists them) and view 1 again.
+        private static void PhotosUploaded(JobRun run)
+        {
+            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.Equal(new[] { "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800.jpg", "01_1_2_1_0800_0800.jpg" }, new[] { sent[0], sent[1], sent[4] });
+            Assert.Equal(2, sent.Skip(2).Take(2).Distinct().Count(f => Regex.IsMatch(f, @"^01_1_2_[1-4]_1000_1000\.jpg$")));
+            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position"));
         }
 
         // UpdateProperties runs the same update as UpdateCategory.
@@ -465,7 +486,7 @@ namespace UnionMallSync.Tests
         {
             string style = NewCode("S", 10), title = NewID("T恤"), cid = "16";
             long iid = MallItem(style);
-            Exec("insert into um_style (style, oriprice, price) values (@s, 99, 99)", "@s", style);
+            Exec("insert into um_style (style, oriprice, price, defaultcolr) values (@s, 99, 99, '01')", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBUL', @s, 'Title', @t)", "@s", style, "@t", title);
             Exec("insert into um_category (site, categoryid, categoryname) select 'TBUL', @c, 'T恤' where not exists (select 1 from um_category where site = 'TBUL' and categoryid = @c and categorytype = 0)", "@c", cid);
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBUL', @s, @c)", "@s", style, "@c", cid);
@@ -481,11 +502,11 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UploadProductAddsTheProductAndThenTheItemOfTheStyleInItsCategory()
+        public void UploadProductAddsTheProductAndThenTheItemOfTheStyleWithItsPhotosInItsCategory()
         {
             string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
             long iid = NewIid();
-            Exec("insert into um_style (style, oriprice, price) values (@s, 398, 199)", "@s", style);
+            Exec("insert into um_style (style, oriprice, price, defaultcolr) values (@s, 398, 199, '01')", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBUL', @s, 'Title', @t)", "@s", style, "@t", title);
             Exec("insert into um_category (site, categoryid, categoryname) values ('TBUL', @c, 'T恤')", "@c", cid);
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBUL', @s, @c)", "@s", style, "@c", cid);
@@ -494,6 +515,9 @@ namespace UnionMallSync.Tests
             Sync("ItemAddExecute2", new ItemAddResponse { Item = new Item { NumIid = iid, OuterId = style } });
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, Cid = long.Parse(cid), Props = "", Title = title, Price = "199.00",
                 Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+            Sync("ItemUpdateOldExecute", new ItemUpdateResponse());
+            Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
             JobRun run = RunWithPhotos("UploadProduct", style, style + "01");
 
@@ -501,6 +525,11 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { "199.00" }, Sent(run, "ProductAddExecute2", "price"));
             Assert.Equal(new[] { cid, "555", title, "<p>详情</p>" }, Sent(run, "ItemAddExecute2", "cid_must").Concat(Sent(run, "ItemAddExecute2", "productId"))
                 .Concat(Sent(run, "ItemAddExecute2", "title_must")).Concat(Sent(run, "ItemAddExecute2", "desc_must")));
+            // The main photo (view 1) goes with the product and the item; views 2, 3 and 4 and view 1 again follow at 2 to 5.
+            Assert.Equal(new[] { "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_1_0800_0800_B2C.jpg" }, Sent(run, "ProductAddExecute2", "FileName").Concat(Sent(run, "ItemAddExecute2", "FileName")));
+            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.Equal(new[] { "01_1_2_2_0800_0800.jpg", "01_1_2_1_0800_0800.jpg" }, new[] { sent[0], sent[3] });
+            Assert.Equal(new[] { "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position"));
         }
 
         [Fact]
