@@ -423,7 +423,7 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        public void UpdateImageReplacesAllButTheMainPictureOfTheStylesItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
@@ -431,46 +431,77 @@ namespace UnionMallSync.Tests
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
             Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":12}}}");
 
-            JobRun run = Run("TBC2C", "Product", "UpdateImage", style);
+            JobRun run = RunWithPhotos("UpdateImage", style);
 
             Ok(run);
             string[] deleted = run.CallsTo("taobao.item.img.delete").Select(c => Regex.Match(c["body"].ToString(), @"(?:^|&)id=(\d+)").Groups[1].Value).ToArray();
             Assert.Equal(new[] { "12", "13" }, deleted);
+            PhotosUploaded(run);
         }
 
         [Fact]
-        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        public void UpdateImageByPropReplacesAllButTheMainPictureOfEachItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
             Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":22}}}");
 
-            JobRun run = Run("TBC2C", "Product", "UpdateImageByProp", style);
+            JobRun run = RunWithPhotos("UpdateImageByProp", style);
 
             Ok(run);
             Assert.Contains("id=22", Body(run, "taobao.item.img.delete"));
             Assert.Single(run.CallsTo("taobao.item.img.delete"));
+            PhotosUploaded(run);
+        }
+
+        // Runs a picture job of a style with colour 01's views 1 to 4 on the shop's photo share and its SS photo on the
+        // files share; the main photo (view 1) also where Image.FromFile reads it (InPhotoFolder). The mall takes each upload.
+        private static JobRun RunWithPhotos(string method, string style)
+        {
+            string share = @"\\imagesrv.example\productphoto";
+            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            Photos(@"\\files.example\productphoto", style, "SS_0800_1200.jpg");
+            Top("taobao.item.img.upload", "{\"item_img_upload_response\":{\"item_img\":{\"id\":51}}}");
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
+            return InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run("TBC2C", "Product", method, style));
+        }
+
+        // The main photo (view 1) to the open platform, then through the SyncService views 2, 3 and 4 (3 and 4: two views, as
+        // the share lists them) and the SS photo at positions 2 to 5; each a copy of its own (the time in its name).
+        private static void PhotosUploaded(JobRun run)
+        {
+            Assert.Matches(@"^01_1_2_1_1000_1000\d+\.jpg$", Files(run, "taobao.item.img.upload").Single());
+            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.Equal(new[] { "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position").Take(4));
+            Assert.Matches(@"^01_1_2_2_1000_1000\d+\.jpg$", sent[0]);
+            Assert.All(sent.Skip(1).Take(2), f => Assert.Matches(@"^01_1_2_[1-4]_1000_1000\d+\.jpg$", f));
+            Assert.Matches(@"^SS_0800_1200\d+\.jpg$", sent[3]);
         }
 
         [Fact]
-        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        public void UpdateSkuImageByPropReplacesTheColourPicturesOfTheItemsOnSaleWithEachColoursPhoto()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Photos(@"\\imagesrv.example\productphoto", style, "01_1_2_1_1000_1000.jpg", "02_1_2_1_1000_1000.jpg");
             Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { new Item { NumIid = iid, OuterId = style } } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
             Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
             Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = new List<Sku>() });
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:01 Black;1627207:28342:02 Red;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemPropimgUploadExecute2", new ItemPropimgUploadResponse());
 
             JobRun run = Run("TBC2C", "Product", "UpdateSkuImageByProp");
 
             Ok(run);
             Assert.Equal(new[] { "31" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "NumIid"));
+            Assert.Equal(new[] { "01_1_2_1_1000_1000.jpg", "02_1_2_1_1000_1000.jpg" }, Sent(run, "ItemPropimgUploadExecute2", "FileName"));
+            Assert.Equal(new[] { "1627207:28341", "1627207:28342" }, Sent(run, "ItemPropimgUploadExecute2", "properties_Must"));
         }
 
         [Fact]
