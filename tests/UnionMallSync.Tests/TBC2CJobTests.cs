@@ -525,6 +525,32 @@ namespace UnionMallSync.Tests
             Assert.Contains("更新内页成功|", run.Log);
         }
 
+        // UpdateProperties runs the same update as UpdateCategory.
+        [Theory]
+        [InlineData("UpdateCategory")]
+        [InlineData("UpdateProperties")]
+        public void UpdateCategoryReadsTheMainPhotoAndSendsTheTitleAndDescToTheItemInTheStylesCategory(string job)
+        {
+            string style = NewCode("S", 10), title = NewID("T恤");
+            long iid = MallItem(style);
+            Exec("insert into um_style (style, oriprice, defaultcolr) values (@s, 99, '01')", "@s", style);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBC2C', @s, 'Title', @t)", "@s", style, "@t", title);
+            Exec("insert into um_category (site, categoryid, categoryname) select 'TBC2C', '16', 'T恤' where not exists (select 1 from um_category where site = 'TBC2C' and categoryid = '16' and categorytype = 0)");
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBC2C', @s, '16')", "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"cid\":16,\"props\":\"\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
+            Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;棉&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+            string share = @"\\imagesrv.example\productphoto";
+            Photos(share, style, "01_1_2_1_1000_1000.jpg");
+
+            JobRun run = InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run("TBC2C", "Product", job, style));
+
+            Ok(run);
+            Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
+            Assert.Equal(new[] { title }, Sent(run, "ItemUpdateExecute2", "title"));
+            Assert.Equal(new[] { "<p>棉</p>" }, Sent(run, "ItemUpdateExecute2", "desc"));
+        }
+
         [Fact]
         public void UploadProductAddsTheItemOfTheStyleWithItsMainPhotoAndUploadsItsOtherPhotos()
         {
