@@ -422,7 +422,7 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UpdateImageDeletesAllButTheMainPictureOfTheStylesItem()
+        public void UpdateImageReplacesAllButTheMainPictureOfTheStylesItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
@@ -430,46 +430,83 @@ namespace UnionMallSync.Tests
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
             Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":12}}}");
 
-            JobRun run = Run(Site, "Product", "UpdateImage", style);
+            JobRun run = RunWithPhotos("UpdateImage", style, style);
 
             Ok(run);
             string[] deleted = run.CallsTo("taobao.item.img.delete").Select(c => Regex.Match(c["body"].ToString(), @"(?:^|&)id=(\d+)").Groups[1].Value).ToArray();
             Assert.Equal(new[] { "12", "13" }, deleted);
+            PhotosUploaded(run);
         }
 
         [Fact]
-        public void UpdateImageByPropDeletesAllButTheMainPictureOfEachItem()
+        public void UpdateImageByPropReplacesAllButTheMainPictureOfEachItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
             Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":22}}}");
 
-            JobRun run = Run(Site, "Product", "UpdateImageByProp", style);
+            JobRun run = RunWithPhotos("UpdateImageByProp", style, style);
 
             Ok(run);
             Assert.Contains("id=22", Body(run, "taobao.item.img.delete"));
             Assert.Single(run.CallsTo("taobao.item.img.delete"));
+            PhotosUploaded(run);
+        }
+
+        // Runs a product job of a style with colour 01's views 1 to 4 on the shop's photo share and its SS photo on the
+        // files share; the main photo (view 1) also where Image.FromFile reads it (InPhotoFolder). The mall takes each upload.
+        private static JobRun RunWithPhotos(string method, string style, string para)
+        {
+            string share = @"\\photohost.example\productphoto";
+            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            Photos(@"\\files.example\productphoto", style, "SS_0800_1200.jpg");
+            Top("taobao.item.img.upload", "{\"item_img_upload_response\":{\"item_img\":{\"id\":51}}}");
+            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
+            return InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run(Site, "Product", method, para));
+        }
+
+        // The main photo (view 1) to the open platform, and the others (MorePhotosUploaded).
+        private static void PhotosUploaded(JobRun run)
+        {
+            Assert.Matches(@"^01_1_2_1_1000_1000\d+\.jpg$", Files(run, "taobao.item.img.upload").Single());
+            MorePhotosUploaded(run);
+        }
+
+        // Through the SyncService views 2, 3 and 4 (3 and 4: two views, as the share lists them) and the SS photo at
+        // positions 2 to 5; each a copy of its own (the time in its name).
+        private static void MorePhotosUploaded(JobRun run)
+        {
+            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.Equal(new[] { "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position").Take(4));
+            Assert.Matches(@"^01_1_2_2_1000_1000\d+\.jpg$", sent[0]);
+            Assert.All(sent.Skip(1).Take(2), f => Assert.Matches(@"^01_1_2_[1-4]_1000_1000\d+\.jpg$", f));
+            Assert.Matches(@"^SS_0800_1200\d+\.jpg$", sent[3]);
         }
 
         [Fact]
-        public void UpdateSkuImageByPropDeletesTheColourPicturesOfTheItemsOnSale()
+        public void UpdateSkuImageByPropReplacesTheColourPicturesOfTheItemsOnSaleWithEachColoursPhoto()
         {
             string style = NewCode("S", 10);
             long iid = MallItem(style);
+            Photos(@"\\photohost.example\productphoto", style, "01_1_2_1_1000_1000.jpg", "02_1_2_1_1000_1000.jpg");
             Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { Items = new List<Item> { new Item { NumIid = iid, OuterId = style } } }, new ItemsOnsaleGetResponse { Items = new List<Item>() });
             Sync("ItemsInventoryGetExecute2", new ItemsInventoryGetResponse { Items = new List<Item>() });
             Sync("ItemSkusGetExecute2", new ItemSkusGetResponse { Skus = new List<Sku>() });
-            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:Black;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:01 Black;1627207:28342:02 Red;\",\"prop_imgs\":{\"prop_img\":[{\"id\":31}]}}"));
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Sync("ItemPropimgUploadExecute2", new ItemPropimgUploadResponse());
 
             JobRun run = Run(Site, "Product", "UpdateSkuImageByProp");
 
             Ok(run);
             Assert.Equal(new[] { "31" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemPropimgDeleteExecute2", "NumIid"));
+            Assert.Equal(new[] { "01_1_2_1_1000_1000.jpg", "02_1_2_1_1000_1000.jpg" }, Sent(run, "ItemPropimgUploadExecute2", "FileName"));
+            Assert.Equal(new[] { "1627207:28341", "1627207:28342" }, Sent(run, "ItemPropimgUploadExecute2", "properties_Must"));
         }
 
         [Fact]
@@ -500,7 +537,7 @@ namespace UnionMallSync.Tests
         {
             string style = NewCode("S", 10), title = NewID("T恤");
             long iid = MallItem(style);
-            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+            Exec("insert into um_style (style, oriprice, defaultcolr) values (@s, 99, '01')", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBC2C', @s, 'Title', @t)", "@s", style, "@t", title);
             Exec("insert into um_category (site, categoryid, categoryname) select 'TBC2C', '16', 'T恤' where not exists (select 1 from um_category where site = 'TBC2C' and categoryid = '16' and categorytype = 0)");
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBC2C', @s, '16')", "@s", style);
@@ -508,11 +545,7 @@ namespace UnionMallSync.Tests
             Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;棉&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
             Sync("ItemUpdateExecute2", new ItemUpdateResponse());
 
-            // The style's (empty) folder on the photo server (under Mono: /photohost.example).
-            string photos = Directory.CreateDirectory("/photohost.example/productphoto/" + style).FullName;
-            JobRun run;
-            try { run = Run(Site, "Product", job, style); }
-            finally { Directory.Delete(photos); }
+            JobRun run = RunWithPhotos(job, style, style);
 
             Ok(run);
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
@@ -522,11 +555,11 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void UploadProductAddsTheItemOfTheStyleInItsCategoryOnSale()
+        public void UploadProductAddsTheItemOfTheStyleWithItsPhotosInItsCategoryOnSale()
         {
             string style = NewCode("S", 10), title = NewID("T恤"), cid = NewIid().ToString();
             long iid = NewIid();
-            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", style);
+            Exec("insert into um_style (style, oriprice, defaultcolr) values (@s, 99, '01')", "@s", style);
             Exec("insert into um_stylesetting (site, style, skey, svalue) values ('TBC2C', @s, 'Title', @t)", "@s", style, "@t", title);
             Exec("insert into um_category (site, categoryid, categoryname) values ('TBC2C', @c, 'T恤')", "@c", cid);
             Exec("insert into um_stylecategory (site, styleid, categoryid) values ('TBC2C', @s, @c)", "@s", style, "@c", cid);
@@ -535,10 +568,9 @@ namespace UnionMallSync.Tests
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style + "01", Cid = long.Parse(cid), Props = "", Title = title, Price = "99.00",
                 Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
 
-            string photos = Directory.CreateDirectory("/photohost.example/productphoto/" + style).FullName;
-            JobRun run;
-            try { run = Run(Site, "Product", "UploadProduct", style + "01"); }
-            finally { Directory.Delete(photos); }
+            JobRun run = RunWithPhotos("UploadProduct", style, style + "01");
+            Assert.Equal(new[] { "01_1_2_1_1000_1000.jpg" }, Sent(run, "ItemAddExecute2", "FileName"));
+            MorePhotosUploaded(run);
 
             Ok(run);
             Assert.Equal(new[] { cid, title, "99.00", style + "01" }, new[] { "cid_must", "title_must", "price_must", "outerId" }.SelectMany(e => Sent(run, "ItemAddExecute2", e)));
