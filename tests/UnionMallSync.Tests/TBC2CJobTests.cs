@@ -431,7 +431,7 @@ namespace UnionMallSync.Tests
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
             Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":12}}}");
 
-            JobRun run = RunWithPhotos("UpdateImage", style);
+            JobRun run = RunWithPhotos("UpdateImage", style, style);
 
             Ok(run);
             string[] deleted = run.CallsTo("taobao.item.img.delete").Select(c => Regex.Match(c["body"].ToString(), @"(?:^|&)id=(\d+)").Groups[1].Value).ToArray();
@@ -450,7 +450,7 @@ namespace UnionMallSync.Tests
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
             Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":22}}}");
 
-            JobRun run = RunWithPhotos("UpdateImageByProp", style);
+            JobRun run = RunWithPhotos("UpdateImageByProp", style, style);
 
             Ok(run);
             Assert.Contains("id=22", Body(run, "taobao.item.img.delete"));
@@ -458,23 +458,29 @@ namespace UnionMallSync.Tests
             PhotosUploaded(run);
         }
 
-        // Runs a picture job of a style with colour 01's views 1 to 4 on the shop's photo share and its SS photo on the
+        // Runs a product job of a style with colour 01's views 1 to 4 on the shop's photo share and its SS photo on the
         // files share; the main photo (view 1) also where Image.FromFile reads it (InPhotoFolder). The mall takes each upload.
-        private static JobRun RunWithPhotos(string method, string style)
+        private static JobRun RunWithPhotos(string method, string style, string para)
         {
             string share = @"\\imagesrv.example\productphoto";
             Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
             Photos(@"\\files.example\productphoto", style, "SS_0800_1200.jpg");
             Top("taobao.item.img.upload", "{\"item_img_upload_response\":{\"item_img\":{\"id\":51}}}");
             Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
-            return InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run("TBC2C", "Product", method, style));
+            return InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run("TBC2C", "Product", method, para));
         }
 
-        // The main photo (view 1) to the open platform, then through the SyncService views 2, 3 and 4 (3 and 4: two views, as
-        // the share lists them) and the SS photo at positions 2 to 5; each a copy of its own (the time in its name).
+        // The main photo (view 1) to the open platform, and the others (MorePhotosUploaded).
         private static void PhotosUploaded(JobRun run)
         {
             Assert.Matches(@"^01_1_2_1_1000_1000\d+\.jpg$", Files(run, "taobao.item.img.upload").Single());
+            MorePhotosUploaded(run);
+        }
+
+        // Through the SyncService views 2, 3 and 4 (3 and 4: two views, as the share lists them) and the SS photo at
+        // positions 2 to 5; each a copy of its own (the time in its name).
+        private static void MorePhotosUploaded(JobRun run)
+        {
             string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
             Assert.Equal(new[] { "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position").Take(4));
             Assert.Matches(@"^01_1_2_2_1000_1000\d+\.jpg$", sent[0]);
@@ -540,10 +546,8 @@ namespace UnionMallSync.Tests
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"cid\":16,\"props\":\"\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
             Answer("127.0.0.1", "/UnionMallSync/MALLHTML/WS", "GetHtml", Soap("<GetHtmlResponse xmlns=\"http://tempuri.org/\"><GetHtmlResult>&lt;p&gt;棉&lt;/p&gt;</GetHtmlResult></GetHtmlResponse>"));
             Sync("ItemUpdateExecute2", new ItemUpdateResponse());
-            string share = @"\\imagesrv.example\productphoto";
-            Photos(share, style, "01_1_2_1_1000_1000.jpg");
 
-            JobRun run = InPhotoFolder(new[] { share + @"\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run("TBC2C", "Product", job, style));
+            JobRun run = RunWithPhotos(job, style, style);
 
             Ok(run);
             Assert.Equal(new[] { iid.ToString() }, Sent(run, "ItemUpdateExecute2", "numIID_Must"));
@@ -567,22 +571,16 @@ namespace UnionMallSync.Tests
                 Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
             Sync("ItemUpdateOldExecute", new ItemUpdateResponse());
             Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
-            Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
-            string share = @"\\imagesrv.example\productphoto";
-            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
-            Photos(@"\\files.example\productphoto", style, "SS_0800_1200.jpg");
 
-            JobRun run = InPhotoFolder(new[] { share + "\\" + style + @"\01_1_2_1_1000_1000.jpg" }, () => Run("TBC2C", "Product", "UploadProduct", style + "01"));
+            JobRun run = RunWithPhotos("UploadProduct", style, style + "01");
 
+            Ok(run);
             // The main photo goes with the item (and to the picture space for its address); views 2 to 4 (as the share
             // lists them) and the style's SS photo follow at positions 2 to 5, each as a copy of its own.
             Assert.Equal(new[] { "01_1_2_1_1000_1000.jpg" }, Files(run, "taobao.item.add"));
             Assert.Contains("name=\"pic_path\"\r\nContent-Type: text/plain\r\n\r\nhttp://img.example/" + style + ".jpg\r\n", Body(run, "taobao.item.add"));
-            Assert.Equal(new[] { share + "\\" + style + @"\01_1_2_1_1000_1000.jpg" }, Sent(run, "UploadImageByChannel", "filePath"));
-            Assert.Equal(new[] { "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position"));
-            string[] files = Sent(run, "ItemImgUploadExecute2", "FileName");
-            Assert.All(files.Take(3), f => Assert.Matches(@"^01_1_2_[2-4]_1000_1000\d+\.jpg$", f));
-            Assert.Matches(@"^SS_0800_1200\d+\.jpg$", files[3]);
+            Assert.Equal(new[] { @"\\imagesrv.example\productphoto\" + style + @"\01_1_2_1_1000_1000.jpg" }, Sent(run, "UploadImageByChannel", "filePath"));
+            MorePhotosUploaded(run);
         }
 
         [Fact]
