@@ -248,6 +248,15 @@ namespace UnionMallSync.Tests
             return "HTTP 302\nLocation: " + url + "\n\n";
         }
 
+        /// <summary>
+        /// The file names of the files posted (multipart parts) in the run's requests of an API method, in order.
+        /// </summary>
+        internal static string[] Files(JobRun run, string method)
+        {
+            return run.CallsTo(method).SelectMany(c => Regex.Matches(c["body"].ToString(), "filename=\"([^\"]*)\"").Cast<Match>())
+                .Select(m => m.Groups[1].Value).ToArray();
+        }
+
         [System.Runtime.InteropServices.DllImport("libc")]
         private static extern int rename(string from, string to);
 
