@@ -78,7 +78,7 @@ namespace UnionMallSync.Tests
             string cwd = Environment.CurrentDirectory, work = Path.Combine(Path.GetTempPath(), "umsync-3g");
             Directory.CreateDirectory(Path.Combine(work, "c:/3G"));
             File.WriteAllBytes(Path.Combine(work, "c:/3G/private.dsa.java.key"), Convert.FromBase64String(DsaKey));
-            string photos = style == null ? null : Directory.CreateDirectory("/photoserver.example/productphoto/" + style).FullName;
+            string photos = style == null ? null : Photos(@"\\photoserver.example\productphoto", style);
             Environment.CurrentDirectory = work;
             try
             {

@@ -269,7 +269,7 @@ namespace UnionMallSync.Tests
             string cwd = Environment.CurrentDirectory, work = Path.Combine(Path.GetTempPath(), "umsync-pdd");
             Directory.CreateDirectory(Path.Combine(work, "D:/PDDProduct/补色补码"));
             Directory.CreateDirectory("/files.example/workpage/PDD");
-            string photos = Directory.CreateDirectory("/files.example/productphoto/" + style).FullName;
+            string photos = Photos(@"\\files.example\productphoto", style);
             Environment.CurrentDirectory = work;
             try
             {
