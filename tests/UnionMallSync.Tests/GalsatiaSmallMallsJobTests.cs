@@ -302,9 +302,9 @@ namespace UnionMallSync.Tests
         {
             string style = NewCode("D", 10), split = NewCode("S", 10);
             Exec("insert into essplt (spstyl, spskun, sporig) values (@s, @s || '01M', @n || '05M')", "@s", style, "@n", split);
-            // The photo share \\photohost.example\... is /photohost.example/... here (MONO_IOMAP).
-            string photos = Directory.CreateDirectory("/photohost.example/productphoto/" + style).FullName;
-            string sources = Directory.CreateDirectory("/photohost.example/PhotoSource/" + style).FullName;
+            // The photo share \\photohost.example\... is /photohost.example/... here (MONO_IOMAP); each file holds a mark of its own.
+            string photos = Photos(@"\\photohost.example\productphoto", style);
+            string sources = Photos(@"\\photohost.example\PhotoSource", style);
             File.WriteAllText(Path.Combine(photos, "01_front.jpg"), "f");
             File.WriteAllText(Path.Combine(photos, "02_front.jpg"), "o");
             File.WriteAllText(Path.Combine(sources, "phcolr01_a.jpg"), "s");
@@ -466,10 +466,10 @@ namespace UnionMallSync.Tests
         }
 
         // The style's photos on the share \\fileserver.example\productphoto (here /fileserver.example/productphoto, MONO_IOMAP):
-        // two of colour 01 (the main one _1_2_1_), one of colour 02; the job runs, then the photos go.
+        // two of colour 01 (the main one _1_2_1_), one of colour 02, each holding its name; the job runs, then the photos go.
         private static JobRun WithPhotos(string style, string method)
         {
-            string photos = Directory.CreateDirectory("/fileserver.example/productphoto/" + style).FullName;
+            string photos = Photos(@"\\fileserver.example\productphoto", style);
             foreach (string name in new[] { "01_1_2_1_1000_1000.jpg", "01_1_3_1_1000_1000.jpg", "02_1_2_1_1000_1000.jpg" })
                 File.WriteAllText(Path.Combine(photos, name), name);
             try
