@@ -394,11 +394,11 @@ namespace UnionMallSync.Tests
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
             Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
-            JobRun run = RunWithPhotos("UpdateImage", style, style);
+            JobRun run = RunWithColourPhotos("TBUL", "UpdateImage", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
-            PhotosUploaded(run);
+            SyncPhotosUploaded(run);
         }
 
         [Fact]
@@ -413,11 +413,11 @@ namespace UnionMallSync.Tests
             Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
             Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
-            JobRun run = RunWithPhotos("UpdateImageByProp", style, style);
+            JobRun run = RunWithColourPhotos("TBUL", "UpdateImageByProp", style, style);
 
             Ok(run);
             Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
-            PhotosUploaded(run);
+            SyncPhotosUploaded(run);
         }
 
         [Fact]
@@ -459,25 +459,6 @@ namespace UnionMallSync.Tests
             Assert.Contains("<field id=\"title\" type=\"input\" name=\"标题\"><value>" + title + "</value></field>", xml);
         }
 
-        // Runs a product job of a style (default colour 01) with colour 01's views 1 to 4 on the photo share, the main
-        // picture made of view 1 also where Image.FromFile reads it (RunDrawing).
-        private static JobRun RunWithPhotos(string method, string style, string para)
-        {
-            string share = @"\\photoserver.example\productphoto";
-            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
-            return RunDrawing(() => Run("TBUL", "Product", method, para), share + @"\" + style + @"\01_1_2_1_0800_0800_B2C.jpg");
-        }
-
-        // The item's five pictures, each uploaded once through the SyncService: the main one (view 1), views 2, 3 and 4
-        // (3 and 4: two views, as the share lists them) and view 1 again.
-        private static void PhotosUploaded(JobRun run)
-        {
-            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
-            Assert.Equal(new[] { "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800.jpg", "01_1_2_1_0800_0800.jpg" }, new[] { sent[0], sent[1], sent[4] });
-            Assert.Equal(2, sent.Skip(2).Take(2).Distinct().Count(f => Regex.IsMatch(f, @"^01_1_2_[1-4]_1000_1000\.jpg$")));
-            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position"));
-        }
-
         // UpdateProperties runs the same update as UpdateCategory.
         [Theory]
         [InlineData("UpdateCategory")]
@@ -494,7 +475,7 @@ namespace UnionMallSync.Tests
             Answer(SyncHost, "/UnionMallSync/MALLHTML/WS", "GetTaoBaoSuggestStyles", Soap("<GetTaoBaoSuggestStylesResponse xmlns=\"http://tempuri.org/\"><GetTaoBaoSuggestStylesResult>搭配\n推荐</GetTaoBaoSuggestStylesResult></GetTaoBaoSuggestStylesResponse>"));
             Sync("ItemUpdateExecute2", new ItemUpdateResponse());
 
-            JobRun run = RunWithPhotos(job, style, style);
+            JobRun run = RunWithColourPhotos("TBUL", job, style, style);
 
             Ok(run);
             Assert.Equal(new[] { iid.ToString(), title, style.Substring(0, 8) + ",SOLDARIO/torvano" }, Sent(run, "ItemUpdateExecute2", "numIID_Must").Concat(Sent(run, "ItemUpdateExecute2", "title"))
@@ -519,7 +500,7 @@ namespace UnionMallSync.Tests
             Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
             Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
-            JobRun run = RunWithPhotos("UploadProduct", style, style + "01");
+            JobRun run = RunWithColourPhotos("TBUL", "UploadProduct", style, style + "01");
 
             Ok(run);
             Assert.Equal(new[] { "199.00" }, Sent(run, "ProductAddExecute2", "price"));

@@ -278,8 +278,7 @@ namespace UnionMallSync.Tests
                 if (File.Exists(mapped))
                     File.Copy(mapped, copy, true);
                 else
-                    using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(40, 40))
-                        b.Save(copy, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    Photos(work, "", "copy.jpg");
                 rename(copy, work + "/" + name);
             }
             Environment.CurrentDirectory = work;
@@ -293,6 +292,25 @@ namespace UnionMallSync.Tests
                 foreach (string name in windowsNames)
                     unlink(work + "/" + name);
             }
+        }
+
+        // Runs a product job of a Taobao-family shop (MIBERA, TALRIBEX, TBUL) for a style (default colour 01) with colour 01's
+        // views 1 to 4 on the photo share, the main picture made of view 1 also where Image.FromFile reads it (RunDrawing).
+        internal static JobRun RunWithColourPhotos(string site, string method, string style, string para)
+        {
+            string share = @"\\photoserver.example\productphoto";
+            Photos(share, style, "01_1_2_1_1000_1000.jpg", "01_1_2_2_1000_1000.jpg", "01_1_2_3_1000_1000.jpg", "01_1_2_4_1000_1000.jpg");
+            return RunDrawing(() => Run(site, "Product", method, para), share + @"\" + style + @"\01_1_2_1_0800_0800_B2C.jpg");
+        }
+
+        // The item's five pictures, each uploaded once through the SyncService: the main one (view 1), views 2, 3 and 4
+        // (3 and 4: two views, as the share lists them) and view 1 again.
+        internal static void SyncPhotosUploaded(JobRun run)
+        {
+            string[] sent = Sent(run, "ItemImgUploadExecute2", "FileName");
+            Assert.Equal(new[] { "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800.jpg", "01_1_2_1_0800_0800.jpg" }, new[] { sent[0], sent[1], sent[4] });
+            Assert.Equal(2, sent.Skip(2).Take(2).Distinct().Count(f => Regex.IsMatch(f, @"^01_1_2_[1-4]_1000_1000\.jpg$")));
+            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Sent(run, "ItemImgUploadExecute2", "position"));
         }
     }
 }
