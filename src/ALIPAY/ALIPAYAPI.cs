@@ -153,14 +153,18 @@ namespace UnionMallSync.ALIPAY
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(verifyUrl);
                 request.Timeout = timeout;
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, Encoding.Default);
-                StringBuilder stringBuilder = new StringBuilder();
-                //只会读一次
-                if (reader.Peek() != -1)
-                    stringBuilder.Append(reader.ReadLine());
-                result = stringBuilder.ToString();
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    Stream stream = response.GetResponseStream();
+                    using (StreamReader reader = new StreamReader(stream, Encoding.Default))
+                    {
+                        StringBuilder stringBuilder = new StringBuilder();
+                        //只会读一次
+                        if (reader.Peek() != -1)
+                            stringBuilder.Append(reader.ReadLine());
+                        result = stringBuilder.ToString();
+                    }
+                }
 
             }
             catch (Exception ex)
@@ -228,9 +232,10 @@ namespace UnionMallSync.ALIPAY
             if (!string.IsNullOrEmpty(parameterlist))
             {
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(parameterlist);
-                HttpWebResponse res = (HttpWebResponse)req.GetResponse();
-                Stream s = res.GetResponseStream();
-                XmlTextReader reader = new XmlTextReader(s);
+                using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
+                using (Stream s = res.GetResponseStream())
+                using (XmlTextReader reader = new XmlTextReader(s))
+                {
                 reader.DtdProcessing = DtdProcessing.Prohibit;
                 reader.XmlResolver = null;
                 //提取返回xml文件中的参数
@@ -246,6 +251,7 @@ namespace UnionMallSync.ALIPAY
                             listxml.Add(name + "=" + reader.Value);
                         }
                     }
+                }
                 }
                 //判断sign参数签名
                 foreach (var item in listxml)
@@ -296,9 +302,9 @@ namespace UnionMallSync.ALIPAY
                     sb.Append(ALIPAYSetting.Key);
                     sign_down = GetMD5(sb.ToString());
                 }
-                // A result other than "T" or "F" leaves sign_down empty, so this passes only if no
-                // sign was found either.
-                if (sign_on.Trim() == sign_down.Trim())
+                // A result other than "T" or "F" leaves sign_down empty, and a reply without a
+                // sign never passes.
+                if (!string.IsNullOrEmpty(sign_on.Trim()) && sign_on.Trim() == sign_down.Trim())
                 {
                     flag = true;
                 }
