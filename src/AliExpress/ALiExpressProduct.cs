@@ -203,6 +203,12 @@ namespace UnionMallSync.AliExpress
             if (useJustshuitan == "N")
             {
                 AliExpress aliExpressItem = GetCurAliExpressProductItem(productID);
+                if (aliExpressItem.errmsg != null)
+                {
+                    message = aliExpressItem.errmsg;
+                    Log(style + "更新库存。信息：" + message, "F");
+                    return false;
+                }
                 // SKU codes from the back office are matched against the marketplace skuCode; a
                 // back-office SKU with no matching listing SKU is skipped silently.
                 JArray jarrySku = JArray.Parse(aliExpressItem.aeopAeProductSKUs.ToString());
@@ -2396,7 +2402,12 @@ namespace UnionMallSync.AliExpress
                         skuStocks.Append("\"" + jojt["id"].ToString() + "\":" + dr[0]["invy"].ToString() + ",");
                     }
                 }
-                // If no SKU matched, the builder is empty and Substring(0, -1) throws.
+                // If no SKU matched, the builder is empty and nothing is sent.
+                if (skuStocks.Length == 0)
+                {
+                    Log(AliExpressSetting.UNION_MALL_NAME + ":" + styleID + "没有匹配的SKU库存");
+                    return;
+                }
                 string stockjson = "{" + skuStocks.ToString().Substring(0, skuStocks.ToString().Length - 1) + "}";
                 JObject jostock = JObject.Parse(stockjson);
 
@@ -2668,10 +2679,10 @@ namespace UnionMallSync.AliExpress
 
                 filepath = System.IO.Directory.GetFiles(mainpic, whiteTop);
                 int reputecount = filepath.Length;
-                // The _B2C front views are read, and the next line reads them again when there are
-                // more of them than plain ones; otherwise the _B2C list is still used.
-                filepath = System.IO.Directory.GetFiles(mainpic, whiteTop.Replace(".jpg", "_B2C.jpg"));
-                if (filepath.Length > reputecount) filepath = System.IO.Directory.GetFiles(mainpic, whiteTop.Replace(".jpg", "_B2C.jpg"));
+                // The _B2C front views are read, and they replace the plain ones only when there
+                // are more of them than plain ones; otherwise the plain list is used.
+                string[] b2cpath = System.IO.Directory.GetFiles(mainpic, whiteTop.Replace(".jpg", "_B2C.jpg"));
+                if (b2cpath.Length > reputecount) filepath = b2cpath;
                 foreach (string flstyle in filepath)
                 {
                     System.IO.FileInfo fi = new System.IO.FileInfo(flstyle);
@@ -2989,10 +3000,12 @@ namespace UnionMallSync.AliExpress
                     continue;
                 }
                 JObject opt = JObject.Parse(responseBody);
-                // A failed reply retries the same request with no wait and no limit.
+                // A failed reply ends the scan with the mappings collected so far.
                 if (opt["issuccess"].ToString() == "False")
                 {
-                    continue;
+                    Log(method + " 返回失败：" + responseBody, "F");
+                    ret = true;
+                    break;
                 }
                 if (responseBody.Contains("\"datas\":null"))
                 {
