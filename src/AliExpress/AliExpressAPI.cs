@@ -43,9 +43,9 @@ namespace UnionMallSync.AliExpress
         {
             get
             {
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new AliExpressAPI();
@@ -212,8 +212,15 @@ namespace UnionMallSync.AliExpress
             catch (WebException ex)
             {
                 // Reads the error body so callers can see the server's error text.
-                StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
-                result = reader.ReadToEnd();
+                if (ex.Response == null)
+                {
+                    result = ex.Message;
+                }
+                else
+                {
+                    StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
+                    result = reader.ReadToEnd();
+                }
             }
             
             // The response is treated as unauthorised if it contains either the localised 401 text
@@ -225,6 +232,7 @@ namespace UnionMallSync.AliExpress
                 {
                     // The refreshed token is not used for this request. The unauthorised body is
                     // still returned to the caller.
+                    refreshTokenCount++;
                     this.refreshNewToken(true);
                 }
                 
@@ -295,17 +303,24 @@ namespace UnionMallSync.AliExpress
 
 
                 HttpWebResponse rsp = (HttpWebResponse)req.GetResponse();
-                // Decodes using the charset the server declares in its response headers, not a
-                // fixed UTF-8.
-                Encoding encoding = Encoding.GetEncoding(rsp.CharacterSet);
+                // Decodes using the charset the server declares in its response headers, and
+                // UTF-8 when none is declared.
+                Encoding encoding = rsp.ContentType != null && rsp.ContentType.ToLower().Contains("charset") ? Encoding.GetEncoding(rsp.CharacterSet) : Encoding.UTF8;
                 // GetResponseAsString1 also closes rsp, so the response is not read again after
                 // this call.
                 result = GetResponseAsString1(rsp, encoding);
             }
             catch (WebException ex)
             {
-                StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
-                result = reader.ReadToEnd();
+                if (ex.Response == null)
+                {
+                    result = ex.Message;
+                }
+                else
+                {
+                    StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
+                    result = reader.ReadToEnd();
+                }
             }
             return result;
         }
@@ -857,8 +872,8 @@ namespace UnionMallSync.AliExpress
                 //如果结果中包含access_token
                 if (getStr.Contains("access_token"))
                 {
-                    // Counts only successful refreshes, which is what the DoGet limit is checked
-                    // against.
+                    // Counts successful refreshes. DoGet also counts each refresh it starts and
+                    // checks its limit against this total.
                     refreshTokenCount++;
                     JObject jsonvalue = JObject.Parse(getStr);
                     // The token passes through Tools.Instance.Analysis before it is stored and
