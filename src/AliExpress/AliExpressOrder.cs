@@ -928,8 +928,8 @@ namespace UnionMallSync.AliExpress
                 // and the catch below leaves the extra fields out.
                 while ((responeseStr2.Contains("已关闭") || !responeseStr2.Contains("receiver_country")) && times < 5)
                 {
-                    requrl2 = JST_AliexpressAPI.Instance.CreateQMGetUrl(apiName2, apiParams);
-                    responeseStr2 = JST_AliexpressAPI.Instance.DoGet(requrl2);
+                    requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
+                    responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
                     times = times + 1;
                 }
                 try
@@ -984,10 +984,12 @@ namespace UnionMallSync.AliExpress
 
                     string requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
                     string responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
-                    while (responeseStr2.Contains("已关闭"))
+                    int times = 0;
+                    while (responeseStr2.Contains("已关闭") && times < 5)
                     {
-                        requrl2 = JST_AliexpressAPI.Instance.CreateQMGetUrl(apiName2, apiParams);
-                        responeseStr2 = JST_AliexpressAPI.Instance.DoGet(requrl2);
+                        requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
+                        responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
+                        times = times + 1;
 
                     }
                     try
@@ -1038,10 +1040,12 @@ namespace UnionMallSync.AliExpress
 
                 string requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
                 string responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
-                while (responeseStr2.Contains("已关闭"))
+                int times = 0;
+                while (responeseStr2.Contains("已关闭") && times < 5)
                 {
-                    requrl2 = JST_AliexpressAPI.Instance.CreateQMGetUrl(apiName2, apiParams);
-                    responeseStr2 = JST_AliexpressAPI.Instance.DoGet(requrl2);
+                    requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
+                    responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
+                    times = times + 1;
                     
                 }
                 try
@@ -1089,10 +1093,12 @@ namespace UnionMallSync.AliExpress
 
                         string requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
                         string responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
-                        while (responeseStr2.Contains("已关闭"))
+                        int times = 0;
+                        while (responeseStr2.Contains("已关闭") && times < 5)
                         {
-                            requrl2 = JST_AliexpressAPI.Instance.CreateQMGetUrl(apiName2, apiParams);
-                            responeseStr2 = JST_AliexpressAPI.Instance.DoGet(requrl2);
+                            requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
+                            responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
+                            times = times + 1;
                             
                         }
                         try
@@ -1291,8 +1297,8 @@ namespace UnionMallSync.AliExpress
                 int times = 0;
                 while ((responeseStr2.Contains("已关闭")||!responeseStr2.Contains("receiver_country"))&&times<5)
                 {
-                    requrl2 = JST_AliexpressAPI.Instance.CreateQMGetUrl(apiName2, apiParams);
-                    responeseStr2 = JST_AliexpressAPI.Instance.DoGet(requrl2);
+                    requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
+                    responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2,false);
                     times = times + 1;
                 }
 
@@ -1528,7 +1534,7 @@ namespace UnionMallSync.AliExpress
                     }
                     else if (Math.Round(dTotalDetail + or.freight, 3) == Math.Round(or.totalCash, 3))
                     {
-                        decimal dATotalDetail = dTotalDetail + or.freight;
+                        decimal dATotalDetail = or.totalCash - dTotalDetail - or.freight;
                         or.item_list[0].item_RetailPrice = or.item_list[0].item_RetailPrice + dATotalDetail;
                         dTotalDetail = dTotalDetail + dATotalDetail;
                         
@@ -1538,7 +1544,7 @@ namespace UnionMallSync.AliExpress
                     }
                     else if (Math.Round(dTotalDetail + or.freight, 4) == Math.Round(or.totalCash, 4))
                     {
-                        decimal dATotalDetail = dTotalDetail + or.freight;
+                        decimal dATotalDetail = or.totalCash - dTotalDetail - or.freight;
                         or.item_list[0].item_RetailPrice = or.item_list[0].item_RetailPrice + dATotalDetail;
                         dTotalDetail = dTotalDetail + dATotalDetail;
                         
@@ -1729,8 +1735,8 @@ namespace UnionMallSync.AliExpress
                 int times = 0;
                 while ((responeseStr2.Contains("已关闭") || !responeseStr2.Contains("receiver_country")) && times < 5)
                 {
-                    requrl2 = JST_AliexpressAPI.Instance.CreateQMGetUrl(apiName2, apiParams);
-                    responeseStr2 = JST_AliexpressAPI.Instance.DoGet(requrl2);
+                    requrl2 = JST_AliexpressAPI.Instance.CreatePostUrl(apiName2);
+                    responeseStr2 = JST_AliexpressAPI.Instance.post(requrl2, apiParams2, false);
                     times = times + 1;
                 }
 
