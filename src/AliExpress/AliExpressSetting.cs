@@ -75,7 +75,7 @@ namespace UnionMallSync.AliExpress
 
             }
         }
-        public static string serverUrl = "http://hzapi.alibaba.com/openapi/";
+        public static string serverUrl = "https://hzapi.alibaba.com/openapi/";
         public static string servercode = "http://hzapi.alibaba.com/auth/authorize.htm?client_id=YOUR_APP_KEY&site=aliexpress&redirect_uri=http://shop.example&state=CODE&_aop_signature=YOUR_SIGNATURE";
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace UnionMallSync.AliExpress
         /// parameter.
         /// </summary>
         public static string refershurl = "https://hzapi.alibaba.com/openapi/param2/1/system.oauth2/getToken/YOUR_APP_KEY?grant_type=refresh_token&client_id=YOUR_APP_KEY&client_secret=YOUR_APP_SECRET&refresh_token=";
-        public static string gettokenurl = "https://hzapi.alibaba.com/openapi/http/1/system.oauth2/getToken/YOUR_APP_KEY?grant_type=authorization_code&need_refresh_token=true&client_id=YOUR_APP_KEY&client_secret=YOUR_APP_SECRET&redirect_uri==http://shop.example&code=YOUR_AUTH_CODE";
+        public static string gettokenurl = "https://hzapi.alibaba.com/openapi/http/1/system.oauth2/getToken/YOUR_APP_KEY?grant_type=authorization_code&need_refresh_token=true&client_id=YOUR_APP_KEY&client_secret=YOUR_APP_SECRET&redirect_uri=http://shop.example&code=YOUR_AUTH_CODE";
 
         /// <summary>
         /// Plain data holder; every field starts at an empty string or zero, so an unset property
