@@ -237,8 +237,8 @@ namespace UnionMallSync.AliExpress
                 // 忽略参数名为空的参数
                 if (!string.IsNullOrEmpty(name))
                 {
-                    // Writes "k":"v" pairs joined by commas with no braces; values are not
-                    // escaped, so a quote inside a value breaks the JSON.
+                    // Writes "k":"v" pairs joined by commas with no braces; values are
+                    // escaped as JSON strings.
                     if (hasParam)
                     {
                         query.Append(",");
@@ -248,7 +248,7 @@ namespace UnionMallSync.AliExpress
                     query.Append("\"");
                     query.Append(":");
                     query.Append("\"");
-                    query.Append(value);
+                    query.Append(HttpUtility.JavaScriptStringEncode(value));
                     query.Append("\"");
                     hasParam = true;
                 }
@@ -292,7 +292,7 @@ namespace UnionMallSync.AliExpress
                         else
                         {
                             query.Append("\"");
-                            query.Append(value);
+                            query.Append(HttpUtility.JavaScriptStringEncode(value));
                             query.Append("\"");
                         }
                     }
@@ -511,9 +511,8 @@ namespace UnionMallSync.AliExpress
                 reqStream.Write(postData, 0, postData.Length);
                 reqStream.Close();
                 HttpWebResponse rsp = (HttpWebResponse)req.GetResponse();
-                // CharacterSet can be empty when the server sends no charset, which can make
-                // GetEncoding throw outside the WebException catch.
-                Encoding encoding = Encoding.GetEncoding(rsp.CharacterSet);
+                // CharacterSet can be empty when the server sends no charset; UTF-8 is used then.
+                Encoding encoding = string.IsNullOrEmpty(rsp.CharacterSet) ? Encoding.UTF8 : Encoding.GetEncoding(rsp.CharacterSet);
                 result = GetResponseAsString1(rsp, encoding);
             }
             catch (WebException ex)
