@@ -181,8 +181,15 @@ namespace UnionMallSync.Alibaba
             }
             catch (WebException ex)
             {
-                StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
-                responseText = reader.ReadToEnd();
+                if (ex.Response != null)
+                {
+                    StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
+                    responseText = reader.ReadToEnd();
+                }
+                else
+                {
+                    responseText = ex.Message;
+                }
             }
             // A 401 response triggers a refresh. The refresh calls DoGet again, and this
             // refreshTokenCount limit of 3 is what stops that loop. The original response text is
@@ -190,6 +197,7 @@ namespace UnionMallSync.Alibaba
             if ((responseText.Contains("(401) 未经授权")
                 || responseText.Contains("Request need user authorized")) && refreshTokenCount <= 3)
             {
+                refreshTokenCount++;
                 refreshNewToken();
             }
             return responseText;
@@ -223,8 +231,15 @@ namespace UnionMallSync.Alibaba
             }
             catch (WebException ex)
             {
-                StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
-                result = reader.ReadToEnd();
+                if (ex.Response != null)
+                {
+                    StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
+                    result = reader.ReadToEnd();
+                }
+                else
+                {
+                    result = ex.Message;
+                }
             }
 
             return result;
@@ -306,8 +321,15 @@ namespace UnionMallSync.Alibaba
             }
             catch (WebException ex)
             {
-                StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
-                result = reader.ReadToEnd();
+                if (ex.Response != null)
+                {
+                    StreamReader reader = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
+                    result = reader.ReadToEnd();
+                }
+                else
+                {
+                    result = ex.Message;
+                }
             }
 
             return result;
