@@ -139,9 +139,9 @@ namespace UnionMallSync.Alibaba
                
                 desc = UMProductBLL.GetHtmlDesc(AlibabaSetting.UNION_MALL_ID, styleID, colr, styledesc);
                 desc = desc.Replace("\n", "");
-                // The description sent to the add call is this fixed string, not the generated
-                // HTML above it.
-                desc = "安途html";
+                // The generated HTML has its product-photo links swapped for uploaded copies
+                // before it is sent to the add call.
+                desc = CheckHtml(desc, styleID);
 
                 string productFeatures = "";
                 string name = "";
@@ -298,8 +298,11 @@ namespace UnionMallSync.Alibaba
                         // Index 6 asks GetPhotoPath for the colour swatch. GetPhotoPath maps 6
                         // back to file index 1 for that colour.
                         string pic = GetPhotoPath(AlibabaSetting.UNION_MALL_ID, styleID, isku.ColorID, 6);
-                        FileInfo fileinfo = new FileInfo(pic);
-                        skuColrPic = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "icons", AlibabaSetting.UNION_MALL_CHANNEL);
+                        if (pic.Length > 0)
+                        {
+                            FileInfo fileinfo = new FileInfo(pic);
+                            skuColrPic = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "icons", AlibabaSetting.UNION_MALL_CHANNEL);
+                        }
                         skucolrPic.Add(isku.StyleID + isku.ColorID, skuColrPic);
                     }
                     if (!String.IsNullOrEmpty(skuColrPic))
@@ -1063,6 +1066,7 @@ namespace UnionMallSync.Alibaba
                 for (int i = 1; i < 6; i++)
                 {
                     string pic = GetPhotoPath(AlibabaSetting.UNION_MALL_ID, styleID, colr, i);
+                    if (pic.Length == 0) continue;
                     FileInfo fileinfo = new FileInfo(pic);
                     string uploadImage = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "poster", AlibabaSetting.UNION_MALL_CHANNEL);
 
@@ -1686,10 +1690,11 @@ namespace UnionMallSync.Alibaba
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Any exception turns the whole result into null. Callers test for null and take
                 // their "not found" branch.
+                errmsg = ex.ToString();
                 mallproducts = null;
             }
             return mallproducts;
@@ -1700,8 +1705,8 @@ namespace UnionMallSync.Alibaba
             int onlineCount = 100;
             IDictionary<string,string> param = new Dictionary<string, string>();
             int i = 0;
-            // Pages are requested until the marketplace reports a total of 0 or returns an empty
-            // page. There is no other exit from this loop.
+            // Pages are requested until the marketplace reports a total of 0, returns an empty
+            // page, or replies without a total.
             while (true)
             {
                 i++;
@@ -1712,6 +1717,11 @@ namespace UnionMallSync.Alibaba
                 param.Add("returnFields", "offerId,offerStatus");
                 string strSearch = AlibabaAPI.Instance.apiclick("param2/1/cn.alibaba.open/offer.getAllOfferList", param);
                 JObject response = JObject.Parse(strSearch);
+                if (response["result"]["total"] == null)
+                {
+                    errmsg = strSearch;
+                    return;
+                }
                 if (response["result"]["total"] != null)
                 {
                     int total = int.Parse(((string)response["result"]["total"]).ToString());
@@ -1988,7 +1998,7 @@ namespace UnionMallSync.Alibaba
         {
             if (styleid.Length > 11)
             {
-                styleid = styleid.Substring(1, 11);
+                styleid = styleid.Substring(0, 11);
             }
             List<JObject> mallproducts = GetSearchItem(styleid, ref errmsg);
 
@@ -2181,7 +2191,7 @@ namespace UnionMallSync.Alibaba
         {
             if (styleid.Length > 11)
             {
-                styleid = styleid.Substring(1, 11);
+                styleid = styleid.Substring(0, 11);
             }
             List<JObject> mallproducts = GetSearchItem(styleid, ref errmsg);
 
@@ -2218,7 +2228,7 @@ namespace UnionMallSync.Alibaba
         {
             if (styleid.Length > 11)
             {
-                styleid = styleid.Substring(1, 11);
+                styleid = styleid.Substring(0, 11);
             }
             List<JObject> mallproducts =  GetSearchItem(styleid, ref errmsg);
 
