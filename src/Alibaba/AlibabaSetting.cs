@@ -10,7 +10,7 @@ namespace UnionMallSync.Alibaba
         public static int UNION_MALL_CHANNEL = 61;
         public static string UNION_MALL_EMAIL = "alibaba@shop.example";
         public static string UNION_MALL_SHOP = "CID50";
-        public static string serverUrl = "http://gw.open.1688.com/openapi/";
+        public static string serverUrl = "https://gw.open.1688.com/openapi/";
         public static string AppKey = "YOUR_APP_KEY";
         public static string AppSecret = "YOUR_APP_SECRET";
         public static string MemberID = "YOUR_MEMBER_ID";
@@ -53,6 +53,8 @@ namespace UnionMallSync.Alibaba
         /// </summary>
         private static string _accessToken = "YOUR_ACCESS_TOKEN";
 
+        private static bool _accessTokenAssigned = false;
+
         /// <summary>
         /// 访问令牌
         /// </summary>
@@ -61,6 +63,10 @@ namespace UnionMallSync.Alibaba
             get
             {
                 var cachToken = _accessToken;
+                if (_accessTokenAssigned)
+                {
+                    return cachToken;
+                }
                 try
                 {
                     cachToken = ConfigurationManager.AppSettings["TOKEN1688"].ToString();
@@ -74,6 +80,7 @@ namespace UnionMallSync.Alibaba
             set
             {
                 _accessToken = value;
+                _accessTokenAssigned = true;
             }
         }
     }
