@@ -17,6 +17,7 @@ namespace UnionMallSync.Amazon
     public class AmazonOnSale : Handler, ISyncOnSale
     {
         private Tiger.Web.SimpleProxy _px = null;
+        private bool _fetchFailed = false;
         //每页的条数
         int perPage = 24;
         #region url
@@ -136,6 +137,7 @@ namespace UnionMallSync.Amazon
         {
             //将所有店铺的商品放到一个list中
             IDictionary<string, string> data = new Dictionary<string, string>();
+            _fetchFailed = false;
             // Skus from all four brand searches are merged into one list before it is compared
             // with the tagged skus.
             List<string> stylelist = new List<string>();
@@ -152,7 +154,7 @@ namespace UnionMallSync.Amazon
             DataTable oldskunall = new DataTable();
             // After this loop, stylelist holds only skus not yet tagged, and those are added
             // below. Tagged skus missing from the current listings are untagged and their price
-            // removed.
+            // removed, unless a page could not be fetched during this run.
             oldskunall = UMOnSaleBLL.Instance.SelectTagSaleOnChannel("12", "", "SLTAG");
             if (oldskunall != null)
             {
@@ -164,7 +166,7 @@ namespace UnionMallSync.Amazon
                         //增量部分只要把现存的商品剔除，剩下的等分类的商品
                         stylelist.Remove(skun);
                     }
-                    else
+                    else if (!_fetchFailed)
                     {
                         //剩下的就是下架的了
                         //下架
@@ -212,11 +214,11 @@ namespace UnionMallSync.Amazon
                 string price = pstr.Groups[1].Value.Trim();
                 // Takes the first number with two decimals from the price text, e.g. "￥199.00"
                 // gives "199.00". No price is stored when this fails.
-                Regex re = new Regex(@"\d+.\d{2}");
+                Regex re = new Regex(@"\d[\d,]*\.\d{2}");
                 Match m = re.Match(price);
                 if (m.Success)
                 {
-                    price = m.ToString();
+                    price = m.ToString().Replace(",", "");
                     UMOnSaleBLL.Instance.AddPriceOnSaleByStyle(site, styleid, price, "", DateTime.Now.ToString());
                 }
 
@@ -367,7 +369,10 @@ namespace UnionMallSync.Amazon
                 }
             }
             if (success)
+            {
+                _fetchFailed = true;
                 errorLog("读取页面出错地址" + url + " page参数:" + page + " 出错类型:" + Exception);
+            }
             return Html.ToString();
         }
 
@@ -434,9 +439,8 @@ namespace UnionMallSync.Amazon
             List<string> skunList = new List<string>();
             string size, color, sizeColor;
             string result = string.Empty;
-            // Refetches until the page is non-empty. There is no attempt limit, so this loops for
-            // as long as every fetch returns nothing.
-            while (string.IsNullOrEmpty(result))
+            // Fetched once; GetUrlStr already makes several attempts before giving up.
+            if (string.IsNullOrEmpty(result))
                 result = GetUrlStr(val_url, 0);
 
             Match sizecolor = sizeColorPattern.Match(result);
