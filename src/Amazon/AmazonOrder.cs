@@ -13,6 +13,7 @@ using System.Data;
 using System.Net;
 using VJBLL;
 using System.Drawing.Imaging;
+using System.Globalization;
 namespace UnionMallSync.Amazon
 {
     /// <summary>
@@ -163,10 +164,10 @@ namespace UnionMallSync.Amazon
                         string filename = fi.Name.Replace(".CSV", "");
                         string currentday = string.Empty;
                         int days = 0;
-                        // The size check is skipped on the 2nd day of each month. Apart from that
-                        // day, the loop below walks back one day at a time until it finds a
-                        // handled file to compare with, and it never ends if no such file exists.
-                        if (System.DateTime.Now.Day != 2)
+                        // The size check is skipped on the 2nd day of each month, and when no
+                        // handled file exists to compare with. Otherwise the loop below walks back
+                        // one day at a time until it finds a handled file to compare with.
+                        if (System.DateTime.Now.Day != 2 && HasHandledFileToCompare(fi, filename, s.Contains("MONTHEND")))
                         {
                             while (!File.Exists(compare))
                             {
@@ -175,7 +176,7 @@ namespace UnionMallSync.Amazon
                                 {
                                     // A month-end file is compared with the handled daily file of
                                     // the same date. The target path does not change as days goes
-                                    // down, so if that file is missing the loop spins forever.
+                                    // down; the check is only entered when that file exists.
                                     compare = fi.DirectoryName + "\\(已完成)" + fi.Name.Replace("MONTHEND", "");
                                 }
                                 else
@@ -1178,6 +1179,21 @@ namespace UnionMallSync.Amazon
             return item;
         }
 
+        private static bool HasHandledFileToCompare(FileInfo fi, string filename, bool monthend)
+        {
+            if (monthend)
+                return File.Exists(fi.DirectoryName + "\\(已完成)" + fi.Name.Replace("MONTHEND", ""));
+            foreach (string f in Directory.GetFiles(fi.DirectoryName, "(已完成)*.CSV"))
+            {
+                DateTime d;
+                string name = Path.GetFileNameWithoutExtension(f).Substring("(已完成)".Length);
+                if (DateTime.TryParseExact(name, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out d)
+                    && string.CompareOrdinal(name, filename.Substring(0, 8)) < 0)
+                    return true;
+            }
+            return false;
+        }
+
         private string GetSkun(string productCode)
         {
             string skun = UMOrderBLL.Instance.GetAmazonSkun(productCode);
@@ -1614,8 +1630,8 @@ namespace UnionMallSync.Amazon
                         if (existdrs.Length > 0)
                         {
                             // Weighted average price. For example 2 at 10 plus 1 at 13 gives 33 /
-                            // 3 = 11 for 3 units. If the quantities add up to zero, this throws.
-                            existdrs[0]["price"] = ((decimal.Parse(existdrs[0]["price"].ToString()) * int.Parse(existdrs[0]["qty"].ToString())) + (prcegen * needadd))
+                            // 3 = 11 for 3 units. If the quantities add up to zero, the price is set to zero.
+                            existdrs[0]["price"] = (int.Parse(existdrs[0]["qty"].ToString()) + needadd) == 0 ? decimal.Zero : ((decimal.Parse(existdrs[0]["price"].ToString()) * int.Parse(existdrs[0]["qty"].ToString())) + (prcegen * needadd))
                                 / (int.Parse(existdrs[0]["qty"].ToString()) + needadd);
                             existdrs[0]["qty"] = int.Parse(existdrs[0]["qty"].ToString()) + needadd;
                         }
