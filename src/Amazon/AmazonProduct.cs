@@ -115,7 +115,7 @@ namespace UnionMallSync.Amazon
                 DataTable dt = ConvertDT(file);
                 // The stream is held open while the file is read a second time. dt and dt2 then
                 // hold the same rows.
-                FileStream fc = new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+                FileStream fc = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 DataTable dt2 = ConvertDT(file);
                 fc.Close();
                 fc.Dispose();
