@@ -235,6 +235,7 @@ namespace UnionMallSync.BEIBEI
             {
                 // Error responses are read as UTF-8, and their body is returned as the result, the
                 // same way as a success.
+                if (e.Response == null) throw;
                 System.IO.StreamReader reader = new System.IO.StreamReader(e.Response.GetResponseStream(), Encoding.UTF8);
                 result = reader.ReadToEnd();
             }
@@ -317,6 +318,7 @@ namespace UnionMallSync.BEIBEI
             }
             catch (WebException e)
             {
+                if (e.Response == null) throw;
                 System.IO.StreamReader reader = new System.IO.StreamReader(e.Response.GetResponseStream(), Encoding.UTF8);
                 result = reader.ReadToEnd();
             }
