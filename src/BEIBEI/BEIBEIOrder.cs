@@ -160,6 +160,11 @@ namespace UnionMallSync.BEIBEI
 
             // If no CREFE property is found, the mall lookup is made with an empty order id.
             Order _order = GetOrderBEIBEI(SOURC);
+            if (_order == null)
+            {
+                Log("贝贝网订单状态查询失败,继续发货:" + orderid);
+                return ret;
+            }
 
             // Status 2 means the mall already shows the order as shipped, and status 4 means it is
             // closed. Both return false so that Completed does not ship again; only a closed order
@@ -383,8 +388,8 @@ namespace UnionMallSync.BEIBEI
                 if (detail["success"].ToString().ToUpper() != "TRUE")
                 {
                     // A null return means the mall call failed or returned no data. Callers must
-                    // check for it: CheckOrderStat dereferences the result directly, so a null
-                    // here throws there.
+                    // check for it: CheckOrderStat treats a null result as not yet shipped and
+                    // lets the shipping go ahead.
                     return null;
                 }
                 if (detail["data"].ToString() == "")
@@ -502,10 +507,9 @@ namespace UnionMallSync.BEIBEI
                     string iid = (sku["sku_id"]).ToString();
                     if (string.IsNullOrEmpty(skn))
                         skn = UMOrderBLL.Instance.GetSkunBySite(iid, BEIBEISetting.UNION_MALL_ID);
-                    // Multiplying back by num can differ from the line total when the division
-                    // does not come out even, which can make the amount check below fail for an
-                    // order the mall considers correct.
-                    total += (cost * num);
+                    // The line total is summed as sent, since multiplying the unit price back by
+                    // num can differ from it when the division does not come out even.
+                    total += total_fee;
                     OrderItem orditm = new OrderItem();
                     orditm.skun = skn;
                     orditm.item_RetailPrice = cost;
@@ -580,7 +584,7 @@ namespace UnionMallSync.BEIBEI
             {
                 // Each refund is recorded against its original order id, and the note carries the
                 // refund number and the item title.
-                UMOrderBLL.Instance.SaveRefundOrder(TaobaoSetting.UNION_MALL_ID, bo.OID, "顾客申请退款 退款单号:" + bo.IID + " 宝贝名称:" + bo.TITLE);
+                UMOrderBLL.Instance.SaveRefundOrder(BEIBEISetting.UNION_MALL_ID, bo.OID, "顾客申请退款 退款单号:" + bo.IID + " 宝贝名称:" + bo.TITLE);
             }
             Log("beibei拉退款订单结束:");
         }
