@@ -301,7 +301,8 @@ namespace UnionMallSync
                 }
 
                 string pay_time = nodelist.SelectSingleNode("dealPayTime").InnerText.Trim();
-                order.pay_time = pay_time.Substring(0, 10) + " " + pay_time.Substring(10);
+                // A cash-on-delivery order not yet paid has no pay time; its creation time stands in.
+                order.pay_time = pay_time.Length >= 10 ? pay_time.Substring(0, 10) + " " + pay_time.Substring(10) : order.create_time;
                 string receive_addr = nodelist.SelectSingleNode("recvAddress").InnerText.Trim();
                 order.receive_addr = receive_addr;
 
