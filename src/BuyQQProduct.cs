@@ -1109,8 +1109,8 @@ namespace UnionMallSync
             }
             message = string.Empty;
             count = 0;
-            // All images are re-sent on each round. A round with more than 4 successes ends the
-            // loop early.
+            // All images are re-sent on each round. A round with more than 4 successes, or with
+            // every image succeeding, ends the loop early.
             for (m = 0; m < 3; m++)//最多尝试3次
             {
                 count = 0;
@@ -1156,14 +1156,14 @@ namespace UnionMallSync
 
                     }
                 }
-                if (count > 4)
+                if (count > 4 || count == Item.imageList.Count)
                 {
                     break;
                 }
             }
             // A mail is sent only when all three rounds ran and fewer than 4 uploads succeeded.
-            // With exactly 4 successes, neither the early exit nor the mail happens, and true is
-            // returned.
+            // With exactly 4 successes out of 5 images, neither the early exit nor the mail
+            // happens, and true is returned.
             if (m == 3 && count < 4)
             {
 
@@ -1371,9 +1371,9 @@ namespace UnionMallSync
                 if (list.Count < 5)
                 {
                     filetype = colorCode + "_*_*" + "0800_0800*.jpg";
-                    // "_*_*" also matches files already added by the earlier patterns, so the list
-                    // can contain the same file more than once.
-                    list.AddRange(Directory.GetFiles(path, filetype));
+                    // "_*_*" also matches files already added by the earlier patterns, so only
+                    // files not yet in the list are added.
+                    list.AddRange(Directory.GetFiles(path, filetype).Where(f => !list.Contains(f)).ToArray());
                 }
                 if (list.Count < 5)
                 {
