@@ -306,6 +306,8 @@ namespace UnionMallSync.CaiNiao
                 user_data.Add("code", "CUSTOMER_CODE_PLACEHOLDER");
             }
             string param = string.Empty;
+            printer = Newtonsoft.Json.JsonConvert.ToString(printer ?? "");
+            printer = printer.Substring(1, printer.Length - 2);
 
             // For WYW the caller supplies the full contents in encryptedData, and Excloud is not
             // used on this branch.
