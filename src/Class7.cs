@@ -83,7 +83,7 @@ public class HttpRequestT
             }
             try
             {
-                req.Method = "GET";
+                req.Method = __Method__;
                 using (Stream replyStream = req.GetResponse().GetResponseStream())
                 {
                     // The reply is always decoded as UTF-8, whatever CharacterSet holds.
