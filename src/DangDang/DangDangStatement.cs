@@ -49,7 +49,11 @@ namespace UnionMallSync.DangDang
                     continue;
                 }
                 // The batch id is the first eight characters of the file name; a name shorter than
-                // eight throws here.
+                // eight cannot be a statement file and is skipped.
+                if (fileName.Length < 8)
+                {
+                    continue;
+                }
                 string batchID = fileName.Substring(0, 8);
 
                 string sqlWorksheet = string.Empty;
