@@ -150,6 +150,10 @@ namespace UnionMallSync.DangDang
                         }
 
                         string urltemp = GetUrlStr(url, 0);
+                        if (string.IsNullOrEmpty(urltemp))
+                        {
+                            Stat = false;
+                        }
                         // Out-of-stock product pages are skipped, so their SKUs count as not on
                         // sale and lose their tag.
                         if (urltemp.Contains("该商家暂时缺货") == false)
