@@ -240,6 +240,11 @@ namespace UnionMallSync.DangDang
                             
                             orderid = OrderManager.Instance.GenNewUnionMallOrderID();
                             MyController.SaveOrder(order, orderid, DangdangSetting.UNION_MALL_ID);
+                            if (order.CodPrice != 0)
+                            {
+                                OrderManager.Instance.SaveOrderPropertye(orderid, "CODPM", order.CodPrice.ToString());
+                                OrderManager.Instance.SaveDTProcessLog("CN", "GIO", orderid, "DANGDANG货到付款订单,金额:" + order.CodPrice.ToString(), "系统拉单", "Y");
+                            }
 
                         }
                         else
@@ -681,11 +686,11 @@ namespace UnionMallSync.DangDang
             {
                 dealorder.buyerRemark = "";
             }
-            // The balancing line is only added when the item total exceeds totalCash plus freight,
+            // The balancing line is only added when the item total exceeds totalCash,
             // and never for lookups by an internal "GIO" id. Its price is totalCash minus the item
             // total, so it is negative: items 300, totalCash 250, freight 10 gives a line of -50
             // that brings the items down to the amount the platform reports as paid.
-            if (itemtatolPrice - dealorder.totalCash - dealorder.freight > 0 && !needNew)
+            if (itemtatolPrice - dealorder.totalCash > 0 && !needNew)
             {
                 dealorder.item_list.Add(new OrderItem("010069000010199", dealorder.totalCash - itemtatolPrice, dealorder.totalCash - itemtatolPrice, 1, "促销活动扣减"));
                 dealorder.buyerRemark += "   \n该订单参与促销扣减活动,扣减:" + (dealorder.totalCash - itemtatolPrice).ToString("f2");
