@@ -632,6 +632,10 @@ namespace UnionMallSync.DangDang
             dic.Add("oit", skun);
             dic.Add("stk", invy.ToString());
             string updateinvyresult = DangdangAPI.Instance.apiclick("dangdang.item.stock.update", dic, null);
+            // This one error text is treated as a passing fault and the call is tried once more.
+            // Other failures are only logged.
+            if (updateinvyresult.Contains("系统错误，建议清理浏览器缓存，稍后重试"))
+                updateinvyresult = DangdangAPI.Instance.apiclick("dangdang.item.stock.update", dic, null);
             string message = string.Empty;
             if (updateinvyresult.Contains("操作成功"))
             {
@@ -644,13 +648,6 @@ namespace UnionMallSync.DangDang
             }
             else
             {
-                // This one error text is treated as a passing fault and retried straight away by
-                // recursion, with no delay and no limit on the number of tries. Other failures are
-                // only logged.
-                if (updateinvyresult.Contains("系统错误，建议清理浏览器缓存，稍后重试"))
-                {
-                    return UpdateSkuInvy(skun, invy, Timestamp);
-                }
                 //将erp库存更新日志写入表中
                 UMProductBLL.Instance.SaveInvyLog(DangdangSetting.UNION_MALL_ChannelID, skun, Timestamp, invy, "F", updateinvyresult);
                 message = skun + "|" + invy + "|" + Timestamp.ToString() + ";";
@@ -694,14 +691,14 @@ namespace UnionMallSync.DangDang
                     if (priceResult.Contains("<operCode>403</operCode>"))
                     {
                         //需要将设定的价格减20%再发布
-                        double price = double.Parse(nprice) * 0.8;
-                        UpdateSkuPrice(skun, oprice, price.ToString(), ref stat);
-                        if (stat)
+                        decimal price = decimal.Parse(nprice) * 0.8m;
+                        string reducedResult = SendSkuPrice(skun, oprice, price.ToString("f2"));
+                        if (reducedResult.Contains("操作成功"))
                         {
-                            stat = false;
                             //每隔10秒重试一次
                             System.Threading.Thread.Sleep(10000);
-                            UpdateSkuPrice(skun, oprice, nprice, ref stat);
+                            SendSkuPrice(skun, oprice, nprice);
+                            stat = true;
                         }
                     }
                     else
@@ -713,6 +710,21 @@ namespace UnionMallSync.DangDang
                 }
             }
 
+        }
+
+        private string SendSkuPrice(string skun, string oprice, string nprice)
+        {
+            string priceStr = "gShopID=" + DangdangSetting.ShopId + "&marketPrice="
+                        + oprice + "&oit=" + skun + "&pr=" + nprice + "&validateString="
+                        + DangdangAPI.GetMD5(DangdangSetting.ShopId + oprice + skun + nprice + DangdangSetting.App_Key);
+            string priceResult = DangdangAPI.getPageSource("http://api.dangdang.com/v2/updateItemsInfo.php?" + priceStr);
+            // The rate-limit reply is waited out as in UpdateSkuPrice.
+            if (priceResult.Contains("您的访问频率过高"))
+            {
+                System.Threading.Thread.Sleep(10000);
+                return SendSkuPrice(skun, oprice, nprice);
+            }
+            return priceResult;
         }
 
         /// <summary>
@@ -1524,6 +1536,7 @@ namespace UnionMallSync.DangDang
                         else
                         {
                             itemonsaleornot = false;
+                            deletingStr = string.Empty;
                             break;
                         }
                     }
@@ -1681,6 +1694,7 @@ namespace UnionMallSync.DangDang
                         else
                         {
                             itemonsaleornot = false;
+                            deletingStr = string.Empty;
                             break;
                         }
                     }
@@ -2096,6 +2110,7 @@ namespace UnionMallSync.DangDang
                 xmldoc.XmlResolver = null;
                 xmldoc.LoadXml(result);
                 XmlNodeList lst = xmldoc.DocumentElement["ItemsList"].SelectNodes("ItemInfo");
+                bool retried = false;
                 for (int j = 0; j < lst.Count; j++)
                 {
                     string stat = "";
@@ -2106,10 +2121,17 @@ namespace UnionMallSync.DangDang
                     if (response.Contains("建议清理浏览器缓存") || string.IsNullOrEmpty(response.Trim()))
                     {
                         // When the reply is empty or is the cache error, the same item is asked
-                        // for again by stepping j back, with no limit on tries.
-                        j--;
+                        // for once more by stepping j back, and then skipped.
+                        if (!retried)
+                        {
+                            retried = true;
+                            j--;
+                        }
+                        else
+                            retried = false;
                         continue;
                     }
+                    retried = false;
                     XmlDocument xmldoc2 = new XmlDocument();
                     xmldoc2.XmlResolver = null;
                     xmldoc2.LoadXml(response);
