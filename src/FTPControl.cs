@@ -116,6 +116,8 @@ namespace UnionMallSync
                 }
             }
             request = null;
+            if (!flag)
+                return flag;
 
             //##重新创建上传名称路径
             request = GetRequest(uri, username, password);
@@ -414,7 +416,7 @@ namespace UnionMallSync
                     else
                     {
                         //##获取相对路径(不包含文件名称)
-                        Match _Match = Regex.Match(fsi[i].FullName, FileName + "+.*" + fileName);
+                        Match _Match = Regex.Match(fsi[i].FullName, Regex.Escape(FileName) + "+.*" + Regex.Escape(fileName));
                         UploadFile(FilesInfo, _Match.ToString(), "192.168.0.172", "Anonymous", "");
                     }
                 }
@@ -423,7 +425,7 @@ namespace UnionMallSync
                     string[] _directoryInfo = fsi[i].FullName.Split('\\');
                     string directoryName = fsi[i].Name;
                     //##获取相对路径(不包含文件夹名称)
-                    Match _Match = Regex.Match(fsi[i].FullName, FileName + "+.*" + directoryName);
+                    Match _Match = Regex.Match(fsi[i].FullName, Regex.Escape(FileName) + "+.*" + Regex.Escape(directoryName));
 
                     //##检测该目录是否存在(如果不存在则新建一个文件夹)
                     MakeDir(_Match.ToString(), "192.168.0.172", "Anonymous", "");
