@@ -17,6 +17,7 @@ namespace UnionMallSync.Galsatia
         OrderController myController = null;
         string itemCode;
         string findDealCode;
+        List<string> parsedFiles = new List<string>();
         string fileDirectory = @"D:\unionmall\GalsatiaOrder";
         #region ISyncOrder 成员
 
@@ -84,6 +85,18 @@ namespace UnionMallSync.Galsatia
                 Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(GalsatiaSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(GalsatiaSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(GalsatiaSetting.UNION_MALL_ID, "C"),
                 GalsatiaSetting.UNION_MALL_ID + "拉单错误信息", x);
             }
+            foreach (string file in parsedFiles)
+            {
+                try
+                {
+                    System.IO.File.Move(file, System.IO.Path.GetDirectoryName(file) + "\\(已完成)" + System.IO.Path.GetFileName(file));
+                }
+                catch (Exception ex)
+                {
+                    this.Log(GalsatiaSetting.UNION_MALL_ID + "拉单错误信息：" + file + ":" + ex.Message, "F");
+                }
+            }
+            parsedFiles.Clear();
             this.Log(GalsatiaSetting.UNION_MALL_ID + "拉单程序结束:");
         }
 
@@ -164,6 +177,7 @@ namespace UnionMallSync.Galsatia
         public List<Order> GetOrderListGalsatia(string location)
         {
             List<Order> olist = new List<Order>();
+            parsedFiles.Clear();
             // This also lists subdirectories; the File.Exists check below drops them.
             string[] files = System.IO.Directory.GetFileSystemEntries(location);
             foreach (string file in files)
@@ -183,6 +197,7 @@ namespace UnionMallSync.Galsatia
                         string path = file;
                         if (System.IO.File.Exists(path))
                         {
+                            int startCount = olist.Count;
                             try
                             {
                                 string d_date = string.Empty;
@@ -197,8 +212,9 @@ namespace UnionMallSync.Galsatia
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
                                     // A fresh Order starts whenever the current item count is a
-                                    // multiple of 200, including zero on the first row.
-                                    if (order.item_list.Count % 200 == 0)
+                                    // multiple of 200, including zero on the first row, or when
+                                    // a new deal code has been read.
+                                    if (order.item_list.Count % 200 == 0 || order.deal_code != deal_code)
                                     {
                                         order = new Order();
                                         order.item_list = new List<OrderItem>();
@@ -239,8 +255,8 @@ namespace UnionMallSync.Galsatia
                                         string amount = dt.Rows[i][11].ToString();
                                         // A non-numeric quantity throws. The catch mails the error
                                         // and leaves the file unrenamed, so it is read again next
-                                        // run. Orders built from earlier rows stay in the returned
-                                        // list.
+                                        // run. Orders built from this file are dropped from the
+                                        // returned list.
                                         int qty = int.Parse(dt.Rows[i][9].ToString());
                                         // Skipping zero also keeps GetOrderItem from dividing by
                                         // zero.
@@ -326,13 +342,14 @@ namespace UnionMallSync.Galsatia
                                         cc++;
                                     }
                                 }
-                                // The prefix is added only after the whole sheet parses, and
-                                // prefixed files are skipped above. If the move fails, the catch
-                                // reports it and the orders are still returned.
-                                System.IO.File.Move(file, System.IO.Path.GetDirectoryName(file) + "\\(已完成)" + System.IO.Path.GetFileName(file));
+                                // The file is queued for the prefix only after the whole sheet
+                                // parses; Download adds it after saving, and prefixed files are
+                                // skipped above.
+                                parsedFiles.Add(file);
                             }
                             catch (Exception x)
                             {
+                                olist.RemoveRange(startCount, olist.Count - startCount);
                                 StringBuilder sb = new StringBuilder();
                                 sb.AppendLine("<span>" + GalsatiaSetting.UNION_MALL_ID + "拉单错误信息:");
                                 sb.AppendLine("</br>");
