@@ -905,7 +905,7 @@ namespace UnionMallSync.Galsatia
         private void updateItems(string styleID)
         {
             List<ZXITEM> zxItem = GetZXItem(styleID);
-            List<ZXITEM> uploadZXItem = GetUploadZXItem(styleID, zxItem);
+            List<ZXITEM> uploadZXItem = zxItem == null ? null : GetUploadZXItem(styleID, zxItem);
             if (uploadZXItem != null)
             {
                 StringBuilder builder = new StringBuilder();
@@ -1587,11 +1587,11 @@ namespace UnionMallSync.Galsatia
                             itm.imageList.Add(image);
                             num3++;
                         }
-                        if (((num3 != 0) && (num2 == 0)) && (list.Count > 0))
+                        if ((num3 != 0) && (num2 == 0))
                         {
-                            foreach (ZouGalsatiaItemPicture picture in list)
+                            foreach (ProductImage picture in itm.imageList)
                             {
-                                if ((picture.itemId == itm.itemId) && picture.imageurl.Contains(colr.ItemColorID + "_1_2_"))
+                                if (picture.ImagePath.Contains(colr.ItemColorID + "_1_2_"))
                                 {
                                     picture.imageType = "1";
                                     break;
