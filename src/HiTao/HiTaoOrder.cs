@@ -382,7 +382,7 @@ namespace UnionMallSync.HiTao
                 }
                 catch
                 {
-                    _strSqlConnString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 8.0;";
+                    _strSqlConnString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=" + (Path.GetExtension(filePath).ToLower() == ".xlsx" ? "\"Excel 12.0 Xml\"" : "Excel 8.0") + ";";
 
                     _odbcConn2 = new OleDbConnection(_strSqlConnString);
                     _odbcConn2.Open();
