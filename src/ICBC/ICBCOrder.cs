@@ -659,7 +659,7 @@ namespace UnionMallSync.ICBC
             //检查反回的头的Retcode
             string ret_code = xmlRootNode["head"]["ret_code"].InnerText.Trim();
             //正确返回
-            if (ret_code == "00")
+            if (ret_code == "0" || ret_code == "00")
             {
                 XmlNodeList temp = xmlRootNode.SelectNodes("body");
                 if (temp[0].InnerXml != "")
