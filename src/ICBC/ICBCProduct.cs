@@ -192,8 +192,8 @@ namespace UnionMallSync.ICBC
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 System.IO.MemoryStream stream = new System.IO.MemoryStream();
-                // The reply is decoded with the machine's default code page, not UTF-8.
-                stream = new System.IO.MemoryStream(Encoding.Default.GetBytes(apiRst));
+                // The reply is encoded as UTF-8 to match the declared XML encoding.
+                stream = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(apiRst));
                 stream.Position = 0;
                 xmlDoc.Load(stream);
                 // A missing response or head node throws a NullReferenceException, which the catch
