@@ -120,7 +120,7 @@ namespace UnionMallSync.JDBM
                                         // The description HTML is cut out of the raw response
                                         // before the JSON is parsed further down, so the parsed
                                         // ware object never carries it.
-                                        strresult = strresult.Replace(descHtml, "");
+                                        if (descHtml.Length > 0) strresult = strresult.Replace(descHtml, "");
                                         if (descHtml.Contains("PosterActive"))
                                         {
                                             UMOnSaleBLL.Instance.AddTagSaleOnChannel(JDBMSetting.UNION_MALL_CHANNEL, stylecode, "SPOST");
@@ -134,9 +134,8 @@ namespace UnionMallSync.JDBM
                                                 var imgFolder = @"\\fileserver.example\productphoto\" + stylecode;
                                                 var searchPattern = "SEAL0?0_0720_0549.jpg";
                                                 // The ? matches exactly one character.
-                                                // Directory.GetFiles throws if the style folder does
-                                                // not exist, and that ends the whole sync.
-                                                var imgFiles = Directory.GetFiles(imgFolder, searchPattern);
+                                                // A missing style folder counts as no image files.
+                                                var imgFiles = Directory.Exists(imgFolder) ? Directory.GetFiles(imgFolder, searchPattern) : new string[0];
                                                 var imgCount = imgFiles.Length;
                                                 // k counts poster slots numbered 0, 1, 2 and so on,
                                                 // in order. The first gap, out-of-order number or
