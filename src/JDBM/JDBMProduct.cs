@@ -168,7 +168,7 @@ namespace UnionMallSync.JDBM
                 jdApi.invokeApi(RequestUrl, ref result, true);
                 JObject item = ((JObject)JObject.Parse(result)["ware_update_response"]);
 
-                if (Tools.Instance.Analysis(item["code"].ToString()) != "0")
+                if (item == null || Tools.Instance.Analysis(item["code"].ToString()) != "0")
                     Success = false;
             }
             return Success;
