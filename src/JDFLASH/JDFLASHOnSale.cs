@@ -184,10 +184,10 @@ namespace UnionMallSync.JDFLASH
                                                     // Matches names where "?" stands for exactly one
                                                     // character between "SEAL0" and "0_0720_0549.jpg",
                                                     // so every local poster file of one numbering
-                                                    // pattern is counted. GetFiles throws if the style's
-                                                    // folder does not exist.
+                                                    // pattern is counted. A style without a local
+                                                    // folder counts as having no files.
                                                     string searchPattern = "SEAL0?0_0720_0549.jpg";
-                                                    string[] files = System.IO.Directory.GetFiles(path, searchPattern);
+                                                    string[] files = System.IO.Directory.Exists(path) ? System.IO.Directory.GetFiles(path, searchPattern) : new string[0];
                                                     int fileCount = files.Length;
                                                     int posterCount = 0;
 
