@@ -119,6 +119,7 @@ namespace UnionMallSync.JDFLASH
                 // the detail request fails.
                 SaveReturnModel(model);
                 List<JDVCReturnDetailModel> list = new List<JDVCReturnDetailModel>();
+                bool isDetailLoaded = false;
                 VcGetReturnDetailReq req = new VcGetReturnDetailReq();
                 req.returnId = model.returnId;
                 string strJSON = string.Empty;
@@ -177,6 +178,7 @@ namespace UnionMallSync.JDFLASH
                     JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_get_return_order_detail_responce"];
                     if (((Object)joCommon["code"]).ToString() == "0")
                     {
+                        isDetailLoaded = true;
                         JObject joTemp = (JObject)joCommon["detailResultDto"];
                         JArray jarry = (JArray)joTemp["detailDtoList"];
                         foreach (JObject jo in jarry)
@@ -218,11 +220,14 @@ namespace UnionMallSync.JDFLASH
                                 "", JDFLASHSetting.JDVCSIte + "拉退货订单出错", msg);
                 }
                 // Old detail rows are cleared and saved again only from the list built above. If
-                // the call failed, the list is empty and the return's details are wiped.
-                UMProductBLL.Instance.JDVC_ClearReturnData(model.returnId);
-                foreach (JDVCReturnDetailModel item in list)
+                // the call failed, the stored details are kept as they are.
+                if (isDetailLoaded)
                 {
-                    SaveReturnDetailModel(model, item);
+                    UMProductBLL.Instance.JDVC_ClearReturnData(model.returnId);
+                    foreach (JDVCReturnDetailModel item in list)
+                    {
+                        SaveReturnDetailModel(model, item);
+                    }
                 }
 
             }
