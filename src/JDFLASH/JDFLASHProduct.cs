@@ -295,12 +295,12 @@ namespace UnionMallSync.JDFLASH
                                 UMProductBLL.Instance.jdvc_LogInUpInfo(skuId, masterWareItemNum, ware_id, ware_id, name, cate1, cate2, cate3, cidnumber);
                             }
 
-                            UMProductBLL.Instance.JDVC_UpdateApplyState(applyId, state, "NewStyle");
+                            UMProductBLL.Instance.JDVC_UpdateApplyState(applyId, state, "Update");
                             UMProductBLL.Instance.JDVC_UpdateAuditQueue(style, applyId, state, "Y");
                         }
                         else
                         {
-                            UMProductBLL.Instance.JDVC_UpdateApplyState(applyId, state, "NewStyle");
+                            UMProductBLL.Instance.JDVC_UpdateApplyState(applyId, state, "Update");
                             UMProductBLL.Instance.JDVC_UpdateAuditQueue(style, applyId, state, "N");
                         }
                     }
@@ -1282,7 +1282,7 @@ namespace UnionMallSync.JDFLASH
                     {
                         //修改成功
                         UMProductBLL.Instance.AddInExamine(style, applyID, "302", "Photo", mainWaid);
-                        UMProductBLL.Instance.JDOffice_JDVC_AddInAuditQueue(style, temp, "Photo", "302");
+                        UMProductBLL.Instance.JDOffice_JDVC_AddInAuditQueue(style, applyID, "Photo", "302");
                     }
                     else
                     {
@@ -1335,6 +1335,11 @@ namespace UnionMallSync.JDFLASH
             }
             //上传透明图片到京东图片空间
             string jdpath = UploadPictureZone_jdvc(tranparexpath);
+            if (jdpath.StartsWith("error"))
+            {
+                message = "图片上传失败:" + jdpath;
+                return false;
+            }
 
             // UploadPictureZone_jdvc turns ".png" into ".jpg" in the returned name. This reverses
             // that and strips the image host prefix, so only the relative ".png" name is kept.
@@ -1605,16 +1610,17 @@ namespace UnionMallSync.JDFLASH
                 }
                 reqStream.Write(boundarybytes, 0, boundarybytes.Length);
                 reqStream.Close();
-                WebResponse wr = request.GetResponse();
-                Stream stream = wr.GetResponseStream();
-                StreamReader reader = new StreamReader(stream);
+                using (WebResponse wr = request.GetResponse())
+                {
+                    Stream stream = wr.GetResponseStream();
+                    using (StreamReader reader = new StreamReader(stream))
+                    {
+                        // Only the first line of the response body is returned and parsed by the caller.
+                        string result = reader.ReadLine();
 
-
-                // Only the first line of the response body is returned and parsed by the caller.
-                string result = reader.ReadLine();
-
-
-                return result;
+                        return result;
+                    }
+                }
             }
             catch (Exception ex)
             {
