@@ -244,10 +244,9 @@ namespace UnionMallSync.JDSOP
                                                     bool PosterImerr = false;
                                                     string PosterFolder = @"\\fileserver.example\productphoto\" + ItemSKU;
                                                     // Counts the poster images on the file share that
-                                                    // match SEAL0?0_0720_0549.jpg. Directory.GetFiles
-                                                    // throws if the style's folder does not exist, and
-                                                    // that aborts the whole run.
-                                                    string[] PosterImagePath = Directory.GetFiles(PosterFolder, @"SEAL0?0_0720_0549.jpg");
+                                                    // match SEAL0?0_0720_0549.jpg. A style whose folder
+                                                    // does not exist counts as having no images.
+                                                    string[] PosterImagePath = Directory.Exists(PosterFolder) ? Directory.GetFiles(PosterFolder, @"SEAL0?0_0720_0549.jpg") : new string[0];
                                                     int PosterTotalNumberImaged = PosterImagePath.Length;
                                                     int posterSerial = 0;
                                                     // The poster divs must be numbered 0, 1, 2 … in page
