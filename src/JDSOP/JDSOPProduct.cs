@@ -2146,7 +2146,6 @@ namespace UnionMallSync.JDSOP
 
         public string uploadphotoToJD(string tiger15Path)
         {
-            tiger15Path = @"\\photoserver.example\materiel\GIO\CN\workpage\170213\tb\pc\sport_01.jpg";
             Image img = Image.FromFile(tiger15Path, true);
             string picture_name = tiger15Path.Substring(tiger15Path.LastIndexOf("\\") + 1);
             byte[] data = ImageToBytes(img);
@@ -2154,9 +2153,8 @@ namespace UnionMallSync.JDSOP
             int x = BitConverter.ToInt32(data, 0);
             string value = "0x" + Convert.ToString(x, 16);
 
-            // Raw image bytes are turned into text with the system default code page, so the bytes
-            // may not survive the round trip.
-            string image_data = Encoding.Default.GetString(data);
+            // Raw image bytes are turned into Base64 text so the bytes survive the round trip.
+            string image_data = Convert.ToBase64String(data);
 
             string method = "jingdong.imgzone.picture.upload";
             JDSOPAPI api = new JDSOPAPI();
