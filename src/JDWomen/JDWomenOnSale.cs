@@ -473,7 +473,8 @@ namespace UnionMallSync.JDWomen
                                         // The description is cut out of the raw response before it
                                         // is parsed as JSON below. Only the extracted desc is used
                                         // for the poster checks.
-                                        result = result.Replace(desc, "");
+                                        if (desc.Length > 0)
+                                            result = result.Replace(desc, "");
                                         if (desc.Contains("PosterActive"))
                                         {
                                             // SPOST is added whenever the description mentions
@@ -492,7 +493,7 @@ namespace UnionMallSync.JDWomen
                                                 // each matching photo file counts as one expected
                                                 // poster.
                                                 string fileName = "SEAL0?0_0720_0549.jpg";
-                                                string[] federIDs = System.IO.Directory.GetFiles(dir, fileName);
+                                                string[] federIDs = System.IO.Directory.Exists(dir) ? System.IO.Directory.GetFiles(dir, fileName) : new string[0];
                                                 int apcount = federIDs.Length;
                                                 int num = 0;
                                                 // Posters must be numbered 0, 1, 2 … in order, each
