@@ -331,8 +331,12 @@ namespace UnionMallSync.JDWomen
                         //连接请求API并返回JSON数据
                         api.invokeApi(outputJson, ref resultContent, true);
 
-                        // There is no error_response check here, so an error reply makes the
-                        // indexer return null and this line throw.
+                        // An error reply is mailed and that order is skipped.
+                        if (resultContent.Contains("error_response"))
+                        {
+                            SendMail(resultContent);
+                            continue;
+                        }
                         jsonItem = (JObject)JObject.Parse(resultContent)["order_printdata_response"]["order_printdata"];
                         string shiparea = jsonItem["cky2_name"].ToString().Replace("LBP-", "").Replace("\"", "");
                         order.deal_code = deal_code;
@@ -413,6 +417,11 @@ namespace UnionMallSync.JDWomen
 
                                 //连接请求API并返回JSON数据
                                 api.invokeApi(outputJson, ref resultContent, true);
+                                if (resultContent.Contains("error_response"))
+                                {
+                                    SendMail(resultContent);
+                                    continue;
+                                }
 
                                 jsonItem = (JObject)JObject.Parse(resultContent)["order_printdata_response"]["order_printdata"];
                                 string shiparea = jsonItem["cky2_name"].ToString().Replace("LBP-", "").Replace("\"", "");
