@@ -346,6 +346,9 @@ namespace UnionMallSync.JDWomen
             {
                 return;
             }
+            Workbook wBook = null;
+            try
+            {
             string m_Path = Settings.Default.JINDONGItem;
             string filepath = string.Empty;
             string strdata = string.Empty;
@@ -356,7 +359,7 @@ namespace UnionMallSync.JDWomen
             }
             filepath = m_Path + "\\" + styleID + ".xls";
             Workbooks wBooks = excel.Workbooks;
-            Workbook wBook = wBooks.Add(XlWBATemplate.xlWBATWorksheet);
+            wBook = wBooks.Add(XlWBATemplate.xlWBATWorksheet);
             Worksheet wSheet = (Worksheet)wBook.Worksheets[1];
             // All cells are set to text format before writing, so codes and prices keep their
             // exact digits and leading zeros.
@@ -562,10 +565,15 @@ namespace UnionMallSync.JDWomen
             // The sheet is saved as an .xls file named after the style, in that day's folder;
             // calling the method again on the same day replaces the file.
             wSheet.SaveAs(filepath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-            wBook.Close(Type.Missing, Type.Missing, Type.Missing);
-            // Excel is closed after each style; nothing here releases the COM objects, so the
-            // GC.Collect calls by the callers are what let the process end.
-            excel.Quit();
+            }
+            finally
+            {
+                if (wBook != null)
+                    wBook.Close(false, Type.Missing, Type.Missing);
+                // Excel is closed after each style; nothing here releases the COM objects, so the
+                // GC.Collect calls by the callers are what let the process end.
+                excel.Quit();
+            }
         }
 
         /// <summary>
