@@ -415,7 +415,7 @@ namespace UnionMallSync.JalreLor
 
                                 //解析订单
                                 Order order = new Order();
-                                string dealcode = JalreLorSetting.UNION_MALL_SHOP + " " + deal_time + " " + FileNme + " " + intseq.ToString();
+                                string dealcode = JalreLorSetting.UNION_MALL_SHOP + " TELDATIX " + deal_time + " " + FileNme + " " + intseq.ToString();
                                 order.deal_code = dealcode;
 
                                 if (!myOrderList.Contains(order, new OrderCompare()))
