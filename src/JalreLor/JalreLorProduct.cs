@@ -47,6 +47,8 @@ namespace UnionMallSync.JalreLor
             {
                 return;
             }
+            try
+            {
 
             string fileD = UnionMallSync.Properties.Settings.Default.PriceFollow;
             string filePath = string.Empty;
@@ -124,7 +126,16 @@ namespace UnionMallSync.JalreLor
             }
             excelSheet.SaveAs(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             excelBook.Close();
-            excelApp.Quit();
+            }
+            finally
+            {
+                excelApp.DisplayAlerts = false;
+                excelApp.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(excelApp))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
         }
         private Microsoft.Office.Interop.Excel.Range ranReset(Microsoft.Office.Interop.Excel.Range range)
         {
