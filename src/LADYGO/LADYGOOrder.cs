@@ -257,10 +257,13 @@ namespace UnionMallSync.LADYGO
                     {
                         // Keeps a quantity-weighted average price for the merged skun. For
                         // example, 2 at 40 plus 1 at 10 gives (80 + 10) / 3 = 30 with a quantity
-                        // of 3. Only the first line's dist is kept for a repeated skun.
-                        drs_temp[0]["price"] = (decimal.Parse(drs_temp[0]["price"].ToString()) * (decimal)(int.Parse(drs_temp[0]["qty"].ToString()))
-                            + price * qty) / (int.Parse(drs_temp[0]["qty"].ToString()) + qty);
+                        // of 3. The dist of every line for a repeated skun is added up.
+                        int mergedQty = int.Parse(drs_temp[0]["qty"].ToString()) + qty;
+                        if (mergedQty != 0)
+                            drs_temp[0]["price"] = (decimal.Parse(drs_temp[0]["price"].ToString()) * (decimal)(int.Parse(drs_temp[0]["qty"].ToString()))
+                                + price * qty) / mergedQty;
                         drs_temp[0]["qty"] = int.Parse(drs_temp[0]["qty"].ToString()) + qty;
+                        drs_temp[0]["dist"] = decimal.Parse(drs_temp[0]["dist"].ToString()) + dist;
                     }
                     else
                     {
