@@ -22,9 +22,9 @@ namespace UnionMallSync.LEFENG
             {
                 // instance is reset on every read, so each access builds a new object; the lock
                 // does not make it a singleton.
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new LEFENGApi();
@@ -53,7 +53,8 @@ namespace UnionMallSync.LEFENG
             {
                 param.Add("method", method);
             }
-            if (!param.ContainsKey("access_token"))
+            bool addedToken = !param.ContainsKey("access_token");
+            if (addedToken)
             {
                 param.Add("access_token", LEFENGSetting.access_token);
             }
@@ -77,11 +78,13 @@ namespace UnionMallSync.LEFENG
             catch
             {
             }
-            // The retry reuses the same param, whose access_token was set before the refresh, so
-            // it is not updated by GetRefreshToken.
+            // The retry reuses the same param; an access_token added here is read again after
+            // the refresh.
             if (res.Contains("已经过期"))
             {
                 GetRefreshToken();
+                if (addedToken)
+                    param["access_token"] = LEFENGSetting.access_token;
                 try
                 {
                     if (fileitem == null)
@@ -112,6 +115,9 @@ namespace UnionMallSync.LEFENG
             {
                 res = WebUtils.DoPost("https://api.lefeng.com/open/token", param);
                 JObject json = JObject.Parse(res);
+                // The new access token is used by the calls that follow, ClientPOST's retry first.
+                if (json["access_token"] != null)
+                    LEFENGSetting.access_token = Tools.Instance.Analysis(json["access_token"].ToString().Trim());
                 // The saved value is the reply's refresh_token passed through Tools.Analysis. Any
                 // parse or network failure leaves the stored token unchanged.
                 string token = Tools.Instance.Analysis(((object)json["refresh_token"]).ToString().Trim());
