@@ -389,10 +389,13 @@ namespace UnionMallSync.LEFENG
                                     }
 
                                     // With no item code, the first 10 characters of the item name
-                                    // stand in. A name shorter than 10 characters throws, and the
-                                    // whole order then carries the exception as its error.
+                                    // stand in. A name shorter than 10 characters is used whole.
                                     if (string.IsNullOrEmpty(iid))
-                                        iid = Tools.Instance.Analysis(jitemarr[j]["item_name"].ToString().Trim()).Substring(0, 10);
+                                    {
+                                        iid = Tools.Instance.Analysis(jitemarr[j]["item_name"].ToString().Trim());
+                                        if (iid.Length > 10)
+                                            iid = iid.Substring(0, 10);
+                                    }
 
                                     string title = Tools.Instance.Analysis(jitemarr[j]["item_name"].ToString());
                                     int num = int.Parse(Tools.Instance.Analysis(jitemarr[j]["item_quantity"].ToString()));
