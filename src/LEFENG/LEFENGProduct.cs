@@ -294,10 +294,12 @@ namespace UnionMallSync.LEFENG
             }
           
           
-            // Prices are rounded to whole units by Convert.ToInt32. For example, 199.5 becomes 200
-            // by banker's rounding to even.
-            lefeng.market_price = Convert.ToInt32(UMProductBLL.Instance.GetstyleOriPrice(LEFENGSetting.UNION_MALL_ID, styleID));
-            lefeng.lefeng_price = Convert.ToInt32(UMProductBLL.Instance.GetstylePrice(LEFENGSetting.UNION_MALL_ID, styleID));
+            // The entity fields hold prices rounded to whole units by Convert.ToInt32. For example,
+            // 199.5 becomes 200 by banker's rounding to even.
+            decimal marketPrice = Convert.ToDecimal(UMProductBLL.Instance.GetstyleOriPrice(LEFENGSetting.UNION_MALL_ID, styleID));
+            decimal lefengPrice = Convert.ToDecimal(UMProductBLL.Instance.GetstylePrice(LEFENGSetting.UNION_MALL_ID, styleID));
+            lefeng.market_price = Convert.ToInt32(marketPrice);
+            lefeng.lefeng_price = Convert.ToInt32(lefengPrice);
             lefeng.low_limit = 2;
                      
             Dictionary<string, string> dicParameters = new Dictionary<string, string>();
@@ -312,10 +314,9 @@ namespace UnionMallSync.LEFENG
             dicParameters.Add("product_type", lefeng.product_type.ToString());
             dicParameters.Add("production_place", lefeng.production_place);
             dicParameters.Add("description", lefeng.description);
-            // The price is sent in cents by appending "00" to the whole-unit value: 199 is sent as
-            // "19900".
-            dicParameters.Add("lefeng_price",lefeng.lefeng_price.ToString()+"00");
-            dicParameters.Add("market_price", lefeng.market_price.ToString()+"00");
+            // The price is sent in cents: 199.50 is sent as "19950".
+            dicParameters.Add("lefeng_price", (lefengPrice * 100).ToString("0"));
+            dicParameters.Add("market_price", (marketPrice * 100).ToString("0"));
             dicParameters.Add("low_limit", lefeng.low_limit.ToString());
             dicParameters.Add("sku_value", lefeng.sku_value);
             dicParameters.Add("product_spec", lefeng.product_spec);
@@ -392,6 +393,11 @@ namespace UnionMallSync.LEFENG
             {
                 string pid = Tools.Instance.Analysis(jcommon["pid"].ToString());
 
+            }
+            else
+            {
+                Log(product_id + "添加SKU失败:" + jsonStr, "F");
+                SendMail("乐峰 添加SKU" + product_id + "失败：", jsonStr);
             }
 
         }
