@@ -190,12 +190,12 @@ namespace UnionMallSync.LaShou
 				{
 					continue;
 				}
-				// The extension is taken from the first dot in the full path, so a dot in a folder
-				// name keeps a file from matching ".xls".
-				int k = file.IndexOf(".");
+				// The extension is taken from the last dot in the full path and compared without
+				// regard to case.
+				int k = file.LastIndexOf(".");
 				if (k > 0)
 				{
-					if (file.Substring(k, file.Length - k) == ".xls")  
+					if (string.Equals(file.Substring(k, file.Length - k), ".xls", StringComparison.OrdinalIgnoreCase))  
 					{ //以下部分为一文件
 						string strCon = "SELECT * FROM [sheet1$]";
 						DataSet ds = Tools.Instance.ImportFromExcel(file, strCon);
@@ -300,6 +300,7 @@ namespace UnionMallSync.LaShou
 				// Renames the file with the done prefix so the next scan skips it; a file whose
 				// name already exists there makes Move throw.
 				File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)" + Path.GetFileName(file));  
+				i++;
 			  }
 			return orderList;
 		}
