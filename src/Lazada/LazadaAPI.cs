@@ -97,12 +97,13 @@ namespace UnionMallSync.Lazada
                 KeyValuePair<string, string> orderOffset = new KeyValuePair<string, string>("Offset", start);
                 KeyValuePair<string, string> status = new KeyValuePair<string, string>("Status", types);
 
-                // Only CreatedAfter, Limit and Offset are sent; the other pairs are built but not
-                // added, so the status and the other time bounds do not filter this request.
+                // Only CreatedAfter, Limit, Offset and Status are sent; the other pairs are built but
+                // not added, so the other time bounds do not filter this request.
                 List<KeyValuePair<string, string>> headList = new List<KeyValuePair<string, string>>();
                 headList.Add(orderPair);
                 headList.Add(orderLimit);
                 headList.Add(orderOffset);
+                headList.Add(status);
                 string resultString = LazadaWebUtil.instance.MakeReuqestByPost(market, "GetOrders", headList);
 
                 #region 处理返回逻辑
@@ -178,7 +179,7 @@ namespace UnionMallSync.Lazada
                 headList.Add(orderPair);
                 headList.Add(orderLimit);
                 headList.Add(orderOffset);
-                // Status is sent here, unlike the 30-day variant, but the result is still filtered
+                // Status is sent here, as in the 30-day variant, and the result is still filtered
                 // on the client below.
                 headList.Add(status);
 
