@@ -65,9 +65,11 @@ namespace UnionMallSync.Lazada
                 }
             }
 
-            // If no upload template sheet is found, nothing is written and Excel is left open.
+            // If no upload template sheet is found, nothing is written and Excel is closed.
             if (workSheet == null)
             {
+                workBook.Close(false, missing, missing);
+                xls.Quit();
                 return;
             }
 
@@ -99,6 +101,8 @@ namespace UnionMallSync.Lazada
                     Console.WriteLine("position:" + i + "\t" + e.Message);
                 }
             }
+            workBook.Close(false, missing, missing);
+            xls.Quit();
         }
 
 
@@ -129,7 +133,7 @@ namespace UnionMallSync.Lazada
             Worksheet idSheet = null;
             Worksheet sgSheet = null;
             //找到需要操作的工作表
-            for (int i = 1; i <= 5; i++)
+            for (int i = 1; i <= 5 && i <= workBook.Worksheets.Count; i++)
             {
                 Worksheet ws = (Worksheet)workBook.Worksheets.get_Item(i);
                 string name = ws.Name.Replace(" ", "");
@@ -155,18 +159,26 @@ namespace UnionMallSync.Lazada
             // any market.
             if (mySheet == null)
             {
+                workBook.Close(false, missing, missing);
+                xls.Quit();
                 return;
             }
             if (idSheet == null)
             {
+                workBook.Close(false, missing, missing);
+                xls.Quit();
                 return;
             }
             if (thSheet == null)
             {
+                workBook.Close(false, missing, missing);
+                xls.Quit();
                 return;
             }
             if (sgSheet == null)
             {
+                workBook.Close(false, missing, missing);
+                xls.Quit();
                 return;
             }
 
@@ -181,6 +193,8 @@ namespace UnionMallSync.Lazada
             GetWorksheetRowsData(idSheet, 1, ref idCatgList);
             GetWorksheetRowsData(thSheet, 1, ref thCatgList);
             GetWorksheetRowsData(sgSheet, 1, ref sgCatgList);
+            workBook.Close(false, missing, missing);
+            xls.Quit();
 
             InsertLazadaPrimaryCategoryExcelData("MY", myCatgList);
             InsertLazadaPrimaryCategoryExcelData("ID", idCatgList);
@@ -306,7 +320,10 @@ namespace UnionMallSync.Lazada
             Workbook workBook = xls.Application.Workbooks.Open(MYUploadMouldPath, missing, false, missing, missing, missing, missing, missing, missing, true, missing, missing, missing, missing, missing);
             Worksheet mySheet = (Worksheet)workBook.Worksheets.get_Item(1);
 
-            return GetTHSkuWorksheetRowsData(mySheet, noExistSkuList);
+            System.Data.DataTable thSkuTable = GetTHSkuWorksheetRowsData(mySheet, noExistSkuList);
+            workBook.Close(false, missing, missing);
+            xls.Quit();
+            return thSkuTable;
         }
 
         /// <summary>
@@ -458,6 +475,8 @@ namespace UnionMallSync.Lazada
             Worksheet mySheet = (Worksheet)(workBook.Worksheets.get_Item(1));
 
             System.Data.DataTable dt = GetTHExpressNoExcelWorksheetRowsData(mySheet);
+            workBook.Close(false, missing, missing);
+            xls.Quit();
             if (dt != null && dt.Rows != null && dt.Rows.Count > 0)
             {
                 // Each row must have order_code and parcel_tracking_number titles, or the indexer

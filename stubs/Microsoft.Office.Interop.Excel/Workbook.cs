@@ -135,6 +135,11 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Worksheet Active { get; set; }
 
+        public int Count
+        {
+            get { return list.Count; }
+        }
+
         /// <summary>
         /// A sheet by its number (from 1) or its name.
         /// </summary>
