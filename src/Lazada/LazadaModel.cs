@@ -184,12 +184,12 @@ namespace UnionMallSync.Lazada
                             foreach (JObject parserObject in skuArray)
                             {
                                 LazadaSku sku = new LazadaSku();
-                                // The check is on the lower-cased JSON text, but the value is read
-                                // from the key "FulfillmentBySellable". If that key is absent,
-                                // ToString on null throws and the whole parse returns null.
-                                if (parserObject.ToString().ToLower().Contains("fulfillablebysellable"))
+                                // The value is read from either "FulfillableBySellable" or
+                                // "FulfillmentBySellable", matched without regard to case.
+                                JToken fulfillableToken = parserObject.GetValue("FulfillableBySellable", StringComparison.OrdinalIgnoreCase) ?? parserObject.GetValue("FulfillmentBySellable", StringComparison.OrdinalIgnoreCase);
+                                if (fulfillableToken != null)
                                 {
-                                    sku.fulfillableBySellabel = parserObject["FulfillmentBySellable"].ToString();
+                                    sku.fulfillableBySellabel = fulfillableToken.ToString();
                                 }
                                 string Status = parserObject["Status"].ToString();
                                 string SellerSku = parserObject["SellerSku"].ToString();
