@@ -570,9 +570,9 @@ namespace UnionMallSync.Lazada
                     lazadaSku.SellerSku = sku;
                     lazadaSku.imageList = new List<string>();
                     lazadaSku.imageList = GetImage(market, style, color, imageUtil);
-                    // GetImage returns null only when no images are cached or uploaded. That stops
+                    // A null or empty image list means no images are cached or uploaded. That stops
                     // the whole update.
-                    if (lazadaSku.imageList == null)
+                    if (lazadaSku.imageList == null || lazadaSku.imageList.Count == 0)
                     {
                         string errMsg = LazadaSetting.site + "更新图片失败 " + curColor + "图片不齐全";
                         return GetWriteLog(response, styleID, errMsg, false);
@@ -4610,8 +4610,8 @@ namespace UnionMallSync.Lazada
                         }
 
                         WriteIntoUploadTemplateDataTableColoum(key, skuRow.SellerSku, "package_content", skuRow.package_content, ref uploadDataRow, ref errMsgList);
-                        // The package_height column is filled from package_length.
-                        WriteIntoUploadTemplateDataTableColoum(key, skuRow.SellerSku, "package_height", skuRow.package_length, ref uploadDataRow, ref errMsgList);
+                        // The package_height column is filled from package_height.
+                        WriteIntoUploadTemplateDataTableColoum(key, skuRow.SellerSku, "package_height", skuRow.package_height, ref uploadDataRow, ref errMsgList);
                         WriteIntoUploadTemplateDataTableColoum(key, skuRow.SellerSku, "package_length", skuRow.package_length, ref uploadDataRow, ref errMsgList);
                         WriteIntoUploadTemplateDataTableColoum(key, skuRow.SellerSku, "package_weight", skuRow.package_weight, ref uploadDataRow, ref errMsgList);
                         WriteIntoUploadTemplateDataTableColoum(key, skuRow.SellerSku, "package_width", skuRow.package_width, ref uploadDataRow, ref errMsgList);
