@@ -91,13 +91,13 @@ namespace UnionMallSync.LazadaNew
             {
                 try
                 {
-                    // Exceptions are swallowed here, so a failing market gives no log entry from
-                    // this loop.
+                    // A failure in one market is logged and the next market is still processed.
                     UpdatePriceByMarketID(market);
                 }
                 catch (Exception ex)
                 {
-
+                    string content = ex.ToString();
+                    Log(content, "F");
                 }
             }
         }
@@ -1958,6 +1958,8 @@ namespace UnionMallSync.LazadaNew
             Stream myResponseStream = response.GetResponseStream();
             StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.GetEncoding("utf-8"));
             string data = myStreamReader.ReadToEnd();
+            myStreamReader.Close();
+            response.Close();
             #endregion
             #region 准正式接口
             // A literal null result is reported as the text "null", which the callers use to fall
@@ -2010,7 +2012,7 @@ namespace UnionMallSync.LazadaNew
                 }
                 SetLazadaHtmlBySealPhotos(market, lazdaHtml, styleID, width, imageUrlList);
             }
-            // Only reached on a non-null result. The "null" early return leaves the response open.
+            // The response is already closed after reading; closing again has no effect.
             response.Close();
             return "Y";
 
@@ -2141,7 +2143,7 @@ namespace UnionMallSync.LazadaNew
                 List<string> imageList = new List<string>();
                 string colorCode = item.Key;
                 string styleDirectory = @"\\photoserver.example\productphoto\" + styleID;
-                string prospectFile = colorCode + "_2_?_*_0800_1000";
+                string prospectFile = colorCode + "_2_?_*_0800_1000*.jpg";
                 string fieldFile = colorCode + "_1_?_*_0800_1000.jpg";
                 string[] prospectFiles = Directory.GetFiles(styleDirectory, prospectFile);
                 foreach (string color in prospectFiles)
