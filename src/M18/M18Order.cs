@@ -72,9 +72,8 @@ namespace UnionMallSync.M18
                         // catches it, so Modify stops at that order.
                         int invoiceNumber = int.Parse(Tiger.EShop.BusinessLogic.OrderManager.Instance.GetDTOrderProperty(orderid).FindByOrderIDKey(orderid, "INVOC").Value.Trim());
                         string crid = "999";
-                        string shopid = "CID03";
-                        // The sale is always cancelled against shop CID03, even when the order's
-                        // shop is CIA02.
+                        string shopid = order.shop;
+                        // The sale is cancelled against the order's own shop.
                         Tiger.EShop.BusinessLogic.SalesTransactionLogicManager.Instance.CancelSale(DateTime.Parse(order.pay_time).Date, shopid, crid, invoiceNumber);
                         orderid = Tiger.EShop.BusinessLogic.OrderManager.Instance.GenNewUnionMallOrderID();
                         MyController.SaveOrder(order, orderid, "M18");
@@ -443,11 +442,10 @@ namespace UnionMallSync.M18
                     OrderItem item = GetOrderItem(sun, qty, actualAmount);
                     itemCode = item.item_code;
                     OrderItem itemAdd = orderAdd.item_list.Find(new Predicate<OrderItem>(ItemFinder));
-                    if (itemAdd != null)
+                    if (itemAdd != null && itemAdd.item_RetailPrice == item.item_RetailPrice)
                     {
-                        // Only the count is summed. The first line's unit price is kept, while
-                        // totalCash adds this row's price times count, so the two can drift apart
-                        // when prices differ.
+                        // Only rows with the same unit price are merged by summing the count. A
+                        // different price is kept as its own line so totals stay consistent.
                         itemAdd.item_Count += item.item_Count;
                     }
                     else
