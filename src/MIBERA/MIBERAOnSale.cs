@@ -195,8 +195,8 @@ namespace UnionMallSync.MIBERA
 
                     
                     // Pages are zero-based with 100 items each, so this stops after page
-                    // Count/100; e.g. Count 250 reads pages 0, 1 and 2. If a call throws, page is
-                    // not advanced and the same page is requested again on the next pass.
+                    // Count/100; e.g. Count 250 reads pages 0, 1 and 2. If a call throws, the loop
+                    // stops and the items read so far are returned.
                     if (page >= result.Count / 100)
                     {
                         break;
@@ -208,6 +208,7 @@ namespace UnionMallSync.MIBERA
                     if (!errmsg.Contains(ex.Message))
                         errmsg = errmsg + ex.Message + " ";
                     Log(ex.Message, "F");
+                    break;
                 }
             }
 
@@ -355,12 +356,12 @@ namespace UnionMallSync.MIBERA
 
             TraderatesGetResponse response = TaobaoClient.Instance.SyncClient.TraderatesGetExcute(req,MIBERASetting.UNION_MALL_NAME);
 
-            // The first response only decides whether the loop runs; its ratings are never saved.
+            // The first response's ratings are never saved; the loop always runs at least once.
             // Inside the loop, page 1 is requested again through a different client, followed by
             // later pages.
             int pg = 1;
             // Looping stops only when a page reports no further pages.
-            while (response.HasNext)
+            do
             {
                 Log("页数:" + pg.ToString());
                 req = new TraderatesGetRequest();
@@ -389,7 +390,7 @@ namespace UnionMallSync.MIBERA
                     { }
                 }
                 pg++;
-            }
+            } while (response.HasNext);
         }
 
         public void SearchLogisticsTrace()
@@ -402,8 +403,7 @@ namespace UnionMallSync.MIBERA
             {
                 SearchLogisticsTrace((string)item["tid"], (string)item["orderid"]);
                 // Only the last row of each batch decides whether another batch is fetched. An
-                // empty batch leaves the flag unchanged, so an earlier true keeps the loop
-                // running.
+                // empty batch leaves the flag false, which ends the loop.
                 hasnext = ((string)item["hasnext"] == "N" ? false : true);
             }
 
@@ -411,6 +411,7 @@ namespace UnionMallSync.MIBERA
             // which rows that query returns.
             while (hasnext)
             {
+                hasnext = false;
                 items = UnionMallBll.UMOnSaleBLL.Instance.GetTraceProcess(MIBERASetting.UNION_MALL_CHANNELID, "W");
                 foreach (IDictionary item in items)
                 {
