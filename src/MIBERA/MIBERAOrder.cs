@@ -1061,6 +1061,7 @@ namespace UnionMallSync.MIBERA
                 if (rsp.IsError)
                 {
                     Log(rsp.SubErrMsg, "F");
+                    return;
                 }
 
                 string status = rsp.Trade.Status.ToString().ToUpper();
@@ -1170,7 +1171,12 @@ namespace UnionMallSync.MIBERA
 
                 TradesSoldIncrementGetResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
 
-                if (req.PageNo == 1)
+                if (req.PageNo == 1 && rsp.IsError)
+                {
+                    // A failed first page ends paging after the error is handled below.
+                    req.PageNo = 2;
+                }
+                else if (req.PageNo == 1)
                 {
                     orderCount = int.Parse(rsp.TotalResults.ToString());
                     orderNow += rsp.Trades.Count;
@@ -1380,6 +1386,8 @@ namespace UnionMallSync.MIBERA
                     stb.AppendLine("</span>");
 
                     SystemFunction.SendMail(Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "C"), "MIBERA 运行GetRefundTradeListTaoBao方法时出错", stb.ToString());
+                    isok = false;
+                    break;
                 }
             } while (true);
 
@@ -1654,6 +1662,11 @@ namespace UnionMallSync.MIBERA
             Order myorder = GetOrderMibeRaQimen(tradeid);
             System.Diagnostics.Debug.Write("下载订单详情:" + tradeid);
 
+            if (myorder == null)
+            {
+                UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(tradeid, "", "F", MIBERASetting.UNION_MALL_NAME, MIBERASetting.UNION_MALL_ID, MIBERASetting.APP_KEY);
+                return;
+            }
             GenOrder(myorder);
         }
 
@@ -1924,6 +1937,7 @@ namespace UnionMallSync.MIBERA
                 if (rsp.IsError)
                 {
                     Log(rsp.SubErrMsg, "F");
+                    return;
                 }
 
                 string status = rsp.Trade.Status.ToString().ToUpper();
@@ -2289,12 +2303,13 @@ namespace UnionMallSync.MIBERA
             else
             {
 
-                // No usable order: the tid is reported as "F" even when order is null.
-                UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", MIBERASetting.UNION_MALL_NAME, MIBERASetting.UNION_MALL_ID, MIBERASetting.APP_KEY);
+                // No usable order: the tid is reported as "F". A null order is reported by the
+                // caller, which holds the tid.
+                if (order != null) UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", MIBERASetting.UNION_MALL_NAME, MIBERASetting.UNION_MALL_ID, MIBERASetting.APP_KEY);
                 if (order != null) Log("TBBSX调用API失败错误信息：" + order.deal_code + ":" + order.genOrderError, "F");
                 if (processid != Guid.Empty)
                 {
-                    UMOrderBLL.Instance.QimenSaveProcessSatatus(processid, "F", "F", "tid:" + order.deal_code + " " + order.genOrderError, MIBERASetting.UNION_MALL_CHANNELID);
+                    UMOrderBLL.Instance.QimenSaveProcessSatatus(processid, "F", "F", order == null ? "order is null" : "tid:" + order.deal_code + " " + order.genOrderError, MIBERASetting.UNION_MALL_CHANNELID);
                 }
 
             }
