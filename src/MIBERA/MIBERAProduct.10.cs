@@ -151,7 +151,7 @@ namespace UnionMallSync.MIBERA
                             System.Threading.Thread.Sleep(5000);
                             // Second read after a 5 second wait; the item is only delisted when
                             // both reads come back empty.
-                            UmSkun = UMProductBLL.Instance.GetStyleWSInvy(styleID, TaobaoSetting.UNION_MALL_ID, 3);
+                            UmSkun = UMProductBLL.Instance.GetStyleWSInvy(styleID, MIBERASetting.UNION_MALL_ID, 3);
 
                             // Only an item currently "onsale" is zeroed and delisted; an item
                             // already in stock is left alone.
@@ -171,12 +171,12 @@ namespace UnionMallSync.MIBERA
                 }
                 else
                 {
-                    _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref errmsg);//不存在 则新增
+                    _tmallitem.TmallItemAdd(styleID, ref errmsg);//不存在 则新增
 
                 }
             }
             else {
-                _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref errmsg);//不存在 则新增
+                _tmallitem.TmallItemAdd(styleID, ref errmsg);//不存在 则新增
 
             }
         }
