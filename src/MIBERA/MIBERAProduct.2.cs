@@ -41,7 +41,7 @@ namespace UnionMallSync.MIBERA
                     // errmsg collects distinct messages separated by spaces. A message already
                     // contained in it is not appended again, so repeated failures across many
                     // items do not grow the text.
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                     // Mail goes out only when the SendEmailStat setting is exactly "Y". The
                     // sender, To and Cc lists come from the mall's e-mail roles "F", "T" and "C".
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -113,7 +113,7 @@ namespace UnionMallSync.MIBERA
                 {
                     Log("Taobao ItemImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                     // A null SubErrMsg adds nothing, so errmsg never gains the text "null".
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg == null ? string.Empty : rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg == null ? string.Empty : rsp.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder sbEmail = new StringBuilder();
@@ -481,7 +481,7 @@ namespace UnionMallSync.MIBERA
                 // fields becomes "first:second:fourth;". For example "a:b:c:d" becomes "a:b:d;". A
                 // part already present in the built string is not added again, so SKUs sharing a
                 // colour give one entry.
-                if (string.IsNullOrEmpty(item.PropertyAlias.Trim()))
+                if (item.PropertyAlias == null || string.IsNullOrEmpty(item.PropertyAlias.Trim()))
                 {
                     for (int i = 0; i < item.Skus.Count; i++)
                     {
