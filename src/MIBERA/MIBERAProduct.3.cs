@@ -349,7 +349,7 @@ namespace UnionMallSync.MIBERA
                                     string jsonintros = Tools.Instance.Analysis((string)sourcejarrary[i]["intros"]);
                                     string jsonmoduleId = Tools.Instance.Analysis((string)sourcejarrary[i]["moduleId"].ToString());
                                     string jsonmoduleName = Tools.Instance.Analysis((string)sourcejarrary[i]["moduleName"]);
-                                    string jsonrequired = Tools.Instance.Analysis((string)sourcejarrary[i]["required"].ToString());
+                                    string jsonrequired = Tools.Instance.Analysis((string)sourcejarrary[i]["required"].ToString().ToLowerInvariant());
                                     string jsontplUrls = Tools.Instance.Analysis((string)sourcejarrary[i]["tplUrls"]);
                                     string jsontype = Tools.Instance.Analysis((string)sourcejarrary[i]["type"]);
                                     string Replace_content = "<img class=\\\"desc_anchor\\\" id=\\\"desc-module-3\\\" src=\\\"http://a.tbcdn.cn/kissy/1.0.0/build/imglazyload/spaceball.gif\\\" _ks_lazy_width=\\\"1\\\" _ks_lazy_height=\\\"1\\\"/>";
@@ -360,63 +360,63 @@ namespace UnionMallSync.MIBERA
                                     {
                                         case "商品参数":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.DescParameters.ToString());
-                                            // Double quotes are escaped because the content is
+                                            // The text is escaped as JSON because the content is
                                             // pasted by hand into a JSON string literal below.
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "产品介绍":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.DescParameters.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "商品实拍":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Pictorial.ToString());
                                             jsoncontent += wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Product.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "商品展示图":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Pictorial.ToString());
                                             jsoncontent += wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Product.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "商品尺码表":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.FitFitting.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "尺码说明":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.FitFitting.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "商家说明":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.DescParameters.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "相关推荐":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Recommend.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "搭配推荐":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Recommend.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "尺寸及试穿":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.FitFitting.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "产品图":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Product.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "细节图":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Detail.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "模特效果图":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Pictorial.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         case "自定义":
                                             jsoncontent = wsp.GetHtmltaobaobykey(MIBERASetting.UNION_MALL_ID, styleID, defaultColr, UnionMallBll.UMTools.taobaoDescModules.Custom.ToString());
-                                            jsoncontent = jsoncontent.Replace("\"", "\\\"");
+                                            jsoncontent = EscapeJsonText(jsoncontent);
                                             break;
                                         default:
                                             jsoncontent = Replace_content;
@@ -528,7 +528,7 @@ namespace UnionMallSync.MIBERA
                             // language, so on a runtime with another UI language this branch never
                             // matches and the else branch runs instead. The retry waits 30 seconds
                             // and sends the same request once more.
-                            if (er.Message.Contains("未将对象引用设置到对象的实例"))
+                            if (er.Message.Contains("未将对象引用设置到对象的实例") && req.NumIid.HasValue)
                             {
                                 System.Threading.Thread.Sleep(30000);
                                 ItemUpdateResponse rsp = TaobaoClient.Instance.SyncClient.ItemUpdateExecute2(
@@ -638,6 +638,12 @@ namespace UnionMallSync.MIBERA
                 dic.Add("Price", itemlist[0].Price);
             }
             return dic;
+        }
+
+        private static string EscapeJsonText(string text)
+        {
+            string quoted = JsonConvert.ToString(text);
+            return quoted.Substring(1, quoted.Length - 2);
         }
 
         /// <summary>
