@@ -57,10 +57,10 @@ namespace UnionMallSync.MIBERA
                         if (String.IsNullOrEmpty(defaultcolr)) defaultcolr = UMProductBLL.Instance.GetStyleDefaultColr(styleID);
                         
                         List<ItemImg> itemImgs = item1.ItemImgs;
-                        // The image key is the first 11 characters of the fake style id, so a fake
-                        // or source style id shorter than 11 characters throws here. The last
+                        // The image key is the first 11 characters of the fake style id, and a fake
+                        // or source style id shorter than 11 characters is used whole. The last
                         // argument tells the upload whether this is a split style.
-                        string ret = ItemImangeUpload(IIDstr, fakestyleid.Substring(0,11), defaultcolr, 1, ref errmsg, splistyle != null);
+                        string ret = ItemImangeUpload(IIDstr, fakestyleid.Length > 11 ? fakestyleid.Substring(0,11) : fakestyleid, defaultcolr, 1, ref errmsg, splistyle != null);
                                 
                     }
                 }
@@ -142,6 +142,7 @@ namespace UnionMallSync.MIBERA
                 }
                 // The half update writes into the Errmsg member, not the errmsg parameter. The
                 // check below reads that member, and the parameter only gets its text copied in.
+                Errmsg = string.Empty;
                 TmallItemUpdateHalf(OutID,para, ref Errmsg);
                 if (Errmsg.Length>0)
                 {
@@ -537,7 +538,7 @@ namespace UnionMallSync.MIBERA
             // HTML quote entities in the listing title are turned back into plain double quotes
             // before the title is resent.
             if (Title != string.Empty) { Title = Title.Replace("&quot;", "\""); Title = Title.Replace("&ldquo;", "\""); Title = Title.Replace("&rdquo;", "\""); req.Title = Title; }
-            alias_length = req.PropertyAlias.Length;
+            alias_length = req.PropertyAlias == null ? 0 : req.PropertyAlias.Length;
             try
             {
                 ItemUpdateResponse reqd =TaobaoClient.Instance.SyncClient.ItemUpdateOldExecute(IID, OutID, Title, price, skuQutys, skuPrices, skuProps, props, inputstr, inputpids, propertyalias, outids, desc, changeprops, MIBERASetting.UNION_MALL_NAME);
