@@ -228,10 +228,9 @@ namespace UnionMallSync.MIBERA
                                 {
                                     continue;
                                 }
-                                // Matching uses substring Contains, not exact pid comparison. A
-                                // pid that is a prefix or part of another pid, or of a value,
-                                // counts as present.
-                                if (!proS.Contains(DaraA[0]))
+                                // Matching compares the pid part of each "pid:vid" entry exactly,
+                                // so only an entry with the same pid counts as present.
+                                if (!proS.Split(';').Any(p => p.Split(':')[0] == DaraA[0]))
                                 {
                                     proS = proS + ";" + it;                                    
                                     continue;
@@ -242,14 +241,16 @@ namespace UnionMallSync.MIBERA
                                 if (proS.Contains(DaraA[0])&&!proS.Contains(DaraA[1]))
                                 {
                                     string[] update = proS.Split(';');
-                                    foreach (string up in update)
+                                    for (int i = 0; i < update.Length; i++)
                                     {
-                                        if (up.Contains(DaraA[0]))
+                                        string up = update[i];
+                                        if (up.Split(':')[0] == DaraA[0])
                                         {
-                                            // Every segment containing the pid is replaced with
+                                            // Every segment with this pid is replaced with
                                             // the new entry, so an existing "pid:vid" is
                                             // overwritten in place rather than duplicated.
-                                            proS = proS.Replace(up,it);                                            
+                                            update[i] = it;
+                                            proS = string.Join(";", update);
                                         }
                                     }                                    
                                     continue;
