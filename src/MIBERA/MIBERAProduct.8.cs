@@ -41,7 +41,7 @@ namespace UnionMallSync.MIBERA
             string description = item.Desc;
             long itemsCid = item.Cid;
             string itembrand = UMProductBLL.Instance.GetStyleBrand(item.OuterId);
-            List<Sku> skuss = item.Skus;
+            List<Sku> skuss = item.Skus ?? new List<Sku>();
             skuss.Sort(new CmpClassName());
             List <PropImg> propimgs = item.PropImgs;
 
@@ -377,12 +377,12 @@ namespace UnionMallSync.MIBERA
                             }
 
                             bool issuccess = false;
-                            // Deletes with quantity + 1. If the delete fails, j is stepped back so
-                            // the same entry is tried again. The loop only moves on after SkuDel
-                            // succeeds or changes skuss, which is passed by reference.
+                            // Deletes with quantity + 1. If the delete fails, this property is
+                            // left and the loop moves on to the next one. skuss is passed by
+                            // reference.
                             issuccess = SkuDel(item.NumIid, prop1, (int)quantity + 1, skus_Outer, ref skuss, ref errmsg);
                             if (!issuccess)
-                                j--;
+                                break;
                             else
                             {
                                 count--;
@@ -721,9 +721,14 @@ namespace UnionMallSync.MIBERA
         private void GetSkus(ref string errmsg)
         {
             // Reads every listing from the sync service, then clears all stored IDs for this site
-            // before writing them again. If the fetch returns only part of the list, the table
-            // holds only that part.
-            List<Item> items = GetItemsNew(Approve_Status.ALL, ref errmsg);
+            // before writing them again. If the fetch reports an error, nothing is cleared.
+            string fetchErr = string.Empty;
+            List<Item> items = GetItemsNew(Approve_Status.ALL, ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             UMProductBLL.Instance.DelSkuIDBySite(MIBERASetting.UNION_MALL_ID);
             foreach (Item item in items)
             {
@@ -894,6 +899,7 @@ namespace UnionMallSync.MIBERA
                 {
                     if (!errmsg.Contains(ex.Message)) errmsg = errmsg + ex.Message + " ";
                     Log(ex.Message, "F");
+                    break;
                 }
             }
             return rslt;
