@@ -298,7 +298,7 @@ namespace UnionMallSync.MIBERA
                         bool right = LastSkuUpdate(IID, props, num, sku, skus, ref errmsg);
                         if (right)
                         {
-                            SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            right = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
                         }
                         return right;
                     }
@@ -647,6 +647,7 @@ namespace UnionMallSync.MIBERA
             int m = 0;
             string oldProps = string.Empty;
             string oldPrice = string.Empty;
+            string oldOuterId = string.Empty;
 
             // The target is the first other SKU whose quantity is 0. If none exists, properties
             // and price are sent empty.
@@ -656,14 +657,15 @@ namespace UnionMallSync.MIBERA
                 {
                     oldProps = sku1.Properties;
                     oldPrice = sku1.Price;
+                    oldOuterId = sku1.OuterId;
                     break;
                 }
             }
 
             Top.Api.Request.ItemSkuUpdateRequest skuUpdate = new Top.Api.Request.ItemSkuUpdateRequest();
             skuUpdate.NumIid = iid;
-            skuUpdate.OuterId = sku;
-            // The SKU is updated under the caller's OuterId, but with the properties and price
+            skuUpdate.OuterId = oldOuterId;
+            // The SKU keeps its own OuterId and is updated with the properties and price
             // taken from the zero-stock SKU found above.
             skuUpdate.Quantity = num;
             skuUpdate.Properties = oldProps;
