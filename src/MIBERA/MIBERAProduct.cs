@@ -485,6 +485,7 @@ namespace UnionMallSync.MIBERA
                             ItemsCustomGetResponse resp = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute2(req, MIBERASetting.UNION_MALL_NAME);
                             if (resp.IsError) {
                                 Log("Taobao GetSearchItem error msg:" + resp.ErrMsg + "; error code: " + resp.ErrCode, "F");
+                                if (resp.SubErrMsg == null) resp.SubErrMsg = resp.ErrMsg ?? string.Empty;
                                 if (!errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y") {
                                     StringBuilder sbBody = new StringBuilder();
@@ -626,7 +627,7 @@ namespace UnionMallSync.MIBERA
                 string PropertyAlias = tbitem.PropertyAlias;
                 // Property aliases are separated by semicolons, and each entry is read as three
                 // colon-separated parts: property id, value id, then the alias text.
-                string[] SPropertyAlias = PropertyAlias.Split(new char[] { ';' });
+                string[] SPropertyAlias = (PropertyAlias ?? string.Empty).Split(new char[] { ';' });
                 iid = tbitem.NumIid;
                 OuterId = tbitem.OuterId;
 
