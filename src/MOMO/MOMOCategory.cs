@@ -24,9 +24,8 @@ namespace UnionMallSync.MOMO
             bool bFilter = false;
             bool isMain = false;
             string category = "";
-            // The category code is fixed here, so the cc argument has no effect on which
-            // properties are fetched.
-            JArray arr = MOMOAPI.Instance.GetProperty("1305300002");
+            // The cc argument selects the category whose properties are fetched.
+            JArray arr = MOMOAPI.Instance.GetProperty(cc);
             int sort = 1;
             
             string strListLevelName = "";

@@ -252,10 +252,10 @@ namespace UnionMallSync.Tests
             Answer("scmapi.momoshop.com.tw", "/api/v1/goods/basic_code/index/D1102.scm", "_",
                 "[" + index(cat, "9", "顏色", "紅") + "," + index(cat, "1", "尺寸", "S\\tM") + "," + index(cat, "2", "材質", "棉") + "," + index(other, "3", "領型", "圓領") + "]");
 
-            JobRun run = Run("MOMO", "Category", "DownLoadPro", "x");
+            JobRun run = Run("MOMO", "Category", "DownLoadPro", cat);
 
             Assert.Equal("Y", run.Status);
-            Assert.Equal("1305300002", (string)Body(run.Calls.Single())["thirdCategoryCode"]);
+            Assert.Equal(cat, (string)Body(run.Calls.Single())["thirdCategoryCode"]);
             // category:property:type (2 sale, 1 base):order, the order starting again in each category.
             DataTable props = Rows("select categoryid, propertyid, paramstype, sortorder from um_property where site = 'MOMO_Standard' and categoryid in (@a, @b) order by categoryid = @b, sortorder", "@a", cat, "@b", other);
             Assert.Equal(new[] { cat + ":1:2:1", cat + ":2:1:2", other + ":3:1:1" },
