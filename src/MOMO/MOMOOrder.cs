@@ -944,19 +944,23 @@ namespace UnionMallSync.MOMO
             OrderDS.OrderPropertyRow drrow = OrderManager.Instance.GetDTOrderProperty(orderid).FindByOrderIDKey(orderid, "SLENO");
 
             #region 一般訂單
-            // Only home-delivery and "true" store-pickup orders are checked here. Orders from the
-            // "false" store query are not included.
-            List<MOMOAPI.Order_GetMain> order1 = GenOrderList("", orderid, orderTime);
+            // Home-delivery and both store-pickup queries are checked here, by the MOMO order
+            // number when SLENO is set.
+            string queryOrderNo = drrow != null ? drrow.Value.Trim() : orderid;
+            List<MOMOAPI.Order_GetMain> order1 = GenOrderList("", queryOrderNo, orderTime);
             #endregion
 
             #region 超商 SM門市取(true)
             //超商 SM 門市取(true)
-            List<MOMOAPI.Order_SMGetMain> order2 = GenOrderList2("true", orderid, orderTime);
+            List<MOMOAPI.Order_SMGetMain> order2 = GenOrderList2("true", queryOrderNo, orderTime);
             #endregion
 
-            // If neither query still lists the order as unsent and it has an SLENO property, it is
+            //超商 SM 不限門市(false)
+            List<MOMOAPI.Order_SMGetMain> order3 = GenOrderList2("false", queryOrderNo, orderTime);
+
+            // If no query still lists the order as unsent and it has an SLENO property, it is
             // treated as already shipped.
-            if (order1.Count == 0 && order2.Count == 0 && drrow != null)
+            if (order1.Count == 0 && order2.Count == 0 && order3.Count == 0 && drrow != null)
             {
                 Log("MOMO已经执行过发货:" + orderid);
                 Flag = false;
@@ -1133,8 +1137,8 @@ namespace UnionMallSync.MOMO
 
                 //快递公司
                 saleNo = GetShipCodeMOMO(orderID);
-                // An unknown carrier is recorded as an error, but the marketplace calls below
-                // still run.
+                // An unknown carrier is recorded as an error, and the home-delivery confirmation
+                // below is skipped.
                 if (saleNo == "ERROR")
                 {
                     errMessage = errMessage + "MOMO自动发货，出错，" + orderID + "没有快递公司";
@@ -1164,15 +1168,16 @@ namespace UnionMallSync.MOMO
 
                         // Store-pickup orders confirm each sub-code as 可出货. No tracking number or
                         // carrier is sent.
-                        MOMOAPI.Instance.Order_unsendStoresFinish(listOrderID[i], "可出货");
+                        confrimMain = MOMOAPI.Instance.Order_unsendStoresFinish(listOrderID[i], "可出货");
 
 
                         if (confrimMain.Count > 0 && confrimMain[0].confirmOkCnt != "1")
                         {
+                            errMessage = errMessage + "MOMO超取确认失败:" + listOrderID[i] + ";";
                         }
                     }
                 }
-                else
+                else if (saleNo != "ERROR")
                 {
                     //Order_unsendCompanyConfirm（订单号, 状态, 失败原因, 打印联数, 物流公司代号, 关单出货代号）
                     List<MOMOAPI.Order_ConfirmMain> confrimMain = new List<MOMOAPI.Order_ConfirmMain>();
@@ -1184,9 +1189,10 @@ namespace UnionMallSync.MOMO
                         // carrier name and the tracking number.
                         confrimMain = MOMOAPI.Instance.Order_unsendCompanyConfirm(listOrderID[i], "已配送", "", "", saleNo, iccInventCode);
 
-                        // Reading index 0 assumes the call returned at least one result.
-                        if (confrimMain[0].confirmOkCnt != "1")
+                        // An empty result counts as a failed confirmation.
+                        if (confrimMain == null || confrimMain.Count == 0 || confrimMain[0].confirmOkCnt != "1")
                         {
+                            errMessage = errMessage + "MOMO配送确认失败:" + listOrderID[i] + ";";
                         }
                     }
                 }

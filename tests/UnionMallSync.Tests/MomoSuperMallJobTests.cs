@@ -217,7 +217,7 @@ namespace UnionMallSync.Tests
             Exec("insert into um_suborder (eshopid, dealcode, subcode, site) values (@id, @d, @d || '-001-001-001', 'MOMO'), (@id, @d, @d || '-002-001-001', 'MOMO')", "@id", id, "@d", deal);
             string confirmed = "{\"resultInfo\":{" + string.Join(",", "undoCnt,undoList,confirmOkCnt,confirmOkList,confirmFailCnt,confirmFailList,saveMsgOkCnt,saveMsgFailCnt,saveMsgFailList,addCounselOkCnt,addCounselFailCnt,addCounselFailList,setZeroOkCnt,setZeroFailCnt,setZeroFailList"
                 .Split(',').Select(k => "\"" + k + "\":\"" + (k == "confirmOkCnt" ? "1" : "") + "\"")) + "}}";
-            Answer(Scm, Orders, "_", List(OrderRow(deal + "-001-001-001", "X", 1, 85)), List(), confirmed);
+            Answer(Scm, Orders, "_", List(OrderRow(deal + "-001-001-001", "X", 1, 85)), List(), List(), confirmed);
 
             JobRun run = Run("MOMO", "Order", "Complete", id);
 
