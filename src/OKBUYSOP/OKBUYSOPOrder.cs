@@ -181,8 +181,7 @@ namespace UnionMallSync.OKBUYSOP
             JObject joresult = JObject.Parse(result);
             string stest = joresult.ToString();
 
-            // Throws if the reply has no OrderList. SaveOrderDetail and sendGood call this outside
-            // their try blocks.
+            // Throws if the reply has no OrderList. sendGood calls this outside its try block.
             JArray ja = JArray.Parse(joresult["OrderList"].ToString());
             if (ja.Count == 0)
             {
@@ -343,11 +342,11 @@ namespace UnionMallSync.OKBUYSOP
         {
             Order order = new Order();
             order.deal_code = code;
-            // Runs outside the try block, so an exception while fetching detail propagates up to
-            // Download.
-            GetOrderDetail(ref order);
+            // Runs inside the try block, so an exception while fetching detail is logged here
+            // and does not reach Download.
             try
             {
+                GetOrderDetail(ref order);
                 if (!string.IsNullOrEmpty(order.genOrderError))
                 {
                     #region 出错发送邮件
@@ -408,9 +407,9 @@ namespace UnionMallSync.OKBUYSOP
         {
             Order order = new Order();
             order.deal_code = code;
-            GetOrderDetail(ref order,true);
             try
             {
+                GetOrderDetail(ref order,true);
                 if (!string.IsNullOrEmpty(order.genOrderError))
                 {
                     #region 出错发送邮件
@@ -865,7 +864,7 @@ namespace UnionMallSync.OKBUYSOP
                 // order and SKU. Quotes are doubled so that they stay inside the SQL string
                 // literals.
                 itemprice =decimal.Parse( Tiger.Common.DBClient.GetScalar("unionmall_Getreturnprice '" + orderbarcode.Replace("'", "''") + "','" + skunid.Replace("'", "''") + "'", Tools.tiger13eshopconn).ToString());
-                var drow = sepdt.Select("skun=" + skunid);
+                var drow = sepdt.Select("skun='" + skunid.Replace("'", "''") + "'");
                 if (drow.Length != 0)
                 {
                     // Rows with the same SKU are merged: prices add up and quantity falls by 1 per
