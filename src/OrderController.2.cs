@@ -401,9 +401,9 @@ namespace UnionMallSync
                         order.buyer_uin.Contains("_lazada@selbevo.com.cn"))
                     {
                         string city_id_1 = string.Empty;
-                        // receive_addr must contain a space here. The first word is used as an
+                        // When receive_addr contains a space, the first word is used as an
                         // extra city key only when it is exactly 2 characters long.
-                        if (order.receive_addr.Substring(0, order.receive_addr.IndexOf(" ")).Trim().Length == 2)
+                        if (order.receive_addr.IndexOf(" ") >= 0 && order.receive_addr.Substring(0, order.receive_addr.IndexOf(" ")).Trim().Length == 2)
                         {
                             city_id_1 = order.receive_addr.Substring(0, order.receive_addr.IndexOf(" ")).Trim();
                         }
