@@ -92,8 +92,11 @@ namespace UnionMallSync
                     // average. For example, an existing 2 at 50 plus a new 1 at 80 gives (100 +
                     // 80) / 3 = 60. Qty must still hold the old count here, so this and the next
                     // line must run before Qty is updated on line 95.
-                    dtarr[0].FinialPrice = (dtarr[0].FinialPrice * (decimal)dtarr[0].Qty + item.item_Count * (item.item_RetailPrice + item.item_AdjustPrice)) / (dtarr[0].Qty + item.item_Count);//合并后金额 = (同一订单内相同skun的原有SubTotalAmount + 现SubTotalAmount ) /(同一订单内相同skun原有qty + qty)
-                    dtarr[0].NewPrice = (dtarr[0].NewPrice * (decimal)dtarr[0].Qty + item.item_Count * (item.item_RetailPrice + item.item_AdjustPrice)) / (dtarr[0].Qty + item.item_Count);//合并后金额 = (同一订单内相同skun的原有SubTotalAmount + 现SubTotalAmount ) /(同一订单内相同skun原有qty + qty)
+                    if (dtarr[0].Qty + item.item_Count != 0)
+                    {
+                        dtarr[0].FinialPrice = (dtarr[0].FinialPrice * (decimal)dtarr[0].Qty + item.item_Count * (item.item_RetailPrice + item.item_AdjustPrice)) / (dtarr[0].Qty + item.item_Count);//合并后金额 = (同一订单内相同skun的原有SubTotalAmount + 现SubTotalAmount ) /(同一订单内相同skun原有qty + qty)
+                        dtarr[0].NewPrice = (dtarr[0].NewPrice * (decimal)dtarr[0].Qty + item.item_Count * (item.item_RetailPrice + item.item_AdjustPrice)) / (dtarr[0].Qty + item.item_Count);//合并后金额 = (同一订单内相同skun的原有SubTotalAmount + 现SubTotalAmount ) /(同一订单内相同skun原有qty + qty)
+                    }
                     dtarr[0].Qty = dtarr[0].Qty + item.item_Count;
                     // The subtotal is recomputed from the merged quantity and average price, e.g.
                     // 3 × 60 = 180. A merged line keeps the first row's original price, type and
@@ -309,7 +312,7 @@ namespace UnionMallSync
                     //拉单修改
                     if (item.committion != 0)
                     {
-                        if (site == "VJIA" && item.committion != 28)
+                        if (site == "VJIA" && item.committion != 28 && item.skun.Length >= 11)
                         {
                             // For VJIA, a non-zero commission other than 28 generates a promotion.
                             // Its ID is stored on the item, not on the row.
