@@ -37,10 +37,10 @@ namespace UnionMallSync
             if (odr == null)
             {
                 // This test runs before the Yunda test, so a 13-character number goes to EMS
-                // unless it starts with "1900". The second alternative of the pattern has no
+                // unless it starts with "1900" or "1201". The second alternative of the pattern has no
                 // anchors, so any 13-character string that contains 13 digits passes. For example,
                 // "1234567890123" returns "EMS".
-                if (Regex.IsMatch(sSinv, "^[A-Z]{2}[0-9]{9}[A-Z]{2}$|[0-9]{13}") && sSinv.Length == 13 && sSinv.Substring(0, 4) != "1900")
+                if (Regex.IsMatch(sSinv, "^[A-Z]{2}[0-9]{9}[A-Z]{2}$|[0-9]{13}") && sSinv.Length == 13 && sSinv.Substring(0, 4) != "1900" && sSinv.Substring(0, 4) != "1201")
                 {
                     return "EMS";
                 }
@@ -166,7 +166,7 @@ namespace UnionMallSync
 
             if (odr == null)
             {
-                if (Regex.IsMatch(sSinv, "^[A-Z]{2}[0-9]{9}[A-Z]{2}$|[0-9]{13}") && sSinv.Length == 13 && sSinv.Substring(0, 4) != "1900")
+                if (Regex.IsMatch(sSinv, "^[A-Z]{2}[0-9]{9}[A-Z]{2}$|[0-9]{13}") && sSinv.Length == 13 && sSinv.Substring(0, 4) != "1900" && sSinv.Substring(0, 4) != "1201")
                 {
                     return "EMS";
                 }
