@@ -1238,7 +1238,7 @@ namespace UnionMallSync
                         // These two replies mean the order can no longer be marked shipped, for
                         // example because its state changed. It is treated as already shipped if
                         // the detail fetched earlier lists a logistics company. Any other reply
-                        // from the send call is not examined, so it counts as success.
+                        // from the send call counts as success only with a success resultCode.
                         if (resultstr1.Contains("不允许操作")||resultstr1.Contains("订单状态已改变"))
                         {
                             string sCompanyName = "";
@@ -1287,6 +1287,14 @@ namespace UnionMallSync
                                       "1688 运行SendGood方法时出错 " + Tools.Instance.AppName(),
                                         mailstrBuilder.ToString());  
                                 }
+                            }
+                        }
+                        else
+                        {
+                            JObject jrs = JObject.Parse(resultstr1);
+                            if (jrs["resultCode"].ToString().ToUpper() != "success".ToUpper())
+                            {
+                                cRets += resultstr1;
                             }
                         }
                     }
