@@ -451,6 +451,23 @@ namespace UnionMallSync.PDD
             }
         }
 
+        /// <summary>
+        /// Returns the "error_response" node of a reply. A reply that is not JSON, such as the
+        /// empty text left when every attempt threw, or one without that node, yields a node
+        /// holding the raw text as error_msg and an empty error_code.
+        /// </summary>
+        private static JObject GetErrorNode(string jsonResult)
+        {
+            JObject error_response = null;
+            try
+            {
+                error_response = (JObject)JObject.Parse(jsonResult)["error_response"];
+            }
+            catch (JsonReaderException)
+            {
+            }
+            return error_response ?? new JObject(new JProperty("error_msg", jsonResult), new JProperty("error_code", ""));
+        }
         #endregion
 
         #region 拼多多API方法
@@ -474,7 +491,7 @@ namespace UnionMallSync.PDD
             dic.Add("quantity", quantity.ToString());
 
             string jsonResult = string.Empty;
-            JObject sku_stock_update_response = new JObject();
+            JObject sku_stock_update_response = null;
 
             #region 获取返回值重试机制.
             int count = 0;
@@ -530,11 +547,11 @@ namespace UnionMallSync.PDD
             #endregion
 
             // Failure is detected either by a null success node or by any "error_response" text in
-            // the body. The error fields are then read from "error_response"; if that node is
-            // absent, the indexer on null throws.
+            // the body. The error fields are then read from "error_response"; a reply that is not
+            // JSON, or has no such node, gives its raw text as the message.
             if (sku_stock_update_response == null || jsonResult.Contains("error_response"))
             {
-                sku_stock_update_response = (JObject)JObject.Parse(jsonResult)["error_response"];
+                sku_stock_update_response = GetErrorNode(jsonResult);
 
                 Log("更新SKU库存Err " + skuID, "F");
                 errRsp.ErrMsg = Tools.Instance.Analysis(sku_stock_update_response["error_msg"].ToString()) + "</br>操作人: " + Environment.UserName + "</br>操作机号: " + Environment.MachineName;
@@ -587,8 +604,8 @@ namespace UnionMallSync.PDD
                 // sent as an empty string here, unlike in the first attempt.
                 dic = new Dictionary<string, string>();
                 dic.Add("type", "pdd.goods.sku.stock.increment.update");
-                dic.Add("sku_id", skuID);
-                dic.Add("outer_id", outID);
+                dic.Add("sku_id", skuID ?? string.Empty);
+                dic.Add("outer_id", outID ?? string.Empty);
                 dic.Add("increment_quantity", quantity.ToString());
                 jsonResult = APIDoPoat(dic);
             }
@@ -713,11 +730,18 @@ namespace UnionMallSync.PDD
                     // rather than with the client_id and access_token pair. Every page's raw JSON
                     // goes into its own Response in the returned list.
                     jsonResult = DoGet(dic);
-                    goods_list_get_response = (JObject)JObject.Parse(jsonResult)["goods_list_get_response"];
+                    try
+                    {
+                        goods_list_get_response = (JObject)JObject.Parse(jsonResult)["goods_list_get_response"];
+                    }
+                    catch (JsonReaderException)
+                    {
+                        goods_list_get_response = null;
+                    }
 
                     errRsp.JsonResponse = jsonResult;
                     lsRsp.Add(errRsp);
-                    errRsp.IsError = false;
+                    errRsp.IsError = goods_list_get_response == null;
                 }
 
                 #endregion
@@ -814,7 +838,7 @@ namespace UnionMallSync.PDD
 
             #endregion
             string jsonResult = string.Empty;
-            JObject refund_increment_get_response = new JObject();
+            JObject refund_increment_get_response = null;
             #region 获取返回值重试机制.
             int count = 0;
             bool isSuccess = false;
@@ -862,7 +886,7 @@ namespace UnionMallSync.PDD
 
             if (refund_increment_get_response == null)
             {
-                refund_increment_get_response = (JObject)JObject.Parse(jsonResult)["error_response"];
+                refund_increment_get_response = GetErrorNode(jsonResult);
                 Log("获取退款订单接口Err ", "F");
                 errRsp.ErrMsg = Tools.Instance.Analysis(refund_increment_get_response["error_msg"].ToString());
                 errRsp.ErrCode = Tools.Instance.Analysis(refund_increment_get_response["error_code"].ToString());
@@ -879,6 +903,8 @@ namespace UnionMallSync.PDD
                 //遍历长度
                 for (int k = 1; k <= 1; k++)
                 {
+                    string pageStart = start.ToString();
+                    string pageEnd = end.ToString();
                     startTime = startTime.AddMinutes(30);
                     endTime = startTime.AddMinutes(30);
                     ts1 = startTime.ToUniversalTime() - staTime;
@@ -922,8 +948,8 @@ namespace UnionMallSync.PDD
                                     dic.Add("type", "pdd.refund.list.increment.get");
                                     dic.Add("after_sales_status", "1");
                                     dic.Add("after_sales_type", "1");
-                                    dic.Add("start_updated_at", start.ToString());
-                                    dic.Add("end_updated_at", end.ToString());
+                                    dic.Add("start_updated_at", pageStart);
+                                    dic.Add("end_updated_at", pageEnd);
                                     dic.Add("page", i.ToString());
                                     jsonResult = APIDoPoat(dic);
                                     refund_increment_get_response = (JObject)JObject.Parse(jsonResult)["refund_increment_get_response"];
@@ -1239,8 +1265,19 @@ namespace UnionMallSync.PDD
                         }
                     }
 
-                    // This parses whatever the last attempt returned. If all 5 attempts failed,
-                    // the list node is missing and the cast or indexer throws out of the method.
+                    if (!isSuccess)
+                    {
+                        Log("订单列表查询Err ", "F");
+                        errRsp.ErrMsg = jsonResult;
+                        errRsp.Parameter = "GetOrdersID|orderstat:" + orderstat;
+                        errRsp.IsError = true;
+                        errRsp.MailTitle = PDDSetting.UNION_MALL_NAME + " 订单列表查询Err ";
+                        Tools.Instance.ErrSendMail(errRsp, PDDSetting.UNION_MALL_ID);
+                        return lsOrderIDs;
+                    }
+
+                    // This parses the reply of the successful attempt. If all 5 attempts failed,
+                    // the orders collected so far were returned above.
                     order_sn_list_get_response = (JObject)JObject.Parse(jsonResult)["order_sn_list_get_response"];
 
                     JArray orderRows = (JArray)order_sn_list_get_response["order_sn_list"];
