@@ -25,6 +25,8 @@ namespace UnionMallSync.PDD
                     string skun = Tools.Instance.Analysis(arrkey[j]["goods_id"].ToString());
                     Response Item_Resp = PDDAPI.Instance.ItemSearch(skun);
                     JObject Item_htJson_item_detail = (JObject)JObject.Parse(Item_Resp.JsonResponse)["goods_info_get_response"];
+                    if (Item_htJson_item_detail == null)
+                        continue;
                     JArray Itemarrkey = (JArray)Item_htJson_item_detail["goods_info"]["sku_list"];
 
                     for (int i = 0; i < Itemarrkey.Count; i++)
