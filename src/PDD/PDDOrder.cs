@@ -98,12 +98,11 @@ namespace UnionMallSync.PDD
         {
             Order updata = new Order();
             updata.deal_code = tid;
-            // This runs outside the try below, so an exception while fetching or parsing details
-            // reaches the caller; Download catches it and the remaining orders in that run are
-            // skipped.
-            GetOrderDetail_New(ref updata);
+            // This runs inside the try below, so an exception while fetching or parsing details
+            // only skips this order.
             try
             {
+                GetOrderDetail_New(ref updata);
 
                 if (!string.IsNullOrEmpty(updata.genOrderError))
                 {
@@ -239,6 +238,7 @@ namespace UnionMallSync.PDD
                 }
                 catch (Exception ex)
                 {
+                    Log(order + "出货失败:" + ex.ToString(), "F");
                 }
 
 
@@ -349,7 +349,7 @@ namespace UnionMallSync.PDD
                     {
                         order.province = Tools.Instance.Analysis(OrderInfo["province"].ToString());
                         order.city = Tools.Instance.Analysis(OrderInfo["city"].ToString());
-                        order.district = Tools.Instance.Analysis(OrderInfo["town"].ToString());
+                        order.district = mDistrict;
                     }
                     // For a "直辖" city the district moves up into the city, since the real city
                     // name sits one level down.
@@ -416,9 +416,9 @@ namespace UnionMallSync.PDD
                         decimal price = decimal.Parse(Itemarrkeyyhd[k]["goods_price"].ToString());
                         string proName = Itemarrkeyyhd[k]["goods_name"].ToString();
                         string shopSku = Itemarrkeyyhd[k]["sku_id"].ToString();
-                        // goods_count may arrive as a decimal; formatting it with G0 lets
-                        // int.Parse accept it.
-                        int qty = int.Parse(decimal.Parse(Itemarrkeyyhd[k]["goods_count"].ToString()).ToString("G0"));
+                        // goods_count may arrive as a decimal; decimal.ToInt32 converts it to
+                        // an int.
+                        int qty = decimal.ToInt32(decimal.Parse(Itemarrkeyyhd[k]["goods_count"].ToString()));
                         
                         order.item_list.Add(new OrderItem(skun, 0, price, qty, proName, shopSku));
 
