@@ -1080,7 +1080,7 @@ namespace UnionMallSync.PDD
 
 
                 // Slot 1 is normalized against its pixel width: only 500, 800 or 1000 wide images
-                // are regenerated at that square size. The image stays open from FromFile.
+                // are regenerated at that square size. The image is closed once its width is read.
                 if (seqn == 1)
                 {
 
@@ -1113,16 +1113,18 @@ namespace UnionMallSync.PDD
                     }
 
                     Image image1 = Image.FromFile(result, false);
+                    int imageWidth = image1.Width;
+                    image1.Dispose();
                     string path = result;
-                    if (image1.Width == 500)
+                    if (imageWidth == 500)
                     {
                         result = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, result, 500, 500, seqn, true, site);
                     }
-                    if (image1.Width == 800)
+                    if (imageWidth == 800)
                     {
                         result = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, result, 800, 800, seqn, true, site);
                     }
-                    if (image1.Width == 1000)
+                    if (imageWidth == 1000)
                         result = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, result, 1000, 1000, seqn, true, site);
 
                     file = new FileInfo(result);
@@ -1487,6 +1489,8 @@ namespace UnionMallSync.PDD
             {
                 return;
             }
+            try
+            {
             // The thread culture is set to en-US, because Excel interop can fail on some
             // non-English locales. The saved culture is never put back.
             System.Globalization.CultureInfo currentCi = System.Threading.Thread.CurrentThread.CurrentCulture;
@@ -1691,10 +1695,16 @@ namespace UnionMallSync.PDD
             }
             worksheet.Select(Type.Missing);
 
-            // SaveCopyAs writes the file, but the workbook and Excel are never closed or quit, so
-            // each call leaves an Excel process running.
+            // SaveCopyAs writes the file; the workbook is then closed and Excel is quit.
             workbook.SaveCopyAs(savePath);
+            workbook.Close(false, Type.Missing, Type.Missing);
             return;
+            }
+            finally
+            {
+                xlApp.DisplayAlerts = false;
+                xlApp.Quit();
+            }
         }
 
     }
