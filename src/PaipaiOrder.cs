@@ -462,7 +462,7 @@ namespace UnionMallSync
                 order.buyer_name = node.SelectSingleNode("buyerName").InnerText.Trim();
                 order.buyer_uin = node.SelectSingleNode("buyerUin").InnerText.Trim() + "@qq.com";
                 XmlNode node2 = node.SelectSingleNode("freight");
-                if (!string.IsNullOrEmpty(node2.InnerText)) order.freight = Convert.ToInt32(node2.InnerText.Trim()) / 100;
+                if (!string.IsNullOrEmpty(node2.InnerText)) order.freight = decimal.Parse(node2.InnerText.Trim()) / (decimal)100;
                 else order.freight = 0;
                 order.create_time = node.SelectSingleNode("createTime").InnerText.Trim();
                 order.order_stat = node.SelectSingleNode("dealState").InnerText.Trim();
