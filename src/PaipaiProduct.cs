@@ -525,9 +525,9 @@ using VirtualWare;
                         itemState = Tools.Instance.Analysis(((string)jsonList[j]["itemState"]).ToString());
                         if (itemState == "IS_FOR_SALE")
                         {
-                            // SaveOnsales fetches the item again by its local code without the
-                            // "GIO-" prefix, one extra request per on-sale item.
-                            SaveOnsales(styleID);
+                            // SaveOnsales fetches the item again by its local code as listed,
+                            // one extra request per on-sale item.
+                            SaveOnsales(Tools.Instance.Analysis(((string)jsonList[j]["itemLocalCode"]).ToString()));
                         }
 
                     }
@@ -733,10 +733,10 @@ using VirtualWare;
                 attr += "66:1|4d:1|47:25|";
             if (metclass == "20571")
                 attr += "2c74:8|";
-            // This fragment has no trailing "|", so it runs straight into the fragment appended
-            // next.
+            // This fragment ends in "|" like the others, so the next fragment can follow
+            // directly.
             if (metclass == "243731")
-                attr += "51f:1|8ca3:1";
+                attr += "51f:1|8ca3:1|";
             attr += "31:1|30:800|37:1b|30:200000|";
             attr += "794d:26|";
             List<UmSkun> jsonlist = UnionMallBll.UMProductBLL.Instance.GetStyleWSInvy(styleID.Substring(0, 11), PaipaiSetting.UNION_MALL_ID, 2);
@@ -792,6 +792,7 @@ using VirtualWare;
                                 title = UnionMallBll.UMProductBLL.Instance.GetStyleTitleHead(styleID.Substring(0, 11)) + UnionMallBll.UMProductBLL.Instance.GetStyleName(styleID.Substring(0, 11)) + " " + styleID.Substring(0,8);
                             }
                     }
+                    maxPrice = int.Parse((UnionMallBll.UMProductBLL.Instance.GetstylePrice(PaipaiSetting.UNION_MALL_ID, styleID.Substring(0, 11)) * 100).ToString("f0"));
                     string backOrderDate = UnionMallBll.UMProductBLL.Instance.GetStyleBackOrderDate(styleID.Substring(0, 11));
                     // pricte without its last two digits is the original price in whole units
                     // ("19900" becomes "199"). maxPrice / 100 is integer division, so 15990
@@ -3452,9 +3453,10 @@ using VirtualWare;
                     else
                     {
                         flag = true;
-                        // A success at any index sets the result to true, so this also clears an
-                        // earlier failure of image 0.
-                        flage = true;
+                        // Only a success of image 0 sets the result back to true after an
+                        // earlier failed attempt of image 0.
+                        if (i == 0)
+                            flage = true;
                     }
                 }
             }
@@ -4240,9 +4242,8 @@ using VirtualWare;
                 try
                 {
                     // A missing field casts to null and ToString throws, which the catch turns
-                    // into true. This result replaces the colour check above.
+                    // into true. A present field leaves the colour check result as it is.
                     string imgl = ((string)jsonData["picLin3"]).ToString().Trim();
-                    flage = false;
                 }
                 catch
                 {

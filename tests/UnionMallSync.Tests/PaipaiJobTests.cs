@@ -315,7 +315,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("Paipai", "Product", "GetOnsalesList", "1");
 
             Assert.Equal("Y", run.Status);
-            Assert.Contains("itemLocalCode=" + style, Sent(run, "/item/getItem.xhtml").Single());
+            Assert.Contains("itemLocalCode=GIO-" + style, Sent(run, "/item/getItem.xhtml").Single());
             Assert.Equal(new object[] { 4, "N" }, Rows("select quantity, status from um_onsaleinvy where channel = '2' and skuid = @k", "@k", sku).Rows[0].ItemArray);
         }
 
@@ -448,6 +448,7 @@ namespace UnionMallSync.Tests
             Html();
             Photos(@"\\photos.example\productphoto", style, "01_2_1_3_0800_0800.jpg", "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800_B2C.jpg");
             Paipai("/item/modifyItemPic.xhtml", Ok);
+            Paipai("/item/uploadItemStockImage.xhtml", Ok);
 
             JobRun run = Run("Paipai", "Product", "UpdateImage", style);
 
