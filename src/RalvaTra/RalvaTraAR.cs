@@ -53,7 +53,8 @@ namespace UnionMallSync.RalvaTra
                                 if (string.IsNullOrEmpty(OnlineOrderid) && string.IsNullOrEmpty(giono) && string.IsNullOrEmpty(orderID)) continue;
 
                                 string company = dr["物流公司"].ToString().Trim();
-                                decimal cod = decimal.Parse(dr["代收款"].ToString());
+                                string codText = dr["代收款"].ToString().Trim();
+                                decimal cod = string.IsNullOrEmpty(codText) ? 0 : decimal.Parse(codText);
                                 string remark = dr["备注"].ToString().Trim();
 
                                 UMStatementBLL.Instance.ImportRalvatra100Reference(OnlineOrderid, giono, orderID, company, cod, remark);
