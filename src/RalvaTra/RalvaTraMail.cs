@@ -154,17 +154,21 @@ namespace UnionMallSync.RalvaTra
                                             if (responseMessage.Attachments != null && responseMessage.Attachments.Length > 0)
                                             {
                                                 AttachmentType attach = responseMessage.Attachments[0];
-                                                //把附件加入邮件的附件列表，后续处理（保存到服务器上）
-                                                rFile.Add(attach as FileAttachmentType);
-                                                DeleteItemType request = new DeleteItemType();
-                                                request.ItemIds = new BaseItemIdType[1];
-                                                ItemIdType itemID = new ItemIdType();
-                                                itemID.Id = item.ItemId.Id;
-                                                itemID.ChangeKey = item.ItemId.ChangeKey;
+                                                FileAttachmentType fileAttach = attach as FileAttachmentType;
+                                                if (fileAttach != null && mailNamer.IsMatch(Path.GetFileName(fileAttach.Name)))
+                                                {
+                                                    //把附件加入邮件的附件列表，后续处理（保存到服务器上）
+                                                    rFile.Add(fileAttach);
+                                                    DeleteItemType request = new DeleteItemType();
+                                                    request.ItemIds = new BaseItemIdType[1];
+                                                    ItemIdType itemID = new ItemIdType();
+                                                    itemID.Id = item.ItemId.Id;
+                                                    itemID.ChangeKey = item.ItemId.ChangeKey;
 
-                                                request.ItemIds[0] = itemID;
+                                                    request.ItemIds[0] = itemID;
 
-                                                DeleteItemResponseType response = val_esb.DeleteItem(request);
+                                                    DeleteItemResponseType response = val_esb.DeleteItem(request);
+                                                }
                                             }
                                         }
                                     }
