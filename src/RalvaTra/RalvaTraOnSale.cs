@@ -147,6 +147,7 @@ namespace UnionMallSync.RalvaTra
                 try
                 {
                     HttpWebResponse httpResponse = _px.GetResource(url);
+                    if ((int)httpResponse.StatusCode >= 500) throw new WebException(url + " " + (int)httpResponse.StatusCode);
 
                     Stream responseStream = httpResponse.GetResponseStream();
                     TextReader tReader = new StreamReader(responseStream);
@@ -158,6 +159,7 @@ namespace UnionMallSync.RalvaTra
                 catch (Exception ex)
                 {
                     errMsg = ex.Message;
+                    if (i == 2) throw;
                     continue;
                 }
                 break;
@@ -233,15 +235,15 @@ namespace UnionMallSync.RalvaTra
 
                     //取得真正的SIZE及color编码
                     size = Tools.Instance.getSizeId(style, size);
-                    color = Tools.Instance.getColorId(style, color);
+                    string colorId = Tools.Instance.getColorId(style, color);
 
-                    if (size == string.Empty || color == string.Empty)
+                    if (size == string.Empty || colorId == string.Empty)
                     {
                         msizes = msizes.NextMatch();
                         continue;
                     }
 
-                    string skun = conSkun(style, color, size);
+                    string skun = conSkun(style, colorId, size);
                     info.skun = skun;
                     info.price = price;
 
