@@ -392,10 +392,11 @@ namespace UnionMallSync.RalvaTra
                     decimal codPrice = 0;
                     DataTable dt = UnionMallBll.UMOrderBLL.Instance.GetRalvatra100COD(dealCode, poNumber);
                     // Exactly one COD row must match the deal code and PO number. With none or
-                    // several, no order is built and the PDF keeps its name. isMoveFile stays
-                    // false, though, so the folder is still renamed.
+                    // several, no order is built and the PDF keeps its name. isMoveFile is set,
+                    // so the folder keeps its name and the PDF is retried next run.
                     if (dt.Rows.Count != 1)
                     {
+                        isMoveFile = true;
                         StringBuilder sbErrorMsg = new StringBuilder();
                         sbErrorMsg.AppendLine("<span>" + "耀点拉单出错:");
                         sbErrorMsg.AppendLine("</br>");
@@ -532,7 +533,7 @@ namespace UnionMallSync.RalvaTra
                     }
                 }
 
-                // This is reached when no PDF failed item parsing, even if some had no COD row.
+                // This is reached when no PDF failed the COD lookup or item parsing.
                 if (!isMoveFile)
                 {
                     Directory.Move(sDirector, sDirector + "(已完成)");
@@ -627,7 +628,7 @@ namespace UnionMallSync.RalvaTra
                 string sSizeCode = string.Empty;
                 // Group 1 is an 11 to 13 digit product code, group 2 the value in brackets
                 // (colour), group 3 the text after "-" (size).
-                string s1 = @"\s+\b" + val_wareCode + @"\b.+(\d{11,13}).*?\(.*?(\d{2}|\w+).*?\).*-.*?(.+).*?\b(\d+)\b\s+\b\w+\b"; ;
+                string s1 = @"\s+\b" + val_wareCode + @"\b.+(?<!\d)(\d{11,13}).*?\(.*?(\d{2}|\w+).*?\).*-.*?(.+).*?\b(\d+)\b\s+\b\w+\b"; ;
                 Regex r1 = new Regex(s1);
                 Match m1 = r1.Match(val_matchStr);
                 if (m1.Success)

@@ -734,7 +734,7 @@ namespace UnionMallSync.Tests
                 Ok(run);
                 Assert.Contains(run.Mails, m => m.StartsWith("耀点拉单出错") && m.Contains("订单号:" + deal) && m.Contains("订单COD获取失败"));
                 Assert.Equal(0L, Scalar("select count(*) from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
-                Assert.True(File.Exists(Path.Combine(batch + "(已完成)", po + " 发货单.pdf")));
+                Assert.True(File.Exists(Path.Combine(batch, po + " 发货单.pdf")));
             }
             finally
             {
