@@ -191,7 +191,7 @@ namespace UnionMallSync.SELVONIX
                                              // The matched description is cut out of the response
                                              // before the JSON parse below. Only the poster check
                                              // reads it.
-                                             respString = respString.Replace(desc, "");
+                                             if (desc.Length > 0) respString = respString.Replace(desc, "");
                                              if (desc.Contains("PosterActive"))
                                              {
                                                  UMOnSaleBLL.Instance.AddTagSaleOnChannel(SELVONIXSetting.UNION_MALL_CHANNEL, SerialNumber, "SPOST");
@@ -205,7 +205,7 @@ namespace UnionMallSync.SELVONIX
                                                      bool noPoster = false;
                                                      string sDir = @"\\photoserver.example\productphoto\" + SerialNumber;
                                                      string fileName = "SEAL0?0_0720_0549.jpg";
-                                                     var spFile = Directory.GetFiles(sDir, fileName);
+                                                     var spFile = Directory.Exists(sDir) ? Directory.GetFiles(sDir, fileName) : new string[0];
                                                      int totalSPCount = spFile.Length;
 
                                                      // Posters must appear numbered 0, 1, 2 … in order,
