@@ -419,6 +419,7 @@ namespace UnionMallSync.SELVONIX
                                 string jprice = parts[3].Trim().Replace("-", "");
                             
                                 string itemdesc = parts[13].Trim();
+                                int jqty = 1;
                                 #region 得到数量及修改描述
                                 // The unit price times a quantity from 1 to 99 is looked for in
                                 // the description, and the first match is removed from it. E.g.
@@ -430,6 +431,7 @@ namespace UnionMallSync.SELVONIX
                                     if (itemdesc != itemdesc2)
                                     {
                                         parts[13] = itemdesc2;
+                                        jqty = j;
                                         break;
                                     }
                                 }
@@ -441,14 +443,14 @@ namespace UnionMallSync.SELVONIX
                                     newrows[k] = parts[k];
                                 }
                                 // The cleaned-up price is written into the last original column,
-                                // and the quantity starts at 1.
+                                // and the quantity is the multiplier found above, or 1 if none.
                                 newrows[columncount-1] = jprice;
-                                newrows[columncount] = "1";
+                                newrows[columncount] = jqty.ToString();
 
                                 bool notdowithit = true;
                                 // Rows with the same order id (2), code (12) and description (14)
                                 // are merged: amounts in columns 3, 4, 5 and 7 are added up and
-                                // the quantity in column 16 goes up by one. This is a linear scan,
+                                // the quantity in column 16 goes up by the row's quantity. This is a linear scan,
                                 // so the work grows with the square of the row count.
                                 foreach (DataRow row in orditem.Rows)
                                 {
@@ -461,7 +463,7 @@ namespace UnionMallSync.SELVONIX
                                         row[4] = (double.Parse(row[4].ToString()) + double.Parse(newrows[4])).ToString();
                                         row[5] = (double.Parse(row[5].ToString()) + double.Parse(newrows[5])).ToString();
                                         row[7] = (double.Parse(row[7].ToString()) + double.Parse(newrows[7])).ToString();
-                                        row[16] = (double.Parse(row[16].ToString()) + 1);
+                                        row[16] = (double.Parse(row[16].ToString()) + double.Parse(newrows[columncount]));
 
                                         break;
                                     }
