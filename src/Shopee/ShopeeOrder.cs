@@ -698,7 +698,6 @@ namespace UnionMallSync.Shopee
 
             string url = "https://partner.shopeemobile.com/api/v1/logistics/init";
             string success = ShopeeApi.HttpPost(url, null, json, "application/json", "application/json");
-            success = ShopeeApi.HttpPost(url, null, json, "application/json", "application/json");
             JObject jb = JObject.Parse(success);
             try
             {
@@ -706,9 +705,10 @@ namespace UnionMallSync.Shopee
                 OrderManager.Instance.SaveOrderPropertye(orderid, "SLENO", trackingNumber);
                 GetAirwayBill(trackNum.Value,orderid);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Log("Shopee获取物流单号出错(" + orderid + ") 错误信息：" + ex.Message + " " + success, "F");
+                throw;
             }
             
         }
@@ -967,7 +967,7 @@ namespace UnionMallSync.Shopee
                 System.Data.DataSet retObj = UnionMallBll.UMOrderBLL.Instance.LAZADA_GetReturnOrderDetail(orderID, UNION_MALL_ID, "CN");
 
                 
-                if (retObj.Tables[0].Rows[0]["status"].ToString() != "1" || retObj.Tables.Count <= 3)
+                if (retObj.Tables.Count <= 3)
                 {
                     switch (retObj.Tables[0].Rows[0]["status"].ToString())
                     {
@@ -984,7 +984,9 @@ namespace UnionMallSync.Shopee
                             tiaoshu = ("没有款可退");
                             break;
                     }
-
+                }
+                else
+                {
                     DataTable dt = retObj.Tables[3];
                     string iRefundStr = dt.Rows[0]["rhtxnt"].ToString();
                     string returnData = string.Empty;
@@ -1013,12 +1015,14 @@ namespace UnionMallSync.Shopee
                     else
                     {
                         tiaoshu = "生成退货订单时出错:"+ retVal.errmsg;
+                        Log("Shopee取消单生成退货单出错(" + orderID + "):" + tiaoshu, "F");
                     }
                 }
             }
             catch (Exception ex)
             {
                 tiaoshu = ex.ToString();
+                Log("Shopee取消单生成退货单出错(" + orderID + "):" + tiaoshu, "F");
               
             }
 
