@@ -453,21 +453,23 @@ namespace UnionMallSync.Shopee
                                                     catch  //json解析不了
                                                     {
                                                         // The item_add response carries "item_id" followed
-                                                        // by either no space or one space, so the id starts
-                                                        // 10 or 11 characters after the key's index. The id
-                                                        // is then taken as exactly 10 characters.
+                                                        // by optional spaces. The id is the run of digits
+                                                        // that follows them.
                                                         int strindex = result.IndexOf("\"item_id\":");
                                                         string itemid = "";
-                                                        if (result.Contains("\"item_id\": "))
+                                                        if (strindex >= 0)
                                                         {
-                                                            itemid = result.Substring(strindex + 11, 10);
+                                                            int start = strindex + 10;
+                                                            while (start < result.Length && result[start] == ' ') start++;
+                                                            int end = start;
+                                                            while (end < result.Length && char.IsDigit(result[end])) end++;
+                                                            itemid = result.Substring(start, end - start);
                                                         }
-                                                        else
+                                                        if (itemid != "")
                                                         {
-                                                            itemid = result.Substring(strindex + 10, 10);
+                                                            InsertShopeeItem(styleID + item.Key, itemid);
+                                                            InsertUnskun(itemid);
                                                         }
-                                                        InsertShopeeItem(styleID + item.Key, itemid);
-                                                        InsertUnskun(itemid);
                                                         if (result.Contains("warning"))
                                                         {  //有些没有写入数据库原因是有warning
                                                             string errmsg = result;
@@ -1049,11 +1051,11 @@ namespace UnionMallSync.Shopee
         private string UpdateSkuQty(string IID, int Qty)
         {
             Dictionary<string, object> list = new Dictionary<string, object>();
-            string url = "https://partner.shopeemobile.com/api/v1/logistics/channel/get";
+            string url = "https://partner.shopeemobile.com/api/v1/items/update_stock";
             ShopeeApi apipro = new ShopeeApi();
             list.Add("partner_id", ShopeeSetting.partner_id);
             list.Add("shopid", ShopeeSetting.shopId);
-            list.Add("timestamp", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            list.Add("timestamp", GetTimeStamp());
 
             list.Add("item_id", IID);
             list.Add("stock", Qty.ToString());
@@ -1062,13 +1064,11 @@ namespace UnionMallSync.Shopee
 
             if (result.Contains("bad request") || result.Contains("error_para"))
             {
-                MessageBox.Show("no");
+                Log(ShopeeSetting.UNION_MALL_NAME + ":" + IID + " update stock response " + result, "F");
             }
             else
             {
-                logistics[] log = JsonConvert.DeserializeObject<logistics[]>(result);
-
-                MessageBox.Show("yes");
+                result = "";
             }
 
             return result;
