@@ -75,17 +75,26 @@ namespace UnionMallSync.SuNing
                 url = @"http://www.suning.com/emall/prd_10052_10051_-7_{0}_.html";
                 url = string.Format(url, skuid[i]);
                 myBrowser.Navigate(url, string.Empty, null, "pragma: no-cache");
-                // Pumps the message loop until the page finishes loading. It has no timeout, so a
-                // page that never completes hangs the sync.
+                // Pumps the message loop until the page finishes loading. A page that does not
+                // complete within the time limit is stopped and that SKU is skipped.
+                DateTime deadline = DateTime.Now.AddSeconds(60);
                 while (true)
                 {
                     if (myBrowser.ReadyState != WebBrowserReadyState.Complete)
                     {
+                        if (DateTime.Now > deadline)
+                            break;
                         Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
                         continue;
                     }
                     else
                         break;
+                }
+                if (myBrowser.ReadyState != WebBrowserReadyState.Complete)
+                {
+                    myBrowser.Stop();
+                    continue;
                 }
                 // This title marks the site's error page, so that SKU is skipped with nothing
                 // stored.
@@ -98,13 +107,13 @@ namespace UnionMallSync.SuNing
                 if (he != null)
                 {
                     string price = he.InnerText;
-                    // The dot is unescaped, so it matches any character. The first match, such as
+                    // Thousands separators are dropped. The first match, such as
                     // 199.00, is stored as text.
-                    Regex regex = new Regex(@"\d+.\d{2}");
+                    Regex regex = new Regex(@"\d[\d,]*\.\d{2}");
                     Match m = regex.Match(price);
                     if (m.Success)
                     {
-                        price = m.ToString();
+                        price = m.ToString().Replace(",", "");
                         // The timestamp is stored in local time, in the current culture's date
                         // format.
                         UnionMallBll.UMOnSaleBLL.Instance.AddPriceOnSaleByStyle(SuNingSOPSetting.UNION_MALL_ID, skuid[i], price, "", System.DateTime.Now.ToString());
