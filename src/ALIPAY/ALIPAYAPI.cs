@@ -22,11 +22,11 @@ namespace UnionMallSync.ALIPAY
         {
             get
             {
-                // The field is cleared before the lock, so every read builds a new instance and
+                // The field is cleared inside the lock, so every read builds a new instance and
                 // the null check always succeeds; callers never share one object.
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new ALIPAYAPI();
