@@ -24,9 +24,9 @@ namespace UnionMallSync.AliExpress
             {
                 // The field is reset before the check, so every read of Instance builds a new
                 // object; callers never share state through it.
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new JST_AliexpressAPI();
