@@ -14,9 +14,9 @@ namespace UnionMallSync
         {
             get
             {
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new BuyQQClient();
