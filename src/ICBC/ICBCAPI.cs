@@ -32,9 +32,9 @@ namespace UnionMallSync.ICBC
         {
             get
             {
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new ICBCApi();
