@@ -25,9 +25,9 @@ namespace UnionMallSync.Jumei
         {
             get
             {
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new JUMEIAPI();
