@@ -19,9 +19,9 @@ namespace UnionMallSync.OKBUYSOP
         {
             get
             {
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new OKBUYSOPApi();
