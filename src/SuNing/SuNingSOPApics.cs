@@ -25,9 +25,9 @@ namespace UnionMallSync.SuNing
             {
                 // Clearing the field on every read makes each access return a fresh HttpUtil, so
                 // the lock and null check never reuse an instance.
-                instance = null;//每次购建，保证token是最新的，否则可能用的token是以前获取的，引起错误。
                 lock (padlock)
                 {
+                    instance = null;//每次购建，保证token是最新的，否则可能用的token是以前获取的，引起错误。
                     if (instance == null)
                     {
                         instance = new SuNingSOPApics.HttpUtil();
