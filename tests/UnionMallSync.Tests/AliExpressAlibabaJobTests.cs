@@ -176,6 +176,59 @@ namespace UnionMallSync.Tests
             Assert.Equal("WYW", Prop(id, "SLEST"));
         }
 
+        // An order waiting for shipment, paid 60 with 30 free and a freight of 20, of the lines given.
+        private static string JstOrder(string oid, string items)
+        {
+            return "{\"so_id\":\"" + oid + "\",\"shop_status\":\"WAIT_SELLER_SEND_GOODS\",\"receiver_state\":\"Texas\",\"receiver_city\":\"Austin\",\"receiver_address\":\"1 Main St\","
+                + "\"receiver_name\":\"Ann Lee\",\"receiver_mobile\":\"5125550100\",\"receiver_phone\":\"\",\"shop_buyer_id\":\"ann1\",\"pay_amount\":60,\"free_amount\":30,\"freight\":20,"
+                + "\"items\":[" + items + "]}";
+        }
+
+        [Fact]
+        public void JstDownloadOrderWhoseLinesMeetTheTotalOnlyAfterRoundingKeepsTheirPrices()
+        {
+            string oid = NewOrderId(), sku1 = NewCode("A", 14), sku2 = NewCode("A", 14);
+            Answer(QmHost, "/router/qm", "jst.orders.query", JstOrders(JstOrder(oid, "{\"sku_id\":\"" + sku1 + "\",\"price\":25,\"qty\":2,\"amount\":50},{\"sku_id\":\"" + sku2 + "\",\"price\":10,\"qty\":1,\"amount\":10}")), JstOrders());
+            Answer(JstHost, JstPath, "orders.single.query", "{\"orders\":[{\"receiver_country\":\"US\",\"receiver_zip\":\"78701\",\"items\":[]}]}");
+
+            JobRun run = Run("AliExpress", "Order", "JstDownloadOrder");
+
+            Assert.Equal("Y", run.Status);
+            string id = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @o", "@o", oid);
+            Assert.Equal(new object[] { 15.33m, 6.13m }, Rows("select odfpri from esordd where odtxnt = @id order by odskun = @k desc", "@id", id, "@k", sku1).Rows.Cast<DataRow>().Select(r => Math.Round((decimal)r[0], 2)).Cast<object>().ToArray());
+        }
+
+        [Fact]
+        public void JstDownloadOrderAsksTheRelayAgainForTheOrderWhoseDetailLacksTheCountry()
+        {
+            string oid = NewOrderId();
+            Answer(QmHost, "/router/qm", "jst.orders.query", JstOrders(JstOrder(oid, "{\"sku_id\":\"" + NewCode("A", 14) + "\",\"price\":60,\"qty\":1,\"amount\":60}")), JstOrders());
+            Answer(JstHost, JstPath, "orders.single.query", "{\"orders\":[{\"receiver_zip\":\"78701\",\"items\":[]}]}", "{\"orders\":[{\"receiver_country\":\"US\",\"receiver_zip\":\"78701\",\"items\":[]}]}");
+
+            JobRun run = Run("AliExpress", "Order", "JstDownloadOrder");
+
+            Assert.Equal("Y", run.Status);
+            List<JObject> details = run.CallsTo("orders.single.query");
+            Assert.Equal(2, details.Count);
+            Assert.All(details, c => Assert.Contains("\"so_ids\":[" + oid + "]", (string)c["body"]));
+        }
+
+        [Fact]
+        public void JstDownloadOrderEndsWhenTheDetailOfAnOrderOnPageTwoStaysClosed()
+        {
+            string oid = NewOrderId(), closed = "{\"code\":0,\"msg\":\"订单已关闭\"}";
+            Answer(QmHost, "/router/qm", "jst.orders.query", "{\"response\":{\"has_next\":true,\"issuccess\":true,\"orders\":[]}}",
+                JstOrders(JstOrder(oid, "{\"sku_id\":\"" + NewCode("A", 14) + "\",\"price\":60,\"qty\":1,\"amount\":60}")), JstOrders());
+            // The relay answers the order closed however it is asked.
+            Answer(QmHost, "/router/qm", "orders.single.query", closed);
+            Answer(JstHost, JstPath, "orders.single.query", closed);
+
+            JobRun run = Run("AliExpress", "Order", "JstDownloadOrder");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(6, run.CallsTo("orders.single.query").Count);
+        }
+
         [Fact]
         public void JstDownloadSourceOrderAsksTheRelayForTheSourceOrder()
         {
