@@ -438,6 +438,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateInvyOnlyOfAProductWhoseSkusMatchNoStockSendsNothing()
+        {
+            string style = AeStyle();
+            Listed(style);
+            AeProduct(NewCode("E", 10));
+
+            JobRun run = Run("ALiExpress", "Product", "updateInvyOnly", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.DoesNotContain(run.Calls, c => ((string)c["path"]).Contains("api.editMutilpleSkuStocks"));
+            Assert.Contains("全球速卖通:" + style + "没有匹配的SKU库存|", run.Log);
+        }
+
+        [Fact]
         public void UploadProductListsTheNewStyleAndKeepsItsProductId()
         {
             string style = AeStyle(), product = "33" + new Random().Next(100000000, 999999999);
