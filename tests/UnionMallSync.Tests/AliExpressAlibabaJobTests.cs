@@ -452,6 +452,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownloadSkuEndsWhenTheRelayRefusesTheMappings()
+        {
+            Answer(JstHost, JstPath, "skumap.query", "{\"issuccess\":false,\"msg\":\"签名错误\"}");
+
+            JobRun run = Run("ALiExpress", "Product", "DownloadSku");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Single(run.CallsTo("skumap.query"));
+            Assert.Contains(run.Log, l => l.StartsWith("skumap.query 返回失败：") && l.EndsWith("|F"));
+        }
+
+        [Fact]
         public void UploadProductListsTheNewStyleAndKeepsItsProductId()
         {
             string style = AeStyle(), product = "33" + new Random().Next(100000000, 999999999);
