@@ -438,6 +438,23 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateInvyOnlyStopsRefreshingATokenThatTheRefreshItselfRefuses()
+        {
+            string style = AeStyle();
+            Listed(style);
+            AeProduct(style);
+            string refused = "{\"error_message\":\"Request need user authorized\"}";
+            Answer(AeHost, Ae("api.editMutilpleSkuStocks"), "_", refused, "{\"success\":true,\"modifyCount\":2}");
+            Answer(AeHost, "/openapi/param2/1/system.oauth2/getToken/YOUR_APP_KEY", "_", refused);
+
+            JobRun run = Run("ALiExpress", "Product", "updateInvyOnly", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.InRange(run.Calls.Count(c => ((string)c["path"]).Contains("system.oauth2/getToken")), 1, 4);
+            Assert.Contains("全球速卖通:" + style + "更新库存成功|", run.Log);
+        }
+
+        [Fact]
         public void UpdateInvyOnlyOfAProductWhoseSkusMatchNoStockSendsNothing()
         {
             string style = AeStyle();
