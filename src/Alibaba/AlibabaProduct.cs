@@ -752,8 +752,11 @@ namespace UnionMallSync.Alibaba
                     else
                     {
                         string pic = GetPhotoPath(AlibabaSetting.UNION_MALL_ID, styleID, isku.ColorID, 6);
-                        FileInfo fileinfo = new FileInfo(pic);
-                        skuColrPic = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "icons", AlibabaSetting.UNION_MALL_CHANNEL);
+                        if (pic.Length > 0)
+                        {
+                            FileInfo fileinfo = new FileInfo(pic);
+                            skuColrPic = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "icons", AlibabaSetting.UNION_MALL_CHANNEL);
+                        }
                         skucolrPic.Add(isku.StyleID + isku.ColorID, skuColrPic);
                     }
                     if (!String.IsNullOrEmpty(skuColrPic))
@@ -1120,8 +1123,12 @@ namespace UnionMallSync.Alibaba
                     if (!colrlist.Contains(isku.StyleID + isku.ColorID))
                     {
                         string pic = GetPhotoPath(AlibabaSetting.UNION_MALL_ID, styleID, isku.ColorID, 6);
-                        FileInfo fileinfo = new FileInfo(pic);
-                        string uploadImage = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "poster", AlibabaSetting.UNION_MALL_CHANNEL);
+                        string uploadImage = "";
+                        if (pic.Length > 0)
+                        {
+                            FileInfo fileinfo = new FileInfo(pic);
+                            uploadImage = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "poster", AlibabaSetting.UNION_MALL_CHANNEL);
+                        }
                         if (!string.IsNullOrEmpty(uploadImage))
                         {
 
