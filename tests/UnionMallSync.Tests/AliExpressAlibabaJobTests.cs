@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static UnionMallSync.Tests.TestDb;
@@ -593,6 +594,18 @@ namespace UnionMallSync.Tests
             Assert.Equal(2, CallsTo(run, "offer.getAllOfferList").Count);
             Assert.Contains("offerId=" + online, Form(CallsTo(run, "offer.get").Single()));
             Assert.Equal("1", Scalar("select ukunum from unskun where uksite = '61' and ukgsku = @k", "@k", style + "0101"));
+        }
+
+        [Fact]
+        public void DownloadSkuEndsWhenAPageComesWithoutATotal()
+        {
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/offer.getAllOfferList"), "_", "{\"result\":{\"success\":false}}");
+
+            Task<JobRun> job = Task.Run(() => Run("Alibaba", "Product", "DownloadSku", "ALL"));
+
+            Assert.True(job.Wait(TimeSpan.FromSeconds(60)), "DownloadSku did not end");
+            Assert.Equal("Y", job.Result.Status);
+            Assert.Single(CallsTo(job.Result, "offer.getAllOfferList"));
         }
 
         private static JObject StockChange(JObject call)
