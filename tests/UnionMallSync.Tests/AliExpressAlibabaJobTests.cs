@@ -608,6 +608,19 @@ namespace UnionMallSync.Tests
             Assert.Single(CallsTo(job.Result, "offer.getAllOfferList"));
         }
 
+        [Fact]
+        public void GetSkunsGoesOnWithTheLastTokenWhen1688RefusesTheRefresh()
+        {
+            string offer = NewId(), style = NewCode("A", 10);
+            Answer(AliHost, Ali("param2/1/system.oauth2/getToken"), "_", "HTTP 401\n\n{\"error_message\":\"Request need user authorized\"}");
+            Offer(offer, style, "online", style + "0101", "sp1" + offer, "5");
+
+            JobRun run = Run("Alibaba", "Product", "GetSkuns", offer);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(offer, Scalar("select ukusku from unskun where uksite = '1688' and ukgsku = @s", "@s", style));
+        }
+
         private static JObject StockChange(JObject call)
         {
             return JObject.Parse(Field(call, "productStockChange"));
