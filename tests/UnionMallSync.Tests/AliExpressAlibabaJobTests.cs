@@ -668,6 +668,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateOnhandOfAStyleAndColourSendsTheStockOfTheStylesOffer()
+        {
+            string offer = NewId(), style = Style(offer);
+            Offer(offer, style, "online", style + "0101", "sp1", "5", style + "0102", "sp2", "2");
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.modifyStock"), "_", "{\"success\":true}");
+
+            JobRun run = Run("Alibaba", "Product", "UpdateOnhand", style + "01");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(offer, (string)StockChange(CallsTo(run, "alibaba.product.modifyStock").First())["productId"]);
+        }
+
+        [Fact]
         public void UploadproductTestPostsTheFixedOfferWithTheStylesProperties()
         {
             string style = Style(null);
