@@ -751,6 +751,29 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdatePropertiesOfAStyleNotOn1688ListsItWithItsDescriptionAlsoWithoutPictures()
+        {
+            string style = Style(null);
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'CN', '连衣裙', '纯棉连衣裙')", "@s", style);
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.add"), "_", "{\"success\":true}");
+
+            // The style's photo folder holds no picture yet.
+            string share = Photos(@"\\photos.example\productphoto", style);
+            JobRun run;
+            try
+            {
+                run = Run("Alibaba", "Product", "UpdateProperties", style);
+            }
+            finally
+            {
+                Directory.Delete(share, true);
+            }
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("<div>纯棉连衣裙</div>", Field(CallsTo(run, "alibaba.product.add").Single(), "description"));
+        }
+
+        [Fact]
         public void UpdatePropertiesSendsTheListedOfferWholeAgain()
         {
             string offer = NewId(), style = Style(offer);
