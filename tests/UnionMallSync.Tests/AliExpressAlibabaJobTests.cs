@@ -774,6 +774,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateOnhandOfAListedStyleWhoseOfferCannotBeReadListsNoSecondOffer()
+        {
+            string offer = NewId(), style = Style(offer);
+            Uploads(style);
+            Answer(AliHost, Ali("param2/1/com.alibaba.product/alibaba.product.add"), "_", "{\"success\":true}");
+
+            JobRun run = RunWithPhotos("UpdateOnhand", style);
+
+            Assert.Empty(CallsTo(run, "alibaba.product.add"));
+        }
+
+        [Fact]
         public void UpdatePropertiesSendsTheListedOfferWholeAgain()
         {
             string offer = NewId(), style = Style(offer);
