@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -158,6 +159,22 @@ namespace UnionMallSync.Tests
             Assert.Equal(0L, Scalar("select count(*) from um_tagsale where skuid = @g", "@g", gone));
             Assert.Equal("N", Scalar("select status from um_onsaleprice where site = 'AMAZON' and styleid = @g", "@g", gone.Substring(0, 11)));
             Assert.Equal("http://img.example/09.jpg", Scalar("select imageurl from um_amazonstyleimage where styleid = @s and colorid = '09'", "@s", style));
+        }
+
+        [Fact]
+        public void AmazonDownAllEndsAndKeepsTheTagsWhenAProductPageCannotBeFetched()
+        {
+            string style = new Random().Next(100000, 999999) + "00002";
+            Exec("insert into um_tagsale (channel, skuid, tag) values ('12', @k, 'SLTAG')", "@k", style + "0902");
+            Answer("www.amazon.cn", "/s/ref=sr_pg_noss", "_", "resultCount" + Item("T2", style));
+            // The product page's address leads nowhere: every fetch of it fails.
+            Answer("www.amazon.cn", "/dp/T2", "_", "HTTP 302\nLocation: http://127.0.0.1:1/dp/T2\n\n");
+
+            Task<JobRun> job = Task.Run(() => Run("Amazon", "OnSale", "downAll"));
+
+            Assert.True(job.Wait(TimeSpan.FromSeconds(60)), "downAll did not end");
+            Assert.Equal("Y", job.Result.Status);
+            Assert.Equal(1L, Scalar("select count(*) from um_tagsale where channel = '12' and skuid = @k and tag = 'SLTAG'", "@k", style + "0902"));
         }
 
         [Fact]
