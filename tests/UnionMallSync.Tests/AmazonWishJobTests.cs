@@ -77,6 +77,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void AmazonDownPriceBySkuKeepsAPriceInThousandsWhole()
+        {
+            string one = NewCode("B0");
+            Exec("insert into um_onsaleprice (site, styleid, price) values ('AMAZON', @a, '1')", "@a", one);
+            Answer("www.amazon.cn", "/gp/product/" + one + "/ref=twister_dp_update", "_", "<span id=\"actualPriceValue\"><b class=\"priceLarge\">￥1,299.00</b></span>");
+
+            JobRun run = Run("Amazon", "OnSale", "downPriceBySku");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("1299.00", Scalar("select price from um_onsaleprice where site = 'AMAZON' and styleid = @a", "@a", one));
+        }
+
+        [Fact]
         public void AmazonUploadProductWritesTheStyleDescriptionPage()
         {
             string style = Style("0101", "白色", "S", "5");
