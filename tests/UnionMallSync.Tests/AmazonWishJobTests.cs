@@ -147,6 +147,20 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Log, l => l.Contains(bad + "_1:找不到款号|F"));
         }
 
+        [Fact]
+        public void AmazonDownLoadOrder2BooksTheOtherLinesOfAReportWhereASaleAndItsReturnCancelOut()
+        {
+            string txnt = NewCode("T"), back = NewCode("A", 14), kept = NewCode("A", 14);
+            Exec("insert into amsale (astxnt, ascrid) values (@t, '5')", "@t", txnt);
+            Exec("insert into amsaled (adtxnt, adskun, adquty, adnpri) values (@t, @b, 1, 50), (@t, @b, -1, 50), (@t, @k, 1, 80)", "@t", txnt, "@b", back, "@k", kept);
+
+            JobRun run = Run("Amazon", "Order", "DownLoadOrder2");
+
+            Assert.Equal("Y", run.Status);
+            object id = Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", txnt + "_1");
+            Assert.Equal(new object[] { kept, 1, 80m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
         // A listing item of the Amazon search pages: its product page and the 11-digit style in its title.
         private static string Item(string page, string style)
         {
