@@ -161,6 +161,22 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { kept, 1, 80m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows.Cast<DataRow>().Single().ItemArray);
         }
 
+        [Fact]
+        public void AmazonDownloadOfAMonthEndReportWithoutItsDailyReportEnds()
+        {
+            // The folder of the sales reports (setting AmazonOrder) holds yesterday's month-end report alone.
+            string folder = "/var/lib/unionmallsync/AmazonOrder";
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, DateTime.Today.AddDays(-1).ToString("yyyyMMdd") + "MONTHEND.CSV"), "x");
+
+            Task<JobRun> job = Task.Run(() => Run("Amazon", "Order", "Download"));
+
+            Assert.True(job.Wait(TimeSpan.FromSeconds(60)), "Download did not end");
+            Assert.Equal("Y", job.Result.Status);
+        }
+
         // A listing item of the Amazon search pages: its product page and the 11-digit style in its title.
         private static string Item(string page, string style)
         {
