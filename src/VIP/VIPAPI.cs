@@ -89,8 +89,15 @@ namespace UnionMallSync.VIP
             }
             catch (WebException ex)
             {
-                StreamReader sr = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
-                result = sr.ReadToEnd();
+                if (ex.Response != null)
+                {
+                    StreamReader sr = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
+                    result = sr.ReadToEnd();
+                }
+                else
+                {
+                    result = ex.Message;
+                }
             }
             return result;
         }
@@ -116,8 +123,15 @@ namespace UnionMallSync.VIP
             }
             catch (WebException ex)
             {
-                StreamReader sr = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
-                result = sr.ReadToEnd();
+                if (ex.Response != null)
+                {
+                    StreamReader sr = new StreamReader(ex.Response.GetResponseStream(), Encoding.UTF8);
+                    result = sr.ReadToEnd();
+                }
+                else
+                {
+                    result = ex.Message;
+                }
             }
 
             return result;
