@@ -430,7 +430,7 @@ namespace UnionMallSync.eBay
                 catch
                 {
                     //连接字符串2007
-                    strCon = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 8.0;";
+                    strCon = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=" + (Path.GetExtension(filePath).ToLower() == ".xlsx" ? "\"Excel 12.0 Xml\"" : "Excel 8.0") + ";";
                     objConn = new OleDbConnection(strCon);
                     objConn.Open();
                 }
