@@ -213,7 +213,7 @@ namespace UnionMallSync.Yihaodian
                 }
                 catch
                 {
-                    strCoon = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 8.0;";
+                    strCoon = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=" + (Path.GetExtension(filePath).ToLower() == ".xlsx" ? "\"Excel 12.0 Xml\"" : "Excel 8.0") + ";";
                     MyConn = new System.Data.OleDb.OleDbConnection(strCoon);
                     MyConn.Open();
                 }
