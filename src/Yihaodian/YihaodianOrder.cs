@@ -709,7 +709,7 @@ namespace UnionMallSync.Yihaodian
                 try { conExcel.Open(); }
                 catch
                 {
-                    strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 8.0;";
+                    strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=" + (Path.GetExtension(filePath).ToLower() == ".xlsx" ? "\"Excel 12.0 Xml\"" : "Excel 8.0") + ";";
                     conExcel = new System.Data.OleDb.OleDbConnection(strConn);
                     conExcel.Open();
                 }
