@@ -240,6 +240,8 @@ namespace UnionMallSync.VJIA
                             // style and colour.
                             UnionMallBll.UMOnSaleBLL.Instance.AddPriceOnSaleByStyle(VJIASetting.UNION_MALL_ID, productCode + COlorCode, pirce, "", DateTime.Now.ToString());
                             string url = GetUrlStr(styleURL, 0);
+                            if (string.IsNullOrEmpty(url))
+                                Stat = false;
                             Match m2 = productselSizePattern.Match(url);
                             if (m2.Success)
                             {
