@@ -252,6 +252,8 @@ namespace UnionMallSync.VJIASOP
                             // time.
                             UMOnSaleBLL.Instance.AddPriceOnSaleByStyle(VJIASOPSetting.UNION_MALL_ID, styleno + colorid,  priceStr, "", DateTime.Now.ToString());
                             string itemstr = GetUrlStr(Purl, 0);
+                            if (string.IsNullOrEmpty(itemstr))
+                                Stat = false;
 
                             #region Sku
                             //尺码
