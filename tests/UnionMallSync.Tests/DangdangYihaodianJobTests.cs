@@ -136,6 +136,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DangdangDownloadAddsADiscountSmallerThanTheFreightAsALine()
+        {
+            string dd = NewCode("9", 9), sku = NewCode("D", 14);
+            Dd("dangdang.orders.list.get", DdList(dd), DdList(dd), DdList());
+            // Two at 90 paid 175: a discount of 5, less than the freight of 10.
+            Dd("dangdang.order.details.get", DdOrder(dd, "101", "顾客已付款|2026-12-01 10:05:00", "网银", sku).Replace("<goodsMoney>180</goodsMoney>", "<goodsMoney>175</goodsMoney>"));
+
+            JobRun run = Run("Dangdang", "Order", "Download");
+
+            Done(run);
+            string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("DANGDANG", dd);
+            Assert.Equal(new[] { "010069000010199 1 -5.00", sku + " 2 90.00" }, Rows("select odskun || ' ' || odquty || ' ' || odfpri from esordd where odtxnt = @id order by 1", "@id", id).Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+        }
+
+        [Fact]
         public void DangdangCompletedSendsTheExpressOfTheShippedOrder()
         {
             string dd = NewCode("9", 9), sku = NewCode("D", 14);
