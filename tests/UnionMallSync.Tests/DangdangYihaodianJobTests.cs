@@ -241,6 +241,22 @@ namespace UnionMallSync.Tests
             Assert.DoesNotContain(run.Calls, c => (string)c["path"] == "/1" + item + ".html");
         }
 
+        [Fact]
+        public void DangdangOnSaleDownLoadUntagsNothingWhenAProductPageComesBackEmpty()
+        {
+            string sku = NewCode("D", 12) + "01", item = new Random().Next(10000000, 99999999).ToString();
+            Exec("insert into unskun (uksite, ukusku, ukgsku, ukunum) values ('DANGDANG', @i, @k, '0')", "@i", item, "@k", sku + "02");
+            Exec("insert into um_tagsale (channel, skuid, tag) values ('4', @k, 'SLTAG')", "@k", sku.Substring(0, 11) + "0102");
+            Answer("shop.dangdang.com", "/5081", "_", "<span><a href=\"#\">1</a></span><span class=\"next\"><div class=\"shop_photo_item\"><h3><a href=\"http://product.dangdang.com/" + item
+                + ".html\" target=\"_blank\" title=\"T 12345678\" >T</a></h3></div><div class=\"turn_bottom\">");
+            Answer("product.dangdang.com", "/" + item + ".html", "_", "");
+
+            JobRun run = Run("Dangdang", "OnSale", "DownLoad");
+
+            Assert.Single(run.Calls, c => (string)c["path"] == "/" + item + ".html");
+            Assert.Equal("SLTAG", Tags("4", sku.Substring(0, 11) + "0102"));
+        }
+
         // Dangdang's category list: one category with an attribute of two options (X is none) and the sale attributes colour and size.
         private static void DdCategories(string catg)
         {
