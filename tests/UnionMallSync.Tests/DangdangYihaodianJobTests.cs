@@ -589,6 +589,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DangdangUpdateOnhandTriesTheSystemErrorOnceMoreAndLogsTheFailure()
+        {
+            string style = DdStyle(true), busy = "<r>系统错误，建议清理浏览器缓存，稍后重试</r>";
+            Dd("dangdang.item.stock.update", busy, busy, "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdateOnhand", style + "0101");
+
+            Assert.Equal(2, run.CallsTo("dangdang.item.stock.update").Count);
+            Assert.Contains(run.Log, l => l.Contains("库存更新失败" + style + "0101|") && l.EndsWith("|F"));
+        }
+
+        [Fact]
         public void DangdangUpdatePriceSendsThePricesOfTheListedStyle()
         {
             string style = DdStyle(true);
