@@ -642,6 +642,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DangdangUpdatePriceItemSendsARefusedPriceAgainOnceAfterItsReducedOne()
+        {
+            string style = DdStyle(true), refused = "<r><operCode>403</operCode></r>";
+            // The first SKU's price is refused, 80% of it taken, the price refused again; the second SKU's taken.
+            Answer("api.dangdang.com", "/v2/updateItemsInfo.php", "_", refused, "<r>操作成功</r>", refused, "<r>操作成功</r>");
+
+            JobRun run = Run("Dangdang", "Product", "UpdatePriceItem", style);
+
+            Done(run);
+            Assert.Equal(new[] { "159.00", "127.20", "159.00", "159.00" }, run.Calls.Where(c => (string)c["path"] == "/v2/updateItemsInfo.php").Select(c => System.Web.HttpUtility.ParseQueryString((string)c["query"])["pr"]));
+        }
+
+        [Fact]
         public void DangdangDownloadSkuKeepsTheSkusOfTheItemsOnAndOffSale()
         {
             string on = NewCode("N", 14), off = NewCode("F", 14);
