@@ -671,6 +671,21 @@ namespace UnionMallSync.Tests
             Assert.Equal("I" + on, Scalar("select ukusty from unskun where uksite = 'DANGDANG' and ukgsku = @k", "@k", on));
         }
 
+        [Fact]
+        public void DangdangDownloadSkuAsksForAnItemOnceMoreAndThenGoesOn()
+        {
+            string lost = NewCode("N", 14), on = NewCode("N", 14);
+            Dd("dangdang.items.list.get", "<r><totalInfo><pageTotal>1</pageTotal></totalInfo><ItemsList><ItemInfo><itemID>I" + lost + "</itemID></ItemInfo><ItemInfo><itemID>I" + on + "</itemID></ItemInfo></ItemsList></r>");
+            Dd("dangdang.item.get", "<r>系统错误，建议清理浏览器缓存，稍后重试</r>", "",
+                "<r><ItemDetail><itemState>上架</itemState><SpecilaItemInfo><outerItemID>" + on + "</outerItemID><subItemID>S" + on + "</subItemID></SpecilaItemInfo></ItemDetail></r>");
+
+            JobRun run = Run("Dangdang", "Product", "DownloadSku", "all");
+
+            Done(run);
+            Assert.Equal(new[] { "I" + lost, "I" + lost, "I" + on }, run.CallsTo("dangdang.item.get").Select(c => System.Web.HttpUtility.ParseQueryString((string)c["query"])["it"]));
+            Assert.Equal("S" + on + "/0", Kept("DANGDANG", on));
+        }
+
         [Theory]
         [InlineData("SaveUploadStyleXml")]
         [InlineData("SaveUpdateStyleXml")]
