@@ -266,6 +266,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void M18DownloadPricesASkuSoldAtTwoPricesAtWhatWasPaid()
+        {
+            DateTime day = DateTime.Today.AddDays(-4);
+            string sku = DigitSku(), file = Path.Combine(M18Sheet(day, sku, 1, 80m, 0, 0m), day.ToString("yyyyMMdd") + ".xls");
+            Encoding gb = Encoding.GetEncoding("GB2312");
+            string text = File.ReadAllText(file, gb), row = text.Substring(text.LastIndexOf("<tr>"));
+            // The day's sheet: two at 90 (180), then one at 80.
+            M18Sheet(day, sku, 2, 180m, 0, 0m);
+            File.WriteAllText(file, File.ReadAllText(file, gb).Replace("</table></html>", row), gb);
+
+            JobRun run = Run("M18", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = OrderManager.Instance.GetGenedOrderID("M18", day.ToString("yyyy-MM-dd") + " CID03  S");
+            // The order's line: three at their average price, 260 in all.
+            Assert.Equal(new object[] { 3, 86.67m }, Rows("select odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
         public void M18DownloadMailsALineNoSkuMapsTo()
         {
             DateTime day = DateTime.Today.AddDays(-3);
