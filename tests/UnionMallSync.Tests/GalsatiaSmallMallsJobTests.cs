@@ -317,6 +317,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void M18ModifyCancelsTheSaleOfAShopCIA02OrderUnderThatShop()
+        {
+            DateTime day = DateTime.Today.AddDays(-5);
+            string sku = DigitSku(), deal = day.ToString("yyyy-MM-dd") + " CIA02  S", old = ErpOrder("M18", deal);
+            int invoice = Numbers.Next(100000, 999999);
+            OrderManager.Instance.SaveOrderPropertye(old, "INVOC", invoice.ToString());
+            SqlOn("insert into crctrh (thtdat, thshop, thcrid, thinvo) values (@p0, 'CIA02', '999', @p1)", Tools.tiger0, day, invoice);
+            string file = Path.Combine(M18Sheet(day, sku, 3, 270m, 0, 0m), day.ToString("yyyyMMdd") + ".xls");
+            // A product number of a GO line: shop CIA02.
+            File.WriteAllText(file, File.ReadAllText(file, Encoding.GetEncoding("GB2312")).Replace("P-A01-", "P-GO1-"), Encoding.GetEncoding("GB2312"));
+
+            JobRun run = Run("M18", "Order", "Modify");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("X", Scalar("select ohstat from esordh where ohtxnt = @id", "@id", old));
+            Assert.Equal("Y", DBClient.GetScalar("select thvoid from crctrh where thshop = 'CIA02' and thcrid = '999' and thinvo = @p0", new[] { new System.Data.SqlClient.SqlParameter("@p0", invoice) }, Tools.tiger0));
+        }
+
+        [Fact]
         public void DordedorCheckphotoCopiesTheColoursPhotosToItsSplitStyle()
         {
             string style = NewCode("D", 10), split = NewCode("S", 10);
