@@ -539,6 +539,15 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void GalsatiaUpdateItemsOfAStyleWithNoSkusSendsNothing()
+        {
+            JobRun run = Run("ZouGalsatia", "Product", "UpdateItems", NewCode("Z", 10));
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(run.Calls);
+        }
+
+        [Fact]
         public void GalsatiaGetStyleImgCopiesEachColoursPhotosAndWritesTheDescription()
         {
             string style = GalStyle(), folder = "/var/lib/unionmallsync/GalsatiaProduct/" + style;
