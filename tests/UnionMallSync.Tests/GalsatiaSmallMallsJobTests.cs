@@ -579,5 +579,28 @@ namespace UnionMallSync.Tests
             JArray links = Sent(GalCall(run, "PUT", "/api/supplier/item/image"));
             Assert.Equal(new[] { style + "0103|1|/" + style + "0102/m1.jpg", style + "0103|0" }, links.Select(u => u["itemId"] + "|" + u["imageType"] + ((string)u["imageType"] == "1" ? "|" + u["url"] : "")));
         }
+
+        [Fact]
+        public void GalsatiaUpdateImageMakesTheColoursFrontPhotoTheMainOneWhenNoneIsMarked()
+        {
+            string style = GalStyle();
+            Answer(Gal, "/api/supplier/item/image", "_", "{}");
+            // Colour 02's photos: none is the marked main one (_1_2_1_); its front one (_1_2_) is.
+            string photos = Photos(@"\\fileserver.example\productphoto", style, "02_1_2_2_1000_1000.jpg", "02_1_3_1_1000_1000.jpg");
+            JobRun run;
+            try
+            {
+                run = Run("ZouGalsatia", "Product", "UpdateImage", style);
+            }
+            finally
+            {
+                Directory.Delete(photos, true);
+            }
+
+            Assert.Equal("Y", run.Status);
+            var uploads = run.Calls.Where(c => (string)c["verb"] == "POST").Select(c => (string)c["body"]).ToList();
+            Assert.Equal(new[] { "1", "0" }, new[] { "02_1_2_2_1000_1000.jpg", "02_1_3_1_1000_1000.jpg" }.Select(n => uploads.Single(u => u.Contains("filename=\"" + n + "\"")))
+                .Select(u => System.Text.RegularExpressions.Regex.Match(u, "name=\"imageType\"\r\n\r\n(\\d)").Groups[1].Value));
+        }
     }
 }
