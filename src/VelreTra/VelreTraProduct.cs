@@ -141,6 +141,8 @@ namespace UnionMallSync.VelreTra
             }
             else
             {
+                try
+                {
                 #region 生成文件
                 string path = UnionMallSync.Properties.Settings.Default.PriceFollow;
                 string excelPath = string.Empty;
@@ -242,8 +244,17 @@ namespace UnionMallSync.VelreTra
                       System.Type.Missing, System.Type.Missing);
 
                 wb.Close(Type.Missing, Type.Missing, Type.Missing);
-                excelApp.Quit();
                 #endregion
+                }
+                finally
+                {
+                    excelApp.DisplayAlerts = false;
+                    excelApp.Quit();
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(excelApp))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
             }
         }
 
