@@ -528,8 +528,7 @@ namespace UnionMallSync.Lazada
                 List<string> fileNameList = new List<string>();
                 string colorStr = head.Key;
                 string folderPath = @"\\fileserver.example\productphoto\" + styleID;
-                // The pattern has no extension, unlike DefaultFileNmae, which requires .jpg.
-                string destFilename = colorStr + "_2_?_*_0800_1000";
+                string destFilename = colorStr + "_2_?_*_0800_1000*.jpg";
 
                 string DefaultFileNmae = colorStr + "_1_?_*_0800_1000.jpg";
                 string[] tempArr = Directory.GetFiles(folderPath, destFilename);
