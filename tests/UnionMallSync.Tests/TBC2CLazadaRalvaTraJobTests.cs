@@ -655,6 +655,19 @@ namespace UnionMallSync.Tests
             Assert.Equal("N", Scalar("select status from um_onsaleprice where site = 'RALVATRA100' and styleid = @k", "@k", old));
         }
 
+        [Fact]
+        public void RalvaTraDownLoadOfAShopThatAnswersWithAServerErrorFailsAndUntagsNothing()
+        {
+            string old = NewCode("K", 14);
+            Exec("insert into um_tagsale (channel, skuid, tag) values ('19', @k, 'SLTAG')", "@k", old);
+            Answer(RalvaHost, "/ecmall/search/search.do", "_", "HTTP 500\n\nserver error");
+
+            JobRun run = Run("RalvaTra", "OnSale", "DownLoad");
+
+            Assert.Equal("F", run.Status);
+            Assert.Equal(1L, Scalar("select count(*) from um_tagsale where skuid = @k", "@k", old));
+        }
+
         // A one-page PDF of the lines: a Type0 font whose ToUnicode map gives each character its code.
         private static byte[] Pdf(params string[] lines)
         {
