@@ -259,6 +259,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void ShopeeCompletedStartsTheLogisticsOnceAndFailsOnAnAnswerWithoutTrackingNumber()
+        {
+            string sn = NewCode("SN");
+            string id = ErpOrder("V", sn, "Shopee", "SHIPW", "{\"non_integrated\":[\"tracking_no\"]}");
+            ShopeeAnswer("/logistics/init", "{\"error\":\"error_busy\",\"msg\":\"busy\"}", "{\"tracking_number\":\"TN" + sn + "\"}");
+
+            JobRun run = Run("Shopee", "Order", "Completed", id);
+
+            Assert.Equal("F", run.Status);
+            Assert.Single(Sent(run, Shopee, "/logistics/init"));
+            Assert.Equal(0L, Scalar("select count(*) from esordi where oitxnt = @id and oiprop = 'SLENO'", "@id", id));
+        }
+
+        [Fact]
         public void ShopeeCompletedOfAnOrderWithoutShippingWayOnlyLogs()
         {
             string id = ErpOrder("V", NewCode("SN"), "Shopee");
