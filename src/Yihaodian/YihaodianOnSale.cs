@@ -54,8 +54,7 @@ namespace UnionMallSync.Yihaodian
 
         #region 爬虫方法
         /// <summary>
-        /// Returns 0 when the page count marker is missing or the fetch failed, and then no listing
-        /// pages are scanned.
+        /// Returns 0 when the page count marker is missing, and then no listing pages are scanned.
         /// </summary>
         private int totalPage(string val_urlPattern)
         {
@@ -139,8 +138,8 @@ namespace UnionMallSync.Yihaodian
                 }
             }
 
-            // An empty or failed crawl leaves these lists full, so every stored tag and price for
-            // the channel is removed.
+            // An empty crawl leaves these lists full, so every stored tag and price for the channel
+            // is removed; a failed fetch throws before this.
             foreach (string removeTemp in DBSL)
             {
                 UnionMallBll.UMOnSaleBLL.Instance.RemoveTagSaleOnChannel(channelID, removeTemp, "SLTAG");
@@ -178,6 +177,7 @@ namespace UnionMallSync.Yihaodian
                 try
                 {
                     HttpWebResponse myResp = _px.GetResource(url);
+                    if ((int)myResp.StatusCode >= 500) throw new WebException(url + " " + (int)myResp.StatusCode);
                     System.IO.Stream respStream = myResp.GetResponseStream();
                     System.IO.StreamReader readerHtmlstringBuilder = new System.IO.StreamReader(respStream);
                     string tempLine = readerHtmlstringBuilder.ReadToEnd();
@@ -189,6 +189,7 @@ namespace UnionMallSync.Yihaodian
                 catch (Exception ex)
                 {
                     errMsg = ex.Message;
+                    if (i == 2) throw;
                 }
             }
             #endregion
