@@ -271,6 +271,8 @@ namespace UnionMallSync.Amazon
             {
                 return;
             }
+            try
+            {
             string ReadPath = Properties.Settings.Default.PriceFollow;//获取文件存储路径
             string FilePath = string.Empty;
             string TempPath = string.Empty;
@@ -405,10 +407,19 @@ namespace UnionMallSync.Amazon
               Type.Missing, Type.Missing, Type.Missing, Type.Missing,
               Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                Type.Missing);
-            // Closing the book and quitting Excel ends the Excel instance. Neither runs if an
+            // Closing the book and quitting Excel ends the Excel instance; Excel is quit also if an
             // exception is thrown earlier.
             xlBook.Close(Type.Missing, Type.Missing, Type.Missing);
-            excelapp.Quit();
+            }
+            finally
+            {
+                excelapp.DisplayAlerts = false;
+                excelapp.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(excelapp))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelapp);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
 
 
             #endregion
