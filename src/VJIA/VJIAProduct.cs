@@ -232,6 +232,8 @@ namespace UnionMallSync.VJIA
             }
             else
             {
+                try
+                {
                
 
                 string fileDir = Properties.Settings.Default.PriceFollow;
@@ -442,8 +444,16 @@ namespace UnionMallSync.VJIA
                 mySheet.SaveAs(filePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
                 myBook.Close(Type.Missing, Type.Missing, Type.Missing);
-
-                myExcel.Quit();
+                }
+                finally
+                {
+                    myExcel.DisplayAlerts = false;
+                    myExcel.Quit();
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(myExcel))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(myExcel);
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
                
             }
         }
