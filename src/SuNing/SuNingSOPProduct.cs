@@ -1447,6 +1447,8 @@ namespace UnionMallSync.SuNing
             {
                 return;
             }
+            try
+            {
             //定义保存文件地址
             string path = Settings.Default.PriceFollow;
             string saveFile = string.Empty;
@@ -1552,8 +1554,16 @@ namespace UnionMallSync.SuNing
             worksheet.SaveAs(saveFile, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
             workbook.Close(Type.Missing, Type.Missing, Type.Missing);
-
-            excel.Quit();
+            }
+            finally
+            {
+                excel.DisplayAlerts = false;
+                excel.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(excel))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
         }
         #endregion
 
