@@ -978,28 +978,24 @@ namespace UnionMallSync.ShopeeTeldatix
         private string UpdateSkuQty(string IID, int Qty)
         {
             Dictionary<string, object> jsondict = new Dictionary<string, object>();
-            string url = "https://partner.shopeemobile.com/api/v1/logistics/channel/get";
+            string url = "https://partner.shopeemobile.com/api/v1/items/update_stock";
             ShopeeTeldatixApi api = new ShopeeTeldatixApi();
              jsondict.Add("partner_id",ShopeeTeldatixSetting.partner_id);
 
             jsondict.Add("shopid", ShopeeTeldatixSetting.shopId);
-            jsondict.Add("timestamp", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            jsondict.Add("timestamp", GetTimeStamp());
             jsondict.Add("item_id", IID);
             jsondict.Add("stock", Qty.ToString());
             
             string result = ShopeeTeldatixApi.Instance.apiclick(url, jsondict, null);
             if (result.Contains("bad request") || result.Contains("error_para"))
             {
-                MessageBox.Show("no");
+                Log(ShopeeTeldatixSetting.UNION_MALL_NAME + ":" + IID + " update stock response " + result, "F");
 
             }
             else
             {
-
-
-                logistics[] selections = Newtonsoft.Json.JsonConvert.DeserializeObject<logistics[]>(result);
-                MessageBox.Show("yes");
-              
+                result = "";
             }
             return result;
 
