@@ -762,8 +762,9 @@ namespace UnionMallSync.RalvaTra
                         }
 
                         string companyName = dr["物流公司"].ToString().Trim();
-                        // decimal.Parse throws on an empty 代收款 cell, which stops the whole import.
-                        decimal cod = decimal.Parse(dr["代收款"].ToString());
+                        // An empty 代收款 cell counts as no collection amount (0).
+                        string codText = dr["代收款"].ToString().Trim();
+                        decimal cod = string.IsNullOrEmpty(codText) ? 0 : decimal.Parse(codText);
                         string sMemo = dr["备注"].ToString().Trim();
 
                         UnionMallBll.UMStatementBLL.Instance.ImportRalvatra100Reference(poNumber, daTiger, rctTiger, companyName, cod, sMemo);
