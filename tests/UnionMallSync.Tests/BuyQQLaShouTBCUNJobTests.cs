@@ -306,6 +306,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownloadSavesACashOnDeliveryDealWithoutPayTimeAsPaidWhenMade()
+        {
+            string deal = NewCode("D", 12), sku = NewCode("A", 14);
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, @c, @z, 'A')", "@k", sku, "@s", sku.Substring(0, 11), "@c", sku.Substring(11, 2), "@z", sku.Substring(13, 2));
+            Deals(deal);
+            BuyQQ("/deal/queryDealDetailV2.xhtml", Deal(deal, sku, 0).Replace("<dealPayType>PAY_ONLINE</dealPayType><dealPayTime>2026-12-0110:05:00</dealPayTime>", "<dealPayType>PAY_ON_DELIVERY</dealPayType><dealPayTime></dealPayTime>"));
+
+            JobRun run = Run("BuyQQ", "Order", "Download");
+
+            Ok(run);
+            Assert.Equal(new DateTime(2026, 12, 1, 10, 0, 0), Scalar("select h.ohpdat from esordh h join esordi i on i.oitxnt = h.ohtxnt and i.oiprop = 'CREFE' and i.oivalu = @d", "@d", deal));
+        }
+
+        [Fact]
         public void DownloadLogsTheDealWhoseDetailTheMallRefuses()
         {
             string deal = NewCode("D", 12);
