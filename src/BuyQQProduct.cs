@@ -1388,7 +1388,7 @@ namespace UnionMallSync
                 if (list.Count < 5)
                 {
                     filetype = colorCode + "_*_*" + "0500_0500*.jpg";
-                    list.AddRange(Directory.GetFiles(path, filetype));
+                    list.AddRange(Directory.GetFiles(path, filetype).Where(f => !list.Contains(f)).ToArray());
                 }
 
                 int i = 0;
