@@ -245,6 +245,22 @@ namespace UnionMallSync.Tests
             Assert.Empty(Sent(run, "/item/addSKUPic.xhtml"));
         }
 
+        [Fact]
+        public void UpdateImageUploadsEachPhotoOfTheColourOnce()
+        {
+            string cat, style = QQStyle(out cat);
+            Listed(style + "0101");
+            SkuAnswers(2);
+            BuyQQ("/item/addSKUPic.xhtml", "{\"addSKUPic\":{\"errorCode\":\"0\",\"errorMessage\":\"\"}}");
+            Photos(@"\\photos.example\productphoto", style, "01_2_0_1_0800_0800.jpg", "01_1_2_1_0800_0800.jpg");
+
+            JobRun run = Run("BuyQQ", "Product", "UpdateImage", style + "01");
+
+            Ok(run);
+            Assert.Equal(2, Sent(run, "/item/addSKUPic.xhtml").Length);
+            Assert.DoesNotContain(run.Mails, m => m.StartsWith("QQ网购API出错"));
+        }
+
         [Theory]
         [InlineData("UpdateProperties")]
         [InlineData("UpdateCategory")]
