@@ -249,6 +249,24 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void LefengUploadProductSendsAPriceWithCentsAsItIs()
+        {
+            string style = Style(3, 0), cat = NewDeal();
+            Exec("update um_style set price = 199.50 where style = @s", "@s", style);
+            Exec("insert into um_category (site, categoryid, categoryname) values ('LEFENG', @c, 'T恤')", "@c", cat);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('LEFENG', @s, @c)", "@s", style, "@c", cat);
+            Exec("insert into um_property (site, categoryid, propertyid, propertyname, issalesproperty, iscolorproperty, sortorder) values"
+                + " ('LEFENG', @c, 'C9', '大红色', 'Y', 'Y', 1), ('LEFENG', @c, 'Z1', 'M', 'Y', 'N', 2)", "@c", cat);
+            Exec("insert into um_stylesetting (site, style, skey, svalue) values ('LEFENG', @s, 'Title', '童装T恤')", "@s", style);
+            Lf("lefeng.item.product.add", "{\"code_msg_response\":{\"code\":\"1\",\"msg\":\"类目错误\"}}");
+
+            JobRun run = Run("LEFENG", "Product", "UploadProduct", style);
+
+            NameValueCollection add = Form(run.CallsTo("lefeng.item.product.add").Single());
+            Assert.Equal(new[] { "19950", "29900" }, new[] { add["lefeng_price"], add["market_price"] });
+        }
+
+        [Fact]
         public void LefengUploadProductOfAStyleWithoutCategoryStopsAndMails()
         {
             string style = Style(1, 1);
