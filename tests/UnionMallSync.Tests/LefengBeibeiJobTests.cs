@@ -405,6 +405,18 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Mails, m => m.StartsWith("BEIBEI 提取订单出错") && m.Contains(oid + " 金额不对"));
         }
 
+        [Fact]
+        public void BeibeiOrderDetailWhoseLineDoesNotDivideByItsQuantityIsSaved()
+        {
+            string oid = NewDeal();
+            Bb("beibei.outer.trade.order.detail.get", BbDetail(NewSku(), "1", "1.00").Replace("\"shipping_fee\":\"10.00\"", "\"shipping_fee\":\"0.00\"").Replace("\"total_fee\":\"178.00\",\"num\":\"2\"", "\"total_fee\":\"1.00\",\"num\":\"3\""));
+
+            JobRun run = Run("BEIBEI", "Order", "DownLoadTradeDetailNew", oid);
+
+            Assert.Equal("Y", run.Status);
+            Assert.NotEqual("", OrderManager.Instance.GetGenedOrderID("BEIBEI", oid));
+        }
+
         // An ERP order of a Beibei order shipped by SF express.
         private static string BbShipped(string oid, string stat = "Y")
         {
@@ -426,6 +438,19 @@ namespace UnionMallSync.Tests
             NameValueCollection sent = Form(run.CallsTo("beibei.outer.trade.logistics.ship").Single());
             Assert.Equal(new[] { oid, "shunfeng", "SF7654321" }, new[] { sent["oid"], sent["company"], sent["out_sid"] });
             Assert.Contains("BEIBEIOrder Completed(" + order + ")执行成功!|", run.Log);
+        }
+
+        [Fact]
+        public void BeibeiCompletedShipsTheOrderWhenTheMallCannotTellItsStatus()
+        {
+            string oid = NewDeal(), order = BbShipped(oid);
+            Bb("beibei.outer.trade.order.detail.get", "{\"success\":false}");
+            Bb("beibei.outer.trade.logistics.ship", "{\"success\":true}");
+
+            JobRun run = Run("BEIBEI", "Order", "Completed", order);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(oid, Form(run.CallsTo("beibei.outer.trade.logistics.ship").Single())["oid"]);
         }
 
         [Fact]
@@ -453,7 +478,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("BEIBEI", "Order", "RefundOrderMark");
 
             Assert.Equal("Y", run.Status);
-            Assert.Equal("顾客申请退款 退款单号:R9 宝贝名称:T恤", Scalar("select remark from um_refundorder where tradeid = @t", "@t", oid));
+            Assert.Equal("顾客申请退款 退款单号:R9 宝贝名称:T恤", Scalar("select remark from um_refundorder where site = 'BEIBEI' and tradeid = @t", "@t", oid));
         }
 
         [Fact]
