@@ -93,6 +93,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void LefengDownloadSavesATradeWhoseItemHasNoCodeAndAShortName()
+        {
+            string id = NewDeal();
+            Lf("lefeng.trades.sold.get", LfTrades(LfTrade(id, "")), LfNone);
+
+            JobRun run = Run("LEFENG", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal("T-shirt", Scalar("select odskun from esordd where odtxnt = @id", "@id", OrderManager.Instance.GetGenedOrderID("LEFENG", id)));
+        }
+
+        [Fact]
         public void LefengCancelHoldsTheShippedOrderOfAHeldTradeAndMailsToRecallIt()
         {
             string id = NewDeal(), order = ErpOrder("LEFENG", id, "Y");
