@@ -287,6 +287,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void OkbuyDownloadGoesOnAfterAnOrderWhoseDetailHasNoOrderList()
+        {
+            string bad = NewCode("OK", 10), code = NewCode("OK", 10);
+            string list = "{\"PageCount\":\"1\",\"OrderList\":[{\"OrderCode\":\"" + bad + "\"},{\"OrderCode\":\"" + code + "\"}]}";
+            Okbuy("undeliveredorder", false, list, list, null);
+            Okbuy("getOdrDetailInfo", false, "{}", OkbuyOrder(code, NewSku()));
+            Okbuy("getDiffCatsOdrLists", false, (string)null);
+
+            JobRun run = Run("OKBUYSOP", "Order", "Download");
+
+            Assert.NotEmpty(OrderOf("OKBUYSOP", code));
+            Assert.Contains("BSX等待拉单数量:0|", run.Log);
+        }
+
+        [Fact]
         public void OkbuySaveOrderDetailOfAnUnpaidOrderMailsAndSavesNothing()
         {
             string code = NewCode("OK", 10);
