@@ -1039,6 +1039,7 @@ namespace UnionMallSync.Lazada
             {
                 // Error statuses still carry a body from the server, so it is read and returned as
                 // the result for the retry checks in UploadFile.
+                if (e.Response == null) throw;
                 StreamReader sr = new StreamReader(e.Response.GetResponseStream(), Encoding.UTF8);
                 result = sr.ReadToEnd();
             }
