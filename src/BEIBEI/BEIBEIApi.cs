@@ -22,9 +22,9 @@ namespace UnionMallSync.BEIBEI
         {
             get
             {
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new BEIBEIApi();
