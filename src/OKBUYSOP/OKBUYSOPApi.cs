@@ -37,9 +37,9 @@ namespace UnionMallSync.OKBUYSOP
         {
             get
             {
-                instance1 = null;
                 lock(padlock2)
                 {
+                    instance1 = null;
                     if(instance1 == null)
                     {
                         instance1 = new OKBUYSOPApi("");
