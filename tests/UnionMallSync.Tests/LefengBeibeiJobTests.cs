@@ -171,6 +171,21 @@ namespace UnionMallSync.Tests
             Assert.Equal("json", Form(run.CallsTo("lefeng.logistics.companies.get").Single())["format"]);
         }
 
+        [Fact]
+        public void LefengCallRefusedForAnExpiredTokenIsSentAgainWithTheNewToken()
+        {
+            string token = LEFENG.LEFENGSetting.access_token, fresh = "T" + NewDeal();
+            Lf("lefeng.logistics.companies.get", "{\"code_msg_response\":{\"code\":\"1\",\"msg\":\"access_token已经过期\"}}", "{\"logistics_companies_response\":{\"code\":\"0\"}}");
+            Answer(Lefeng, "/open/token", "_", "{\"access_token\":\"" + fresh + "\",\"refresh_token\":\"R" + NewDeal() + "\"}");
+
+            JobRun run;
+            try { run = Run("LEFENG", "Order", "GetLogistics"); }
+            finally { LEFENG.LEFENGSetting.access_token = token; }
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(fresh, Form(run.CallsTo("lefeng.logistics.companies.get")[1])["access_token"]);
+        }
+
         // Jobs that the mall doesn't support: the row fails with the reason.
         [Theory]
         [InlineData("Order", "SaveOrder", "")]
