@@ -574,6 +574,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void IcbcSavereturnorderHoldsTheOrdersOfARefundQueryAnsweredWithCode0()
+        {
+            string deal = NewID("I", 10), txnt = NewOrder(deal, "V", "", "CFROM", "ICBC");
+            Icbc("icbcb2c.refund.query", IcbcHead("0") + "<body><refund_list><refund><order_id>" + deal + "</order_id></refund></refund_list></body>");
+
+            JobRun run = IcbcRun("Order", "savereturnorder");
+
+            Ok(run);
+            Assert.NotNull(Prop(txnt, "HBACK"));
+            Assert.DoesNotContain(run.Mails, m => m.StartsWith("ICBC拉单出错"));
+        }
+
+        [Fact]
         public void IcbcSendGoodSendsTheWaybillOfTheOrder()
         {
             string deal = NewID("I", 10), txnt = NewOrder(deal, "Y", "SF123", "CFROM", "ICBC", "SLEND", "SFE");
