@@ -2138,7 +2138,7 @@ namespace UnionMallSync.JDSOP
                 var search = (JObject)(JObject.Parse(resultmgs)["ware_update_response"]); ;
                 // Any ware failing its update turns the result false, but the loop still updates
                 // the remaining wares.
-                if (!(Tools.Instance.Analysis(search["code"].ToString()) == "0")) b = false;
+                if (search == null || !(Tools.Instance.Analysis(search["code"].ToString()) == "0")) b = false;
             }
             return b;
         }
