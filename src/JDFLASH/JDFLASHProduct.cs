@@ -690,7 +690,7 @@ namespace UnionMallSync.JDFLASH
                 JObject jStylejos = (JObject)JObject.Parse(rstring)["ware_update_response"];
                 // A non-zero code on any row makes the result false, but the remaining rows are
                 // still sent.
-                if (!(Tools.Instance.Analysis(jStylejos["code"].ToString()) == "0"))
+                if (jStylejos == null || !(Tools.Instance.Analysis(jStylejos["code"].ToString()) == "0"))
                     resultfile = false;
             }
             return resultfile;
