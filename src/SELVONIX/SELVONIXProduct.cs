@@ -1791,7 +1791,7 @@ namespace UnionMallSync.SELVONIX
 
                 JObject json1 = (JObject)JObject.Parse(result)["ware_update_response"];
 
-                if (Tools.Instance.Analysis(json1["code"].ToString()) != "0")
+                if (json1 == null || Tools.Instance.Analysis(json1["code"].ToString()) != "0")
                     success = false;
             }
             return success;
