@@ -1194,12 +1194,11 @@ namespace UnionMallSync._360BUY
                 api.invokeApi(url, ref result, true);
 
 
-                // The reply is read without first checking for an error node. An error reply has
-                // no ware_update_response, so indexing its code throws and stops the remaining
-                // wares.
+                // An error reply has no ware_update_response; it counts as a failure and the
+                // remaining wares are still updated.
                 JObject ob3 = (JObject)JObject.Parse(result)["ware_update_response"];
 
-                string msg2 = Tools.Instance.Analysis(ob3["code"].ToString());
+                string msg2 = ob3 == null ? "" : Tools.Instance.Analysis(ob3["code"].ToString());
                 if (msg2 != "0")
                     isReturnOK = false;
 
