@@ -1810,9 +1810,8 @@ namespace UnionMallSync.SELVONIX
             string photoName = tiger15Path.Substring(tiger15Path.LastIndexOf("\\") + 1);
 
             byte[] imgrawdata = ImageToBytes(img);
-            // Encoding.Default decodes the raw image bytes with the system's ANSI code page before
-            // they are placed in the JSON.
-            String data = Encoding.Default.GetString(imgrawdata);
+            // The raw image bytes are turned into Base64 text so they survive the round trip.
+            String data = Convert.ToBase64String(imgrawdata);
 
             string method = "jingdong.imgzone.picture.upload";
 
