@@ -848,7 +848,8 @@ namespace UnionMallSync._360BUY
                                         // The description text is cut out of the raw response
                                         // before it is parsed as JSON below. The poster check
                                         // works only on the extracted desc.
-                                        msg = msg.Replace(desc, "");
+                                        if (desc.Length > 0)
+                                            msg = msg.Replace(desc, "");
 
                                         // Only descriptions using the poster template get the
                                         // SPOST tag and the poster image check.
