@@ -1033,6 +1033,11 @@ namespace UnionMallSync.SELVONIX
                         sign = SELVONIXAPI.GetMD5(SELVONIXSetting.App_Key + "360buy_param_json" + paramjson + "method" + methodname + "timestamp" + timestamp + "v1.0vender_id" + SELVONIXSetting.venderID.ToString() + SELVONIXSetting.App_Key);
                         url = httpsUrl + "sign=" + sign + "&timestamp=" + timestamp + "&v=1.0&method=" + methodname + "&vender_id=" + SELVONIXSetting.venderID.ToString() + "&360buy_param_json=" + paramjson;
                         jdapi.invokeApi(url, ref outputapiJson, true);
+                        if (outputapiJson.Contains("error_response"))
+                        {
+                            SendMail(outputapiJson);
+                            continue;
+                        }
 
                         jo_order_search_response = (JObject)JObject.Parse(outputapiJson)["order_printdata_response"]["order_printdata"];
                        string shiparea = ((object)jo_order_search_response["cky2_name"]).ToString().Replace("LBP-", "").Replace("\"", "");
@@ -1089,6 +1094,11 @@ namespace UnionMallSync.SELVONIX
                                 sign = SELVONIXAPI.GetMD5(SELVONIXSetting.App_Key + "360buy_param_json" + paramjson + "method" + methodname + "timestamp" + timestamp + "v1.0vender_id" + SELVONIXSetting.venderID.ToString() + SELVONIXSetting.App_Key);
                                 url = httpsUrl + "sign=" + sign + "&timestamp=" + timestamp + "&v=1.0&method=" + methodname + "&vender_id=" + SELVONIXSetting.venderID.ToString() + "&360buy_param_json=" + paramjson;
                                 jdapi.invokeApi(url, ref outputapiJson, true);
+                                if (outputapiJson.Contains("error_response"))
+                                {
+                                    SendMail(outputapiJson);
+                                    continue;
+                                }
 
                                 jo_order_search_response = (JObject)JObject.Parse(outputapiJson)["order_printdata_response"]["order_printdata"];
                                string shiparea = ((object)jo_order_search_response["cky2_name"]).ToString().Replace("LBP-", "").Replace("\"", "");
