@@ -275,6 +275,28 @@ namespace UnionMallSync.Tests
             // A SKU JD keeps without the ERP SKU (outer_id) is mailed, not saved.
             Assert.Contains(run.Mails, m => m.StartsWith("JDBM 以下商品需要填写外部SKU") && m.Contains("京东SKU:6102"));
         }
+
+        [Fact]
+        public void JDBMOnSaleDownLoadGoesOnPastAPosterStyleWithoutPhotoFolderAndAnEmptyDescription()
+        {
+            string poster = NewStyle(3), plain = NewStyle(4);
+            Bm("jingdong.seller.promotion.list", "{\"jingdong_seller_promotion_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promotion_v_o_s\":[{\"promo_id\":\"77\"}]}}");
+            Bm("jingdong.seller.promotion.sku.list", "{\"jingdong_seller_promotion_sku_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promo_sku_v_o_s\":[{\"sku_id\":\"6101\",\"promo_price\":\"139.00\"}]}}");
+            Bm("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":2,\"ware_infos\":[{\"ware_id\":\"5111\",\"item_num\":\"" + poster + "\"},{\"ware_id\":\"5112\",\"item_num\":\"" + plain + "\"}]}}");
+            // The description is cut out of the answer before it is read as JSON, so its quotes stay as the shop wrote them.
+            Bm("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"PosterActive<divclass=\"Poster_0\"><imgalt=\"\"src=\"http://img.example/p0.jpg\"/></div>\",\"skus\":[{\"sku_id\":\"6111\",\"outer_id\":\"" + poster + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"3\"}]}}}",
+                "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"\",\"skus\":[{\"sku_id\":\"6112\",\"outer_id\":\"" + plain + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"}]}}}");
+            // Styles that earlier runs tagged as on sale are asked for SKU by SKU; a failed query keeps them as they are.
+            Bm("360buy.ware.sku.get", "{\"ware_sku_get_response\":{\"code\":\"1\"}}");
+
+            JobRun run = Run("JDBM", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal(new object[] { 3, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '45' and skuid = @k", "@k", poster + "0101").Rows[0].ItemArray);
+            Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '45' and skuid = @k", "@k", plain + "0101").Rows[0].ItemArray);
+            // The styles stay tagged as on sale; later runs of the shop would ask JD for them.
+            Exec("delete from um_tagsale where skuid like @p or skuid like @q", "@p", poster + "%", "@q", plain + "%");
+        }
             [Fact]
         public void JDFlashCompletedShipsTheOrderWithItsWaybill()
         {
@@ -399,6 +421,7 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { "上海仓", 2 }, Rows("select stockname, totalnum from jdvc_returnhead where returnid = @r", "@r", ret).Rows[0].ItemArray);
             Assert.Equal(new object[] { skun, "2", "180.00" }, Rows("select giosku, returnsnum, totalprice from jdvc_returndetail where returnid = @r", "@r", ret).Rows[0].ItemArray);
         }
+
             // The jos_result_dto of a vendor-centre method's answer.
         private static void Vc(string method, string dto, params string[] more)
         {
