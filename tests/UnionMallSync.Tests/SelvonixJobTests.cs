@@ -520,5 +520,20 @@ namespace UnionMallSync.Tests
             Ok(run);
             Assert.Equal(new object[] { "JINGDONGReturn", 2, 25m }, Rows("select stype, qty, amount from um_invodetail where site = '360BUY' and batchid = @p and orderid like @o", "@p", period, "@o", "%" + order).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
         }
+
+        [Fact]
+        public void StatementGetListCountsTheQuantityThatTheDescriptionGivesAsAMultipleOfThePrice()
+        {
+            string dir = "/var/lib/unionmallsync/JINGDONGStatement/", order = NewID("9", 10), name = "退货" + order + ".csv";
+            string period = DateTime.Now.AddMonths(-1).ToString("yyyyMM");
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(dir + name, new[] { "a,b,订单号,京东价,e,f,g,结算金额,i,j,k,l,商品编号,描述,o,单价", "1,," + order + ",-12.50,1,2,,25.00,,,,,J0101,衬衫 25.00,x" });
+
+            JobRun run = Run("JDBSX", "Statement", "GetList");
+            File.Delete(dir + "(已完成)" + period + name);
+
+            Ok(run);
+            Assert.Equal(new object[] { 2, 25m }, Rows("select qty, amount from um_invodetail where site = '360BUY' and batchid = @p and orderid like @o", "@p", period, "@o", "%" + order).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+        }
     }
 }
