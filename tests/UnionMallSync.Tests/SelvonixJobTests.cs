@@ -503,6 +503,28 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void OnSaleDownLoadGoesOnPastAPosterStyleWithoutPhotoFolderAndAnEmptyDescription()
+        {
+            string poster = NewStyle(3), plain = NewStyle(4);
+            Jd("jingdong.seller.promotion.list", "{\"jingdong_seller_promotion_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promotion_v_o_s\":[{\"promo_id\":\"78\"}]}}");
+            Jd("jingdong.seller.promotion.sku.list", "{\"jingdong_seller_promotion_sku_list_responce\":{\"code\":\"0\",\"total_count\":\"1\",\"promo_sku_v_o_s\":[{\"sku_id\":\"6401\",\"promo_price\":\"129.00\"}]}}");
+            Jd("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":2,\"ware_infos\":[{\"ware_id\":\"5411\",\"item_num\":\"" + poster + "\"},{\"ware_id\":\"5412\",\"item_num\":\"" + plain + "\"}]}}");
+            // The description is cut out of the answer before it is read as JSON, so its quotes stay as the shop wrote them.
+            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"PosterActive<divclass=\"Poster_0\"><imgalt=\"\"src=\"http://img.example/p0.jpg\"/></div>\",\"skus\":[{\"sku_id\":\"6411\",\"outer_id\":\"" + poster + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"3\"}]}}}",
+                "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"\",\"skus\":[{\"sku_id\":\"6412\",\"outer_id\":\"" + plain + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"}]}}}");
+            // Styles that earlier runs tagged as on sale are asked for SKU by SKU; a failed query keeps them as they are.
+            Jd("360buy.ware.sku.get", "{\"ware_sku_get_response\":{\"code\":\"1\"}}");
+
+            JobRun run = Run("JDBSX", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal(new object[] { 3, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '70' and skuid = @k", "@k", poster + "0101").Rows[0].ItemArray);
+            Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '70' and skuid = @k", "@k", plain + "0101").Rows[0].ItemArray);
+            // The styles stay tagged as on sale; later runs of the shop would ask JD for them.
+            Exec("delete from um_tagsale where skuid like @p or skuid like @q", "@p", poster + "%", "@q", plain + "%");
+        }
+
+        [Fact]
         public void StatementGetListImportsTheReturnFilesOfTheFolder()
         {
             string dir = "/var/lib/unionmallsync/JINGDONGStatement/", order = NewID("9", 10), name = "退货" + order + ".csv";
