@@ -510,6 +510,23 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Mails, m => m.StartsWith("京东 以下商品需要填写外部SKU") && m.Contains("京东SKU:7" + ware));
         }
 
+        [Fact]
+        public void BuyDownLoadSavesTheStockOfAWareWithAnEmptyDescription()
+        {
+            string style = NewStyle(4), ware = Digits(6);
+            JdWares(style, ware);
+            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"\",\"skus\":[{\"sku_id\":\"6" + ware + "\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"}]}}}");
+            // Styles that earlier runs tagged as on sale are asked for SKU by SKU; a failed query keeps them as they are.
+            Jd("360buy.ware.sku.get", "{\"ware_sku_get_response\":{\"code\":\"1\"}}");
+
+            JobRun run = Run("_360BUY", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '11' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
+            // The style stays tagged as on sale; later runs of the shop would ask JD for it.
+            Exec("delete from um_tagsale where skuid like @p", "@p", style + "%");
+        }
+
         #endregion
 
         #region ICBC
