@@ -494,6 +494,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void GetOnSaleSkuListGoesOnPastAPosterStyleWithoutPhotoFolder()
+        {
+            string style = NewStyle(4);
+            Jd("360buy.ware.listing.get", "{\"ware_listing_get_response\":{\"code\":\"0\",\"total\":1,\"ware_infos\":[{\"ware_id\":\"5111\",\"item_num\":\"" + style + "\",\"ware_status\":\"ON_SALE\"}]}}");
+            // The description is cut out of the answer before it is read as JSON, so its quotes stay as the shop wrote them.
+            Jd("360buy.ware.get", "{\"ware_get_response\":{\"code\":\"0\",\"ware\":{\"desc\":\"PosterActive<divclass=\"Poster_0\"><imgalt=\"\"src=\"http://img.example/p0.jpg\"/></div>\",\"skus\":[{\"sku_id\":\"6111\",\"outer_id\":\"" + style + "0101\",\"jd_price\":\"159.00\",\"stock_num\":\"4\"}]}}}");
+
+            JobRun run = Run("JDSOP", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Equal(new object[] { 4, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '101' and skuid = @k", "@k", style + "0101").Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void GetOnSaleSkuListOnlySavesTheStockAndMallIds()
         {
             string style = NewStyle(4);
