@@ -402,13 +402,15 @@ namespace UnionMallSync.JDSOP
         /// <param name="styleID"></param>
         private void SaveItemToExcel(string styleID)
         {
-            // Each call starts a new Excel instance; an exception before Quit leaves the process
-            // running.
+            // Each call starts a new Excel instance, which is quit even when an exception occurs.
             Application ExApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
 
             if (ExApp == null)
                 return;
 
+            Workbook workbookData = null;
+            try
+            {
             string sp = UnionMallSync.Properties.Settings.Default.JINDONGItem;
             string spFileName = string.Empty;
             string spStr = string.Empty;
@@ -421,7 +423,7 @@ namespace UnionMallSync.JDSOP
 
 
             Workbooks workbooks = ExApp.Workbooks;
-            Workbook workbookData = workbooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+            workbookData = workbooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
             Microsoft.Office.Interop.Excel.Worksheet worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workbookData.Worksheets[1];
             // All cells are formatted as text so codes with leading zeros are kept.
             worksheet.Cells.NumberFormatLocal = "@";
@@ -647,8 +649,13 @@ namespace UnionMallSync.JDSOP
                 System.Type.Missing,
                 System.Type.Missing,
                 System.Type.Missing);
-            workbookData.Close(System.Type.Missing, System.Type.Missing, System.Type.Missing);
-            ExApp.Quit();
+            }
+            finally
+            {
+                if (workbookData != null)
+                    workbookData.Close(false, System.Type.Missing, System.Type.Missing);
+                ExApp.Quit();
+            }
         }
         /// <summary>
         /// 单元合并  包括了 左右合并和上下合并，但是必须写清楚    ：左上角坐标和右下角坐标
