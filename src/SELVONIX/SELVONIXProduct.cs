@@ -560,6 +560,9 @@ namespace UnionMallSync.SELVONIX
                 return;
             }
 
+            Excel.Workbook workbook = null;
+            try
+            {
             string itemShortPath = UnionMallSync.Properties.Settings.Default.JINDONGItem;
             string xlsPath = string.Empty;
 
@@ -571,7 +574,7 @@ namespace UnionMallSync.SELVONIX
             xlsPath = itemShortPath + "\\" + styleID + ".xls";
 
             Excel.Workbooks workbooks = excelApp.Workbooks;
-            Excel.Workbook workbook = workbooks.Add(Excel.XlWBATemplate.xlWBATWorksheet);
+            workbook = workbooks.Add(Excel.XlWBATemplate.xlWBATWorksheet);
             Excel.Worksheet worksheet = (Excel.Worksheet)workbook.Worksheets[1];
             // Text format for every cell keeps ids and prices from being turned into numbers by
             // Excel.
@@ -639,8 +642,13 @@ namespace UnionMallSync.SELVONIX
             // One file per style per day, named <styleID>.xls; a rerun on the same day replaces
             // it.
             worksheet.SaveAs(xlsPath);
-            workbook.Close();
-            excelApp.Quit();
+            }
+            finally
+            {
+                if (workbook != null)
+                    workbook.Close(false);
+                excelApp.Quit();
+            }
         }
 
         private void writeCell(Excel.Worksheet worksheet, int row, int col, object value)
