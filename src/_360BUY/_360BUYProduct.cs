@@ -346,6 +346,9 @@ namespace UnionMallSync._360BUY
             {
                 return;
             }
+            Microsoft.Office.Interop.Excel.Workbook workbook = null;
+            try
+            {
             string dir = UnionMallSync.Properties.Settings.Default.JINDONGItem;
             string fileName = string.Empty;
             string stemp_plut = string.Empty;
@@ -361,7 +364,7 @@ namespace UnionMallSync._360BUY
 
             //创建工作簿
             Microsoft.Office.Interop.Excel.Workbooks workbooks = m_xlApp.Workbooks;
-            Microsoft.Office.Interop.Excel.Workbook workbook = workbooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
+            workbook = workbooks.Add(Microsoft.Office.Interop.Excel.XlWBATemplate.xlWBATWorksheet);
             //写给某单元格赋值
             Microsoft.Office.Interop.Excel.Worksheet worksheet = (Microsoft.Office.Interop.Excel.Worksheet)workbook.Worksheets[1];
 
@@ -608,10 +611,15 @@ namespace UnionMallSync._360BUY
             //保存工作簿
             worksheet.SaveAs(fileName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
-            //关闭工作簿
-            workbook.Close(Type.Missing, Type.Missing, Type.Missing);
-            //关闭Excel
-            m_xlApp.Quit();
+            }
+            finally
+            {
+                //关闭工作簿
+                if (workbook != null)
+                    workbook.Close(false, Type.Missing, Type.Missing);
+                //关闭Excel
+                m_xlApp.Quit();
+            }
         }
 
         //合并单元格
