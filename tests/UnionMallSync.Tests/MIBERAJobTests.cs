@@ -63,6 +63,24 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { style, iid.ToString(), "5", "1" }, Rows("select ukgsty, ukusty, ukusku, ukunum from unskun where uksite = '57' and ukgsku = @k", "@k", style + "0101").Rows[0].ItemArray);
         }
 
+        // The SyncService answers the item list with an error, or not at all (the call throws).
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void DownloadSkuThatCannotReadTheItemsKeepsTheStoredMallIds(bool errorAnswer)
+        {
+            string style = NewCode("S", 10);
+            MallItem(style);
+            if (errorAnswer)
+                Sync("GetItems", new tmallsync.GetItemsResponse { IsError = true, ErrMsg = "服务不可用" });
+
+            JobRun run = Run("MIBERA", "Product", "DownloadSku", "ALL");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from unskun where uksite = 'MIBERA' and ukgsty = @s", "@s", style));
+            Assert.Single(run.CallsTo("GetItems"));
+        }
+
         // UpdateInstock only calls iteminstock.
         [Theory]
         [InlineData("iteminstock")]
