@@ -377,6 +377,16 @@ namespace UnionMallSync.Tests
             Assert.Equal("keyword=" + style.Substring(0, 8), run.Calls.Single(c => (string)c["host"] == "shop.example")["query"].ToString().Split('&').Last());
         }
 
+        // The SyncService doesn't answer the item list: the call throws.
+        [Fact]
+        public void OnSaleDownLoadEndsWhenTheItemsCannotBeRead()
+        {
+            JobRun run = Run("MIBERA", "OnSale", "DownLoad");
+
+            Ok(run);
+            Assert.Single(run.CallsTo("GetItems"));
+        }
+
         [Fact]
         public void GetOnSaleInvyOfAStyleSavesTheStockOfItsSkus()
         {
