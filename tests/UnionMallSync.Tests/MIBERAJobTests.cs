@@ -450,6 +450,20 @@ namespace UnionMallSync.Tests
             Assert.Contains("page_no=1", run.CallsTo("taobao.traderates.get").Single()["body"].ToString());
         }
 
+        [Fact]
+        public void GetTradeRateSavesTheRatesOfASinglePage()
+        {
+            long tid = NewIid();
+            Sync("TraderatesGetExcute", new TraderatesGetResponse { HasNext = false });
+            Top("taobao.traderates.get", "{\"traderates_get_response\":{\"trade_rates\":{\"trade_rate\":[{\"tid\":" + tid + ",\"oid\":2,\"role\":\"buyer\",\"nick\":\"n1\",\"result\":\"good\","
+                + "\"created\":\"2026-12-01 10:00:00\",\"rated_nick\":\"shop\",\"item_title\":\"T-shirt\",\"item_price\":\"59.00\",\"content\":\"好\",\"num_iid\":3,\"valid_score\":true}]},\"has_next\":false}}");
+
+            JobRun run = Run("MIBERA", "OnSale", "GetTradeRate");
+
+            Ok(run);
+            Assert.Equal("good", Scalar("select result from um_traderate where channel = 57 and tid = @t and oid = '2'", "@t", tid.ToString()));
+        }
+
         // GetLogisticsTrace of all orders runs the same search.
         [Theory]
         [InlineData("SearchLogisticsTrace", "")]
