@@ -661,6 +661,25 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Mails, m => m.StartsWith("TBBSX取消订单\nTBBSX取消订单程序:取消订单操作成功" + id));
         }
 
+        // The mall answers the trade's detail with an error, through the SyncService or the Qimen gateway.
+        [Theory]
+        [InlineData("CancelOrder")]
+        [InlineData("CancelOrderQimen")]
+        public void CancelOrderOfATradeWhoseDetailIsAnErrorClosesNothing(string job)
+        {
+            string tid = NewTid();
+            string id = ErpOrder(tid, "B", null);
+            string error = "{\"error_response\":{\"code\":15,\"msg\":\"Remote service error\",\"sub_msg\":\"交易不存在\"}}";
+            Sync("GetOrderDetail", Detail(error));
+            Qimen("selbevo.order.getorddetail", QimenResult(new JObject { ["IsError"] = false, ["Result"] = error }));
+
+            JobRun run = Run("MIBERA", "Order", job, id);
+
+            Ok(run);
+            Assert.Contains("交易不存在|F", run.Log);
+            Assert.Empty(run.CallsTo("TradeClose").Concat(run.CallsTo("selbevo.qimen.tradeclose")));
+        }
+
         [Fact]
         public void ClearSendGoodShipsAgainTheShippedOrdersOfTheWaitingTrades()
         {
