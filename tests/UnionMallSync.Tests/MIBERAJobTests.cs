@@ -779,6 +779,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownLoadTradeDetailQimenOfATradeItCannotReadReportsItAsFailed()
+        {
+            string tid = NewTid();
+            Qimen("selbevo.order.getorddetail", QimenResult(new JObject { ["IsError"] = true, ["ErrMsg"] = "订单不存在" }));
+            Qimen("selbevo.qimen.saveprocessorder", QimenResult(new JObject { ["IsError"] = false }));
+
+            JobRun run = Run("MIBERA", "Order", "DownLoadTradeDetailQimen", tid);
+
+            Ok(run);
+            string saved = QimenBody(run, "selbevo.qimen.saveprocessorder");
+            Assert.Contains("tid=" + tid + "&", saved);
+            Assert.Contains("estatus=F&", saved);
+        }
+
+        [Fact]
         public void DownLoadTradeDetailQimenPushOnlyReadsTheTradeThatIsNotSaved()
         {
             string tid = NewTid(), sku;
