@@ -158,8 +158,8 @@ namespace UnionMallSync.TALRIBEX
 
             int pageindex = 0;
             // Pages of 100 are fetched until pageindex reaches Count / 100. For example Count 250
-            // reads pages 0, 1 and 2. If a page throws, pageindex does not advance, so the same
-            // page is requested again.
+            // reads pages 0, 1 and 2. If a page throws, the loop stops and the outer ids read so
+            // far are returned.
             while (true)
             {
                 try
@@ -227,6 +227,7 @@ namespace UnionMallSync.TALRIBEX
                 {
                     if (!errmsg.Contains(err.Message)) errmsg = errmsg + err.Message + " ";
                     Log(err.Message, "F");
+                    break;
                 }
             }
             return list;
@@ -373,10 +374,10 @@ namespace UnionMallSync.TALRIBEX
             //true 需要返回是否有下一页 false 不需要返回是否有下一页（默认）
             req.UseHasNext = true;
 
-            // The first page is fetched only to read HasNext. Its reviews are never saved.
+            // The first page's reviews are never saved; the loop always runs at least once.
             TraderatesGetResponse response = TaobaoClient.Instance.SyncClient.TraderatesGetExcute(req, TALRIBEXSetting.UNION_MALL_NAME);
             int i = 1;
-            while (response.HasNext)
+            do
             {
                 Log("页数:" + i.ToString());
                 req = new TraderatesGetRequest();
@@ -406,7 +407,7 @@ namespace UnionMallSync.TALRIBEX
                     catch { }
                 }
                 i++;
-            }
+            } while (response.HasNext);
             #endregion
         }
         #endregion
@@ -425,9 +426,10 @@ namespace UnionMallSync.TALRIBEX
                 hasnext = (string)dict["hasnext"] == "N" ? false : true;
             }
 
-            // If a batch comes back empty, hasnext keeps its old value and this loop does not end.
+            // An empty batch leaves hasnext false, which ends the loop.
             while (hasnext)
             {
+                hasnext = false;
                 List<IDictionary> dict_list = UMOnSaleBLL.Instance.GetTraceProcess(TALRIBEXSetting.UNION_MALL_CHANNELID, "W");
                 foreach (var dict in dict_list)
                 {
