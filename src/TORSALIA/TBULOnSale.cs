@@ -223,11 +223,11 @@ namespace UnionMallSync.TORSALIA
                 }
                 catch (Exception ex)
                 {
-                    // An exception does not advance pager, so a call that keeps failing retries
-                    // the same page with no limit.
+                    // An exception ends the loop, and the items read so far are returned.
                     if (!errmsg.Contains(ex.Message))
                         errmsg = errmsg + ex.Message + " ";
                     Log(ex.Message, "F");
+                    break;
                 }
             }
             return items;
@@ -365,10 +365,10 @@ namespace UnionMallSync.TORSALIA
             request.UseHasNext = true;
             TraderatesGetResponse response = TaobaoClient.Instance.SyncClient.TraderatesGetExcute(request, TBULSetting.UNION_MALL_NAME);
 
-            // The first response comes from the sync client and only its HasNext is used; its
-            // rates are not saved. The loop then starts again at page 1 through TopClient.
+            // The first response comes from the sync client; its rates are not saved. The loop
+            // always runs once, starting again at page 1 through TopClient.
             int pageNo = 1;
-            while (response.HasNext)
+            do
             {
                 Log("页数:" + pageNo.ToString());
                 request = new TraderatesGetRequest();
@@ -410,7 +410,7 @@ namespace UnionMallSync.TORSALIA
                 }
 
                 pageNo++;
-            }
+            } while (response.HasNext);
         }
 
         /// <summary>
@@ -422,7 +422,7 @@ namespace UnionMallSync.TORSALIA
             Log("SearchLogisticsTrace begin");
             List<IDictionary> ord = UMOnSaleBLL.Instance.GetTraceProcess(TBULSetting.UNION_MALL_CHANNELID, "W");
             // Batches are repeated while the last row of the previous batch has hasnext other than
-            // "N". An empty batch keeps the previous flag.
+            // "N". An empty batch ends the loop.
             bool hasnext = false;
             foreach (IDictionary item in ord)
             {
@@ -432,6 +432,7 @@ namespace UnionMallSync.TORSALIA
 
             while (hasnext)
             {
+                hasnext = false;
                 ord = UMOnSaleBLL.Instance.GetTraceProcess(TBULSetting.UNION_MALL_CHANNELID, "W");
                 foreach (IDictionary item in ord)
                 {
