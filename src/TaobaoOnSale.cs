@@ -457,6 +457,7 @@ namespace UnionMallSync
                     if (!errmsg.Contains(ex.Message))
                         errmsg = errmsg + ex.Message + " ";
                     Log(ex.Message, "F");
+                    break;
                 }
             }
 
@@ -658,12 +659,12 @@ namespace UnionMallSync
             m_req.EndDate = etime;
             m_req.UseHasNext = true;
 
-            // The first call only checks HasNext; its ratings are not saved, and the loop asks for
-            // page 1 again.
+            // The first call's ratings are not saved; the loop always runs at least once and asks
+            // for page 1 again.
             Top.Api.Response.TraderatesGetResponse m_rsp = TaobaoAPI.Instance.TopClient.Execute(m_req, TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
 
             int page = 1;
-            while (m_rsp.HasNext)
+            do
             {
                 Log("页数:" + page.ToString());
                 m_req = new Top.Api.Request.TraderatesGetRequest();
@@ -693,7 +694,7 @@ namespace UnionMallSync
                 }
 
                 page++;
-            }
+            } while (m_rsp.HasNext);
         }
 
         public void SearchLogisticsTrace(string tid, string orderid="")
@@ -752,14 +753,14 @@ namespace UnionMallSync
             {
                 SearchLogisticsTrace((string)dic["tid"], (string)dic["orderid"]);
                 // Only the hasnext value of the last row in the batch decides whether another
-                // batch is fetched; an empty batch leaves it unchanged, so an empty first batch
-                // ends the run.
+                // batch is fetched; an empty batch leaves it false, which ends the run.
                 hasnext = (string)dic["hasnext"] == "N" ? false : true;
             }
             // Relies on SearchLogisticsTrace moving each row out of state W; otherwise the same
             // batch comes back and the loop does not end.
             while (hasnext)
             {
+                hasnext = false;
                 lst = UMOnSaleBLL.Instance.GetTraceProcess(TaobaoSetting.UNION_MALL_CHANNELID, "W");
                 foreach (IDictionary dic in lst)
                 {
