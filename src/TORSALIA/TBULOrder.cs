@@ -941,6 +941,7 @@ namespace UnionMallSync.TORSALIA
                 if (responseString.IsError)
                 {
                     this.Log(responseString.SubErrMsg, "F");
+                    return;
                 }
 
                 string status = responseString.Trade.Status.ToString().ToUpper();
@@ -1078,7 +1079,12 @@ namespace UnionMallSync.TORSALIA
 
                 Top.Api.Response.TradesSoldIncrementGetResponse response = TaobaoAPI.Instance.TopClient.Execute(request, TBULSetting.TOP_SESSION);
 
-                if (request.PageNo == 1)
+                if (request.PageNo == 1 && response.IsError)
+                {
+                    // A failed first page ends paging after the error is handled below.
+                    request.PageNo = 2;
+                }
+                else if (request.PageNo == 1)
                 {
                     this.orderCount = int.Parse(response.TotalResults.ToString());
                     // orderNow grows by the first page's count only, and accumulates across calls.
@@ -1286,6 +1292,8 @@ namespace UnionMallSync.TORSALIA
                     mailstr.AppendLine("</span>");
 
                     Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBULSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBULSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBULSetting.UNION_MALL_ID, "C"), "TBUL 运行GetRefundTradeListTaoBao方法时出错", mailstr.ToString());
+                    sta = false;
+                    break;
                 }
             }
 
