@@ -1157,6 +1157,8 @@ namespace UnionMallSync.TBC2C
                     bui.AppendLine("</br>");
                     bui.AppendLine("</span>");
                     SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行GetRefundTradeListTaoBao方法时出错", bui.ToString());
+                    isPass = false;
+                    break;
 
                 }
 
@@ -1294,6 +1296,11 @@ namespace UnionMallSync.TBC2C
             Order order = GetOrderTBC2CQimen(tradeid);
             System.Diagnostics.Debug.Write("下载订单详情:" + tradeid);
 
+            if (order == null)
+            {
+                UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(tradeid, "", "F", TBC2CSetting.UNION_MALL_NAME, TBC2CSetting.UNION_MALL_ID, TBC2CSetting.APP_KEY);
+                return;
+            }
             // The empty GUID means that no push record is tied to this download.
             GenOrder(order, "00000000-0000-0000-0000-000000000000");
         }
@@ -1976,13 +1983,13 @@ namespace UnionMallSync.TBC2C
             else
             {
                 //标识解析订单失败
-                Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TBC2CSetting.UNION_MALL_NAME, TBC2CSetting.UNION_MALL_ID, TBC2CSetting.APP_KEY);
+                if (order != null) Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TBC2CSetting.UNION_MALL_NAME, TBC2CSetting.UNION_MALL_ID, TBC2CSetting.APP_KEY);
                 if (order != null)
                 {
                     Log(TBC2CSetting.UNION_MALL_ID + "调用API失败错误信息：" + order.deal_code + ":" + order.genOrderError, "F");
                 }
                 if (p != Guid.Empty)
-                    UMOrderBLL.Instance.QimenSaveProcessSatatus(p, "F", "F", "tid:" + order.deal_code + " " + order.genOrderError, TBC2CSetting.UNION_MALL_CHANNELID);
+                    UMOrderBLL.Instance.QimenSaveProcessSatatus(p, "F", "F", order == null ? "order is null" : "tid:" + order.deal_code + " " + order.genOrderError, TBC2CSetting.UNION_MALL_CHANNELID);
             }
         }
 
