@@ -1162,6 +1162,8 @@ namespace UnionMallSync.TBC2CLAZADA
                     sb.AppendLine("</br>");
                     sb.AppendLine("</span>");
                     Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "C"), "TBC2C 运行GetRefundTradeListTaoBao方法时出错", sb.ToString());
+                    Flag = false;
+                    break;
                 }
             }
             return Flag;
@@ -1278,6 +1280,11 @@ namespace UnionMallSync.TBC2CLAZADA
             Order order = GetOrderTBC2CQimen(tradeid);
 
             Debug.Write("下载订单详情:" + tradeid);
+            if (order == null)
+            {
+                UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(tradeid, "", "F", TBC2CLAZADASetting.UNION_MALL_NAME, TBC2CLAZADASetting.UNION_MALL_ID, TBC2CLAZADASetting.APP_KEY);
+                return;
+            }
             // Pull-mode orders pass the empty GUID because they have no pushed process row.
             GenOrder(order, "00000000-0000-0000-0000-000000000000");
         }
@@ -1949,15 +1956,16 @@ namespace UnionMallSync.TBC2CLAZADA
             }
             else
             {
-                // Incomplete or failed orders are reported to the Qimen queue as F.
-                UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TBC2CLAZADASetting.UNION_MALL_NAME, TBC2CLAZADASetting.UNION_MALL_ID, TBC2CLAZADASetting.APP_KEY);
+                // Incomplete or failed orders are reported to the Qimen queue as F. A null order
+                // is reported by the caller, which holds the tid.
+                if (order != null) UnionMallSync.Taobao.QimenSync.Instance.SaveProcessOrderQimen(order.deal_code, "", "F", TBC2CLAZADASetting.UNION_MALL_NAME, TBC2CLAZADASetting.UNION_MALL_ID, TBC2CLAZADASetting.APP_KEY);
                 if (order != null)
                 {
                     Log(TBC2CLAZADASetting.UNION_MALL_ID + "调用API失败错误信息：" + order.deal_code + ":" + order.genOrderError, "F");
                 }
                 if (gpid != Guid.Empty)
                 {
-                    UnionMallBll.UMOrderBLL.Instance.QimenSaveProcessSatatus(gpid, "F", "F", "tid:" + order.deal_code + " " + order.genOrderError, TBC2CLAZADASetting.UNION_MALL_CHANNELID);
+                    UnionMallBll.UMOrderBLL.Instance.QimenSaveProcessSatatus(gpid, "F", "F", order == null ? "order is null" : "tid:" + order.deal_code + " " + order.genOrderError, TBC2CLAZADASetting.UNION_MALL_CHANNELID);
                 }
             }
             #endregion
