@@ -916,6 +916,8 @@ namespace UnionMallSync
                     bui.AppendLine("</br>");
                     bui.AppendLine("</span>");
                     SystemFunction.SendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "Taobao 运行GetRefundTradeListTaoBao方法时出错", bui.ToString());
+                    isPass = false;
+                    break;
 
                 }
 
