@@ -953,6 +953,8 @@ namespace UnionMallSync.TBCUN
                     exceptionmessage.AppendLine("</br>");
                     exceptionmessage.AppendLine("</span>");
                     Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBCUNSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBCUNSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBCUNSetting.UNION_MALL_ID, "C"), "TBCUN 运行GetRefundTradeListTaoBao方法时出错", exceptionmessage.ToString());
+                    result = false;
+                    break;
                 }
             }
 
