@@ -778,13 +778,19 @@ namespace UnionMallSync.TALRIBEX
 
         /// <summary>
         /// Rebuilds the stored listing and variant ids for this mall. Existing ids are cleared
-        /// first, so a failed or empty fetch leaves none. "0" marks on-sale listings and "1" all
-        /// others.
+        /// after the fetch, unless the fetch reports an error. "0" marks on-sale listings and "1"
+        /// all others.
         /// </summary>
         private void GetSkus(ref string errmsg)
         {
             // An empty OuterId means the listing is skipped entirely.
-            List<Top.Api.Domain.Item> itemsonsale = GetItemsNew(Approve_Status.ALL, ref errmsg);
+            string fetchErr = string.Empty;
+            List<Top.Api.Domain.Item> itemsonsale = GetItemsNew(Approve_Status.ALL, ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             UMProductBLL.Instance.DelSkuIDBySite(TALRIBEXSetting.UNION_MALL_ID);
             foreach (Top.Api.Domain.Item item in itemsonsale)
             {
@@ -818,8 +824,8 @@ namespace UnionMallSync.TALRIBEX
         }
 
         /// <summary>
-        /// Fetches listings 100 per page, with count as the page index. If a page throws, count is
-        /// not advanced, so the same page is requested again.
+        /// Fetches listings 100 per page, with count as the page index. If a page throws, the loop
+        /// stops and the listings read so far are returned.
         /// </summary>
         public List<Top.Api.Domain.Item> GetItemsNew(Approve_Status stat, ref string errmsg)
         {
@@ -892,7 +898,7 @@ namespace UnionMallSync.TALRIBEX
                 {
                     if (!errmsg.Contains(e.Message)) errmsg = errmsg + e.Message + " ";
                     Log(e.Message, "F");
-
+                    break;
                 }
             }
 
