@@ -262,10 +262,15 @@ namespace UnionMallSync.TBC2C
         {
             // The listing download and the SKU-id reset both run before the loop, so this order
             // decides whether a failed download wipes the stored ids.
-            List<Item> items = GetItemsNew(tmallsync.Approve_Status.ALL, ref errmsg);
+            string fetchErr = string.Empty;
+            List<Item> items = GetItemsNew(tmallsync.Approve_Status.ALL, ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             // All stored SKU ids for this site are deleted before the listings are read back. If
-            // the download returned nothing, for example because every page failed, the table is
-            // left empty.
+            // the download reports an error, nothing is cleared.
             UnionMallBll.UMProductBLL.Instance.DelSkuIDBySite(TBC2CSetting.UNION_MALL_ID);
             foreach (Item item in items)
             {
@@ -361,9 +366,7 @@ namespace UnionMallSync.TBC2C
             int pageNo = 0;
             while (true)
             {
-                // An exception on any call skips the page-advance step below, so the same page is
-                // requested again. A call that throws every time keeps this loop running with no
-                // limit, adding each distinct message to errmsg only once.
+                // An exception on any call ends the loop, adding its message to errmsg only once.
                 try
                 {
                     SyncServiceClient itemSvc = new SyncServiceClient();
@@ -440,6 +443,7 @@ namespace UnionMallSync.TBC2C
                         errmsg += e.Message + " ";
 
                     Log(e.Message,"F");
+                    break;
                 }
             }
 
