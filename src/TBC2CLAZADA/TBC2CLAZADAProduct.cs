@@ -277,11 +277,17 @@ namespace UnionMallSync.TBC2CLAZADA
         /// <summary>
         /// Rebuilds the stored listing and SKU links for the whole shop. All links for this site
         /// are deleted first, so after a run they reflect only what GetItemsNew returned. If the
-        /// download fails part way, the links stay incomplete until the next full run.
+        /// download reports an error, nothing is cleared.
         /// </summary>
         private void GetSkus(ref string errmsg)
         {
-            List<Item> items = this.GetItemsNew(UnionMallSync.tmallsync.Approve_Status.ALL,ref errmsg);
+            string fetchErr = string.Empty;
+            List<Item> items = this.GetItemsNew(UnionMallSync.tmallsync.Approve_Status.ALL,ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             UMProductBLL.Instance.DelSkuIDBySite(TBC2CLAZADASetting.UNION_MALL_ID);
             foreach (Item item in items)
             {
@@ -374,8 +380,8 @@ namespace UnionMallSync.TBC2CLAZADA
             List<Item> items = new List<Item>();
             int PageNo = 0;
             {
-                // An exception does not reach the PageNo++ step, so the same page is requested
-                // again on the next pass. The loop only exits through the break on the page check.
+                // An exception ends the loop; otherwise it exits through the break on the page
+                // check.
                 while (true)
                 {
                     try
@@ -445,10 +451,11 @@ namespace UnionMallSync.TBC2CLAZADA
                     }
                     catch (Exception ex)
                     {
-                        // Each distinct exception message is appended to errmsg only once, so a
-                        // page that keeps failing does not grow errmsg without bound.
+                        // Each distinct exception message is appended to errmsg only once, and
+                        // the loop stops.
                         if (!errmsg.Contains(ex.Message)) errmsg += ex.Message + " ";
                         Log(ex.Message, "F");
+                        break;
                     }
                 }
             }
