@@ -734,13 +734,19 @@ namespace UnionMallSync.TBCUN
         }
 
         /// <summary>
-        /// Rebuilds the full SKU mapping for the mall. Existing rows are deleted before the
-        /// download, so a failed or partial download leaves the mapping incomplete.
+        /// Rebuilds the full SKU mapping for the mall. Existing rows are deleted after the
+        /// download; if the download reports an error, nothing is cleared.
         /// </summary>
         public void GetSkus(ref string errmsg)
         {
             //按状态
-            List<Top.Api.Domain.Item> items = GetItemsNew(tmallsync.Approve_Status.ALL, ref errmsg);
+            string fetchErr = string.Empty;
+            List<Top.Api.Domain.Item> items = GetItemsNew(tmallsync.Approve_Status.ALL, ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             UMProductBLL.Instance.DelSkuIDBySite(TBCUNSetting.UNION_MALL_ID);
             foreach (Top.Api.Domain.Item item in items)
             {
@@ -915,7 +921,7 @@ namespace UnionMallSync.TBCUN
                     if (!errmsg.Contains(ex.Message))
                         errmsg = errmsg + ex.Message + " ";
                     Log(ex.Message, "F");
-                    continue;
+                    break;
                 }
             }
             return objItems;
