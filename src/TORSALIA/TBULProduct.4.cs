@@ -715,7 +715,13 @@ namespace UnionMallSync.TORSALIA
         /// </summary>
         private void GetSkus(ref string errmsg)
         {
-            List<Top.Api.Domain.Item> Itemlist = GetItemsNew(Approve_Status.ALL, ref errmsg);
+            string fetchErr = string.Empty;
+            List<Top.Api.Domain.Item> Itemlist = GetItemsNew(Approve_Status.ALL, ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             UMProductBLL.Instance.DelSkuIDBySite(TBULSetting.UNION_MALL_ID);
             foreach (Top.Api.Domain.Item it in Itemlist)
             {
@@ -835,6 +841,7 @@ namespace UnionMallSync.TORSALIA
                     // errmsg must be non-null here, because Contains is called on it.
                     if (!errmsg.Contains(e.Message)) errmsg = errmsg + e.Message + " ";
                     Log(e.Message, "F");
+                    break;
                 }
             }
             return items;
