@@ -255,7 +255,13 @@ namespace UnionMallSync
         {
             // The SKU ids for the site are deleted only after the item list has been fetched, and
             // are then rebuilt from that list. Items without an OuterId are skipped.
-            List<Item> lstItem = GetItemsNew(UnionMallSync.tmallsync.Approve_Status.ALL,ref errmsg);
+            string fetchErr = string.Empty;
+            List<Item> lstItem = GetItemsNew(UnionMallSync.tmallsync.Approve_Status.ALL,ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             Bll.UMProductBLL.Instance.DelSkuIDBySite(TaobaoSetting.UNION_MALL_ID);
             foreach (Item vProduct in lstItem)
             {
@@ -339,7 +345,13 @@ namespace UnionMallSync
         /// </summary>
         public void GetSkusBySite(string site, ref string errmsg)
         {
-            List<Item> lstItem = GetItemsNew(UnionMallSync.tmallsync.Approve_Status.ALL,ref errmsg);
+            string fetchErr = string.Empty;
+            List<Item> lstItem = GetItemsNew(UnionMallSync.tmallsync.Approve_Status.ALL,ref fetchErr);
+            if (!string.IsNullOrEmpty(fetchErr))
+            {
+                errmsg = errmsg + fetchErr;
+                return;
+            }
             Bll.UMProductBLL.Instance.DelSkuIDBySite(site);
             foreach (Item vProduct in lstItem)
             {
