@@ -111,6 +111,7 @@ namespace UnionMallSync
                     //写错误日志
                     if (!errmsg.Contains(e.Message)) errmsg = errmsg + e.Message + " ";
                     Log(e.Message, "F");
+                    break;
                 }
             }
 
