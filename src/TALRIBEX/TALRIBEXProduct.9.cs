@@ -106,8 +106,8 @@ namespace UnionMallSync.TALRIBEX
                         return true;
 
                     // The platform refuses a delete that would leave the listed item with a total
-                    // quantity of 0. The fix is to give a spare zero-stock SKU this SKU's outer id
-                    // and quantity num, then retry the delete. The retry runs only if that update
+                    // quantity of 0. The fix is to give a spare zero-stock SKU quantity num (it keeps
+                    // its own outer id), then retry the delete. The retry runs only if that update
                     // succeeds. Otherwise the method would recurse on the same error.
                     if (res.SubErrMsg.Contains("上架的数量必须大于0"))
                     {
@@ -121,7 +121,7 @@ namespace UnionMallSync.TALRIBEX
                         if (reValue)
                         {
                             //更新完该款的最后一个SKUN后，执行删除款式Sku方法
-                            SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            reValue = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
                         }
                         return reValue;
                     }
@@ -203,6 +203,7 @@ namespace UnionMallSync.TALRIBEX
             int sucess_num = 0;
             string prop = string.Empty;
             string price = string.Empty;
+            string outerId = string.Empty;
 
             foreach (Top.Api.Domain.Sku item in skus)
             {
@@ -210,13 +211,14 @@ namespace UnionMallSync.TALRIBEX
                 {
                     prop = item.Properties;
                     price = item.Price;
+                    outerId = item.OuterId;
                     break;
                 }
             }
 
             Top.Api.Request.ItemSkuUpdateRequest req = new Top.Api.Request.ItemSkuUpdateRequest();
             req.NumIid = iid;
-            req.OuterId = sku;
+            req.OuterId = outerId;
             req.Quantity = num;
             req.Properties = prop;
             req.Price = price;
