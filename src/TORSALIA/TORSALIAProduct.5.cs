@@ -88,8 +88,9 @@ namespace UnionMallSync.TORSALIA
         #region //删除SKU
         /// <summary>
         /// Deletes one variant. "Not found" counts as success. If the marketplace refuses because
-        /// the item would be left with zero quantity, another variant's properties are first set on
-        /// this outer id through LastSkuUpdate, and the delete is then retried once.
+        /// the item would be left with zero quantity, another zero-stock variant first gets the
+        /// quantity through LastSkuUpdate, keeping its own outer id, and the delete is then retried
+        /// once.
         /// </summary>
         public bool SkuDel(long IID, string props, int num, string sku, ref List<Sku> skus, ref string errmsg)
         {
@@ -113,7 +114,7 @@ namespace UnionMallSync.TORSALIA
                         bool flag = LastSkuUpdate(IID, props, num, sku, skus,ref errmsg);
                         if (flag)
                         {
-                            SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            flag = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
                         }
                         return flag;
                     }
@@ -300,18 +301,20 @@ namespace UnionMallSync.TORSALIA
             int FailedCount = 0;
             string props_new = string.Empty;
             string price = string.Empty;
+            string outerId = string.Empty;
             foreach (Sku ski in skus)
             {
                 if (ski.OuterId != sku && ski.Quantity == 0)
                 {
                     props_new = ski.Properties;
                     price = ski.Price;
+                    outerId = ski.OuterId;
                     break;
                 }
             }
             ItemSkuUpdateRequest req = new ItemSkuUpdateRequest();
             req.NumIid = iid;
-            req.OuterId = sku;
+            req.OuterId = outerId;
             req.Quantity = (long)num;
             req.Properties = props_new;
             req.Price = price;
