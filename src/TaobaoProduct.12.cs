@@ -684,7 +684,7 @@ namespace UnionMallSync
                         bool b = LastSkuUpdate(IID, props, num, sku, skus, ref  errmsg);//运行完SkuDel 剩下最后一个Skun时，增量更新保持库存不变
                         if (b)
                         {
-                            SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            b = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
                         }
 
                         return b;
@@ -765,6 +765,7 @@ namespace UnionMallSync
             int errcountNum = 0;
             string properties = string.Empty;
             string price = string.Empty;
+            string outerId = string.Empty;
             foreach (Sku sb in skus)
             {
                 // Excluding the SKU being deleted ensures the update targets a different variant.
@@ -772,13 +773,14 @@ namespace UnionMallSync
                 {
                     properties = sb.Properties;
                     price = sb.Price;
+                    outerId = sb.OuterId;
                     break;
                 }
             }
 
             ItemSkuUpdateRequest req = new ItemSkuUpdateRequest();
             req.NumIid = iid;
-            req.OuterId = sku;
+            req.OuterId = outerId;
             req.Quantity = num;
             req.Properties = properties;
             req.Price = price;
