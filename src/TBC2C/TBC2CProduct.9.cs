@@ -586,7 +586,7 @@ namespace UnionMallSync.TBC2C
                                 bool updsts = LastSkuUpdate(IID, props, num, sku, skus, ref errmsg);
                                 if (updsts)
                                 {
-                                    SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                                    updsts = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
                                 }
                                 result = updsts;
                             }
