@@ -741,6 +741,7 @@ namespace UnionMallSync.TBC2C
             int b = 0;
             string tempprops = string.Empty;
             string tempprice = string.Empty;
+            string tempouterid = string.Empty;
 
             foreach (Sku s in skus)
             {
@@ -748,13 +749,14 @@ namespace UnionMallSync.TBC2C
                 {
                     tempprops = s.Properties;
                     tempprice = s.Price;
+                    tempouterid = s.OuterId;
                     break;
                 }
             }
 
             ItemSkuUpdateRequest skuRequest = new ItemSkuUpdateRequest();
             skuRequest.NumIid = iid;
-            skuRequest.OuterId = sku;
+            skuRequest.OuterId = tempouterid;
             skuRequest.Quantity = num;
             skuRequest.Properties = tempprops;
             skuRequest.Price = tempprice;
