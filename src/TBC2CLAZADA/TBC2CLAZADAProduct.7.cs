@@ -591,7 +591,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                 bool isd = LastSkuUpdate(IID, props, num, sku, skus, ref errmsg);
                                 if (isd)
                                 {
-                                    SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                                    isd = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
                                 }
                                 Isdel = isd;
                             }
