@@ -762,6 +762,7 @@ namespace UnionMallSync.TBC2CLAZADA
             int error = 0;
             string lastprops = string.Empty;
             string lastprice = string.Empty;
+            string lastouterid = string.Empty;
             foreach (var lastsku in skus)
             {
                 // The first other SKU with zero quantity supplies the properties and price for the
@@ -770,6 +771,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 {
                     lastprops = lastsku.Properties;
                     lastprice = lastsku.Price;
+                    lastouterid = lastsku.OuterId;
                     break;
                 }
 
@@ -777,7 +779,7 @@ namespace UnionMallSync.TBC2CLAZADA
 
             ItemSkuUpdateRequest req = new ItemSkuUpdateRequest();
             req.NumIid = iid;
-            req.OuterId = sku;
+            req.OuterId = lastouterid;
             req.Quantity = num;
             req.Properties = lastprops;
             req.Price = lastprice;
