@@ -415,11 +415,11 @@ namespace UnionMallSync.TALRIBEX
 
                             bool ac = false;
                             // The quantity passed is one more than the variant's current stock.
-                            // When SkuDel returns false, k is decremented so the same index is
-                            // tried again. The loop only moves on after a delete succeeds.
+                            // When SkuDel returns false, this property is left and the loop moves
+                            // on to the next one.
                             ac = SkuDel(item.NumIid, skuProperty, (int)skuQ + 1, skuOuter_id, ref skusListStyle, ref errmsg);
                             if (!ac)
-                            { k = k - 1; }
+                            { break; }
                             else
                             {
                                 p--;
