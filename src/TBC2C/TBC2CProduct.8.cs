@@ -485,14 +485,11 @@ Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.Get
 
                             bool delresult = false;
                             // The quantity is passed as the current quantity plus one. A failed
-                            // delete steps k back so the same index is tried again.
+                            // delete leaves this property and moves on to the next one.
                             delresult = SkuDel(itemResult.NumIid, delProps, (int)delQuantity + 1, delouterId, ref skuList,ref errmsg);
                             if (!delresult)
                             {
-                                // The retry depends on SkuDel having changed skuList or succeeding
-                                // on the next attempt.
-                                k--;
-                                continue;
+                                break;
                             }
                             else
                             {
