@@ -580,13 +580,13 @@ namespace UnionMallSync.TBC2CLAZADA
                             }
                             bool bFlag = false;
                             // The quantity passed is one more than the SKU's current quantity. On
-                            // failure j is stepped back, so the same index is tried again against
-                            // the skus list, which SkuDel receives by ref. On success one fewer
+                            // failure this property string is left and the search moves to the
+                            // next one; SkuDel receives the skus list by ref. On success one fewer
                             // SKU remains and the search moves to the next property string.
                             bFlag = SkuDel(modItem.NumIid, hSProperties, (int)(hSQuantity + 1), hSOuterId, ref skus, ref errmsg);
                             if (bFlag == false)
                             {
-                                j--;
+                                break;
                             }
                             else
                             {
