@@ -370,11 +370,11 @@ namespace UnionMallSync.TORSALIA
                                 }
                                 bool result = false;
                                 // The quantity passed is one above the SKU's stock. When a delete
-                                // fails, j-- makes the same SKU be tried again. When it succeeds,
-                                // the loop moves to the next property string.
+                                // fails, this property string is left. When it succeeds, the loop
+                                // moves to the next property string.
                                 result = SkuDel(item.NumIid, properties, (int)quantity + 1, skuOuterId, ref _skus, ref errmsg);
                                 if (!result)
-                                    j--;
+                                    break;
                                 else
                                 {
                                     delskuCount--;
