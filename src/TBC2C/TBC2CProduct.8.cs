@@ -163,7 +163,7 @@ Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.Get
 
             string s = UMProductBLL.Instance.GetStyleBrand(itemResult.OuterId);
 
-            List<Top.Api.Domain.Sku> skuList = itemResult.Skus;
+            List<Top.Api.Domain.Sku> skuList = itemResult.Skus ?? new List<Top.Api.Domain.Sku>();
             // Existing SKUs are put in CmpClassName order before they are matched against the new
             // property combinations.
             skuList.Sort(new CmpClassName());
