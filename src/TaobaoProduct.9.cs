@@ -642,7 +642,7 @@ namespace UnionMallSync
                     #endregion
 
                     string brand = UMProductBLL.Instance.GetStyleBrand(item.OuterId);
-                    List<Top.Api.Domain.Sku> skus = item.Skus;
+                    List<Top.Api.Domain.Sku> skus = item.Skus ?? new List<Top.Api.Domain.Sku>();
                     // Existing SKUs are sorted here. imgs is captured before the update so the old
                     // colour pictures can be deleted afterwards.
                     skus.Sort(new CmpClassName());
