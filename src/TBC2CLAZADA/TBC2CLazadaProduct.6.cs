@@ -240,7 +240,7 @@ namespace UnionMallSync.TBC2CLAZADA
             goodStyle = string.IsNullOrEmpty(fakeStyle) ? sourceStyle : fakeStyle;
             price = UnionMallBll.UMProductBLL.Instance.GetstyleOriPrice(TBC2CLAZADASetting.UNION_MALL_ID, goodStyle).ToString("f2");
             string styleBrand = UnionMallBll.UMProductBLL.Instance.GetStyleBrand(modItem.OuterId);
-            List<Sku> skus = modItem.Skus;
+            List<Sku> skus = modItem.Skus ?? new List<Sku>();
             // The existing SKUs are ordered so that deletion and replacement visit them in a fixed
             // order.
             skus.Sort(new CmpClassName());
