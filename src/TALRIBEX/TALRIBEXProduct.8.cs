@@ -54,7 +54,7 @@ namespace UnionMallSync.TALRIBEX
 
             string b = UMProductBLL.Instance.GetStyleBrand(item.OuterId);
 
-            List<Top.Api.Domain.Sku> skusListStyle = item.Skus;
+            List<Top.Api.Domain.Sku> skusListStyle = item.Skus ?? new List<Top.Api.Domain.Sku>();
             // Variants are sorted before the delete loop below, which walks them by index and
             // removes them through SkuDel.
             skusListStyle.Sort(new CmpClassName());
