@@ -49,7 +49,7 @@ namespace UnionMallSync
             string brand = UMProductBLL.Instance.GetStyleBrand(ITEM.OuterId);
             //==============================================================================
 
-            List<Top.Api.Domain.Sku> tmallskus1 = ITEM.Skus;  
+            List<Top.Api.Domain.Sku> tmallskus1 = ITEM.Skus ?? new List<Top.Api.Domain.Sku>();  
 
             tmallskus1.Sort(new CmpClassName());  
 
