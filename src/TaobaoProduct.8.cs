@@ -73,7 +73,7 @@ namespace UnionMallSync
             //获取一级品牌
             string style_brand = UMProductBLL.Instance.GetStyleBrand(taobaoItem.OuterId);
             //获得淘宝SKU
-            List<Sku> originalTaobaoSkus = taobaoItem.Skus;
+            List<Sku> originalTaobaoSkus = taobaoItem.Skus ?? new List<Sku>();
             //排序淘宝sku
             originalTaobaoSkus.Sort(new CmpClassName());
             // 淘宝颜色尺码props
