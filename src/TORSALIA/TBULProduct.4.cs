@@ -47,7 +47,7 @@ namespace UnionMallSync.TORSALIA
                 string Desc = item.Desc;
                 long Cid = item.Cid;
                 string Season = UMProductBLL.Instance.GetStyleBrand(item.OuterId); //提取品牌
-                System.Collections.Generic.List<Top.Api.Domain.Sku> _skus = item.Skus;
+                System.Collections.Generic.List<Top.Api.Domain.Sku> _skus = item.Skus ?? new System.Collections.Generic.List<Top.Api.Domain.Sku>();
                 _skus.Sort(new CmpClassName());
                 System.Collections.Generic.List<Top.Api.Domain.PropImg> piList = item.PropImgs;
                 List<UmSkun> skulist = UMProductBLL.Instance.GetStyleWSInvy(item.OuterId, TBULSetting.UNION_MALL_ID, 3);
