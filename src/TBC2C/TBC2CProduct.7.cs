@@ -584,9 +584,7 @@ namespace UnionMallSync.TBC2C
                 req.Title = Title;
             }          
 
-            // PropertyAlias is read before the try block, so a null propertyalias throws here and
-            // is not caught by this method.
-            qqq = req.PropertyAlias.Length;
+            qqq = req.PropertyAlias == null ? 0 : req.PropertyAlias.Length;
             try
             {
                 // Every "色" character and every space is removed from the aliases. This happens
