@@ -760,9 +760,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 Title = Title.Replace("&rdquo;", "\"");
                 item.Title = Title;
             }
-            // Throws NullReferenceException when propertyalias is null, before the try block, so
-            // that case is neither mailed nor logged.
-            length = item.PropertyAlias.Length;
+            length = item.PropertyAlias == null ? 0 : item.PropertyAlias.Length;
 
             try
             {
