@@ -448,9 +448,7 @@ namespace UnionMallSync.TALRIBEX
                 item.Title = Title;
             }
 
-            // PropertyAlias must not be null, because its length is read outside the try block, so
-            // a null here throws to the caller.
-            j = item.PropertyAlias.Length;
+            j = item.PropertyAlias == null ? 0 : item.PropertyAlias.Length;
             try
             {
                 ItemUpdateResponse result = TaobaoClient.Instance.SyncClient.ItemUpdateOldExecute(IID, OutID, Title, price, skuQutys, skuPrices, skuProps, props, inputstr, inputpids, propertyalias, outids, desc, changeprops, TALRIBEXSetting.UNION_MALL_NAME);
