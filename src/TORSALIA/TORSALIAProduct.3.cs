@@ -441,7 +441,7 @@ namespace UnionMallSync.TORSALIA
                 Title = Title.Replace("&rdquo;", "\"");
                 request.Title = Title;
             }
-            len = request.PropertyAlias.Length;
+            len = request.PropertyAlias == null ? 0 : request.PropertyAlias.Length;
             try
             {
                 ItemUpdateResponse response = TaobaoClient.Instance.SyncClient.ItemUpdateOldExecute(IID, OutID, Title, price, skuQutys, skuPrices, skuProps, props, inputstr, inputpids, propertyalias, outids, desc,changeprops, TORSALIASetting.UNION_MALL_NAME);
