@@ -186,7 +186,7 @@ namespace UnionMallSync
                 req.Title = Title;
             }
 
-            proalias = req.PropertyAlias.Length;
+            proalias = req.PropertyAlias == null ? 0 : req.PropertyAlias.Length;
 
             //同步调用
             try
