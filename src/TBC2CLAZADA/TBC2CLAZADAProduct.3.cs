@@ -658,7 +658,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 // Otherwise the alias is rebuilt from each SKU's PropertiesName. A part with at
                 // least four ':' fields keeps fields 0, 1 and 3. For example "p:v:颜色:05黑" becomes
                 // "p:v:05黑;". Duplicate colours are added once.
-                if (string.IsNullOrEmpty(item.PropertyAlias.Trim()) || !item.PropertyAlias.Contains("色") && !item.PropertyAlias.Contains("黑") && !item.PropertyAlias.Contains("白") && !item.PropertyAlias.Contains("红") && !item.PropertyAlias.Contains("1627207"))
+                if (item.PropertyAlias == null || string.IsNullOrEmpty(item.PropertyAlias.Trim()) || !item.PropertyAlias.Contains("色") && !item.PropertyAlias.Contains("黑") && !item.PropertyAlias.Contains("白") && !item.PropertyAlias.Contains("红") && !item.PropertyAlias.Contains("1627207"))
                 {
                     if (item.Skus != null)
                     {
