@@ -550,7 +550,7 @@ namespace UnionMallSync.TALRIBEX
                 // Throws if PropertyAlias is null, since Trim is called before the empty check; an
                 // empty or blank alias means the colours are rebuilt from the sku property names
                 // instead.
-                if (string.IsNullOrEmpty(item.PropertyAlias.Trim()))
+                if (item.PropertyAlias == null || string.IsNullOrEmpty(item.PropertyAlias.Trim()))
                 {
                     for (int n = 0; n < item.Skus.Count; n++)
                     {
