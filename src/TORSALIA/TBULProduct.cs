@@ -491,7 +491,7 @@ namespace UnionMallSync.TORSALIA
                     }
                 }
                 string massProp = "";
-                if (string.IsNullOrEmpty(it.PropertyAlias.Trim()))
+                if (it.PropertyAlias == null || string.IsNullOrEmpty(it.PropertyAlias.Trim()))
                 {
                     for (int j = 0; j < it.Skus.Count; j++)
                     {
