@@ -702,7 +702,7 @@ namespace UnionMallSync
                 // PropertiesName. A segment of the form pid:vid:name:value is kept as
                 // "pid:vid:value;", and the Contains test stops a colour being added twice across
                 // SKUs.
-                if (string.IsNullOrEmpty(item.PropertyAlias.Trim()))
+                if (item.PropertyAlias == null || string.IsNullOrEmpty(item.PropertyAlias.Trim()))
                 {
                     for (int i = 0; i < item.Skus.Count; i++)//获取所有的颜色的pid:vid，colrid
                     {
