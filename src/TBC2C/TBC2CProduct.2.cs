@@ -29,7 +29,7 @@ namespace UnionMallSync.TBC2C
                 long num;
                 string outerId;
                 string str = string.Empty;
-                string[] strArray = item.PropertyAlias.Split(new char[] { ';' });
+                string[] strArray = (item.PropertyAlias ?? string.Empty).Split(new char[] { ';' });
                 num = item.NumIid;
                 outerId = item.OuterId;
                 string str3 = string.Empty;
