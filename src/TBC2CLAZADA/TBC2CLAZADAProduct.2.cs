@@ -49,7 +49,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 String defaultcolr = String.Empty;
                 // PropertyAlias is split before the null check on OuterId. A listing without
                 // property aliases would throw here.
-                String[] propalias = item.PropertyAlias.Split(';');
+                String[] propalias = (item.PropertyAlias ?? string.Empty).Split(';');
                 ItemIid = item.NumIid;
                 OuterId = item.OuterId;
                 String defStyle = String.Empty;
