@@ -654,7 +654,7 @@ namespace UnionMallSync.TALRIBEX
                 string defaultcolor = string.Empty;
                 // PropertyAlias must not be null. It is split into entries of the form
                 // pid:vid:alias separated by ';'.
-                string[] propertyalias = item.PropertyAlias.Split(';');
+                string[] propertyalias = (item.PropertyAlias ?? string.Empty).Split(';');
                 iid = item.NumIid;
                 outerid = item.OuterId;
                 string sourcestyle = string.Empty;//实际style 
