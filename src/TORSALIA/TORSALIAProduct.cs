@@ -756,7 +756,7 @@ namespace UnionMallSync.TORSALIA
 
                 // PropertyAlias is a ';'-separated list of "pid:vid:alias" entries. Splitting an
                 // empty alias yields a single empty entry, which the loop skips.
-                string[] aliaslist = item.PropertyAlias.Split(';');
+                string[] aliaslist = (item.PropertyAlias ?? string.Empty).Split(';');
                 ItemID = item.NumIid;
                 string style = item.OuterId;
                 string realstyle = string.Empty;
