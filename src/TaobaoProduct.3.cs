@@ -33,7 +33,7 @@ namespace UnionMallSync
                 string strTBAttrimage = string.Empty;
                 // Each PropertyAlias entry is expected as "pid:vid:alias". Empty entries, such as
                 // one after a trailing ';', are skipped below.
-                string[] strTemp=vProduct.PropertyAlias.Split(new char[] { ';' });
+                string[] strTemp=(vProduct.PropertyAlias ?? string.Empty).Split(new char[] { ';' });
                 //接头款处理
                 numIid = vProduct.NumIid;
                 outerId = vProduct.OuterId;
