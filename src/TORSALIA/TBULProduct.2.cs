@@ -223,8 +223,8 @@ namespace UnionMallSync.TORSALIA
                             // For each required "pid:vid" pair: if the pid is absent, the pair is
                             // appended. If the pid is present with another value, the entry
                             // containing it is replaced. Example: current "3:4;7:8" with required
-                            // "3:5" becomes "3:5;7:8". Matching uses substring Contains, not exact
-                            // pid comparison.
+                            // "3:5" becomes "3:5;7:8". Matching compares the pid part of each
+                            // "pid:vid" entry exactly.
                             foreach (string property in mproperty)
                             {
                                 string[] pid = property.Split(':');
@@ -234,18 +234,19 @@ namespace UnionMallSync.TORSALIA
                                 {
                                     continue;
                                 }
-                                if (!dbProperties.Contains(pid[0]))
+                                if (!dbProperties.Split(';').Any(p => p.Split(':')[0] == pid[0]))
                                 {
                                     dbProperties = dbProperties + ";" + property;
                                 }
                                 else if (dbProperties.Contains(pid[0]) && !dbProperties.Contains(pid[1]))
                                 {
                                     string[] items = dbProperties.Split(';');
-                                    foreach (string it in items)
+                                    for (int i = 0; i < items.Length; i++)
                                     {
-                                        if (it.Contains(pid[0]))
+                                        if (items[i].Split(':')[0] == pid[0])
                                         {
-                                            dbProperties = dbProperties.Replace(it, property);
+                                            items[i] = property;
+                                            dbProperties = string.Join(";", items);
                                         }
                                     }
                                 }
