@@ -164,7 +164,7 @@ namespace UnionMallSync.TBC2C
                                     string intros = Tools.Instance.Analysis((string)sourceArray[i]["intros"]);
                                     string moduleId = Tools.Instance.Analysis((sourceArray[i]["moduleId"]).ToString());
                                     string moduleName = Tools.Instance.Analysis((string)sourceArray[i]["moduleName"]);
-                                    string required = Tools.Instance.Analysis((sourceArray[i]["required"]).ToString());
+                                    string required = Tools.Instance.Analysis((sourceArray[i]["required"]).ToString().ToLowerInvariant());
                                     string tplUrls = Tools.Instance.Analysis((string)sourceArray[i]["tplUrls"]);
                                     string type = Tools.Instance.Analysis((string)sourceArray[i]["type"]);
                                     // Modules whose name matches none of the cases below get this
@@ -180,80 +180,80 @@ namespace UnionMallSync.TBC2C
                                             // string literal, so every double quote must become \"
                                             // before the join at the JSON assembly below. Without
                                             // this the module array would not parse.
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //PC上产品介绍
                                         case "产品介绍":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.PCprocductParameters).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //PC上商品展示
                                         //商品实拍
                                         case "商品实拍":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.MobileSample).ToString());
                                             content += mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.ProcuctPhoto).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品展示图":
                                             //商品实拍
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.MobileSample).ToString());
                                             content += mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.ProcuctPhoto).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //PC上尺码表
                                         //尺寸及试穿
                                         case "商品尺码表":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.Size).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "尺码说明":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.Size).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //PC上商家说明
                                         case "商家说明":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.PCprocductParameters).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //PC上相关推荐
                                         case "相关推荐":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.PCGoodsDisplay).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //促销专区
                                         case "促销专区":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.PCGoodsDisplay).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //PC上相关推荐
                                         case "搭配推荐":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.PCGoodsDisplay).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //尺寸及试穿
                                         case "尺寸及试穿":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.Size).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //产品图
                                         case "产品图":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.ProcuctPhoto).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //细节图
                                         case "细节图":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.ItemInfo).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //模特效果图
                                         case "模特效果图":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.MobileSample).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         //自定义
                                         case "自定义":
                                             content = mallhtmlws.GetHtmltaobaobykey(TBC2CSetting.UNION_MALL_ID, styleID, defaultcolor, ((int)taobaoDescModules.CustomView).ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         default:
                                             content = str;
@@ -604,5 +604,11 @@ namespace UnionMallSync.TBC2C
             return result;
         }
         #endregion
+
+        private static string EscapeJsonText(string text)
+        {
+            string quoted = Newtonsoft.Json.JsonConvert.ToString(text);
+            return quoted.Substring(1, quoted.Length - 2);
+        }
     }
 }
