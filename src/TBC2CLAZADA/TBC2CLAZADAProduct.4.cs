@@ -338,7 +338,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                     //模块的名称
                                     string moduleName = Tools.Instance.Analysis((string)JsonArray[i]["moduleName"]);
                                     //是否必须
-                                    string required = Tools.Instance.Analysis(JsonArray[i]["required"].ToString());
+                                    string required = Tools.Instance.Analysis(JsonArray[i]["required"].ToString().ToLowerInvariant());
                                     //url地址
                                     string tplUrls = Tools.Instance.Analysis((string)JsonArray[i]["tplUrls"]);
                                     //模块的类型
@@ -358,53 +358,53 @@ namespace UnionMallSync.TBC2CLAZADA
                                         case "商品参数": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.ViewList.ToString());
                                             // The HTML becomes a JSON string value, so each " must
                                             // become \" here.
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "产品介绍": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.ViewList.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品实拍": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.SmallSnapshots.ToString());
                                             // The photo modules join the snapshots with the
                                             // product images, in that order.
                                             content = content + wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.ProductImage.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品展示图": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.SmallSnapshots.ToString());
                                             content = content + wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.ProductImage.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品尺码表": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.RelatedRecommend.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "尺码说明": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.RelatedRecommend.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商家说明": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.ViewList.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "相关推荐": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.DedicatedZone.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "促销专区": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.DedicatedZone.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "搭配推荐": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.DedicatedZone.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "尺寸及试穿": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.RelatedRecommend.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "产品图": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.ProductImage.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "细节图": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.DetailsList.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "模特效果图": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.SmallSnapshots.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "自定义": content = wsDesc.GetHtmltaobaobykey(TBC2CLAZADASetting.UNION_MALL_ID, styleID, defaultcolr, taobaoDescModules.CustomList.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         default: content = None;
                                             break;
@@ -641,6 +641,12 @@ namespace UnionMallSync.TBC2CLAZADA
         public void ItemImageUpdate(string styleID, ref string errmsg)
         {
             ItemImageUpdate(styleID, 0, ref errmsg);
+        }
+
+        private static string EscapeJsonText(string text)
+        {
+            string quoted = Newtonsoft.Json.JsonConvert.ToString(text);
+            return quoted.Substring(1, quoted.Length - 2);
         }
     }
 }
