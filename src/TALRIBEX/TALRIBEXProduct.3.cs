@@ -298,7 +298,7 @@ namespace UnionMallSync.TALRIBEX
                                     // ToString rather than cast to string.
                                     string moduleId = Tools.Instance.Analysis(jaEntity[i]["moduleId"].ToString());
                                     string moduleName = Tools.Instance.Analysis((string)jaEntity[i]["moduleName"]);
-                                    string required = Tools.Instance.Analysis(jaEntity[i]["required"].ToString());
+                                    string required = Tools.Instance.Analysis(jaEntity[i]["required"].ToString().ToLowerInvariant());
                                     string tplUrls = Tools.Instance.Analysis((string)jaEntity[i]["tplUrls"]);
                                     string type = Tools.Instance.Analysis((string)jaEntity[i]["type"]);
                                     // A module whose name is not listed below gets this one-pixel
@@ -312,76 +312,76 @@ namespace UnionMallSync.TALRIBEX
                                             // The JSON is assembled by string concatenation, so
                                             // double quotes in the generated HTML must be escaped
                                             // or the module array would not parse.
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "产品介绍":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.base_product.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品实拍":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.model_photos.ToString());
                                             content = content + dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.product_photos.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品展示图":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.model_photos.ToString());
                                             content = content + dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.product_photos.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品尺码表":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.size.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "尺码说明":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.size.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商家说明":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.base_product.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "相关推荐":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.photoshow.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "搭配推荐":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.photoshow.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "尺寸及试穿":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.size.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "产品图":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.product_photos.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "细节图":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.product_details.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "模特效果图":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.model_photos.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "自定义":
                                             content = dll.GetHtmltaobaobykey(TALRIBEXSetting.UNION_MALL_ID, styleID, defaultcolr,
                                                 UnionMallBll.UMTools.taobaoDescModules.Diy.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         default:
                                             content = desc_anchor;
@@ -716,6 +716,12 @@ namespace UnionMallSync.TALRIBEX
                 returnstr = ex.Message;
             }
             return returnstr;
+        }
+
+        private static string EscapeJsonText(string text)
+        {
+            string quoted = Newtonsoft.Json.JsonConvert.ToString(text);
+            return quoted.Substring(1, quoted.Length - 2);
         }
     }
 }
