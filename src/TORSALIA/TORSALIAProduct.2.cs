@@ -312,7 +312,7 @@ namespace UnionMallSync.TORSALIA
                                     String intros = Tools.Instance.Analysis((string)descModulelist[i]["intros"]);
                                     String moduleId = Tools.Instance.Analysis(((Object)descModulelist[i]["moduleId"]).ToString());
                                     String moduleName = Tools.Instance.Analysis((string)descModulelist[i]["moduleName"]);
-                                    String required = Tools.Instance.Analysis(((Object)descModulelist[i]["required"]).ToString());
+                                    String required = Tools.Instance.Analysis(((Object)descModulelist[i]["required"]).ToString().ToLowerInvariant());
                                     String tplUrls = Tools.Instance.Analysis((string)descModulelist[i]["tplUrls"]);
                                     String type = Tools.Instance.Analysis((string)descModulelist[i]["type"]);
                                     // Module names not listed in the switch get only this
@@ -333,14 +333,14 @@ namespace UnionMallSync.TORSALIA
                                             // The JSON below is built by string concatenation, so
                                             // double quotes in the HTML have to be escaped here or
                                             // the DescModules string would not parse.
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "产品介绍":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                              styleID,
                                              defaultColr,
                                              UMTools.taobaoDescModules.lxc.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "商品实拍":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
@@ -352,7 +352,7 @@ namespace UnionMallSync.TORSALIA
                                                defaultColr,
                                                UMTools.taobaoDescModules.color.ToString());
 
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "商品展示图":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
@@ -364,77 +364,77 @@ namespace UnionMallSync.TORSALIA
                                                defaultColr,
                                                UMTools.taobaoDescModules.color.ToString());
 
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "商品尺码表":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.size.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "尺码说明":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.size.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "商家说明":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.lxc.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "相关推荐":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.you_like.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "搭配推荐":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.you_like.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "尺寸及试穿":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.size.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "产品图":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.color.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "细节图":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.zoom.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "模特效果图":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.jiaju.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         case "自定义":
                                             content = ws.GetHtmltaobaobykey(TORSALIASetting.UNION_MALL_ID,
                                            styleID,
                                            defaultColr,
                                            UMTools.taobaoDescModules.intro.ToString());
-                                            content = content.Replace("\"", "\\\"");//替换掉双引号
+                                            content = EscapeJsonText(content);//替换掉双引号
                                             break;
                                         default:
                                             content = lastModule;
@@ -843,6 +843,12 @@ namespace UnionMallSync.TORSALIA
                 ret = ex.Message;
             }
             return ret;
+        }
+
+        private static string EscapeJsonText(string text)
+        {
+            string quoted = Newtonsoft.Json.JsonConvert.ToString(text);
+            return quoted.Substring(1, quoted.Length - 2);
         }
     }
 }
