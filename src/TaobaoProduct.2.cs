@@ -179,67 +179,67 @@ namespace UnionMallSync
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Uinfo.ToString());
                                             // Quotes are escaped because the content is spliced
                                             // into the hand-built JSON text below.
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "产品介绍"://Uinfo
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Uinfo.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品实拍"://Uimg
                                             // Photo modules join two blocks, the Uimg part
                                             // followed by the Upic part.
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Uimg.ToString());//第一部分
                                             content += mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Upic.ToString());//第二部分
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品展示图":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Uimg.ToString());//第一部分
                                             content += mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Upic.ToString());//第二部分
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商品尺码表":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Ufit.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "尺码说明":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Ufit.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "商家说明":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Uinfo.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "相关推荐":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Upm.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "促销专区":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Upm.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "搭配推荐":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Upm.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "尺寸及试穿":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Ufit.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "产品图":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Upic.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "细节图":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Uim2.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "模特效果图":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Uimg.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         case "自定义":
                                             content = mw.GetHtmltaobaobykey(TaobaoSetting.UNION_MALL_ID, styleID, defaultColName, UMTools.taobaoDescModules.Usys.ToString());
-                                            content = content.Replace("\"", "\\\"");
+                                            content = EscapeJsonText(content);
                                             break;
                                         default:
                                             content = "";
@@ -821,5 +821,11 @@ namespace UnionMallSync
 
 
 
+
+        private static string EscapeJsonText(string text)
+        {
+            string quoted = Newtonsoft.Json.JsonConvert.ToString(text);
+            return quoted.Substring(1, quoted.Length - 2);
+        }
     }
 }
