@@ -364,7 +364,7 @@ namespace UnionMallSync.TBC2C
                             // runtime reports a null reference with this exact wording. It then
                             // waits 30 seconds and resends the same request through the fallback
                             // client instead of failing outright.
-                            if (e.Message.Contains("未将对象引用设置到对象的实例"))
+                            if (e.Message.Contains("未将对象引用设置到对象的实例") && request.NumIid.HasValue)
                             {
                                 Thread.Sleep(30000);//线程30秒
                                 ItemUpdateResponse rsp2 = TaobaoClient.Instance.SyncClient.ItemUpdateExecute2(request.NumIid.Value, request.Title, request.Price, request.SkuQuantities, request.SkuPrices, request.SkuPrices, request.SkuOuterIds, request.Props, request.InputStr, request.InputPids, request.PropertyAlias, request.ChangeProp, request.Desc, "", request.IsOffline, Freight_Payer.empty, Approve_Status.ALL, 0, request.SellPoint, request.DescModules, request.Barcode, request.SkuBarcode, 0, "", "", 7, request.SellerCids, Stuff_Status.EMPTY, request.LocationState, request.LocationCity, TBC2CSetting.UNION_MALL_NAME);
