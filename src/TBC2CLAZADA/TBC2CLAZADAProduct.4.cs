@@ -519,9 +519,9 @@ namespace UnionMallSync.TBC2CLAZADA
                             if (!errmsg.Contains(ex.Message))
                                 errmsg += ex.Message + " ";
                             // This is the .NET Chinese text for a NullReferenceException. Only
-                            // that case waits 30 s and resends req through the sync client. If
-                            // req.NumIid was never set, the .Value here throws out of the method.
-                            if (ex.Message.Contains("未将对象引用设置到对象的实例"))
+                            // that case waits 30 s and resends req through the sync client, once
+                            // req.NumIid is set.
+                            if (ex.Message.Contains("未将对象引用设置到对象的实例") && req.NumIid.HasValue)
                             {
                                 Thread.Sleep(30000);
                                 var rsp = TaobaoClient.Instance.SyncClient.ItemUpdateExecute2(req.NumIid.Value, req.Title, req.Price, req.SkuQuantities, req.SkuPrices, req.SkuPrices, req.SkuOuterIds, req.Props, req.InputStr, req.InputPids, req.PropertyAlias, req.ChangeProp, req.Desc, "", req.IsOffline, Freight_Payer.empty, Approve_Status.ALL, 0L, req.SellPoint, req.DescModules, req.Barcode, req.SkuBarcode, 0L, "", "", 7, req.SellerCids, Stuff_Status.EMPTY, req.LocationState, req.LocationCity, TBC2CLAZADASetting.UNION_MALL_NAME);
