@@ -480,7 +480,7 @@ namespace UnionMallSync.TALRIBEX
                             // A null-reference exception, matched by its Chinese runtime message
                             // text, triggers a single retry of the same request after 30 seconds.
                             // Any other exception only mails the details.
-                            if (ex.Message.Contains("未将对象引用设置到对象的实例"))
+                            if (ex.Message.Contains("未将对象引用设置到对象的实例") && req.NumIid.HasValue)
                             {
                                 System.Threading.Thread.Sleep(30000);
 
