@@ -570,7 +570,7 @@ namespace UnionMallSync.TORSALIA
                             // The retry is made only when the exception message is the .NET
                             // null-reference text. It waits 30 seconds and sends the same request
                             // once more.
-                            if (ex.Message.Contains("未将对象引用设置到对象的实例"))
+                            if (ex.Message.Contains("未将对象引用设置到对象的实例") && req.NumIid.HasValue)
                             {
                                 System.Threading.Thread.Sleep(30000);
                                 Top.Api.Response.ItemUpdateResponse rsp = TaobaoClient.Instance.SyncClient.ItemUpdateExecute2(req.NumIid.Value
