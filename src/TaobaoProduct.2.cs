@@ -394,10 +394,8 @@ namespace UnionMallSync
                             // Chinese, leads to a retry. After a 30-second pause the same update
                             // is sent once more, using whatever fields were set before the
                             // exception.
-                            if (exp.Message.Contains("未将对象引用设置到对象的实例")) {
+                            if (exp.Message.Contains("未将对象引用设置到对象的实例") && itemUpdateItem.NumIid.HasValue) {
                                 System.Threading.Thread.Sleep(30000);
-                                // If the exception happened before NumIid was assigned, this call
-                                // throws again, and the exception leaves the method.
                                 var itemUpdateResponse =
                                 TaobaoClient.Instance.SyncClient.ItemUpdateExecute2(
                                     itemUpdateItem.NumIid.Value,
