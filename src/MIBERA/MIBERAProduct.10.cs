@@ -241,7 +241,7 @@ namespace UnionMallSync.MIBERA
                             Log("Taobao SkuUpdate error msg:" + rs_Invy.ErrMsg + "; error code: " + rs_Invy.ErrCode, "F");
                             // The same sub-error text is appended to errmsg only once, however
                             // many attempts or SKUs hit it.
-                            if (!errmsg.Contains(rs_Invy.SubErrMsg))
+                            if (rs_Invy.SubErrMsg != null && !errmsg.Contains(rs_Invy.SubErrMsg))
                                 errmsg += OuterID + " SkuUpdate " + rs_Invy.SubErrMsg + " ";
                             UMProductBLL.Instance.SaveInvyLog(MIBERASetting.UNION_MALL_CHANNELID, OuterID, Timestamp, int.Parse(Invy.ToString()), "F", "Taobao SkuUpdate error msg:" + rs_Invy.ErrMsg + "; error code: " + rs_Invy.ErrCode);
 
