@@ -52,7 +52,7 @@ namespace UnionMallSync.MIBERA
                     Log("Taobao GetSku error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // A sub-error text already in errmsg is not appended again, so repeated
                     // failures in one run do not grow the message.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
                     // The alert mail goes out only when the SendEmailStat app setting is exactly
                     // "Y"; any other value or a missing key skips it.
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
