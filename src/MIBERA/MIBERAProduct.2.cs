@@ -150,7 +150,7 @@ namespace UnionMallSync.MIBERA
                     if (response.IsError)
                     {
                         Log("Taobao ItemImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg == null ? string.Empty : response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg == null ? string.Empty : response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder sbEmail = new StringBuilder();
@@ -213,7 +213,7 @@ namespace UnionMallSync.MIBERA
                     if (rsp.IsError)
                     {
                         Log("Taobao ItemImangeUpload error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder sbEmail = new StringBuilder();
@@ -311,7 +311,7 @@ namespace UnionMallSync.MIBERA
                     if (rsp.IsError)
                     {
                         Log("Taobao GetOnSaleItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder sbEmail = new StringBuilder();
@@ -386,7 +386,7 @@ namespace UnionMallSync.MIBERA
                     if (rsp.IsError)
                     {
                         Log("Taobao GetInventoryItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder sbEmail = new StringBuilder();
@@ -578,7 +578,7 @@ namespace UnionMallSync.MIBERA
                 if (rsp.IsError)
                 {
                     Log("Taobao SkuImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder sbEmail = new StringBuilder();
