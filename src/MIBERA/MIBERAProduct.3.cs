@@ -92,7 +92,7 @@ namespace UnionMallSync.MIBERA
                         {
                             // errmsg collects distinct messages separated by spaces. A message
                             // already contained in it is not appended again.
-                            if (!errmsg.Contains(rsp.SubErrMsg))
+                            if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                             {
                                 errmsg += rsp.SubErrMsg + " ";
                             }
@@ -471,7 +471,7 @@ namespace UnionMallSync.MIBERA
                                 {
                                     // errmsg prefers the detailed sub-message and falls back to
                                     // the top-level message.
-                                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                                 }
                                 else
                                 {
