@@ -293,7 +293,7 @@ namespace UnionMallSync.MIBERA
                 {
                     Log("Taobao SkuFreeShip error msg:" + reqd.ErrMsg + "; error code: " + reqd.ErrCode, "F");
 
-                    if (!errmsg.Contains(reqd.SubErrMsg))
+                    if (reqd.SubErrMsg != null && !errmsg.Contains(reqd.SubErrMsg))
                         errmsg = errmsg + reqd.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
@@ -708,7 +708,7 @@ namespace UnionMallSync.MIBERA
                 {
                     Log("Taobao itemDelisting error msg:" + reqd.ErrMsg + "; error code: " + reqd.ErrCode, "F");
 
-                    if (!errmsg.Contains(reqd.SubErrMsg))
+                    if (reqd.SubErrMsg != null && !errmsg.Contains(reqd.SubErrMsg))
                         errmsg = errmsg + reqd.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
