@@ -39,7 +39,7 @@ namespace UnionMallSync.MIBERA
 
                     // Appends the sub-error only if errmsg does not already contain it, so
                     // repeated failures across items do not pile up the same text.
-                    if(!errmsg.Contains(rsp.SubErrMsg))
+                    if(rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                       errmsg = errmsg + rsp.SubErrMsg + " ";
 
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
