@@ -258,7 +258,7 @@ namespace UnionMallSync.MIBERA
 
                         // errmsg collects messages across steps, and each text is added only once.
                         // errmsg must not be null, because Contains is called on it.
-                        if (!errmsg.Contains(rspProductAdd.SubErrMsg))
+                        if (rspProductAdd.SubErrMsg != null && !errmsg.Contains(rspProductAdd.SubErrMsg))
                             errmsg = errmsg + rspProductAdd.SubErrMsg + " ";
 
                         if (errmsg.Contains("已有产品ID"))
@@ -350,7 +350,7 @@ namespace UnionMallSync.MIBERA
                         {
                             Log("Taobao ItemAdd error msg:" + rspProductAdd.ErrMsg + "; error code: " + rspProductAdd.ErrCode, "F");
 
-                            if (!errmsg.Contains(rspProductAdd.SubErrMsg))
+                            if (rspProductAdd.SubErrMsg != null && !errmsg.Contains(rspProductAdd.SubErrMsg))
                                 errmsg = errmsg + rspProductAdd.SubErrMsg + " ";
 
                             if (errmsg.Contains("已有产品ID"))
@@ -547,7 +547,7 @@ namespace UnionMallSync.MIBERA
                         Log("Taobao ItemAdd error msg:" + rspItemAdd.ErrMsg + "; error code: " + rspItemAdd.ErrCode, "F");
 
 
-                        if (!errmsg.Contains(rspItemAdd.SubErrMsg))
+                        if (rspItemAdd.SubErrMsg != null && !errmsg.Contains(rspItemAdd.SubErrMsg))
                             errmsg = errmsg + rspItemAdd.SubErrMsg + " ";
 
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -661,7 +661,7 @@ namespace UnionMallSync.MIBERA
                         {
                             Log("Taobao ItemAdd error msg:" + rspProductAdd.ErrMsg + "; error code: " + rspProductAdd.ErrCode, "F");
 
-                            if (!errmsg.Contains(rspProductAdd.SubErrMsg))
+                            if (rspProductAdd.SubErrMsg != null && !errmsg.Contains(rspProductAdd.SubErrMsg))
                                 errmsg = errmsg + rspProductAdd.SubErrMsg + " ";
                         }
                     }
