@@ -72,7 +72,7 @@ namespace UnionMallSync.MIBERA
                                 {
                                     // Sub-error text is preferred. A message already collected is
                                     // not appended twice.
-                                    if (!errmsg.Contains(response.SubErrMsg))
+                                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                                         errmsg = errmsg + response.SubErrMsg + " ";
                                 }
                                 else
@@ -220,7 +220,7 @@ namespace UnionMallSync.MIBERA
                     Log("Taobao SkuAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // errmsg entries are prefixed with the SKU outer id so that several failed
                     // adds can be told apart.
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         errmsg = errmsg + OuterID + " SkuAdd " + response.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
@@ -676,7 +676,7 @@ namespace UnionMallSync.MIBERA
                 ItemSkuUpdateResponse response = TaobaoClient.Instance.SyncClient.ItemSkuUpdateExecute(skuUpdate, MIBERASetting.UNION_MALL_NAME, MIBERASetting.TOP_INTERFACE_URL, MIBERASetting.APP_KEY, TaobaoSetting.GetSecretBySQL(MIBERASetting.UNION_MALL_ID), TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
                 if (response.IsError)
                 {
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         errmsg = errmsg + response.SubErrMsg + " ";
 
                     // m starts at 0 and is only raised inside this block, so at most one mail is
