@@ -408,7 +408,7 @@ namespace UnionMallSync.MIBERA
                         ItemsCustomGetResponse resp = TaobaoClient.Instance.SyncClient.ItemsCustomGetExecute2(req, MIBERASetting.UNION_MALL_NAME);
                         if (resp.IsError) {
                             Log("Taobao GetSearchItem error msg:" + resp.ErrMsg + "; error code: " + resp.ErrCode, "F");
-                            if (!errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
+                            if (resp.SubErrMsg != null && !errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y") {
                                 StringBuilder sbBody = new StringBuilder();
                                 sbBody.AppendLine("<span>MIBERA 运行GetSearchItem方法时出错:");
@@ -442,7 +442,7 @@ namespace UnionMallSync.MIBERA
                                 ItemSellerGetResponse respitem = TaobaoClient.Instance.SyncClient.ItemSellerGetExecute(reqitem, MIBERASetting.UNION_MALL_NAME);
                                 if (respitem.IsError) {
                                     Log("Taobao GetSearchItem error msg:" + respitem.ErrMsg + "; error code: " + respitem.ErrCode, "F");
-                                    if (!errmsg.Contains(respitem.SubErrMsg)) errmsg = errmsg + respitem.SubErrMsg + " ";
+                                    if (respitem.SubErrMsg != null && !errmsg.Contains(respitem.SubErrMsg)) errmsg = errmsg + respitem.SubErrMsg + " ";
                                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y") {
                                         StringBuilder sbBody = new StringBuilder();
                                         sbBody.AppendLine("<span>MIBERA 运行GetSearchItem方法时出错:");
@@ -532,7 +532,7 @@ namespace UnionMallSync.MIBERA
                                 ItemSellerGetResponse respitem = TaobaoClient.Instance.SyncClient.ItemSellerGetExecute(reqitem, MIBERASetting.UNION_MALL_NAME);
                                 if (respitem.IsError) {
                                     Log("Taobao GetSearchItem error msg:" + respitem.ErrMsg + "; error code: " + respitem.ErrCode, "F");
-                                    if (!errmsg.Contains(respitem.SubErrMsg)) errmsg = errmsg + respitem.SubErrMsg + " ";
+                                    if (respitem.SubErrMsg != null && !errmsg.Contains(respitem.SubErrMsg)) errmsg = errmsg + respitem.SubErrMsg + " ";
                                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y") {
                                         StringBuilder sbBody = new StringBuilder();
                                         sbBody.AppendLine("<span>MIBERA 运行ItemSellerGetResponse时出错:");
