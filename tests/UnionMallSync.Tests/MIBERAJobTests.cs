@@ -314,6 +314,25 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { style.Substring(0, 8) + ",EULA/尤娜" }, Sent(run, "ItemUpdateExecute2", "InputStr"));
         }
 
+        // The item has the style's property 20 with another value, and a property 20000 whose pid holds "20".
+        [Fact]
+        public void UpdateCategoryReplacesOnlyTheEntryOfTheStylesPropertyInTheItemsProps()
+        {
+            string style = NewCode("S", 10), cid = "16";
+            long iid = TitledItem(style, NewID("T恤"));
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"cid\":16,\"price\":\"99.00\",\"props\":\"20000:1;20:5\",\"item_imgs\":{\"item_img\":[{\"id\":1}]}}"));
+            Exec("insert into um_category (site, categoryid, categoryname) select 'MIBERA', @c, 'T恤' where not exists (select 1 from um_category where site = 'MIBERA' and categoryid = @c and categorytype = 0)", "@c", cid);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('MIBERA', @s, @c)", "@s", style, "@c", cid);
+            Exec("insert into um_styleproperty (site, styleid, propertyid, optionid) values ('MIBERA', @s, '20', '300')", "@s", style);
+            Answer(SyncHost, "/UnionMallSync/MALLHTML/WS", "GetTaoBaoSuggestStyles", Soap("<GetTaoBaoSuggestStylesResponse xmlns=\"http://tempuri.org/\"><GetTaoBaoSuggestStylesResult></GetTaoBaoSuggestStylesResult></GetTaoBaoSuggestStylesResponse>"));
+            Sync("ItemUpdateExecute2", new ItemUpdateResponse());
+
+            JobRun run = RunWithColourPhotos("MIBERA", "UpdateCategory", style, style);
+
+            Ok(run);
+            Assert.Equal(new[] { "20000:1", "20:300" }, Sent(run, "ItemUpdateExecute2", "Props").Single().Split(';').Where(e => e.StartsWith("20")));
+        }
+
         [Fact]
         public void UploadProductAddsTheProductAndThenTheItemOfTheStyleWithItsMainPhoto()
         {
