@@ -574,8 +574,7 @@ using VirtualWare;
             pricte = pricte.Replace(".00", "");
             desc = UnionMallBll.UMProductBLL.Instance.GetStyleDesc(styleID.Substring(0, 11));
             // maxPrice starts at the style price in cents and is raised below to the highest SKU
-            // price of each colour. It is never reset between colours, so a later colour can
-            // inherit an earlier colour's higher price.
+            // price of each colour. It is reset to the style price for each colour.
             maxPrice = int.Parse((UnionMallBll.UMProductBLL.Instance.GetstylePrice(PaipaiSetting.UNION_MALL_ID, styleID.Substring(0, 11)) * 100).ToString("f0"));
             attr = UnionMallBll.UMPropertyBLL.Instance.GetPaiPaiProductProps(PaipaiSetting.UNION_MALL_ID, styleID.Substring(0, 11));
             // Extra attribute fragments are appended per default category. Each fragment ends in
@@ -644,6 +643,7 @@ using VirtualWare;
                 {
                     var product = new PPITEM();
                     string colorSizeString = string.Empty;
+                    maxPrice = int.Parse((UnionMallBll.UMProductBLL.Instance.GetstylePrice(PaipaiSetting.UNION_MALL_ID, styleID.Substring(0, 11)) * 100).ToString("f0"));
                     string backOrderDate = UnionMallBll.UMProductBLL.Instance.GetStyleBackOrderDate(styleID.Substring(0, 11));
                     // The title is empty in this variant, so only the last brand branch below can
                     // match.
@@ -1040,7 +1040,7 @@ using VirtualWare;
             if (metclass == "20571")
                 attr += "2c74:8|37:42^37:SELBEVO|";
             if (metclass == "243731")
-                attr += "51f:1|8ca3:1";
+                attr += "51f:1|8ca3:1|";
             attr += "31:1|30:800|37:1b|30:200000|";
             attr += "794d:26|";
             List<UmSkun> jsonlist = UnionMallBll.UMProductBLL.Instance.GetStyleWSInvy(styleID.Substring(0, 11), PaipaiSetting.UNION_MALL_ID, 2);
@@ -1163,7 +1163,7 @@ using VirtualWare;
             if (metclass == "20571")
                 attr += "2c74:8|";
             if (metclass == "243731")
-                attr += "51f:1|8ca3:1";
+                attr += "51f:1|8ca3:1|";
             attr += "31:1|30:800|37:1b|30:200000|";
             attr += "794d:26|";
             List<UmSkun> jsonlist = UnionMallBll.UMProductBLL.Instance.GetStyleWSInvy(styleID.Substring(0, 11), PaipaiSetting.UNION_MALL_ID, 2);
@@ -1255,7 +1255,7 @@ using VirtualWare;
             if (metclass == "20571")
                 attr += "2c74:8|";
             if (metclass == "243731")
-                attr += "51f:1|8ca3:1";
+                attr += "51f:1|8ca3:1|";
             attr += "31:1|30:800|37:1b|30:200000|";
             attr += "794d:26|";
             List<UmSkun> jsonlist = UnionMallBll.UMProductBLL.Instance.GetStyleWSInvy(styleID.Substring(0, 11), PaipaiSetting.UNION_MALL_ID, 2);
@@ -1404,6 +1404,7 @@ using VirtualWare;
                             title = UnionMallBll.UMProductBLL.Instance.GetStyleTitleHead(styleID.Substring(0, 11)) + UnionMallBll.UMProductBLL.Instance.GetStyleName(styleID.Substring(0, 11)) + " " + styleID.Substring(0, 8);
                         }
                     }
+                    maxPrice = int.Parse((UnionMallBll.UMProductBLL.Instance.GetstylePrice(PaipaiSetting.UNION_MALL_ID, styleID.Substring(0, 11)) * 100).ToString("f0"));
                     string backOrderDate = UnionMallBll.UMProductBLL.Instance.GetStyleBackOrderDate(styleID.Substring(0, 11));
                     title = Tools.Instance.GetTitle(PaipaiSetting.UNION_MALL_ID, title, pricte.Substring(0, pricte.Length - 2), (maxPrice / 100).ToString(), backOrderDate, styleID.Substring(0, 11));
                     product.name = title;
