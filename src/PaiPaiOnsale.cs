@@ -96,9 +96,8 @@ namespace UnionMallSync
                     {
                         string style = string.Empty, item = string.Empty, itemstates = string.Empty;
                         style = Tools.Instance.Analysis(jar[i]["itemLocalCode"].ToString());
-                        // The "GIO-" prefix is removed so the code matches the itemLocalCode that
-                        // getItem looks up.
-                        style = style.Replace("GIO-", "");
+                        // The local code is kept as listed, with its "GIO-" prefix, so getItem
+                        // finds the item.
                         item = Tools.Instance.Analysis(jar[i]["itemCode"].ToString());
                         itemstates = Tools.Instance.Analysis(jar[i]["itemState"].ToString());
                         // Only items currently for sale have their stock saved. Every other item

@@ -108,7 +108,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("Paipai", "OnSale", "GetOnSaleInvy", "x");
 
             Assert.Equal("Y", run.Status);
-            Assert.Contains("itemLocalCode=" + style, Sent(run, "/item/getItem.xhtml").Single());
+            Assert.Contains("itemLocalCode=GIO-" + style, Sent(run, "/item/getItem.xhtml").Single());
             Assert.Equal(new object[] { sku, 7, "Y" }, Rows("select skuid, quantity, status from um_onsaleinvy where channel = '2'").Rows.Cast<DataRow>().Single().ItemArray);
         }
 
