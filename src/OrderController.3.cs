@@ -561,7 +561,7 @@ namespace UnionMallSync
                 //拉单修改
                 if (item.committion != 0)
                 {
-                    if (site == "VJIA" && item.committion != 28)
+                    if (site == "VJIA" && item.committion != 28 && item.skun.Length >= 11)
                     {
                         string aa = Tiger.EShop.BusinessLogic.SalesTransactionLogicManager.Instance.GenPromotion("CID01", item.skun.Substring(0, 11), item.committion);
                         item.promotionID = aa.Trim();
