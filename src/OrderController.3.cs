@@ -714,7 +714,7 @@ namespace UnionMallSync
             if (slend == null)
             {
                 //编码规则
-                if (System.Text.RegularExpressions.Regex.IsMatch(sSinv, @"^[A-Z]{2}[0-9]{9}[A-Z]{2}$|[0-9]{13}") && sSinv.Length == 13 && sSinv.Substring(0, 4) != "1900")
+                if (System.Text.RegularExpressions.Regex.IsMatch(sSinv, @"^[A-Z]{2}[0-9]{9}[A-Z]{2}$|[0-9]{13}") && sSinv.Length == 13 && sSinv.Substring(0, 4) != "1900" && sSinv.Substring(0, 4) != "1201")
                 {
                     return "EMS";
                 }
