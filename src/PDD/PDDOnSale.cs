@@ -15,6 +15,8 @@ namespace UnionMallSync.PDD
             Resp = PDDAPI.Instance.ItemsSearchOnsale();
             foreach (Response res in Resp)
             {
+                if (res.IsError)
+                    continue;
                 JObject htJson_item_detail = (JObject)JObject.Parse(res.JsonResponse)["goods_list_get_response"];
                 JArray arrkey = (JArray)htJson_item_detail["goods_list"];
 
