@@ -312,9 +312,8 @@ namespace UnionMallSync
                         // The buyer number becomes an email-style id by adding "@qq.com".
                         order.buyer_uin = item.SelectSingleNode("buyerUin").InnerText.Trim() + "@qq.com";
                         XmlNode node = item.SelectSingleNode("freight");
-                        // Freight arrives in cents. The value goes through int division, so 1250
-                        // becomes 12.
-                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = Convert.ToInt32(node.InnerText.Trim()) / 100;
+                        // Freight arrives in cents. Example: 1250 becomes 12.50.
+                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = decimal.Parse(node.InnerText.Trim()) / (decimal)100;
                         else order.freight = 0;
                         XmlNode total_Cash = item.SelectSingleNode("totalCash");
                         // totalCash arrives in cents. Example: 12345 becomes 123.45. An empty
@@ -357,7 +356,7 @@ namespace UnionMallSync
                         order.buyer_name = item.SelectSingleNode("buyerName").InnerText.Trim();
                         order.buyer_uin = item.SelectSingleNode("buyerUin").InnerText.Trim() + "@qq.com";
                         XmlNode node = item.SelectSingleNode("freight");
-                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = Convert.ToInt32(node.InnerText.Trim()) / 100;
+                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = decimal.Parse(node.InnerText.Trim()) / (decimal)100;
                         else order.freight = 0;
                         XmlNode total_Cash = item.SelectSingleNode("totalCash");
                         if (!string.IsNullOrEmpty(total_Cash.InnerText)) order.totalCash = decimal.Parse(total_Cash.InnerText.Trim()) / (decimal)100;
