@@ -230,6 +230,41 @@ namespace UnionMallSync.Tests
             Assert.Equal("自动发货成功!", Scalar("select olrmrk from esordl where oltxnt = @id", "@id", id));
         }
 
+        // A MOMO confirmation's resultInfo: one confirmed (1) or one failed (0); store pickups also carry the repeats.
+        private static string Confirmed(int ok)
+        {
+            return "{\"resultInfo\":{" + string.Join(",", "undoCnt,undoList,confirmOkCnt,confirmOkList,confirmFailCnt,confirmFailList,confirmRepeatCnt,confirmRepeatList,saveMsgOkCnt,saveMsgFailCnt,saveMsgFailList,addCounselOkCnt,addCounselFailCnt,addCounselFailList,setZeroOkCnt,setZeroFailCnt,setZeroFailList"
+                .Split(',').Select(k => "\"" + k + "\":\"" + (k == "confirmOkCnt" ? ok.ToString() : "") + "\"")) + "}}";
+        }
+
+        // An ERP order of a MOMO deal shipped under TRK1 by the carrier code, with its MOMO order number (SLENO) and one item.
+        private static string ShippedOrder(string deal, string carrier, bool storePickup)
+        {
+            string id = NewCode("GIOTW", 9);
+            Exec("insert into esordh (ohtxnt, ohstat, ohcdat, ohtinv) values (@id, 'V', now(), 'TRK1')", "@id", id);
+            Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'CREFE', @d), (@id, 'CFROM', 'MOMO'), (@id, 'SLEND', @c), (@id, 'SLENO', @d)", "@id", id, "@d", deal, "@c", carrier);
+            if (storePickup)
+                Exec("insert into esordi (oitxnt, oiprop, oivalu) values (@id, 'CATCH', 'Y')", "@id", id);
+            Exec("insert into um_suborder (eshopid, dealcode, subcode, site) values (@id, @d, @d || '-001-001-001', 'MOMO')", "@id", id, "@d", deal);
+            return id;
+        }
+
+        [Fact]
+        public void MomoOrderCompleteFindsAnAnyStorePickupByItsMomoNumberAndReportsItsFailedConfirmation()
+        {
+            // Unsent only in the any-store (false) pickup query; MOMO then refuses the pickup confirmation.
+            string deal = "20261201" + new Random().Next(100000, 999999), id = ShippedOrder(deal, "ZJB", true);
+            Answer(Scm, Orders, "_", List(), List(), List(OrderRow(deal + "-001-001-001", "X", 1, 85, true)), Confirmed(0));
+
+            JobRun run = Run("MOMO", "Order", "Complete", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(deal, (string)Sent(Momo(run, "unsendCompanyQuery").Single())["company_orderNo"]);
+            Assert.Equal(new[] { deal, deal }, Momo(run, "unsendStoresQuery").Select(c => (string)Sent(c)["stores_orderNo"]));
+            Assert.Equal(deal + "-001-001-001", (string)Sent(Momo(run, "unsendStoresFinish").Single())["completeOrderNo"]);
+            Assert.Contains(run.Log, l => l.Contains("MOMO超取确认失败:" + deal + "-001-001-001") && l.EndsWith("|R"));
+        }
+
         [Fact]
         public void MomoCategoryDownloadWalksTheFixedTopCategoryFourLevelsDown()
         {
