@@ -266,6 +266,32 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void MomoOrderCompleteSendsNoUnknownCarrierAndRetriesARefusedDelivery()
+        {
+            // An unknown carrier code: nothing is confirmed at MOMO, and the order is tried again.
+            string deal = "20261201" + new Random().Next(100000, 999999), id = ShippedOrder(deal, "XYZ", false);
+            Answer(Scm, Orders, "_", List(OrderRow(deal + "-001-001-001", "X", 1, 85)), List(), List(), Confirmed(1));
+
+            JobRun run = Run("MOMO", "Order", "Complete", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(Momo(run, "unsendCompanyConfirm"));
+            Assert.Contains(run.Log, l => l.Contains("没有快递公司") && l.EndsWith("|R"));
+
+            // A known carrier that MOMO refuses: the order is tried again, not logged as shipped.
+            deal = "20261201" + new Random().Next(100000, 999999);
+            id = ShippedOrder(deal, "ZJB", false);
+            Answer(Scm, Orders, "_", List(OrderRow(deal + "-001-001-001", "X", 1, 85)), List(), List(), Confirmed(0));
+
+            run = Run("MOMO", "Order", "Complete", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Single(Momo(run, "unsendCompanyConfirm"));
+            Assert.Contains(run.Log, l => l.Contains("MOMO配送确认失败:" + deal + "-001-001-001") && l.EndsWith("|R"));
+            Assert.DoesNotContain("自动发货成功!", Rows("select olrmrk from esordl where oltxnt = @id", "@id", id).Rows.Cast<DataRow>().Select(r => (string)r[0]));
+        }
+
+        [Fact]
         public void MomoCategoryDownloadWalksTheFixedTopCategoryFourLevelsDown()
         {
             Func<string, string, string> cat = (a, b) => "{\"dataList\":[{\"displayYn\":\"Y\",\"categoryName\":\"c\",\"categoryCode\":\"" + a + "\"}"
