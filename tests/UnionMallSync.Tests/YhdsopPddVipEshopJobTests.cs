@@ -375,6 +375,20 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Mails, m => m.StartsWith("PDD 退款订单" + deal));
         }
 
+        [Fact]
+        public void DownloadSavesTheNextOrderWhenOneOrdersDetailLacksAField()
+        {
+            string bad = NewID("26", 14), deal = NewID("26", 14), skun = Style(5) + "0101";
+            Pdd("{\"order_sn_list_get_response\":{\"total_count\":2,\"order_sn_list\":[{\"order_sn\":\"" + bad + "\"},{\"order_sn\":\"" + deal + "\"}]}}",
+                PddOrder(bad, skun).Replace("\"pay_amount\":\"190.00\",", ""), PddOrder(deal, skun), "{\"refund_increment_get_response\":{\"total_count\":0,\"refund_list\":[]}}");
+
+            JobRun run = Run("PDD", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Null(Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", bad));
+            Assert.NotNull(Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+        }
+
         // An ERP order of the shop for the PDD order, shipped under the tracking number by the express given.
         private static string ErpOrder(string deal, string stat, string tinv, string express)
         {
