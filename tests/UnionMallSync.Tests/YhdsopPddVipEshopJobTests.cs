@@ -389,6 +389,19 @@ namespace UnionMallSync.Tests
             Assert.NotNull(Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
         }
 
+        [Fact]
+        public void DownLoadOrderDetailSavesAnOrderOfAnUnknownCityWithoutTown()
+        {
+            string deal = NewID("26", 14), skun = Style(5) + "0101";
+            Pdd(PddOrder(deal, skun).Replace("\"town\":\"黄浦区\",", "").Replace("\"province\":\"上海市\",\"city\":\"上海市\"", "\"province\":\"某某省\",\"city\":\"某某市\""));
+
+            JobRun run = Run("PDD", "Order", "DownLoadOrderDetail", deal);
+
+            Assert.Equal("Y", run.Status);
+            string id = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal);
+            Assert.Equal(new object[] { skun, 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+        }
+
         // An ERP order of the shop for the PDD order, shipped under the tracking number by the express given.
         private static string ErpOrder(string deal, string stat, string tinv, string express)
         {
