@@ -390,6 +390,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownloadSavesTheOrdersOfTheFirstPageWhenALaterPageKeepsFailing()
+        {
+            // 150 orders to ship: page 1 lists one of them, page 2 fails on all five attempts.
+            string deal = NewID("26", 14), skun = Style(5) + "0101", failed = "{\"error_response\":{\"error_code\":70031,\"error_msg\":\"系统繁忙\"}}";
+            Pdd("{\"order_sn_list_get_response\":{\"total_count\":150,\"order_sn_list\":[{\"order_sn\":\"" + deal + "\"}]}}", failed, failed, failed, failed, failed,
+                PddOrder(deal, skun), "{\"refund_increment_get_response\":{\"total_count\":0,\"refund_list\":[]}}");
+
+            JobRun run = Run("PDD", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.NotNull(Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal));
+        }
+
+        [Fact]
         public void DownLoadOrderDetailSavesAnOrderOfAnUnknownCityWithoutTown()
         {
             string deal = NewID("26", 14), skun = Style(5) + "0101";
