@@ -142,9 +142,9 @@ namespace UnionMallSync.Tests
         }
 
         // The detail of a deal in a state: one line of the SKU, two at 89.00, paid 168.00 with a 10.0 voucher.
-        private static void Detail(string state, string sku)
+        private static void Detail(string state, string sku, string freight = "1000")
         {
-            Paipai("/deal/getDealDetail.xhtml", "<Response><errorCode>0</errorCode><buyerName>买家</buyerName><buyerUin>10001</buyerUin><freight>1000</freight>"
+            Paipai("/deal/getDealDetail.xhtml", "<Response><errorCode>0</errorCode><buyerName>买家</buyerName><buyerUin>10001</buyerUin><freight>" + freight + "</freight>"
                 + "<createTime>2026-12-01 10:00:00</createTime><dealState>" + state + "</dealState><buyerRemark>快点</buyerRemark><dealNote></dealNote>"
                 + "<dealPayTypeDesc>微信支付</dealPayTypeDesc><payTime>2026-12-01 10:05:00</payTime><whoPayShippingfee>1</whoPayShippingfee>"
                 + "<receiverAddress>广东省 深圳市 南山区 科技路1号</receiverAddress><receiverMobile>13800000000</receiverMobile><receiverName>张三</receiverName>"
@@ -176,6 +176,22 @@ namespace UnionMallSync.Tests
             Assert.Equal("PAIPAI", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CFROM'", "@id", id));
             Assert.Contains("dealCode=" + deal, Sent(run, "/deal/sellerSignDealPreparing.xhtml").Single());
             Assert.Contains("dealState=DS_WAIT_BUYER_PAY", Sent(run, "/deal/sellerSearchDealList.xhtml").Last());
+        }
+
+        [Fact]
+        public void DownloadKeepsTheCentsOfTheFreight()
+        {
+            string deal = NewCode("D", 12), sku = NewCode("A", 14);
+            Exec("insert into um_style (style, oriprice) values (@s, 99)", "@s", sku.Substring(0, 11));
+            Exec("insert into esskun (skskun, skstyl, skcolr, sksize, skstat) values (@k, @s, @c, @z, 'A')", "@k", sku, "@s", sku.Substring(0, 11), "@c", sku.Substring(11, 2), "@z", sku.Substring(13, 2));
+            Deals(deal);
+            Detail("DS_WAIT_SELLER_DELIVERY", sku, "1250");
+            Paipai("/deal/sellerSignDealPreparing.xhtml", "<Response><errorCode>0</errorCode></Response>");
+
+            JobRun run = Run("Paipai", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(12.50m, Scalar("select p.opship from esordp p join esordi i on i.oitxnt = p.optxnt and i.oiprop = 'CREFE' and i.oivalu = @d", "@d", deal));
         }
 
         [Fact]
