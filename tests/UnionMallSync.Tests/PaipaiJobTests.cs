@@ -531,6 +531,30 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void StyleUploadSendsEachColoursOwnPriceAndTheSeparatedAttributesOfCategory243731()
+        {
+            // Colour 02 sells at 289 and is sent first, colour 01 at 89; the style's default category is 243731.
+            string style = PaipaiStyle(), one = NewCode("I"), two = NewCode("I");
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0201', @s, '02', '蓝色', '01', 'S', 10)", "@s", style);
+            Exec("update um_skun set price = case colrid when '02' then 289 else 89 end where style = @s", "@s", style);
+            Exec("insert into um_category (site, categoryid, categoryname, categorytype) values ('PAIPAI', '243731', '连衣裙', 0) on conflict do nothing");
+            Exec("update um_stylecategory set categoryid = '243731' where site = 'PAIPAI' and styleid = @s", "@s", style);
+            Listed(style + "01", one);
+            Listed(style + "02", two);
+            // Each colour: the stock and price are taken, the attributes refused (nothing more is sent).
+            Paipai("/item/modifyItem.xhtml", Ok, "{\"errorCode\":\"1\",\"errorMessage\":\"no\"}", Ok, "{\"errorCode\":\"1\",\"errorMessage\":\"no\"}");
+
+            JobRun run = Run("Paipai", "Product", "StyleUpload", style);
+
+            Assert.Equal("Y", run.Status);
+            string[] sent = Sent(run, "/item/modifyItem.xhtml");
+            // 289 is above 95% of the 299 tag price; colour 01's highest is the style price 199, which is not.
+            Assert.Contains("qqVipDiscount=9474", sent.Single(c => c.Contains("itemCode=" + two) && c.Contains("stockJsonList")));
+            Assert.Contains("qqVipDiscount=10000", sent.Single(c => c.Contains("itemCode=" + one) && c.Contains("stockJsonList")));
+            Assert.Equal(2, sent.Count(c => c.Contains("attr=51f:1|8ca3:1|31:1|")));
+        }
+
+        [Fact]
         public void StyleUpdateSizeColorSendsEachSkuOfTheListedColour()
         {
             string style = PaipaiStyle(), item = NewCode("I");
