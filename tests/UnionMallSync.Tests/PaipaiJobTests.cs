@@ -477,6 +477,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateImageTakesAStyleOffSaleWhenItsCoverImageKeepsFailing()
+        {
+            string style = PaipaiStyle(), item = NewCode("I"), failed = "{\"errorCode\":\"5\",\"errorMessage\":\"upload failed\"}";
+            Listed(style, item);
+            StockUpdate(item);
+            Html();
+            Photos(@"\\photos.example\productphoto", style, "01_2_1_3_0800_0800.jpg", "01_1_2_1_0800_0800_B2C.jpg", "01_1_2_2_0800_0800_B2C.jpg");
+            // The cover fails on all five attempts, the other two photos upload.
+            Paipai("/item/modifyItemPic.xhtml", failed, failed, failed, failed, failed, Ok);
+            Paipai("/item/uploadItemStockImage.xhtml", Ok);
+
+            JobRun run = Run("Paipai", "Product", "UpdateImage", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(7, Sent(run, "/item/modifyItemPic.xhtml").Length);
+            Assert.Contains("itemState=IS_IN_STORE", Sent(run, "/item/modifyItemState.xhtml").Last());
+        }
+
+        [Fact]
         public void UpdatePropertiesSendsTheAttributesAndCategories()
         {
             string style = PaipaiStyle(), item = NewCode("I");
