@@ -227,6 +227,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownloadSkuKeepsTheNextGoodsWhenOneGoodsDetailIsAnError()
+        {
+            string sku = NewCode("P", 14);
+            string list = "{\"goods_list_get_response\":{\"total_count\":2,\"goods_list\":[{\"goods_id\":5001},{\"goods_id\":5002}]}}";
+            Pdd(list, list, "{\"error_response\":{\"error_code\":10000,\"error_msg\":\"商品不存在\"}}",
+                "{\"goods_info_get_response\":{\"goods_info\":{\"sku_list\":[{\"group_price\":\"59.00\",\"single_price\":\"69.00\",\"outer_id\":\"" + sku + "\",\"sku_id\":8002,\"sku_quantity\":7}]}}}");
+
+            JobRun run = Run("PDD", "Product", "DownloadSku", "all");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(7, Scalar("select stock from um_pddonsale where goodsno = @k and mallskuid = '8002'", "@k", sku));
+        }
+
+        [Fact]
         public void SearchAsksForTheGoodsOfTheOuterId()
         {
             Pdd("{\"goods_list_get_response\":{\"total_count\":0,\"goods_list\":[]}}");
