@@ -430,6 +430,22 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { skun, 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
         }
 
+        [Fact]
+        public void DownloadAsksTheLaterRefundPagesOfTheSameWindow()
+        {
+            // No orders to ship; 150 refunds in the window, so a second page is asked.
+            string refunds = "{\"refund_increment_get_response\":{\"total_count\":150,\"refund_list\":[]}}";
+            Pdd("{\"order_sn_list_get_response\":{\"total_count\":0,\"order_sn_list\":[]}}", refunds);
+
+            JobRun run = Run("PDD", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string[] windows = run.Calls.Select(c => Newtonsoft.Json.Linq.JObject.Parse(c["body"].ToString())).Where(b => (string)b["type"] == "pdd.refund.list.increment.get")
+                .Select(b => b["start_updated_at"] + "-" + b["end_updated_at"]).ToArray();
+            Assert.Equal(2, windows.Length);
+            Assert.Equal(windows[0], windows[1]);
+        }
+
         // An ERP order of the shop for the PDD order, shipped under the tracking number by the express given.
         private static string ErpOrder(string deal, string stat, string tinv, string express)
         {
