@@ -28,9 +28,9 @@ namespace UnionMallSync.Alibaba
         {
             get
             {
-                instance = null;
                 lock (padlock)
                 {
+                    instance = null;
                     if (instance == null)
                     {
                         instance = new AlibabaAPI();
@@ -226,7 +226,7 @@ namespace UnionMallSync.Alibaba
                 reqStream.Write(postData, 0, postData.Length);
                 reqStream.Close();
                 HttpWebResponse rsp = (HttpWebResponse)req.GetResponse();
-                Encoding encoding = Encoding.GetEncoding(rsp.CharacterSet);
+                Encoding encoding = string.IsNullOrEmpty(rsp.CharacterSet) ? Encoding.UTF8 : Encoding.GetEncoding(rsp.CharacterSet);
                 result = GetResponseAsString(rsp, encoding);
             }
             catch (WebException ex)
@@ -316,7 +316,7 @@ namespace UnionMallSync.Alibaba
                 //开始获取返回内容
                 reqStream.Close();
                 HttpWebResponse rsp = (HttpWebResponse)req.GetResponse();
-                Encoding encoding = Encoding.GetEncoding(rsp.CharacterSet);
+                Encoding encoding = string.IsNullOrEmpty(rsp.CharacterSet) ? Encoding.UTF8 : Encoding.GetEncoding(rsp.CharacterSet);
                 result = GetResponseAsString(rsp, encoding);
             }
             catch (WebException ex)
