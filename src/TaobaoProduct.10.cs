@@ -53,7 +53,7 @@ namespace UnionMallSync
                     // errmsg collects distinct messages separated by spaces across several calls.
                     // The Contains check stops the same message being added twice when many items
                     // fail the same way.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                     // Mail goes out only when the SendEmailStat setting is exactly "Y". Any other
                     // value, or a missing key, means the error is only logged and added to errmsg.
@@ -337,7 +337,7 @@ namespace UnionMallSync
                 {
                     Log("Taobao SkuImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
 
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
@@ -631,7 +631,7 @@ namespace UnionMallSync
                         {
                             Log("Taobao ItemImangeUpload error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
 
-                            if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {

@@ -791,7 +791,7 @@ namespace UnionMallSync
                 if (response.IsError)
                 {
 
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                     // errcountNum is local to this call, so at most one mail is sent per call.
                     if (errcountNum == 0 && ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

@@ -33,7 +33,7 @@ namespace UnionMallSync
                     Log("Taobao itemDelisting error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                     // errmsg accumulates across calls passed the same reference, so the Contains
                     // check keeps a repeated error from being appended again.
-                    if (errmsg.Contains(rsp.SubErrMsg) == false)
+                    if (rsp.SubErrMsg != null && errmsg.Contains(rsp.SubErrMsg) == false)
                         errmsg = errmsg + rsp.SubErrMsg + " ";
                     // Error mails go out only when the SendEmailStat setting is exactly "Y"; a
                     // missing setting or any other value suppresses them.
@@ -195,7 +195,7 @@ namespace UnionMallSync
                 if (rsp.IsError)
                 {
                     Log("Taobao ItemListing error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                    if (errmsg.Contains(rsp.SubErrMsg) == false)
+                    if (rsp.SubErrMsg != null && errmsg.Contains(rsp.SubErrMsg) == false)
                         errmsg = errmsg + rsp.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
@@ -277,7 +277,7 @@ namespace UnionMallSync
                 if (rsp.IsError)
                 {
                     Log("Taobao GetItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                    if (errmsg.Contains(rsp.SubErrMsg) == false)
+                    if (rsp.SubErrMsg != null && errmsg.Contains(rsp.SubErrMsg) == false)
                         errmsg = errmsg + rsp.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
@@ -457,7 +457,7 @@ namespace UnionMallSync
                         if (rsp.IsError)
                         {
                             Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                            if (errmsg.Contains(rsp.SubErrMsg) == false)
+                            if (rsp.SubErrMsg != null && errmsg.Contains(rsp.SubErrMsg) == false)
                                 errmsg = errmsg + rsp.SubErrMsg + " ";
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
@@ -500,7 +500,7 @@ namespace UnionMallSync
                                 if (childrsp.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + childrsp.ErrMsg + "; error code: " + childrsp.ErrCode, "F");
-                                    if (errmsg.Contains(childrsp.SubErrMsg) == false)
+                                    if (childrsp.SubErrMsg != null && errmsg.Contains(childrsp.SubErrMsg) == false)
                                         errmsg = errmsg + childrsp.SubErrMsg + " ";
                                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {
@@ -558,7 +558,7 @@ namespace UnionMallSync
                             if (rsp.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                                if (errmsg.Contains(rsp.SubErrMsg) == false)
+                                if (rsp.SubErrMsg != null && errmsg.Contains(rsp.SubErrMsg) == false)
                                     errmsg = errmsg + rsp.SubErrMsg + " ";
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
@@ -611,7 +611,7 @@ namespace UnionMallSync
                                 if (childrsp.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + childrsp.ErrMsg + "; error code: " + childrsp.ErrCode, "F");
-                                    if (errmsg.Contains(childrsp.SubErrMsg) == false)
+                                    if (childrsp.SubErrMsg != null && errmsg.Contains(childrsp.SubErrMsg) == false)
                                         errmsg = errmsg + childrsp.SubErrMsg + " ";
                                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {

@@ -123,7 +123,7 @@ namespace UnionMallSync
                     Log("Taobao SkuFreeShip error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // Appending only when the text is not already present stops errmsg from
                     // repeating the same sub-error across many items.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";           
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";           
                     // A mail is sent only when the SendEmailStat app setting is exactly "Y". The
                     // F, T and C email roles of the store fill the three recipient arguments.
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -204,7 +204,7 @@ namespace UnionMallSync
                 if (response.IsError)
                 {
                     Log("Taobao SkuFreeShip error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder strbody = new StringBuilder();
@@ -268,7 +268,7 @@ namespace UnionMallSync
                     {
                         flag = false;
                         Log("Taobao SkuFreeShip error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";           
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";           
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder strbody = new StringBuilder();
@@ -393,7 +393,7 @@ namespace UnionMallSync
                 if (response.IsError)
                 {
                     Log("Taobao ItemAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!str.Contains(response.SubErrMsg)) str = str + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !str.Contains(response.SubErrMsg)) str = str + response.SubErrMsg + " ";
                     // When mail alerts are on, an error whose sub-message contains "重复"
                     // (duplicate) still counts as success and sends no mail. Other errors count as
                     // failure.
@@ -445,7 +445,7 @@ namespace UnionMallSync
                     if (response.IsError)
                     {
                         Log("Taobao ItemAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!str.Contains(response.SubErrMsg)) str = str + response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !str.Contains(response.SubErrMsg)) str = str + response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             if (!response.SubErrMsg.Contains("重复"))
@@ -537,7 +537,7 @@ namespace UnionMallSync
                         if (response.IsError)
                         {
                             Log("Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                            if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + OuterID + " SkuUpdate " + response.SubErrMsg + " ";
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + OuterID + " SkuUpdate " + response.SubErrMsg + " ";
                             UnionMallBll.UMProductBLL.Instance.SaveInvyLog(TaobaoSetting.UNION_MALL_CHANNELID, OuterID, Timestamp, int.Parse(Invy.ToString()), "F", "Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode);
 
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

@@ -337,7 +337,7 @@ namespace UnionMallSync
                     // The SKU id is prefixed to the message, but the duplicate check looks only at
                     // the bare message, so a second SKU failing with the same message is not
                     // added.
-                    if (!errmsg.Contains(rsp.SubErrMsg))
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                         errmsg = errmsg + OuterID + " SkuAdd " + rsp.SubErrMsg + " ";
 
 

@@ -425,7 +425,7 @@ namespace UnionMallSync
                     {
 
                         Log("Taobao ItemAdd error msg:" + resp.ErrMsg + "; error code: " + resp.ErrCode, "F");
-                        if (!errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
+                        if (resp.SubErrMsg != null && !errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
 
                         // A "product already exists" error is not treated as a failure. It clears
                         // all accumulated errors so the listing step can still go ahead.
@@ -479,7 +479,7 @@ namespace UnionMallSync
                         {
 
                             Log("Taobao ItemAdd error msg:" + resp.ErrMsg + "; error code: " + resp.ErrCode, "F");
-                            if (!errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
+                            if (resp.SubErrMsg != null && !errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
 
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
@@ -703,7 +703,7 @@ namespace UnionMallSync
                         {
 
                             Log("Taobao ItemAdd error msg:" + prodres.ErrMsg + "; error code: " + prodres.ErrCode, "F");
-                            if (!errmsg.Contains(prodres.SubErrMsg)) errmsg = errmsg + prodres.SubErrMsg + " ";
+                            if (prodres.SubErrMsg != null && !errmsg.Contains(prodres.SubErrMsg)) errmsg = errmsg + prodres.SubErrMsg + " ";
 
                         }
                     }

@@ -43,7 +43,7 @@ namespace UnionMallSync
 
                 // Each distinct message is added once and followed by a space, so repeated
                 // failures in one run don't pile up. The caller must pass a non-null errmsg.
-                if (!errmsg.Contains(rp.SubErrMsg))
+                if (rp.SubErrMsg != null && !errmsg.Contains(rp.SubErrMsg))
                     errmsg += rp.SubErrMsg + " ";
 
                 // Mail goes out only when the setting is exactly "Y". The comparison is

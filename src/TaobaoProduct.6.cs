@@ -566,7 +566,7 @@ namespace UnionMallSync
                     if (response.IsError)
                     {
                         Log("Taobao GetOnSaleItems error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!errmsg.Contains(response.SubErrMsg))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                             errmsg = errmsg + response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
@@ -653,7 +653,7 @@ namespace UnionMallSync
                     if (response.IsError)
                     {
                         Log("Taobao GetInventoryItems error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!errmsg.Contains(response.SubErrMsg))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                             errmsg = errmsg + response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {

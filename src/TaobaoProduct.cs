@@ -208,7 +208,7 @@ namespace UnionMallSync
                 // A message is appended only if errmsg does not already contain it, so a repeated
                 // failure is recorded once. The same rule applies to every errmsg append in this
                 // class.
-                if (!errmsg.Contains(response.SubErrMsg))
+                if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                     errmsg += response.SubErrMsg + " ";
 
                 if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -301,7 +301,7 @@ namespace UnionMallSync
                     if (rsp.IsError)
                     {
                         Log("Taobao GetImageUrl error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg))
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                             errmsg += rsp.SubErrMsg + " ";
 
                         if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

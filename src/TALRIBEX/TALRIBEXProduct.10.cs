@@ -407,7 +407,7 @@ namespace UnionMallSync.TALRIBEX
                 if (response.IsError)
                 {
                     Log("Taobao GetSku error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         errmsg = errmsg + response.SubErrMsg + " ";
                     // E-mail goes out only when the SendEmailStat app setting is exactly "Y".
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

@@ -46,7 +46,7 @@ namespace UnionMallSync.TALRIBEX
                         this.Log(String.Format("Taobao GetItem error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
                         // Passing null to string.Contains throws, so a null SubErrMsg would land
                         // in the catch below.
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
                         // Error mail is sent only when the SendEmailStat app setting is exactly
                         // "Y"; in every other case the failure is only logged and added to errmsg.
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -235,7 +235,7 @@ namespace UnionMallSync.TALRIBEX
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao ItemImangeUpload error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder bodystr = new StringBuilder();
@@ -350,7 +350,7 @@ namespace UnionMallSync.TALRIBEX
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao GetOnSaleItems error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder bodystr = new StringBuilder();
@@ -439,7 +439,7 @@ namespace UnionMallSync.TALRIBEX
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao GetInventoryItems error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder bodystr = new StringBuilder();
@@ -660,7 +660,7 @@ namespace UnionMallSync.TALRIBEX
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao SkuImageDel error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder bodystr = new StringBuilder();

@@ -60,7 +60,7 @@ namespace UnionMallSync.TALRIBEX
                             // errmsg collects messages across calls, separated by spaces. A
                             // message already in it is not added again, so repeated failures on
                             // many SKUs do not repeat the same text.
-                            if (!errmsg.Contains(response.SubErrMsg))
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                             {
                                 errmsg = errmsg + response.SubErrMsg + " ";
                             }
@@ -429,7 +429,7 @@ namespace UnionMallSync.TALRIBEX
                                     // When the platform gives no sub-message, the top-level error
                                     // message is recorded instead, so errmsg always gains some
                                     // text for a failed update.
-                                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
                                 }
                                 else
                                 {

@@ -74,7 +74,7 @@ namespace UnionMallSync.TALRIBEX
                     this.Log("Taobao SkuFreeShip error msg:" + result.ErrMsg + "; error code: " + result.ErrCode, "F");
                     // errmsg collects distinct messages for the caller. A message already present
                     // is not added again, so repeated failures across items appear only once.
-                    if (!errmsg.Contains(result.SubErrMsg))
+                    if (result.SubErrMsg != null && !errmsg.Contains(result.SubErrMsg))
                         errmsg = errmsg + result.SubErrMsg + " ";
                    if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                    {
@@ -209,7 +209,7 @@ namespace UnionMallSync.TALRIBEX
                 if (result.IsError)
                 {
                     this.Log("Taobao SkuFreeShip error msg:" + result.ErrMsg + "; error code: " + result.ErrCode, "F");
-                    if (!errmsg.Contains(result.SubErrMsg))
+                    if (result.SubErrMsg != null && !errmsg.Contains(result.SubErrMsg))
                         errmsg = errmsg + result.SubErrMsg + " ";
                   if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                   {
@@ -619,7 +619,7 @@ namespace UnionMallSync.TALRIBEX
                 if (result.IsError)
                 {
                     this.Log("Taobao itemDelisting error msg:" + result.ErrMsg + "; error code: " + result.ErrCode, "F");
-                    if (!errmsg.Contains(result.SubErrMsg))
+                    if (result.SubErrMsg != null && !errmsg.Contains(result.SubErrMsg))
                         errmsg = errmsg + result.SubErrMsg + " ";
                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {

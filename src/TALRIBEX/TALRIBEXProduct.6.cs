@@ -241,7 +241,7 @@ namespace UnionMallSync.TALRIBEX
                         Log("Taobao ItemAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                         // errmsg collects distinct messages separated by spaces. A message already
                         // in it is not added again.
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                         // A "product already exists" answer clears all gathered errors, so the
                         // item listing below still goes ahead as if nothing failed.
@@ -313,7 +313,7 @@ namespace UnionMallSync.TALRIBEX
                         if (response.IsError)
                         {
                             Log("Taobao ItemAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                            if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
@@ -472,7 +472,7 @@ namespace UnionMallSync.TALRIBEX
                     if (resp.IsError)
                     {
                         Log("Taobao ItemAdd error msg:" + resp.ErrMsg + "; error code: " + resp.ErrCode, "F");
-                        if (!errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
+                        if (resp.SubErrMsg != null && !errmsg.Contains(resp.SubErrMsg)) errmsg = errmsg + resp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             //添加产品已存在类   采用E-mail形式  不写日志
@@ -573,7 +573,7 @@ namespace UnionMallSync.TALRIBEX
                         if (response.IsError)
                         {
                             Log("Taobao ItemAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                            if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
                         }
                     }
                     // Every exception raised while listing is logged with the style code,

@@ -36,7 +36,7 @@ namespace UnionMallSync.TALRIBEX
                     Log("Taobao SkuAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // errmsg is shared across many calls through ref, so each sub-error is added
                     // once, prefixed with the SKU's outer id.
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         errmsg = errmsg + OuterID + " SkuAdd " + response.SubErrMsg + " ";
                     // Mail goes out only when the SendEmailStat app setting is exactly "Y". The
                     // recipient lists are looked up by role "F", "T" and "C" for this mall.
@@ -228,7 +228,7 @@ namespace UnionMallSync.TALRIBEX
                 Top.Api.Response.ItemSkuUpdateResponse res = TaobaoClient.Instance.SyncClient.ItemSkuUpdateExecute(req, TALRIBEXSetting.UNION_MALL_NAME, TALRIBEXSetting.TOP_INTERFACE_URL, TALRIBEXSetting.APP_KEY, TALRIBEXSetting.APP_SERCET, TALRIBEXSetting.TOP_SESSION);
                 if (res.IsError)
                 {
-                    if (!errmsg.Contains(res.SubErrMsg))
+                    if (res.SubErrMsg != null && !errmsg.Contains(res.SubErrMsg))
                         errmsg = errmsg + res.SubErrMsg + " ";
                     // Returns true only if the single update call succeeded. API errors fall
                     // through to return false without an exception.
@@ -599,7 +599,7 @@ namespace UnionMallSync.TALRIBEX
                         if (response.IsError)
                         {
                             Log("Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                            if (!errmsg.Contains(response.SubErrMsg))
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                                 errmsg = errmsg + OuterID + " SkuUpdate " + response.SubErrMsg + " ";
                             UMProductBLL.Instance.SaveInvyLog(TALRIBEXSetting.UNION_MALL_CHANNELID, OuterID, Timestamp, int.Parse(Invy.ToString()), "F", "Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode);
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

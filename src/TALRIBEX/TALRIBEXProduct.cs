@@ -413,7 +413,7 @@ namespace UnionMallSync.TALRIBEX
                         if (rsp.IsError)
                         {
                             Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                            if (!errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
+                            if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
                             if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
                                 StringBuilder emailmsg = new StringBuilder();
@@ -447,7 +447,7 @@ namespace UnionMallSync.TALRIBEX
                             if (scrsp.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + scrsp.ErrMsg + "; error code: " + scrsp.ErrCode, "F");
-                                if (!errmsg.Contains(scrsp.SubErrMsg)) errmsg = errmsg + scrsp.SubErrMsg + " ";
+                                if (scrsp.SubErrMsg != null && !errmsg.Contains(scrsp.SubErrMsg)) errmsg = errmsg + scrsp.SubErrMsg + " ";
                                 if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
                                     StringBuilder emailmsg = new StringBuilder();
@@ -497,7 +497,7 @@ namespace UnionMallSync.TALRIBEX
                             if (rsp.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                                if (!errmsg.Contains(rsp.SubErrMsg))
+                                if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                                     errmsg = errmsg + rsp.SubErrMsg + " ";
                                 if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
@@ -548,7 +548,7 @@ namespace UnionMallSync.TALRIBEX
                                 if (scrsp.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + scrsp.ErrMsg + "; error code: " + scrsp.ErrCode, "F");
-                                    if (!errmsg.Contains(scrsp.SubErrMsg))
+                                    if (scrsp.SubErrMsg != null && !errmsg.Contains(scrsp.SubErrMsg))
                                         errmsg = errmsg + scrsp.SubErrMsg + " ";
                                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {

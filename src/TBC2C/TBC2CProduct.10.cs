@@ -85,7 +85,7 @@ namespace UnionMallSync.TBC2C
                                     // Contains keeps each message only once in the running text,
                                     // so the same error repeated across listings is not appended
                                     // twice.
-                                    if( !subErrmsg.Contains(response.SubErrMsg) )
+                                    if( response.SubErrMsg != null && !subErrmsg.Contains(response.SubErrMsg) )
                                         subErrmsg = subErrmsg + response.SubErrMsg + " "; 
                                 }
                                 else
@@ -769,7 +769,7 @@ namespace UnionMallSync.TBC2C
                     
                     // When an error response has a null SubErrMsg, this Contains call throws, and
                     // the catch below records the exception instead.
-                    if (!errmsg.Contains(skuResponse.SubErrMsg))
+                    if (skuResponse.SubErrMsg != null && !errmsg.Contains(skuResponse.SubErrMsg))
                         errmsg = errmsg + skuResponse.SubErrMsg + " ";
 
                     // b limits the error mail to one per call.

@@ -627,7 +627,7 @@ namespace UnionMallSync.TBC2C
                         if (response.IsError)
                         {
                             Log("Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                            if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + OuterID + " SkuUpdate " + response.SubErrMsg + " ";
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + OuterID + " SkuUpdate " + response.SubErrMsg + " ";
                             
                                 UMProductBLL.Instance.SaveInvyLog(TBC2CSetting.UNION_MALL_CHANNELID, OuterID, Timestamp, int.Parse(Invy.ToString()), "F", "Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode);
                            

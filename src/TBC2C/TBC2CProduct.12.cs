@@ -361,7 +361,7 @@ namespace UnionMallSync.TBC2C
                                 // SubErrMsg can be null; Contains(null) throws
                                 // ArgumentNullException, which the catch below then mails as a
                                 // generic error.
-                                if (!errmsg.Contains(response_gg2.SubErrMsg)) errmsg = errmsg + response_gg2.SubErrMsg + " ";
+                                if (response_gg2.SubErrMsg != null && !errmsg.Contains(response_gg2.SubErrMsg)) errmsg = errmsg + response_gg2.SubErrMsg + " ";
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
                                     StringBuilder contents = new StringBuilder();

@@ -138,7 +138,7 @@ namespace UnionMallSync.TBC2C
                 {
                     base.Log("Taobao GetItem error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // Only new sub-error messages are appended, each followed by a space.
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                     {
                         errmsg = errmsg + response.SubErrMsg + " ";
                     }
@@ -222,7 +222,7 @@ namespace UnionMallSync.TBC2C
                 if (response.IsError)
                 {
                     base.Log("Taobao ItemImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                     {
                         // A null SubErrMsg adds nothing. Messages already present in errmsg are
                         // not added twice, so repeated failures keep it short.
@@ -265,7 +265,7 @@ namespace UnionMallSync.TBC2C
                     if (response.IsError)
                     {
                         base.Log("Taobao ItemImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!errmsg.Contains(response.SubErrMsg))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         {
                             errmsg = errmsg + ((response.SubErrMsg == null) ? string.Empty : (response.SubErrMsg + " "));
                         }
@@ -360,7 +360,7 @@ namespace UnionMallSync.TBC2C
                         base.Log("Taobao ItemImangeUpload error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                         // Failures at position 6 are logged and mailed but are not added to
                         // errmsg.
-                        if (!errmsg.Contains(response.SubErrMsg) && (request2.Position.GetValueOrDefault() != 6L))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg) && (request2.Position.GetValueOrDefault() != 6L))
                         {
                             errmsg = errmsg + response.SubErrMsg + " ";
                         }

@@ -472,7 +472,7 @@ namespace UnionMallSync.TBC2C
                         Log("Taobao GetOnSaleItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                         // errmsg gathers each distinct message once, separated by spaces. The
                         // Contains check keeps repeated page errors from piling up.
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         // Mail goes out only when the SendEmailStat setting is exactly "Y".
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
@@ -551,7 +551,7 @@ namespace UnionMallSync.TBC2C
                     if (rsp.IsError)
                     {
                         Log("Taobao GetInventoryItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder stb = new StringBuilder();
@@ -776,7 +776,7 @@ namespace UnionMallSync.TBC2C
                 if (rsp.IsError)
                 {
                     Log("Taobao SkuImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder stb = new StringBuilder();

@@ -39,7 +39,7 @@ namespace UnionMallSync.TBC2C
                 if (re.IsError)
                 {
                     // Appends each distinct sub-message once, with a trailing space as separator.
-                    if (!errmsg.Contains(re.SubErrMsg)) errmsg = errmsg + re.SubErrMsg + " ";
+                    if (re.SubErrMsg != null && !errmsg.Contains(re.SubErrMsg)) errmsg = errmsg + re.SubErrMsg + " ";
                     // Mail is sent only when the SendEmailStat setting is exactly "Y". Any other
                     // value or a missing key sends nothing.
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

@@ -52,7 +52,7 @@ namespace UnionMallSync.TBC2C
                     // errmsg collects distinct messages separated by spaces. A message already
                     // present is not appended again, so repeated failures across many items stay
                     // short.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
 
                     // Mail is sent only when the app setting SendEmailStat is exactly "Y". The
                     // three role lookups supply the from, to and copy recipients.
@@ -703,7 +703,7 @@ namespace UnionMallSync.TBC2C
                 if (rsp.IsError)
                 {
                     Log("Taobao ItemListing error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
 
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {

@@ -31,7 +31,7 @@ namespace UnionMallSync.TBC2C
                     Log("Taobao itemDelisting error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                     // Each message is added only once, so repeated failures do not grow errmsg
                     // with copies of the same text.
-                    if (!errmsg.Contains(rsp.SubErrMsg))
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                         errmsg += rsp.SubErrMsg + " ";
                     // Error mails go out only when the SendEmailStat setting is exactly "Y".
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

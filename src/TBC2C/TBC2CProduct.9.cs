@@ -704,7 +704,7 @@ namespace UnionMallSync.TBC2C
                     Log("Taobao SkuAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // When the sub-message is already in errmsg, the new error is not appended
                     // again.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + OuterID + " SkuAdd " + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + OuterID + " SkuAdd " + response.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder sb = new StringBuilder();

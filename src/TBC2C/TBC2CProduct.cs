@@ -555,7 +555,7 @@ namespace UnionMallSync.TBC2C
                             // Items may not be populated, and that would raise an exception here
                             // that the catch below then handles.
                             Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.SubErrMsg, rsp.Items.Count==0?"":"F");
-                            if (!errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
+                            if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
                                 System.Text.StringBuilder sbMsg = new System.Text.StringBuilder();
@@ -638,7 +638,7 @@ namespace UnionMallSync.TBC2C
                             if (rsp.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.SubErrMsg, rsp.SubErrMsg.Contains("ITEM_NOT_FOUND_MESSAGE") ? "" : "F");
-                                if (!errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
+                                if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
                                     System.Text.StringBuilder sbMsg = new System.Text.StringBuilder();
@@ -686,7 +686,7 @@ namespace UnionMallSync.TBC2C
                                 if (rsp2.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + rsp2.ErrMsg + "; error code: " + rsp2.SubErrMsg, rsp2.SubErrMsg.Contains("ITEM_NOT_FOUND_MESSAGE") ? "" : "F");
-                                    if (!errmsg.Contains(rsp2.SubErrMsg)) errmsg = errmsg + rsp2.SubErrMsg + " ";
+                                    if (rsp2.SubErrMsg != null && !errmsg.Contains(rsp2.SubErrMsg)) errmsg = errmsg + rsp2.SubErrMsg + " ";
                                     // An item-not-found reply is expected for listings removed
                                     // from the store, so it is logged without the "F" level and no
                                     // mail is sent.

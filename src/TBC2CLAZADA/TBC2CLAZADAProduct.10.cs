@@ -368,7 +368,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                 Log("TBC2C UpdateSubStock error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                                 // SubErrMsg may be null, and Contains(null) throws, which lands in
                                 // the catch below.
-                                if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                                if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
                                 //发送邮件通知相关人员
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {

@@ -177,7 +177,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     // Each message is appended only if errmsg does not already contain it, so
                     // repeated failures across calls do not repeat text. errmsg must be non-null
                     // on entry, or Contains throws.
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         errmsg = errmsg + response.SubErrMsg + " ";
 
                     #region 发送邮件
@@ -268,7 +268,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 if (response.IsError)
                 {
                     this.Log("Taobao ItemImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         errmsg = errmsg + (response.SubErrMsg == null ? String.Empty : (response.SubErrMsg + " "));
 
                     #region 发送邮件
@@ -310,7 +310,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     if (response.IsError)
                     {
                         this.Log("Taobao ItemImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!errmsg.Contains(response.SubErrMsg))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                             errmsg = errmsg + (response.SubErrMsg == null ? String.Empty : (response.SubErrMsg + " "));
                         #region 发送邮件
                         if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -407,7 +407,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     {
                         this.Log("Taobao ItemImangeUpload error msg:" + rep.ErrMsg + "; error code: " + rep.ErrCode, "F");
                         // An error at position 6 is logged and mailed but kept out of errmsg.
-                        if (!errmsg.Contains(rep.SubErrMsg) && req.Position != 6) errmsg = errmsg + rep.SubErrMsg + " ";
+                        if (rep.SubErrMsg != null && !errmsg.Contains(rep.SubErrMsg) && req.Position != 6) errmsg = errmsg + rep.SubErrMsg + " ";
 
                         #region 发送邮件
                         if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

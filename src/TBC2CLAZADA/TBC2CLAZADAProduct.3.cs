@@ -482,7 +482,7 @@ namespace UnionMallSync.TBC2CLAZADA
                         Log("Taobao GetOnSaleItems error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                         // Contains keeps each message only once in errmsg, so repeated page
                         // failures do not grow it.
-                        if (!errmsg.Contains(response.SubErrMsg))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                             errmsg = errmsg + response.SubErrMsg + " ";
 
                         // The mail goes out only when the SendEmailStat setting is exactly "Y".
@@ -561,7 +561,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     if (response.IsError)
                     {
                         Log("Taobao GetInventoryItems error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (!errmsg.Contains(response.SubErrMsg))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                             errmsg = errmsg + response.SubErrMsg + " ";
 
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -772,7 +772,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 if (response.IsError)
                 {
                     Log("Taobao SkuImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!errmsg.Contains(response.SubErrMsg))
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                         errmsg = errmsg + response.SubErrMsg + " ";
 
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

@@ -218,7 +218,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     Log("Taobao SkuFreeShip error msg:" + result1.ErrMsg + "; error code: " + result1.ErrCode, "F");
                     // The sub-error is appended only once per run to avoid repeated text. A null
                     // SubErrMsg makes Contains throw, which the catch below records.
-                    if (!errmsg.Contains(result1.SubErrMsg)) errmsg = errmsg + result1.SubErrMsg + " ";
+                    if (result1.SubErrMsg != null && !errmsg.Contains(result1.SubErrMsg)) errmsg = errmsg + result1.SubErrMsg + " ";
                     //添加错误邮件信息
                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {

@@ -695,7 +695,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     Log("Taobao SkuAdd error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // The check is against SubErrMsg alone, while the stored text is prefixed with
                     // the OuterID. Repeats for different SKUs therefore are not all recorded.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg += OuterID + " SkuAdd " + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += OuterID + " SkuAdd " + response.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder body = new StringBuilder();

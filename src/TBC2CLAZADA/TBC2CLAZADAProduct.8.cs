@@ -71,7 +71,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                     // errmsg collects each distinct message once, space-separated.
                                     // A message already contained in errmsg is not appended again,
                                     // so repeated failures across items do not make it grow.
-                                    if (!errmsg.Contains(itemupdate.SubErrMsg)) errmsg += itemupdate.SubErrMsg + " ";
+                                    if (itemupdate.SubErrMsg != null && !errmsg.Contains(itemupdate.SubErrMsg)) errmsg += itemupdate.SubErrMsg + " ";
                                 }
                                 else
                                 {
@@ -790,7 +790,7 @@ namespace UnionMallSync.TBC2CLAZADA
                    TBC2CLAZADASetting.APP_KEY, TBC2CLAZADASetting.APP_SERCET, TBC2CLAZADASetting.TOP_SESSION);
                 if (result.IsError)
                 {
-                    if (!errmsg.Contains(result.SubErrMsg)) errmsg += result.SubErrMsg + " ";
+                    if (result.SubErrMsg != null && !errmsg.Contains(result.SubErrMsg)) errmsg += result.SubErrMsg + " ";
                     if (error == 0 && ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder strerr = new StringBuilder();

@@ -607,7 +607,7 @@ namespace UnionMallSync.TBC2CLAZADA
                             Log("Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                             // Each distinct error text is added to errmsg only once, so repeated
                             // attempts do not pile up the same message.
-                            if (!errmsg.Contains(response.SubErrMsg)) errmsg += OuterID + " SkuUpdate " + response.SubErrMsg + " ";
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += OuterID + " SkuUpdate " + response.SubErrMsg + " ";
                             UMProductBLL.Instance.SaveInvyLog(TBC2CLAZADASetting.UNION_MALL_CHANNELID, OuterID, Timestamp, int.Parse(Invy.ToString()), "F", "Taobao SkuUpdate error msg:" + response.ErrMsg + "; error code: " + response.ErrCode);
 
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

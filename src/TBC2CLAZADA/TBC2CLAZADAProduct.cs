@@ -576,7 +576,7 @@ namespace UnionMallSync.TBC2CLAZADA
                             // The log level is blank when the response has no items and "F"
                             // otherwise.
                             this.Log("Taobao GetSearchItem error msg:" + httpres.ErrMsg + "; error code: " + httpres.SubErrMsg, httpres.Items.Count == 0 ? "" : "F");
-                            if (!errmsg.Contains(httpres.SubErrMsg)) errmsg += httpres.SubErrMsg + " ";
+                            if (httpres.SubErrMsg != null && !errmsg.Contains(httpres.SubErrMsg)) errmsg += httpres.SubErrMsg + " ";
 
                             #region 发送异常邮件
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -677,7 +677,7 @@ namespace UnionMallSync.TBC2CLAZADA
                             if (httpres.IsError)
                             {
                                 this.Log("Taobao GetSearchItem error msg:" + httpres.ErrMsg + "; error code: " + httpres.SubErrMsg, httpres.SubErrMsg.Contains("ITEM_NOT_FOUND_MESSAGE") ? "" : "F");
-                                if (!errmsg.Contains(httpres.SubErrMsg)) errmsg += httpres.SubErrMsg + " ";
+                                if (httpres.SubErrMsg != null && !errmsg.Contains(httpres.SubErrMsg)) errmsg += httpres.SubErrMsg + " ";
 
                                 #region 发送异常邮件
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -731,7 +731,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                 if (response.IsError)
                                 {
                                     this.Log("Taobao GetSearchItem error msg:" + response.ErrMsg + "; error code: " + response.SubErrMsg, response.SubErrMsg.Contains("ITEM_NOT_FOUND_MESSAGE") ? "" : "F");
-                                    if(!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                                    if(response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
                                     // A not-found answer for a stored id is expected and sends no
                                     // mail.
                                     if (!response.SubErrMsg.Contains("ITEM_NOT_FOUND_MESSAGE"))

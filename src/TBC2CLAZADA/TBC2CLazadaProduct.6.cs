@@ -34,7 +34,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     Log("Taobao ItemListing error msg:" + listingResp.ErrMsg + "; error code: " + listingResp.ErrCode, "F");
                     // errmsg collects distinct messages across calls. A message is added only when
                     // its text is not already present.
-                    if (!errmsg.Contains(listingResp.SubErrMsg))
+                    if (listingResp.SubErrMsg != null && !errmsg.Contains(listingResp.SubErrMsg))
                         errmsg = errmsg + listingResp.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
@@ -115,7 +115,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 if (delistingResp.IsError)
                 {
                     Log("Taobao itemDelisting error msg:" + delistingResp.ErrMsg + "; error code: " + delistingResp.ErrCode, "F");
-                    if (!errmsg.Contains(delistingResp.SubErrMsg))
+                    if (delistingResp.SubErrMsg != null && !errmsg.Contains(delistingResp.SubErrMsg))
                         errmsg = errmsg + delistingResp.SubErrMsg + " ";
 
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

@@ -675,7 +675,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     if (rsp.IsError)
                     {
                         Log("Taobao GetOnSaleItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg))
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                             errmsg = errmsg + rsp.SubErrMsg + " ";
                         // The mail body is built here but never sent.
                         if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -3301,7 +3301,7 @@ namespace UnionMallSync.TBC2CLAZADA
                             if (rsp.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                                if (!errmsg.Contains(rsp.SubErrMsg))
+                                if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                                     errmsg = errmsg + rsp.SubErrMsg + " ";
                                 if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
@@ -3342,7 +3342,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                         // This branch logs and mails the search response, not the
                                         // failing detail response.
                                         Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                                        if (!errmsg.Contains(rsp.SubErrMsg))
+                                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                                             errmsg = errmsg + rsp.SubErrMsg + " ";
 
                                         if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -3397,7 +3397,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                 if (rsp.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                                    if (!errmsg.Contains(rsp.SubErrMsg))
+                                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                                         errmsg = errmsg + rsp.SubErrMsg + " ";
                                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {
@@ -3449,7 +3449,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                         if (itemrsp.IsError)
                                         {
                                             Log("Taobao GetSearchItem error msg:" + itemrsp.ErrMsg + "; error code: " + itemrsp.ErrCode, "F");
-                                            if (!errmsg.Contains(itemrsp.SubErrMsg))
+                                            if (itemrsp.SubErrMsg != null && !errmsg.Contains(itemrsp.SubErrMsg))
                                                 errmsg = errmsg + itemrsp.SubErrMsg + " ";
                                             if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                             {

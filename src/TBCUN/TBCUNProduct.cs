@@ -237,7 +237,7 @@ namespace UnionMallSync.TBCUN
                             Log("Taobao GetSearchItem error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                             // Each sub-message is added only once, so repeated failures do not
                             // grow errmsg.
-                            if (!errmsg.Contains(response.SubErrMsg))
+                            if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                                 errmsg = errmsg + response.SubErrMsg + " ";
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
@@ -274,7 +274,7 @@ namespace UnionMallSync.TBCUN
                                 if (rep.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + rep.ErrMsg + "; error code: " + rep.ErrCode, "F");
-                                    if (!errmsg.Contains(rep.SubErrMsg))
+                                    if (rep.SubErrMsg != null && !errmsg.Contains(rep.SubErrMsg))
                                         errmsg = errmsg + rep.SubErrMsg + " ";
                                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {
@@ -327,7 +327,7 @@ namespace UnionMallSync.TBCUN
                             if (response.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                                if (!errmsg.Contains(response.SubErrMsg))
+                                if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                                     errmsg = errmsg + response.SubErrMsg + " ";
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
@@ -376,7 +376,7 @@ namespace UnionMallSync.TBCUN
                                 if (rep.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + rep.ErrMsg + "; error code: " + rep.ErrCode, "F");
-                                    if (!errmsg.Contains(rep.SubErrMsg))
+                                    if (rep.SubErrMsg != null && !errmsg.Contains(rep.SubErrMsg))
                                         errmsg = errmsg + rep.SubErrMsg + " ";
                                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {

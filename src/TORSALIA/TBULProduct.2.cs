@@ -32,7 +32,7 @@ namespace UnionMallSync.TORSALIA
 
                     // errmsg is shared by reference across calls, so each message is added only
                     // once, followed by a space.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
                     // Mail goes out only when the setting is exactly "Y". Any other value, or a
                     // missing key, sends nothing.
                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

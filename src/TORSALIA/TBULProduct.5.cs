@@ -422,7 +422,7 @@ namespace UnionMallSync.TORSALIA
                     Log("Taobao GetSku error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                     // The message is appended only if errmsg does not already contain it, so a
                     // repeated error is listed once.
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
 
                     // Mail goes out only when the SendEmailStat app setting is exactly "Y". The
                     // From, To and CC addresses come from role lookups for this store.

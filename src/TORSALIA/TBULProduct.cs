@@ -37,7 +37,7 @@ namespace UnionMallSync.TORSALIA
                     Log("Taobao GetItem error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                     // errmsg must be non-null on entry, because Contains is called on it. Each
                     // distinct message is added once, followed by a space.
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                     // Mail goes out only when SendEmailStat is exactly "Y". Any other value or a
                     // missing key only logs the error.
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -223,7 +223,7 @@ namespace UnionMallSync.TORSALIA
                     if (rsp.IsError)
                     {
                         Log("Taobao ItemImangeUpload error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder body = new StringBuilder();
@@ -326,7 +326,7 @@ namespace UnionMallSync.TORSALIA
                     if (rsp.IsError)
                     {
                         Log("Taobao GetOnSaleItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder body = new StringBuilder();
@@ -399,7 +399,7 @@ namespace UnionMallSync.TORSALIA
                     if (rsp.IsError)
                     {
                         Log("Taobao GetInventoryItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder body = new StringBuilder();
@@ -598,7 +598,7 @@ namespace UnionMallSync.TORSALIA
                 if (rsp.IsError)
                 {
                     Log("Taobao SkuImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                    if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder body = new StringBuilder();

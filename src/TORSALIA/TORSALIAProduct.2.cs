@@ -69,7 +69,7 @@ namespace UnionMallSync.TORSALIA
                             // errmsg collects messages across many calls for one run, so a message
                             // already in it is not added again. Without this check, repeated SKUs
                             // would fill it with the same text.
-                            if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                            if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                         }
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
@@ -611,7 +611,7 @@ namespace UnionMallSync.TORSALIA
                                         // On this retry path, only a sub-message is added to
                                         // errmsg. A failure with no sub-message is logged and
                                         // mailed but does not reach errmsg.
-                                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
                                     }
                                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {

@@ -52,7 +52,7 @@ namespace UnionMallSync.TORSALIA
                     this.Log("Taobao SkuFreeShip error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                     // errmsg collects distinct messages across calls. A message already contained
                     // in it is not appended again.
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                     #region 发送邮件
                     // Error mails go out only when the app setting SendEmailStat is exactly "Y".
@@ -188,7 +188,7 @@ namespace UnionMallSync.TORSALIA
                 if (response.IsError)
                 {
                     this.Log("Taobao SkuFreeShip error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                     #region 发送邮件
                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -625,7 +625,7 @@ namespace UnionMallSync.TORSALIA
                 if (response.IsError)
                 {
                     this.Log("Taobao itemDelisting error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                    if (!errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
+                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";
 
                     #region 发送邮件
                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")

@@ -256,7 +256,7 @@ namespace UnionMallSync.TORSALIA
                         // Sub-error text is appended only if it is not already present, so
                         // repeated failures do not duplicate text. errmsg is passed by ref and can
                         // build up messages from every step.
-                        if (!errmsg.Contains(productAdd.SubErrMsg))
+                        if (productAdd.SubErrMsg != null && !errmsg.Contains(productAdd.SubErrMsg))
                             errmsg = errmsg + productAdd.SubErrMsg + " ";  
               
                         if (errmsg.Contains("已有产品ID"))
@@ -337,7 +337,7 @@ namespace UnionMallSync.TORSALIA
                         if (productAdd.IsError)
                         {
                             Log("Taobao ItemAdd error msg:" + productAdd.ErrMsg + "; error code: " + productAdd.ErrCode, "F");
-                            if (!errmsg.Contains(productAdd.SubErrMsg))
+                            if (productAdd.SubErrMsg != null && !errmsg.Contains(productAdd.SubErrMsg))
                                 errmsg = errmsg + productAdd.SubErrMsg + " ";  
               
                             if (errmsg.Contains("已有产品ID"))
@@ -545,7 +545,7 @@ namespace UnionMallSync.TORSALIA
                     if (itemAdd.IsError)
                     {
                         Log("Taobao ItemAdd error msg:" + itemAdd.ErrMsg + "; error code: " + itemAdd.ErrCode, "F");
-                        if (!errmsg.Contains(itemAdd.SubErrMsg))
+                        if (itemAdd.SubErrMsg != null && !errmsg.Contains(itemAdd.SubErrMsg))
                             errmsg = errmsg + itemAdd.SubErrMsg + " ";
 
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -645,7 +645,7 @@ namespace UnionMallSync.TORSALIA
                         if (productAdd.IsError)
                         {
                             Log("Taobao ItemAdd error msg:" + productAdd.ErrMsg + "; error code: " + productAdd.ErrCode, "F");
-                            if (!errmsg.Contains(productAdd.SubErrMsg))
+                            if (productAdd.SubErrMsg != null && !errmsg.Contains(productAdd.SubErrMsg))
                                 errmsg = errmsg + productAdd.SubErrMsg + " ";
                         }
                     }

@@ -44,7 +44,7 @@ namespace UnionMallSync.TORSALIA
                     Log("Taobao SkuAdd error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                     // Repeated errors are kept out of errmsg so a batch does not grow the text
                     // with duplicates.
-                    if (!errmsg.Contains(rsp.SubErrMsg))
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                         errmsg += OuterID + " SkuAdd " + rsp.SubErrMsg + " ";
 
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -323,7 +323,7 @@ namespace UnionMallSync.TORSALIA
                 ItemSkuUpdateResponse rsp = TaobaoClient.Instance.SyncClient.ItemSkuUpdateExecute(req, TORSALIASetting.UNION_MALL_NAME, TORSALIASetting.TOP_INTERFACE_URL, TORSALIASetting.APP_KEY, TORSALIASetting.APP_SERCET, TORSALIASetting.TOP_SESSION);
                 if (rsp.IsError)
                 {
-                    if (!errmsg.Contains(rsp.SubErrMsg))
+                    if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                         errmsg += rsp.SubErrMsg + " ";
                     // FailedCount starts at 0 and this runs once, so the condition always holds
                     // when SendEmailStat is "Y".
@@ -566,7 +566,7 @@ namespace UnionMallSync.TORSALIA
                         if (rsp.IsError)
                         {
                             Log("Taobao SkuUpdate error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                            if (!errmsg.Contains(rsp.SubErrMsg))
+                            if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg))
                                 errmsg += OuterID + " SkuUpdate " + rsp.SubErrMsg + " ";
                             // Invy is parsed back into an int for the stock log, so a quantity
                             // outside the int range throws here and ends up in the catch below.

@@ -462,7 +462,7 @@ namespace UnionMallSync.TORSALIA
                         if (og.IsError)
                         {
                             Log("Taobao GetSearchItem error msg:" + og.ErrMsg + "; error code: " + og.ErrCode, "F");
-                            if (!errmsg.Contains(og.SubErrMsg))
+                            if (og.SubErrMsg != null && !errmsg.Contains(og.SubErrMsg))
                                 errmsg += og.SubErrMsg + " ";
 
                             //发报警邮件
@@ -510,7 +510,7 @@ namespace UnionMallSync.TORSALIA
                             if (response.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                                if (!errmsg.Contains(response.SubErrMsg))
+                                if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                                     errmsg += response.SubErrMsg + " ";
 
                                 //发报警邮件
@@ -573,7 +573,7 @@ namespace UnionMallSync.TORSALIA
                             if (og.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + og.ErrMsg + "; error code: " + og.ErrCode, "F");
-                                if (!errmsg.Contains(og.SubErrMsg))
+                                if (og.SubErrMsg != null && !errmsg.Contains(og.SubErrMsg))
                                     errmsg += og.SubErrMsg + " ";
 
                                 //发报警邮件
@@ -633,7 +633,7 @@ namespace UnionMallSync.TORSALIA
                                 if (response.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                                    if (!errmsg.Contains(response.SubErrMsg))
+                                    if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
                                         errmsg += response.SubErrMsg + " ";
 
                                     //发报警邮件

@@ -1038,7 +1038,7 @@ namespace UnionMallSync.Taobao
                     {
                         Log("Taobao GetOnSaleItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                         // The mail body is built on a page error, but no send call follows it.
-                        if (!errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
+                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg = errmsg + rsp.SubErrMsg + " ";
 
                         if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
@@ -4638,7 +4638,7 @@ namespace UnionMallSync.Taobao
                         if (rep.IsError)
                         {
                             Log("Taobao GetSearchItem error msg:" + rep.ErrMsg + "; error code: " + rep.ErrCode, "F");
-                            if (!errmsg.Contains(rep.SubErrMsg)) errmsg = errmsg + rep.SubErrMsg + " ";
+                            if (rep.SubErrMsg != null && !errmsg.Contains(rep.SubErrMsg)) errmsg = errmsg + rep.SubErrMsg + " ";
 
                             if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
@@ -4672,7 +4672,7 @@ namespace UnionMallSync.Taobao
                             {
                              
                                 Log("Taobao GetSearchItem error msg:" + rep.ErrMsg + "; error code: " + rep.ErrCode, "F");
-                                if (!errmsg.Contains(rep.SubErrMsg)) errmsg = errmsg + rep.SubErrMsg + " ";
+                                if (rep.SubErrMsg != null && !errmsg.Contains(rep.SubErrMsg)) errmsg = errmsg + rep.SubErrMsg + " ";
 
                                 if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
@@ -4722,7 +4722,7 @@ namespace UnionMallSync.Taobao
                             if (rep.IsError)
                             {
                                 Log("Taobao GetSearchItem error msg:" + rep.ErrMsg + "; error code: " + rep.ErrCode, "F");
-                                if (!errmsg.Contains(rep.SubErrMsg)) errmsg = errmsg + rep.SubErrMsg + " ";
+                                if (rep.SubErrMsg != null && !errmsg.Contains(rep.SubErrMsg)) errmsg = errmsg + rep.SubErrMsg + " ";
 
                                 if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
@@ -4769,7 +4769,7 @@ namespace UnionMallSync.Taobao
                                 if (rep1.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + rep1.ErrMsg + "; error code: " + rep1.ErrCode, "F");
-                                    if (!errmsg.Contains(rep1.SubErrMsg)) errmsg = errmsg + rep1.SubErrMsg + " ";
+                                    if (rep1.SubErrMsg != null && !errmsg.Contains(rep1.SubErrMsg)) errmsg = errmsg + rep1.SubErrMsg + " ";
 
                                     if (System.Configuration.ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                     {
