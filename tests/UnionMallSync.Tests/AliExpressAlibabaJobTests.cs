@@ -924,6 +924,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void CompletedWhose1688SendIsRefusedIsNotLoggedAsShipped()
+        {
+            string tid = NewId(), id = ErpOrder(tid, "Y", "3100123456789", "SLEND", "YDA");
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/trade.order.detail.get"), "_", Trade(tid, "WAIT_SELLER_SEND", "sp", "A1"));
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/e56.logistics.offline.send"), "_", "{\"resultCode\":\"fail\",\"message\":\"运单号不正确\"}");
+
+            JobRun run = Run("Alibaba", "Order", "Completed", id);
+
+            Assert.Contains(run.Log, l => l.StartsWith("Alibaba发货出错并尝试重新发货(" + id + ")") && l.Contains("运单号不正确"));
+            Assert.Equal(0L, Scalar("select count(*) from esordl where oltxnt = @id and olrmrk = '自动发货成功!'", "@id", id));
+        }
+
+        [Fact]
         public void CompletedOfAReturnOrderShipsNothing()
         {
             string id = ErpOrder(NewId(), "Y", "3100123456789", "SLEND", "YDA", "RETUN", "R1");
