@@ -348,6 +348,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void OkbuyCompletedNamesYundaForATrackingNumberOf13DigitsStartingWith1201()
+        {
+            string code = NewCode("OK", 10), sku = NewSku(), id = ErpOrder("OKBUYSOP", code, "Y", "1201234567890", "SFROM", "OKBUYSOPBSX");
+            // No shipping method on the order: the carrier is told from the tracking number.
+            Exec("delete from esordi where oitxnt = @id and oiprop = 'SLEND'", "@id", id);
+            Okbuy("getOdrDetailInfo", true, OkbuyOrder(code, sku));
+            Okbuy("confirmdelivery", true, "{\"Result\":\"1\"}");
+
+            JobRun run = Run("OKBUYSOP", "Order", "Completed", id);
+
+            Assert.Equal("韵达", (string)OkbuySent(run, "confirmdelivery").Single()["DeliveryCorpName"]);
+        }
+
+        [Fact]
         public void OkbuyReCompletedConfirmsTheDeliveryOfTheShippedUndeliveredOrders()
         {
             string code = NewCode("OK", 10), id = ErpOrder("OKBUYSOP", code, "Y", "SF1234567890");
