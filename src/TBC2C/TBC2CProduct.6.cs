@@ -849,9 +849,9 @@ namespace UnionMallSync.TBC2C
                             for (int i = 1; i <= 10; i++)
                             {
 
-                                // The first 11 characters of the picture style ID are used, so a
-                                // shorter ID throws.
-                                string imgresult = ItemImangeUpload(itemID, taobaoStyleID.Substring(0,11), defaulterColr, i, ref errmsg, splitDic == null ? false : true, picIndex);
+                                // The first 11 characters of the picture style ID are used, and a
+                                // shorter ID is used whole.
+                                string imgresult = ItemImangeUpload(itemID, taobaoStyleID.Length > 11 ? taobaoStyleID.Substring(0,11) : taobaoStyleID, defaulterColr, i, ref errmsg, splitDic == null ? false : true, picIndex);
                                 if (!string.IsNullOrEmpty(imgresult))
                                 {
                                     picIndex++;
@@ -866,7 +866,7 @@ namespace UnionMallSync.TBC2C
                         else
                         {
                             picIndex = sort;
-                            string imgresult = ItemImangeUpload(itemID, taobaoStyleID.Substring(0, 11), defaulterColr, sort, ref errmsg, splitDic == null ? false : true, picIndex);
+                            string imgresult = ItemImangeUpload(itemID, taobaoStyleID.Length > 11 ? taobaoStyleID.Substring(0, 11) : taobaoStyleID, defaulterColr, sort, ref errmsg, splitDic == null ? false : true, picIndex);
                         }
                     }
                 }
