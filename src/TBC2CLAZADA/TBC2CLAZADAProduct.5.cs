@@ -87,10 +87,10 @@ namespace UnionMallSync.TBC2CLAZADA
                         {
                             for (int i = 1; i <= 10; i++)
                             {
-                                // Substring(0, 11) throws when the style or fake style is shorter
-                                // than 11 characters. Upload slots 1 to 10 are tried, and index
+                                // A style or fake style shorter than 11 characters is used whole.
+                                // Upload slots 1 to 10 are tried, and index
                                 // counts successful uploads starting from 1.
-                                string url = this.ItemImangeUpload(taoBaoItemId, styleOrFakeStyel.Substring(0, 11), taobaoColor, i, ref errmsg, (WrapStyle == null ? false : true), index);
+                                string url = this.ItemImangeUpload(taoBaoItemId, styleOrFakeStyel.Length > 11 ? styleOrFakeStyel.Substring(0, 11) : styleOrFakeStyel, taobaoColor, i, ref errmsg, (WrapStyle == null ? false : true), index);
                                 if (!string.IsNullOrEmpty(url))
                                 {
                                     index++;
@@ -106,7 +106,7 @@ namespace UnionMallSync.TBC2CLAZADA
                         else
                         {
                             index = sort;
-                            string url = this.ItemImangeUpload(taoBaoItemId, styleOrFakeStyel.Substring(0, 11), taobaoColor, sort, ref errmsg, (WrapStyle == null ? false : true), index);
+                            string url = this.ItemImangeUpload(taoBaoItemId, styleOrFakeStyel.Length > 11 ? styleOrFakeStyel.Substring(0, 11) : styleOrFakeStyel, taobaoColor, sort, ref errmsg, (WrapStyle == null ? false : true), index);
                         }
                     }
                 }
