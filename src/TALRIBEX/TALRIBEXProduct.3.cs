@@ -660,9 +660,9 @@ namespace UnionMallSync.TALRIBEX
                         // five new images.
                         for (int i = 1; i <= 10; i++)
                         {
-                            // UpdateStyle is cut to 11 characters, so a shorter code throws here.
+                            // UpdateStyle is cut to 11 characters, and a shorter code is used whole.
                             // The flag tells the upload whether the style is a split style.
-                            string id = ItemImangeUpload(numid, UpdateStyle.Substring(0, 11), defaultcolr, i, ref errmsg, (splitstyle == null ? false : true));
+                            string id = ItemImangeUpload(numid, UpdateStyle.Length > 11 ? UpdateStyle.Substring(0, 11) : UpdateStyle, defaultcolr, i, ref errmsg, (splitstyle == null ? false : true));
                             if (!string.IsNullOrEmpty(id))
                             {
                                 count++;
