@@ -789,7 +789,7 @@ namespace UnionMallSync.TORSALIA
                         for (int col_num = 1; col_num <= 10; col_num++)
                         {
                             // The last argument is true only for split styles.
-                            string lastImage = ItemImangeUpload(iid, skn_fakestyle.Substring(0, 11), skn_defaultColr, col_num, ref errmsg, skn_newstyle != string.Empty ? true : false);
+                            string lastImage = ItemImangeUpload(iid, skn_fakestyle.Length > 11 ? skn_fakestyle.Substring(0, 11) : skn_fakestyle, skn_defaultColr, col_num, ref errmsg, skn_newstyle != string.Empty ? true : false);
                             if (!string.IsNullOrEmpty(lastImage))
                             {
                                 nolimit_2++;
