@@ -512,7 +512,7 @@ namespace UnionMallSync
             {
                 // Styles whose sync state check fails, using the 11-character style prefix, are
                 // skipped without any log entry.
-                if (!UMProductBLL.Instance.Chk_styleSyncState(styleID.Substring(0, 11), TaobaoSetting.UNION_MALL_ID))
+                if (!UMProductBLL.Instance.Chk_styleSyncState(styleID.Length > 11 ? styleID.Substring(0, 11) : styleID, TaobaoSetting.UNION_MALL_ID))
                     return;
                 if (items.Count > 0)
                 {
@@ -578,9 +578,9 @@ namespace UnionMallSync
                         // a failure.
                         for (int k = 1; k <= 10; k++)
                         {
-                            // The image source is the first 11 characters of defaultDesign, which
-                            // must be at least that long. This call is not inside a try block.
-                            string res = ItemImangeUpload(numiid, defaultDesign.Substring(0, 11), defaultColName, seqn, ref errmsg, sysProperty != null ? true : false, defaultDesignNew);
+                            // The image source is the first 11 characters of defaultDesign, and a
+                            // shorter one is used whole. This call is not inside a try block.
+                            string res = ItemImangeUpload(numiid, defaultDesign.Length > 11 ? defaultDesign.Substring(0, 11) : defaultDesign, defaultColName, seqn, ref errmsg, sysProperty != null ? true : false, defaultDesignNew);
                             if (!string.IsNullOrEmpty(res) && res != "error")
                             {
                                 seqn++;
@@ -613,7 +613,7 @@ namespace UnionMallSync
             List<Item> items = GetSearchItem(styleID, ref errmsg, true);
             if (!string.IsNullOrEmpty(styleID) && items != null)
             {
-                if (!UMProductBLL.Instance.Chk_styleSyncState(styleID.Substring(0, 11), TaobaoSetting.UNION_MALL_ID))
+                if (!UMProductBLL.Instance.Chk_styleSyncState(styleID.Length > 11 ? styleID.Substring(0, 11) : styleID, TaobaoSetting.UNION_MALL_ID))
                     return;
                 if (items.Count > 0)
                 {
@@ -657,7 +657,7 @@ namespace UnionMallSync
                         int seqn = 1;
                         // Only the single image at position 1 is uploaded. The result is not
                         // checked.
-                        string res = ItemImangeUpload(numiid, defaultDesign.Substring(0, 11), defaultColName, seqn, ref errmsg, sysProperty != null ? true : false, defaultDesignNew);
+                        string res = ItemImangeUpload(numiid, defaultDesign.Length > 11 ? defaultDesign.Substring(0, 11) : defaultDesign, defaultColName, seqn, ref errmsg, sysProperty != null ? true : false, defaultDesignNew);
                         ipicseqn = 1;
                     }
                 }
