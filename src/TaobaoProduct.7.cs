@@ -711,7 +711,7 @@ namespace UnionMallSync
                         if (string.IsNullOrEmpty(errmsg))
                         {
                             //新增商品的接口
-                            _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref errmsg);
+                            _tmallitem.TmallItemAdd(styleID, ref errmsg);
                         }
                     }
                 }
@@ -724,7 +724,7 @@ namespace UnionMallSync
                     {
                         errmsg = "";
                         //新增商品的接口
-                        _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref errmsg);
+                        _tmallitem.TmallItemAdd(styleID, ref errmsg);
                     }
                 }
             }
