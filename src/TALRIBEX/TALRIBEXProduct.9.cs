@@ -559,13 +559,13 @@ namespace UnionMallSync.TALRIBEX
                 }
                 else//增加天猫商品更新
                 {
-                    _tmallitem.TmallItemAdd(styleID.Substring(0, 11),ref errmsg);
+                    _tmallitem.TmallItemAdd(styleID,ref errmsg);
 
                 }
             }
             else//增加天猫商品更新
             {
-                _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref errmsg);
+                _tmallitem.TmallItemAdd(styleID, ref errmsg);
             }
         }
 
