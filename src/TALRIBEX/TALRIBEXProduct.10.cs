@@ -360,8 +360,8 @@ namespace UnionMallSync.TALRIBEX
                 else
                 {
                     // The search found no listing for this style, so it is uploaded again.
-                    // Substring(0, 11) throws for a styleID shorter than 11 characters.
-                    _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref errmsg);//库存没有传，重新传一下
+                    // A styleID shorter than 11 characters is used whole.
+                    _tmallitem.TmallItemAdd(styleID.Length > 11 ? styleID.Substring(0, 11) : styleID, ref errmsg);//库存没有传，重新传一下
                 }
             }
             else
