@@ -180,9 +180,9 @@ namespace UnionMallSync.TALRIBEX
 
         public void UploadProduct(string styleID)
         {
-            // The id must be at least 11 characters long, or Substring throws. Only the style part
+            // An id shorter than 11 characters is used whole. Only the style part
             // is used to create the listing.
-            _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref Errmsg); 
+            _tmallitem.TmallItemAdd(styleID.Length > 11 ? styleID.Substring(0, 11) : styleID, ref Errmsg); 
         }
         
         //下载SKU
