@@ -531,13 +531,13 @@ namespace UnionMallSync.TORSALIA
                 else
                 {
                     // 淘宝无商品时抛单
-                    _tmallitem.TmallItemAdd(styleID.Substring(0, 11),ref errmsg);
+                    _tmallitem.TmallItemAdd(styleID,ref errmsg);
                 }
             }
             else
             {
                 // 淘宝无商品时抛单
-                _tmallitem.TmallItemAdd(styleID.Substring(0, 11),ref errmsg);
+                _tmallitem.TmallItemAdd(styleID,ref errmsg);
             }
         }
         #endregion
