@@ -146,9 +146,9 @@ namespace UnionMallSync
         }
         public void UploadProduct(string styleID)
         {
-            // Only the first 11 characters are passed as the style, so an id shorter than 11
-            // characters throws ArgumentOutOfRangeException.
-            _tmallitem.TmallItemAdd(styleID.Substring(0, 11), ref  Errmsg);
+            // Only the first 11 characters are passed as the style, and an id shorter than 11
+            // characters is passed whole.
+            _tmallitem.TmallItemAdd(styleID.Length > 11 ? styleID.Substring(0, 11) : styleID, ref  Errmsg);
         }
         public void DownloadSku()
         {
