@@ -189,8 +189,8 @@ namespace UnionMallSync.Taobao
             decimal price = 0.00M;
             string colrID = "0";
             string styleIDo = styleID;
-            // Input shorter than 11 characters throws here.
-            styleID = styleID.Substring(0, 11);
+            // Input shorter than 11 characters is used whole.
+            styleID = styleID.Length > 11 ? styleID.Substring(0, 11) : styleID;
 
             string splitStyle = string.Empty;
             string sourceStyle = string.Empty;
@@ -517,7 +517,7 @@ namespace UnionMallSync.Taobao
             string pics = string.Empty;
             string colrID = "0";
             string styleIDo = styleID;
-            styleID = styleID.Substring(0, 11);
+            styleID = styleID.Length > 11 ? styleID.Substring(0, 11) : styleID;
             string splitStyle = string.Empty;
             string sourceStyle = string.Empty;
             string fakeStyle = string.Empty;
@@ -1120,8 +1120,8 @@ namespace UnionMallSync.Taobao
             string enablestyle = string.Empty;
 
 
-            // styleID must be at least 11 characters long, or Substring throws.
-            styleID = styleID.Substring(0, 11);
+            // A styleID shorter than 11 characters is used whole.
+            styleID = styleID.Length > 11 ? styleID.Substring(0, 11) : styleID;
             string shorttitle = string.Empty;
             IDictionary d = UMProductBLL.Instance.GetSplitStyleProperty(UNION_MALL_ID, styleID);
             if (d != null)
