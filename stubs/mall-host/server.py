@@ -189,6 +189,9 @@ class Handler(BaseHTTPRequestHandler):
             self.send_header("Content-Type", ctype)
         self.send_header("Content-Length", str(len(data)))
         self.send_header("Connection", "close")
+        # Mono reads a proxy's answer for Proxy-Connection, not Connection: without it, it sends the next
+        # request on this socket after the server closed it.
+        self.send_header("Proxy-Connection", "close")
         self.end_headers()
         if self.command != "HEAD":
             self.wfile.write(data)
