@@ -143,15 +143,14 @@ namespace UnionMallSync.SuNing
             string itemname = "";
             string itemcode = "";
             // Builds comma-separated quoted lists, e.g. items A and B give "A","B". The last comma
-            // is trimmed below. An order with no lines leaves an empty string, and Substring with
-            // length -1 throws.
+            // is trimmed below. An order with no lines leaves an empty string.
             for (int i = 0; i < order.item_list.Count; i++)
             {
                 itemname = itemname + "\"" + order.item_list[i].item_name + "\"" + ",";
                 itemcode = itemcode + "\"" + order.item_list[i].item_code + "\"" + ",";
             }
-            itemname = itemname.Substring(0, itemname.Length - 1);
-            itemcode = itemcode.Substring(0, itemcode.Length - 1);
+            itemname = itemname.TrimEnd(',');
+            itemcode = itemcode.TrimEnd(',');
 
             // The JSON is built by string concatenation, so values are inserted as they are
             // without escaping. The orderLineNumber array is filled from the item names collected
@@ -636,10 +635,10 @@ namespace UnionMallSync.SuNing
                                         if (findItem != null)
                                         {
                                             decimal totalCash = findItem.item_RetailPrice * findItem.item_Count;
-                                            decimal totalCashReal = totalCash + decimal.Parse(amount);
+                                            decimal totalCashReal = totalCash - decimal.Parse(amount);
 
                                             int itemCount = findItem.item_Count;
-                                            int itemCountNew = itemCount + qty;
+                                            int itemCountNew = itemCount - qty;
 
                                             findItem.item_Count = itemCountNew;
                                             findItem.item_RetailPrice = decimal.Round(totalCashReal / itemCountNew, 4);
@@ -711,6 +710,7 @@ namespace UnionMallSync.SuNing
                         string sourceFile = n;
                         if (File.Exists(sourceFile))
                         {
+                            int listCount = list.Count;
 
                             try
                             {
@@ -962,6 +962,7 @@ namespace UnionMallSync.SuNing
                                 {
                                     if (list.Count > 0)
                                     {
+                                        bool missing = !list.Exists(o => o.item_list.Exists(x => x.skun == sitem._skun));
                                         foreach (Order the in list)
                                         {
                                             OrderItem ta = the.item_list.Find(a =>
@@ -988,7 +989,7 @@ namespace UnionMallSync.SuNing
                                                 }
 
                                             }
-                                            else
+                                            else if (missing)
                                             {
                                                 int qty = sitem._qty;
                                                 if (qty > 0)
@@ -1003,6 +1004,7 @@ namespace UnionMallSync.SuNing
                                                     order.item_list.Add(ot);
                                                     order.totalCash += ot.item_RetailPrice * ot.item_Count;
                                                 }
+                                                break;
                                             }
                                         }
                                     }
@@ -1034,13 +1036,13 @@ namespace UnionMallSync.SuNing
                                             int qty = sitem._qty;
                                             if (qty > 0)
                                             {
-                                                OrderItem ot = GetOrderItem(sitem._skun, qty, sitem._amount * 10000);
+                                                OrderItem ot = GetOrderItem(sitem._skun, qty, sitem._amount);
                                                 order.item_list.Add(ot);
                                                 order.totalCash += ot.item_RetailPrice * ot.item_Count;
                                             }
                                             else if (qty < 0)
                                             {
-                                                OrderItem ot = GetOrderItem(sitem._skun, qty, -sitem._amount * 10000);
+                                                OrderItem ot = GetOrderItem(sitem._skun, qty, -sitem._amount);
                                                 order.item_list.Add(ot);
                                                 order.totalCash += ot.item_RetailPrice * ot.item_Count;
                                             }
@@ -1052,9 +1054,9 @@ namespace UnionMallSync.SuNing
                             }
                             catch (Exception ex)
                             {
-                                // On any failure the caller gets null, not the orders gathered
-                                // from earlier files.
-                                list = null;
+                                // On any failure the orders taken from this file are dropped, and
+                                // the orders gathered from earlier files are kept.
+                                list.RemoveRange(listCount, list.Count - listCount);
 
                                 StringBuilder error = new StringBuilder();
                                 error.AppendLine("<span>SUNING拉单错误信息:");
@@ -1346,10 +1348,9 @@ namespace UnionMallSync.SuNing
             Order order = new Order();
             order.deal_code = tid;
 
-            GetOrderDetail_New(ref order);
-
             try
             {
+                GetOrderDetail_New(ref order);
 
                 // A detail call that failed sets genOrderError. That produces one e-mail and no
                 // save.
