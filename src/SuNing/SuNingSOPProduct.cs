@@ -461,14 +461,15 @@ namespace UnionMallSync.SuNing
             {
                 // The catch block repeats the failure logging and mail, adding the exception text
                 // after the error code.
-                UMProductBLL.Instance.SaveInvyLog(int.Parse(SuNingSOPSetting.UNION_MALL_CHANNEL), onhand.SkunID, onhand.TimeStamp, int.Parse(onhand.Onhand.ToString()), "F", response.respError.error_code);
+                string errorCode = (response == null || response.respError == null) ? "" : response.respError.error_code;
+                UMProductBLL.Instance.SaveInvyLog(int.Parse(SuNingSOPSetting.UNION_MALL_CHANNEL), onhand.SkunID, onhand.TimeStamp, int.Parse(onhand.Onhand.ToString()), "F", errorCode);
                 Log("更新:" + onhand.SkunID + "失败,库存:" + onhand.Onhand, "F");
                 StringBuilder oBuilder = new StringBuilder();
                 oBuilder.AppendLine("<span>" + SuNingSOPSetting.UNION_MALL_ID + "更新库存出错:");
                 oBuilder.AppendLine("</br>");
                 oBuilder.AppendLine("错误信息:" + "更新:" + onhand.SkunID + "失败,库存:" + onhand.Onhand);
                 oBuilder.AppendLine("</br>");
-                oBuilder.AppendLine(response.respError.error_code + pe.ToString());
+                oBuilder.AppendLine(errorCode + pe.ToString());
                 oBuilder.AppendLine("</span>");
 
                 Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(SuNingSOPSetting.UNION_MALL_ID, "F"),
@@ -890,8 +891,8 @@ namespace UnionMallSync.SuNing
             int PageTota = 0;
             PageTota = Convert.ToInt32(Tools.Instance.Analysis(sn_head["pageTotal"].ToString()));
             JArray itemParameters = (JArray)sn_body["itemParameters"];
-            // On page 1, matching "通用参数模板" parameters are read but nothing is stored. Only pages
-            // 2..pageTotal fill the colour and size outputs below.
+            // Matching "通用参数模板" parameters on page 1 and on pages 2..pageTotal fill the colour
+            // and size outputs below.
             for (int i = 0; i < itemParameters.Count; i++)
             {
                 string parCode = Tools.Instance.Analysis(itemParameters[i]["paraTemplateDesc"].ToString());
@@ -906,13 +907,40 @@ namespace UnionMallSync.SuNing
             //41         parOption; 属性参数值，指下拉参数值 indexCode;167工厂型号 checkType 0  参数域特征值: 0-文本框 1-单选 2-复选 3-下拉 如果该值不传或者为空、null,则按文本框处理，其他 值按上述域特征值的定义值进行返回；例如确定为复选，则返回2
             //42         indexCode;索引属性 是 0 正常属性 1 销售属性 3 关键属性
 
+                    string parType = Tools.Instance.Analysis(itemParameters[i]["parType"].ToString());
                     JArray parOption = (JArray)itemParameters[i]["parOption"];
-                    if (parOption != null)
-                        for (int j = 0; j < parOption.Count; j++)
+                    if (parType == "2")
+                    {
+                        if (parName.Contains("色"))
                         {
-                            string parOptions = Tools.Instance.Analysis(parOption[j]["parOptions"].ToString());
-                            string parOptionDesc = Tools.Instance.Analysis(parOption[j]["parOptionDesc"].ToString());
+                            selectcolorid = parID;
+                            if (parOption != null)
+                                for (int j = 0; j < parOption.Count; j++)
+                                {
+                                    string parOptionCode = Tools.Instance.Analysis(parOption[j]["parOptionCode"].ToString());
+                                    string parOptionDesc = Tools.Instance.Analysis(parOption[j]["parOptionDesc"].ToString());
+                                    colorIDs.Add(new KeyValuePair<string, string>(parOptionCode, parOptionDesc));
+                                }
                         }
+                        else if (parName.Contains("尺"))
+                        {
+                            selectsizeid = parID;
+                            if (parOption != null)
+                                for (int j = 0; j < parOption.Count; j++)
+                                {
+                                    string parOptionCode = Tools.Instance.Analysis(parOption[j]["parOptionCode"].ToString());
+                                    string parOptionDesc = Tools.Instance.Analysis(parOption[j]["parOptionDesc"].ToString());
+                                    sizeIDs.Add(new KeyValuePair<string, string>(parOptionCode, parOptionDesc));
+                                }
+                        }
+                    }
+                    else if (parType == "3")
+                    {
+                        if (parName.Contains("色"))
+                            fillcolorid = parID;
+                        else if (parName.Contains("尺"))
+                            fillsizeid = parID;
+                    }
                 }
             }
             for (int pageid = 2; pageid <= PageTota; pageid++)
@@ -1202,11 +1230,12 @@ namespace UnionMallSync.SuNing
                 string temp = "{\"parCode\": \"" + selectsizeid + "\",\"parValue\": \"" + sizeinfo.Value + "\"},";
                 pars += temp;
                 // The size free-text object has no trailing comma because it is always last. If no
-                // size is mapped, the colour block's trailing comma stays inside the array.
+                // size is mapped, the colour block's trailing comma is trimmed before the array is built.
                 temp = "{\"parCode\": \"" + fillsizeid + "\",\"parValue\": \"" + skuattrName + "\"}";
                 pars += temp;
             }
    
+            pars = pars.TrimEnd(',');
             pars = "\"pars\": ["+pars+"]";
 
 
@@ -1652,7 +1681,7 @@ namespace UnionMallSync.SuNing
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 string skuItemid = dt.Rows[i]["skunid"].ToString().Trim();
-                worksheet.Cells[beginrow, 1] = (int)dt.Rows[i]["oldinventory"] ;
+                worksheet.Cells[beginrow, 1] = skuItemid;
                 worksheet.Cells[beginrow, 3] = "FE03";
                 worksheet.Cells[beginrow, 4] = "0";
                 worksheet.Cells[beginrow, 5] = (int)dt.Rows[i]["newinventory"] ;
