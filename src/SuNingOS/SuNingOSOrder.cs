@@ -62,8 +62,8 @@ namespace UnionMallSync.SuNingOS
             for (int i = 0; i < orderIds.Count; i++)
             {
                 // Each order is handled on its own and DownLoadOrderDetail catches its own
-                // exceptions after fetching the detail, so one bad order does not stop the rest of
-                // the batch.
+                // exceptions, including those from fetching the detail, so one bad order does not
+                // stop the rest of the batch.
                 DownLoadOrderDetail(orderIds[i].deal_code);
             }
             Log("苏宁拉单程序结束");
@@ -117,10 +117,10 @@ namespace UnionMallSync.SuNingOS
             // when the detail could not be fetched after its retries.
             Order order = new Order();
             order.deal_code = tid;
-            //获得下载的订单明细
-            GetOrderDetail_New(ref order);
             try
             {
+                //获得下载的订单明细
+                GetOrderDetail_New(ref order);
                 //判断是否出错
                 if (!string.IsNullOrEmpty(order.genOrderError))
                 {
@@ -549,7 +549,17 @@ namespace UnionMallSync.SuNingOS
 
                 //下载订单数据到EO 用于核对数量
                 Order order = new Order();
-                GetOrderDetail_New(ref order);
+                order.deal_code = busOrderID;
+                // An adjustment order's detail may hold a line of 0 pieces, which the detail
+                // reading cannot price; that must not stop the posting below.
+                try
+                {
+                    GetOrderDetail_New(ref order);
+                }
+                catch (Exception ex)
+                {
+                    Log(newOrderID + "核对数据下载失败:" + ex.Message);
+                }
 
                 Tiger.EShop.Entity.OrderDS.OrderHeaderDataTable htb = OrderManager.Instance.GetDTOrderHeader(newOrderID);
 
@@ -614,6 +624,7 @@ namespace UnionMallSync.SuNingOS
 
 
                                     string strdel = string.Format(@"update  tmp_suningadjust SET stat='Y' WHERE neworderid='{0}' and stat='N' and tradeid='{1}'", newOrderID.Replace("'", "''"),  busOrderID.Replace("'", "''"));
+                                    Tiger.Common.DBClient.GetDBData(strdel, Tools.tiger13eshopconn);
 
                                     Log("订单出货完成:" + newOrderID);
                                 }
@@ -629,8 +640,9 @@ namespace UnionMallSync.SuNingOS
 
                     catch (Exception err)
                     {
+                        Log(newOrderID + "出货失败:" + err.Message, "F");
 
-
+                        Tools.Instance.ErrSendMail(new Response("", "", "", err.Message, err.Message, newOrderID, SuNingOSSetting.UNION_MALL_ID + " PosAdjustOrder err", true), SuNingOSSetting.UNION_MALL_ID);
                     }
                 }
                 else
