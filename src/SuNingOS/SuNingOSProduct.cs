@@ -621,7 +621,7 @@ namespace UnionMallSync.SuNingOS
 
             List<suning_api_sdk.Models.CustomSaleoffModel.CmmdtyinfoModifyDetailModuleReq> detailModules = new List<suning_api_sdk.Models.CustomSaleoffModel.CmmdtyinfoModifyDetailModuleReq>();
             List<suning_api_sdk.Models.CustomItemModel.ModuleTempletGetModuleRes> modules = SuNingOSAPI.Instance.GetDetailModels(ApiCategoryId);
-            foreach (suning_api_sdk.Models.CustomItemModel.ModuleTempletGetModuleRes module in modules)
+            foreach (suning_api_sdk.Models.CustomItemModel.ModuleTempletGetModuleRes module in modules ?? new List<suning_api_sdk.Models.CustomItemModel.ModuleTempletGetModuleRes>())
             {
                 suning_api_sdk.Models.CustomSaleoffModel.CmmdtyinfoModifyDetailModuleReq detailModule = new suning_api_sdk.Models.CustomSaleoffModel.CmmdtyinfoModifyDetailModuleReq();
                 detailModule.moduleId = module.moduleId;
@@ -907,6 +907,8 @@ namespace UnionMallSync.SuNingOS
 
                     Thread.CurrentThread.CurrentCulture = currentCI;
                     mySheet.Select(System.Type.Missing);
+                    excelDoc.Close(false, miss, miss);
+                    Excel.Quit();
                     Excel = null;
                     break;
             }
@@ -1025,6 +1027,8 @@ namespace UnionMallSync.SuNingOS
 
             Thread.CurrentThread.CurrentCulture = currentCI;
             mySheet.Select(System.Type.Missing);
+            excelDoc.Close(false, miss, miss);
+            Excel.Quit();
             Excel = null;
         }
         /// <summary>
@@ -1271,7 +1275,8 @@ namespace UnionMallSync.SuNingOS
                 {
                     // Without a stored mapping, the web URL is rewritten to a file-share path,
                     // with "%20" turned back into a space, and the picture is uploaded from there.
-                    // Only an empty upload result is acted on, by setting exists.
+                    // An empty upload result sets exists; otherwise the link is swapped and the
+                    // mapping stored.
                     giourl = giourl.Replace("/", @"\");
                     giourl = giourl.Replace("http:\\\\images.e-selbevo.com", @"\\fileserver.example");
                     giourl = giourl.Replace("http:\\\\www.e-selbevo.com", @"\\fileserver.example");
@@ -1280,6 +1285,11 @@ namespace UnionMallSync.SuNingOS
                     string picurl = SuNingOSAPI.Instance.PicAddII(giourl);
                     if (string.IsNullOrEmpty(picurl))
                         exists = true;
+                    else
+                    {
+                        html = html.Replace(item.ToString(), picurl);
+                        updateUploadIamge(item.ToString(), picurl);
+                    }
                 }
             }
 
