@@ -297,6 +297,7 @@ namespace UnionMallSync.SuNingOS
             string method = "suning.saleoff.mylibarybatch.query";
             string body = "{\"sn_request\": {\"sn_body\": {\"queryMylibarybatch\": {\"brandCode\": \"" + SuNingOSSetting.BrandCode + "\",\"categoryCode\":\"" + categoryCode + "\",\"endTime\":\"\",\"startTime\":\"\",\"status\":\"\",\"pageNo\":\"1\",\"pageSize\":\"50\"}}}}";
             string response = httpUtil.invokeApi(method, body);
+            result = response;
             return result;
         }
 
@@ -793,6 +794,7 @@ namespace UnionMallSync.SuNingOS
                         System.Windows.Forms.Application.DoEvents();
                     }
                     response = TopClient.Execute(request);
+                    rsp.JsonResponse = response.applyCode;
                     if (response.respError != null)
                     {
                         rsp.ErrCode = response.respError.error_code;
@@ -1374,8 +1376,8 @@ namespace UnionMallSync.SuNingOS
             int counter = 0;
             // Up to five attempts are made with no pause between them. A null reply, an error
             // reply and an exception each count as one failure. The caller always gets the last
-            // reply, which may carry respError, or be the empty response built above if every
-            // attempt threw.
+            // reply, which may carry respError, or be null if no attempt returned a usable
+            // reply.
             while (!isRight && counter < 5)
             {
                 try
@@ -1399,6 +1401,11 @@ namespace UnionMallSync.SuNingOS
                 }
             }
             #endregion 异常处理
+
+            if (!isRight && response != null && response.respError == null)
+            {
+                response = null;
+            }
 
             return response;
         }
@@ -1457,6 +1464,12 @@ namespace UnionMallSync.SuNingOS
                         isRight = true;
                         response = localRes;
                     }
+                }
+
+                if (!isRight)
+                {
+                    rsp.ErrCode = rsp.ErrCode + "发货失败";
+                    rsp.ErrMsg = rsp.ErrMsg + "订单" + str_orderId + "发货返回结果为空";
                 }
 
                 if (response.respError != null)
