@@ -285,12 +285,12 @@ namespace UnionMallSync.SuperMall
                     else
                     {
                         string styl = styleID.Substring(0,8);
+                        string basetitle = title;
                         foreach (KeyValuePair<string, string> ss in colorlist)
                         {
-                            // The title accumulates inside the loop. The second colour's title
-                            // still carries the first colour's suffix: "T-01Red" becomes
-                            // "T-01Red-02Blue".
-                            title = title + "-" + ss.Key + ss.Value; 
+                            // Each colour's title is the base title plus that colour's suffix
+                            // only: "T-01Red" for the first colour and "T-02Blue" for the second.
+                            title = basetitle + "-" + ss.Key + ss.Value; 
                             // The submit is called twice per colour, once with a last argument of
                             // 0 and once with 1. Only the second result is kept, and it is not
                             // checked.
@@ -606,8 +606,9 @@ namespace UnionMallSync.SuperMall
                             }
                             else
                             {
-                                 // This branch still reads drar[0], so it throws when no local row
-                                 // matches the SPEC.
+                                 // A SPEC with no matching local row is skipped; otherwise this
+                                 // branch reads drar[0].
+                                 if (drar.Length == 0) continue;
                                  j = int.Parse(drar[0]["onhd"].ToString() == "" ? "0" : drar[0]["onhd"].ToString());
                                 if (j < 0) i = 0;
                                 else
@@ -721,6 +722,7 @@ namespace UnionMallSync.SuperMall
                             }
                             else
                             {
+                                if (drar.Length == 0) continue;
                                 j = int.Parse(drar[0]["onhd"].ToString() == "" ? "0" : drar[0]["onhd"].ToString());
                                 if (j < 0) i = 0;
                                 else
