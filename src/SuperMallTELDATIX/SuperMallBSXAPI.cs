@@ -122,8 +122,8 @@ namespace UnionMallSync.SuperMallTELDATIX
 
             #region Yahoo
             string newURl = jsonstring;
-            // All whitespace is removed from the whole text, including inside values. A product
-            // name such as "Red Shirt" therefore comes back as "RedShirt".
+            // All whitespace is removed from newURl, including inside values. The payload is
+            // parsed from the original text, so a name such as "Red Shirt" keeps its space.
             newURl = newURl.Replace("\n", "");
             newURl = newURl.Replace("\r", "");
             newURl = newURl.Replace("\t", "");
@@ -135,7 +135,7 @@ namespace UnionMallSync.SuperMallTELDATIX
             newURl = newURl.Replace("\\", "");
             // This throws if the reply has no "Response" object, or if "Response" is not an
             // object.
-            JObject Yahoojson = (JObject)JObject.Parse(newURl)["Response"];
+            JObject Yahoojson = (JObject)JObject.Parse(jsonstring)["Response"];
             string status = Yahoojson["@Status"].ToString();
             if (status == "ok")
             {
@@ -199,6 +199,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                     MallCategory.Url = category["Url"].ToString().Replace("\"", "");
                     MallCategory.Name = category["Name"].ToString().Replace("\"", "");
                     MallCategory_Get_CategoryList.addCategory(MallCategory);
+                    MallCategory = new MallCategory_Get_Category();
                 }
                 return MallCategory_Get_CategoryList;
 
@@ -254,7 +255,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                         MallCategory_GetDetail_ProductAttribute.Type = ProductAttribute["Type"].ToString().Replace("\"", "");
 
                         JObject SpecListJObject = (JObject)category["SpecList"];
-                        JArray SpecListJArray = (JArray)ProductAttributeListJObject["Spec"];
+                        JArray SpecListJArray = (JArray)SpecListJObject["Spec"];
                         foreach (JObject Speclist in SpecListJArray)
                         {
                             // Each spec is stored as its raw JSON text, not as parsed fields.
@@ -263,8 +264,10 @@ namespace UnionMallSync.SuperMallTELDATIX
 
 
                         MallCategory_GetDetail.addProductAttribute(MallCategory_GetDetail_ProductAttribute);
+                        MallCategory_GetDetail_ProductAttribute = new MallCategory_GetDetail_ProductAttribute();
                     }
                     MallCategory_GetDetail_CategoryList.addCategory(MallCategory_GetDetail);
+                    MallCategory_GetDetail = new MallCategory_GetDetail_Category();
                 }
                 return MallCategory_GetDetail_CategoryList;
 
@@ -307,6 +310,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                     storecategoryj.Path = storecate["Path"].ToString().Replace("\"", "");
                     storecategoryj.IsDisplay = storecate["IsDisplay"].ToString().Replace("\"", "");
                     storecategorylist.addStoreCategory(storecategoryj);
+                    storecategoryj = new StoreCategory();
                 }
                 return storecategorylist;
 
@@ -350,6 +354,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                     PayTypej.Name = pay["Name"].ToString().Replace("\"", "");
                     PayTypej.UserDefaultOn = pay["UserDefaultOn"].ToString().Replace("\"", "");
                     PayTypeList.addPayType(PayTypej);
+                    PayTypej = new PayType();
                 }
                 return PayTypeList;
 
@@ -396,6 +401,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                     ShippingTypej.FeeType = shipping["FeeType"].ToString().Replace("\"", "");
                     ShippingTypej.Desc = shipping["Desc"].ToString().Replace("\"", "");
                     ShippingTypeList.addShippingType(ShippingTypej);
+                    ShippingTypej = new ShippingType();
                 }
                 return ShippingTypeList;
 
@@ -470,6 +476,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                     Productj.CostPrice = products["CostPrice"].ToString().Replace("\"", "");
                     Productj.CurrentStock = products["CurrentStock"].ToString().Replace("\"", "");
                     productlist.addProduct(Productj);
+                    Productj = new Product();
                 }
                 return productlist;
 
@@ -602,7 +609,7 @@ namespace UnionMallSync.SuperMallTELDATIX
             m_listParam.Add(new KeyValuePair<string, string>("PayTypeId", PayTypeId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("ShippingId", ShippingId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Description", Spec_n_Description));
-            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Stock ", Spec_n_Stock));
+            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Stock", Spec_n_Stock));
             m_listParam.Add(new KeyValuePair<string, string>("Spec.1.SaftyStock", Spec_n_SaftyStock));
             m_listParam.Add(new KeyValuePair<string, string>("Spec.1.CustomizedProductId", Spec_n_CustomizedProductId));
             m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Name", Attribute_n_Name));
@@ -753,14 +760,14 @@ namespace UnionMallSync.SuperMallTELDATIX
 
             m_listParam = new List<KeyValuePair<string, string>>();
 
-            m_listParam.Add(new KeyValuePair<string, string>("SaleType ", SaleType));
-            m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo ", SaleTypeInfo));
+            m_listParam.Add(new KeyValuePair<string, string>("SaleType", SaleType));
+            m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo", SaleTypeInfo));
             m_listParam.Add(new KeyValuePair<string, string>("ProductName", ProductName));
             m_listParam.Add(new KeyValuePair<string, string>("MallCategoryId", MallCategoryId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("StoreCategoryId", StoreCategoryId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("MarketPrice", MarketPrice.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("SalePrice", MarketPrice.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("CostPrice", MarketPrice.ToString()));
+            m_listParam.Add(new KeyValuePair<string, string>("SalePrice", SalePrice.ToString()));
+            m_listParam.Add(new KeyValuePair<string, string>("CostPrice", CostPrice.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("MaxBuyNum", MaxBuyNum.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("ShortDescription", ShortDescription));
             m_listParam.Add(new KeyValuePair<string, string>("VideoPath", VideoPath));
@@ -769,14 +776,14 @@ namespace UnionMallSync.SuperMallTELDATIX
             m_listParam.Add(new KeyValuePair<string, string>("LinkFreebie", LinkFreebie));
             m_listParam.Add(new KeyValuePair<string, string>("PayTypeId", PayTypeId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("ShippingId", ShippingId.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("Spec_n_Description", Spec_n_Description));
-            m_listParam.Add(new KeyValuePair<string, string>("Spec_n_Stock ", Spec_n_Stock));
-            m_listParam.Add(new KeyValuePair<string, string>("Spec_n_SaftyStock", Spec_n_SaftyStock));
-            m_listParam.Add(new KeyValuePair<string, string>("Spec_n_CustomizedProductId", Spec_n_CustomizedProductId));
-            m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Name", Attribute_n_Name));
-            m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Value", Attribute_n_Value));
-            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Amount", ProductPromotion_n_Amount));
-            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Price", ProductPromotion_n_Price));
+            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Description", Spec_n_Description));
+            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Stock", Spec_n_Stock));
+            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.SaftyStock", Spec_n_SaftyStock));
+            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.CustomizedProductId", Spec_n_CustomizedProductId));
+            m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Name", Attribute_n_Name));
+            m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Value", Attribute_n_Value));
+            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Amount", ProductPromotion_n_Amount));
+            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Price", ProductPromotion_n_Price));
             m_listParam.Add(new KeyValuePair<string, string>("IsTaxFree", IsTaxFree.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("CustomizedMainProductId", CustomizedMainProductId));
             m_listParam.Add(new KeyValuePair<string, string>("SpecDimension1", SpecDimension1));
@@ -1065,14 +1072,14 @@ namespace UnionMallSync.SuperMallTELDATIX
 
             m_listParam = new List<KeyValuePair<string, string>>();
 
-            m_listParam.Add(new KeyValuePair<string, string>("SaleType ", SaleType));
-            m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo ", SaleTypeInfo));
+            m_listParam.Add(new KeyValuePair<string, string>("SaleType", SaleType));
+            m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo", SaleTypeInfo));
             m_listParam.Add(new KeyValuePair<string, string>("ProductName", ProductName));
             m_listParam.Add(new KeyValuePair<string, string>("MallCategoryId", MallCategoryId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("StoreCategoryId", StoreCategoryId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("MarketPrice", MarketPrice.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("SalePrice", MarketPrice.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("CostPrice", MarketPrice.ToString()));
+            m_listParam.Add(new KeyValuePair<string, string>("SalePrice", SalePrice.ToString()));
+            m_listParam.Add(new KeyValuePair<string, string>("CostPrice", CostPrice.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("MaxBuyNum", MaxBuyNum.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("ShortDescription", ShortDescription));
             m_listParam.Add(new KeyValuePair<string, string>("VideoPath", VideoPath));
@@ -1081,10 +1088,10 @@ namespace UnionMallSync.SuperMallTELDATIX
             m_listParam.Add(new KeyValuePair<string, string>("LinkFreebie", LinkFreebie));
             m_listParam.Add(new KeyValuePair<string, string>("PayTypeId", PayTypeId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("ShippingId", ShippingId.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Name", Attribute_n_Name));
-            m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Value", Attribute_n_Value));
-            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Amount", ProductPromotion_n_Amount));
-            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Price", ProductPromotion_n_Price));
+            m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Name", Attribute_n_Name));
+            m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Value", Attribute_n_Value));
+            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.0.Amount", ProductPromotion_n_Amount));
+            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.0.Price", ProductPromotion_n_Price));
 
             m_listParam.Add(new KeyValuePair<string, string>("IsTaxFree", IsTaxFree.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("SpecTypeDimension", SpecTypeDimension));
@@ -1296,7 +1303,7 @@ namespace UnionMallSync.SuperMallTELDATIX
             m_listParam.Add(new KeyValuePair<string, string>("SpecDescription", SpecDescription));
             m_listParam.Add(new KeyValuePair<string, string>("Stock", Stock.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("SaftyStock", SaftyStock.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("CustomizedProductId ", CustomizedProductId));
+            m_listParam.Add(new KeyValuePair<string, string>("CustomizedProductId", CustomizedProductId));
 
             querystring = getQueryString(m_listParam);
             byte[] data = getMultipartData(querystring);
@@ -1411,6 +1418,7 @@ namespace UnionMallSync.SuperMallTELDATIX
 
                 foreach (JObject images in imagejarray)
                 {
+                    image = new Image();
                     image.Name = images["@Name"].ToString().Replace("\"", "");
                     image.IsMainImage = images["@IsMainImage"].ToString().Replace("\"", "");
                     image.FileName = images["@FileName"].ToString().Replace("\"", "");
@@ -1421,7 +1429,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                 JArray Failimage = (JArray)imagejson["FailList"];
 
                 JObject PicList = (JObject)Json["PicList"];
-                JArray PicListj = (JArray)imagejson["ImageName"];
+                JArray PicListj = (JArray)PicList["ImageName"];
                 // Each PicList entry is kept as its raw JSON text.
                 foreach (JObject piclist in PicListj)
                 {
@@ -1552,6 +1560,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                    linklist.Title = (LinkAddons["_Title"].ToString().Replace("\"", ""));
               
                   Product_Main_Deprecated.addLinkAddon(linklist);
+                  linklist = new Linklist();
 
                }
 
@@ -1571,6 +1580,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                    linklist.Title = (LinkAddons["_Title"].ToString().Replace("\"", ""));
                  
                  Product_Main_Deprecated.addLinkFreebie(linklist);
+                 linklist = new Linklist();
 
                }
 
@@ -1629,6 +1639,7 @@ namespace UnionMallSync.SuperMallTELDATIX
 
                     
                     Product_Main_Deprecated.addSpecDimension(specDimension);
+                    specDimension = new SpecDimension();
 
                  }
 
@@ -1655,6 +1666,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                      SpecMainDeprecated.Stock = (LinkAddons["Stock"].ToString().Replace("\"", ""));
                      SpecMainDeprecated.SpecDescription = (LinkAddons["_SpecDescription"].ToString().Replace("\"", ""));
                      Product_Main_Deprecated.addSpec_Main_Deprecated(SpecMainDeprecated);
+                     SpecMainDeprecated = new SpecMainDeprecated();
 
                  }
                  Product_Main_Deprecated.SpecTypeDimension = (productjsom["SpecTypeDimension"].ToString().Replace("\"", ""));
@@ -1727,6 +1739,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                    
 
                     Product_GetMain_New.addImage(image);
+                    image = new Image();
 
                 }
 
@@ -1758,6 +1771,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                         linklist.Title = (LinkAddons["_Title"].ToString().Replace("\"", ""));
 
                         Product_GetMain_New.addLinkAddon(linklist);
+                        linklist = new Linklist();
 
                     }
                 }
@@ -1789,6 +1803,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                     linklist.Title = (LinkAddons["_Title"].ToString().Replace("\"", ""));
 
                     Product_GetMain_New.addLinkFreebie(linklist);
+                    linklist = new Linklist();
 
                 }
                 }
@@ -1944,6 +1959,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                     // The reply's "Stock" value is stored in the SaftyStock property.
                     speca.SaftyStock = (product["Stock"].ToString().Replace("\"", ""));
                     Product_GetAddon.addSpec(speca);
+                    speca = new Spec();
 
                 }
                 return Product_GetAddon;
@@ -1998,6 +2014,7 @@ namespace UnionMallSync.SuperMallTELDATIX
 
                     speca.SaftyStock = (product["Stock"].ToString().Replace("\"", ""));
                     Product_GetFreebie.addSpec(speca);
+                    speca = new Spec();
 
                 }
                 return Product_GetFreebie;
@@ -2084,15 +2101,15 @@ string SpecDimension2)
             m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/UpdateMain?";
 
             m_listParam = new List<KeyValuePair<string, string>>();
-            m_listParam.Add(new KeyValuePair<string, string>("ProductId ", ProductId));
-            m_listParam.Add(new KeyValuePair<string, string>("SaleType ", SaleType));
-            m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo ", SaleTypeInfo));
+            m_listParam.Add(new KeyValuePair<string, string>("ProductId", ProductId));
+            m_listParam.Add(new KeyValuePair<string, string>("SaleType", SaleType));
+            m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo", SaleTypeInfo));
             m_listParam.Add(new KeyValuePair<string, string>("ProductName", ProductName));
             m_listParam.Add(new KeyValuePair<string, string>("MallCategoryId", MallCategoryId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("StoreCategoryId", StoreCategoryId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("MarketPrice", MarketPrice.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("SalePrice", MarketPrice.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("CostPrice", MarketPrice.ToString()));
+            m_listParam.Add(new KeyValuePair<string, string>("SalePrice", SalePrice.ToString()));
+            m_listParam.Add(new KeyValuePair<string, string>("CostPrice", CostPrice.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("MaxBuyNum", MaxBuyNum.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("ShortDescription", ShortDescription));
             m_listParam.Add(new KeyValuePair<string, string>("VideoPath", VideoPath));
@@ -2101,10 +2118,10 @@ string SpecDimension2)
             m_listParam.Add(new KeyValuePair<string, string>("LinkFreebie", LinkFreebie));
             m_listParam.Add(new KeyValuePair<string, string>("PayTypeId", PayTypeId.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("ShippingId", ShippingId.ToString()));
-            m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Name", Attribute_n_Name));
-            m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Value", Attribute_n_Value));
-            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Amount", ProductPromotion_n_Amount));
-            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Price", ProductPromotion_n_Price));
+            m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Name", Attribute_n_Name));
+            m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Value", Attribute_n_Value));
+            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Amount", ProductPromotion_n_Amount));
+            m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Price", ProductPromotion_n_Price));
             m_listParam.Add(new KeyValuePair<string, string>("IsTaxFree", IsTaxFree.ToString()));
             m_listParam.Add(new KeyValuePair<string, string>("DeleteAddon", DeleteAddon));
             m_listParam.Add(new KeyValuePair<string, string>("DeleteFreebie", DeleteFreebie));
@@ -2456,8 +2473,8 @@ string Spec_n_CustomizedProductId
 
             m_listParam = new List<KeyValuePair<string, string>>();
             m_listParam.Add(new KeyValuePair<string, string>("ProductId", ProductId));
-            m_listParam.Add(new KeyValuePair<string, string>("Spec_n_Id", Spec_n_Id));
-            m_listParam.Add(new KeyValuePair<string, string>("Spec_n_CustomizedProductId", Spec_n_CustomizedProductId));
+            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Id", Spec_n_Id));
+            m_listParam.Add(new KeyValuePair<string, string>("Spec.1.CustomizedProductId", Spec_n_CustomizedProductId));
 
             querystring = getQueryString(m_listParam);
             byte[] data = getMultipartData(querystring);
@@ -2576,6 +2593,7 @@ string Spec_n_CustomizedProductId
                     }
 
                     Product_AddSpecDimension_New.addSpecDimension(SpecDimension);
+                    SpecDimension = new SpecDimension();
 
                 }
 
@@ -2595,6 +2613,7 @@ string Spec_n_CustomizedProductId
                     specd.SaftyStock = (LinkAddons["SaftyStock"].ToString().Replace("\"", ""));
 
                     Product_AddSpecDimension_New.addSpec(specd);
+                    specd = new Spec();
 
                 }
 
@@ -2842,6 +2861,7 @@ decimal SpecDimension2DescriptionId
 
                 foreach (JObject images in Imagejarry)
                 {
+                    image = new Image();
                     image.Name = images["@Name"].ToString().Replace("\"", "");
                     image.IsMainImage = images["@IsMainImage"].ToString().Replace("\"", "");
                     image.FileName = images["@FileName"].ToString().Replace("\"", "");
@@ -2853,7 +2873,7 @@ decimal SpecDimension2DescriptionId
 
 
                 JObject PicList = (JObject)Json["PicList"];
-                JArray piarry = (JArray)SuccessListjson["ImageName"];
+                JArray piarry = (JArray)PicList["ImageName"];
                 foreach (JObject piclist in piarry)
                 {
                     imagelist.addPicImage(piclist.ToString());
@@ -2915,6 +2935,7 @@ decimal SpecDimension2DescriptionId
 
                 foreach (JObject jiamges in imagejlist)
                 {
+                    image = new Image();
                     image.ImageName= jiamges["@ImageName"].ToString().Replace("\"", "");
                     imagelist.addSuccessImage(image);
                 }
@@ -3105,6 +3126,7 @@ decimal SpecDimension2DescriptionId
                         transaction.addorderId(orde["@Id"].ToString());
                     }
                     Order_Query.addTransaction(transaction);
+                    transaction = new Transaction();
                 }
 
                 return Order_Query;
@@ -3764,7 +3786,7 @@ decimal SpecDimension2DescriptionId
         public void Exchange_GetCloseReasonList()
         {
 
-            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Exchange/GetCloseReasonList&";
+            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Exchange/GetCloseReasonList?";
             m_listParam = new List<KeyValuePair<string, string>>();
             querystring = getQueryString(m_listParam);
             byte[] data = getMultipartData(querystring);
@@ -3905,12 +3927,12 @@ decimal SpecDimension2DescriptionId
         {
             // Joins the pairs as "k=v&" and always ends with "Format=json". For example,
             // [("CategoryId","5")] gives "CategoryId=5&Format=json", and an empty list gives just
-            // "Format=json". Keys and values are inserted as they are, without URL-encoding, and a
+            // "Format=json". Keys are inserted as they are, values are URL-encoded, and a
             // null value gives "k=&".
             string strQueryString = string.Empty;
             foreach (KeyValuePair<string, string> KV in listpara)
             {
-                strQueryString += KV.Key + "=" + KV.Value + "&";
+                strQueryString += KV.Key + "=" + WebUtility.UrlEncode(KV.Value) + "&";
             }
             strQueryString = strQueryString + "Format=json";
             return strQueryString;
@@ -3952,7 +3974,7 @@ decimal SpecDimension2DescriptionId
                 req += querystring;
 
                 // The string passed to Encode must be byte-for-byte the string sent. Parameter
-                // values are not URL-encoded, so the signature is computed over the raw values.
+                // values are URL-encoded, so the signature is computed over the encoded values.
                 string strSignSource = req;
 
                 string message = Encode(strSignSource, _strshared_Secret.Value);
@@ -3962,8 +3984,7 @@ decimal SpecDimension2DescriptionId
                 // getMultipartData must therefore run immediately before invokeApi, with no other
                 // request in between.
                 bodypack = req;
-                // The body is UTF-8, but Encode signs the ASCII bytes of the same string. Any
-                // character outside ASCII is hashed as '?'.
+                // The body is UTF-8, and Encode signs the UTF-8 bytes of the same string.
                 buf = encoding.GetBytes(req);
 
                 return buf;
@@ -4035,7 +4056,7 @@ decimal SpecDimension2DescriptionId
         }
 
         /// <summary>
-        /// HMAC-SHA1 over the ASCII bytes of strInput with the ASCII bytes of the key. The result
+        /// HMAC-SHA1 over the UTF-8 bytes of strInput with the ASCII bytes of the key. The result
         /// is 20 bytes written as 40 lowercase hex characters, for example byte 10 becomes "0a".
         /// </summary>
         public string Encode(string strInput, string sercetkey)
@@ -4043,7 +4064,7 @@ decimal SpecDimension2DescriptionId
             string message = String.Empty;
             byte[] keyByte = System.Text.Encoding.ASCII.GetBytes(sercetkey);
             HMACSHA1 hmacsha1 = new HMACSHA1(keyByte);
-            byte[] messageBytes = System.Text.Encoding.ASCII.GetBytes(strInput);
+            byte[] messageBytes = System.Text.Encoding.UTF8.GetBytes(strInput);
 
             MemoryStream wMemory = new MemoryStream(messageBytes);
 
