@@ -750,12 +750,13 @@ namespace UnionMallSync.TALRIBEX
                     Order o = result.Find(t => { if (t.deal_code == trade.Tid.ToString()) return true; return false; });
                     if (o == null)
                     {
-                        // Trades already in SucceedOrderList are skipped without a lookup. Trades
-                        // already mapped to an internal order are added to that list, so later
-                        // calls skip them too.
+                        // Trades already in SucceedOrderList are skipped without a lookup, except
+                        // for "mark" queries, which return every trade. Otherwise trades already
+                        // mapped to an internal order are added to that list, so later calls skip
+                        // them too.
                         string oStr = OrderController.SucceedOrderList.Find(p => { if (p == trade.Tid.ToString()) return true; return false; });
-                        if (!string.IsNullOrEmpty(oStr)) { continue; }
-                        if (string.IsNullOrEmpty(OrderManager.Instance.GetGenedOrderID(TALRIBEXSetting.UNION_MALL_ID, trade.Tid.ToString())))
+                        if (!string.IsNullOrEmpty(oStr) && ext_type != "mark") { continue; }
+                        if (ext_type == "mark" || string.IsNullOrEmpty(OrderManager.Instance.GetGenedOrderID(TALRIBEXSetting.UNION_MALL_ID, trade.Tid.ToString())))
                         {
                             o = this.GetOrderTaobao(trade.Tid.ToString());
                             if (o != null)
