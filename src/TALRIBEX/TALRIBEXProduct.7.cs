@@ -199,13 +199,13 @@ namespace UnionMallSync.TALRIBEX
                 if (tempS == false)
                 {
                     // This KID-only fallback matches an option name against the first three
-                    // characters of the stock size name. Substring throws if SizeName is shorter
-                    // than 3 characters.
+                    // characters of the stock size name. A size name shorter than 3 characters is
+                    // compared whole.
                     if (brandCode == "KID" && cid != 50024824 && cid != 50006584 && cid != 50006993 && cid != 50006217 && cid!=50006998)
                     {
                         foreach (IDS ids in normalSize)
                         {
-                            if (ids.SizeName == skun2.SizeName.Substring(0, 3))
+                            if (ids.SizeName == (skun2.SizeName.Length >= 3 ? skun2.SizeName.Substring(0, 3) : skun2.SizeName))
                             {
 
                                 if (ids.Status == "N" || ids.Status == "U")
