@@ -61,9 +61,14 @@ namespace UnionMallSync.TBC2C
         {
             // Channel stock is cleared before the reload and checked after it, so a failure
             // partway leaves the channel only partly refilled.
-            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CSetting.UNION_MALL_CHANNEL);
-
+            errmsg = string.Empty;
             List<Item> items = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+
+            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CSetting.UNION_MALL_CHANNEL);
             foreach (Item item in items)
             {
                 GetOnSaleInvybyStyle(item.OuterId, siteID);
@@ -74,9 +79,14 @@ namespace UnionMallSync.TBC2C
 
         public void GetOnSaleInvy()
         {
-            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CSetting.UNION_MALL_CHANNEL);
-
+            errmsg = string.Empty;
             List<Item> items = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+
+            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CSetting.UNION_MALL_CHANNEL);
             foreach (Item item in items)
             {
                 GetOnSaleInvybyStyle(item.OuterId, "");
