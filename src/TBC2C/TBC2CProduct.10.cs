@@ -124,11 +124,13 @@ namespace UnionMallSync.TBC2C
                             if (!subErrmsg.Contains(ex.Message))
                                 subErrmsg = subErrmsg + ex.Message + " ";
                             // Only an exception whose message contains this text is retried, once,
-                            // after a 30 second pause. The retry has no try/catch of its own, so a
-                            // second throw leaves the method.
+                            // after a 30 second pause. A second throw is recorded and the loop
+                            // moves on to the next listing.
                             if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                             {
                                 Thread.Sleep(30000);
+                                try
+                                {
                                 ItemBarcodeUpdateResponse response = TaobaoClient.Instance.SyncClient.ItemBarcodeUpdateExecute2(ItemBarcodeRequest, TBC2CSetting.UNION_MALL_NAME);
                                 if (response.IsError)
                                 {
@@ -163,6 +165,12 @@ namespace UnionMallSync.TBC2C
                                         contentBuilder.AppendLine("</span>");
                                         ErrSendMail(Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 调用ItemUpdateBarcode方法时出错", contentBuilder.ToString());
                                     }
+                                }
+                                }
+                                catch (Exception retryEx)
+                                {
+                                    if (!subErrmsg.Contains(retryEx.Message))
+                                        subErrmsg = subErrmsg + retryEx.Message + " ";
                                 }
                             }
                             else
