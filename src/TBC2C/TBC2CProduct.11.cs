@@ -176,7 +176,7 @@ namespace UnionMallSync.TBC2C
             //先获取sku淘宝预留量
             SkusCustomGetResponse taobaResponse = TaobaoAPI.Instance.TopClient.Execute(topRequest, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
             
-            foreach (Sku s1 in taobaResponse.Skus)
+            foreach (Sku s1 in taobaResponse.Skus ?? new List<Sku>())
             {
                 if (s1.OuterId == OuterID)
                 {
@@ -750,7 +750,7 @@ namespace UnionMallSync.TBC2C
                         if (item.ApproveStatus.ToUpper() == "INSTOCK")
                         {
                             int num = 0;
-                            for (int i = 0; i < item.Skus.Count; i++)
+                            for (int i = 0; item.Skus != null && i < item.Skus.Count; i++)
                             {
                                 num = num + int.Parse(item.Skus[i].Quantity.ToString());
                             }
