@@ -396,7 +396,9 @@ namespace UnionMallSync.TBC2C
                         }
                         catch (Exception ex)
                         {
-                            // Exceptions here are only mailed, not added to errmsg or logged.
+                            // Exceptions here are added to errmsg, logged, and mailed when mail is enabled.
+                            if (!errmsg.Contains(ex.Message)) errmsg = errmsg + ex.Message + " ";
+                            Log("TBC2C UpdateSubStock " + ex.Message, "F");
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
                                 StringBuilder contents = new StringBuilder();
