@@ -341,6 +341,7 @@ namespace UnionMallSync.TBC2C
                             }
                         }
 
+                        bool synced = usku2.Count == 0;
                         // The false branch subtracts withheld quantities and may re-list. The true
                         // branch pushes raw on-hand counts without any withholding, and delists
                         // only after zeroing unmatched SKUs.
@@ -351,6 +352,7 @@ namespace UnionMallSync.TBC2C
                             // AddSkuInExistsItem instead.
                             if (usku2.Count > 0 || ssku1.Count > 0)//平台多了其他sku
                             {
+                                synced = false;
                                 AddSkuInExistsItem(istyleID,ref errmsg);
                             }
                             else//同款的sku不变，数量修改
@@ -373,7 +375,7 @@ namespace UnionMallSync.TBC2C
                                         // share a call.
                                         if (i % 19 == 0 && i != 0)
                                         {
-                                            SkusUpdate(istyleID,ivyType, par);
+                                            if (SkusUpdate(istyleID,ivyType, par)) synced = false;
                                             // This resets the batch to the current pair. Appending
                                             // here instead would send that pair twice and carry
                                             // earlier pairs into the next call.
@@ -389,7 +391,7 @@ namespace UnionMallSync.TBC2C
                                         // A single SKU therefore still gets one call.
                                         if (i == ssku2.Count - 1)
                                         {
-                                            SkusUpdate(istyleID,ivyType, par);
+                                            if (SkusUpdate(istyleID,ivyType, par)) synced = false;
                                             Log(par);
                                         }
                                     }
@@ -404,7 +406,7 @@ namespace UnionMallSync.TBC2C
                                             string ivyqty = "0";
                                             if (i % 19 == 0 && i != 0)
                                             {
-                                                SkusUpdate(istyleID,ivyType, par);
+                                                if (SkusUpdate(istyleID,ivyType, par)) synced = false;
                                                 Log(par);
                                                 par = id + ":" + ivyqty + ";";
 
@@ -417,7 +419,7 @@ namespace UnionMallSync.TBC2C
                                             }
                                             if (i == ssku1.Count - 1)
                                             {
-                                                SkusUpdate(istyleID,ivyType, par);
+                                                if (SkusUpdate(istyleID,ivyType, par)) synced = false;
                                                 Log(par);
                                             }
                                         }
@@ -445,7 +447,7 @@ namespace UnionMallSync.TBC2C
                                     string ivyqty = ssku2[i].Quantity.ToString();
                                     if (i % 19 == 0 && i != 0)
                                     {
-                                        SkusUpdate(istyleID,ivyType, par);
+                                        if (SkusUpdate(istyleID,ivyType, par)) synced = false;
                                         par = id + ":" + ivyqty + ";";
                                         Log(par);
                                     }
@@ -455,7 +457,7 @@ namespace UnionMallSync.TBC2C
                                     }
                                     if (i == ssku2.Count - 1)
                                     {
-                                        SkusUpdate(istyleID,ivyType, par);
+                                        if (SkusUpdate(istyleID,ivyType, par)) synced = false;
                                         Log(par);
                                     }
                                 }
@@ -474,6 +476,7 @@ namespace UnionMallSync.TBC2C
                                         // response's IsError flag. Only the last batch call
                                         // decides whether itemDelisting runs.
                                         ischeck=SkusUpdate(istyleID,ivyType, par);
+                                        if (ischeck) synced = false;
                                         Log(par);
                                         par = id + ":" + ivyqty + ";";
                                     }
@@ -484,6 +487,7 @@ namespace UnionMallSync.TBC2C
                                     if (i == ssku1.Count - 1)
                                     {
                                         ischeck=SkusUpdate(istyleID,ivyType, par);
+                                        if (ischeck) synced = false;
                                         Log(par);
                                     }
                                 }
@@ -511,9 +515,9 @@ namespace UnionMallSync.TBC2C
                         foreach (UmSkun sku in lst)
                         {
                             
-                            // Every warehouse SKU for the style is logged as synced with its
-                            // timestamp, whether or not the platform update succeeded.
-                            UMProductBLL.Instance.SaveInvyLog(TBC2CSetting.UNION_MALL_CHANNELID, sku.SkunID, sku.TimeStamp, int.Parse(sku.Onhand.ToString()), "Y", "");
+                            // Warehouse SKUs are logged as synced with their timestamp only when
+                            // every quantity push for the style succeeded.
+                            if (synced) UMProductBLL.Instance.SaveInvyLog(TBC2CSetting.UNION_MALL_CHANNELID, sku.SkunID, sku.TimeStamp, int.Parse(sku.Onhand.ToString()), "Y", "");
                         }
 
                         TSDK.UMSDKClient.CancelOnhandMovementByStyle(TBC2CSetting.UNION_MALL_CHANNELID, styleID);
