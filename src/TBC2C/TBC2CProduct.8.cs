@@ -117,7 +117,7 @@ Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.Get
                 Log("该款式已经在TBC2C删除，请重新上款", "F");
                 return;
             }
-            string props = "";
+            string props = itemResult.Props ?? string.Empty;
             string title = itemResult.Title;
             string price = itemResult.Price;
             string style = string.Empty;
