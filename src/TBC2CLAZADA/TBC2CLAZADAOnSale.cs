@@ -68,14 +68,19 @@ namespace UnionMallSync.TBC2CLAZADA
         }
 
         /// <summary>
-        /// Clears the channel's stock list first, refills it item by item, then checks it, so the
-        /// order of these three steps matters.
+        /// Reads the items on sale first; only when that read reports no error is the channel's
+        /// stock list cleared, refilled item by item, then checked.
         /// </summary>
         public void GetOnSaleInvyBysite(string siteID)
         {
-            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CLAZADASetting.UNION_MALL_CHANNEL);
             //获取商品库存。Start
+            errmsg = string.Empty;
             List<Item> ItemAllList = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CLAZADASetting.UNION_MALL_CHANNEL);
             foreach (Top.Api.Domain.Item Item in ItemAllList)
             {
                 // Stock is saved under the given site; an empty siteID falls back to the channel.
@@ -90,9 +95,14 @@ namespace UnionMallSync.TBC2CLAZADA
         public void GetOnSaleInvy()
         {
 
-            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CLAZADASetting.UNION_MALL_CHANNEL);
             //获取商品库存。Start
+            errmsg = string.Empty;
             List<Item> ItemAllList = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+            UMOnSaleBLL.Instance.ClearOnSaleInvy(TBC2CLAZADASetting.UNION_MALL_CHANNEL);
             foreach (Top.Api.Domain.Item Item in ItemAllList)
             {
                 GetOnSaleInvybyStyle(Item.OuterId, "");
