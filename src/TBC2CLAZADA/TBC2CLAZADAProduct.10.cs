@@ -399,7 +399,8 @@ namespace UnionMallSync.TBC2CLAZADA
                         }
                         catch (Exception ex)
                         {
-
+                            if (!errmsg.Contains(ex.Message)) errmsg = errmsg + ex.Message + " ";
+                            Log("TBC2C UpdateSubStock " + ex.Message, "F");
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
                                 StringBuilder sbContext = new StringBuilder(); ;
