@@ -195,7 +195,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                 path = st;
                                 NamePhotoInfo = new FileInfo(st);
                                 if (NamePhotoInfo.Length >= 500 * 1000)
-                                    path = string.Format(@"\\photohost.example\productphoto\{0}\{1}_1_{2}_{3}_0800_0800_B2C.jpg", styleID, Um.ColorID, "1", "1");
+                                    path = string.Format(@"\\photohost.example\productphoto\{0}\{1}_1_{2}_{3}_0800_0800_B2C.jpg", styleID, Um.ColorID, "2", "1");
                             }
                         }
                     }
@@ -258,6 +258,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 }
                 if (im.Width == 1000)
                     path = DownLoadPhoto.DownLoadImage.Instance.GenTBC2CPhoto(styleID, path, 1000, 1000, seqn, true, "TBC2C");
+                im.Dispose();
                 NamePhotoInfo = new FileInfo(path);
                 // 500 * 1000 is 500,000 bytes, not 512,000. If the generated file is still at or
                 // above that, it is regenerated one size down from path_yuanshi, the file picked
@@ -270,6 +271,7 @@ namespace UnionMallSync.TBC2CLAZADA
                         path = DownLoadPhoto.DownLoadImage.Instance.GenTBC2CPhoto(styleID, path_yuanshi, 800, 800, seqn, true, "TBC2C");
                     else if (im.Width == 800)
                         path = DownLoadPhoto.DownLoadImage.Instance.GenTBC2CPhoto(styleID, path_yuanshi, 500, 500, seqn, true, "TBC2C");
+                    im.Dispose();
                 }
             }
             else
@@ -313,7 +315,7 @@ namespace UnionMallSync.TBC2CLAZADA
                             path = st;
                             NamePhotoInfo = new FileInfo(st);
                             if (NamePhotoInfo.Length >= 500 * 1000)
-                                path = string.Format(@"\\photohost.example\productphoto\{0}\{1}_2_{2}_{3}_0800_0800.jpg", styleID, colorID, "1", "1");
+                                path = string.Format(@"\\photohost.example\productphoto\{0}\{1}_2_{2}_{3}_0800_0800.jpg", styleID, colorID, "0", "1");
                         }
                         else
                         {
