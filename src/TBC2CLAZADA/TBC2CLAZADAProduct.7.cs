@@ -224,8 +224,8 @@ namespace UnionMallSync.TBC2CLAZADA
                     else
                     {
                         // Without a brand, Props is set only when some property text exists.
-                        // Otherwise it stays null, and the "03" branch below would then fail on
-                        // Props.Contains.
+                        // Otherwise it stays null unless the "03" branch below adds SKU
+                        // properties to it.
                         if (strProductProp != "" || StrProductSkuProp != string.Empty)
 
                             req.Props = strProductProp + skupropial;//商品属性的组成id和value组合
@@ -267,7 +267,7 @@ namespace UnionMallSync.TBC2CLAZADA
                             string[] propPairs = skuGroup.Split(';');
                             foreach (string propPair in propPairs)
                             {
-                                if (!req.Props.Contains(propPair))
+                                if (req.Props == null || !req.Props.Contains(propPair))
                                 {
                                     req.Props += propPair + ";";
                                 }
@@ -531,9 +531,9 @@ namespace UnionMallSync.TBC2CLAZADA
             bool Isdel = false;
 
             int bancount = 0;
-            // The outer loop gives up after five failed rounds. bancount rises only on an error
-            // response, and an exception without a known message leaves Isdel false without
-            // raising bancount.
+            // The outer loop gives up after five failed rounds. bancount rises on an error
+            // response, and an exception without a known message leaves Isdel false and also
+            // raises bancount.
             while (!Isdel && bancount < 5)
             {
                 try
@@ -627,6 +627,7 @@ namespace UnionMallSync.TBC2CLAZADA
                     else
                         Isdel = false;
                     ErrMsg = ex.Message;
+                    bancount++;
                 }
             }
             // Staff are mailed only after all retries fail and only when SendEmailStat is "Y".
