@@ -929,7 +929,7 @@ namespace UnionMallSync.TBC2CLAZADA
                         {
                             // An item that is in stock or has no SKUs gets a full style stock
                             // refresh instead of a single-SKU update.
-                            if (itemAllotStatus == "instock" || item.Skus.Count == 0)
+                            if (itemAllotStatus == "instock" || item.Skus == null || item.Skus.Count == 0)
                             {
                                 updateSkuInvy(FindStyle, ref errmsg);
                             }
