@@ -180,8 +180,8 @@ namespace UnionMallSync.TORSALIA
                 if (sizeflag == false)
                 {
                     // In kids' styles outside the listed categories, a size slot is matched on the
-                    // first three characters of the stock size name. Substring(0, 3) throws if the
-                    // name is shorter than three characters.
+                    // first three characters of the stock size name. A name shorter than three
+                    // characters is compared whole.
                     if (_styleBrand == "KID" &&
                         cid != 50024824 &&
                         cid != 50006584 &&
@@ -192,7 +192,7 @@ namespace UnionMallSync.TORSALIA
                     {
                         foreach (IDS ds in sizeIDS)
                         {
-                            if (ds.SizeName == skunId.SizeName.Substring(0, 3))
+                            if (ds.SizeName == skunId.SizeName.Substring(0, Math.Min(3, skunId.SizeName.Length)))
                             {
                                 if (ds.Status == "N" || ds.Status == "U")
                                 {
