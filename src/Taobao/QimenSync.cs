@@ -26,8 +26,10 @@ namespace UnionMallSync.Taobao
     {
 
 
-        Response err = new Response();
-        QimenClient defaultClient = null;
+        [ThreadStatic]
+        static Response err = new Response();
+        [ThreadStatic]
+        static QimenClient defaultClient = null;
 
         public QimenSync()
         { }
@@ -70,8 +72,8 @@ namespace UnionMallSync.Taobao
             try
             {
                 // The client field is replaced on every call, and every public method does the
-                // same. The Response err field is also shared per instance. Concurrent calls on
-                // the singleton overwrite both.
+                // same. Both it and the Response err field are held per thread, so concurrent
+                // calls on the singleton do not overwrite each other.
                 defaultClient = new QimenClient(nick, "", "", "", "");
 
                 var req = new QimenCloud.Api.scene2usrc429eg.Request.SelbevoQimenGetprocessordersRequest();               
@@ -471,11 +473,11 @@ namespace UnionMallSync.Taobao
                 {
                     bool isErr = (response["flag"].ToString() == "failure");
 
-                    string subcode = response["sub_code"].ToString();
-                    string submsg = response["sub_message"].ToString();
+                    string subcode = (string)response["sub_code"];
+                    string submsg = (string)response["sub_message"];
 
-                    string code = response["code"].ToString();
-                    string msg = response["message"].ToString();
+                    string code = (string)response["code"];
+                    string msg = (string)response["message"];
 
                     if (isErr)
                     {
@@ -506,11 +508,11 @@ namespace UnionMallSync.Taobao
 
                             isErr = (response["flag"].ToString() == "failure");
 
-                            subcode = response["sub_code"].ToString();
-                            submsg = response["sub_message"].ToString();
+                            subcode = (string)response["sub_code"];
+                            submsg = (string)response["sub_message"];
 
-                            code = response["code"].ToString();
-                            msg = response["message"].ToString();
+                            code = (string)response["code"];
+                            msg = (string)response["message"];
 
                             if (isErr)
                             {
@@ -585,7 +587,10 @@ namespace UnionMallSync.Taobao
                         }
                     }
                     else
+                    {
                         System.Diagnostics.Debug.WriteLine("\n\n\n" + orderID + "   OK\n"); 
+                        res = true;
+                    }
                 }
                 else
                 {
@@ -665,32 +670,35 @@ namespace UnionMallSync.Taobao
                 string flag = string.Empty;
                 try { flag = response["flag"].ToString(); } catch { flag = string.Empty; }
 
-                // Any non-empty flag is treated as an error here, whatever its value, and is both
-                // mailed and returned in res.
+                // A failure flag is treated as an error here, and is both mailed and returned in
+                // res.
                 if (!string.IsNullOrEmpty(flag))
                 {
                     bool isErr = (response["flag"].ToString() == "failure");
 
                     string subcode = "-1";
-                    string submsg = response["sub_message"].ToString();
+                    string submsg = (string)response["sub_message"];
 
-                    string code = response["code"].ToString();
-                    string msg = response["message"].ToString();
+                    string code = (string)response["code"];
+                    string msg = (string)response["message"];
 
-                    err = new Response();
-                    err.IsError = true;
-                    err.ErrMsg = site + " TradeClose err " + msg;
-                    err.ErrCode = code;
-                    err.MailTitle = site + " 取消订单出错 " + Tools.Instance.AppName();
-                    err.SubErrCode = subcode;
-                    err.SubErrMsg = submsg;
-                    err.Parameter = "tid:" + tid + " closeReason:" + closeReason + " nick:" + nick;
+                    if (isErr)
+                    {
+                        err = new Response();
+                        err.IsError = true;
+                        err.ErrMsg = site + " TradeClose err " + msg;
+                        err.ErrCode = code;
+                        err.MailTitle = site + " 取消订单出错 " + Tools.Instance.AppName();
+                        err.SubErrCode = subcode;
+                        err.SubErrMsg = submsg;
+                        err.Parameter = "tid:" + tid + " closeReason:" + closeReason + " nick:" + nick;
 
-                    Tools.Instance.ErrSendMail(err, site);
+                        Tools.Instance.ErrSendMail(err, site);
 
-                    res.IsError = true;
-                    res.ErrMsg = msg;
-                    res.ErrCode = code;
+                        res.IsError = true;
+                        res.ErrMsg = msg;
+                        res.ErrCode = code;
+                    }
                 }
                 else
                 {
@@ -1089,9 +1097,9 @@ namespace UnionMallSync.Taobao
                                     // When a repeated SKU arrives at a different unit price, the
                                     // stored price becomes a count-weighted average. For example,
                                     // 2 units at 10 plus a line paying 18 for 3 units gives (20 +
-                                    // 18) / 5 = 7.6. Note that price here is the line total, not
-                                    // the unit price.
-                                    item.item_RetailPrice = (item.item_RetailPrice * item.item_Count + price) / (item.item_Count + num);
+                                    // 18) / 5 = 7.6. Note that itemPrice × num here is the line
+                                    // total, not the unit price.
+                                    item.item_RetailPrice = (item.item_RetailPrice * item.item_Count + itemPrice * num) / (item.item_Count + num);
                                     item.item_Count += num;
                                 }
                                 // Merged lines add their full price to the subtotal. New items add
