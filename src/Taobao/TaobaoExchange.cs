@@ -736,9 +736,9 @@ namespace UnionMallSync.Taobao
             Console.WriteLine("页数:" + pageNo);
             _request.DisputeStatusArray = disputeStatusArray;
 
-            // When cfrom matches neither shop, or the call throws, the freshly created empty
-            // response is returned rather than null. The exception is discarded, so the caller
-            // sees that response and not the error.
+            // When cfrom matches neither shop, the freshly created empty response is returned
+            // rather than null. When the call throws, the exception is logged and null is
+            // returned, so the caller treats the listing as failed.
             TmallExchangeReceiveGetResponse response = new TmallExchangeReceiveGetResponse();
             try
             {
@@ -754,8 +754,10 @@ namespace UnionMallSync.Taobao
                 }
                 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log("TaobaoExchange 拉换货列表失败 所属商城:" + cfrom + " 换货状态为:" + disputeStatusArray + " 页数:" + pageNo + "\t" + ex.Message);
+                response = null;
             }
             return response;
         }
