@@ -60,7 +60,7 @@ namespace UnionMallSync.Taobao
         private MALLHTML.WS _WS = new MALLHTML.WS();
         /// <summary>
         /// The site code picks brand, postage, session, channel and store name. Any other code
-        /// leaves them all empty, and later long.Parse of Bran_Props then throws. AfterSaleID is
+        /// leaves them all empty. AfterSaleID is
         /// set only for TAOBAO and stays 0 elsewhere.
         /// </summary>
         public TmallItem(string site)
@@ -101,8 +101,7 @@ namespace UnionMallSync.Taobao
             }
             else if (site.ToUpper() == "TBC2C")
             {
-                // This site has no brand id, so long.Parse(Bran_Props) in TmallItemAdd throws for
-                // it.
+                // This site has no brand id, so TmallItemAdd sends no brand id for it.
                 Bran_Props = "";
                 PostageID = UnionMallSync.TBC2C.TBC2CSetting.PostageID;
                 TOP_SESSION = TaobaoSetting.GetSessoinBySQL(UnionMallSync.TBC2C.TBC2CSetting.UNION_MALL_ID);
@@ -244,8 +243,9 @@ namespace UnionMallSync.Taobao
                 req.CategoryId = cateid;
                 req.XmlData =xml;
 
-                // Bran_Props must be numeric when this runs.
-                req.BrandId = long.Parse( Bran_Props);
+                // Bran_Props must be numeric when it is not empty.
+                if (!string.IsNullOrEmpty(Bran_Props))
+                    req.BrandId = long.Parse( Bran_Props);
 
                 TmallProductSchemaAddResponse rsp = TaobaoClient.Instance.SyncClient.TmallProductSchemaAddExecute(req, UNION_MALL_NAME);
                 long product_id = 0;
@@ -2799,6 +2799,12 @@ namespace UnionMallSync.Taobao
                                 if (rsp1.IsError)
                                 {
                                     if (rsp1.SubErrMsg == null) rsp1.SubErrMsg = rsp1.SubErrCode;
+                                    bool savedIsError = rep.IsError;
+                                    string savedMailTitle = rep.MailTitle;
+                                    string savedErrCode = rep.ErrCode;
+                                    string savedErrMsg = rep.ErrMsg;
+                                    string savedSubErrCode = rep.SubErrCode;
+                                    string savedSubErrMsg = rep.SubErrMsg;
                                     rep.IsError = true;
                                     rep.MailTitle = "TmallItemSchemaUpdate error" + styleID;
                                     rep.ErrCode = rep.ErrCode + rsp1.ErrCode + " " + styleID;
@@ -2829,14 +2835,20 @@ namespace UnionMallSync.Taobao
                                         }
                                         else
                                         {
+                                            rep.IsError = savedIsError;
+                                            rep.MailTitle = savedMailTitle;
+                                            rep.ErrCode = savedErrCode;
+                                            rep.ErrMsg = savedErrMsg;
+                                            rep.SubErrCode = savedSubErrCode;
+                                            rep.SubErrMsg = savedSubErrMsg;
                                             GetSkus(item.OuterId, ref errmsg);
                                             Log("全量更新成功" + styleID);
                                         }
 
 
                                     }
-
-                                    Log(rep.SubErrMsg, "F");
+                                    else
+                                        Log(rep.SubErrMsg, "F");
 
                                 }
                                 else
@@ -4526,12 +4538,13 @@ namespace UnionMallSync.Taobao
 
         }
         /// <summary>
-        /// The request carries no template id, so the id argument is never sent.
+        /// The request carries the template id given by the id argument.
         /// </summary>
         public Response GetSizeMappingTemplate(long id)
         {
             Response rep = new Response();
             TmallItemSizemappingTemplateGetRequest req = new TmallItemSizemappingTemplateGetRequest();
+            req.TemplateId = id;
             TmallItemSizemappingTemplateGetResponse rsp = TaobaoClient.Instance.SyncClient.TmallItemSizemappingTemplateGet(req, UNION_MALL_NAME);
             
             if (!rsp.IsError)
