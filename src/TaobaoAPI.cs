@@ -103,13 +103,17 @@ namespace UnionMallSync
             else
             {
                 bool isOk = false;
-                // rsp is not updated inside the loop, so with 30 or more page results it never
-                // ends.
+                // Fetches the next page until a page returns fewer than 30 results or an error.
                 while (!isOk)
                 {
-                    if (rsp.PageResults < 30L)
+                    if (rsp.IsError || rsp.PageResults < 30L)
                     {
                         isOk = true;
+                    }
+                    else
+                    {
+                        req.PageNo = req.PageNo + 1;
+                        rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
                     }
                 }
             }  
