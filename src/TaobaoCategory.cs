@@ -224,6 +224,11 @@ namespace UnionMallSync
             AreasGetRequest req = new AreasGetRequest();
             req.Fields = "id,type,name,parent_id,zip";
             AreasGetResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
+            if (rsp.IsError)
+            {
+                Log(String.Format("Taobao GetAreas error msg:{0}; error code: {1}", rsp.ErrMsg, rsp.ErrCode), "F");
+                return;
+            }
             foreach (Area item in rsp.Areas)
             {
                 // Text values have single quotes doubled and nulls replaced with empty strings
