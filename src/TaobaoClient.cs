@@ -26,8 +26,8 @@ namespace UnionMallSync
         {
             get
             {
-                if (_tbclient == null) _tbclient = new SyncServiceClient();
-                if (_tbclient.State == System.ServiceModel.CommunicationState.Closed || _tbclient.State == System.ServiceModel.CommunicationState.Closing) _tbclient.Open();
+                if (_tbclient != null && _tbclient.State == System.ServiceModel.CommunicationState.Faulted) _tbclient.Abort();
+                if (_tbclient == null || _tbclient.State == System.ServiceModel.CommunicationState.Closed || _tbclient.State == System.ServiceModel.CommunicationState.Closing || _tbclient.State == System.ServiceModel.CommunicationState.Faulted) _tbclient = new SyncServiceClient();
                 return _tbclient;
             }
         }
