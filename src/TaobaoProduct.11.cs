@@ -274,18 +274,22 @@ namespace UnionMallSync
                             return photopath;
                     }
                 }
+                if (string.IsNullOrEmpty(photopath))
+                    return photopath;
                 // Image.FromFile keeps the file locked until the image is disposed.
                 Image img500 = Image.FromFile(photopath, false);
+                int imgWidth = img500.Width;
+                img500.Dispose();
                 string imgex = photopath;
-                if (img500.Width == 500)
+                if (imgWidth == 500)
                 {
                     photopath = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, photopath, 500, 500, seqn, true, site, tbsplitstyle);
                 }
-                if (img500.Width == 800)
+                if (imgWidth == 800)
                 {
                     photopath = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, photopath, 800, 800, seqn, true, site, tbsplitstyle);
                 }
-                if (img500.Width == 1000)
+                if (imgWidth == 1000)
                     photopath = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, photopath, 1000, 1000, seqn, true, site, tbsplitstyle);
                 file = new FileInfo(photopath);
                 // 512000 bytes is 500 KiB. Larger main images get one more compression pass.
