@@ -278,7 +278,7 @@ namespace UnionMallSync
             req.OuterId = skuID;
             req.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
             SkusCustomGetResponse response = TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req, TaobaoSetting.UNION_MALL_NAME);
-            if (!response.IsError)
+            if (!response.IsError && response.Skus != null)
             {
                 foreach (Sku sku in response.Skus)
                 {
@@ -565,6 +565,7 @@ namespace UnionMallSync
                             {
                                 Log("Taobao SkuUpdate error msg:" + rsp.SubErrMsg + "; error code: " + rsp.SubErrCode, "F");
                                 UMProductBLL.Instance.SaveInvyLog(TaobaoSetting.UNION_MALL_CHANNELID, OuterID, TimeStamp, int.Parse(Quantity.ToString()), "F", "Taobao SkuUpdate error msg:" + (rsp.SubErrMsg == null ? rsp.ErrMsg : rsp.SubErrMsg) + "; error code: " + (rsp.SubErrCode == null ? rsp.ErrCode : rsp.SubErrCode));
+                                errmsg = rsp.SubErrMsg == null ? rsp.ErrMsg : rsp.SubErrMsg;
 
                                 if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                                 {
@@ -641,6 +642,7 @@ namespace UnionMallSync
                     }
                     catch (Exception e)
                     {
+                        errmsg = e.Message;
                         Log(OuterID + e.Message, "F");
                         UMProductBLL.Instance.SaveInvyLog(TaobaoSetting.UNION_MALL_CHANNELID, OuterID, TimeStamp, int.Parse(Quantity.ToString()), "F", e.Message);
                     }
