@@ -212,13 +212,13 @@ namespace UnionMallSync
                 {
                     // For the KID brand, except in the listed categories, a second try matches the
                     // slot name against the first three characters of the ERP size name.
-                    // Substring(0,3) throws if SizeName is shorter than three characters.
+                    // ERP size names shorter than three characters are compared whole.
                     if (brand == "KID"&&ITEM.Cid!=50024824&&ITEM.Cid!=50006584&&ITEM.Cid!=50006993&&ITEM.Cid!=50006217)//KID尺寸要绕行处理
                     {
 
                         foreach (IDS ids in sizeIDS)
                         {
-                            if (ids.SizeName==erpsku.SizeName.Substring(0,3))
+                            if (ids.SizeName==(erpsku.SizeName.Length >= 3 ? erpsku.SizeName.Substring(0,3) : erpsku.SizeName))
                             {
                                 if (ids.Status == "N" || ids.Status == "U")
                                 {
@@ -393,11 +393,11 @@ namespace UnionMallSync
                             }
 
                             bool delok = false;
-                            // On a failed delete k is decremented so the same listing SKU is
-                            // retried; on success maxDel drops by one and the scan moves on to the
-                            // next wanted property string.
+                            // On a failed delete the scan gives up on this listing SKU; on success
+                            // maxDel drops by one. Either way the scan moves on to the next wanted
+                            // property string.
                             delok = SkuDel(ITEM.NumIid, Prop, Convert.ToInt32(Quantity) + 1, OuterId, ref tmallskus1, ref errmsg);
-                            if (!delok) k--;
+                            if (!delok) break;
                             else
                             {
                                 maxDel--;
@@ -583,6 +583,8 @@ namespace UnionMallSync
             // The SKU deletions and additions above have already been applied.
             if (Propertylist.Length > 38)
             {
+                errmsg = "商品属性超过38个，未能更新商品:" + strOuterId;
+                Log(errmsg, "F");
                 return;
             }
 
@@ -591,6 +593,7 @@ namespace UnionMallSync
 
             if (cid != 50009032)
             {
+                CustumInputStr += ";";
                 var intGender = 0;
                 // The first 11 characters of OuterId pick gender and place. These decide which
                 // height/bust label is added to each size name.
@@ -640,7 +643,7 @@ namespace UnionMallSync
                         CustumInputStr = CustumInputStr.Replace("小码;", "小码(155/84A);");
                     }
                 }
-                inputStrAll = CustumInputStr;
+                inputStrAll = CustumInputStr.Substring(0, CustumInputStr.Length - 1);
             }
             else
             {
