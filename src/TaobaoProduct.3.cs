@@ -578,7 +578,7 @@ namespace UnionMallSync
                 catch (Exception ex)
                 {
                     // Only the localized null-reference exception is retried with the same
-                    // request. Other exceptions from the call are dropped here.
+                    // request. Other exceptions from the call are reported in resp.
                     if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                     {
                         ProductAddResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
@@ -615,15 +615,20 @@ namespace UnionMallSync
                             }
                         }
                     }
+                    else
+                    {
+                        resp.IsError = true;
+                        resp.ErrMsg = ex.Message;
+                    }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                resp.IsError = true;
+                resp.ErrMsg = ex.Message;
             }
-            // resp reports an error only for a missing category. Marketplace failures go to the
-            // log and email, and exceptions caught by the outer catch return resp with no error
-            // set.
+            // resp reports an error for a missing category or an exception. Marketplace failures
+            // go to the log and email.
             return resp;
         }
     }
