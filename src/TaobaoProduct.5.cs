@@ -448,7 +448,7 @@ namespace UnionMallSync
                                     oldprop = oldprop + ";" + s;
                                 }
                             }
-                            itreq.Props = MustProp;
+                            itreq.Props = oldprop;
 
                             itreq.InputPids = Pid;
                             itreq.InputStr = Pname;
@@ -707,7 +707,7 @@ namespace UnionMallSync
                             {
                                 if (!oldvalues.Contains(s))
                                 {
-                                    oldvalues=oldprop + ";" + s;
+                                    oldvalues = oldvalues + s + ";";
                                 }
                             }
                             itreq.Props = oldvalues;
