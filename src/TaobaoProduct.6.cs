@@ -233,6 +233,8 @@ namespace UnionMallSync
             string errmsg = string.Empty;
             // 通过款式获得淘宝skuId
             List<Item> items = GetSearchItem(styleid,ref errmsg,true);
+            if (items == null)
+                return;
 
             // The first search is by style. Each hit is then searched again by its own OuterId, so
             // one listing can be updated more than once if several searches return it.
@@ -253,6 +255,8 @@ namespace UnionMallSync
                                 int SGender = 0;
                                 int SPlace = 0;
                                 string shSize = itemexit.PropertyAlias;
+                                if (shSize == null)
+                                    continue;
 
 
                                 // Every size lookup below needs a ";" after the label. Adding one
