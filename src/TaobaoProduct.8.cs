@@ -410,13 +410,13 @@ namespace UnionMallSync
 
                             bool itemDeleted = false;
                             // The listed quantity is passed one higher than the current one. If
-                            // deletion fails, k is stepped back so the same SKU is tried again. If
-                            // it succeeds, the list (passed by ref) may have changed, so the scan
+                            // deletion fails, the SKU is left and the scan for this property string
+                            // stops. If it succeeds, the list (passed by ref) may have changed, so the scan
                             // for this property string stops and the remaining count drops.
                             itemDeleted = SkuDel(taobaoItem.NumIid, skuItem, (int)itemQuantity + 1, outerID, ref originalTaobaoSkus, ref errmsg);
                             if (!itemDeleted)
                             {
-                                k--;
+                                break;
                             }
                             else
                             {
@@ -631,6 +631,7 @@ namespace UnionMallSync
             int TypeStylePlace = 0;
             if (cid != 50009032L)
             {
+                tempTaobaoSizeProps += ";";
                 int TypeStyle = 0;
                 // The first 11 characters of the outer ID are the style code. Gender and place
                 // decide which body measurements are appended to the standard size names.
@@ -688,7 +689,7 @@ namespace UnionMallSync
                     }
                 }
 
-                timTaobaoInputPids = tempTaobaoSizeProps;
+                timTaobaoInputPids = tempTaobaoSizeProps.Substring(0, tempTaobaoSizeProps.Length - 1);
             }
             else
             {
