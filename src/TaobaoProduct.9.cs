@@ -492,6 +492,7 @@ namespace UnionMallSync
             int place = 0;
             if (cid != 50009032)
             {
+                updateinputStr_bak += ";";
                 int gender = 0;
                 if (!Tools.Instance.CheckStyleGender(style.Substring(0, 11))) gender = 0; else gender = 1;
                 place = Tools.Instance.CheckStylePlace(style.Substring(0, 11));
@@ -503,8 +504,8 @@ namespace UnionMallSync
                     {
                         // Longer labels are replaced before the shorter labels they contain, and
                         // each pattern includes the trailing ';'. Reversing the order would put
-                        // the bracket for the short label inside the longer one. The last size
-                        // entry is left alone unless it still ends with ';'.
+                        // the bracket for the short label inside the longer one. A ';' is added
+                        // above so that the last size entry matches too, and dropped again below.
                         updateinputStr_bak = updateinputStr_bak.Replace("加加大码;", "加加大码(180/94A);");
                         updateinputStr_bak = updateinputStr_bak.Replace("加大码;", "加大码(180/90A);");
                         updateinputStr_bak = updateinputStr_bak.Replace("加小码;", "加小码(160/70A);");
@@ -550,7 +551,7 @@ namespace UnionMallSync
 
                     }
                 }
-                inputStr_bak = updateinputStr_bak;
+                inputStr_bak = updateinputStr_bak.Substring(0, updateinputStr_bak.Length - 1);
             }
             else
             {
@@ -1006,11 +1007,10 @@ namespace UnionMallSync
                     }
                     string[] ccc = inputPids_bak.Split(';');
                     // Splitting on ';' counts property entries, empty ones included. Above 38
-                    // entries the method returns at once and drops every remaining listing in the
-                    // list, not only this one.
+                    // entries this listing is skipped and the loop moves on to the next listing.
                     if (ccc.Length > 38)
                     {
-                        return;
+                        continue;
                     }
 
                     #region//修改尺寸信息
@@ -1060,9 +1060,8 @@ namespace UnionMallSync
                             }
                             else
                             {
-                                // This table differs from the first method's female table in its
-                                // extra-extra-large entry.
-                                updateinputStr = updateinputStr.Replace("加加大码;", "加加大码(180/112A);");
+                                // This table matches the first method's female table.
+                                updateinputStr = updateinputStr.Replace("加加大码;", "加加大码(175/104A);");
                                 updateinputStr = updateinputStr.Replace("加大码;", "加大码(170/100A);");
                                 updateinputStr = updateinputStr.Replace("加小码;", "加小码(150/76A);");
                                 updateinputStr = updateinputStr.Replace("大码;", "大码(165/92A);");
