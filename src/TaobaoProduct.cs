@@ -434,7 +434,9 @@ namespace UnionMallSync
             if (!rp.IsError)
             {
                 //执行删除
-                for (int i = 1; i < (rp.TotalResults / 100 + 1); i++)
+                // Pages are walked from the last one back to the first, so deleting pictures does
+                // not shift the pages that are still to be read.
+                for (int i = (int)((rp.TotalResults + 99) / 100); i >= 1; i--)
                 {
                     try
                     {
@@ -465,10 +467,9 @@ namespace UnionMallSync
                         }
                         else
                         {
-                            // A failed page fetch decrements i, so the same page is requested
-                            // again. This repeats for as long as that page keeps failing, and
-                            // errmsg is overwritten with the latest error rather than added to.
-                            i--;
+                            // A failed page fetch leaves that page unprocessed and the loop moves
+                            // on, and errmsg is overwritten with the latest error rather than
+                            // added to.
                             errmsg = rp.ErrMsg;
                         }
                     }
