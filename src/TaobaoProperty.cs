@@ -629,10 +629,9 @@ namespace UnionMallSync
 
                 // Retries for as long as the platform reports a short call ban. Each pass
                 // busy-waits about two seconds while pumping Windows messages, so the form stays
-                // responsive, then repeats the same call. SubErrMsg must be non-null here, because
-                // a null value throws and the empty catch below turns the whole lookup into an
-                // empty list.
-                while (response.SubErrMsg.Contains("This ban will last for 1 more seconds"))
+                // responsive, then repeats the same call. A null SubErrMsg means no ban, so the
+                // loop is not entered.
+                while (response.SubErrMsg != null && response.SubErrMsg.Contains("This ban will last for 1 more seconds"))
                 {
                     DateTime t = DateTime.Now.AddSeconds(2);
                     while (t.Ticks > System.DateTime.Now.Ticks)
