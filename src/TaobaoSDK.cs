@@ -3,8 +3,8 @@ using System.ServiceModel;
 namespace UnionMallSync
 {
     /// <summary>
-    /// Wraps one UMSDK.SDKClient so callers get a channel that is opened again if it has been
-    /// closed before use.
+    /// Wraps one UMSDK.SDKClient so callers get a channel that is replaced by a newly opened one
+    /// if it has been closed before use.
     /// </summary>
     public class TaobaoSDK
     {
@@ -17,9 +17,12 @@ namespace UnionMallSync
                 {
                     _umSDKClient = new UMSDK.SDKClient();
                 }
-                // Only Closed and Closing are reopened; a Faulted client is handed back as it is.
+                // Only Closed and Closing are replaced; a Faulted client is handed back as it is.
                 if (_umSDKClient.State == CommunicationState.Closed || _umSDKClient.State == CommunicationState.Closing)
+                {
+                    _umSDKClient = new UMSDK.SDKClient();
                     _umSDKClient.Open();
+                }
 
                 return _umSDKClient;
             }
