@@ -731,7 +731,7 @@ namespace UnionMallSync
                 int ByteLen = System.Text.Encoding.Default.GetByteCount(result);
                 if (ByteLen >= 60)
                 {
-                    result = result.Substring(0, title.Length - 8);
+                    result = result.Substring(0, result.Length - 8);
                 }
                 ByteLen = System.Text.Encoding.Default.GetByteCount(result);
                 if (ByteLen >= 60)
@@ -1117,6 +1117,7 @@ namespace UnionMallSync
 
               System.Drawing.Image img = System.Drawing.Image.FromFile(backPath, false);
               String _img_path = backPath;
+              img.Dispose();
 
               fi = new FileInfo(backPath);
               if (fi.Length >= 512 * 1000)
@@ -1442,6 +1443,7 @@ namespace UnionMallSync
 
               System.Drawing.Image img = System.Drawing.Image.FromFile(backPath, false);
               String _img_path = backPath;
+              img.Dispose();
 
               fi = new FileInfo(backPath);
               if (fi.Length >= 512 * 1000)
