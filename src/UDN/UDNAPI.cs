@@ -65,10 +65,12 @@ namespace UnionMallSync.UDN
                 Stream stream = request.GetRequestStream();
                 stream.Write(data, 0, data.Length);
                 stream.Close();
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                string strResponse = reader.ReadToEnd();
-                return strResponse;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                {
+                    string strResponse = reader.ReadToEnd();
+                    return strResponse;
+                }
             }
             catch (Exception ex)
             {
