@@ -1813,6 +1813,7 @@ namespace UnionMallSync.VIP
             s111 = s111.Substring(0, s111.Length - 1);
             orderReturn.Add("newordersTotal", calcorderTotal.ToString());
             orderReturn.Add("orders", orders.Count.ToString());
+            _dtoldsales = null;
             return orderReturn;
         }
         //---update sales start---------------
@@ -2144,8 +2145,8 @@ namespace UnionMallSync.VIP
                 // gives 50.
                 decimal allPrice = allQty != 0 ? excelAmount / allQty : 0;
 
-                // totalData is meant to hold cumulative figures. A new SKU is seeded with the day
-                // figures, and a repeated SKU is merged using allQty and allPrice.
+                // totalData is meant to hold cumulative figures. A new SKU is seeded with the
+                // cumulative figures, and a repeated SKU is merged using allQty and allPrice.
                 DataRow[] totalRows = totalData.Select("skun='" + skun + "'");
                 if (totalRows.Length != 0)
                 {
@@ -2169,8 +2170,8 @@ namespace UnionMallSync.VIP
                 {
                     DataRow newDr = totalData.NewRow();
                     newDr["skun"] = skun;
-                    newDr["price"] = dayPrice;
-                    newDr["qty"] = dayQty;
+                    newDr["price"] = allPrice;
+                    newDr["qty"] = allQty;
                     totalData.Rows.Add(newDr);
                 }
 
