@@ -985,7 +985,7 @@ namespace UnionMallSync.VJIA
                 {
                     string imgurl = str.Value;
                     imgurl = imgurl.Substring(imgurl.IndexOf("src"));
-                    imgurl = imgurl.Substring(0, imgurl.IndexOf(@"/></li>", 0));
+                    imgurl = imgurl.Substring(0, imgurl.LastIndexOf(">")).TrimEnd('/', ' ');
                     imgurl = imgurl.Replace("\"", "");
                     imgurl = imgurl.Replace("src=", "");
                     imgurl = imgurl.Replace("small", "mid");
