@@ -41,7 +41,8 @@ namespace UnionMallSync.VJIA
             + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>"
             + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>"
             + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>"
-            + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>");
+            + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>"
+            + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>");
         /// <summary>
         /// Matches a stock row with 25 cells. SaveInvy takes group 24 as the Y/N flag for this
         /// layout.
@@ -57,7 +58,8 @@ namespace UnionMallSync.VJIA
         /// </summary>
         Regex invyPattern18 = new Regex("<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>"
             + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>"
-            + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>");
+            + "\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>\\s*<td.*?>(.*?)</td>"
+            + "\\s*<td.*?>(.*?)</td>");
         /// <summary>
         /// Matches a sales row with 25 cells. GetOrderListVjia copies only the first 24 groups into
         /// the same field layout as a CSV line.
@@ -1304,10 +1306,10 @@ namespace UnionMallSync.VJIA
                                     }
                                     else
                                     {
-                                        // After this branch the loop keeps calling Peek on the
-                                        // closed reader.
+                                        // After this branch the import of this file stops.
                                         sr.Close();
                                         File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)(数据格式不对)" + Path.GetFileName(file));
+                                        return;
                                     }
                                 }
                             }
@@ -1362,6 +1364,7 @@ namespace UnionMallSync.VJIA
                                         catch
                                         {
                                             File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)(数据格式不对)" + Path.GetFileName(file));
+                                            return;
                                         }
                                     }
                                     else
@@ -1390,6 +1393,7 @@ namespace UnionMallSync.VJIA
                                                 catch
                                                 {
                                                     File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)(数据格式不对)" + Path.GetFileName(file));
+                                                    return;
                                                 }
                                             }
                                             else
@@ -1420,12 +1424,14 @@ namespace UnionMallSync.VJIA
                                                         catch
                                                         {
                                                             File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)(数据格式不对)" + Path.GetFileName(file));
+                                                            return;
                                                         }
                                                     }
                                                 }
                                                 else
                                                 {
                                                     File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)(数据格式不对)" + Path.GetFileName(file));
+                                                    return;
                                                 }
                                             }
                                         }
@@ -1436,8 +1442,7 @@ namespace UnionMallSync.VJIA
                             }
                             #endregion
 
-                            // The file is renamed here even when a row above already renamed it; a
-                            // second move of the same path throws.
+                            // The file is renamed here once every row has been read.
                             File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)" + Path.GetFileName(file));
 
                             ii++;
@@ -1587,6 +1592,7 @@ namespace UnionMallSync.VJIA
                                     {
                                         sr.Close();
                                         File.Move(file, Path.GetDirectoryName(file) + "\\(已完成)(数据格式不对)" + Path.GetFileName(file));
+                                        return;
                                     }
                                 }
                             }
@@ -1760,7 +1766,7 @@ namespace UnionMallSync.VJIA
             }
             else
             {
-                oli = null;
+                oli = new List<Order>();
                 return oli;
             }
         }
