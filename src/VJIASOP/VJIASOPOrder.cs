@@ -270,7 +270,7 @@ namespace UnionMallSync.VJIASOP
                     rtdata = GetOrdersHead(page, starttime, endtime, status);
                     if(rtdata.SelectSingleNode("resultcode").InnerText.Trim()=="0")
                     {
-                        ncount = rtdata.SelectSingleNode("resultdetail").SelectNodes("orderlist").Count; 
+                        ncount = rtdata.SelectSingleNode("resultdetail").SelectSingleNode("orderlist").SelectNodes("order").Count; 
                     }
                     else
                     {
@@ -308,7 +308,7 @@ namespace UnionMallSync.VJIASOP
                     rtdata = GetOrdersHead(page, starttime, endtime, status);
                     if (rtdata.SelectSingleNode("resultcode").InnerText.Trim() == "0")
                     {
-                        ncount = rtdata.SelectSingleNode("resultdetail").SelectNodes("orderlist").Count;
+                        ncount = rtdata.SelectSingleNode("resultdetail").SelectSingleNode("orderlist").SelectNodes("order").Count;
                     }
                     else
                     {
@@ -395,9 +395,9 @@ namespace UnionMallSync.VJIASOP
                 else
                 {
                     string[] ary = areainfo.Split('）');
-                    order.province = ary[0].Substring(0, ary[0].IndexOf("（"));
-                    order.city = ary[1].Substring(0, ary[1].IndexOf("（"));
-                    if (ary[2].IndexOf("（") > 0) order.district = ary[2].Substring(0, ary[2].IndexOf("（"));
+                    order.province = ary[0].IndexOf("（") > 0 ? ary[0].Substring(0, ary[0].IndexOf("（")) : "";
+                    order.city = (ary.Length > 1 && ary[1].IndexOf("（") > 0) ? ary[1].Substring(0, ary[1].IndexOf("（")) : "";
+                    if (ary.Length > 2 && ary[2].IndexOf("（") > 0) order.district = ary[2].Substring(0, ary[2].IndexOf("（"));
                     else order.district = "";
                 }
                 if (!string.IsNullOrEmpty(order.receive_mobile))
@@ -444,9 +444,9 @@ namespace UnionMallSync.VJIASOP
         {
             Order n = new Order();
             n.deal_code = tradeid;
-            GetOrderDetail(ref n);
             try
             {
+                GetOrderDetail(ref n);
                 if (n.genOrderError.Contains("SKUERROR"))
                 {
                     Log(VJIASOPSetting.UNION_MALL_ID + "下载订单 SKU出错 订单号:" + n.deal_code,"F");
@@ -642,8 +642,10 @@ namespace UnionMallSync.VJIASOP
                     }
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                Log(ex.ToString(), "F");
+            }
             Log("拉后台退货单结束");
         }
 
