@@ -93,7 +93,7 @@ namespace UnionMallSync.VJIASOP
                     UpdateInvy(parameter, items);
                     items = new List<VJIA.uItem>();
                     parameter = skuid + "," + onhand;
-                    items.Add(new VJIA.uItem(skuid, int.Parse(onhand), timestamp));
+                    items.Add(new VJIA.uItem(ZENRATORSku[i].SkunID, int.Parse(onhand), timestamp));
                 }
                 else
                 {
