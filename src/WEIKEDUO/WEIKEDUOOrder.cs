@@ -314,7 +314,7 @@ namespace UnionMallSync.WEIKEDUO
                     }
                     pageIndex += 1;
                     node = GetOrderListXmlRoot(pageIndex, status);
-                    dealList = node.SelectSingleNode("dealList").SelectNodes("dealInfo").Count;
+                    dealList = node.SelectSingleNode("dealList").SelectSingleNode("dealListVo").SelectNodes("o2ODealBean").Count;
                 }
             }
             else
@@ -402,8 +402,7 @@ namespace UnionMallSync.WEIKEDUO
                 #region 收货地址
                 // Spaces are turned into "|" before splitting. So "A B C D" gives province A, city
                 // B, district C. With fewer than four parts, the city is also used as the
-                // district. The address must therefore have at least two space-separated parts, or
-                // addresses[1] throws.
+                // district. A single-part address is used as province, city and district.
                 address = address.Replace(' ', '|');
                 string[] addresses = address.Split('|');               
                 if (addresses.Length >= 4)
@@ -415,8 +414,8 @@ namespace UnionMallSync.WEIKEDUO
                 else
                 {
                     order.province = addresses[0];
-                    order.city = addresses[1];
-                    order.district = addresses[1];
+                    order.city = addresses.Length > 1 ? addresses[1] : addresses[0];
+                    order.district = order.city;
                 }
                 // This must run after province and city are set from the split, because it may
                 // swap them.
@@ -462,9 +461,8 @@ namespace UnionMallSync.WEIKEDUO
                 //活动汇划算，快速下单 竞拍优惠
                 if (!string.IsNullOrEmpty(node.SelectSingleNode("commissionPayFee").InnerText.Trim()))
                 {
-                    // This reads discountFee, not commissionPayFee. The commissionPayFee field
-                    // only decides whether the check runs.
-                    decimal spacialPayFee = decimal.Parse(node.SelectSingleNode("discountFee").InnerText.Trim()) / 100;
+                    // This reads the commissionPayFee amount, converted from cents.
+                    decimal spacialPayFee = decimal.Parse(node.SelectSingleNode("commissionPayFee").InnerText.Trim()) / 100;
                     if (spacialPayFee > 0)
                         order.genOrderError = "订单存在优惠金额,请程序员核实销售是计算正确";
                 }
@@ -541,7 +539,7 @@ namespace UnionMallSync.WEIKEDUO
                     }
                     pageIndex += 1;
                     node = GetOrderListXmlRoot(fromDate, toDate.AddDays(1), pageIndex, status,"CREATE");
-                    dealList = node.SelectSingleNode("dealList").SelectNodes("dealInfo").Count;
+                    dealList = node.SelectSingleNode("dealList").SelectSingleNode("dealListVo").SelectNodes("o2ODealBean").Count;
                 }
             }
             return orderList;
