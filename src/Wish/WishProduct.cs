@@ -142,14 +142,16 @@ namespace UnionMallSync.Wish
             // Every stored ID for this site is deleted before the download starts. If the download
             // fails partway, only the pages already read are stored.
             UMProductBLL.Instance.DelSkuIDBySite(WishSetting.UNION_MALL_ID);
-            // Together with the i += 99 below, the loop starts pages at offsets 0, 100, 200 … 900:
-            // ten requests of 100 products each, so at most 1000 products are read.
-            for (int i = 0; i < 1000; i++)
+            // Together with the i += 99 below, the loop starts pages at offsets 0, 100, 200 …:
+            // requests of 100 products each, until a page comes back empty.
+            for (int i = 0; ; i++)
             {
                 // Only products since the fixed date passed here are listed.
                 string products = ListAllProducts((i).ToString(), "100", "2014-12-01");
                 JObject ja = JObject.Parse(products);
                 JArray data = (JArray)ja["data"];
+                if (data == null || data.Count == 0)
+                    break;
 
                 for (int j = 0; j < data.Count; j++)
                 {

@@ -258,7 +258,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("Wish", "Product", "DownloadSku");
 
             Assert.Equal("Y", run.Status);
-            Assert.Equal(new[] { "0", "100", "200", "300", "400", "500", "600", "700", "800", "900" }, Sent(run, "product/multi-get").Select(f => f["start"]));
+            Assert.Equal(new[] { "0", "100" }, Sent(run, "product/multi-get").Select(f => f["start"]));
             Assert.Equal("P" + style + " P" + style + " 0|V1 P" + style + " 1|V2 P" + style + " 0", Joined("select ukusku || ' ' || ukusty || ' ' || ukunum from unskun where uksite = '52' and ukgsty = @s order by ukgsku", "@s", style));
         }
 
