@@ -770,8 +770,8 @@ namespace UnionMallSync.YHDSOP
                 return;
             }
             string customcateids = UMCategoryBLL.Instance.GetItemCustomerCategory(YHDSOPSetting.UNION_MALL_ID, styleID);
-            // Commas are removed, so several category IDs are run together into one value.
-            prods.merchantCategoryId = customcateids.Replace(",", "");////string, 否, merchantCategoryId:Long型分类ID。为了商品能出现在跟多的地方。最大支持五个归属类目。分类ID以逗号分隔
+            // Several category IDs are passed on as a comma-separated list.
+            prods.merchantCategoryId = customcateids;////string, 否, merchantCategoryId:Long型分类ID。为了商品能出现在跟多的地方。最大支持五个归属类目。分类ID以逗号分隔
             string brandid = UMProductBLL.Instance.UMProduct_getDFbrand(styleID);
             // Local brand codes are mapped to marketplace brand IDs; any unmapped code falls back
             // to the default brand ID.
@@ -1211,10 +1211,10 @@ namespace UnionMallSync.YHDSOP
             foreach (DataRow dr in _invydt.Rows)
             {
                 string tsku = dr["tsku"].ToString();
-                string opric = Convert.ToInt32(dr["opric"]).ToString("f2");
+                string opric = Convert.ToDecimal(dr["opric"]).ToString("f2");
                 // Any SKU with zero or negative stock is sent as "0", so the running total in invy
                 // only ever adds non-negative amounts.
-                string npric = Convert.ToInt32(dr["npric"]).ToString("f2");
+                string npric = Convert.ToDecimal(dr["npric"]).ToString("f2");
                 string skuinvy = Convert.ToInt32(dr["invy"]) >= 1 ? dr["invy"].ToString() : "0";
                 string colorcode = dr["skucolor"].ToString();
                 string sizecode = dr["skusize"].ToString();
@@ -1233,7 +1233,7 @@ namespace UnionMallSync.YHDSOP
                 DataRow[] dtrs = _colrdt.Select("tcolor ='" + colorcode + "'");
                 if (dtrs.Length != 0)
                 {
-                    colorcn = dtrs[0]["tcsnam"].ToString().Replace(",", "");
+                    colorcn = dtrs[0]["tcsname"].ToString().Replace(",", "");
                     //彩色种类
                     if (!ColorSpec && dtrs[0]["tspstyle"].ToString().Trim() == "Y" && skuinvy != "0")
                     {
@@ -1564,8 +1564,8 @@ namespace UnionMallSync.YHDSOP
                     foreach (DataRow dr in groupRows)
                     {
                         string tsku = dr["tsku"].ToString();
-                        string opric = Convert.ToInt32(dr["opric"]).ToString("f2");
-                        string npric = Convert.ToInt32(dr["npric"]).ToString("f2");
+                        string opric = Convert.ToDecimal(dr["opric"]).ToString("f2");
+                        string npric = Convert.ToDecimal(dr["npric"]).ToString("f2");
                         string invy = Convert.ToInt32(dr["invy"]) >= 1 ? dr["invy"].ToString() : "0";
                         string colorcode = dr["skucolor"].ToString();
                         string sizecode = dr["skusize"].ToString();
