@@ -73,7 +73,12 @@ namespace UnionMallSync.YahooMall
                 // buffer is large enough. The output is then trimmed to the byte count actually
                 // read.
                 byte[] outputBuffer = new byte[inputBuffer.Length];
-                int decryptCount = cstream.Read(outputBuffer, 0, outputBuffer.Length);
+                int decryptCount = 0;
+                int readCount;
+                while ((readCount = cstream.Read(outputBuffer, decryptCount, outputBuffer.Length - decryptCount)) > 0)
+                {
+                    decryptCount += readCount;
+                }
                 byte[] resizedOutputBuffer = new byte[decryptCount];
                 Array.Copy(outputBuffer, resizedOutputBuffer, decryptCount);
                 memory.Close();
