@@ -49,7 +49,7 @@ namespace UnionMallSync.YahooMall
         /// <returns></returns>
         public int getTimestamp()
         {
-            int timestamp = (int)(DateTime.Now.ToLocalTime() - new System.DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
+            int timestamp = (int)(DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
             return timestamp;
         }
 
