@@ -125,13 +125,12 @@ namespace UnionMallSync.YahooMall
                     {
                         string deal_code = item["OrderInfo"]["OrderCode"].ToString();
                         string dealCodetemp = deal_code;
-                        if (deal_code != "RM1806050027868" && deal_code != "RM1806050027869") continue;
                         // The code treats a false result as "already downloaded" and skips the
                         // order.
                         bool bl = UMOrderBLL.Instance.CheckOrderSubCodeDownload(YahooMallSetting.Order_MALL_ID, dealCodetemp);
                         if (!bl) //检查是否下载过了
                             continue;
-                        string Phone = item["ReceiverInfo"]["Mobile"].ToString();
+                        string Phone = item["ReceiverInfo"]["Mobile"] == null ? "" : item["ReceiverInfo"]["Mobile"].ToString();
                         string Name = item["ReceiverInfo"]["Name"].ToString();
                         // The store Id and store Name are concatenated with no separator. The same
                         // key is stored as receive_addr, so that grouping below can match on it.
@@ -441,7 +440,7 @@ namespace UnionMallSync.YahooMall
                         bool bl = UMOrderBLL.Instance.CheckOrderSubCodeDownload(YahooMallSetting.Order_MALL_ID, dealCodetemp);
                         if (!bl) //检查是否下载过了
                             continue;
-                        string Phone = item["ReceiverInfo"]["Mobile"].ToString();
+                        string Phone = item["ReceiverInfo"]["Mobile"] == null ? "" : item["ReceiverInfo"]["Mobile"].ToString();
                         string Name = item["ReceiverInfo"]["Name"].ToString();
                         // The trimmed address is both the grouping key and the stored
                         // receive_addr, so both sides of the comparison use the same form.
@@ -641,7 +640,7 @@ namespace UnionMallSync.YahooMall
                         bool bl = UMOrderBLL.Instance.CheckOrderSubCodeDownload(YahooMallSetting.Order_MALL_ID, dealCodetemp);
                         if (!bl) //检查是否下载过了
                             continue;
-                        string Phone = item["ReceiverInfo"]["Mobile"].ToString();
+                        string Phone = item["ReceiverInfo"]["Mobile"] == null ? "" : item["ReceiverInfo"]["Mobile"].ToString();
                         string Name = item["ReceiverInfo"]["Name"].ToString();
                         #region 查询是否为同一个订单
                         Order orderttemp = null;
@@ -806,9 +805,7 @@ namespace UnionMallSync.YahooMall
                         bool bl = UMOrderBLL.Instance.CheckOrderSubCodeDownload(YahooMallSetting.Order_MALL_ID, dealCodetemp);
                         if (!bl) //检查是否下载过了
                             continue;
-                        if (dealCodetemp != "RM1811070008210" && dealCodetemp != "RM1811070008210")
-                            continue;
-                        string Phone = item["ReceiverInfo"]["Mobile"].ToString();
+                        string Phone = item["ReceiverInfo"]["Mobile"] == null ? "" : item["ReceiverInfo"]["Mobile"].ToString();
                         string Name = item["ReceiverInfo"]["Name"].ToString();
                         #region 查询是否为同一个订单
                         Order orderttemp = null;
@@ -987,7 +984,7 @@ namespace UnionMallSync.YahooMall
                         bool bl = UMOrderBLL.Instance.CheckOrderSubCodeDownload(YahooMallSetting.Order_MALL_ID, dealCodetemp);
                         if (!bl) //检查是否下载过了
                             continue;
-                        string Phone = item["ReceiverInfo"]["Mobile"].ToString();
+                        string Phone = item["ReceiverInfo"]["Mobile"] == null ? "" : item["ReceiverInfo"]["Mobile"].ToString();
                         string Name = item["ReceiverInfo"]["Name"].ToString();
                         string storeAddress = item["StoreInfo"]["Id"].ToString() + item["StoreInfo"]["Name"].ToString();
                         #region 查询是否为同一个订单
