@@ -81,6 +81,7 @@ namespace UnionMallSync.YahooMall
 
                 if (jo["ResponseCode"].ToString() != "00000")
                 {
+                    isSuccess = false;
                     errMessage += OrderID + "超取订单包装确认出错:" + jo["ResponseMessage"].ToString() + "\n";
                     JArray ddjs1 = (JArray)jo["FailedOrders"];
                     // Each failure message is followed by the order codes it applies to, one per
@@ -103,7 +104,8 @@ namespace UnionMallSync.YahooMall
                     string ShipDate = ddjs[0]["ShipDate"].ToString(Newtonsoft.Json.Formatting.None).Trim('"');
                     // Only the date part before "T" of the date as sent (its JSON form) is kept,
                     // for example 2020-01-02T10:00:00 becomes 2020-01-02.
-                    ShipDate = ShipDate.Substring(0, ShipDate.IndexOf("T"));
+                    if (ShipDate.IndexOf("T") >= 0)
+                        ShipDate = ShipDate.Substring(0, ShipDate.IndexOf("T"));
                     string BarCode = string.Empty;
                     string BarCodes = string.Empty;
                     // The first successful package gives the shipment number, the date and the
@@ -139,6 +141,7 @@ namespace UnionMallSync.YahooMall
                 JObject jo = JObject.Parse(jsondata);
                 if (jo["ResponseCode"].ToString() != "00000")
                 {
+                    isSuccess = false;
                     errMessage += OrderID + "三方出货确认出错:" + jo["ResponseMessage"].ToString() + "\n";
                     JArray ddjs1 = (JArray)jo["FailedOrders"];
                     foreach (var item1 in ddjs1)
