@@ -66,10 +66,9 @@ namespace UnionMallSync.Yihaodian
             variable.orderStatusSpecified = true;
             YHDSettleReport.settleReportRequest request = new YHDSettleReport.settleReportRequest();
             // The range covers the whole previous month: run on 15 March, it is 1 February 00:00
-            // to 28 February 00:00, the last day of the month at midnight, so activity later on
-            // that final day falls outside it.
+            // to 28 February 23:59:59, so activity on that final day falls inside it.
             request.startDateTime = DateTime.Now.AddMonths(-1).ToString("yyyyMM01000000");
-            request.endDateTime = DateTime.Now.AddDays(-DateTime.Now.Day).ToString("yyyyMMdd000000");
+            request.endDateTime = DateTime.Now.AddDays(-DateTime.Now.Day).ToString("yyyyMMdd235959");
             request.checkCode = YihaodianSetting.CHECKCODE;
             request.settleReports = variable;
             // -1 asks for every settlement type; the switch below maps unknown types to totals.
