@@ -195,9 +195,11 @@ namespace UnionMallSync.Yoho
 
             string returnstr = YohoAPI.getPageSource(requestURI + signatureString);
 
-            XmlNode thenode = Tools.Instance.GetXmlRoot(returnstr);
-            string reStatus = thenode.SelectSingleNode("status").InnerText;
-            string reMessage = thenode.SelectSingleNode("message").InnerText;
+            XmlNode thenode = returnstr == null ? null : Tools.Instance.GetXmlRoot(returnstr);
+            XmlNode statusNode = thenode == null ? null : thenode.SelectSingleNode("status");
+            XmlNode messageNode = thenode == null ? null : thenode.SelectSingleNode("message");
+            string reStatus = statusNode == null ? string.Empty : statusNode.InnerText;
+            string reMessage = messageNode == null ? string.Empty : messageNode.InnerText;
             if (reStatus != "1")
             {
                 StringBuilder sb = new StringBuilder();
