@@ -235,7 +235,7 @@ namespace UnionMallSync.YouGou
         /// <summary>
         /// Walks every page of 50 from yougou.inventory.query with commodity_status "-1" and hands
         /// each item's third-party code, style and spec to GetSku. Page requests are not retried,
-        /// and a failed page can throw when it is parsed.
+        /// and a failed page is logged and skipped.
         /// </summary>
         private void GetSkus()
         {
@@ -267,6 +267,11 @@ namespace UnionMallSync.YouGou
                     formFields.Add(new FormField("commodity_status", "-1"));
 
                     err = YouGouAPI.Instance.Upload(formFields, "yougou.inventory.query");
+                    if (err.IsError)
+                    {
+                        Log("下载SKU出错：第" + pagei + "页 " + err.ReturnStr, "F");
+                        continue;
+                    }
 
 
                     j = JObject.Parse(err.ReturnStr);
