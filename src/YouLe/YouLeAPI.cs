@@ -27,7 +27,7 @@ namespace UnionMallSync.YouLe
             }
             try
             {
-                ASCIIEncoding encoding = new ASCIIEncoding();
+                UTF8Encoding encoding = new UTF8Encoding();
                 byte[] data = encoding.GetBytes(param1);
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(targetUrl);
                 webRequest.Method = "POST";
