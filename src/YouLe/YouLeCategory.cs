@@ -71,7 +71,7 @@ namespace UnionMallSync.YouLe
                         Tools.Instance.Analysis(jcCategory[i]["categoryLevel"].ToString()),
                         Tools.Instance.Analysis(jcCategory[i]["categoryParentId"].ToString()),
                         Tools.Instance.Analysis(jcCategory[i]["categoryParentName"].ToString()),
-                        int.Parse(Tools.Instance.Analysis(jcCategory[i]["categoryId"].ToString()))));
+                        int.Parse(Tools.Instance.Analysis(jcCategory[i]["leafCategory"].ToString()))));
                 }
 
 
