@@ -410,7 +410,7 @@ namespace UnionMallSync.YouLe
         /// The proxy holds the login session for order status pages. Login replaces it with a new
         /// instance.
         /// </summary>
-        private SimpleProxy _px = new SimpleProxy();
+        private SimpleProxy _px;
         #region 登录
         /// <summary>
         /// A successful login is recognised only when the final response URI contains "jsessionid".
@@ -464,7 +464,11 @@ namespace UnionMallSync.YouLe
         {
             bool flag = false;
             if (_px == null)
+            {
                 flag = Login();
+                if (!flag)
+                    _px = null;
+            }
             else
                 flag = true;
             string vendorcode = orderstring.Substring(0, 16);
