@@ -277,7 +277,7 @@ namespace UnionMallSync.YouLe
                         picItem = new YouLeItemPicture();
                         picItem.productID = styleID;
                         picItem.pictureID = pictureID.ToString();
-                        picItem.pictureUrl = fileInfo.FullName.Replace("\\\\photoserver.example\\", "http://images.shop.example/");
+                        picItem.pictureUrl = fileInfo.FullName.Replace("\\\\photoserver.example\\", "http://images.shop.example/").Replace("\\", "/");
                         picList.Add(picItem);
                         pictureID++;
                     }
@@ -808,7 +808,7 @@ namespace UnionMallSync.YouLe
                                 str = str + id["ulepics"].ToString() + "\t";
                                 str = str + id["ulehtml"].ToString() + "\t";
                                 str = str + id["Name"].ToString() + "\t";
-                                str = str + id["Desc"].ToString() + "\t";
+                                str = str + id["Desc"].ToString().Replace("\r", " ").Replace("\n", " ").Replace("\t", " ") + "\t";
                                 if (str != string.Empty)
                                     writer.WriteLine(str);
                             }
