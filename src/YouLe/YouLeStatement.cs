@@ -38,9 +38,9 @@ namespace UnionMallSync.YouLe
 
             Log("YouLe结算数据读取开始:");
 
-            // Takes every entry in the folder, so any subfolder or non-spreadsheet file there is
-            // also handed to the Excel import.
-            string[] files = Directory.GetFileSystemEntries(path);
+            // Takes every file in the folder; a file the Excel import cannot read is logged and
+            // skipped so the remaining files are still imported.
+            string[] files = Directory.GetFiles(path);
             foreach (var name in files)
             {
                 var onlyName = Path.GetFileName(name);
@@ -56,12 +56,19 @@ namespace UnionMallSync.YouLe
                 string strsql = "SELECT * FROM [订单明细$]";
                 // Every sheet must be named 订单明细; ds.Tables[0] below assumes the query returned a
                 // table.
-                DataSet ds = Tools.Instance.ImportFromExcel(name, strsql);
-                //插入到对应的批次中
-                var update = UMStatementBLL.Instance.ImportYouLeInvoDt(ds.Tables[0], batchId);
-                //如果成功,则将文档名称加上(已完成)的标识
-                if (update > 0)
-                    File.Move(name, Path.GetDirectoryName(name) + "\\(已完成)" + onlyName);
+                try
+                {
+                    DataSet ds = Tools.Instance.ImportFromExcel(name, strsql);
+                    //插入到对应的批次中
+                    var update = UMStatementBLL.Instance.ImportYouLeInvoDt(ds.Tables[0], batchId);
+                    //如果成功,则将文档名称加上(已完成)的标识
+                    if (update > 0)
+                        File.Move(name, Path.GetDirectoryName(name) + "\\(已完成)" + onlyName);
+                }
+                catch (Exception ex)
+                {
+                    Log("YouLe结算数据读取失败:" + name + " " + ex.Message, "F");
+                }
             }
         }
 
