@@ -592,6 +592,11 @@ namespace UnionMallSync._360BUY
                         requestUrl = url + "sign=" + sign + "&timestamp=" + timestampStr + "&v=1.0&method=" + method + "&vender_id=" + _360BUYSetting.venderID.ToString() + "&360buy_param_json=" + param;
 
                         api.invokeApi(requestUrl, ref outputJson, true);
+                        if (outputJson.Contains("error_response"))
+                        {
+                            SendMail(outputJson);
+                            continue;
+                        }
                         order_search_response = (JObject)((JObject)JObject.Parse(outputJson)["order_printdata_response"])["order_printdata"];
 
                         string shiparea = ((string)order_search_response["cky2_name"]).ToString().Replace("LBP-", "").Replace("\"", "");
@@ -615,6 +620,7 @@ namespace UnionMallSync._360BUY
                     timestampStr = _360BUYAPI.GetTimeStamp();
                     sign = string.Empty;
                     url = "http://gw.shop.360buy.com/routerjson?";
+                    method = "360buy.order.fast.search";
                     pageIndex = i.ToString();
                     param = "{\"end_date\":\"\",\"optional_fields\":\"" + optional_fields + "\",\"order_state\":\"" + order_state + "\",\"page\":\"" + pageIndex + "\",\"page_size\":\"" + pageSize + "\",\"start_date\":\"\"}";
                     sign = _360BUYAPI.GetMD5(_360BUYSetting.App_Key + "360buy_param_json" + param + "method" + method + "timestamp" + timestampStr + "v1.0vender_id" + _360BUYSetting.venderID.ToString() + _360BUYSetting.App_Key);
@@ -651,6 +657,11 @@ namespace UnionMallSync._360BUY
                                 requestUrl = url + "sign=" + sign + "&timestamp=" + timestampStr + "&v=1.0&method=" + method + "&vender_id=" + _360BUYSetting.venderID.ToString() + "&360buy_param_json=" + param;
 
                                 api.invokeApi(requestUrl, ref outputJson, true);
+                                if (outputJson.Contains("error_response"))
+                                {
+                                    SendMail(outputJson);
+                                    continue;
+                                }
                                 order_search_response = (JObject)((JObject)JObject.Parse(outputJson)["order_printdata_response"])["order_printdata"];
 
                                 string shiparea = ((string)order_search_response["cky2_name"]).ToString().Replace("LBP-", "").Replace("\"", "");
@@ -1497,6 +1508,10 @@ namespace UnionMallSync._360BUY
                 api.invokeApi(URL, ref outputJson, true);
 
                 JObject printdata = (JObject)((JObject)JObject.Parse(outputJson)["order_printdata_response"]);
+                if (printdata == null)
+                {
+                    continue;
+                }
 
                 if (string.IsNullOrEmpty(Tools.Instance.Analysis(printdata["order_printdata"].ToString())))
                 {
