@@ -250,7 +250,24 @@ namespace UnionMallSync._3G
                 if (sb.Length > 0) {
                     sb.Append("&");
                 }
-                sb.AppendFormat("{0}={1}", key, ps[key]);
+                sb.AppendFormat("{0}={1}", EncodeFormPart(key), EncodeFormPart(ps[key]));
+            }
+            return sb.ToString();
+        }
+
+        private static string EncodeFormPart(string s) {
+            if (s == null) return "";
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in s) {
+                if (c > 127 || (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9')
+                    || c == '-' || c == '_' || c == '.' || c == '*') {
+                    // 非ASCII字符保持原样，由请求编码转换为字节
+                    sb.Append(c);
+                } else if (c == ' ') {
+                    sb.Append('+');
+                } else {
+                    sb.Append('%').Append(((int)c).ToString("X2"));
+                }
             }
             return sb.ToString();
         }
