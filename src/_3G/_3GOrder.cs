@@ -517,8 +517,12 @@ namespace UnionMallSync._3G
         {
             bool ywsj = true;
             // Login runs only while _px is null. Login assigns _px before it tries to sign in, so
-            // after a failed attempt later calls skip the login step.
-            if (_px == null) ywsj = Login();
+            // a failed attempt clears _px again and the next call tries to log in once more.
+            if (_px == null)
+            {
+                ywsj = Login();
+                if (!ywsj) _px = null;
+            }
             if (ywsj)
             {
                 // The first 16 characters are the mall order id and the rest after "_" is the
@@ -527,6 +531,7 @@ namespace UnionMallSync._3G
                 string unionMallOrderId = orderstring.Substring(0, 16);
                 string third_part_order_id = orderstring.Replace(unionMallOrderId.ToString() + "_", "").Trim();
                 string urlStr = GetUrlStr(third_part_order_id);
+                if (urlStr == null) return;
                 Match oHead = OrderHead.Match(urlStr);
                 if (oHead.Success)
                 {
