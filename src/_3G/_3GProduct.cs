@@ -234,6 +234,8 @@ namespace UnionMallSync._3G
                     {
                         TextReader strm = new StreamReader(response.GetResponseStream(), _3GSetting.Coding);
                         string backXml = strm.ReadToEnd();
+                        strm.Close();
+                        response.Close();
 
                         if (messagePattern.Match(backXml).Value.Equals("Y"))
                         {
@@ -567,9 +569,10 @@ namespace UnionMallSync._3G
                                 {
                                     string str = dt.Rows[row][col].ToString();
                                     // Measurements are cut to whole centimetres, for example 96.5
-                                    // becomes 96; a cell that is not numeric throws.
-                                    int a = (int)double.Parse(str);
-                                    result += a.ToString() + "\t";
+                                    // becomes 96; a cell that is not numeric is printed as it is.
+                                    double a;
+                                    if (double.TryParse(str, out a)) result += ((int)a).ToString() + "\t";
+                                    else result += str + "\t";
                                 }
                             }
                         }
@@ -670,6 +673,8 @@ namespace UnionMallSync._3G
                     {
                         TextReader strm = new StreamReader(response.GetResponseStream(), _3GSetting.Coding);
                         string backXml = strm.ReadToEnd();
+                        strm.Close();
+                        response.Close();
 
                         XmlNode root = Tools.Instance.GetXmlRoot(backXml);
                         // Throws if the reply has no body/message node.
