@@ -1013,9 +1013,8 @@ namespace UnionMallSync.TORSALIA
         {
             string msg = string.Empty;
 
-            // Flagged (ext type mark) paid trades from the last 24 hours. Only trades without a
-            // store order come back, because mapped ones are skipped while listing, so the
-            // SaveErrorOrder branch is seldom reached.
+            // Flagged (ext type mark) paid trades from the last 24 hours, with or without a store
+            // order.
             List<Order> oriList = this.GetOrderListTaobao(System.DateTime.Now.AddHours(-24), System.DateTime.Now, "WAIT_SELLER_SEND_GOODS", "mark");
             this.Log("TBUL订单（异常订单）数量:" + oriList.Count);
             foreach (Order order in oriList)
@@ -1153,11 +1152,12 @@ namespace UnionMallSync.TORSALIA
                                 return false;
                         });
 
-                        if (string.IsNullOrEmpty(result))
+                        if (string.IsNullOrEmpty(result) || ext_type == "mark")
                         {
                             string genOrderID = OrderManager.Instance.GetGenedOrderID(TBULSetting.UNION_MALL_ID, trade.Tid.ToString());
 
-                            if (string.IsNullOrEmpty(genOrderID))
+                            // "mark" queries return every trade, mapped or not.
+                            if (ext_type == "mark" || string.IsNullOrEmpty(genOrderID))
                             {
                                 // 未成功下载过该订单，获取该订单的详情
                                 Order iOrder = this.GetOrderTaobao(trade.Tid.ToString());
