@@ -537,7 +537,7 @@ namespace UnionMallSync.TALRIBEX
             {
                 List<PropImg> PropImgSet = item.PropImgs;
                 //删除原有图片
-                if (PropImgSet.Count > 0)
+                if (PropImgSet != null && PropImgSet.Count > 0)
                 {
                     for (int i = 0; i < PropImgSet.Count; i++)
                     {
@@ -547,9 +547,8 @@ namespace UnionMallSync.TALRIBEX
 
                 //获取绑定图片颜色
                 string prop_color = "";
-                // Throws if PropertyAlias is null, since Trim is called before the empty check; an
-                // empty or blank alias means the colours are rebuilt from the sku property names
-                // instead.
+                // A null, empty or blank alias means the colours are rebuilt from the sku property
+                // names instead.
                 if (item.PropertyAlias == null || string.IsNullOrEmpty(item.PropertyAlias.Trim()))
                 {
                     for (int n = 0; n < item.Skus.Count; n++)
