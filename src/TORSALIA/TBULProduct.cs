@@ -483,7 +483,7 @@ namespace UnionMallSync.TORSALIA
                 // Every existing variant photo of the item is deleted before new ones are
                 // uploaded. A failed upload leaves that colour with no photo.
                 List<PropImg> picP = it.PropImgs;
-                if (picP.Count > 0)
+                if (picP != null && picP.Count > 0)
                 {
                     for (int i = 0; i < picP.Count; i++)
                     {
