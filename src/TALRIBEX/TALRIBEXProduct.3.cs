@@ -569,11 +569,11 @@ namespace UnionMallSync.TALRIBEX
         /// <returns></returns>
         IDictionary GetStyleIDItem(string styleID, ref string errmsg)
         {
-            // This reads only the first matching item. A null search result returns an empty
-            // dictionary.
+            // This reads only the first matching item. A null or empty search result returns an
+            // empty dictionary.
             IDictionary dict = new Hashtable();
             List<Top.Api.Domain.Item> items = GetSearchItem(styleID,ref errmsg);
-            if (items != null)
+            if (items != null && items.Count > 0)
             {
                 dict.Add("Title", items[0].Title);
                 dict.Add("Desc", items[0].Desc);
