@@ -709,7 +709,7 @@ namespace UnionMallSync.TORSALIA
                         if (item.ApproveStatus.ToUpper() == "INSTOCK")
                         {
                             int InventoryNum = 0;
-                            for (int i = 0; i < item.Skus.Count; i++)
+                            for (int i = 0; item.Skus != null && i < item.Skus.Count; i++)
                             {
                                 // The listing quantity is the sum of all SKU quantities. A listing
                                 // without SKUs is listed with 0.
