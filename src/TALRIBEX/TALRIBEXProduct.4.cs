@@ -697,7 +697,7 @@ namespace UnionMallSync.TALRIBEX
                         if (item.ApproveStatus.ToUpper() == "INSTOCK")
                         {
                             int styleqty = 0;
-                            for (int j = 0; j < item.Skus.Count; j++)
+                            for (int j = 0; item.Skus != null && j < item.Skus.Count; j++)
                             {
                                 // The quantity is converted to text and parsed back. An item with
                                 // no SKUs is listed with a quantity of zero.
