@@ -222,12 +222,12 @@ namespace UnionMallSync.TALRIBEX
                 {
                     // In the KID brand, outside the listed categories, an unmatched size tries a
                     // slot whose name equals the first three characters of the warehouse size
-                    // name. A SizeName shorter than three characters throws here.
+                    // name. A SizeName shorter than three characters is compared whole.
                     if (b == "KID" && item.Cid != 50024824 && item.Cid != 50006584 && item.Cid != 50006993 && item.Cid != 50006217 && item.Cid != 50006998)
                     {
                         foreach (IDS ids in SizeIDSs)
                         {
-                            if (ids.SizeName == skun.SizeName.Substring(0, 3))
+                            if (ids.SizeName == (skun.SizeName.Length >= 3 ? skun.SizeName.Substring(0, 3) : skun.SizeName))
                             {
                                 if (ids.Status == "N" || ids.Status == "U")//未定义
                                 {
@@ -609,7 +609,6 @@ namespace UnionMallSync.TALRIBEX
 
             // Each list was built with a trailing separator, and these lines drop it. An empty
             // list stays empty.
-            if (new_product_props.EndsWith(";")) new_product_props = new_product_props.Substring(0, new_product_props.Length - 1);
             if (new_product_inputValue.EndsWith(";")) new_product_inputValue = new_product_inputValue.Substring(0, new_product_inputValue.Length - 1);
             if (itemQuantity.EndsWith(",")) itemQuantity = itemQuantity.Substring(0, itemQuantity.Length - 1);
             if (itemPrice_skus.EndsWith(",")) itemPrice_skus = itemPrice_skus.Substring(0, itemPrice_skus.Length - 1);
@@ -712,6 +711,9 @@ namespace UnionMallSync.TALRIBEX
                 new_product_props_new = new_product_props_new.Replace("均码", "均码 123CM");
                 new_product_props = new_product_props_new;
             }
+            // The trailing ";" of the props is dropped only now: the size names above are matched
+            // with it, the last one too.
+            if (new_product_props.EndsWith(";")) new_product_props = new_product_props.Substring(0, new_product_props.Length - 1);
 
             // Barcodes, images and the stock log are touched only when this update reports
             // success.
