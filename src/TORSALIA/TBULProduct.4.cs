@@ -198,13 +198,13 @@ namespace UnionMallSync.TORSALIA
                     if (!existsSize)
                     {
                         // KID styles outside the listed cids get one more chance: a slot whose
-                        // name equals the first three characters of the stock size name. That
-                        // Substring needs size names of at least three characters.
+                        // name equals the first three characters of the stock size name. A shorter
+                        // size name is compared whole.
                         if (Season == "KID" && item.Cid != 50024824 && item.Cid != 50006584 && item.Cid != 50006993 && item.Cid != 50006217 && item.Cid != 50006998)
                         {
                             foreach (IDS szid in Sids)
                             {
-                                if (szid.SizeName == usize.SizeName.Substring(0, 3))
+                                if (szid.SizeName == (usize.SizeName.Length >= 3 ? usize.SizeName.Substring(0, 3) : usize.SizeName))
                                 {
                                     if (szid.Status == "N" || szid.Status == "U")
                                     {
@@ -541,7 +541,6 @@ namespace UnionMallSync.TORSALIA
 
                 // Strip the trailing separators left by the building loops, so that the lists do
                 // not end in an empty entry.
-                if (skuIDs.EndsWith(";")) skuIDs = skuIDs.Substring(0, skuIDs.Length - 1);
                 if (newProps.EndsWith(";")) newProps = newProps.Substring(0, newProps.Length - 1);
                 if (Quantity.EndsWith(",")) Quantity = Quantity.Substring(0, Quantity.Length - 1);
                 if (Price1.EndsWith(",")) Price1 = Price1.Substring(0, Price1.Length - 1);
@@ -647,6 +646,9 @@ namespace UnionMallSync.TORSALIA
                     skuIDs2 = skuIDs2.Replace("均码", "均码 123CM");
                     skuIDs = skuIDs2;
                 }
+                // The trailing ";" of skuIDs is dropped only now: the size names above are matched
+                // with it, the last one too.
+                if (skuIDs.EndsWith(";")) skuIDs = skuIDs.Substring(0, skuIDs.Length - 1);
                 #endregion
                 // Barcodes and images are touched only after the listing update succeeds.
                 bool bl = ItemUpdate(item.NumIid, item.OuterId, Title, Price, Quantity, Price1, brand, Props, InputStr, InputPids, skuIDs, skuOuterIds, Desc, ref errmsg, imgstr);
@@ -900,6 +902,8 @@ namespace UnionMallSync.TORSALIA
                         // The SKU ids and outer ids are built in the same order. The barcode
                         // string from the stock system is expected to follow that order. Both
                         // lists keep a trailing comma.
+                        if (item.Skus == null)
+                            continue;
                         foreach (Top.Api.Domain.Sku sku in item.Skus)
                         {
                             skuOuterIds = skuOuterIds + sku.OuterId + ",";
