@@ -958,6 +958,8 @@ namespace UnionMallSync.TALRIBEX
                         string skusBarcodeList = "";
                         string stylelist = "";
                         string Ridlist = "";
+                        if (itemEntity.Skus == null)
+                            continue;
                         foreach (Top.Api.Domain.Sku sk in itemEntity.Skus)
                         {
                             // Variant codes and variant ids are built as two comma lists in the
