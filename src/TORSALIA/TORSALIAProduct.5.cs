@@ -114,7 +114,8 @@ namespace UnionMallSync.TORSALIA
                         bool flag = LastSkuUpdate(IID, props, num, sku, skus,ref errmsg);
                         if (flag)
                         {
-                            flag = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            rsp = TaobaoClient.Instance.SyncClient.ItemSkuDeleteExecute(req, TORSALIASetting.UNION_MALL_NAME, TORSALIASetting.TOP_INTERFACE_URL, TORSALIASetting.APP_KEY, TORSALIASetting.APP_SERCET, TORSALIASetting.TOP_SESSION);
+                            flag = !rsp.IsError || rsp.SubErrMsg.Contains("您所传入的属性找不到对应的sku记录");
                         }
                         return flag;
                     }
