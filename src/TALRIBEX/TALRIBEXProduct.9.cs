@@ -107,8 +107,8 @@ namespace UnionMallSync.TALRIBEX
 
                     // The platform refuses a delete that would leave the listed item with a total
                     // quantity of 0. The fix is to give a spare zero-stock SKU quantity num (it keeps
-                    // its own outer id), then retry the delete. The retry runs only if that update
-                    // succeeds. Otherwise the method would recurse on the same error.
+                    // its own outer id), then retry the delete once. The retry runs only if that
+                    // update succeeds.
                     if (res.SubErrMsg.Contains("上架的数量必须大于0"))
                     {
                         // GetItem reloads the item so LastSkuUpdate sees current SKU quantities,
@@ -121,7 +121,8 @@ namespace UnionMallSync.TALRIBEX
                         if (reValue)
                         {
                             //更新完该款的最后一个SKUN后，执行删除款式Sku方法
-                            reValue = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            res = TaobaoClient.Instance.SyncClient.ItemSkuDeleteExecute(rep, TALRIBEXSetting.UNION_MALL_NAME, TALRIBEXSetting.TOP_INTERFACE_URL, TALRIBEXSetting.APP_KEY, TALRIBEXSetting.APP_SERCET,TALRIBEXSetting.TOP_SESSION);
+                            reValue = !res.IsError || res.SubErrMsg.Contains("您所传入的属性找不到对应的sku记录");
                         }
                         return reValue;
                     }
