@@ -347,6 +347,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void ItemOnsaleListsAWarehousedItemWithoutSkusAtNoStock()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"instock\"}"));
+            Sync("ItemUpdateListingExecute", new ItemUpdateListingResponse());
+
+            JobRun run = Run("TBUL", "Product", "itemonsale", style);
+
+            Ok(run);
+            Assert.Equal(new[] { "0" }, Sent(run, "ItemUpdateListingExecute", "Num"));
+        }
+
+        [Fact]
         public void UpdatePriceSendsTheItemAtItsCheapestSkuPrice()
         {
             string style = NewCode("S", 10);
