@@ -250,6 +250,22 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { "1627207:28341", "1627207:28342" }, Sent(run, "ItemPropimgUploadExecute2", "properties_Must"));
         }
 
+        [Fact]
+        public void UpdateSkuImageByPropGivesAnItemWithoutColourPicturesEachColoursPhoto()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Photos(@"\\photoserver.example\productphoto", style, "01_1_2_6_1000_1000.jpg");
+            Listed(new Item { NumIid = iid, OuterId = style });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"property_alias\":\"1627207:28341:01 Black;\"}"));
+            Sync("ItemPropimgUploadExecute2", new ItemPropimgUploadResponse());
+
+            JobRun run = Run("TALRIBEX", "Product", "UpdateSkuImageByProp");
+
+            Ok(run);
+            Assert.Equal(new[] { "1627207:28341" }, Sent(run, "ItemPropimgUploadExecute2", "properties_Must"));
+        }
+
         // A style with its title on the shop, and its item on the mall (in category 16) as the SyncService gives it.
         private static long TitledItem(string style, string title)
         {
