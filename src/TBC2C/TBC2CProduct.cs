@@ -64,11 +64,12 @@ namespace UnionMallSync.TBC2C
                 PictureGetResponse rsp1 = TaobaoClient.Instance.SyncClient.PictureGetExecute2(req1, TBC2CSetting.UNION_MALL_NAME);
                 if (!rsp1.IsError)
                 {
-                    // Pages are requested from 1 up to 9999; the loop has no other exit, so it
-                    // always makes every request even after the listing runs out of pictures. The
+                    // Pages are requested from 9999 down to 1, so deleting pictures on one page
+                    // never shifts a page still to come; the loop stops only on a failed page, so
+                    // it makes every request even where the listing has no pictures. The
                     // first request above, for page 1 only, decides whether any of these run for
                     // the category.
-                    for (int i = 1; i < 10000; i++)
+                    for (int i = 9999; i >= 1; i--)
                     {
                         try
                         {
@@ -103,12 +104,10 @@ namespace UnionMallSync.TBC2C
                             }
                             else
                             {
-                                // A failed page is retried by stepping the counter back, so the
-                                // same page number is requested again on the next pass. While a
-                                // page keeps failing, the loop does not advance.
-                                i--;
-
+                                // A failed page stops the paging for this category, and its
+                                // error is kept in errmsg.
                                 errmsg = rsp1.ErrMsg;
+                                break;
                             }
                         }
                         catch { }
