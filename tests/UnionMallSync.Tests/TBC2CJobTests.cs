@@ -433,6 +433,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateOnhandOfASkuTheItemLacksAddsItKeepingTheItemsProperties()
+        {
+            string style = NewCode("S", 10), sku = style + "0102";
+            long iid = MallItem(style);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '01', '02', 10)", "@k", sku, "@s", style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\"}]}}"));
+            Top("taobao.skus.custom.get", "{\"skus_custom_get_response\":{\"skus\":{\"sku\":[]}}}");
+            Top("taobao.item.quantity.update", "{\"error_response\":{\"code\":15,\"msg\":\"Remote service error\",\"sub_msg\":\"传入的sku的属性找不到对应的sku记录\"}}");
+            Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, Props = "20000:29534", Title = "T恤", Price = "99.00",
+                Skus = new List<Sku>(), PropImgs = new List<PropImg>() } });
+            Sync("ItemUpdateOldExecute", new ItemUpdateResponse());
+
+            JobRun run = Run("TBC2C", "Product", "UpdateOnhand", sku);
+
+            Ok(run);
+            Assert.StartsWith("20000:29534", Sent(run, "ItemUpdateOldExecute", "props").Single());
+        }
+
+        [Fact]
         public void UpdateImageReplacesAllButTheMainPictureOfTheStylesItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
@@ -644,6 +663,19 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 6, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = @c and skuid = @k", "@c", site, "@k", style + "0102").Rows[0].ItemArray);
             Assert.Equal(0L, Scalar("select count(*) from um_onsaleinvy where skuid = @k", "@k", old));
             Assert.Equal(9, run.CallsTo("ItemsOnsaleGetExecute2").Count);
+        }
+
+        [Fact]
+        public void GetOnSaleInvyBysiteKeepsTheStoredStockWhenTheItemsOnSaleCannotBeRead()
+        {
+            string old = NewCode("K", 14);
+            Exec("insert into um_onsaleinvy (channel, skuid, quantity) values ('51', @k, 2)", "@k", old);
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { ErrCode = "7", ErrMsg = "App Call Limited", SubErrMsg = "accesscontrol.limited-by-api-access-count" });
+
+            JobRun run = Run("TBC2C", "OnSale", "GetOnSaleInvyBysite", NewID("", 6));
+
+            Ok(run);
+            Assert.Equal(2, Scalar("select quantity from um_onsaleinvy where channel = '51' and skuid = @k", "@k", old));
         }
     }
 }
