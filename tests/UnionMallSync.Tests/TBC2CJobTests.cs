@@ -433,6 +433,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateOnhandOfAllLogsNoStockAsSentWhenTheShopRefusesTheQuantities()
+        {
+            string style = NewCode("S", 10), sku = style + "0101";
+            long iid = MallItem(style);
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '01', '01', 10)", "@k", sku, "@s", style);
+            Listed(new Item { NumIid = iid, OuterId = style });
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\"}]}}"));
+            Sync("SkusCustomGetExecute2", new SkusCustomGetResponse { Skus = new List<Sku>() });
+            Sync("SkusQuantityUpdateExecute2", new SkusQuantityUpdateResponse { ErrCode = "15", ErrMsg = "Remote service error", SubErrMsg = "系统错误，请稍后再试" });
+            Answer(SyncHost, "/UnionMallSync/UMSDK/SDK.svc", "CancelOnhandMovementByStyle", Soap("<CancelOnhandMovementByStyleResponse xmlns=\"http://tempuri.org/\"/>"));
+
+            JobRun run = Run("TBC2C", "Product", "UpdateOnhand");
+
+            Ok(run);
+            Assert.Single(run.CallsTo("SkusQuantityUpdateExecute2"));
+            Assert.Equal(0L, Scalar("select count(*) from um_invylog where skun = @k and status = 'Y'", "@k", sku));
+        }
+
+        [Fact]
         public void UpdateOnhandOfASkuTheItemLacksAddsItKeepingTheItemsProperties()
         {
             string style = NewCode("S", 10), sku = style + "0102";
