@@ -48,7 +48,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 String OuterId;
                 String defaultcolr = String.Empty;
                 // PropertyAlias is split before the null check on OuterId. A listing without
-                // property aliases would throw here.
+                // property aliases gives a single empty entry.
                 String[] propalias = (item.PropertyAlias ?? string.Empty).Split(';');
                 ItemIid = item.NumIid;
                 OuterId = item.OuterId;
@@ -302,10 +302,11 @@ namespace UnionMallSync.TBC2CLAZADA
                     errmsg = errmsg + ex.Message + " ";
 
                 // When the message matches this localized null-reference text, the same request is
-                // sent once more. This retry is outside any try, so an exception from it escapes
-                // to the caller.
+                // sent once more. An exception from this retry is only added to errmsg.
                 if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                 {
+                    try
+                    {
                     ItemImgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TBC2CLAZADASetting.TOP_SESSION);
                     if (response.IsError)
                     {
@@ -335,6 +336,12 @@ namespace UnionMallSync.TBC2CLAZADA
                                         Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "C"), "TBC2C 调用ItemImageDel方法时出错", sb.ToString());
                         }
                         #endregion
+                    }
+                    }
+                    catch (Exception retryEx)
+                    {
+                        if (!errmsg.Contains(retryEx.Message))
+                            errmsg = errmsg + retryEx.Message + " ";
                     }
                 }
             }
