@@ -66,7 +66,7 @@ namespace UnionMallSync.TBC2CLAZADA
             {
                 // The page count comes from the first response's TotalResults. Pictures deleted on
                 // earlier pages may shift later pages while the loop runs.
-                for (int i = 1; i < rsp.TotalResults / 100 + 1; i++)
+                for (int i = 1; i <= (rsp.TotalResults + 99) / 100; i++)
                 {
                     try
                     {
