@@ -603,9 +603,20 @@ namespace UnionMallSync.TBCUN
                 Top.Api.Request.SkusCustomGetRequest sqreq = new Top.Api.Request.SkusCustomGetRequest();
                 sqreq.OuterId = OuterID;
                 sqreq.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
-                // If no returned SKU has exactly this OuterId, Quantity is sent unchanged.
-                var skusResp = TaobaoAPI.Instance.TopClient.Execute(sqreq, TaobaoSetting.GetSessoinBySQL(TBCUNSetting.UNION_MALL_ID));
-                foreach (Top.Api.Domain.Sku sk in skusResp.Skus)
+                // If no returned SKU has exactly this OuterId, Quantity is sent unchanged. A failed
+                // or throwing query sends nothing and returns false.
+                Top.Api.Response.SkusCustomGetResponse skusResp;
+                try
+                {
+                    skusResp = TaobaoAPI.Instance.TopClient.Execute(sqreq, TaobaoSetting.GetSessoinBySQL(TBCUNSetting.UNION_MALL_ID));
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+                if (skusResp.IsError)
+                    return false;
+                foreach (Top.Api.Domain.Sku sk in skusResp.Skus ?? new List<Top.Api.Domain.Sku>())
                 {
                     if (sk.OuterId == OuterID)
                     {
