@@ -164,8 +164,19 @@ namespace UnionMallSync.TBC2CLAZADA
                 SkusCustomGetRequest skucustomreq = new SkusCustomGetRequest();
                 skucustomreq.OuterId = OuterID;
                 skucustomreq.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
-                SkusCustomGetResponse skucustomresp = TaobaoAPI.Instance.TopClient.Execute(skucustomreq, TBC2CLAZADASetting.TOP_SESSION);
-                foreach (var sku in skucustomresp.Skus)
+                // A failed or throwing query sends nothing and returns false.
+                SkusCustomGetResponse skucustomresp;
+                try
+                {
+                    skucustomresp = TaobaoAPI.Instance.TopClient.Execute(skucustomreq, TBC2CLAZADASetting.TOP_SESSION);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+                if (skucustomresp.IsError)
+                    return false;
+                foreach (var sku in skucustomresp.Skus ?? new List<Sku>())
                 {
                     if (sku.OuterId == OuterID)
                     {
