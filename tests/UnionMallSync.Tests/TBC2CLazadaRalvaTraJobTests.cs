@@ -631,6 +631,18 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 6, style }, Rows("select quantity, styleid from um_onsaleinvy where channel = @c and skuid = @k", "@c", site, "@k", style + "0102").Rows[0].ItemArray);
             Assert.Equal(0L, Scalar("select count(*) from um_onsaleinvy where skuid = @k", "@k", old));
         }
+        [Fact]
+        public void GetOnSaleInvyOfAllKeepsTheSavedStockWhenTheItemsOnSaleCannotBeRead()
+        {
+            string old = NewCode("K", 14);
+            Exec("insert into um_onsaleinvy (channel, skuid, quantity) values ('51', @k, 2)", "@k", old);
+            Sync("ItemsOnsaleGetExecute2", new ItemsOnsaleGetResponse { ErrCode = "7", ErrMsg = "App Call Limited", SubErrMsg = "调用频率超限" });
+
+            JobRun run = Run(Site, "OnSale", "GetOnSaleInvy", "ALL");
+
+            Ok(run);
+            Assert.Equal(1L, Scalar("select count(*) from um_onsaleinvy where channel = '51' and skuid = @k", "@k", old));
+        }
         // RalvaTra's shop pages: the search lists its pages, then its items; an item's page names its style, colour, price and sizes.
         private const string RalvaHost = "www.ralvatra100.com";
 
