@@ -575,5 +575,23 @@ namespace UnionMallSync.Tests
             Assert.Contains("库存更新成功 更新为" + sku + "|7|", run.Log.Last(l => l.StartsWith("库存更新成功")));
             Assert.Equal(new object[] { 0, "F" }, Rows("select qty, status from um_invylog where channel = 63 and skun = @k", "@k", style + "0103").Rows[0].ItemArray);
         }
+
+        [Fact]
+        public void TBCUNUpdateOnhandOfAStyleGoesOnToTheNextSkuWhenTheWithheldQuantityCannotBeRead()
+        {
+            string style = NewCode("S", 10), sku = style + "0102";
+            long iid = CunItem(style);
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"approve_status\":\"onsale\",\"skus\":{\"sku\":[{\"outer_id\":\"" + sku + "\"},{\"outer_id\":\"" + style + "0103\"}]}}"));
+            Top("taobao.skus.custom.get", "{\"error_response\":{\"code\":7,\"msg\":\"App Call Limited\",\"sub_code\":\"accesscontrol.limited-by-app-access-count\",\"sub_msg\":\"调用频率超限\"}}",
+                "{\"skus_custom_get_response\":{\"skus\":{\"sku\":[]}}}");
+            Top("taobao.item.quantity.update", "{\"item_quantity_update_response\":{\"item\":{\"num_iid\":" + iid + "}}}");
+
+            JobRun run = Run("TBCUN", "Product", "UpdateOnhand", style);
+
+            Ok(run);
+            Assert.Contains("outer_id=" + style + "0103", Body(run, "taobao.item.quantity.update"));
+            Assert.Single(run.CallsTo("taobao.item.quantity.update"));
+            Assert.Contains(run.Log, l => l.StartsWith("库存更新成功 更新为" + sku + "|7|") && l.Contains("|N;"));
+        }
     }
 }
