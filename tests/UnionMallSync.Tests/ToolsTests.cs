@@ -61,6 +61,8 @@ namespace UnionMallSync.Tests
             // The site's own price 150 stands for the 80 given, and is above the free-shipping 100.
             Assert.Equal("包邮！佐丹奴T恤 ", Tools.Instance.GetTitle(site, "佐丹奴内衣裤运动T恤(新款)", "100", "80", "", style));
             Assert.Equal("佐丹奴背心", Tools.Instance.GetTitle(site, "佐丹奴卫衣背心", "100", "80", "", "01110000001"));
+            // A long title that lost its brackets is cut by eight of its own characters.
+            Assert.Equal("甲乙丙丁戊己庚辛壬癸子丑寅卯辰巳午未申酉戌亥东南", Tools.Instance.GetTitle(site, "甲乙丙丁戊己庚辛壬癸子丑寅卯辰巳午未申酉戌亥东南西北春夏秋冬金（一二三四五六七八九十）", "100", "80", "", "01110000001"));
 
             DataTable fship = Tools.Instance.GetChannelProperty(site, "fship");
             Assert.Single(fship.Rows);
