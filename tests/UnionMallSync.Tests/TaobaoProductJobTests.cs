@@ -150,6 +150,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void UpdateAppointSkuQtyMarksTheRowFailedWhenTheMallRefusesTheStock()
+        {
+            string style = NewCode("S", 10);
+            long iid = MallItem(style);
+            Guid seqn = Guid.NewGuid();
+            Exec("insert into um_appointsku (usseqn, uschan, ustype, usskun, usquty) values (@q, 1, 1, @k, 6)", "@q", seqn, "@k", style + "0102");
+            Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"approve_status\":\"onsale\"}"));
+            Top("taobao.item.quantity.update", "{\"error_response\":{\"code\":15,\"msg\":\"Remote service error\",\"sub_msg\":\"库存更新失败\"}}");
+
+            Run("Taobao", "Product", "UpdateAppointSkuQty");
+
+            Assert.Equal(new object[] { "F", "库存更新失败" }, Rows("select usstat, usmsg from um_appointsku where usseqn = @q", "@q", seqn).Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void UpdateImageReplacesAllButTheMainPictureOfTheStylesItemWithTheDefaultColoursPhotos()
         {
             string style = NewCode("S", 10);
