@@ -118,7 +118,7 @@ namespace UnionMallSync.VIP
                 reqStream.Close();
 
                 HttpWebResponse rsp = (HttpWebResponse)req.GetResponse();
-                Encoding encoding = Encoding.GetEncoding(rsp.CharacterSet);
+                Encoding encoding = string.IsNullOrEmpty(rsp.CharacterSet) ? Encoding.UTF8 : Encoding.GetEncoding(rsp.CharacterSet);
                 result = GetResponseAsString1(rsp, encoding);
             }
             catch (WebException ex)
