@@ -374,12 +374,12 @@ namespace UnionMallSync.VelreTra
                     File.Copy(CheckSize(ssFiles[i], 300, 750), filepath + name1 + ".jpg", true);
                 }
             }
-            List<string> files = GetProductModelPhotos_CID07(spath, color, "0750_0750_07", false);
+            List<string> files = GetProductModelPhotos_CID07(spath, color, "0750_0750_07", false) ?? new List<string>();
             List<string> files07 = new List<string>();
             if (files.Count == 0)
             {
                 files.Clear();
-                files = GetProductModelPhotos_CID07(spath, color, "1000_1000", true);
+                files = GetProductModelPhotos_CID07(spath, color, "1000_1000", true) ?? new List<string>();
                 for (int i = 0; i < files.Count; i++)
                 {
                     files07.Add(files[i].Substring(0, files[i].ToUpper().Replace("PAIPAI", "").Replace("B2C", "").IndexOf(".JPG") - 9) + "0750_0750_07.jpg");
@@ -487,8 +487,8 @@ namespace UnionMallSync.VelreTra
                 }
             }
             string pattern1 = color + "_2_0_3_1000_1000*.jpg";
-            string[] files1 = Directory.GetFiles(bpath, pattern1);
-            if (files1.Length == 0)
+            string[] files1 = Directory.Exists(bpath) ? Directory.GetFiles(bpath, pattern1) : new string[0];
+            if (files1.Length == 0 && Directory.Exists(bpath))
             {
                 pattern1 = color + "_2_1_3_1000_1000*.jpg";
                 files1 = Directory.GetFiles(bpath, pattern1);
