@@ -170,6 +170,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void VJIASaveInvyReadsAStockSheetOfEighteenCells()
+        {
+            string sku = NewCode("A", 14);
+            string[] cells = { sku, "B1", "c", "d", "e", "名", "2", "3", "x", "4", "5", "x", "6", "7", "x", "x", "x", "是" };
+            string dir = Folder("VjiaInvy", "invy.xls", "<table><tr>" + string.Concat(cells.Select(c => "<td>" + c + "</td>")) + "</tr></table>");
+
+            JobRun run = Run("VJIA", "Order", "SaveInvy", dir);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { sku, 27, 2, 3, 4, 5, 6, 7, "Y" }, Rows("select skun, qty, qty2, qty3, qty4, qty5, qty6, qty7, flag from um_mallinvy where site = 'VJIA'").Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void VJIAGetInvyKeepsTheStockOnSaleThatTheMallGives()
         {
             string barcode = NewDigits(12);
@@ -375,6 +388,21 @@ namespace UnionMallSync.Tests
             string id = OrderOf("VJIASOP", code);
             Assert.Equal(new object[] { sku, 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
             Assert.Equal("13800000000@buyer.example", Scalar("select ohcust from esordh where ohtxnt = @id", "@id", id));
+        }
+
+        [Fact]
+        public void VJIASOPDownloadAsksForNoPageAfterAnEmptyOne()
+        {
+            string code = NewCode("VS");
+            Svc("VjiaGetOrder/GetOrderService", "GetOrderByTime", Result("0", "<orderlist><order>" + X("orderid", E(code)) + "</order></orderlist>"), Result("0", "<orderlist></orderlist>"), Result("1", ""));
+            Svc("VjiaGetOrder/GetOrderService", "GetFormCodeInfo", Detail(code, NewCode("A", 14), "0"));
+            Svc("VjiaReturnOrder/GetReTurnFormInfoService", "GetReturnFormInfoBysupplierID", Result("1", ""));
+
+            JobRun run = Run("VJIASOP", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            // Pages 1 and 2 of the new orders, then page 1 of the cancelled ones.
+            Assert.Equal(3, run.CallsTo("GetOrderByTime").Count);
         }
 
         [Fact]
