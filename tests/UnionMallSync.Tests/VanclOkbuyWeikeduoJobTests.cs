@@ -381,13 +381,18 @@ namespace UnionMallSync.Tests
 
         private const string Weigou = "api.weigou.qq.com", DealList = "/wgwdeal/wgQueryDealList.xhtml", Mark = "/wgwdeal/wgMarkShipping.xhtml";
 
+        // A page of deals that the deal list gives.
+        private static string Page(params string[] deals)
+        {
+            return "<r><errorCode>0</errorCode><dealList><dealListVo>" + string.Concat(deals.Select(d => "<o2ODealBean><dealCode>" + d
+                + "</dealCode><receiver><name>张三</name></receiver><buyerUin>10001</buyerUin><logistics><mailFee>1000</mailFee></logistics><dealPayFeeTotal>18800</dealPayFeeTotal>"
+                + "<disCreateTime>2026-12-01 10:00:00</disCreateTime></o2ODealBean>")) + "</dealListVo></dealList></r>";
+        }
+
         // A page of deals that the deal list gives, then an empty page.
         private static void Deals(params string[] deals)
         {
-            Answer(Weigou, DealList, "_", "<r><errorCode>0</errorCode><dealList><dealListVo>" + string.Concat(deals.Select(d => "<o2ODealBean><dealCode>" + d
-                + "</dealCode><receiver><name>张三</name></receiver><buyerUin>10001</buyerUin><logistics><mailFee>1000</mailFee></logistics><dealPayFeeTotal>18800</dealPayFeeTotal>"
-                + "<disCreateTime>2026-12-01 10:00:00</disCreateTime></o2ODealBean>")) + "</dealListVo></dealList></r>",
-                "<r><errorCode>0</errorCode><dealList><dealListVo/></dealList></r>");
+            Answer(Weigou, DealList, "_", Page(deals), Page());
         }
 
         // The detail of a deal in a state: two of the SKU at 89.00, paid 188.00 by Tenpay, a discount when given.
@@ -418,6 +423,19 @@ namespace UnionMallSync.Tests
             Assert.Contains("dealState=61", lists[0]);
             Assert.Contains(lists, l => l.Contains("dealState=70"));
             Assert.Contains("dealState=73", lists.Last());
+        }
+
+        [Fact]
+        public void WeikeduoDownloadSavesTheDealsOfTheSecondPage()
+        {
+            string deal = NewCode("W", 12);
+            Answer(Weigou, DealList, "_", Page(NewCode("W", 12)), Page(deal), Page());
+            DealDetail("61", NewSku());
+
+            JobRun run = Run("WEIKEDUO", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.NotEmpty(OrderOf("WEIKEDUO", deal));
         }
 
         [Fact]
