@@ -411,12 +411,6 @@ namespace UnionMallSync.Yihaodian
                         // request filter.
                         if (yihaodianOrder.orderStatus == 38)
                         {
-                            if (OrderController.SucceedOrderList.Contains(yihaodianOrder.orderCode))
-                            {
-                                continue;
-                            }
-
-
                             Order orderitem = new Order();
                             orderitem.deal_code = yihaodianOrder.orderCode;
                             orders.Add(orderitem);
