@@ -89,7 +89,7 @@ namespace UnionMallSync.Yihaodian
                                 OrderController oc = new OrderController();
                                 // The 15-character code is checked as style (11), colour (2) and
                                 // size (2).
-                                if (oc.CheckSkun(sk.Substring(0, 11), sk.Substring(11, 2), sk.Substring(13, 2)))
+                                if (sk.Length == 15 && oc.CheckSkun(sk.Substring(0, 11), sk.Substring(11, 2), sk.Substring(13, 2)))
                                 {
                                     if (updateOutID(sk, item.id, item.productId))
                                         UnionMallBll.UMProductBLL.Instance.GetSku(YihaodianSetting.UNION_MALL_ID, sk, item.productCode, "1");
@@ -310,7 +310,7 @@ namespace UnionMallSync.Yihaodian
                         // A listing whose current code ends in "99" keeps that suffix, so the
                         // first 13 characters of the code derived from its name are combined with
                         // "99" rather than the derived size.
-                        if (yhdSku.outerId.EndsWith("99") && newskuid.Length >= 13)
+                        if (yhdSku.outerId != null && yhdSku.outerId.EndsWith("99") && newskuid.Length >= 13)
                             newskuid = newskuid.Substring(0, 13) + "99";
                         // The listing is re-coded only when the derived code is a full 15
                         // characters and differs from the current one; a name that yields a
