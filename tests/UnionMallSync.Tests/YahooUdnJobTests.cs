@@ -115,6 +115,18 @@ namespace UnionMallSync.Tests
             Assert.Equal(store, Scalar("select subcode from um_suborder where eshopid = @id", "@id", pickup));
         }
 
+        [Fact]
+        public void YahooOrderDownloadSavesAStorePickupWhoseReceiverHasNoMobile()
+        {
+            string code = NewCode("RM", 13);
+            Yahoo("StoreDelivery/GetPreparingOrders", "{\"Orders\":[" + YahooOrder(code, NewCode("S", 15), 174, 1, "台北門市").Replace("\"Mobile\":\"0912345678\",", "") + "]}");
+
+            JobRun run = Run("YahooMall", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.NotNull(OrderOf(code));
+        }
+
         // An ERP order of Yahoo order codes (sub codes) with its status; a store pickup's has CATCH.
         private static string ErpOrder(string status, bool pickup, params string[] codes)
         {
@@ -146,6 +158,18 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.Equal("[{\"OrderCode\":\"" + one + "\",\"PackageNo\":1},{\"OrderCode\":\"" + two + "\",\"PackageNo\":1}]", Sent(run, "StoreDelivery/ConfirmOrders").Single());
             Assert.Equal(new[] { "SH1", "B1", "B1|B2|", "2026-12-02" }, new[] { "MAENO", "BARCO", "BARCS", "SNDTM" }.Select(p => Prop(id, p)));
+        }
+
+        [Fact]
+        public void YahooCompletedKeepsTheShipmentOfAShipDateWithoutTime()
+        {
+            string id = ErpOrder("Y", true, NewCode("RM", 13));
+            Yahoo("StoreDelivery/ConfirmOrders", "{\"ResponseCode\":\"00000\",\"SuccessfulOrders\":[{\"ShipmentNo\":\"SH2\",\"ShipDate\":\"2026-12-02\",\"BarCode\":\"B1\"}]}");
+
+            JobRun run = Run("YahooMall", "Order", "Completed", id);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "SH2", "2026-12-02" }, new[] { "MAENO", "SNDTM" }.Select(p => Prop(id, p)));
         }
 
         [Fact]
