@@ -338,6 +338,23 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Log, l => l.StartsWith("更新订单物流信息成功1234567890123"));
         }
 
+        [Fact]
+        public void YihaodianClearSendGoodShipsTheOrderADownloadFoundSavedBefore()
+        {
+            int yid = new Random().Next(100000, 999999999);
+            string code = NewCode("Y", 10);
+            ErpOrder("Y", "1234567890123", "CFROM", "YIHAODIAN", "CREFE", code, "YHDID", yid.ToString(), "SLEND", "EMS");
+            System.IO.Directory.CreateDirectory("/var/lib/unionmallsync/YIHAODIANFile/");
+            YhdOrders(YOrders(YOrder(yid, code, "X")));
+            Done(Run("Yihaodian", "Order", "Download"));
+            YhdOrders(YOrders(YOrder(yid, code, "X")), YShipped(1));
+
+            JobRun run = Run("Yihaodian", "Order", "ClearSendGood");
+
+            Done(run);
+            Assert.Equal(new[] { "1759", yid.ToString(), "1234567890123" }, Sent(run.Calls.Last(), "deliverySupplier", "id", "merchantExpressNbr"));
+        }
+
         // Order steps that Yihaodian doesn't support: the row fails with the reason.
         [Theory]
         [InlineData("SaveOrder", "")]
