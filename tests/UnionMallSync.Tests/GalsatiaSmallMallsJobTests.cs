@@ -89,6 +89,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void YohoCompletedWhoseShipmentReportFailsMailsAndLogsIt()
+        {
+            string sn = "Y" + Numbers.Next(100000000, 999999999), order = ErpOrder("YOHO", sn);
+            Yoho("<orders>" + YohoOrder(sn, NewSku()) + "</orders>", "HTTP 500\n\nbusy");
+
+            JobRun run = Run("Yoho", "Order", "Completed", order);
+
+            Assert.Contains("YOHO订单" + order + "发货失败|F", run.Log);
+            Assert.Single(run.Mails);
+        }
+
+        [Fact]
         public void YouGouStockDownloadKeepsTheStockOnSaleOfEachSku()
         {
             string code = NewCode("U", 11), other = NewCode("U", 11);
