@@ -173,10 +173,10 @@ namespace UnionMallSync.eBay
                             // gives deal code "071234".
                             string shopNo = fileName.Substring(endIndex - 2, 2);
                             string orderPre = string.Empty;
-                            DataTable tbSource = ExcelToTable(fileName);
 
                             try
                             {
+                                DataTable tbSource = ExcelToTable(fileName);
                                 for (int i = 0; i < tbSource.Rows.Count; i++)//遍历每行
                                 {
                                     item_amount = 0;
@@ -263,7 +263,7 @@ namespace UnionMallSync.eBay
 
                                             // Finds every row of the same sales record. The quote
                                             // is doubled so the filter expression stays valid.
-                                            DataRow[] rows = tbSource.Select(string.Format("SalesRecordNumber='{0}'", orderPre.Replace("'", "''")));
+                                            DataRow[] rows = tbSource.Select(string.Format("SalesRecordNumber='{0}'", tbSource.Rows[i]["SalesRecordNumber"].ToString().Replace("'", "''")));
                                             // One row means a single-item sale. Several rows are
                                             // taken as a header row followed by item rows, so the
                                             // loop starts at index 1 and skips the first row.
