@@ -105,10 +105,10 @@ namespace UnionMallSync.Tests
             return "<msg><body><message>" + message + "</message></body></msg>";
         }
 
-        // The message a 3G call posted (the form's msg, as it was sent).
+        // The message a 3G call posted (the form's msg, as 3G reads it).
         private static string Msg(JobRun run, int i)
         {
-            return (string)run.Calls[i]["body"];
+            return System.Web.HttpUtility.ParseQueryString((string)run.Calls[i]["body"])["msg"];
         }
 
         // A style of 3G's category 301, whose SKUs were put on 3G before (no pictures asked for).
@@ -130,7 +130,7 @@ namespace UnionMallSync.Tests
 
             Done(run);
             string msg = Msg(run, 0);
-            Assert.StartsWith("msg=<?xml version=\"1.0\" encoding=\"utf-8\"?><msg><ctrl><agentID>YOUR_AGENT_ID</agentID><md>302C0214", msg);
+            Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?><msg><ctrl><agentID>YOUR_AGENT_ID</agentID><md>302C0214", msg);
             Assert.Contains("<cmd>1000</cmd></ctrl><body><Product><Name> 黑色</Name><CategoryName>301</CategoryName><UnitPrice>159.00</UnitPrice><MarketPrice>199</MarketPrice>", msg);
             // The stock less 3 (_3GInvyFilter).
             Assert.Contains("<ExternalId>" + style + "0101</ExternalId><Attribute>品牌:Selbevo/norverex|颜色:黑色|尺码:M1</Attribute><Stock>2</Stock>", msg);
@@ -138,6 +138,19 @@ namespace UnionMallSync.Tests
             Assert.Equal(5, Invy("3G", style + "0102"));
             Assert.Equal(2L, Scalar("select count(*) from um_invylog where channel = 16 and skun like @s || '%' and status = 'Y'", "@s", style));
             Assert.Contains(style + "01导入成功\r\n|", run.Log);
+        }
+
+        [Fact]
+        public void ThreeGUploadProductSendsASizeNameWithAPlusWhole()
+        {
+            string style = G3Style(5);
+            Exec("update um_skun set sizename = 'XL+' where style = @s", "@s", style);
+            Answer(Mall3G, "/CommService/ProductImport.ashx", "_", G3("Y"));
+
+            JobRun run = RunIn(null, "_3G", "Product", "UploadProduct", style);
+
+            Done(run);
+            Assert.Contains("|尺码:XL+</Attribute>", Msg(run, 0));
         }
 
         [Fact]
@@ -485,12 +498,14 @@ namespace UnionMallSync.Tests
         {
             string id = new Random().Next(100000, 999999).ToString();
             Answer(Ule, "/api/catergory/getAllCatergories.do", "_", "{\"returnCode\":\"0000\",\"categoryInfo\":{\"categories\":[{\"categoryId\":\"" + id
-                + "\",\"categoryName\":\"女装\",\"categoryLevel\":\"1\",\"categoryParentId\":\"0\",\"categoryParentName\":\"\"}]}}");
+                + "\",\"categoryName\":\"女装\",\"categoryLevel\":\"1\",\"categoryParentId\":\"0\",\"categoryParentName\":\"\",\"leafCategory\":\"0\"}]}}");
 
             JobRun run = Run("YouLe", "Category", "DownLoad");
 
             Done(run);
             Assert.Equal("女装", Scalar("select categoryname from um_category where site = 'YOULE' and categoryid = @id", "@id", id));
+            // Not a leaf (leafCategory 0): a parent of other categories.
+            Assert.True((bool)Scalar("select isparent from um_category where site = 'YOULE' and categoryid = @id", "@id", id));
             Assert.StartsWith("parentId=0&sign=", (string)run.Calls.Single()["query"]);
         }
 
@@ -668,13 +683,17 @@ namespace UnionMallSync.Tests
         public void YouLeVerifyOrderSavesTheStatusOnTheOrdersPage()
         {
             string deal = NewDeal(), id = NewCode("GIOCN", 11);
+            Answer("merchant2.ule.tom.com", "//seller/validateLogin.do", "_", Redirect("http://merchant2.ule.tom.com/seller/index.do;jsessionid=A1B2"));
+            Answer("merchant2.ule.tom.com", "/seller/index.do;jsessionid=A1B2", "_", "<html>欢迎</html>");
             Answer("merchant2.ule.tom.com", "/checkout/checkout/sellerOrderInfo.do", "_",
                 "<html>\n<span class=\"cdr\">已</span ><span>签收</span>\n<table><tr><td>签收时间：</td><td>2026-12-02 10:00</td></tr></table></html>");
 
             JobRun run = Run("YouLe", "Order", "VerifyOrder", id + "_" + deal);
 
             Done(run);
-            Assert.Equal("orderid=" + deal, (string)run.Calls.Single()["query"]);
+            // The back office's page is read in the session of a login.
+            Assert.Equal(new[] { "//seller/validateLogin.do", "/seller/index.do;jsessionid=A1B2", "/checkout/checkout/sellerOrderInfo.do" }, run.Calls.Select(c => (string)c["path"]));
+            Assert.Equal("orderid=" + deal, (string)run.Calls[2]["query"]);
             Assert.Equal(new object[] { id, "已签收", "2026-12-02 10:00" }, Rows("select eshopid, status, statustime from um_mallorderstatus where site = 'YOULE' and mallorderid = @d", "@d", deal).Rows[0].ItemArray);
         }
 
