@@ -398,6 +398,40 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void BuyDownloadByTheOlderSearchReadsItsNextPageAndGoesOnPastAnOrderWhosePrintDataJDRefuses()
+        {
+            string refused = NewID("9", 10), deal = NewID("9", 10), skun = NewStyle(5) + "0101";
+            JdOrders(deal, skun);
+            Jd("360buy.order.search", "{\"error_response\":{\"code\":\"1\",\"zh_desc\":\"系统繁忙\"}}");
+            // The older search's two pages (100 orders in all), the first order's print data refused.
+            Func<string, string> page = d => "{\"order_search_offline_response\":{\"code\":\"0\",\"order_search\":{\"order_total\":100,\"order_info_list\":["
+                + "{\"order_id\":\"" + d + "\",\"pay_type\":\"4-在线支付\",\"order_start_time\":\"2026-12-01 10:00:00\"}]}}}";
+            Answer("gw.shop.360buy.com", "/routerjson", "360buy.order.fast.search", page(refused), page(deal));
+            Answer("gw.shop.360buy.com", "/routerjson", "360buy.order.print.data.get", "{\"error_response\":{\"code\":\"1\",\"zh_desc\":\"订单不存在\"}}",
+                "{\"order_printdata_response\":{\"order_printdata\":{\"cky2_name\":\"LBP-上海\"}}}");
+            Answer("gw.shop.360buy.com", "/routerjson", "360buy.new.order.get", JdOrder(deal, skun).Replace("order_get_response", "new_order_get_response"));
+
+            JobRun run = Run("_360BUY", "Order", "Download");
+
+            Assert.NotNull(Saved(deal));
+            Assert.Null(Saved(refused));
+            Assert.Contains(run.Mails, m => m.Contains("订单不存在"));
+        }
+
+        [Fact]
+        public void BuyJDOrderHoldGoesOnPastAnOrderWhosePrintDataJDRefuses()
+        {
+            string[] txnts = { NewOrder(NewID("9", 10), "P", "", "CFROM", "JINGDONG"), NewOrder(NewID("9", 10), "P", "", "CFROM", "JINGDONG") };
+            Jd("360buy.order.print.data.get", "{\"error_response\":{\"code\":\"1\",\"zh_desc\":\"订单不存在\"}}", "{\"order_printdata_response\":{\"order_printdata\":\"\"}}");
+
+            JobRun run = Run("_360BUY", "Order", "JDOrderHold");
+
+            Ok(run);
+            // JD refuses the first order asked for; the later of the two is held all the same.
+            Assert.NotNull(Prop(txnts.Max(), "HLOCK"));
+        }
+
+        [Fact]
         public void BuyJDOrderHoldHoldsTheOrdersJDLockedOrDeleted()
         {
             string txnt = NewOrder(NewID("9", 10), "P", "", "CFROM", "JINGDONG");
