@@ -251,6 +251,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void OsOrderDownloadGoesOnPastAnOrderWithALineOfNoPieces()
+        {
+            string bad = NewID("D"), good = NewID("D"), sku = NewCode("N") + "0102";
+            Sn(Ok("queryOrdercode", "[{\"orderCode\":\"" + bad + "\"},{\"orderCode\":\"" + good + "\"}]"),
+                OsOrder(sku, bad + "L1").Replace("\"saleQty\":\"2.00\"", "\"saleQty\":\"0\""), OsOrder(sku, good + "L1"));
+
+            Run("SuNing", "Order", "Download");
+
+            Assert.Equal("", OrderOf("SUNING", bad));
+            Assert.NotEqual("", OrderOf("SUNING", good));
+        }
+
+        [Fact]
         public void OsDownLoadOrderDetailOfASavedOrderSavesNoOtherOrder()
         {
             string deal = NewID("D"), sku = NewCode("N") + "0102";
@@ -312,10 +325,10 @@ namespace UnionMallSync.Tests
         [Fact]
         public void OsPosAdjustOrderPostsTheWaitingOrderToTheTill()
         {
-            string sku = NewCode("N") + "0102";
+            string sku = NewCode("N") + "0102", trade = NewID("D");
             string id = ErpOrder("P", "", "CFROM", "SUNING");
             Exec("insert into esordd (odtxnt, odskun, odquty) values (@id, @k, 2)", "@id", id, "@k", sku);
-            Exec("insert into tmp_suningadjust (neworderid, tradeid) values (@id, @t)", "@id", id, "@t", NewID("D"));
+            Exec("insert into tmp_suningadjust (neworderid, tradeid) values (@id, @t)", "@id", id, "@t", trade);
             Sn(OsOrder(sku, "L1"));
             string pos = "/UnionMallSync/POSSite/PosService.svc";
             Answer("127.0.0.1", pos, "POSORDERS", Soap("<POSORDERSResponse xmlns=\"http://tempuri.org/\"><POSORDERSResult xmlns:a=\"http://schemas.datacontract.org/2004/07/ECommon\"><a:_Pos>0</a:_Pos></POSORDERSResult></POSORDERSResponse>"));
@@ -328,6 +341,9 @@ namespace UnionMallSync.Tests
             Assert.Contains("<msg>" + id + "|" + sku + "," + sku + "</msg>", run.CallsTo("POSORDERS").Single()["body"].ToString());
             Assert.Contains("<key>SLEND</key>", run.CallsTo("InsertEsordiByKEY").Single()["body"].ToString());
             Assert.Contains("订单出货完成:" + id + "|", run.Log);
+            // The detail asked for is the trade's, and the posted row is no longer waiting.
+            Assert.Contains(trade, Sent(run).Single());
+            Assert.Equal("Y", Scalar("select stat from tmp_suningadjust where neworderid = @id", "@id", id));
         }
 
         // ---- SuNingSOPOrder ----
@@ -351,6 +367,19 @@ namespace UnionMallSync.Tests
             // 90 paid and 10 of coupons for one piece.
             Assert.Equal(new object[] { sku, 1, 100m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
             Assert.Equal(id0, Scalar("select locity from mfloca where loaddr = @a", "@a", "某路" + deal + "1"));
+        }
+
+        [Fact]
+        public void SopDownloadGoesOnPastAnOrderWithALineOfNoPieces()
+        {
+            string bad = NewID("D"), good = NewID("D"), sku = NewCode("N") + "0102";
+            Sn(Ok("queryOrdercode", "{\"orderCode\":[\"" + bad + "\",\"" + good + "\"]}"),
+                SopOrder(sku, bad + "1", "").Replace("\"saleNum\":\"1\"", "\"saleNum\":\"0\""), SopOrder(sku, good + "1", ""));
+
+            Run("SuNingSOP", "Order", "Download");
+
+            Assert.Equal("", OrderOf("SUNINGSOP", bad));
+            Assert.NotEqual("", OrderOf("SUNINGSOP", good));
         }
 
         [Fact]
