@@ -421,6 +421,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void SuperMallStyleStockGoesOnPastASpecTheErpHasNot()
+        {
+            // Spec 11 is no SKU of the ERP; 02 has 2 at the mall, 7 in the ERP: add 5.
+            string style = NewCode("S", 10), item = NewCode("P");
+            string two = Sku(style, "0102", 7, "SuperMall", item);
+            Answer(YahooHost, "/stauth/v3/Product/GetMain", "_", Item(item, "11:" + Short(style + "0101") + ":3", "12:" + Short(two) + ":2"));
+            Answer(YahooHost, "/stauth/v1/Product/UpdateStock", "_", Ok("\"ProductId\":\"" + item + "\""));
+
+            JobRun run = Run("SuperMall", "Product", "UpdateOnsaleInvy", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Contains("&Spec.12.Action=add&Spec.12.Stock=5&Spec.12.ExpectStock=7&", Yahoo(run, "v1/Product/UpdateStock").Single());
+        }
+
+        [Fact]
         public void SuperMallSkuStockSendsOnlyThatSkusSpec()
         {
             string style = NewCode("S", 10), item = NewCode("P");
