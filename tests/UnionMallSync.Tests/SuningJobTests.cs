@@ -346,6 +346,24 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", Scalar("select stat from tmp_suningadjust where neworderid = @id", "@id", id));
         }
 
+        [Fact]
+        public void OsPosAdjustOrderPostsAnOrderWhoseSuningDetailHasALineOfNoPieces()
+        {
+            string sku = NewCode("N") + "0102";
+            string id = ErpOrder("P", "", "CFROM", "SUNING");
+            Exec("insert into esordd (odtxnt, odskun, odquty) values (@id, @k, 1)", "@id", id, "@k", sku);
+            Exec("insert into tmp_suningadjust (neworderid, tradeid) values (@id, @t)", "@id", id, "@t", NewID("D"));
+            Sn(OsOrder(sku, "L1").Replace("\"saleQty\":\"2.00\"", "\"saleQty\":\"0\""));
+            string pos = "/UnionMallSync/POSSite/PosService.svc";
+            Answer("127.0.0.1", pos, "POSORDERS", Soap("<POSORDERSResponse xmlns=\"http://tempuri.org/\"><POSORDERSResult xmlns:a=\"http://schemas.datacontract.org/2004/07/ECommon\"><a:_Pos>0</a:_Pos></POSORDERSResult></POSORDERSResponse>"));
+            Answer("127.0.0.1", pos, "InsertEsordiByKEY", Soap("<InsertEsordiByKEYResponse xmlns=\"http://tempuri.org/\"/>"));
+            Answer("127.0.0.1", pos, "CN_insert_esordl", Soap("<CN_insert_esordlResponse xmlns=\"http://tempuri.org/\"/>"));
+
+            JobRun run = Run("SuNing", "Order", "PosAdjustOrder");
+
+            Assert.Contains("订单出货完成:" + id + "|", run.Log);
+        }
+
         // ---- SuNingSOPOrder ----
 
         [Fact]
