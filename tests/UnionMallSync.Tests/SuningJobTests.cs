@@ -520,6 +520,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void SopUpdateOnhandThatSuningDeclinesWithoutAnErrorIsLoggedAndMailed()
+        {
+            string sku = NewCode("N") + "0102";
+            Skun(sku, 9);
+            Exec("insert into unskun (uksite, ukgsku, ukgsty, ukusku) values ('SUNINGSOP', @k, @s, @u)", "@k", sku, "@s", sku.Substring(0, 11), "@u", "C" + sku);
+            Sn(Ok("modifyInventory", "{\"result\":\"N\"}"));
+
+            JobRun run = Run("SuNingSOP", "Product", "UpdateOnhand", sku.Substring(0, 13));
+
+            Assert.Equal("F", Scalar("select status from um_invylog where channel = 39 and skun = @k", "@k", sku));
+            Assert.Contains(run.Mails, m => m.StartsWith("SUNINGSOP更新库存出错"));
+        }
+
+        [Fact]
         public void SopUpdatePriceWritesThePriceLetterOfTheFollowedPrices()
         {
             string sku = NewCode("N") + "0102", folder = "/var/lib/unionmallsync/PriceFollow/SUNINGSOP"; // app.config PriceFollow
