@@ -262,11 +262,16 @@ namespace UnionMallSync.MIBERA
         /// </summary>
         public void GetOnSaleInvy()
         {
-            // The channel's stored stock is cleared before any item is read and checked after
-            // every item is saved; the order of these steps must be kept.
-            UnionMallBll.UMOnSaleBLL.Instance.ClearOnSaleInvy(MIBERASetting.UNION_MALL_CHANNEL);
-
+            // The channel's stored stock is cleared once the on-sale items are read without error
+            // and checked after every item is saved; the order of these steps must be kept.
+            errmsg = string.Empty;
             List<Item> On_sale_Products = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+
+            UnionMallBll.UMOnSaleBLL.Instance.ClearOnSaleInvy(MIBERASetting.UNION_MALL_CHANNEL);
 
             foreach (Item item in On_sale_Products)
             {
@@ -277,10 +282,14 @@ namespace UnionMallSync.MIBERA
 
         public void GetOnSaleInvyBysite(string siteID)
         {
-            UnionMallBll.UMOnSaleBLL.Instance.ClearOnSaleInvy(MIBERASetting.UNION_MALL_CHANNEL);
-
+            errmsg = string.Empty;
             List<Item> On_sale_Products = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
 
+            UnionMallBll.UMOnSaleBLL.Instance.ClearOnSaleInvy(MIBERASetting.UNION_MALL_CHANNEL);
             foreach (Item item in On_sale_Products)
             {
                 GetOnSaleInvybyStyle(item.OuterId, siteID);
