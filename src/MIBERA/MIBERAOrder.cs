@@ -1231,14 +1231,15 @@ namespace UnionMallSync.MIBERA
                     if (ret.Find(x => x.deal_code == tid) == null)
                     {
                         // SucceedOrderList is a shared list on OrderController. Tids already known
-                        // to be generated are skipped here without another database lookup.
+                        // to be generated are skipped here without another database lookup, except
+                        // for "mark" queries, which return every trade, mapped or not.
                         string succeeded = OrderController.SucceedOrderList.Find(x => x == tid);
 
-                        if (string.IsNullOrEmpty(succeeded))
+                        if (string.IsNullOrEmpty(succeeded) || ext_type == "mark")
                         {
                             string genedOrderID = OrderManager.Instance.GetGenedOrderID(MIBERASetting.UNION_MALL_ID, tid);
 
-                            if (string.IsNullOrEmpty(genedOrderID))
+                            if (ext_type == "mark" || string.IsNullOrEmpty(genedOrderID))
                             {
                                 Order order = GetOrderTaobao(tid);
                                 // GetOrderTaobao returns null when the detail call reports an
