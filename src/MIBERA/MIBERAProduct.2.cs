@@ -145,7 +145,9 @@ namespace UnionMallSync.MIBERA
                 // is only recorded in errmsg.
                 if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                 {
-                    // An exception thrown by this retry is not caught here and reaches the caller.
+                    // An exception thrown by this retry is only added to errmsg.
+                    try
+                    {
                     ItemPropimgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
                     if (response.IsError)
                     {
@@ -171,6 +173,11 @@ namespace UnionMallSync.MIBERA
                             sbEmail.AppendLine("</span>");
                             ErrSendMail(Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "C"), "MIBERA 调用ItemImageDel方法时出错", sbEmail.ToString());
                         }
+                    }
+                    }
+                    catch (Exception retryEx)
+                    {
+                        if (!errmsg.Contains(retryEx.Message)) errmsg += retryEx.Message + " ";
                     }
                 }
             }
@@ -468,7 +475,7 @@ namespace UnionMallSync.MIBERA
             foreach (Item item in items)
             {
                 List<PropImg> PropImgs = item.PropImgs;
-                if (PropImgs.Count > 0)
+                if (PropImgs != null && PropImgs.Count > 0)
                 {
                     for (int j = 0; j < PropImgs.Count; j++)
                     {
