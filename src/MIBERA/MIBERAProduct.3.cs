@@ -623,14 +623,13 @@ namespace UnionMallSync.MIBERA
 
         /// <summary>
         /// This returns the title, description, id and price of the first listing found. When the
-        /// search returns null, the result is an empty table. An empty, non-null list throws on
-        /// index 0.
+        /// search returns null or an empty list, the result is an empty table.
         /// </summary>
         private IDictionary GetStyleIDItem(string styleID, ref string errmsg)
         {
             IDictionary dic = new Hashtable();
             List<Item> itemlist = GetSearchItem(styleID, ref errmsg, true);
-            if (itemlist != null)
+            if (itemlist != null && itemlist.Count > 0)
             {
                 dic.Add("Title", itemlist[0].Title);
                 dic.Add("Desc", itemlist[0].Desc);
