@@ -791,7 +791,7 @@ namespace UnionMallSync.MIBERA
                         if (itemsingle.ApproveStatus.ToUpper() == "INSTOCK")
                         {
                             int quanity = 0;                            
-                            for (int count = 0; count < itemsingle.Skus.Count; count++)
+                            for (int count = 0; itemsingle.Skus != null && count < itemsingle.Skus.Count; count++)
                             {
                                 quanity = quanity + int.Parse(itemsingle.Skus[count].Quantity.ToString());
                             }
