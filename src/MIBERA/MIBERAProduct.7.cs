@@ -181,7 +181,7 @@ namespace UnionMallSync.MIBERA
                 }
                 // A size that found no option by id gets two more tries. Kids' styles outside the
                 // listed categories match on the first three characters of the stock size name,
-                // which throws if that name is shorter than three characters. After that, any free
+                // or on the whole name if it is shorter than three characters. After that, any free
                 // size option is used.
                 if (!isEx1)
                 {
@@ -189,7 +189,7 @@ namespace UnionMallSync.MIBERA
                     {
                         foreach (IDS ids in normalSizeIDs)
                         {
-                            if (ids.SizeName == skun.SizeName.Substring(0, 3))
+                            if (ids.SizeName == (skun.SizeName.Length >= 3 ? skun.SizeName.Substring(0, 3) : skun.SizeName))
                             {
                                 if (ids.Status == "N" || ids.Status == "U")
                                 {
