@@ -200,13 +200,13 @@ namespace UnionMallSync.MIBERA
                 if (sizeExt == false)
                 {
                     // For KID-brand styles outside the listed categories, sizes also match on the
-                    // first three characters of the stock size name. SizeName must be at least
-                    // three characters long, or Substring throws.
+                    // first three characters of the stock size name. A SizeName shorter than
+                    // three characters is compared whole.
                     if (itembrand == "KID" && (item.Cid != 50024824L && item.Cid != 50006584L && item.Cid != 50006993L && item.Cid != 50006217L && item.Cid != 50006998L))
                     {
                         foreach (IDS ic in nomalsize_Ids)
                         {
-                            if (ic.SizeName == umsun.SizeName.Substring(0, 3))
+                            if (ic.SizeName == (umsun.SizeName.Length >= 3 ? umsun.SizeName.Substring(0, 3) : umsun.SizeName))
                             {
                                 if (ic.Status == "N" || ic.Status == "U")
                                 {
@@ -545,7 +545,6 @@ namespace UnionMallSync.MIBERA
             }
 
             // Strips the trailing separator left by the append loops. An empty list stays empty.
-            if (sProps.EndsWith(";")) sProps = sProps.Substring(0, sProps.Length - 1);
             if (skus_Outers.EndsWith(";")) skus_Outers = skus_Outers.Substring(0, skus_Outers.Length - 1);
             if (quantitys.EndsWith(",")) quantitys = quantitys.Substring(0, quantitys.Length - 1);
             if (prices.EndsWith(",")) prices = prices.Substring(0, prices.Length - 1);
@@ -655,6 +654,9 @@ namespace UnionMallSync.MIBERA
                 modelProps = modelProps.Replace("均码", "均码 123CM");
                 sProps = modelProps;
             }
+            // The trailing ";" of the property aliases is dropped only now: the size names above
+            // are matched with it, the last one too.
+            if (sProps.EndsWith(";")) sProps = sProps.Substring(0, sProps.Length - 1);
 
             // Photos, barcodes and the inventory log are updated only after the listing update
             // succeeds. If it fails, the method returns with errmsg set and nothing else is
@@ -919,7 +921,7 @@ namespace UnionMallSync.MIBERA
             req.OuterId = skuID;
             req.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
             SkusCustomGetResponse rtnSku = TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req, MIBERASetting.UNION_MALL_NAME);
-            if (!rtnSku.IsError)
+            if (!rtnSku.IsError && rtnSku.Skus != null)
             {
                 foreach (Sku itemSku in rtnSku.Skus)
                 {
