@@ -355,10 +355,20 @@ namespace UnionMallSync.MIBERA
                 SkusCustomGetRequest req = new SkusCustomGetRequest();
                 req.OuterId = OuterID;
                 req.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
-                var res = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
-                // res.Skus is read without a null check, so a lookup that returns no SKU list
-                // throws out of this method.
-                foreach (Sku item in res.Skus)
+                // A failed or throwing lookup sends nothing and returns false. A lookup that
+                // returns no SKU list leaves Quantity unchanged.
+                SkusCustomGetResponse res;
+                try
+                {
+                    res = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+                if (res.IsError)
+                    return false;
+                foreach (Sku item in res.Skus ?? new List<Sku>())
                 {
                     if (item.OuterId == OuterID)
                     {
