@@ -45,6 +45,8 @@ namespace UnionMallSync.MIBERA
 
                         // SKU outer ids and SKU ids are joined in the same order from item.Skus,
                         // each followed by a comma. For example, two SKUs give "a,b,".
+                        if (item.Skus == null)
+                            continue;
                         foreach (Sku oSku in item.Skus)
                         {
                             SkuNStr += oSku.OuterId + ",";
@@ -114,11 +116,13 @@ namespace UnionMallSync.MIBERA
                                 errmsg = errmsg + ex.Message + " ";
                             // This text matches the Chinese runtime message for a null reference.
                             // Only that case waits 30 seconds and retries the same request once.
-                            // The retry runs outside the try, so a second exception leaves the
-                            // method.
+                            // A second exception is recorded and the loop moves on to the next
+                            // listing.
                             if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                             {
                                 System.Threading.Thread.Sleep(30000);
+                                try
+                                {
                                 ItemBarcodeUpdateResponse response = TaobaoClient.Instance.SyncClient.ItemBarcodeUpdateExecute2(client, MIBERASetting.UNION_MALL_NAME);
                                 if (response.IsError)
                                 {
@@ -150,6 +154,12 @@ namespace UnionMallSync.MIBERA
                                         emailTXT.AppendLine("</span>");
                                         ErrSendMail(Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "C"), "MIBERA 调用ItemUpdateBarcode方法时出错", emailTXT.ToString());
                                     }
+                                }
+                                }
+                                catch (Exception retryEx)
+                                {
+                                    if (!errmsg.Contains(retryEx.Message))
+                                        errmsg = errmsg + retryEx.Message + " ";
                                 }
                             }
                             else
@@ -293,12 +303,14 @@ namespace UnionMallSync.MIBERA
                     else if (response.SubErrMsg.Contains("上架的数量必须大于0"))
                     {
                         //改上架默认值为1的SKU库存，删除剩下的Sku
+                        // The delete is retried once after the interim update.
                         Top.Api.Domain.Item item = GetItem(IID, ref errmsg);
                         skus = item.Skus;
                         bool right = LastSkuUpdate(IID, props, num, sku, skus, ref errmsg);
                         if (right)
                         {
-                            right = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            response = TaobaoClient.Instance.SyncClient.ItemSkuDeleteExecute(skuUpdate, MIBERASetting.UNION_MALL_NAME, MIBERASetting.TOP_INTERFACE_URL, MIBERASetting.APP_KEY, TaobaoSetting.GetSecretBySQL(MIBERASetting.UNION_MALL_ID), TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
+                            right = !response.IsError || response.SubErrMsg.Contains("您所传入的属性找不到对应的sku记录");
                         }
                         return right;
                     }
