@@ -293,11 +293,16 @@ namespace UnionMallSync.TALRIBEX
         #region 按SKU获取产品可售量
         public void GetOnSaleInvy()
         {
-            // The channel stock table is cleared before reloading, and CheckOnSaleInvy runs only
-            // after every style has been saved.
-            UMOnSaleBLL.Instance.ClearOnSaleInvy(TALRIBEXSetting.UNION_MALL_CHANNEL);
-
+            // The channel stock table is cleared only after the items on sale are read without
+            // error, and CheckOnSaleInvy runs only after every style has been saved.
+            errmsg = string.Empty;
             List<Item> styles = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+
+            UMOnSaleBLL.Instance.ClearOnSaleInvy(TALRIBEXSetting.UNION_MALL_CHANNEL);
             foreach (var item in styles)
             {
                 GetOnSaleInvybyStyle(item.OuterId);
