@@ -288,11 +288,16 @@ namespace UnionMallSync.TORSALIA
         public void GetOnSaleInvy()
         {
 
+            //得到所有上架款的列表       
+            errmsg = string.Empty;
+            List<Item> l = TbProduct.GetOnSaleItems(ref errmsg);
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+
             //清空库存表
             UMOnSaleBLL.Instance.ClearOnSaleInvy(TBULSetting.UNION_MALL_CHANNEL);
-
-            //得到所有上架款的列表       
-            List<Item> l = TbProduct.GetOnSaleItems(ref errmsg);
 
             //取得对应库存(取得上架的款对应库存）
             foreach (var item in l)
