@@ -481,9 +481,8 @@ namespace UnionMallSync
                 sid = siteID;
             }
 
-            // Stock for the site is cleared before any download, so if the item list fails the
-            // site is left with no stock rows.
-            UMOnSaleBLL.Instance.ClearOnSaleInvy(sid);
+            // Stock for the site is cleared only after the item list is read without error.
+            errmsg = string.Empty;
             List<Item> items = new List<Item>();
             // Only sites 96, 97 and 98 have a product source; any other id leaves items empty
             // after the clear.
@@ -499,6 +498,11 @@ namespace UnionMallSync
             {
                 items = c2cProduct.GetOnSaleItems(ref errmsg);
             }
+            if (!string.IsNullOrEmpty(errmsg))
+            {
+                return;
+            }
+            UMOnSaleBLL.Instance.ClearOnSaleInvy(sid);
 
 
             int onsalenum = 0;
