@@ -124,9 +124,8 @@ namespace UnionMallSync.TALRIBEX
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao ItemImageDel error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
-                        // SubErrMsg may be null. Here a null is left out of errmsg, while the
-                        // other methods append it as it is.
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += (response.SubErrMsg == null ? String.Empty : response.SubErrMsg + " ");
+                        // SubErrMsg may be null. A null is left out of errmsg.
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += (response.SubErrMsg == null ? String.Empty : response.SubErrMsg + " ");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder bodystr = new StringBuilder();
@@ -154,14 +153,16 @@ namespace UnionMallSync.TALRIBEX
                 if (!errmsg.Contains(exp.Message)) errmsg += exp.Message + " ";
                 // Only an exception whose message contains the .NET Chinese null-reference text
                 // triggers a second try through TopClient with the TOP session. Any other
-                // exception just adds to errmsg, and this retry has no catch of its own.
+                // exception just adds to errmsg, and so does an exception from this retry.
                 if (exp.Message.Contains("未将对象引用设置到对象的实例"))
                 {
+                    try
+                    {
                     ItemPropimgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TALRIBEXSetting.TOP_SESSION);
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao ItemImageDel error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
-                        if (!errmsg.Contains(response.SubErrMsg)) errmsg += (response.SubErrMsg == null ? String.Empty : response.SubErrMsg + " ");
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += (response.SubErrMsg == null ? String.Empty : response.SubErrMsg + " ");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder bodystr = new StringBuilder();
@@ -183,6 +184,11 @@ namespace UnionMallSync.TALRIBEX
                             this.ErrSendMail(Tools.Instance.GetEmailRole(TALRIBEXSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TALRIBEXSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TALRIBEXSetting.UNION_MALL_ID, "C"), "TALRIBEX 调用ItemImageDel方法时出错", bodystr.ToString());
 
                         }
+                    }
+                    }
+                    catch (Exception retryEx)
+                    {
+                        if (!errmsg.Contains(retryEx.Message)) errmsg += retryEx.Message + " ";
                     }
                 }
             }
