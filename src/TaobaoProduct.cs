@@ -241,14 +241,14 @@ namespace UnionMallSync
             }
         }
         /// <summary>
-        /// Only the first item of the search is used. A null result gives an empty dictionary
-        /// instead of an error.
+        /// Only the first item of the search is used. A null or empty result gives an empty
+        /// dictionary instead of an error.
         /// </summary>
         private IDictionary GetStyleIDItem(string styleID, ref string errmsg)
         {
             IDictionary Idic = new Hashtable();
             List<Item> ilst = GetSearchItem(styleID, ref errmsg, true);
-            if (ilst != null)
+            if (ilst != null && ilst.Count > 0)
             {
                 Idic.Add("Title", ilst[0].Title);
                 Idic.Add("Desc", ilst[0].Desc);
@@ -554,6 +554,8 @@ namespace UnionMallSync
                         // comma, e.g. "A1,A2,". The barcodes returned for skuID must follow that
                         // same order, because the platform pairs SkuIds and SkuBarcodes by
                         // position.
+                        if (item.Skus == null)
+                            continue;
                         foreach (Sku s in item.Skus)
                         {
                             skuID += s.OuterId + ",";
@@ -615,11 +617,13 @@ namespace UnionMallSync
                                 errmsg += ex.Message + " ";
 
                             // When the exception text is the .NET null-reference message, the
-                            // request is sent once more after a 30 second pause. Any exception
-                            // from that retry is not caught here and leaves the method.
+                            // request is sent once more after a 30 second pause. An exception
+                            // from that retry is added to errmsg and the loop goes on.
                             if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                             {
                                 System.Threading.Thread.Sleep(30000);
+                                try
+                                {
                                 ItemBarcodeUpdateResponse response = TaobaoClient.Instance.SyncClient.ItemBarcodeUpdateExecute2(re, TaobaoSetting.UNION_MALL_NAME);
                                 if (response.IsError)
                                 {
@@ -654,6 +658,12 @@ namespace UnionMallSync
                                            Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"),
                                             "淘宝 调用ItemUpdateBarcode方法时出错", sb.ToString());
                                     }
+                                }
+                                }
+                                catch (Exception retryEx)
+                                {
+                                    if (!errmsg.Contains(retryEx.Message))
+                                        errmsg += retryEx.Message + " ";
                                 }
                             }
                             else
