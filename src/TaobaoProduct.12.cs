@@ -656,7 +656,7 @@ namespace UnionMallSync
         /// <summary>
         /// Same as the overload above, except for two things. When the marketplace refuses because
         /// the remaining quantity would be zero, it refreshes skus from the listing, moves stock
-        /// onto another SKU, and tries the delete again.
+        /// onto another SKU, and tries the delete once more.
         /// </summary>
         public bool SkuDel(long IID, string props, int num, string sku, ref List<Sku> skus, ref string errmsg)
         {
@@ -675,8 +675,8 @@ namespace UnionMallSync
                     if (response.SubErrMsg.Contains("您所传入的属性找不到对应的sku记录"))
                         return true;
 
-                    // Only after LastSkuUpdate succeeds is the delete retried. The retry can land
-                    // here again, so each further round depends on another successful update.
+                    // Only after LastSkuUpdate succeeds is the delete retried, once; its result
+                    // decides.
                     if (response.SubErrMsg.Contains("上架的数量必须大于0"))
                     {
                         Item it = GetItem(IID, ref  errmsg);
@@ -684,7 +684,8 @@ namespace UnionMallSync
                         bool b = LastSkuUpdate(IID, props, num, sku, skus, ref  errmsg);//运行完SkuDel 剩下最后一个Skun时，增量更新保持库存不变
                         if (b)
                         {
-                            b = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                            response = TaobaoClient.Instance.SyncClient.ItemSkuDeleteExecute(req, TaobaoSetting.UNION_MALL_NAME, TaobaoSetting.TOP_INTERFACE_URL, TaobaoSetting.APP_KEY, TaobaoSetting.GetSecretBySQL(TaobaoSetting.UNION_MALL_ID), TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
+                            b = !response.IsError || response.SubErrMsg.Contains("您所传入的属性找不到对应的sku记录");
                         }
 
                         return b;
