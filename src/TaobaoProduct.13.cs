@@ -131,9 +131,9 @@ namespace UnionMallSync
                             {
                                 // The listing quantity is the sum of all SKU quantities. For
                                 // example, SKUs holding 3, 0 and 5 list the item with 8. An item
-                                // whose Skus is null throws here and stops the loop.
+                                // whose Skus is null is listed with 0.
                                 int QNTY_AVAIL = 0;
-                                for (int i = 0; i < item.Skus.Count; i++)
+                                for (int i = 0; item.Skus != null && i < item.Skus.Count; i++)
                                 {
                                     // The quantity goes through ToString and int.Parse, so a value
                                     // beyond the int range throws, and so does the sum if it
