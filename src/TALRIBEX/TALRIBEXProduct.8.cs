@@ -920,7 +920,7 @@ namespace UnionMallSync.TALRIBEX
             req.OuterId = skuID;
             req.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
             Top.Api.Response.SkusCustomGetResponse result = TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req, TALRIBEXSetting.UNION_MALL_NAME);
-            if (!result.IsError)
+            if (!result.IsError && result.Skus != null)
             {
                 foreach (Top.Api.Domain.Sku skuEntity in result.Skus)
                 {
@@ -1018,11 +1018,14 @@ namespace UnionMallSync.TALRIBEX
                         {
                             if (!err1.Contains(e.Message)) err1 = err1 + e.Message + " ";
                             // This matches the localized null-reference message text. Only that
-                            // case is retried, once, after 30 seconds. Every other exception is
-                            // mailed without checking SendEmailStat.
+                            // case is retried, once, after 30 seconds; an exception from the retry
+                            // is added to err1. Every other exception is mailed without checking
+                            // SendEmailStat.
                             if (e.Message.Contains("未将对象引用设置到对象的实例"))
                             {
                                 System.Threading.Thread.Sleep(30000);
+                                try
+                                {
                                 ItemBarcodeUpdateResponse ee = TaobaoClient.Instance.SyncClient.ItemBarcodeUpdateExecute2(re, TALRIBEXSetting.UNION_MALL_NAME);
                                 if (ee.IsError)
                                 {
@@ -1055,6 +1058,11 @@ namespace UnionMallSync.TALRIBEX
                                         , Tools.Instance.GetEmailRole(TALRIBEXSetting.UNION_MALL_ID, "T")
                                         , Tools.Instance.GetEmailRole(TALRIBEXSetting.UNION_MALL_ID, "C"), "TALRIBEX 调用ItemUpdateBarcode方法时出错", sb.ToString());
                                     }
+                                }
+                                }
+                                catch (Exception retryEx)
+                                {
+                                    if (!err1.Contains(retryEx.Message)) err1 = err1 + retryEx.Message + " ";
                                 }
                             }
                             else
