@@ -862,7 +862,7 @@ namespace UnionMallSync.TORSALIA
             req.OuterId = skuID;
             req.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
             Top.Api.Response.SkusCustomGetResponse rsp = TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req, TBULSetting.UNION_MALL_NAME);
-            if (!rsp.IsError)
+            if (!rsp.IsError && rsp.Skus != null)
             {
                 foreach (Top.Api.Domain.Sku sku in rsp.Skus)
                 {
@@ -963,11 +963,14 @@ namespace UnionMallSync.TORSALIA
                         {
                             if (!errMsg.Contains(e.Message)) errMsg = errMsg + e.Message + " ";
                             // When the exception message is the platform's null-reference text,
-                            // the method waits 30 seconds and tries the same request once more.
+                            // the method waits 30 seconds and tries the same request once more; an
+                            // exception from that retry is added to errMsg.
                             // Any other exception is mailed whatever the SendEmailStat setting is.
                             if (e.Message.Contains("未将对象引用设置到对象的实例"))
                             {
                                 Thread.Sleep(30000);
+                                try
+                                {
                                 Top.Api.Response.ItemBarcodeUpdateResponse rsp1 = TaobaoClient.Instance.SyncClient.ItemBarcodeUpdateExecute2(req1, TBULSetting.UNION_MALL_NAME);
                                 if (rsp1.IsError)
                                 {
@@ -1004,6 +1007,11 @@ namespace UnionMallSync.TORSALIA
                                          bodystr.ToString()
                                          );
                                     }
+                                }
+                                }
+                                catch (Exception retryEx)
+                                {
+                                    if (!errMsg.Contains(retryEx.Message)) errMsg = errMsg + retryEx.Message + " ";
                                 }
                             }
                             else
