@@ -708,7 +708,7 @@ namespace UnionMallSync.TALRIBEX
                 // quantity is sent unchanged.
                 Top.Api.Response.SkusCustomGetResponse resWithHoldQty = TaobaoAPI.Instance.TopClient.Execute(reqWithHoldQty, TALRIBEXSetting.TOP_SESSION);
 
-                foreach (Top.Api.Domain.Sku s in resWithHoldQty.Skus)
+                foreach (Top.Api.Domain.Sku s in resWithHoldQty.Skus ?? new List<Top.Api.Domain.Sku>())
                 {
                     if (s.OuterId == OuterID)
                     {
