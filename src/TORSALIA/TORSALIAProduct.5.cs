@@ -669,7 +669,7 @@ namespace UnionMallSync.TORSALIA
                 req.OuterId = OuterID;
                 req.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
                 SkusCustomGetResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TORSALIASetting.TOP_SESSION);
-                foreach (Sku ski in rsp.Skus)
+                foreach (Sku ski in rsp.Skus ?? new List<Sku>())
                 {
                     if (ski.OuterId == OuterID)
                     {
