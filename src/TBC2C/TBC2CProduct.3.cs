@@ -189,7 +189,7 @@ namespace UnionMallSync.TBC2C
                                 photopath = path;
                                 FileInfo fl = new FileInfo(path);
                                 if (fl.Length >= 500000)
-                                    photopath = string.Format(@"\\imagesrv.example\productphoto\{0}\{1}_1_{2}_{3}_0800_0800_B2C.jpg", styleID, uk.ColorID, "1", "1");
+                                    photopath = string.Format(@"\\imagesrv.example\productphoto\{0}\{1}_1_{2}_{3}_0800_0800_B2C.jpg", styleID, uk.ColorID, "2", "1");
                             }
                         }
                     }
@@ -233,8 +233,8 @@ namespace UnionMallSync.TBC2C
                 Image img = Image.FromFile(photopath, false);       //取商品宝贝主图
                 string originpicpath = photopath;
                 // Only widths of exactly 500, 800 or 1000 are passed to GenTBC2CPhoto. Any other
-                // width keeps the share path unchanged. The Image is opened without being
-                // disposed, so the file stays locked while this object lives.
+                // width keeps the share path unchanged. The Image is disposed once its width
+                // has been read, so the file is not left locked.
                 if (img.Width == 500)
                 {
                     photopath = DownLoadImage.Instance.GenTBC2CPhoto(styleID, photopath, 500, 500, seqn, true, logoID: "TBC2C");     //如果原图尺寸为500的话还要继续做压缩方法
@@ -244,6 +244,7 @@ namespace UnionMallSync.TBC2C
                     photopath = DownLoadImage.Instance.GenTBC2CPhoto(styleID, photopath, 800, 800, seqn, true, logoID: "TBC2C"); //如果原图尺寸为800的话还要继续做压缩方法
                 }
                 if (img.Width == 1000) photopath = DownLoadImage.Instance.GenTBC2CPhoto(styleID, photopath, 1000, 1000, seqn, true, logoID: "TBC2C");   //如果图片为原图
+                img.Dispose();
 
                 FileInfo fls = new FileInfo(photopath);
                 // If the generated main picture is still 500000 bytes or more, it is regenerated
@@ -257,6 +258,7 @@ namespace UnionMallSync.TBC2C
                         photopath = DownLoadImage.Instance.GenTBC2CPhoto(styleID, originpicpath, 800, 800, seqn, true, logoID: "TBC2C");
                     else if (img.Width == 800)
                         photopath = DownLoadImage.Instance.GenTBC2CPhoto(styleID, originpicpath, 500, 500, seqn, true, logoID: "TBC2C");
+                    img.Dispose();
                 }
             }
             else              //图片序号不是1的时候
@@ -299,7 +301,7 @@ namespace UnionMallSync.TBC2C
                             photopath = path;
                             FileInfo fl = new FileInfo(path);
                             if (fl.Length >= 500000)
-                                photopath = string.Format(@"\\imagesrv.example\productphoto\{0}\{1}_2_{2}_{3}_0800_0800.jpg", styleID, colorID, "1", "1");
+                                photopath = string.Format(@"\\imagesrv.example\productphoto\{0}\{1}_2_{2}_{3}_0800_0800.jpg", styleID, colorID, "0", "1");
                         }
                         else
                         {
