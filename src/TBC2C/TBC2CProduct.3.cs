@@ -474,7 +474,7 @@ namespace UnionMallSync.TBC2C
                         Log("Taobao GetOnSaleItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
                         // errmsg gathers each distinct message once, separated by spaces. The
                         // Contains check keeps repeated page errors from piling up.
-                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (!errmsg.Contains((rsp.SubErrMsg ?? rsp.ErrMsg) + " ")) errmsg += (rsp.SubErrMsg ?? rsp.ErrMsg) + " ";
                         // Mail goes out only when the SendEmailStat setting is exactly "Y".
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
