@@ -484,8 +484,8 @@ namespace UnionMallSync.TBC2CLAZADA
                         Log("Taobao GetOnSaleItems error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                         // Contains keeps each message only once in errmsg, so repeated page
                         // failures do not grow it.
-                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
-                            errmsg = errmsg + response.SubErrMsg + " ";
+                        if (!errmsg.Contains((response.SubErrMsg ?? response.ErrMsg) + " "))
+                            errmsg = errmsg + (response.SubErrMsg ?? response.ErrMsg) + " ";
 
                         // The mail goes out only when the SendEmailStat setting is exactly "Y".
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
