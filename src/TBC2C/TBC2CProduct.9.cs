@@ -256,7 +256,7 @@ namespace UnionMallSync.TBC2C
                             {
                                 // Contains is a substring test, so a pair that is part of a longer
                                 // pair already in Props is not added again.
-                                if (!req.Props.Contains(ss))
+                                if (req.Props == null || !req.Props.Contains(ss))
                                 {
                                     req.Props = req.Props + ss + ";";
                                 }
