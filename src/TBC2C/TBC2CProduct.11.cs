@@ -174,7 +174,18 @@ namespace UnionMallSync.TBC2C
                 topRequest.OuterId = OuterID;
             topRequest.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
             //先获取sku淘宝预留量
-            SkusCustomGetResponse taobaResponse = TaobaoAPI.Instance.TopClient.Execute(topRequest, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
+            // A failed or throwing query sends nothing and returns false.
+            SkusCustomGetResponse taobaResponse;
+            try
+            {
+                taobaResponse = TaobaoAPI.Instance.TopClient.Execute(topRequest, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            if (taobaResponse.IsError)
+                return false;
             
             foreach (Sku s1 in taobaResponse.Skus ?? new List<Sku>())
             {
