@@ -872,7 +872,7 @@ Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.Get
             req.OuterId = skuID;
             req.Fields = "sku_id,outer_id,properties,with_hold_quantity,quantity";
             Top.Api.Response.SkusCustomGetResponse resp = TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req, TBC2CSetting.UNION_MALL_NAME);
-            if (!resp.IsError)
+            if (!resp.IsError && resp.Skus != null)
             {
                 foreach (Top.Api.Domain.Sku sku in resp.Skus)
                 {
