@@ -1001,7 +1001,7 @@ namespace UnionMallSync.TBC2CLAZADA
             SkusCustomGetResponse resp = TaobaoClient.Instance.SyncClient.SkusCustomGetExecute2(req
                    , TBC2CLAZADASetting.UNION_MALL_NAME
                    );
-            if (!resp.IsError)
+            if (!resp.IsError && resp.Skus != null)
             {
                 foreach (Sku d in resp.Skus)
                 {
