@@ -144,8 +144,8 @@ namespace UnionMallSync.TBC2C
                             _request.SellerCids = skuqittys;
                             _request.Barcode = "";
                             _request.SkuBarcode = "";
-                            // _props merges the listing's current properties with the new ones but
-                            // is never sent; the request sends s.
+                            // _props merges the listing's current properties with the new ones and
+                            // is what the request sends.
                             string[] arrays = s.Split(';');
                             string _props = tmpitem.Props;
                             foreach (string str in arrays)
@@ -155,7 +155,7 @@ namespace UnionMallSync.TBC2C
                                     _props = _props + ";" + str;
                                 }
                             }
-                            _request.Props = s;
+                            _request.Props = _props;
                             _request.InputPids = props;
                             _request.InputStr = productpricce;
 
