@@ -164,8 +164,7 @@ namespace UnionMallSync.TBC2CLAZADA
                             req.SkuBarcode = "";
 
                                 // strProps merges the listing's current props with the new ones,
-                                // but req.Props is set to ZProp alone, so the merged value goes
-                                // unused.
+                                // and req.Props is set to the merged value.
                                 String[] PropS=ZProp.Split(new char[] { ';' });
                                 string strProps  = tbItem.Props;
                             foreach (string s in PropS)
@@ -175,7 +174,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                     strProps = strProps + ";" + s;
                                 }
                             }
-                                req.Props = ZProp;
+                                req.Props = strProps;
                                 req.InputPids = CustomerProps;
                                 req.InputStr=InputString;
                             UnionMallSync.tmallsync.ImageItem imgItemFront = new UnionMallSync.tmallsync.ImageItem();
