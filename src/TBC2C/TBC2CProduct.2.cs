@@ -258,9 +258,11 @@ namespace UnionMallSync.TBC2C
                 }
                 // When the exception carries the framework's null-reference message (Chinese
                 // locale), the same request is sent once more. An exception from this second call
-                // is not caught here and reaches the caller.
+                // is only added to errmsg.
                 if (exp.Message.Contains("未将对象引用设置到对象的实例"))
                 {
+                    try
+                    {
                     ItemImgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute<ItemImgDeleteResponse>(request, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
                     if (response.IsError)
                     {
@@ -289,6 +291,12 @@ namespace UnionMallSync.TBC2C
                             msgStr.AppendLine("</span>");
                             this.ErrSendMail(Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 调用ItemImageDel方法时出错", msgStr.ToString());
                         }
+                    }
+                    }
+                    catch (Exception retryExp)
+                    {
+                        if (!errmsg.Contains(retryExp.Message))
+                            errmsg = errmsg + retryExp.Message + " ";
                     }
                 }
             }
