@@ -739,6 +739,7 @@ Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.Get
             string uprops3;
             if (Cid != 50009032L)
             {
+                uprops += ";";
                 string area;
                 int places;
 
@@ -788,7 +789,7 @@ Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.Get
                     }
 
                 }
-                uprops = uprops3;
+                uprops = uprops3.Substring(0, uprops3.Length - 1);
                 if (Cid == 50013618L)
                 {
                     // The model number is added as a custom input only when no model text or model
