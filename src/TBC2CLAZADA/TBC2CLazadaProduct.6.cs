@@ -853,6 +853,7 @@ namespace UnionMallSync.TBC2CLAZADA
             int codeType = 0;
             if (cid != 50009032)
             {
+                mySize += ";";
                 int gendertype = 0;
 
                 // Gender and the sizing region are looked up by the first 11 characters of the
@@ -909,7 +910,7 @@ namespace UnionMallSync.TBC2CLAZADA
                         mySize = mySize.Replace("小码;", "小码(155/84A);");
                     }
                 }
-                item_props = mySize;
+                item_props = mySize.Substring(0, mySize.Length - 1);
             }
             else
             {
