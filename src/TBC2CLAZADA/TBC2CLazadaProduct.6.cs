@@ -203,7 +203,7 @@ namespace UnionMallSync.TBC2CLAZADA
                 Log("该款式已经在TBC2C删除，请重新上款", "F");
                 return;
             }
-            string color_key = "";
+            string color_key = modItem.Props ?? string.Empty;
 
             string title = modItem.Title;
             string price = modItem.Price;
@@ -214,7 +214,7 @@ namespace UnionMallSync.TBC2CLAZADA
             string outter_id = modItem.OuterId;
             string color_prop = string.Empty;
             string newprice = string.Empty;
-            // color_key starts out empty, so colorStatus holds a single empty entry.
+            // color_key starts out as the item's properties, one colorStatus entry each.
             string[] colorStatus = color_key.Split(';');
             string sku_outter_id = string.Empty;
             string description = modItem.Desc;
