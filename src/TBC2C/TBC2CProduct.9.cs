@@ -577,8 +577,7 @@ namespace UnionMallSync.TBC2C
 
                             // The marketplace refuses to delete an SKU when that would leave the
                             // listed quantity at zero; the item is fetched again, the last SKU is
-                            // updated, and on success the delete is repeated once through a
-                            // recursive call.
+                            // updated, and on success the delete request is sent once more.
                             if (response.SubErrMsg.Contains("上架的数量必须大于0"))
                             {
                                 Item itm = GetItem(IID, ref errmsg);
@@ -586,7 +585,8 @@ namespace UnionMallSync.TBC2C
                                 bool updsts = LastSkuUpdate(IID, props, num, sku, skus, ref errmsg);
                                 if (updsts)
                                 {
-                                    updsts = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                                    response = TaobaoClient.Instance.SyncClient.ItemSkuDeleteExecute(req, TBC2CSetting.UNION_MALL_NAME, TBC2CSetting.TOP_INTERFACE_URL, TBC2CSetting.APP_KEY, TaobaoSetting.GetSecretBySQL(TBC2CSetting.UNION_MALL_ID), TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
+                                    updsts = !response.IsError || response.SubErrMsg.Contains("您所传入的属性找不到对应的sku记录");
                                 }
                                 result = updsts;
                             }
