@@ -591,7 +591,9 @@ namespace UnionMallSync.TBC2CLAZADA
                                 bool isd = LastSkuUpdate(IID, props, num, sku, skus, ref errmsg);
                                 if (isd)
                                 {
-                                    isd = SkuDel(IID, props, num, sku, ref skus, ref errmsg);
+                                    itemskudeleteResp = TaobaoClient.Instance.SyncClient.ItemSkuDeleteExecute(itemskudeleteReq,
+                                        TBC2CLAZADASetting.UNION_MALL_NAME, TBC2CLAZADASetting.TOP_INTERFACE_URL, TBC2CLAZADASetting.APP_KEY, TBC2CLAZADASetting.APP_SERCET, TBC2CLAZADASetting.TOP_SESSION);
+                                    isd = !itemskudeleteResp.IsError || itemskudeleteResp.SubErrMsg.Contains("您所传入的属性找不到对应的sku记录");
                                 }
                                 Isdel = isd;
                             }
