@@ -115,9 +115,10 @@ namespace UnionMallSync.TBC2CLAZADA
                             if (e.Message.Contains("未将对象引用设置到对象的实例"))
                             {
                                 Thread.Sleep(30000);
-                                // The retry runs outside any try block. If it throws again, the
-                                // exception leaves the method and the remaining items in
-                                // searchItem are not processed.
+                                // If the retry throws again, the exception is recorded and the
+                                // remaining items in searchItem are still processed.
+                                try
+                                {
                                 var itemupdate = TaobaoClient.Instance.SyncClient.ItemBarcodeUpdateExecute2(req, TBC2CLAZADASetting.UNION_MALL_NAME);
                                 if (itemupdate.IsError)
                                 {
@@ -148,6 +149,11 @@ namespace UnionMallSync.TBC2CLAZADA
                                         strerr.AppendLine("</span>");
                                         ErrSendMail(Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "C"), "TBC2C 调用ItemUpdateBarcode方法时出错", strerr.ToString());
                                     }
+                                }
+                                }
+                                catch (Exception retryEx)
+                                {
+                                    if (!errmsg.Contains(retryEx.Message)) errmsg += retryEx.Message + " ";
                                 }
                             }
                             else
