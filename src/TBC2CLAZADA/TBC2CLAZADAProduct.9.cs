@@ -739,10 +739,10 @@ namespace UnionMallSync.TBC2CLAZADA
                         if (item.ApproveStatus.ToUpper() == "INSTOCK")
                         {
                             int itemcount = 0;
-                            for (int i = 0; i < item.Skus.Count; i++)
+                            for (int i = 0; item.Skus != null && i < item.Skus.Count; i++)
                             {
-                                // item.Skus must not be null. A quantity outside the int range
-                                // throws here, and nothing catches it in this method.
+                                // A quantity outside the int range throws here, and nothing
+                                // catches it in this method.
                                 itemcount += int.Parse(item.Skus[i].Quantity.ToString());
                             }
 
