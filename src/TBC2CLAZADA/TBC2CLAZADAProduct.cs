@@ -64,9 +64,10 @@ namespace UnionMallSync.TBC2CLAZADA
             // message.
             if (!rsp.IsError)
             {
-                // The page count comes from the first response's TotalResults. Pictures deleted on
-                // earlier pages may shift later pages while the loop runs.
-                for (int i = 1; i <= (rsp.TotalResults + 99) / 100; i++)
+                // The page count comes from the first response's TotalResults. Pages are walked
+                // from the last one back to the first, so deleting pictures does not shift the
+                // pages that are still to be read.
+                for (int i = (int)((rsp.TotalResults + 99) / 100); i >= 1; i--)
                 {
                     try
                     {
@@ -98,10 +99,8 @@ namespace UnionMallSync.TBC2CLAZADA
                         }
                         else
                         {
-                            // A failed page lowers i, so the same page number is requested again
-                            // on the next pass. It repeats until that page succeeds or throws, and
-                            // only the last error is kept in errmsg.
-                            i--;
+                            // A failed page is left unprocessed and the loop moves on; only the
+                            // last error is kept in errmsg.
                             errmsg = rsp.ErrMsg;
 
                         }
