@@ -50,9 +50,13 @@ namespace UnionMallSync.YouGou
                     data1.Add(new FormField("page_size", page_size.ToString()));
                     data1.Add(new FormField("commodity_status", "2"));//1 待审核 2 已上架 3 已锁定 4 已下架 5 全部
 
-                    // Inside the loop IsError is not checked; a failed page surfaces as an
-                    // exception from parsing or from the missing "items".
+                    // A failed page is logged and skipped.
                     result = YouGouAPI.Instance.Upload(data1, "yougou.inventory.query");
+                    if (result.IsError)
+                    {
+                        Log("下载库存出错：第" + i + "页 " + result.ReturnStr, "F");
+                        continue;
+                    }
 
                     o = JObject.Parse(result.ReturnStr);
                     JArray jar = (JArray)o["items"];
