@@ -65,6 +65,12 @@ namespace UnionMallSync.YouGou
             sUrl = YouGouSetting.Url + "?sign=" + sTocken + paraStr;
 
             returnStr = getPageSource(sUrl);
+            if (returnStr == null)
+            {
+                result.IsError = true;
+                result.ReturnStr = "请求失败";
+                return result;
+            }
 
             // The reply wraps its body in "<method with dots as underscores>_response". For
             // example yougou.inventory.query becomes yougou_inventory_query_response.
@@ -116,8 +122,7 @@ namespace UnionMallSync.YouGou
             }
             catch (Exception)
             {
-                // Any network or HTTP failure gives null, and Upload then fails inside
-                // JObject.Parse.
+                // Any network or HTTP failure gives null, and Upload then reports an error.
                 return null;
             }
         }
