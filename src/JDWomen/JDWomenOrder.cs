@@ -1204,6 +1204,10 @@ namespace UnionMallSync.JDWomen
                 string resultContent = string.Empty;
                 api.invokeApi(outputJson, ref resultContent, true);
                 JObject jsonItem = (JObject)JObject.Parse(resultContent)["order_printdata_response"];
+                if (jsonItem == null)
+                {
+                    continue;
+                }
                 // Print data comes back empty for orders the mall has locked or deleted. Such
                 // orders get HBACK and HLOCK set to now, plus a process-log entry.
                 if (string.IsNullOrEmpty(Tools.Instance.Analysis(jsonItem["order_printdata"].ToString())))
