@@ -2519,6 +2519,10 @@ namespace UnionMallSync.JDSOP
                 string output = string.Empty;
                 api.invokeApi(url, ref output, true);
                 JObject root = (JObject)JObject.Parse(output)["order_printdata_response"];
+                if (root == null)
+                {
+                    continue;
+                }
                 if (string.IsNullOrEmpty(Tools.Instance.Analysis((root["order_printdata"]).ToString())))
                 {
                     OrderManager.Instance.SaveOrderPropertye((string)row["ohtxnt"], "HBACK", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
