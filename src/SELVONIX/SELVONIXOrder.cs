@@ -1063,7 +1063,8 @@ namespace UnionMallSync.SELVONIX
                     timestamp = SELVONIXAPI.GetTimeStamp();
                     sign = string.Empty;
                     httpsUrl = "http://gw.shop.360buy.com/routerjson?";
-                    // page is not updated in this loop, so each pass requests the same page value.
+                    methodname = "360buy.order.fast.search";
+                    page = ip.ToString();
                     paramjson = "{\"end_date\":\"\",\"optional_fields\":\"" + optionalfields + "\",\"order_state\":\"" + order_state + "\",\"page\":\"" + page + "\",\"page_size\":\"" + pagesize + "\",\"start_date\":\"\"}";
                     sign = SELVONIXAPI.GetMD5(SELVONIXSetting.App_Key + "360buy_param_json" + paramjson + "method" + methodname + "timestamp" + timestamp + "v1.0vender_id" + SELVONIXSetting.venderID.ToString() + SELVONIXSetting.App_Key);
                     url = httpsUrl + "sign=" + sign + "&timestamp=" + timestamp + "&v=1.0&method=" + methodname + "&vender_id=" + SELVONIXSetting.venderID.ToString() + "&360buy_param_json=" + paramjson;
@@ -2460,6 +2461,10 @@ namespace UnionMallSync.SELVONIX
                 jdapi.invokeApi(url, ref outputapiJson, true);
 
                 JObject jo_order_search_response = (JObject)JObject.Parse(outputapiJson)["order_printdata_response"];
+                if (jo_order_search_response == null)
+                {
+                    continue;
+                }
                 if (string.IsNullOrEmpty(Tools.Instance.Analysis(jo_order_search_response["order_printdata"].ToString())))
                 {
                     OrderManager.Instance.SaveOrderPropertye((string)drow["ohtxnt"], "HBACK", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
