@@ -153,12 +153,6 @@ namespace UnionMallSync.SuperMall
             str = str.Replace("\r", "");
             str = str.Replace("\t", "");
 
-            //去除HTML Tag
-            Regex re = new Regex("<.*?>");
-            // Removes anything shaped like an HTML tag before the final parse. Text fields lose
-            // embedded markup, and a '<' ... '>' pair spanning JSON syntax would also be cut.
-            str = re.Replace(str, "");
-
             //去除反斜線編碼
             str = str.Replace("\\","");
             JObject jbobj = (JObject)JObject.Parse(str)["Response"];
@@ -252,8 +246,6 @@ namespace UnionMallSync.SuperMall
             JObject obj2 = (JObject)obj["CategoryList"];
             CategoryList.Count = Convert.ToInt16(obj2["@Count"].ToString());
             JArray jobj = (JArray)obj2["Category"];
-            // A single category object is reused for every entry, so all entries added to
-            // CategoryList refer to the same object and collect every attribute.
             MallCategory_GetDetail_Category category = new MallCategory_GetDetail_Category();
             MallCategory_GetDetail_ProductAttribute ProductAttribute = new MallCategory_GetDetail_ProductAttribute();
 
@@ -264,9 +256,6 @@ namespace UnionMallSync.SuperMall
                     return null;
                 }
                 JArray jobj3 = (JArray)obj4["ProductAttribute"];
-                // One attribute object per category is reused for every attribute in it. The
-                // fields end up holding the last attribute's values, and the same object is added
-                // once per attribute.
                 ProductAttribute = new MallCategory_GetDetail_ProductAttribute();
                 foreach (JObject j in jobj3)
                 {
@@ -275,16 +264,18 @@ namespace UnionMallSync.SuperMall
                     ProductAttribute.Type = j["Type"].ToString().Replace("\"", "");
 
                     JObject obj5 = (JObject)i["SpecList"];
-                    // Reads "Spec" from the ProductAttributeList object, not from the current
-                    // attribute j, so every attribute receives the same spec strings.
-                    JArray jobj4 = (JArray)obj4["Spec"];
+                    // Reads "Spec" from the category's SpecList, so every attribute receives the
+                    // same spec strings.
+                    JArray jobj4 = (JArray)obj5["Spec"];
                     foreach (JObject k in jobj4)
                     {
                         ProductAttribute.addSpec(k.ToString());
                     }
                     category.addProductAttribute(ProductAttribute);
+                    ProductAttribute = new MallCategory_GetDetail_ProductAttribute();
                 }
                 CategoryList.addCategory(category);
+                category = new MallCategory_GetDetail_Category();
             }
             return CategoryList;
         }
@@ -550,8 +541,6 @@ namespace UnionMallSync.SuperMall
         #region Product/ProductSubmitMain 商品上架
         #region Deprecated Function
         /// <summary>
-        /// Keys "SaleType " and "SaleTypeInfo " end in a space, and that space is part of both the
-        /// signed and the sent name. SalePrice and CostPrice are both sent with MarketPrice.
         /// Returns "" unless the status is ok.
         /// </summary>
         public string Product_SubmitMain_Deprecated(string SaleType, string SaleTypeInfo, string ProductName, int MallCategoryId, int StoreCategoryId, decimal MarketPrice, decimal SalePrice, decimal CostPrice, int MaxBuyNum, string ShortDescription, string VideoPath, string LongDescription, string LinkAddon, string LinkFreebie, int PayTypeId, int ShippingId, string Spec_n_Description, string Spec_n_Stock, string Spec_n_SaftyStock, string Spec_n_CustomizedProductId, string Attribute_n_Name, string Attribute_n_Value, string ProductPromotion_n_Amount, string ProductPromotion_n_Price, int IsTaxFree, string CustomizedMainProductId, string SpecDimension1)
@@ -562,14 +551,14 @@ namespace UnionMallSync.SuperMall
              * 程式碼開始
              ***************************/
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("SaleType ", SaleType));
-            this.m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo ", SaleTypeInfo));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SaleType", SaleType));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo", SaleTypeInfo));
             this.m_listParam.Add(new KeyValuePair<string, string>("ProductName", ProductName));
             this.m_listParam.Add(new KeyValuePair<string, string>("MallCategoryId", MallCategoryId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("StoreCategoryId", StoreCategoryId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("MarketPrice", MarketPrice.ToString()));
-            this.m_listParam.Add(new KeyValuePair<string, string>("SalePrice", MarketPrice.ToString()));  //暫時用MarketPrice
-            this.m_listParam.Add(new KeyValuePair<string, string>("CostPrice", MarketPrice.ToString()));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SalePrice", SalePrice.ToString()));
+            this.m_listParam.Add(new KeyValuePair<string, string>("CostPrice", CostPrice.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("MaxBuyNum", MaxBuyNum.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("ShortDescription", ShortDescription));
             this.m_listParam.Add(new KeyValuePair<string, string>("VideoPath", VideoPath));
@@ -581,16 +570,16 @@ namespace UnionMallSync.SuperMall
             this.m_listParam.Add(new KeyValuePair<string, string>("PayTypeId", PayTypeId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("ShippingId", ShippingId.ToString()));
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("Spec_n_Description", Spec_n_Description));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Spec_n_Stock ", Spec_n_Stock));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Spec_n_SaftyStock", Spec_n_SaftyStock));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Spec_n_CustomizedProductId", Spec_n_CustomizedProductId));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Description", Spec_n_Description));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Stock", Spec_n_Stock));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Spec.1.SaftyStock", Spec_n_SaftyStock));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Spec.1.CustomizedProductId", Spec_n_CustomizedProductId));
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Name", Attribute_n_Name));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Value", Attribute_n_Value));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Name", Attribute_n_Name));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Value", Attribute_n_Value));
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Amount", ProductPromotion_n_Amount));
-            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Price", ProductPromotion_n_Price));
+            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Amount", ProductPromotion_n_Amount));
+            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Price", ProductPromotion_n_Price));
 
             this.m_listParam.Add(new KeyValuePair<string, string>("IsTaxFree", IsTaxFree.ToString()));
 
@@ -671,9 +660,8 @@ namespace UnionMallSync.SuperMall
         #endregion
          #region Product/ProductSubmitMain 商品上架 V2
         /// <summary>
-        /// v2 submit. Keeps the trailing-space SaleType names and sends MarketPrice for SalePrice
-        /// and CostPrice. The attribute and promotion keys use the underscore "_n_" form, unlike
-        /// the dotted names in Product_SubmitVerifyMain_New.
+        /// v2 submit. Attributes go out as index 1 and promotions as index 0 in dotted form, as in
+        /// Product_SubmitVerifyMain_New.
         /// </summary>
         public string Product_SubmitMain_New(string SaleType, string SaleTypeInfo, string ProductName, int MallCategoryId, int StoreCategoryId, decimal MarketPrice, decimal SalePrice, decimal CostPrice, int MaxBuyNum,
             string ShortDescription, string VideoPath, string LongDescription, string LinkAddon, string LinkFreebie, int PayTypeId, int ShippingId, 
@@ -689,14 +677,14 @@ namespace UnionMallSync.SuperMall
              * 程式碼開始
              ***************************/
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("SaleType ", SaleType));
-            this.m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo ", SaleTypeInfo));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SaleType", SaleType));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo", SaleTypeInfo));
             this.m_listParam.Add(new KeyValuePair<string, string>("ProductName", ProductName));
             this.m_listParam.Add(new KeyValuePair<string, string>("MallCategoryId", MallCategoryId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("StoreCategoryId", StoreCategoryId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("MarketPrice", MarketPrice.ToString()));
-            this.m_listParam.Add(new KeyValuePair<string, string>("SalePrice", MarketPrice.ToString()));  //暫時用MarketPrice
-            this.m_listParam.Add(new KeyValuePair<string, string>("CostPrice", MarketPrice.ToString()));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SalePrice", SalePrice.ToString()));
+            this.m_listParam.Add(new KeyValuePair<string, string>("CostPrice", CostPrice.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("MaxBuyNum", MaxBuyNum.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("ShortDescription", ShortDescription));
             this.m_listParam.Add(new KeyValuePair<string, string>("VideoPath", VideoPath));
@@ -707,11 +695,11 @@ namespace UnionMallSync.SuperMall
 
             this.m_listParam.Add(new KeyValuePair<string, string>("PayTypeId", PayTypeId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("ShippingId", ShippingId.ToString()));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Name", Attribute_n_Name));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Value", Attribute_n_Value));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Name", Attribute_n_Name));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Value", Attribute_n_Value));
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Amount", ProductPromotion_n_Amount));
-            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Price", ProductPromotion_n_Price));
+            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.0.Amount", ProductPromotion_n_Amount));
+            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.0.Price", ProductPromotion_n_Price));
 
             this.m_listParam.Add(new KeyValuePair<string, string>("IsTaxFree", IsTaxFree.ToString()));
 
@@ -798,8 +786,7 @@ namespace UnionMallSync.SuperMall
         #endregion
         #region Product/SubmitVerifyFreebie 新增贈品預檢
         /// <summary>
-        /// Pre-checks a freebie. The key "CustomizedProductId " carries a trailing space into the
-        /// request.
+        /// Pre-checks a freebie.
         /// </summary>
         public bool Product_SubmitVerifyFreebie(string ProductType, string ProductName, decimal SalePrice, decimal CostPrice, string ShortDescription, string SpecDescription, int Stock, int SaftyStock, string CustomizedProductId)
         {
@@ -817,7 +804,7 @@ namespace UnionMallSync.SuperMall
             this.m_listParam.Add(new KeyValuePair<string, string>("SpecDescription", SpecDescription));
             this.m_listParam.Add(new KeyValuePair<string, string>("Stock", Stock.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("SaftyStock", SaftyStock.ToString()));
-            this.m_listParam.Add(new KeyValuePair<string, string>("CustomizedProductId ", CustomizedProductId));
+            this.m_listParam.Add(new KeyValuePair<string, string>("CustomizedProductId", CustomizedProductId));
             querystring = getQueryString(this.m_listParam);
             byte[] content = getMultipartData(querystring);
             this.m_strBoundary = invokeApi(this.m_strURL, content);
@@ -883,11 +870,10 @@ namespace UnionMallSync.SuperMall
             JObject obj = (JObject)jbobj["SuccessList"];
 
             JArray jobj = (JArray)obj["Image"];
-            // One Image object is reused, so every entry in SuccessList is the same object holding
-            // the last image's fields.
             Image imageitem = new Image();            
             foreach (JObject i in jobj)
             {
+                imageitem = new Image();
                 imageitem.Name = i["@Name"].ToString().Replace("\"", ""); ;
                 imageitem.IsMainImage = i["@IsMainImage"].ToString().Replace("\"", ""); ;
                 imageitem.FileName = i["@FileName"].ToString().Replace("\"", ""); ;
@@ -899,8 +885,7 @@ JArray jobj2 = (JArray)obj["FailList"];
 
 JObject obj1 = (JObject)jbobj["PicList"];
 
-// Reads "ImageName" from SuccessList, and if it is missing the foreach throws on null.
-JArray jobj1 = (JArray)obj["ImageName"];
+JArray jobj1 = (JArray)obj1["ImageName"];
 
 foreach (JObject i in jobj1)
             {
@@ -970,8 +955,7 @@ foreach (JObject i in jobj1)
         #region Product/GetMainDetail 取得商品詳細資訊
         #region 棄用
         /// <summary>
-        /// Maps a v1 GetMain reply. The add-on and freebie entries each reuse one Linklist, so all
-        /// list items are the same object. Shipping ids are also stored through addPayTypeId.
+        /// Maps a v1 GetMain reply. Shipping ids are also stored through addPayTypeId.
         /// </summary>
         public Product_Main_Deprecated Product_GetMain_Deprecated(string ProductId)
         {
@@ -1000,6 +984,7 @@ foreach (JObject i in jobj1)
                 Linklist1.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
                 Linklist1.Title = i["_Title"].ToString().Replace("\"", "");
                 Product_Main.addLinkAddon(Linklist1);
+                Linklist1 = new Linklist();
             }
             JObject objLinkFreebie = (JObject)obj["LinkFreebieList"];
             JArray jobjLinkFreebie = (JArray)objLinkFreebie["LinkFreebie"];
@@ -1012,6 +997,7 @@ foreach (JObject i in jobj1)
                 Linklist2.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
                 Linklist2.Title = i["_Title"].ToString().Replace("\"", "");
                 Product_Main.addLinkFreebie(Linklist2);
+                Linklist2 = new Linklist();
             }
 
             Product_Main.LinkGifts = obj["LinkGifts"].ToString().Replace("\"", "");
@@ -1125,7 +1111,6 @@ foreach (JObject i in jobj1)
 
             JObject objImage = (JObject)obj["ImageList"];
             JArray jobjImage = (JArray)objImage["Image"];
-            // One Image object is reused, so every lstImage entry points to the last image read.
             Image Image1 = new Image();
             foreach (JObject i in jobjImage)
             {
@@ -1133,6 +1118,7 @@ foreach (JObject i in jobj1)
                 Image1.IsMainImage = i["IsMainImage"].ToString().Replace("\"", "");
                 Image1.Name = i["Name"].ToString().Replace("\"", "");
                 Product_Main.addImage(Image1);
+                Image1 = new Image();
             }
 
             Linklist Linklist1 = new Linklist();
@@ -1156,6 +1142,7 @@ foreach (JObject i in jobj1)
                     Linklist1.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
                     Linklist1.Title = i["_Title"].ToString().Replace("\"", "");
                     Product_Main.addLinkAddon(Linklist1);
+                    Linklist1 = new Linklist();
                 }
             }
             else
@@ -1177,6 +1164,7 @@ foreach (JObject i in jobj1)
                     Linklist1.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
                     Linklist1.Title = i["_Title"].ToString().Replace("\"", "");
                     Product_Main.addLinkFreebie(Linklist1);
+                    Linklist1 = new Linklist();
                 }
             }
             else
@@ -1338,9 +1326,7 @@ foreach (JObject i in jobj1)
         #endregion
         #region Product/UpdateMain 商品主檔修改
         /// <summary>
-        /// The "ProductId " key has a trailing space, as do the SaleType names. SalePrice and
-        /// CostPrice are sent with MarketPrice. Returns the ProductId from an ok reply, otherwise
-        /// "".
+        /// Returns the ProductId from an ok reply, otherwise "".
         /// </summary>
         public string Product_UpdateMain(string ProductId, string SaleType, string SaleTypeInfo, string ProductName, int MallCategoryId, int StoreCategoryId, decimal MarketPrice, decimal SalePrice, decimal CostPrice, int MaxBuyNum, string ShortDescription, string VideoPath, string LongDescription, string LinkAddon, string LinkFreebie, int PayTypeId, int ShippingId, string Attribute_n_Name, string Attribute_n_Value, string ProductPromotion_n_Amount, string ProductPromotion_n_Price, int IsTaxFree, string DeleteAddon, string DeleteFreebie, string CustomizedMainProductId, string SpecDimension1, string SpecDimension2)
         {
@@ -1349,15 +1335,15 @@ foreach (JObject i in jobj1)
             /****************************
                                  * 程式碼開始
                                  ***************************/
-            this.m_listParam.Add(new KeyValuePair<string, string>("ProductId ", ProductId));
-            this.m_listParam.Add(new KeyValuePair<string, string>("SaleType ", SaleType));
-            this.m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo ", SaleTypeInfo));
+            this.m_listParam.Add(new KeyValuePair<string, string>("ProductId", ProductId));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SaleType", SaleType));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SaleTypeInfo", SaleTypeInfo));
             this.m_listParam.Add(new KeyValuePair<string, string>("ProductName", ProductName));
             this.m_listParam.Add(new KeyValuePair<string, string>("MallCategoryId", MallCategoryId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("StoreCategoryId", StoreCategoryId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("MarketPrice", MarketPrice.ToString()));
-            this.m_listParam.Add(new KeyValuePair<string, string>("SalePrice", MarketPrice.ToString()));  //暫時用MarketPrice
-            this.m_listParam.Add(new KeyValuePair<string, string>("CostPrice", MarketPrice.ToString()));
+            this.m_listParam.Add(new KeyValuePair<string, string>("SalePrice", SalePrice.ToString()));
+            this.m_listParam.Add(new KeyValuePair<string, string>("CostPrice", CostPrice.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("MaxBuyNum", MaxBuyNum.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("ShortDescription", ShortDescription));
             this.m_listParam.Add(new KeyValuePair<string, string>("VideoPath", VideoPath));
@@ -1369,11 +1355,11 @@ foreach (JObject i in jobj1)
             this.m_listParam.Add(new KeyValuePair<string, string>("PayTypeId", PayTypeId.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("ShippingId", ShippingId.ToString()));
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Name", Attribute_n_Name));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute_n_Value", Attribute_n_Value));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Name", Attribute_n_Name));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Attribute.1.Value", Attribute_n_Value));
 
-            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Amount", ProductPromotion_n_Amount));
-            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion_n_Price", ProductPromotion_n_Price));
+            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Amount", ProductPromotion_n_Amount));
+            this.m_listParam.Add(new KeyValuePair<string, string>("ProductPromotion.1.Price", ProductPromotion_n_Price));
 
             this.m_listParam.Add(new KeyValuePair<string, string>("IsTaxFree", IsTaxFree.ToString()));
             this.m_listParam.Add(new KeyValuePair<string, string>("DeleteAddon", DeleteAddon));
@@ -1546,7 +1532,7 @@ foreach (JObject i in jobj1)
         #endregion
         #region Product/UpdateMultiSpec
         /// <summary>
-        /// Sends the literal keys "Spec_n_Id" and "Spec_n_CustomizedProductId" without an index.
+        /// Sends the spec at index 1.
         /// </summary>
         public string Product_UpdateMultiSpec(string ProductId, string Spec_n_Id, string Spec_n_CustomizedProductId)
         {
@@ -1557,8 +1543,8 @@ foreach (JObject i in jobj1)
              ***************************/
 
             this.m_listParam.Add(new KeyValuePair<string, string>("ProductId", ProductId));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Spec_n_Id", Spec_n_Id));
-            this.m_listParam.Add(new KeyValuePair<string, string>("Spec_n_CustomizedProductId", Spec_n_CustomizedProductId));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Spec.1.Id", Spec_n_Id));
+            this.m_listParam.Add(new KeyValuePair<string, string>("Spec.1.CustomizedProductId", Spec_n_CustomizedProductId));
             querystring = getQueryString(this.m_listParam);
             byte[] content = getMultipartData(querystring);
             this.m_strBoundary = invokeApi(this.m_strURL, content);
@@ -1602,9 +1588,7 @@ foreach (JObject i in jobj1)
         #endregion
         #region ProductAddSpecDimension For new Product Setting
         /// <summary>
-        /// Adds dimension descriptions through v2 and reads back the dimension and spec lists. One
-        /// SpecDimension and one Spec object are reused, so the list entries all refer to the last
-        /// one read.
+        /// Adds dimension descriptions through v2 and reads back the dimension and spec lists.
         /// </summary>
         public Product_AddSpecDimension_New Product_AddSpecDimension_News(string ProductId, string SpecDimension1Description, string SpecDimension2Description)
         {
@@ -1634,6 +1618,7 @@ foreach (JObject i in jobj1)
                     SpecDimension1.setDescription(j["@Id"].ToString().Replace("\"", ""), j["_Name"].ToString().Replace("\"", ""));
                 }
                 Product_New.addSpecDimension(SpecDimension1);
+                SpecDimension1 = new SpecDimension();
             }
             JObject objSpec = (JObject)obj["SpecList"];
             JArray jobjSpec = (JArray)objSpec["Spec"];
@@ -1646,6 +1631,7 @@ foreach (JObject i in jobj1)
                 Spec.CurrentStock = i["CurrentStock"].ToString().Replace("\"", "");
                 Spec.SaftyStock = i["SaftyStock"].ToString().Replace("\"", "");
                 Product_New.addSpec(Spec);
+                Spec = new Spec();
             }
             return Product_New;
         }
@@ -1800,8 +1786,7 @@ foreach (JObject i in jobj1)
         #region Product/商品相片 ProductPhoto
         #region Product/UpdateImage 該功能以棄置，因為影片檔案上傳方式較複雜
         /// <summary>
-        /// The path is UpdateImage/UpdateImage. Success entries reuse one Image object, so they all
-        /// show the last image.
+        /// The path is UpdateImage/UpdateImage.
         /// </summary>
         public ImageList Product_UpdateImage(string ProductId, string ImageName, string ImageFilen, string MainImage)
         {
@@ -1826,6 +1811,7 @@ foreach (JObject i in jobj1)
             Image imageitem = new Image();
             foreach (JObject i in jobj)
             {
+                imageitem = new Image();
                 imageitem.Name = i["@Name"].ToString().Replace("\"", ""); ;
                 imageitem.IsMainImage = i["@IsMainImage"].ToString().Replace("\"", ""); ;
                 imageitem.FileName = i["@FileName"].ToString().Replace("\"", ""); ;
@@ -1833,7 +1819,7 @@ foreach (JObject i in jobj1)
             }
             JArray jobj2 = (JArray)obj["FailList"];
             JObject obj1 = (JObject)jbobj["PicList"];
-            JArray jobj1 = (JArray)obj["ImageName"];
+            JArray jobj1 = (JArray)obj1["ImageName"];
             foreach (JObject i in jobj1)
             {
                 ImageList.addPicImage(i.ToString());
@@ -1862,9 +1848,6 @@ foreach (JObject i in jobj1)
         }
         #endregion
         #region Product/商品刪除相片
-        /// <summary>
-        /// One Image object is reused, so every success entry holds the last ImageName.
-        /// </summary>
         public ImageList Product_DeleteImage(string ProductId, string ImageName)
         {
             m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/DeleteImage?";
@@ -1887,6 +1870,7 @@ foreach (JObject i in jobj1)
             Image imageItem = new Image();            
             foreach (JObject i in jobj)
             {
+                imageItem = new Image();
                 imageItem.ImageName = i["@ImageName"].ToString().Replace("\"", "");
                 ImageList.addSuccessImage(imageItem);
             }
@@ -2676,8 +2660,7 @@ foreach (JObject i in jobj1)
         #region Exchange/GetCloseReasonList 取得換貨關閉原因清單
         public void Exchange_GetCloseReasonList()
         {
-            // This URL ends in '&' rather than '?', so the appended body joins the path directly.
-            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Exchange/GetCloseReasonList&";
+            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Exchange/GetCloseReasonList?";
             this.m_listParam = new List<KeyValuePair<string, string>>();
 
 
@@ -2791,16 +2774,15 @@ foreach (JObject i in jobj1)
         #region 產生查詢字串
         /// <summary>
         /// Joins the pairs as key=value&amp; in list order and always ends with "Format=json", so
-        /// an empty list yields just "Format=json". Values are not URL-encoded, so an '&amp;' or
-        /// '=' inside a value splits the parameter. Repeated keys are kept, which is how the
-        /// list-valued fields are sent.
+        /// an empty list yields just "Format=json". Values are URL-encoded. Repeated keys are kept,
+        /// which is how the list-valued fields are sent.
         /// </summary>
         private string getQueryString(List<KeyValuePair<string, string>> listpara)
         {
             string stringresponse = string.Empty;
             foreach (KeyValuePair<string, string> temp in listpara)
             {
-                stringresponse = stringresponse + temp.Key + "=" + temp.Value + "&";
+                stringresponse = stringresponse + temp.Key + "=" + WebUtility.UrlEncode(temp.Value) + "&";
             }
             // Every call asks for JSON. returnJsonData depends on this, because it parses the
             // reply with JObject.Parse.
@@ -2913,16 +2895,15 @@ foreach (JObject i in jobj1)
 
         /// <summary>
         /// Signs the request body as a lowercase hex HMAC-SHA1 keyed with the shared secret. The
-        /// 20-byte hash becomes 40 hex characters, two per byte through "{0:x2}". Both key and
-        /// input go through ASCII, so any non-ASCII character in a parameter value is signed as '?'
-        /// while the body itself is sent as UTF-8.
+        /// 20-byte hash becomes 40 hex characters, two per byte through "{0:x2}". The key goes
+        /// through ASCII and the input through UTF-8, as the body is sent.
         /// </summary>
         public string Encode(string strInput, string sercetkey)
         {
             byte[] macKey = System.Text.Encoding.ASCII.GetBytes(sercetkey);
             HMACSHA1 mac = new HMACSHA1(macKey);
 
-            byte[] content = System.Text.Encoding.ASCII.GetBytes(strInput);
+            byte[] content = System.Text.Encoding.UTF8.GetBytes(strInput);
             MemoryStream ms = new MemoryStream(content);
 
             // Aggregate starts from an empty string and appends each byte as two lowercase hex
