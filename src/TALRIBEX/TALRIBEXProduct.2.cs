@@ -356,7 +356,7 @@ namespace UnionMallSync.TALRIBEX
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao GetOnSaleItems error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
-                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg += response.SubErrMsg + " ";
+                        if (!errmsg.Contains((response.SubErrMsg ?? response.ErrMsg) + " ")) errmsg += (response.SubErrMsg ?? response.ErrMsg) + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder bodystr = new StringBuilder();
