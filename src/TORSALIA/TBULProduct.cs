@@ -326,7 +326,7 @@ namespace UnionMallSync.TORSALIA
                     if (rsp.IsError)
                     {
                         Log("Taobao GetOnSaleItems error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
-                        if (rsp.SubErrMsg != null && !errmsg.Contains(rsp.SubErrMsg)) errmsg += rsp.SubErrMsg + " ";
+                        if (!errmsg.Contains((rsp.SubErrMsg ?? rsp.ErrMsg) + " ")) errmsg += (rsp.SubErrMsg ?? rsp.ErrMsg) + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder body = new StringBuilder();
