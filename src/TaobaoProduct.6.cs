@@ -570,8 +570,8 @@ namespace UnionMallSync
                     if (response.IsError)
                     {
                         Log("Taobao GetOnSaleItems error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
-                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg))
-                            errmsg = errmsg + response.SubErrMsg + " ";
+                        if (!errmsg.Contains((response.SubErrMsg ?? response.ErrMsg) + " "))
+                            errmsg = errmsg + (response.SubErrMsg ?? response.ErrMsg) + " ";
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder sb = new StringBuilder();
