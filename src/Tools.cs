@@ -304,6 +304,20 @@ namespace UnionMallSync
             obj.Close();
         }
 
+        /// <summary>
+        /// Quits an Excel export's Excel without a prompt and releases it; the exports call it in
+        /// their finally blocks, so Excel does not stay open after a failed export.
+        /// </summary>
+        public void QuitExcel(Microsoft.Office.Interop.Excel._Application excel)
+        {
+            excel.DisplayAlerts = false;
+            excel.Quit();
+            if (System.Runtime.InteropServices.Marshal.IsComObject(excel))
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
 
         public string getToKen(string site)
         {

@@ -413,12 +413,7 @@ namespace UnionMallSync.Amazon
             }
             finally
             {
-                excelapp.DisplayAlerts = false;
-                excelapp.Quit();
-                if (System.Runtime.InteropServices.Marshal.IsComObject(excelapp))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelapp);
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
+                Tools.Instance.QuitExcel(excelapp);
             }
 
 

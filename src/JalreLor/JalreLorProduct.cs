@@ -129,12 +129,7 @@ namespace UnionMallSync.JalreLor
             }
             finally
             {
-                excelApp.DisplayAlerts = false;
-                excelApp.Quit();
-                if (System.Runtime.InteropServices.Marshal.IsComObject(excelApp))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
+                Tools.Instance.QuitExcel(excelApp);
             }
         }
         private Microsoft.Office.Interop.Excel.Range ranReset(Microsoft.Office.Interop.Excel.Range range)

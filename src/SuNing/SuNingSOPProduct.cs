@@ -1586,12 +1586,7 @@ namespace UnionMallSync.SuNing
             }
             finally
             {
-                excel.DisplayAlerts = false;
-                excel.Quit();
-                if (System.Runtime.InteropServices.Marshal.IsComObject(excel))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
+                Tools.Instance.QuitExcel(excel);
             }
         }
         #endregion

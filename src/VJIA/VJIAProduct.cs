@@ -447,12 +447,7 @@ namespace UnionMallSync.VJIA
                 }
                 finally
                 {
-                    myExcel.DisplayAlerts = false;
-                    myExcel.Quit();
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(myExcel))
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(myExcel);
-                    GC.Collect();
-                    GC.WaitForPendingFinalizers();
+                    Tools.Instance.QuitExcel(myExcel);
                 }
                
             }

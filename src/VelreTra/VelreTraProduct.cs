@@ -248,12 +248,7 @@ namespace UnionMallSync.VelreTra
                 }
                 finally
                 {
-                    excelApp.DisplayAlerts = false;
-                    excelApp.Quit();
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(excelApp))
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
-                    GC.Collect();
-                    GC.WaitForPendingFinalizers();
+                    Tools.Instance.QuitExcel(excelApp);
                 }
             }
         }
