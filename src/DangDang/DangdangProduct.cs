@@ -664,49 +664,32 @@ namespace UnionMallSync.DangDang
             // nothing, which lets callers share one flag across retries.
             if (!stat)
             {
-                // The signature is the MD5 of shop id, market price, SKU, new price and app key,
-                // concatenated in that order. It has to match the order of the query fields, or
-                // the marketplace will reject the request.
-                string priceStr = "gShopID=" + DangdangSetting.ShopId + "&marketPrice="
-                            + oprice + "&oit=" + skun + "&pr=" + nprice + "&validateString="
-                            + DangdangAPI.GetMD5(DangdangSetting.ShopId + oprice + skun + nprice + DangdangSetting.App_Key);
-                string priceResult = DangdangAPI.getPageSource("http://api.dangdang.com/v2/updateItemsInfo.php?" + priceStr);
-                // The rate-limit reply is handled by sleeping 10 seconds and calling again with
-                // the same arguments. There is no cap on the number of tries, so a marketplace
-                // that keeps refusing keeps this thread busy.
-                if (priceResult.Contains("您的访问频率过高"))
+                string priceResult = SendSkuPrice(skun, oprice, nprice);
+                if (!(priceResult.Contains("操作成功") ||
+                    priceResult.Contains("这个商品不存在")))
                 {
-                    System.Threading.Thread.Sleep(10000);
-                    UpdateSkuPrice(skun,oprice,nprice,ref stat);
+                }
+                // A reply with operCode 403 makes this method resend at 80% of the asked
+                // price. Only if that lower price is accepted does it wait 10 seconds and send
+                // the original price again. Example: 100 goes out as 80, then as 100.
+                if (priceResult.Contains("<operCode>403</operCode>"))
+                {
+                    //需要将设定的价格减20%再发布
+                    decimal price = decimal.Parse(nprice) * 0.8m;
+                    string reducedResult = SendSkuPrice(skun, oprice, price.ToString("f2"));
+                    if (reducedResult.Contains("操作成功"))
+                    {
+                        //每隔10秒重试一次
+                        System.Threading.Thread.Sleep(10000);
+                        SendSkuPrice(skun, oprice, nprice);
+                        stat = true;
+                    }
                 }
                 else
                 {
-                    if (!(priceResult.Contains("操作成功") ||
-                        priceResult.Contains("这个商品不存在")))
-                    {
-                    }
-                    // A reply with operCode 403 makes this method resend at 80% of the asked
-                    // price. Only if that lower price is accepted does it wait 10 seconds and send
-                    // the original price again. Example: 100 goes out as 80, then as 100.
-                    if (priceResult.Contains("<operCode>403</operCode>"))
-                    {
-                        //需要将设定的价格减20%再发布
-                        decimal price = decimal.Parse(nprice) * 0.8m;
-                        string reducedResult = SendSkuPrice(skun, oprice, price.ToString("f2"));
-                        if (reducedResult.Contains("操作成功"))
-                        {
-                            //每隔10秒重试一次
-                            System.Threading.Thread.Sleep(10000);
-                            SendSkuPrice(skun, oprice, nprice);
-                            stat = true;
-                        }
-                    }
-                    else
-                    {
-                        // Any reply other than the rate-limit reply or 403 counts as finished
-                        // here, including failures.
-                        stat = true;
-                    }
+                    // Any reply other than 403 counts as finished here, including failures;
+                    // SendSkuPrice has already waited out the rate-limit reply.
+                    stat = true;
                 }
             }
 
@@ -714,11 +697,16 @@ namespace UnionMallSync.DangDang
 
         private string SendSkuPrice(string skun, string oprice, string nprice)
         {
+            // The signature is the MD5 of shop id, market price, SKU, new price and app key,
+            // concatenated in that order. It has to match the order of the query fields, or the
+            // marketplace will reject the request.
             string priceStr = "gShopID=" + DangdangSetting.ShopId + "&marketPrice="
                         + oprice + "&oit=" + skun + "&pr=" + nprice + "&validateString="
                         + DangdangAPI.GetMD5(DangdangSetting.ShopId + oprice + skun + nprice + DangdangSetting.App_Key);
             string priceResult = DangdangAPI.getPageSource("http://api.dangdang.com/v2/updateItemsInfo.php?" + priceStr);
-            // The rate-limit reply is waited out as in UpdateSkuPrice.
+            // The rate-limit reply is handled by sleeping 10 seconds and calling again with the
+            // same arguments. There is no cap on the number of tries, so a marketplace that keeps
+            // refusing keeps this thread busy.
             if (priceResult.Contains("您的访问频率过高"))
             {
                 System.Threading.Thread.Sleep(10000);
