@@ -11,7 +11,7 @@ namespace UnionMallSync.JDFLASH
         protected static string GetUrlApi2(string url, string client_id, string client_secret, string token, string v, string mothod, string param_json)
         {
             string timestamp = GetTimeStamp();
-            // Same signing order as GetUrlApi2 above.
+            // Same signing order as the instance GetUrlApi2 in JDFLASHAPI.cs.
             string sign = GetMD5(//签名请求，参数顺序不能变
                                 client_secret + "360buy_param_json" + param_json + "access_token" + token + "app_key" + client_id
                                 + "formatjsonmethod" + mothod + "timestamp" + timestamp + "v" + v + client_secret);
