@@ -136,7 +136,7 @@ namespace Top.Schema.Rules
     }
 
     /// <summary>
-    /// 规则的依赖条件组：：&lt;depend-group operator&gt; 下的 depend-expresslt;depend-group：&lt;depend-group operator&gt; 下的 depend-expressgt; 下的 depend-express
+    /// 规则的依赖条件组：&lt;depend-group operator&gt; 下的 depend-express
     /// </summary>
     public class DependGroup
     {
