@@ -26,8 +26,8 @@ public class AsnKeyParser
         ReadInteger();
         DSAParameters param = ReadAlgorithm();
         Expect(0x04);
-        param.X = Trim(ReadInteger(), param.Q.Length);
-        param.Y = Trim(ModPow(param.G, param.X, param.P), param.P.Length);
+        param.X = PadLeft(ReadInteger(), param.Q.Length);
+        param.Y = PadLeft(ModPow(param.G, param.X, param.P), param.P.Length);
         return param;
     }
 
@@ -41,7 +41,7 @@ public class AsnKeyParser
         DSAParameters param = ReadAlgorithm();
         Expect(0x03);
         pos++; // unused bits
-        param.Y = Trim(ReadInteger(), param.P.Length);
+        param.Y = PadLeft(ReadInteger(), param.P.Length);
         return param;
     }
 
@@ -54,7 +54,7 @@ public class AsnKeyParser
         Expect(0x30);
         param.P = ReadInteger();
         param.Q = ReadInteger();
-        param.G = Trim(ReadInteger(), param.P.Length);
+        param.G = PadLeft(ReadInteger(), param.P.Length);
         return param;
     }
 
@@ -93,7 +93,7 @@ public class AsnKeyParser
     }
 
     // Left-pads a big-endian value with zeros to the given size.
-    private static byte[] Trim(byte[] value, int size)
+    private static byte[] PadLeft(byte[] value, int size)
     {
         if (value.Length >= size)
             return value;
