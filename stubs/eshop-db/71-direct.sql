@@ -1,9 +1,8 @@
 -- Stand-in for the ERP database (eshop): the procedures that src/M18/M18Order.cs,
--- src/VJIA/VjiaOrder.cs and src/SuNing/SuNingSOPOrder.cs once called over their own SQL Server
--- connections and now run through DBClient, and um_GetsuningCity (Tools.GetSuningCity), which
--- reads the places um_savesuningcity saves. The SKUs (um_skun) are the product area's
--- (10-product.sql), Vjia's sale lines (vjiasaledata) 64-vjia-etc.sql's, es_photojob_getstyle is
--- 90-tools.sql's.
+-- src/VJIA/VjiaOrder.cs and src/SuNing/SuNingSOPOrder.cs call through DBClient, and
+-- um_GetsuningCity (Tools.GetSuningCity), which reads the places um_savesuningcity saves. The
+-- SKUs (um_skun) are the product area's (10-product.sql), Vjia's sale lines (vjiasaledata)
+-- 64-vjia-etc.sql's, es_photojob_getstyle is 90-tools.sql's.
 
 set client_min_messages = warning;
 
