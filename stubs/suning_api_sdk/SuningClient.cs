@@ -131,8 +131,8 @@ namespace suning_api_sdk
 
         /// <summary>
         /// Fills the response type from the answer (an answer without sn_head has a head of no
-        /// pages): a child of sn_body that the type has a field
-        /// of sets that field (a list, a value); another object child gives its fields.
+        /// pages): a child of sn_body that the type has a field of sets that field (a list, a
+        /// value); another object child gives its fields.
         /// </summary>
         private static T Parse<T>(string answer, string bizName) where T : SuningResponse, new()
         {
