@@ -87,7 +87,7 @@ namespace Lazop.Api
             string body;
             try
             {
-                using (HttpWebResponse rsp = (HttpWebResponse)req.GetResponse())
+                using (WebResponse rsp = req.GetResponse())
                 using (StreamReader reader = new StreamReader(rsp.GetResponseStream(), Encoding.UTF8))
                 {
                     body = reader.ReadToEnd();

@@ -107,15 +107,15 @@ namespace Top.Api.Util
 
         private static string GetResponseAsString(HttpWebRequest req)
         {
-            HttpWebResponse rsp;
+            WebResponse rsp;
             try
             {
-                rsp = (HttpWebResponse)req.GetResponse();
+                rsp = req.GetResponse();
             }
             catch (WebException e)
             {
                 if (e.Response == null) throw;
-                rsp = (HttpWebResponse)e.Response;
+                rsp = e.Response;
             }
             using (rsp)
             using (StreamReader reader = new StreamReader(rsp.GetResponseStream(), Encoding.UTF8))
