@@ -544,8 +544,7 @@ namespace Top.Schema.Factory
     {
         public static string WriteParamXmlString(List<Field> fields)
         {
-            XElement root = new XElement("itemParam", fields.Select(WriteField));
-            return root.ToString(SaveOptions.DisableFormatting);
+            return new XElement("itemParam", fields.Select(WriteField)).ToString(SaveOptions.DisableFormatting);
         }
 
         internal static XElement WriteField(Field f)
