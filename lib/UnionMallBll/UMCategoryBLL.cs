@@ -153,7 +153,7 @@ namespace UnionMallBll
             bool root = string.IsNullOrEmpty(parentID) || parentID == "0";
             return new SqlParameter[] { new SqlParameter("@site", site), new SqlParameter("@categoryid", categoryID),
                 new SqlParameter("@categoryname", (object)categoryName ?? DBNull.Value), new SqlParameter("@categorytype", categoryType),
-                new SqlParameter("@isparent", isParent), new SqlParameter("@parentid", (object)parentID ?? ""), new SqlParameter("@isroot", root ? "Y" : "N") };
+                new SqlParameter("@isparent", isParent), new SqlParameter("@parentid", parentID ?? ""), new SqlParameter("@isroot", root ? "Y" : "N") };
         }
 
         /// <summary>

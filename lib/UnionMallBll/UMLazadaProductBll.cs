@@ -53,8 +53,8 @@ namespace UnionMallBll
         {
             Execute("insert into um_lazadacategory (market, categoryid, name, isleaf, isvar, parentid, isupdate) values (@market, @categoryid, @name, @isleaf, @isvar, @parentid, @isupdate)"
                 + " on conflict (market, categoryid) do nothing",
-                new SqlParameter("@market", market), new SqlParameter("@categoryid", categoryID), new SqlParameter("@name", (object)name ?? ""),
-                new SqlParameter("@isleaf", isLeaf), new SqlParameter("@isvar", isVar), new SqlParameter("@parentid", (object)parentID ?? ""), new SqlParameter("@isupdate", isUpdate));
+                new SqlParameter("@market", market), new SqlParameter("@categoryid", categoryID), new SqlParameter("@name", name ?? ""),
+                new SqlParameter("@isleaf", isLeaf), new SqlParameter("@isvar", isVar), new SqlParameter("@parentid", parentID ?? ""), new SqlParameter("@isupdate", isUpdate));
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace UnionMallBll
         {
             Execute("insert into um_lazadacategory (market, categoryid, name, parentid, updatetype, updatetime) values (@market, @categoryid, @name, @parentid, @updatetype, now())"
                 + " on conflict (market, categoryid) do update set name = excluded.name, parentid = excluded.parentid, updatetype = excluded.updatetype, updatetime = now()",
-                new SqlParameter("@market", market), new SqlParameter("@categoryid", categoryID), new SqlParameter("@name", (object)name ?? ""),
-                new SqlParameter("@parentid", (object)parentID ?? ""), new SqlParameter("@updatetype", updateType));
+                new SqlParameter("@market", market), new SqlParameter("@categoryid", categoryID), new SqlParameter("@name", name ?? ""),
+                new SqlParameter("@parentid", parentID ?? ""), new SqlParameter("@updatetype", updateType));
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace UnionMallBll
         {
             Execute("insert into um_lazadaprimarycategory (market, categoryid, name, flag) values (@market, @categoryid, @name, @flag)"
                 + " on conflict (market, categoryid) do update set name = excluded.name, flag = excluded.flag",
-                new SqlParameter("@market", market), new SqlParameter("@categoryid", categoryID), new SqlParameter("@name", (object)name ?? ""), new SqlParameter("@flag", flag));
+                new SqlParameter("@market", market), new SqlParameter("@categoryid", categoryID), new SqlParameter("@name", name ?? ""), new SqlParameter("@flag", flag));
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace UnionMallBll
             object id = Scalar("insert into um_lazadaproperty (mallid, categoryid, name, value, ismandatory, attrtype) values (@mallid, @categoryid, @name, @value, @ismandatory, @attrtype)"
                 + " returning propertyid",
                 new SqlParameter("@mallid", mallID), new SqlParameter("@categoryid", categoryID), new SqlParameter("@name", name),
-                new SqlParameter("@value", (object)value ?? ""), new SqlParameter("@ismandatory", isMandatory), new SqlParameter("@attrtype", attrType));
+                new SqlParameter("@value", value ?? ""), new SqlParameter("@ismandatory", isMandatory), new SqlParameter("@attrtype", attrType));
             return id == null ? string.Empty : id.ToString();
         }
 
@@ -160,7 +160,7 @@ namespace UnionMallBll
             object found = Scalar("insert into um_lazadaoption (mallid, categoryid, propertyid, propertyname, name, attrtype) values (@mallid, @categoryid, @propertyid, @propertyname, @name, @attrtype)"
                 + " returning optionid",
                 new SqlParameter("@mallid", mallID), new SqlParameter("@categoryid", categoryID), new SqlParameter("@propertyid", Convert.ToInt32(propertyID)),
-                new SqlParameter("@propertyname", (object)propertyName ?? ""), new SqlParameter("@name", name), new SqlParameter("@attrtype", attrType));
+                new SqlParameter("@propertyname", propertyName ?? ""), new SqlParameter("@name", name), new SqlParameter("@attrtype", attrType));
             id = found == null ? string.Empty : found.ToString();
         }
 
@@ -252,7 +252,7 @@ namespace UnionMallBll
         {
             Execute("insert into um_apptoken (account, token, updatetime, invaliddate) values (@account, @token, now(), now() + interval '7 days')"
                 + " on conflict (account) do update set token = excluded.token, updatetime = now(), invaliddate = excluded.invaliddate",
-                new SqlParameter("@account", account), new SqlParameter("@token", (object)token ?? ""));
+                new SqlParameter("@account", account), new SqlParameter("@token", token ?? ""));
         }
 
         #endregion
@@ -266,7 +266,7 @@ namespace UnionMallBll
         {
             Execute("insert into um_lazadaexceltitle (market, position, titlename) values (@market, @position, @titlename)"
                 + " on conflict (market, position) do update set titlename = excluded.titlename",
-                new SqlParameter("@market", market), new SqlParameter("@position", position), new SqlParameter("@titlename", (object)titleName ?? ""));
+                new SqlParameter("@market", market), new SqlParameter("@position", position), new SqlParameter("@titlename", titleName ?? ""));
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace UnionMallBll
         public void InsertLazadaAssociateSku(string site, string styleID, string associateSku)
         {
             Execute("delete from lazada_associate where site = @site and style = @style; insert into lazada_associate (site, style, sku) values (@site, @style, @sku)",
-                new SqlParameter("@site", site), new SqlParameter("@style", styleID), new SqlParameter("@sku", (object)associateSku ?? ""));
+                new SqlParameter("@site", site), new SqlParameter("@style", styleID), new SqlParameter("@sku", associateSku ?? ""));
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace UnionMallBll
         {
             Execute("insert into um_lazadaexpress (market, ordercode, expressname, expressno) values ('TH', @ordercode, @expressname, @expressno)"
                 + " on conflict (market, ordercode) do update set expressname = excluded.expressname, expressno = excluded.expressno, updatetime = now()",
-                new SqlParameter("@ordercode", orderCode), new SqlParameter("@expressname", (object)expressName ?? ""), new SqlParameter("@expressno", (object)expressNo ?? ""));
+                new SqlParameter("@ordercode", orderCode), new SqlParameter("@expressname", expressName ?? ""), new SqlParameter("@expressno", expressNo ?? ""));
         }
 
         #endregion

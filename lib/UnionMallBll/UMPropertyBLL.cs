@@ -51,11 +51,11 @@ namespace UnionMallBll
                 + " issalesproperty = excluded.issalesproperty, iscolorproperty = excluded.iscolorproperty, iskeyproperty = excluded.iskeyproperty,"
                 + " paramstype = excluded.paramstype, isinputproperty = excluded.isinputproperty, sortorder = excluded.sortorder, allowalias = excluded.allowalias",
                 new SqlParameter[] { new SqlParameter("@site", site), new SqlParameter("@categoryid", categoryID), new SqlParameter("@propertyid", propertyID),
-                    new SqlParameter("@propertyname", (object)propertyName ?? ""), new SqlParameter("@propertyvalue", (object)propertyValue ?? ""),
+                    new SqlParameter("@propertyname", propertyName ?? ""), new SqlParameter("@propertyvalue", propertyValue ?? ""),
                     new SqlParameter("@issalesproperty", isSalesProperty ? "Y" : ""), new SqlParameter("@iscolorproperty", isColorProperty ? "Y" : ""),
                     new SqlParameter("@iskeyproperty", isKeyProperty ? "Y" : ""), new SqlParameter("@paramstype", paramsType),
                     new SqlParameter("@isinputproperty", isInputProperty ? "Y" : ""), new SqlParameter("@sortorder", sortOrder),
-                    new SqlParameter("@allowalias", (object)allowAlias ?? "") },
+                    new SqlParameter("@allowalias", allowAlias ?? "") },
                 UMTools.tiger13eshopconn);
         }
 
@@ -70,8 +70,8 @@ namespace UnionMallBll
                 + " on conflict (site, categoryid, propertyid, optionid) do update set name = excluded.name, alias = excluded.alias, isdefault = excluded.isdefault,"
                 + " status = excluded.status, sortorder = excluded.sortorder, paramstype = excluded.paramstype",
                 new SqlParameter[] { new SqlParameter("@site", site), new SqlParameter("@categoryid", categoryID), new SqlParameter("@propertyid", propertyID),
-                    new SqlParameter("@optionid", optionID), new SqlParameter("@name", (object)name ?? ""), new SqlParameter("@alias", (object)alias ?? ""),
-                    new SqlParameter("@isdefault", isDefault ? "Y" : ""), new SqlParameter("@status", (object)status ?? ""),
+                    new SqlParameter("@optionid", optionID), new SqlParameter("@name", name ?? ""), new SqlParameter("@alias", alias ?? ""),
+                    new SqlParameter("@isdefault", isDefault ? "Y" : ""), new SqlParameter("@status", status ?? ""),
                     new SqlParameter("@sortorder", sortOrder), new SqlParameter("@paramstype", paramsType) },
                 UMTools.tiger13eshopconn);
         }
@@ -83,7 +83,7 @@ namespace UnionMallBll
         public string GetSpecialPropertyID(string site, string categoryID, string propertyID, string valueID, string valueName)
         {
             object id = DBClient.GetScalar("select optionid from um_propertyoption where site = @site and categoryid = @categoryid and propertyid = @propertyid and name = @name order by sortorder limit 1",
-                new SqlParameter[] { new SqlParameter("@site", site), new SqlParameter("@categoryid", categoryID), new SqlParameter("@propertyid", propertyID), new SqlParameter("@name", (object)valueName ?? "") },
+                new SqlParameter[] { new SqlParameter("@site", site), new SqlParameter("@categoryid", categoryID), new SqlParameter("@propertyid", propertyID), new SqlParameter("@name", valueName ?? "") },
                 UMTools.tiger13eshopconn);
             return id == null ? valueID : id.ToString();
         }
@@ -169,7 +169,7 @@ namespace UnionMallBll
         public void InsertArea(string province, string city, string district)
         {
             DBClient.NonQuery("insert into um_area (province, city, district) values (@province, @city, @district) on conflict do nothing",
-                new SqlParameter[] { new SqlParameter("@province", (object)province ?? ""), new SqlParameter("@city", (object)city ?? ""), new SqlParameter("@district", (object)district ?? "") },
+                new SqlParameter[] { new SqlParameter("@province", province ?? ""), new SqlParameter("@city", city ?? ""), new SqlParameter("@district", district ?? "") },
                 UMTools.tiger13eshopconn);
         }
 
