@@ -32,7 +32,7 @@ namespace UnionMallBll
             DBClient.NonQuery(sql, paras, UMTools.tiger13eshopconn);
         }
 
-        private static object Text(string value)
+        private static object TextOrNull(string value)
         {
             return (object)value ?? DBNull.Value;
         }
@@ -48,7 +48,7 @@ namespace UnionMallBll
             Execute("insert into um_onsaleprice (site, styleid, pricetype, price, status, updatetime) values (@site, @styleid, @pricetype, @price, 'Y', @time)"
                 + " on conflict (site, styleid, pricetype) do update set price = excluded.price, status = 'Y', updatetime = excluded.updatetime, removetime = null",
                 new SqlParameter("@site", site), new SqlParameter("@styleid", styleID), new SqlParameter("@pricetype", priceType ?? ""),
-                new SqlParameter("@price", Text(price)), new SqlParameter("@time", DateTime.Parse(time)));
+                new SqlParameter("@price", TextOrNull(price)), new SqlParameter("@time", DateTime.Parse(time)));
         }
 
         /// <summary>
@@ -297,11 +297,11 @@ namespace UnionMallBll
                 + " on conflict (channel, tid, oid, role) do update set numiid = excluded.numiid, validscore = excluded.validscore, nick = excluded.nick,"
                 + " result = excluded.result, created = excluded.created, ratednick = excluded.ratednick, itemtitle = excluded.itemtitle,"
                 + " itemprice = excluded.itemprice, content = excluded.content, reply = excluded.reply",
-                new SqlParameter("@channel", channel), new SqlParameter("@numiid", Text(numIid)), new SqlParameter("@validscore", Text(validScore)),
-                new SqlParameter("@tid", tid), new SqlParameter("@oid", oid), new SqlParameter("@role", role ?? ""), new SqlParameter("@nick", Text(nick)),
-                new SqlParameter("@result", Text(result)), new SqlParameter("@created", created), new SqlParameter("@ratednick", Text(ratedNick)),
-                new SqlParameter("@itemtitle", Text(itemTitle)), new SqlParameter("@itemprice", itemPrice), new SqlParameter("@content", Text(content)),
-                new SqlParameter("@reply", Text(reply)));
+                new SqlParameter("@channel", channel), new SqlParameter("@numiid", TextOrNull(numIid)), new SqlParameter("@validscore", TextOrNull(validScore)),
+                new SqlParameter("@tid", tid), new SqlParameter("@oid", oid), new SqlParameter("@role", role ?? ""), new SqlParameter("@nick", TextOrNull(nick)),
+                new SqlParameter("@result", TextOrNull(result)), new SqlParameter("@created", created), new SqlParameter("@ratednick", TextOrNull(ratedNick)),
+                new SqlParameter("@itemtitle", TextOrNull(itemTitle)), new SqlParameter("@itemprice", itemPrice), new SqlParameter("@content", TextOrNull(content)),
+                new SqlParameter("@reply", TextOrNull(reply)));
         }
 
         #endregion
