@@ -407,9 +407,9 @@ namespace UnionMallSync.Tests
         [Fact]
         public void JDFlashGetReturnOrderActionSavesTheReturnOrdersAndTheirLines()
         {
-            string ret = NewID("R"), waid = NewID("W"), skun = NewStyle(1) + "0101";
+            string returnId = NewID("R"), waid = NewID("W"), skun = NewStyle(1) + "0101";
             VcWare(waid, skun);
-            Flash("jingdong.vc.return.order.list.page.get", "{\"jingdong_vc_return_order_list_page_get_responce\":{\"code\":\"0\",\"roResultDto\":{\"recordCount\":\"1\",\"roDtoList\":[{\"returnId\":\"" + ret
+            Flash("jingdong.vc.return.order.list.page.get", "{\"jingdong_vc_return_order_list_page_get_responce\":{\"code\":\"0\",\"roResultDto\":{\"recordCount\":\"1\",\"roDtoList\":[{\"returnId\":\"" + returnId
                 + "\",\"createDate\":\"1479047596000\",\"stockName\":\"上海仓\",\"totalNum\":\"2\",\"returnStateName\":\"已完成\"}]}}}");
             Flash("jingdong.vc.get.return.order.detail", "{\"jingdong_vc_get_return_order_detail_responce\":{\"code\":\"0\",\"detailResultDto\":{\"detailDtoList\":[{\"bizCode\":\"B1\",\"wareId\":\"" + waid
                 + "\",\"factNum\":\"2\",\"returnsNum\":\"2\",\"returnsPrice\":\"90.00\",\"totalPrice\":\"180.00\"}]}}}");
@@ -418,22 +418,22 @@ namespace UnionMallSync.Tests
 
             Ok(run);
             Assert.Contains("\"returnStates\":\"18\"", Param(run, "jingdong.vc.return.order.list.page.get"));
-            Assert.Equal(new object[] { "上海仓", 2 }, Rows("select stockname, totalnum from jdvc_returnhead where returnid = @r", "@r", ret).Rows[0].ItemArray);
-            Assert.Equal(new object[] { skun, "2", "180.00" }, Rows("select giosku, returnsnum, totalprice from jdvc_returndetail where returnid = @r", "@r", ret).Rows[0].ItemArray);
+            Assert.Equal(new object[] { "上海仓", 2 }, Rows("select stockname, totalnum from jdvc_returnhead where returnid = @r", "@r", returnId).Rows[0].ItemArray);
+            Assert.Equal(new object[] { skun, "2", "180.00" }, Rows("select giosku, returnsnum, totalprice from jdvc_returndetail where returnid = @r", "@r", returnId).Rows[0].ItemArray);
         }
 
         [Fact]
         public void JDFlashGetReturnOrderActionKeepsTheLinesOfAReturnWhoseDetailJDRefuses()
         {
-            string ret = NewID("R");
-            Exec("insert into jdvc_returndetail (returnid, giosku, returnsnum) values (@r, 'S1', '2')", "@r", ret);
-            Flash("jingdong.vc.return.order.list.page.get", "{\"jingdong_vc_return_order_list_page_get_responce\":{\"code\":\"0\",\"roResultDto\":{\"recordCount\":\"1\",\"roDtoList\":[{\"returnId\":\"" + ret
+            string returnId = NewID("R");
+            Exec("insert into jdvc_returndetail (returnid, giosku, returnsnum) values (@r, 'S1', '2')", "@r", returnId);
+            Flash("jingdong.vc.return.order.list.page.get", "{\"jingdong_vc_return_order_list_page_get_responce\":{\"code\":\"0\",\"roResultDto\":{\"recordCount\":\"1\",\"roDtoList\":[{\"returnId\":\"" + returnId
                 + "\",\"createDate\":\"1479047596000\",\"stockName\":\"上海仓\",\"totalNum\":\"2\",\"returnStateName\":\"已完成\"}]}}}");
             Flash("jingdong.vc.get.return.order.detail", "{\"jingdong_vc_get_return_order_detail_responce\":{\"code\":\"1\",\"message\":\"系统繁忙\"}}");
 
             Run("JDFLASH", "Order", "GetReturnOrderAction");
 
-            Assert.Equal(new object[] { "S1", "2" }, Rows("select giosku, returnsnum from jdvc_returndetail where returnid = @r", "@r", ret).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+            Assert.Equal(new object[] { "S1", "2" }, Rows("select giosku, returnsnum from jdvc_returndetail where returnid = @r", "@r", returnId).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
         }
             // The jos_result_dto of a vendor-centre method's answer.
         private static void Vc(string method, string dto, params string[] more)

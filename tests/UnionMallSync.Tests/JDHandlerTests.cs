@@ -161,13 +161,13 @@ namespace UnionMallSync.Tests
         [Fact]
         public void DifferenceOrdersGiveTheirReturnAndAreClosedByTheNewOrder()
         {
-            string order = NewCode("D", 12), ret = NewCode("D", 12), neworder = NewCode("N", 12);
-            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @c, @r, 35.5)", "@o", order, "@c", order + "J", "@r", ret);
-            NewLine(ret, "SKU9", 2, 60, "R");
+            string order = NewCode("D", 12), returnOrder = NewCode("D", 12), neworder = NewCode("N", 12);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @c, @r, 35.5)", "@o", order, "@c", order + "J", "@r", returnOrder);
+            NewLine(returnOrder, "SKU9", 2, 60, "R");
             Assert.Contains(Rows("jd_getDiffOrder").Rows.Cast<DataRow>(), r => r["oitxnt"].ToString() == order);
 
             DataSet ds = DBClient.GetDBData("jd_loadorder '" + order + "'", UMTools.tiger13eshopconn);
-            Assert.Equal(ret, ds.Tables[0].Rows[0]["rtordr"].ToString());
+            Assert.Equal(returnOrder, ds.Tables[0].Rows[0]["rtordr"].ToString());
             Assert.Equal(order + "J", ds.Tables[0].Rows[0]["oivalu"].ToString());
             Assert.Equal(35.5m, Convert.ToDecimal(ds.Tables[1].Rows[0]["oidiff"]));
 

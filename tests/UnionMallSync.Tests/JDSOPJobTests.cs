@@ -460,9 +460,9 @@ namespace UnionMallSync.Tests
         [Fact]
         public void GenJDDifforderMainSavesTheDifferenceOrders()
         {
-            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9), ret = NewOrder(NewID("9", 10), "Y", "");
-            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 1, 95)", "@t", ret, "@k", skun);
-            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @d, @r, 5)", "@o", old, "@d", deal, "@r", ret);
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9), returnOrder = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 1, 95)", "@t", returnOrder, "@k", skun);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @d, @r, 5)", "@o", old, "@d", deal, "@r", returnOrder);
             Jd("360buy.order.print.data.get", PrintData);
             Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
 
@@ -470,8 +470,8 @@ namespace UnionMallSync.Tests
 
             Ok(run);
             string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
-            Assert.Equal(ret, Prop(txnt, "RETUN"));
-            Assert.Equal(-95m, Sale(ret, "999"));
+            Assert.Equal(returnOrder, Prop(txnt, "RETUN"));
+            Assert.Equal(-95m, Sale(returnOrder, "999"));
         }
 
         [Fact]

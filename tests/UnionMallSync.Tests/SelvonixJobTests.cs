@@ -318,9 +318,9 @@ namespace UnionMallSync.Tests
         [Fact]
         public void GenJDDifforderMainSavesTheDifferenceOrders()
         {
-            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9), ret = NewOrder(NewID("9", 10), "Y", "");
-            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 1, 85)", "@t", ret, "@k", skun);
-            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @d, @r, 5)", "@o", old, "@d", deal, "@r", ret);
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9), returnOrder = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 1, 85)", "@t", returnOrder, "@k", skun);
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @d, @r, 5)", "@o", old, "@d", deal, "@r", returnOrder);
             Jd("360buy.order.print.data.get", PrintData);
             Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT"));
 
@@ -328,8 +328,8 @@ namespace UnionMallSync.Tests
 
             Ok(run);
             string txnt = (string)Scalar("select nwordn from tmp_jdorder7 where oitxnt = @o", "@o", old);
-            Assert.Equal(ret, Prop(txnt, "RETUN"));
-            Assert.Equal(-85m, Sale(ret, "999"));
+            Assert.Equal(returnOrder, Prop(txnt, "RETUN"));
+            Assert.Equal(-85m, Sale(returnOrder, "999"));
         }
 
         // JD's answer to jingdong.sku.read.searchSkuList: the SKU ids of a ware given, the last one on sale (status 1), the others off sale (2).
