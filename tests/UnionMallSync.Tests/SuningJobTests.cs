@@ -370,9 +370,9 @@ namespace UnionMallSync.Tests
         public void SopDownloadSavesEachPaidOrderInTheSuningPlaceOfItsCodes()
         {
             string deal = NewID("D"), sku = NewCode("N") + "0102", place = NewCode("C", 8), prov = NewID("省"), city = NewID("市");
-            int id0 = new Random().Next(100000, 900000000);
-            Exec("insert into um_province (provid, country, provname, shortname) values (@id, 'CN', @p, @p)", "@id", id0, "@p", prov);
-            Exec("insert into um_city (cityid, provid, cityname, shortname) values (@id, @id, @c, @c)", "@id", id0, "@c", city);
+            int areaId = new Random().Next(100000, 900000000);
+            Exec("insert into um_province (provid, country, provname, shortname) values (@id, 'CN', @p, @p)", "@id", areaId, "@p", prov);
+            Exec("insert into um_city (cityid, provid, cityname, shortname) values (@id, @id, @c, @c)", "@id", areaId, "@c", city);
             Exec("insert into um_suningcity (scnatn, scpcod, scpnam, sccode, sccnam, scdcod, scdnam) values ('CN', @k, @p, @k, @c, '', '')", "@k", place, "@p", prov, "@c", city);
             Sn(Ok("queryOrdercode", "{\"orderCode\":[\"" + deal + "\"]}"), SopOrder(sku, deal + "1", place));
 
@@ -384,7 +384,7 @@ namespace UnionMallSync.Tests
             Assert.NotEqual("", id);
             // 90 paid and 10 of coupons for one piece.
             Assert.Equal(new object[] { sku, 1, 100m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
-            Assert.Equal(id0, Scalar("select locity from mfloca where loaddr = @a", "@a", "某路" + deal + "1"));
+            Assert.Equal(areaId, Scalar("select locity from mfloca where loaddr = @a", "@a", "某路" + deal + "1"));
         }
 
         [Fact]
