@@ -6,8 +6,7 @@ using static UnionMallSync.Tests.TestDb;
 
 namespace UnionMallSync.Tests
 {
-    // Yahoo's order job on the database stand-in: the cleanup before the download (YahooMallOrder
-    // compiles once the root OrderController does).
+    // Yahoo's order job on the database stand-in: the cleanup before the download.
     public class MomoSuperMallOrderTests
     {
         [Fact]
