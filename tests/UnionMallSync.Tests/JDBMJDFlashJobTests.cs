@@ -168,7 +168,8 @@ namespace UnionMallSync.Tests
             Ok(run);
             Assert.Empty(run.Calls);
         }
-            // The SKU kept on the site under the mall's SKU id (and ware id).
+
+        // The SKU kept on the site under the mall's SKU id (and ware id).
         private static void Kept(string site, string skun, string mallSku, string ware = "")
         {
             Sql("insert into unskun (uksite, ukgsku, ukgsty, ukusku, ukusty) values (@p0, @p1, substr(@p1, 1, 11), @p2, @p3)", site, skun, mallSku, ware);
@@ -435,7 +436,8 @@ namespace UnionMallSync.Tests
 
             Assert.Equal(new object[] { "S1", "2" }, Rows("select giosku, returnsnum from jdvc_returndetail where returnid = @r", "@r", returnId).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
         }
-            // The jos_result_dto of a vendor-centre method's answer.
+
+        // The jos_result_dto of a vendor-centre method's answer.
         private static void Vc(string method, string dto, params string[] more)
         {
             Flash(method, new[] { dto }.Concat(more).Select(d => "{\"" + method.Replace(".", "_") + "_responce\":{\"code\":\"0\",\"jos_result_dto\":" + d + "}}").ToArray());
