@@ -313,12 +313,12 @@ namespace UnionMallSync
                         order.buyer_uin = item.SelectSingleNode("buyerUin").InnerText.Trim() + "@qq.com";
                         XmlNode node = item.SelectSingleNode("freight");
                         // Freight arrives in cents. Example: 1250 becomes 12.50.
-                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = decimal.Parse(node.InnerText.Trim()) / (decimal)100;
+                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = decimal.Parse(node.InnerText.Trim()) / 100;
                         else order.freight = 0;
                         XmlNode total_Cash = item.SelectSingleNode("totalCash");
                         // totalCash arrives in cents. Example: 12345 becomes 123.45. An empty
                         // value gives 0, and GetOrderDetail then fills it from dealPayFeeTotal.
-                        if (!string.IsNullOrEmpty(total_Cash.InnerText)) order.totalCash = decimal.Parse(total_Cash.InnerText.Trim()) / (decimal)100;
+                        if (!string.IsNullOrEmpty(total_Cash.InnerText)) order.totalCash = decimal.Parse(total_Cash.InnerText.Trim()) / 100;
                         else
                             order.totalCash = 0;
                         order.create_time = item.SelectSingleNode("createTime").InnerText.Trim();
@@ -356,10 +356,10 @@ namespace UnionMallSync
                         order.buyer_name = item.SelectSingleNode("buyerName").InnerText.Trim();
                         order.buyer_uin = item.SelectSingleNode("buyerUin").InnerText.Trim() + "@qq.com";
                         XmlNode node = item.SelectSingleNode("freight");
-                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = decimal.Parse(node.InnerText.Trim()) / (decimal)100;
+                        if (!string.IsNullOrEmpty(node.InnerText)) order.freight = decimal.Parse(node.InnerText.Trim()) / 100;
                         else order.freight = 0;
                         XmlNode total_Cash = item.SelectSingleNode("totalCash");
-                        if (!string.IsNullOrEmpty(total_Cash.InnerText)) order.totalCash = decimal.Parse(total_Cash.InnerText.Trim()) / (decimal)100;
+                        if (!string.IsNullOrEmpty(total_Cash.InnerText)) order.totalCash = decimal.Parse(total_Cash.InnerText.Trim()) / 100;
                         else
                             order.totalCash = 0;
                         order.create_time = item.SelectSingleNode("createTime").InnerText.Trim();
@@ -460,8 +460,8 @@ namespace UnionMallSync
 
                 order.buyer_name = node.SelectSingleNode("buyerName").InnerText.Trim();
                 order.buyer_uin = node.SelectSingleNode("buyerUin").InnerText.Trim() + "@qq.com";
-                XmlNode node2 = node.SelectSingleNode("freight");
-                if (!string.IsNullOrEmpty(node2.InnerText)) order.freight = decimal.Parse(node2.InnerText.Trim()) / (decimal)100;
+                XmlNode freightNode = node.SelectSingleNode("freight");
+                if (!string.IsNullOrEmpty(freightNode.InnerText)) order.freight = decimal.Parse(freightNode.InnerText.Trim()) / 100;
                 else order.freight = 0;
                 order.create_time = node.SelectSingleNode("createTime").InnerText.Trim();
                 order.order_stat = node.SelectSingleNode("dealState").InnerText.Trim();
@@ -621,18 +621,18 @@ namespace UnionMallSync
 
                 XmlNode items = node.SelectSingleNode("itemList");
                 decimal actualPrice = 0;
-                foreach (XmlNode item2 in items.SelectNodes("itemInfo"))
+                foreach (XmlNode itemInfo in items.SelectNodes("itemInfo"))
                 {
                     OrderItem oitem = new OrderItem();
-                    oitem.item_code = item2.SelectSingleNode("itemCode").InnerText.Trim();
-                    oitem.skun = item2.SelectSingleNode("stockLocalCode").InnerText.Trim();
-                    oitem.item_Count = Convert.ToInt32(item2.SelectSingleNode("itemDealCount").InnerText.Trim());
+                    oitem.item_code = itemInfo.SelectSingleNode("itemCode").InnerText.Trim();
+                    oitem.skun = itemInfo.SelectSingleNode("stockLocalCode").InnerText.Trim();
+                    oitem.item_Count = Convert.ToInt32(itemInfo.SelectSingleNode("itemDealCount").InnerText.Trim());
                     // Prices arrive in cents. actualPrice adds up retail price times count, but
                     // the sum is not used afterwards.
-                    oitem.item_AdjustPrice = decimal.Parse(item2.SelectSingleNode("itemAdjustPrice").InnerText.Trim()) / 100;
-                    oitem.item_RetailPrice = decimal.Parse(item2.SelectSingleNode("itemDealPrice").InnerText.Trim()) / 100;
-                    oitem.item_DetailLink = item2.SelectSingleNode("itemDetailLink").InnerText.Trim();
-                    oitem.item_name = item2.SelectSingleNode("itemName").InnerText.Trim();
+                    oitem.item_AdjustPrice = decimal.Parse(itemInfo.SelectSingleNode("itemAdjustPrice").InnerText.Trim()) / 100;
+                    oitem.item_RetailPrice = decimal.Parse(itemInfo.SelectSingleNode("itemDealPrice").InnerText.Trim()) / 100;
+                    oitem.item_DetailLink = itemInfo.SelectSingleNode("itemDetailLink").InnerText.Trim();
+                    oitem.item_name = itemInfo.SelectSingleNode("itemName").InnerText.Trim();
                     order.item_list.Add(oitem);
                     actualPrice += oitem.item_RetailPrice * oitem.item_Count;
                 }
@@ -658,10 +658,10 @@ namespace UnionMallSync
                     // voucher amount is added back. Example: dealPayFeeTotal 9000 with a 10.0
                     // voucher gives 90 + 10 = 100. This also replaces a list-level totalCash
                     // whenever a voucher was found.
-                    order.totalCash = decimal.Parse(node.SelectSingleNode("dealPayFeeTotal").InnerText.Trim()) / (decimal)100 + nocalcprice;
+                    order.totalCash = decimal.Parse(node.SelectSingleNode("dealPayFeeTotal").InnerText.Trim()) / 100 + nocalcprice;
                 }
                 if (!string.IsNullOrEmpty(node.SelectSingleNode("couponFee").InnerText.Trim()))
-                    order.cuponfee = -decimal.Parse(node.SelectSingleNode("couponFee").InnerText.Trim()) / (decimal)100 - nocalcprice;
+                    order.cuponfee = -decimal.Parse(node.SelectSingleNode("couponFee").InnerText.Trim()) / 100 - nocalcprice;
             }
             else
             {
