@@ -417,7 +417,7 @@ namespace UnionMallSync
             for (int i = 0; i < s.Length; i++)
             {
 
-                if ((int)s[i] == 63)
+                if (s[i] == 63)
                 {
                     tempLen += 2;
                 }
@@ -505,18 +505,18 @@ namespace UnionMallSync
         public string GetSellPoint(string desc, int max)
         {
             string result = string.Empty;
-            string result1 = string.Empty;
+            string joined = string.Empty;
             try
             {
 
 
-                string[] result2 = desc.Split(';');
-                foreach (string str in result2)
+                string[] parts = desc.Split(';');
+                foreach (string str in parts)
                 {
-                    result1 += str + ";";
-                    if (GetLength(result1) < max)
+                    joined += str + ";";
+                    if (GetLength(joined) < max)
                     {
-                        result = result1;
+                        result = joined;
                     }
                     else
                     {
@@ -535,14 +535,14 @@ namespace UnionMallSync
                 {
                     try
                     {
-                        result1 = string.Empty;
-                        string[] result2 = desc.Split('；');
-                        foreach (string str in result2)
+                        joined = string.Empty;
+                        string[] parts = desc.Split('；');
+                        foreach (string str in parts)
                         {
-                            result1 += str + "；";
-                            if (GetLength(result1) < max)
+                            joined += str + "；";
+                            if (GetLength(joined) < max)
                             {
-                                result = result1;
+                                result = joined;
                             }
                             else
                             {
@@ -646,17 +646,17 @@ namespace UnionMallSync
                 result = title;
                 if (result.Contains("（") && result.Contains("）"))
                 {
-                    int num1 = result.IndexOf("（");
-                    int num2 = result.IndexOf("）");
-                    if (num1 > 0 && num2 > 0 && num2 > num1)
-                        result = result.Replace(result.Substring(num1, num2 - num1 + 1), " ");
+                    int openIndex = result.IndexOf("（");
+                    int closeIndex = result.IndexOf("）");
+                    if (openIndex > 0 && closeIndex > 0 && closeIndex > openIndex)
+                        result = result.Replace(result.Substring(openIndex, closeIndex - openIndex + 1), " ");
                 }
                 else if (result.Contains("(") && result.Contains(")"))
                 {
-                    int num1 = result.IndexOf("(");
-                    int num2 = result.IndexOf(")");
-                    if (num1 > 0 && num2 > 0 && num2 > num1)
-                        result = result.Replace(result.Substring(num1, num2 - num1 + 1), " ");
+                    int openIndex = result.IndexOf("(");
+                    int closeIndex = result.IndexOf(")");
+                    if (openIndex > 0 && closeIndex > 0 && closeIndex > openIndex)
+                        result = result.Replace(result.Substring(openIndex, closeIndex - openIndex + 1), " ");
                 }
                 if (result.Contains("背心"))
                 {
@@ -1044,10 +1044,10 @@ namespace UnionMallSync
               }
               else
               {
-                  string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_1000_1000.jpg");
-                  if (backpath2.Length > 0)
+                  string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_1000_1000.jpg");
+                  if (photoFiles.Length > 0)
                   {
-                      backPath = backpath2[0];
+                      backPath = photoFiles[0];
                   }
                   else
                   {
@@ -1114,10 +1114,10 @@ namespace UnionMallSync
                   }
                   else
                   {
-                      string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_1000_1000.jpg");
-                      if (backpath2.Length > 0)
+                      string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_1000_1000.jpg");
+                      if (photoFiles.Length > 0)
                       {
-                          backPath = backpath2[0];
+                          backPath = photoFiles[0];
                       }
                       else
                       {
@@ -1182,17 +1182,16 @@ namespace UnionMallSync
                   }
                   else if (seqn == 3 || seqn == 4)
                   {
-                      string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_1000_1000.jpg");
-                      if (backpath2.Length > seqn - 1)
+                      string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_1000_1000.jpg");
+                      if (photoFiles.Length > seqn - 1)
                       {
-                          backPath = backpath2[seqn - 1];
+                          backPath = photoFiles[seqn - 1];
                           fi = new FileInfo(backPath);
                           if (fi.Length > 500 * 1000)
                           {
-                              string backpath3 = backPath.Replace("1000_1000", "0800_0800");
-                              string backpath4 = backpath3;
-                              backPath = DownLoadPhoto.DownLoadImage.Instance.CompressTaoBaoPhoto(styleID, backPath, backpath3, false);
-                              if (backPath == "") backPath = backpath4;
+                              string smallPath = backPath.Replace("1000_1000", "0800_0800");
+                              backPath = DownLoadPhoto.DownLoadImage.Instance.CompressTaoBaoPhoto(styleID, backPath, smallPath, false);
+                              if (backPath == "") backPath = smallPath;
                           }
                           if (backPath != "")
                           {
@@ -1364,10 +1363,10 @@ namespace UnionMallSync
               }
               else
               {
-                  string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_0800_0800.jpg");
-                  if (backpath2.Length > 0)
+                  string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_0800_0800.jpg");
+                  if (photoFiles.Length > 0)
                   {
-                      backPath = backpath2[0];
+                      backPath = photoFiles[0];
                   }
                   else
                   {
@@ -1440,10 +1439,10 @@ namespace UnionMallSync
                   }
                   else
                   {
-                      string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_0800_0800.jpg");
-                      if (backpath2.Length > 0)
+                      string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", "*_1_2_1_0800_0800.jpg");
+                      if (photoFiles.Length > 0)
                       {
-                          backPath = backpath2[0];
+                          backPath = photoFiles[0];
                       }
                       else
                       {
@@ -1481,8 +1480,8 @@ namespace UnionMallSync
                       }
                       if (backPath.Length == 0)
                       {
-                          string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
-                          foreach (string item in backpath2)
+                          string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
+                          foreach (string item in photoFiles)
                           {
                               if (selectPath.Contains(item)) continue;
                               backPath = item;
@@ -1514,8 +1513,8 @@ namespace UnionMallSync
                       if (backPath.Length == 0)
                       {
 
-                          string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
-                          foreach (string item in backpath2)
+                          string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
+                          foreach (string item in photoFiles)
                           {
                               if (selectPath.Contains(item)) continue;
                               backPath = item;
@@ -1528,10 +1527,10 @@ namespace UnionMallSync
               {
                   if (seqn == 5)
                   {
-                      string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
-                      if (backpath2.Length > 0)
+                      string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
+                      if (photoFiles.Length > 0)
                       {
-                          foreach (string item in backpath2)
+                          foreach (string item in photoFiles)
                           {
                               if (selectPath.Contains(item)) continue;
                               backPath = item;
@@ -1550,11 +1549,11 @@ namespace UnionMallSync
                   }
                   else if (seqn == 3 || seqn == 4)
                   {
-                      string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
-                      if (backpath2.Length > seqn - 1)
+                      string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", colorID + "_1_2_?_0800_0800.jpg");
+                      if (photoFiles.Length > seqn - 1)
                       {
-                          backPath = backpath2[seqn - 1];
-                          foreach (string item in backpath2)
+                          backPath = photoFiles[seqn - 1];
+                          foreach (string item in photoFiles)
                           {
                               if (selectPath.Contains(item)) continue;
                               if (seqn == 3)
@@ -1584,10 +1583,9 @@ namespace UnionMallSync
                           fi = new FileInfo(backPath);
                           if (fi.Length > 500 * 1000)
                           {
-                              string backpath3 = backPath.Replace("1000_1000", "0800_0800");
-                              string backpath4 = backpath3;
-                              backPath = DownLoadPhoto.DownLoadImage.Instance.CompressTaoBaoPhoto(styleID, backPath, backpath3, false);
-                              if (backPath == "") backPath = backpath4;
+                              string smallPath = backPath.Replace("1000_1000", "0800_0800");
+                              backPath = DownLoadPhoto.DownLoadImage.Instance.CompressTaoBaoPhoto(styleID, backPath, smallPath, false);
+                              if (backPath == "") backPath = smallPath;
                           }
                           if (backPath != "")
                           {
@@ -1686,17 +1684,17 @@ namespace UnionMallSync
                   backPath = GetPhotoPath(site, styleID, photoPara, 6 , false,"");
                   break;
               case "ZZ":
-                  string[] backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", "zz_0800_0800.png");
-                  if (backpath2.Length > 0)
+                  string[] photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", "zz_0800_0800.png");
+                  if (photoFiles.Length > 0)
                   {
-                      backPath = backpath2[0];
+                      backPath = photoFiles[0];
                   }
                   else
                   {
-                      backpath2 = Directory.GetFiles(PhotoPath + styleID + "\\", defaultColor + "_1_2_1_1000_1000.jpg");
-                      if (backpath2.Length > 0)
+                      photoFiles = Directory.GetFiles(PhotoPath + styleID + "\\", defaultColor + "_1_2_1_1000_1000.jpg");
+                      if (photoFiles.Length > 0)
                       {
-                          backPath = backpath2[0];
+                          backPath = photoFiles[0];
                           //按优先级，若无ZZ白底图，则使用主色图生成白底图
                           if (!string.IsNullOrEmpty(backPath))
                           {
@@ -2168,8 +2166,8 @@ namespace UnionMallSync
       /// <returns></returns>
       public bool Lazada_IsUpload(string market, string sku, string style)
       {
-          string market2 = "LAZADA_" + market;
-          string sql = "UMProduct_Lazada_IsUpload '" + SqlValue(market2) + "','" + SqlValue(sku) + "','" + SqlValue(style) + "'";
+          string lazadaMarket = "LAZADA_" + market;
+          string sql = "UMProduct_Lazada_IsUpload '" + SqlValue(lazadaMarket) + "','" + SqlValue(sku) + "','" + SqlValue(style) + "'";
           DataTable dt = DBClient.GetDBData(sql).Tables[0];
           DataRow dr = dt.Rows[0];
           string result = dr["result"].ToString();
@@ -3097,18 +3095,18 @@ namespace UnionMallSync
                           || srcPath.ToUpper().Contains("I7")
                           )
                       {
-                      using (Image transImg2 = KiSharpen(new Bitmap(retImg), genShareVal(width, height)))
+                      using (Image sharpened = KiSharpen(new Bitmap(retImg), genShareVal(width, height)))
                       {
-                          SaveImage(transImg2, tagPath);
-                          transImg2.Dispose();
+                          SaveImage(sharpened, tagPath);
+                          sharpened.Dispose();
                       }
                       }
                       else
                       {
-                          using (Image transImg2 = KiSharpen(new Bitmap(retImg), genShareVal(width, height)))
+                          using (Image sharpened = KiSharpen(new Bitmap(retImg), genShareVal(width, height)))
                           {
-                              SaveImage(transImg2, tagPath);
-                              transImg2.Dispose();
+                              SaveImage(sharpened, tagPath);
+                              sharpened.Dispose();
                           }
                       }                      
                   }
