@@ -243,31 +243,31 @@ namespace UnionMallSync.SuperMall
             JObject jbobj = returnJsonData(this.m_strBoundary);
             if (jbobj.Count == 0) return CategoryList;
             JObject obj = (JObject)jbobj["SuccessList"];
-            JObject obj2 = (JObject)obj["CategoryList"];
-            CategoryList.Count = Convert.ToInt16(obj2["@Count"].ToString());
-            JArray jobj = (JArray)obj2["Category"];
+            JObject objCategoryList = (JObject)obj["CategoryList"];
+            CategoryList.Count = Convert.ToInt16(objCategoryList["@Count"].ToString());
+            JArray jobj = (JArray)objCategoryList["Category"];
             MallCategory_GetDetail_Category category = new MallCategory_GetDetail_Category();
             MallCategory_GetDetail_ProductAttribute ProductAttribute = new MallCategory_GetDetail_ProductAttribute();
 
             foreach (JObject i in jobj)
             {
-                JObject obj4 = (JObject)i["ProductAttributeList"];
-                if (obj4 == null) {
+                JObject objProductAttributeList = (JObject)i["ProductAttributeList"];
+                if (objProductAttributeList == null) {
                     return null;
                 }
-                JArray jobj3 = (JArray)obj4["ProductAttribute"];
+                JArray jobjProductAttribute = (JArray)objProductAttributeList["ProductAttribute"];
                 ProductAttribute = new MallCategory_GetDetail_ProductAttribute();
-                foreach (JObject j in jobj3)
+                foreach (JObject j in jobjProductAttribute)
                 {
                     ProductAttribute.Name = j["Name"].ToString().Replace("\"", "");
                     ProductAttribute.IsMust = j["IsMust"].ToString().Replace("\"", "");
                     ProductAttribute.Type = j["Type"].ToString().Replace("\"", "");
 
-                    JObject obj5 = (JObject)i["SpecList"];
+                    JObject objSpecList = (JObject)i["SpecList"];
                     // Reads "Spec" from the category's SpecList, so every attribute receives the
                     // same spec strings.
-                    JArray jobj4 = (JArray)obj5["Spec"];
-                    foreach (JObject k in jobj4)
+                    JArray jobjSpec = (JArray)objSpecList["Spec"];
+                    foreach (JObject k in jobjSpec)
                     {
                         ProductAttribute.addSpec(k.ToString());
                     }
@@ -332,9 +332,9 @@ namespace UnionMallSync.SuperMall
             PayTypeList PayTypeList = new PayTypeList();
             JObject jbobj = returnJsonData(this.m_strBoundary);
             if (jbobj.Count == 0) return PayTypeList;
-            JObject obj2 = (JObject)jbobj["PayTypeList"];
-            PayTypeList.Count = Convert.ToInt16(obj2["@Count"].ToString());
-            JArray jobj = (JArray)obj2["PayType"];
+            JObject objPayTypeList = (JObject)jbobj["PayTypeList"];
+            PayTypeList.Count = Convert.ToInt16(objPayTypeList["@Count"].ToString());
+            JArray jobj = (JArray)objPayTypeList["PayType"];
             foreach (JObject i in jobj)
             {
                 PayType PayTypeItem = new PayType();
@@ -881,13 +881,13 @@ namespace UnionMallSync.SuperMall
                 
             }
 
-JArray jobj2 = (JArray)obj["FailList"];
+JArray jobjFailList = (JArray)obj["FailList"];
 
-JObject obj1 = (JObject)jbobj["PicList"];
+JObject objPicList = (JObject)jbobj["PicList"];
 
-JArray jobj1 = (JArray)obj1["ImageName"];
+JArray jobjImageName = (JArray)objPicList["ImageName"];
 
-foreach (JObject i in jobj1)
+foreach (JObject i in jobjImageName)
             {
                 ImageList.addPicImage(i.ToString());                
             }
@@ -924,13 +924,13 @@ foreach (JObject i in jobj1)
             foreach (JObject i in jobj)
             {
                 Product Main = new Product();
-                JObject obj2 = (JObject)i["Main"];
-                Main.Id = obj2["@Id"].ToString().Replace("\"", "");
-                Main.Name = obj2["Name"].ToString().Replace("\"", "");
-                Main.SalePrice = obj2["SalePrice"].ToString().Replace("\"", "");
-                Main.CostPrice = obj2["CostPrice"].ToString().Replace("\"", "");
-                JArray jobj2 = (JArray)obj2["Spec"];
-                foreach (JObject j in jobj2)
+                JObject objMain = (JObject)i["Main"];
+                Main.Id = objMain["@Id"].ToString().Replace("\"", "");
+                Main.Name = objMain["Name"].ToString().Replace("\"", "");
+                Main.SalePrice = objMain["SalePrice"].ToString().Replace("\"", "");
+                Main.CostPrice = objMain["CostPrice"].ToString().Replace("\"", "");
+                JArray jobjSpec = (JArray)objMain["Spec"];
+                foreach (JObject j in jobjSpec)
                 {
                     Spec spec = new Spec();
                     spec.Id = j["@Id"].ToString().Replace("\"", "");
@@ -975,29 +975,29 @@ foreach (JObject i in jobj1)
             Product_Main.CustomizedMainProductId = obj["CustomizedMainProductId"].ToString().Replace("\"", "");
             JObject objLinkAddon = (JObject)obj["LinkAddonList"];
             JArray jobjLinkAddon = (JArray)objLinkAddon["LinkAddon"];
-            Linklist Linklist1 = new Linklist();
+            Linklist linkAddon = new Linklist();
             foreach (JObject i in jobjLinkAddon)
             {
-                Linklist1.Id = i["@Id"].ToString().Replace("\"", "");
-                Linklist1.Desc = i["Desc"].ToString().Replace("\"", "");
-                Linklist1.setImage(i["FullSizeImageUrl"].ToString().Replace("\"", ""), i["ImageUrl"].ToString().Replace("\"", ""));
-                Linklist1.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
-                Linklist1.Title = i["_Title"].ToString().Replace("\"", "");
-                Product_Main.addLinkAddon(Linklist1);
-                Linklist1 = new Linklist();
+                linkAddon.Id = i["@Id"].ToString().Replace("\"", "");
+                linkAddon.Desc = i["Desc"].ToString().Replace("\"", "");
+                linkAddon.setImage(i["FullSizeImageUrl"].ToString().Replace("\"", ""), i["ImageUrl"].ToString().Replace("\"", ""));
+                linkAddon.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
+                linkAddon.Title = i["_Title"].ToString().Replace("\"", "");
+                Product_Main.addLinkAddon(linkAddon);
+                linkAddon = new Linklist();
             }
             JObject objLinkFreebie = (JObject)obj["LinkFreebieList"];
             JArray jobjLinkFreebie = (JArray)objLinkFreebie["LinkFreebie"];
-            Linklist Linklist2 = new Linklist();
+            Linklist linkFreebie = new Linklist();
             foreach (JObject i in jobjLinkFreebie)
             {
-                Linklist2.Id = i["@Id"].ToString().Replace("\"", "");
-                Linklist2.Desc = i["Desc"].ToString().Replace("\"", "");
-                Linklist2.setImage(i["FullSizeImageUrl"].ToString().Replace("\"", ""), i["ImageUrl"].ToString().Replace("\"", ""));
-                Linklist2.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
-                Linklist2.Title = i["_Title"].ToString().Replace("\"", "");
-                Product_Main.addLinkFreebie(Linklist2);
-                Linklist2 = new Linklist();
+                linkFreebie.Id = i["@Id"].ToString().Replace("\"", "");
+                linkFreebie.Desc = i["Desc"].ToString().Replace("\"", "");
+                linkFreebie.setImage(i["FullSizeImageUrl"].ToString().Replace("\"", ""), i["ImageUrl"].ToString().Replace("\"", ""));
+                linkFreebie.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
+                linkFreebie.Title = i["_Title"].ToString().Replace("\"", "");
+                Product_Main.addLinkFreebie(linkFreebie);
+                linkFreebie = new Linklist();
             }
 
             Product_Main.LinkGifts = obj["LinkGifts"].ToString().Replace("\"", "");
@@ -1034,19 +1034,19 @@ foreach (JObject i in jobj1)
 
             JObject objSpecDimension = (JObject)obj["SpecDimensionList"];
             JArray jobjSpecDimension = (JArray)objSpecDimension["SpecDimension"];
-            SpecDimension SpecDimension1 = new SpecDimension();
+            SpecDimension specDimension = new SpecDimension();
             foreach (JObject i in jobjSpecDimension)
             {
-                // Assigns the dimension id to Linklist1 rather than to SpecDimension1, and reads
+                // Assigns the dimension id to linkAddon rather than to specDimension, and reads
                 // "Description" from the list object instead of from i.
-                Linklist1.Id = i["@Id"].ToString().Replace("\"", "");
-                JObject objSpecDimension2 = (JObject)i["DescriptionList"];
-                JArray jobjSpecDimension2 = (JArray)objSpecDimension["Description"];
-                foreach (JObject j in jobjSpecDimension2)
+                linkAddon.Id = i["@Id"].ToString().Replace("\"", "");
+                JObject objDescription = (JObject)i["DescriptionList"];
+                JArray jobjDescription = (JArray)objSpecDimension["Description"];
+                foreach (JObject j in jobjDescription)
                 {
-                    SpecDimension1.setDescription(j["@Id"].ToString().Replace("\"", ""), j["_Name"].ToString().Replace("\"", ""));
+                    specDimension.setDescription(j["@Id"].ToString().Replace("\"", ""), j["_Name"].ToString().Replace("\"", ""));
                 }
-                Product_Main.addSpecDimension(SpecDimension1);
+                Product_Main.addSpecDimension(specDimension);
             }
 
             JObject objSpec = (JObject)obj["SpecList"];
@@ -1102,26 +1102,26 @@ foreach (JObject i in jobj1)
                 string status = jb["ErrorList"]["Error"].ToString();
             }
             Product_GetMain_New Product_Main = new Product_GetMain_New();            
-            JObject obj2 = returnJsonData(this.m_strBoundary);
-            if (obj2.Count == 0) return null;
-            JObject obj = (JObject)obj2["Product"];
+            JObject jbobj = returnJsonData(this.m_strBoundary);
+            if (jbobj.Count == 0) return null;
+            JObject obj = (JObject)jbobj["Product"];
             Product_Main.CostPrice = obj["CostPrice"].ToString().Replace("\"", "");
             Product_Main.CustomizedMainProductId = obj["CustomizedMainProductId"].ToString().Replace("\"", "");
 
 
             JObject objImage = (JObject)obj["ImageList"];
             JArray jobjImage = (JArray)objImage["Image"];
-            Image Image1 = new Image();
+            Image imageItem = new Image();
             foreach (JObject i in jobjImage)
             {
-                Image1.ImageUrl = i["ImageUrl"].ToString().Replace("\"", "");
-                Image1.IsMainImage = i["IsMainImage"].ToString().Replace("\"", "");
-                Image1.Name = i["Name"].ToString().Replace("\"", "");
-                Product_Main.addImage(Image1);
-                Image1 = new Image();
+                imageItem.ImageUrl = i["ImageUrl"].ToString().Replace("\"", "");
+                imageItem.IsMainImage = i["IsMainImage"].ToString().Replace("\"", "");
+                imageItem.Name = i["Name"].ToString().Replace("\"", "");
+                Product_Main.addImage(imageItem);
+                imageItem = new Image();
             }
 
-            Linklist Linklist1 = new Linklist();
+            Linklist linkItem = new Linklist();
             string check="";
 
             // An empty LinkAddonList serializes to "", and in that case a single null entry is
@@ -1134,15 +1134,15 @@ foreach (JObject i in jobj1)
 
                 foreach (JObject i in jobjLinkAddon)
                 {
-                    Linklist1.Id = i["@Id"].ToString().Replace("\"", "");
-                    Linklist1.Desc = i["Desc"].ToString().Replace("\"", "");
+                    linkItem.Id = i["@Id"].ToString().Replace("\"", "");
+                    linkItem.Desc = i["Desc"].ToString().Replace("\"", "");
                     // Add-on image URLs are nested under "Image" in v3, while freebies below read
                     // them from the entry itself.
-                    Linklist1.setImage(i["Image"]["FullSizeImageUrl"].ToString().Replace("\"", ""), i["Image"]["ImageUrl"].ToString().Replace("\"", ""));
-                    Linklist1.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
-                    Linklist1.Title = i["_Title"].ToString().Replace("\"", "");
-                    Product_Main.addLinkAddon(Linklist1);
-                    Linklist1 = new Linklist();
+                    linkItem.setImage(i["Image"]["FullSizeImageUrl"].ToString().Replace("\"", ""), i["Image"]["ImageUrl"].ToString().Replace("\"", ""));
+                    linkItem.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
+                    linkItem.Title = i["_Title"].ToString().Replace("\"", "");
+                    Product_Main.addLinkAddon(linkItem);
+                    linkItem = new Linklist();
                 }
             }
             else
@@ -1155,16 +1155,16 @@ foreach (JObject i in jobj1)
             {
                 JObject objLinkFreebie = (JObject)obj["LinkFreebieList"];
                 JArray jobjLinkFreebie = (JArray)objLinkFreebie["LinkFreebie"];
-                Linklist1 = new Linklist();
+                linkItem = new Linklist();
                 foreach (JObject i in jobjLinkFreebie)
                 {
-                    Linklist1.Id = i["@Id"].ToString().Replace("\"", "");
-                    Linklist1.Desc = i["Desc"].ToString().Replace("\"", "");
-                    Linklist1.setImage(i["FullSizeImageUrl"].ToString().Replace("\"", ""), i["ImageUrl"].ToString().Replace("\"", ""));
-                    Linklist1.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
-                    Linklist1.Title = i["_Title"].ToString().Replace("\"", "");
-                    Product_Main.addLinkFreebie(Linklist1);
-                    Linklist1 = new Linklist();
+                    linkItem.Id = i["@Id"].ToString().Replace("\"", "");
+                    linkItem.Desc = i["Desc"].ToString().Replace("\"", "");
+                    linkItem.setImage(i["FullSizeImageUrl"].ToString().Replace("\"", ""), i["ImageUrl"].ToString().Replace("\"", ""));
+                    linkItem.ProductStatus = i["ProductStatus"].ToString().Replace("\"", "");
+                    linkItem.Title = i["_Title"].ToString().Replace("\"", "");
+                    Product_Main.addLinkFreebie(linkItem);
+                    linkItem = new Linklist();
                 }
             }
             else
@@ -1203,15 +1203,15 @@ foreach (JObject i in jobj1)
             {
                 // A new SpecDimension is created per entry here, so each list item keeps its own
                 // descriptions. Names pass through turnGB.
-                SpecDimension SpecDimension1 = new SpecDimension();                
-                SpecDimension1.Id = i["@Id"].ToString().Replace("\"", "");
-                JObject objSpecDimension2 = (JObject)i["DescriptionList"];
-                JArray jobjSpecDimension2 = (JArray)objSpecDimension2["Description"];
-                foreach (JObject j in jobjSpecDimension2)
+                SpecDimension specDimension = new SpecDimension();                
+                specDimension.Id = i["@Id"].ToString().Replace("\"", "");
+                JObject objDescription = (JObject)i["DescriptionList"];
+                JArray jobjDescription = (JArray)objDescription["Description"];
+                foreach (JObject j in jobjDescription)
                 {
-                    SpecDimension1.setDescription(j["@Id"].ToString().Replace("\"", ""), turnGB(j["_Name"].ToString().Replace("\"", "")));
+                    specDimension.setDescription(j["@Id"].ToString().Replace("\"", ""), turnGB(j["_Name"].ToString().Replace("\"", "")));
                 }
-                Product_Main.addSpecDimension(SpecDimension1);
+                Product_Main.addSpecDimension(specDimension);
             }
 
             JObject objSpec = (JObject)obj["SpecList"];
@@ -1607,18 +1607,18 @@ foreach (JObject i in jobj1)
             Product_New.Id = obj["@Id"].ToString().Replace("\"", "");
             JObject objSpecDimension = (JObject)obj["SpecDimensionList"];
             JArray jobjSpecDimension = (JArray)objSpecDimension["SpecDimension"];
-            SpecDimension SpecDimension1 = new SpecDimension();
+            SpecDimension specDimension = new SpecDimension();
             foreach (JObject i in jobjSpecDimension)
             {
-                SpecDimension1.Id = i["@Id"].ToString().Replace("\"", "");
+                specDimension.Id = i["@Id"].ToString().Replace("\"", "");
                 JObject objDescription = (JObject)i["DescriptionList"];
                 JArray jobjDescription = (JArray)objDescription["Description"];
                 foreach (JObject j in jobjDescription)
                 {
-                    SpecDimension1.setDescription(j["@Id"].ToString().Replace("\"", ""), j["_Name"].ToString().Replace("\"", ""));
+                    specDimension.setDescription(j["@Id"].ToString().Replace("\"", ""), j["_Name"].ToString().Replace("\"", ""));
                 }
-                Product_New.addSpecDimension(SpecDimension1);
-                SpecDimension1 = new SpecDimension();
+                Product_New.addSpecDimension(specDimension);
+                specDimension = new SpecDimension();
             }
             JObject objSpec = (JObject)obj["SpecList"];
             JArray jobjSpec = (JArray)objSpec["Spec"];
@@ -1817,10 +1817,10 @@ foreach (JObject i in jobj1)
                 imageitem.FileName = i["@FileName"].ToString().Replace("\"", ""); ;
                 ImageList.addSuccessImage(imageitem);
             }
-            JArray jobj2 = (JArray)obj["FailList"];
-            JObject obj1 = (JObject)jbobj["PicList"];
-            JArray jobj1 = (JArray)obj1["ImageName"];
-            foreach (JObject i in jobj1)
+            JArray jobjFailList = (JArray)obj["FailList"];
+            JObject objPicList = (JObject)jbobj["PicList"];
+            JArray jobjImageName = (JArray)objPicList["ImageName"];
+            foreach (JObject i in jobjImageName)
             {
                 ImageList.addPicImage(i.ToString());
             }
@@ -1874,7 +1874,7 @@ foreach (JObject i in jobj1)
                 imageItem.ImageName = i["@ImageName"].ToString().Replace("\"", "");
                 ImageList.addSuccessImage(imageItem);
             }
-            JArray jobj2 = (JArray)obj["FailList"];
+            JArray jobjFailList = (JArray)obj["FailList"];
             return ImageList;
         }
         #endregion
@@ -1973,16 +1973,16 @@ foreach (JObject i in jobj1)
                 // when it has one. The cast failure switches to the single-object read.
                 try
                 {
-                    JArray jobj1 = (JArray)i["Order"];
-                    foreach (JObject j in jobj1)
+                    JArray jobjOrder = (JArray)i["Order"];
+                    foreach (JObject j in jobjOrder)
                     {
                         transaction.addorderId(j["@Id"].ToString());
                     }
                 }
                 catch (Exception ex) 
                 {
-                    JObject jobj1 = (JObject)i["Order"];
-                    transaction.addorderId(jobj1["@Id"].ToString());
+                    JObject objOrder = (JObject)i["Order"];
+                    transaction.addorderId(objOrder["@Id"].ToString());
                 }
                 order.addTransaction(transaction);
             }
@@ -2063,26 +2063,26 @@ foreach (JObject i in jobj1)
             _main._TransactionRemark = obj["_TransactionRemark"].ToString();
             _main._TransactionPrice = obj["TransactionPrice"].ToString();
             _main._OrderList = new List<GetMaster._Order>();
-            JArray obj1 = new JArray();        
+            JArray jobjOrder = new JArray();        
                 // "Order" may be a single object. In that case it is wrapped in brackets so the
                 // loop below always walks an array.
                 try
                 {
-                     obj1 =JArray.Parse(((JObject)JObject.Parse(obj["OrderList"].ToString()))["Order"].ToString());
+                     jobjOrder =JArray.Parse(JObject.Parse(obj["OrderList"].ToString())["Order"].ToString());
                 }
                 catch
                 {
-                    JObject obj11 = (JObject)((JObject)JObject.Parse(obj["OrderList"].ToString()))["Order"];
-                    obj1 = JArray.Parse("[" + obj11.ToString() + "]");
+                    JObject objOrder = (JObject)JObject.Parse(obj["OrderList"].ToString())["Order"];
+                    jobjOrder = JArray.Parse("[" + objOrder.ToString() + "]");
                 }  
-                for (int i = 0; i < obj1.Count; i++)
+                for (int i = 0; i < jobjOrder.Count; i++)
                 {
                     GetMaster._Order _orders = new GetMaster._Order();
-                    _orders.Id = obj1[i]["@Id"].ToString();
-                    _orders.OrderStatus = obj1[i]["OrderStatus"].ToString();
-                    _orders.OrderCloseDate = obj1[i]["OrderCloseDate"].ToString();
-                    _orders.OrderPackageDate = obj1[i]["OrderPackageDate"].ToString();
-                    _orders.OrderStatusDesc = obj1[i]["_OrderStatusDesc"].ToString();
+                    _orders.Id = jobjOrder[i]["@Id"].ToString();
+                    _orders.OrderStatus = jobjOrder[i]["OrderStatus"].ToString();
+                    _orders.OrderCloseDate = jobjOrder[i]["OrderCloseDate"].ToString();
+                    _orders.OrderPackageDate = jobjOrder[i]["OrderPackageDate"].ToString();
+                    _orders.OrderStatusDesc = jobjOrder[i]["_OrderStatusDesc"].ToString();
                     _orders.OrderStatusDesc = uncode(_orders.OrderStatusDesc);
                         _main._OrderList.Add(_orders);
                 }
@@ -2850,14 +2850,14 @@ foreach (JObject i in jobj1)
             byte[] hashMessage;
             
             //先encode前面
-            string k1 = System.Convert.ToBase64String(keyByte);
-            keyByte = System.Text.Encoding.ASCII.GetBytes(k1);
+            string inputBase64 = System.Convert.ToBase64String(keyByte);
+            keyByte = System.Text.Encoding.ASCII.GetBytes(inputBase64);
 
             
             //再encode後面
             byte[] inputByte = System.Text.Encoding.ASCII.GetBytes(key);
-            string k2 = System.Convert.ToBase64String(inputByte);
-            inputByte = System.Text.Encoding.ASCII.GetBytes(k2);
+            string keyBase64 = System.Convert.ToBase64String(inputByte);
+            inputByte = System.Text.Encoding.ASCII.GetBytes(keyBase64);
             // The key passed to HMACSHA1 is the Base64 text of the key argument, not its raw
             // bytes.
             HMACSHA1 hmac = new HMACSHA1(inputByte);
