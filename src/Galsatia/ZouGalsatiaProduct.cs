@@ -36,43 +36,41 @@ namespace UnionMallSync.Galsatia
             {
                 string galsatiaProduct = Settings.Default.GalsatiaProduct;
                 string path = @"\\fileserver.example\productphoto\";
-                string str3 = string.Empty;
-                string str4 = string.Empty;
-                string str5 = string.Empty;
-                string str6 = dictionary["style"].ToString();
-                string str7 = dictionary["code"].ToString();
-                string str8 = dictionary["code1"].ToString();
-                string str9 = dictionary["colr"].ToString();
-                galsatiaProduct = galsatiaProduct + str7;
+                string pattern = string.Empty;
+                string style = dictionary["style"].ToString();
+                string code = dictionary["code"].ToString();
+                string code1 = dictionary["code1"].ToString();
+                string colr = dictionary["colr"].ToString();
+                galsatiaProduct = galsatiaProduct + code;
                 // Photo folders on the share are named by the first 11 characters of the style.
-                path = (path + SystemFunction.Left(str6.Trim(), 11)) + @"\";
+                path = (path + SystemFunction.Left(style.Trim(), 11)) + @"\";
                 if (!Directory.Exists(galsatiaProduct))
                 {
                     Directory.CreateDirectory(galsatiaProduct);
                 }
-                str5 = str9 + "_1_*_1000_1000.jpg";
+                pattern = colr + "_1_*_1000_1000.jpg";
                 if (Directory.Exists(galsatiaProduct))
                 {
-                    string[] files = Directory.GetFiles(path, str5);
-                    string destFileName = galsatiaProduct + @"\" + str8 + @"\";
+                    string[] files = Directory.GetFiles(path, pattern);
+                    string destFileName = galsatiaProduct + @"\" + code1 + @"\";
                     if (!Directory.Exists(destFileName))
                     {
                         Directory.CreateDirectory(destFileName);
                     }
-                    int num = 0;
-                    foreach (string str11 in files)
+                    int copied = 0;
+                    foreach (string file in files)
                     {
                         // Keeps only files whose name begins with the colour code, directly inside
                         // the style folder.
-                        if (str11.Contains(path + str9))
+                        if (file.Contains(path + colr))
                         {
-                            num++;
-                            if (num == 1)
+                            copied++;
+                            if (copied == 1)
                             {
-                                new ImageEditor().Edit(str11, galsatiaProduct + @"\e0.jpg", 700, 700, false, false);
+                                new ImageEditor().Edit(file, galsatiaProduct + @"\e0.jpg", 700, 700, false, false);
                             }
-                            Tools.Instance.CopyFile(str11, destFileName, destFileName + "ori" + num.ToString() + ".jpg");
-                            if (num >= 5)
+                            Tools.Instance.CopyFile(file, destFileName, destFileName + "ori" + copied.ToString() + ".jpg");
+                            if (copied >= 5)
                             {
                                 break;
                             }
@@ -90,10 +88,8 @@ namespace UnionMallSync.Galsatia
         {
             string galsatiaProduct = Settings.Default.GalsatiaProduct;
             string path = @"\\fileserver.example\productphoto\";
-            string source = string.Empty;
-            string str4 = string.Empty;
-            string str5 = string.Empty;
-            string str6 = string.Empty;
+            string colrId = string.Empty;
+            string pattern = string.Empty;
             galsatiaProduct = galsatiaProduct + SystemFunction.Left(style.Trim(), 11);
             path = (path + SystemFunction.Left(style.Trim(), 11)) + @"\";
             if (!Directory.Exists(galsatiaProduct))
@@ -104,41 +100,41 @@ namespace UnionMallSync.Galsatia
             // colour is copied. Otherwise every colour is copied.
             if (style.Trim().Length == 13)
             {
-                str5 = SystemFunction.Right(style.Trim(), 2);
-                str6 = str5 + "_1_*_1000_1000.jpg";
+                colrId = SystemFunction.Right(style.Trim(), 2);
+                pattern = colrId + "_1_*_1000_1000.jpg";
             }
             else
             {
-                str6 = "??_1_*_1000_1000.jpg";
+                pattern = "??_1_*_1000_1000.jpg";
             }
             if (Directory.Exists(galsatiaProduct))
             {
-                string[] files = Directory.GetFiles(path, str6);
-                List<string> list = new List<string>();
-                foreach (string str7 in files)
+                string[] files = Directory.GetFiles(path, pattern);
+                List<string> colrs = new List<string>();
+                foreach (string file in files)
                 {
                     // The first two characters of the file name are taken as the colour code.
-                    string item = SystemFunction.Left(Path.GetFileName(str7), 2);
-                    if (!list.Contains(item))
+                    string item = SystemFunction.Left(Path.GetFileName(file), 2);
+                    if (!colrs.Contains(item))
                     {
-                        list.Add(item);
+                        colrs.Add(item);
                     }
                 }
-                foreach (string str9 in list)
+                foreach (string colr in colrs)
                 {
-                    string destFileName = galsatiaProduct + @"\" + SystemFunction.Left(style.Trim(), 11) + str9 + @"\";
+                    string destFileName = galsatiaProduct + @"\" + SystemFunction.Left(style.Trim(), 11) + colr + @"\";
                     if (!Directory.Exists(destFileName))
                     {
                         Directory.CreateDirectory(destFileName);
                     }
-                    int num = 0;
-                    foreach (string str7 in files)
+                    int copied = 0;
+                    foreach (string file in files)
                     {
-                        if (Path.GetFileName(str7).StartsWith(str9))
+                        if (Path.GetFileName(file).StartsWith(colr))
                         {
-                            num++;
-                            Tools.Instance.CopyFile(str7, destFileName, destFileName + "ori" + num.ToString() + ".jpg");
-                            if (num >= 5)
+                            copied++;
+                            Tools.Instance.CopyFile(file, destFileName, destFileName + "ori" + copied.ToString() + ".jpg");
+                            if (copied >= 5)
                             {
                                 break;
                             }
@@ -161,16 +157,16 @@ namespace UnionMallSync.Galsatia
             {
                 foreach (ZXITEM zxitem in items)
                 {
-                    bool flag = true;
+                    bool notUploaded = true;
                     foreach (DataRow row in youLeItem.Rows)
                     {
                         if (row["skunid"].ToString() == zxitem.itemId)
                         {
-                            flag = false;
+                            notUploaded = false;
                             break;
                         }
                     }
-                    if (flag)
+                    if (notUploaded)
                     {
                         list.Add(zxitem);
                     }
@@ -188,18 +184,18 @@ namespace UnionMallSync.Galsatia
             List<ZouGalsatiaItemColr> list = new List<ZouGalsatiaItemColr>();
             foreach (ZXITEM zxitem in param)
             {
-                bool flag = false;
+                bool found = false;
                 string colrId = zxitem.colrId;
                 string itemColor = zxitem.itemColor;
-                foreach (ZouGalsatiaItemColr colr2 in list)
+                foreach (ZouGalsatiaItemColr colr in list)
                 {
-                    if (colr2.ItemColorID == colrId)
+                    if (colr.ItemColorID == colrId)
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!found)
                 {
                     ZouGalsatiaItemColr item = new ZouGalsatiaItemColr {
                         ItemColorID = colrId,
@@ -225,7 +221,6 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         public string ConvertSize(string size)
         {
-            string str = string.Empty;
             switch (size)
             {
                 case "加小码":
@@ -257,7 +252,6 @@ namespace UnionMallSync.Galsatia
         {
             string galsatiaProduct = Settings.Default.GalsatiaProduct;
             string pathName = string.Empty;
-            string htmlDescCache = string.Empty;
             galsatiaProduct = galsatiaProduct + styleID;
             if (!Directory.Exists(galsatiaProduct))
             {
@@ -266,25 +260,22 @@ namespace UnionMallSync.Galsatia
             pathName = galsatiaProduct + @"\" + styleID + ".html";
             try
             {
-                StreamWriter writer = null;
-                writer = new StreamWriter(pathName, false, System.Text.Encoding.Unicode);
+                StreamWriter writer = new StreamWriter(pathName, false, System.Text.Encoding.Unicode);
                 string styleDesc = UMProductBLL.Instance.GetStyleDesc(styleID);
                 string styleDefaultColr = UMProductBLL.Instance.GetStyleDefaultColr(styleID);
-                string str5 = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, styleDesc);
-                str5 = str5.Replace("\"", "'");
-                htmlDescCache = str5;
-                writer.WriteLine(htmlDescCache);
+                string htmlDesc = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, styleDesc);
+                htmlDesc = htmlDesc.Replace("\"", "'");
+                writer.WriteLine(htmlDesc);
                 // The file is closed before the converter reads it back.
                 writer.Dispose();
                 writer.Close();
-                string input = pathName;
                 string filename = galsatiaProduct + @"\" + styleID + ".jpg";
-                HtmlConvertImg img = new HtmlConvertImg(input, 0, 0, 0, 0);
-                System.Drawing.Bitmap bitmap = img.GetBitmap();
+                HtmlConvertImg converter = new HtmlConvertImg(pathName, 0, 0, 0, 0);
+                System.Drawing.Bitmap bitmap = converter.GetBitmap();
                 // Crops 700 pixels wide (0x2bc), starting 10 pixels from the left edge, at full
                 // height.
-                System.Drawing.Bitmap image = Tools.KiCut(bitmap, 10, 0, 0x2bc, bitmap.Height);
-                image.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                System.Drawing.Bitmap cropped = Tools.KiCut(bitmap, 10, 0, 0x2bc, bitmap.Height);
+                cropped.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
             }
             catch
             {
