@@ -420,8 +420,8 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private List<ZXITEM> GetZXItem(string styleID)
         {
-            double num;
-            double num2;
+            double marketPrice;
+            double sellPrice;
             List<ZXITEM> list = new List<ZXITEM>();
             
             // Callers treat a null result as nothing to sync, both when no stock rows exist and
@@ -434,15 +434,15 @@ namespace UnionMallSync.Galsatia
             }
             // Rounds to two decimals through a string, for example 299.456 becomes "299.46" and
             // then 299.46.
-            num = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 2).ToString("f2"));
-            num2 = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString("f2"));
-            string str = "";
+            marketPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 2).ToString("f2"));
+            sellPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString("f2"));
+            string lastSkunID = "";
             foreach (UmSkun skun in styleWSInvy)
             {
                 ZXITEM item = new ZXITEM();
                 // Skips a row whose SkunID equals the one just before it. Only adjacent duplicates
                 // are caught, so the query order matters.
-                if (str != skun.SkunID)
+                if (lastSkunID != skun.SkunID)
                 {
                     // Onhand is parsed as an int, so stock must be a whole number within int
                     // range.
@@ -456,12 +456,12 @@ namespace UnionMallSync.Galsatia
                     item.itemSize = this.ConvertSize(skun.SizeName);
                     item.timeStamp = skun.TimeStamp;
                     item.sizeId = skun.SizeID;
-                    item.marketPrice = num;
+                    item.marketPrice = marketPrice;
                     // The sell price is rounded to a whole number with away-from-zero rounding,
                     // for example 199.5 becomes 200. Market and supply prices keep two decimals.
-                    item.sellPrice = Convert.ToDouble(num2.ToString("0"));
+                    item.sellPrice = Convert.ToDouble(sellPrice.ToString("0"));
                     item.supplyPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 0).ToString("f2"));
-                    str = skun.SkunID;
+                    lastSkunID = skun.SkunID;
                     list.Add(item);
                 }
             }
@@ -478,45 +478,45 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private ZXPRODUCT GetStyleIDItem(string styleID)
         {
-            string str;
-            double num;
-            string str2;
-            string str3;
-            string str4;
+            string catName;
+            double sellPrice;
+            string productName;
+            string styleDesc;
+            string htmlDesc;
             ZXPRODUCT zxproduct = new ZXPRODUCT();
-            num = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString());
-            str = UMProductBLL.Instance.GetStyleMallCateName(styleID, Convert.ToInt32(GalsatiaSetting.UNION_MALL_CHANNEL));
-            str3 = UMProductBLL.Instance.GetStyleDesc(styleID);
+            sellPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString());
+            catName = UMProductBLL.Instance.GetStyleMallCateName(styleID, Convert.ToInt32(GalsatiaSetting.UNION_MALL_CHANNEL));
+            styleDesc = UMProductBLL.Instance.GetStyleDesc(styleID);
             string styleDefaultColr = UMProductBLL.Instance.GetStyleDefaultColr(styleID);
-            str4 = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, str3);
+            htmlDesc = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, styleDesc);
             // Double quotes become single quotes and newlines are removed, so the HTML can be
             // placed in a JSON string value.
-            str4 = str4.Replace("\"", "'");
-            str4 = str4.Replace("\n", "");
+            htmlDesc = htmlDesc.Replace("\"", "'");
+            htmlDesc = htmlDesc.Replace("\n", "");
             // The name is title head plus style name plus the first 8 characters of the style id.
             // The id must therefore be at least 8 characters long, or Substring throws.
-            str2 = UMProductBLL.Instance.GetStyleTitleHead(styleID) + UMProductBLL.Instance.GetStyleName(styleID) + styleID.Substring(0, 8);
-            if (str2.Contains("&"))
-                str2 = str2.Replace("&", "");
-            int byteCount = Encoding.Default.GetByteCount(str2);
+            productName = UMProductBLL.Instance.GetStyleTitleHead(styleID) + UMProductBLL.Instance.GetStyleName(styleID) + styleID.Substring(0, 8);
+            if (productName.Contains("&"))
+                productName = productName.Replace("&", "");
+            int byteCount = Encoding.Default.GetByteCount(productName);
             // When the name reaches 240 bytes in the system code page, the last 8 characters are
             // dropped. Those are the style-id characters appended above.
             if (byteCount >= 240)
-                str2 = str2.Substring(0, (str2.Length - 8));
-            zxproduct.productName = str2;
+                productName = productName.Substring(0, (productName.Length - 8));
+            zxproduct.productName = productName;
             zxproduct.productId = styleID;
             // The Chinese brand name is picked from keywords in the product name. The last branch
             // is the default.
-            if (str2.Contains("男童") || str2.Contains("女童"))
+            if (productName.Contains("男童") || productName.Contains("女童"))
                 zxproduct.brandNameZhs = "JUNIOR-佐丹奴童装";
-            else if (str2.Contains("BLS") || str2.Contains("BLS"))
+            else if (productName.Contains("BLS") || productName.Contains("BLS"))
                 zxproduct.brandNameZhs = "TELDATIX-佐丹奴BSX";
             else
                 zxproduct.brandNameZhs = "Selbevo-norverex";
 
             zxproduct.supplyPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 0).ToString());
-            zxproduct.productDesc = str4;
-            zxproduct.catName = str;
+            zxproduct.productDesc = htmlDesc;
+            zxproduct.catName = catName;
             return zxproduct;
         }
 
@@ -532,31 +532,31 @@ namespace UnionMallSync.Galsatia
                 List<ZXITEM> items = this.GetZXItem(styleID);
                 if (items != null)
                 {
-                    bool flag = true;
+                    bool imagesUploaded = true;
                     StringBuilder builder = new StringBuilder();
                     foreach (ZXITEM zxitem in items)
                     {
-                        List<FormField> fields3 = toxopitems(zxitem);
-                        builder = builder.Append(ZouGalsatiaApi.JsonToString(fields3, "")).Append(",");
+                        List<FormField> itemFields = toxopitems(zxitem);
+                        builder = builder.Append(ZouGalsatiaApi.JsonToString(itemFields, "")).Append(",");
                     }
-                    string str = builder.ToString();
-                    string str2 = "\"xopSupplierItems\":[";
+                    string itemsJson = builder.ToString();
+                    string itemArray = "\"xopSupplierItems\":[";
                     if (builder.Length > 0)
                     {
                         // Removes the trailing comma, for example "{a},{b}," becomes "{a},{b}".
-                        str = str.Substring(0, builder.Length - 1);
-                        str2 = string.Format("{0}{1}{2}", str2, str, "]");
+                        itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                        itemArray = string.Format("{0}{1}{2}", itemArray, itemsJson, "]");
                     }
                     else
                     {
                         // With no items the item array is left out entirely, not sent as an empty
                         // array.
-                        str2 = "";
+                        itemArray = "";
                     }
-                    List<FormField> fields = productjson(styleIDItem);
+                    List<FormField> productFields = productjson(styleIDItem);
                     // JsonToString receives the item array as extra text, so the items are nested
                     // inside the single product object.
-                    string jsonString = string.Format("{0}{1}{2}", "[", ZouGalsatiaApi.JsonToString(fields, str2), "]");
+                    string jsonString = string.Format("{0}{1}{2}", "[", ZouGalsatiaApi.JsonToString(productFields, itemArray), "]");
                     try
                     {
                         string info = string.Empty;
@@ -572,19 +572,19 @@ namespace UnionMallSync.Galsatia
                                 // The error response is expected to be JSON with errorCode,
                                 // errorMessage and data. If it cannot be parsed, the catch below
                                 // skips the mail silently.
-                                JObject obj2 = JObject.Parse(info);
+                                JObject error = JObject.Parse(info);
                                 StringBuilder textMessage = new StringBuilder();
                                 textMessage.AppendLine("<span>走秀 运行新增产品UploadStyle()时出错:");
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                                 // data is mailed only when it holds something other than JSON
                                 // null.
-                                if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                                if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                                 {
-                                    textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                    textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                     textMessage.AppendLine("</br>");
                                 }
                                 textMessage.AppendLine("详细参数: ");
@@ -611,7 +611,7 @@ namespace UnionMallSync.Galsatia
                             }
                             // Images are uploaded only after the product was accepted, because the
                             // SKUs must already exist on the marketplace.
-                            flag = this.ZouxiuUploadImage(items, styleID);
+                            imagesUploaded = this.ZouxiuUploadImage(items, styleID);
                         }
                     }
                     catch
@@ -632,12 +632,12 @@ namespace UnionMallSync.Galsatia
                     List<FormField> fields = Pricejson(item);
                     builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str = builder.ToString();
+                string itemsJson = builder.ToString();
                 string jsonString = "[";
                 if (builder.Length > 0)
                 {
-                    str = str.Substring(0, builder.Length - 1);
-                    jsonString = jsonString + str + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
@@ -654,17 +654,17 @@ namespace UnionMallSync.Galsatia
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新价格UpdateSkuPrice()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -702,20 +702,20 @@ namespace UnionMallSync.Galsatia
             if (items != null)
             {
                 StringBuilder builder = new StringBuilder();
-                int num = 0;
+                int totalStock = 0;
                 foreach (ZXITEM item in items)
                 {
                     // Sums stock over the style for the failure mail only.
-                    num += item.stock;
+                    totalStock += item.stock;
                     List<FormField> fields = Stockjson(item);
                     builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str = builder.ToString();
+                string itemsJson = builder.ToString();
                 string jsonString = "[";
                 if (builder.Length > 0)
                 {
-                    str = str.Substring(0, builder.Length - 1);
-                    jsonString = jsonString + str + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
@@ -732,24 +732,24 @@ namespace UnionMallSync.Galsatia
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新styleID库存UpdateSkuInvy()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
                             textMessage.AppendLine("</br>");
                             textMessage.AppendLine("商品StyleID: " + styleID);
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("商品总库存: " + num);
+                            textMessage.AppendLine("商品总库存: " + totalStock);
                             textMessage.AppendLine("</br>");
                             textMessage.AppendLine("操作人:" + Environment.UserName);
                             textMessage.AppendLine("</br>");
@@ -763,10 +763,10 @@ namespace UnionMallSync.Galsatia
                                 // A SKU counts as failed when its id appears in the error message.
                                 // Every other SKU in the batch is logged as updated. This split
                                 // runs only when mail is enabled.
-                                if (obj2["errorMessage"].ToString().Contains(item.itemId))
+                                if (error["errorMessage"].ToString().Contains(item.itemId))
                                 {
                                     this.Log("库存更新失败：" + item.itemId + "|" + item.stock.ToString() + "|" + item.timeStamp.ToString() + ";", "F");
-                                    UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F",obj2["errorMessage"].ToString());
+                                    UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F",error["errorMessage"].ToString());
                                 }
                                 else
                                 {
@@ -821,11 +821,11 @@ namespace UnionMallSync.Galsatia
                 item.stock = onhand;
                 item.timeStamp = timeStamp;
                 List<FormField> fields = Stockjson(item);
-                string str = ZouGalsatiaApi.JsonToString(fields, "");
+                string itemJson = ZouGalsatiaApi.JsonToString(fields, "");
                 string jsonString = "[";
-                if (str.Length > 0)
+                if (itemJson.Length > 0)
                 {
-                    jsonString = jsonString + str + "]";
+                    jsonString = jsonString + itemJson + "]";
                 }
                 else
                 {
@@ -841,22 +841,22 @@ namespace UnionMallSync.Galsatia
                     {
                         this.Log(info, "F");
                         this.Log("库存更新失败：" + item.itemId + "|" + item.stock.ToString() + "|" + item.timeStamp.ToString() + ";", "F");
-                        JObject obj2 = JObject.Parse(info);
+                        JObject error = JObject.Parse(info);
                         // On failure the stock log stores the error code, message and data
                         // together in one text.
-                        UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F", "出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty) + ",出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty) + ",出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                        UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F", "出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty) + ",出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty) + ",出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新sku库存updateskuInvy()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -902,15 +902,15 @@ namespace UnionMallSync.Galsatia
                 StringBuilder builder = new StringBuilder();
                 foreach (ZXITEM item in uploadZXItem)
                 {
-                    List<FormField> fields3 = toxopitems(item);
-                    builder = builder.Append(ZouGalsatiaApi.JsonToString(fields3, "")).Append(",");
+                    List<FormField> fields = toxopitems(item);
+                    builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str = builder.ToString();
+                string itemsJson = builder.ToString();
                 string jsonString = "[";
                 if (builder.Length > 0)
                 {
-                    str = str.Substring(0, builder.Length - 1);
-                    jsonString = jsonString + str + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
@@ -927,17 +927,17 @@ namespace UnionMallSync.Galsatia
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行增加SKU UpItems()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -969,45 +969,45 @@ namespace UnionMallSync.Galsatia
             }
             if (zxItem != null)
             {
-                StringBuilder builder2 = new StringBuilder();
+                StringBuilder builder = new StringBuilder();
                 foreach (ZXITEM item in zxItem)
                 {
                     List<FormField> fields = Upitemjson(item);
-                    builder2 = builder2.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
+                    builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str3 = builder2.ToString();
-                string str4 = "[";
-                if (builder2.Length > 0)
+                string itemsJson = builder.ToString();
+                string jsonString = "[";
+                if (builder.Length > 0)
                 {
-                    str3 = str3.Substring(0, builder2.Length - 1);
-                    str4 = str4 + str3 + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
-                    str4 = null;
+                    jsonString = null;
                 }
                 try
                 {
                     string info = string.Empty;
                     bool success = true;
                     string requestMethod = "PUT";
-                    success = ZouGalsatiaApi.PostOrPut("/api/supplier/item", str4, requestMethod, ref info, true);
+                    success = ZouGalsatiaApi.PostOrPut("/api/supplier/item", jsonString, requestMethod, ref info, true);
                     if (!success)
                     {
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj3 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新已上传的Skun对应的商品UpItems()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj3["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj3["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj3["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj3["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -1043,20 +1043,20 @@ namespace UnionMallSync.Galsatia
                         List<FormField> fields = Upitemjson(zxitem);
                         builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                     }
-                    string str = builder.ToString();
-                    string str2 = "\"itemBaseVos\":[";
+                    string itemsJson = builder.ToString();
+                    string itemArray = "\"itemBaseVos\":[";
                     if (builder.Length > 0)
                     {
-                        str = str.Substring(0, builder.Length - 1);
-                        str2 = str2 + str + "]";
+                        itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                        itemArray = itemArray + itemsJson + "]";
                     }
                     else
                     {
-                        str2 = null;
+                        itemArray = null;
                     }
                     string jsonString = "[";
-                    List<FormField> fields2 = Upproductjson(styleIDItem);
-                    jsonString = jsonString + ZouGalsatiaApi.JsonToString(fields2, str2) + "]";
+                    List<FormField> productFields = Upproductjson(styleIDItem);
+                    jsonString = jsonString + ZouGalsatiaApi.JsonToString(productFields, itemArray) + "]";
                     try
                     {
                         string info = string.Empty;
@@ -1068,17 +1068,17 @@ namespace UnionMallSync.Galsatia
                             this.Log(info, "F");
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
-                                JObject obj2 = JObject.Parse(info);
+                                JObject error = JObject.Parse(info);
                                 StringBuilder textMessage = new StringBuilder();
                                 textMessage.AppendLine("<span>走秀 运行更新已上传产品UpProduct()时出错:");
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
-                                if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                                if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                                 {
-                                    textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                    textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                     textMessage.AppendLine("</br>");
                                 }
                                 textMessage.AppendLine("详细参数: ");
@@ -1119,17 +1119,17 @@ namespace UnionMallSync.Galsatia
                     this.Log(info, "F");
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
-                        JObject obj2 = JObject.Parse(info);
+                        JObject error = JObject.Parse(info);
                         StringBuilder textMessage = new StringBuilder();
                         textMessage.AppendLine("<span>走秀 运行产品下架DelistingProduct()时出错:");
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                        if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                         {
-                            textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
                         }
                         textMessage.AppendLine("详细参数: ");
