@@ -1200,97 +1200,96 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private bool ZouxiuUploadImage(List<ZXITEM> param, string styleID)
         {
-            string str = @"\\fileserver.example\productphoto\" + styleID;
-            string info = string.Empty;
+            string folder = @"\\fileserver.example\productphoto\" + styleID;
+            string pattern = string.Empty;
             bool success = true;
             // Returns false without any upload when the style has no photo folder on the share.
-            if (Directory.Exists(str))
+            if (Directory.Exists(folder))
             {
-                List<ZouGalsatiaItemPicture> list = new List<ZouGalsatiaItemPicture>();
+                List<ZouGalsatiaItemPicture> pictures = new List<ZouGalsatiaItemPicture>();
                 try
                 {
-                    List<ZouGalsatiaItemColr> list2 = this.sumonhandColrs(param);
+                    List<ZouGalsatiaItemColr> colrs = this.sumonhandColrs(param);
                     // All style folders live under /SELBEVO on the FTP server. The style folder is
                     // created here if it is missing.
                     GalsatiaFtp ftp = new GalsatiaFtp("/SELBEVO");
-                    bool flag2 = ftp.DirectoryExist(styleID);
-                    if (!flag2)
+                    bool ftpFolderExisted = ftp.DirectoryExist(styleID);
+                    if (!ftpFolderExisted)
                     {
                         ftp.MakeDir(styleID);
                     }
-                    GalsatiaFtp ftp2 = new GalsatiaFtp("/SELBEVO/" + styleID);
-                    foreach (ZouGalsatiaItemColr colr in list2)
+                    GalsatiaFtp styleFtp = new GalsatiaFtp("/SELBEVO/" + styleID);
+                    foreach (ZouGalsatiaItemColr colr in colrs)
                     {
                         string colrId = colr.ItemColorID;
                         // The pattern is "<colourId>_*_1000_1000.jpg", which matches only the
                         // 1000x1000 files of that colour.
-                        info = string.Format("{0}{1}{2}{3}", new object[] { colr.ItemColorID, "_*_", "", "1000_1000.jpg" });
-                        string[] files = Directory.GetFiles(str, info);
+                        pattern = string.Format("{0}{1}{2}{3}", colr.ItemColorID, "_*_", "", "1000_1000.jpg");
+                        string[] files = Directory.GetFiles(folder, pattern);
                         foreach (ZXITEM itm in param) {
 
                             if (itm.colrId != colrId)
                             {
                                 continue;
                             }
-                            int num = 0;
-                            int num2 = 0;
-                            foreach (string str3 in files)
+                            int mainFound = 0;
+                            int taken = 0;
+                            foreach (string file in files)
                             {
-                                // num2 > 4 caps each SKU at 5 pictures, the same cap used by the
+                                // taken > 4 caps each SKU at 5 pictures, the same cap used by the
                                 // other upload paths.
-                                if (num2 > 4)
+                                if (taken > 4)
                                 {
                                     break;
                                 }
                                 ZouGalsatiaItemPicture item = new ZouGalsatiaItemPicture();
-                                FileInfo info2 = new FileInfo(str3);
-                                bool flag3 = true;
+                                FileInfo fileInfo = new FileInfo(file);
+                                bool uploaded = true;
                                 // When the style folder already existed on FTP, a file is uploaded
                                 // only if it is not there yet. A folder created just now is empty,
                                 // so every file is uploaded.
-                                if (flag2)
+                                if (ftpFolderExisted)
                                 {
-                                    bool flag4 = ftp2.FileExist(info2.Name);
-                                    if (!flag4)
+                                    if (!styleFtp.FileExist(fileInfo.Name))
                                     {
-                                        flag3 = ftp2.Upload(info2.FullName, info2.Length);
+                                        uploaded = styleFtp.Upload(fileInfo.FullName, fileInfo.Length);
                                     }
                                 }
                                 else
                                 {
-                                    flag3 = ftp2.Upload(info2.FullName, info2.Length);
+                                    uploaded = styleFtp.Upload(fileInfo.FullName, fileInfo.Length);
                                 }
                                 // A file that failed to upload is left out of the url list, so no
                                 // link is sent for it.
-                                if (!flag3)
+                                if (!uploaded)
                                 {
                                     continue;
                                 }
                                 item.itemId = itm.itemId;
-                                item.imageurl = info2.FullName.Replace(@"\\fileserver.example\productphoto\", @"/SELBEVO/");
+                                item.imageurl = fileInfo.FullName.Replace(@"\\fileserver.example\productphoto\", @"/SELBEVO/");
                                 item.imageurl = item.imageurl.Replace(@"\", "/");
-                                if (info2.Name.Contains("_1_2_1_"))
+                                if (fileInfo.Name.Contains("_1_2_1_"))
                                 {
                                     item.imageType = "1";
-                                    num = 1;
+                                    mainFound = 1;
                                 }
                                 else
                                 {
                                     item.imageType = "0";
                                 }
-                                list.Add(item);
-                                num2++;
+                                pictures.Add(item);
+                                taken++;
                             }
                             // If files were taken but none matched "_1_2_1_", the first picture of
                             // this SKU whose url contains "<colour>_1_2_" is promoted to main
                             // image. This way the SKU still gets one main image.
-                            if (((num2 != 0) && (num == 0)) && (list.Count > 0))
+                            if (((taken != 0) && (mainFound == 0)) && (pictures.Count > 0))
                             {
-                                foreach (ZouGalsatiaItemPicture picture3 in list)
+                                foreach (ZouGalsatiaItemPicture picture in pictures)
                                 {
-                                    if ((picture3.itemId == itm.itemId) && picture3.imageurl.Contains(colrId + "_1_2_"))
+                                    if ((picture.itemId == itm.itemId) && picture.imageurl.Contains(colrId + "_1_2_"))
                                     {
-                                        picture3.imageType = "1";
+                                        picture.imageType = "1";
                                         break;
                                     }
                                 }
@@ -1299,44 +1298,44 @@ namespace UnionMallSync.Galsatia
                         
                     }
                     StringBuilder builder = new StringBuilder();
-                    foreach (ZouGalsatiaItemPicture picture in list)
+                    foreach (ZouGalsatiaItemPicture picture in pictures)
                     {
                         List<FormField> fields = imgjson(picture);
                         builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                     }
-                    string str4 = builder.ToString();
+                    string picturesJson = builder.ToString();
                     string jsonString = string.Empty;
-                    if (str4.Length > 0)
+                    if (picturesJson.Length > 0)
                     {
-                        str4 = str4.Substring(0, str4.Length - 1);
-                        jsonString = string.Format("{0}{1}{2}", "[", str4, "]");
+                        picturesJson = picturesJson.Substring(0, picturesJson.Length - 1);
+                        jsonString = string.Format("{0}{1}{2}", "[", picturesJson, "]");
                     }
                     else
                     {
                         jsonString = null;
                     }
-                    string str6 = string.Empty;
-                    bool flag5 = true;
+                    string info = string.Empty;
+                    bool accepted = true;
                     string requestMethod = "PUT";
                     // All pictures of all SKUs are sent in one PUT. An empty list sends a null
                     // body.
-                    flag5 = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref str6, true);
-                    if (!flag5)
+                    accepted = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref info, true);
+                    if (!accepted)
                     {
-                        this.Log(str6, "F");
+                        this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(str6);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行批量上图ZouxiuUploadImage()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -1370,25 +1369,25 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private bool ZouxiuUploadImage2(List<ZXITEM> param, string styleID)
         {
-            string str = @"\\fileserver.example\productphoto\" + styleID;
-            string info = string.Empty;
+            string folder = @"\\fileserver.example\productphoto\" + styleID;
+            string pattern = string.Empty;
             bool success = true;
             try
             {
-                List<ZouGalsatiaItemColr> list = this.sumonhandColrs(param);
-                List<UpImgErr> list2 = new List<UpImgErr>();
-                string str3 = string.Empty;
-                JObject obj3 = new JObject();
-                foreach (ZouGalsatiaItemColr colr in list)
+                List<ZouGalsatiaItemColr> colrs = this.sumonhandColrs(param);
+                List<UpImgErr> failures = new List<UpImgErr>();
+                string lastError = string.Empty;
+                JObject error = new JObject();
+                foreach (ZouGalsatiaItemColr colr in colrs)
                 {
                     string colrId = colr.ItemColorID;
-                    info = colrId + "_*_" + "1000_1000.jpg";
+                    pattern = colrId + "_*_" + "1000_1000.jpg";
                     // A missing style folder stops the colour loop, and no failure is recorded.
-                    if (!Directory.Exists(str))
+                    if (!Directory.Exists(folder))
                     {
                         break;
                     }
-                    string[] files = Directory.GetFiles(str, info);
+                    string[] files = Directory.GetFiles(folder, pattern);
                     foreach (ZXITEM item in param)
                     {
                         if (item.colrId != colrId)
@@ -1396,22 +1395,22 @@ namespace UnionMallSync.Galsatia
                             continue;
                         }
                         UpImgErr err = new UpImgErr();
-                        int num = 0;
-                        int num2 = 0;
-                        foreach (string str5 in files)
+                        int mainFound = 0;
+                        int taken = 0;
+                        foreach (string file in files)
                         {
                             try
                             {
-                                if (num2 >= 5)
+                                if (taken >= 5)
                                 {
                                     break;
                                 }
-                                FileInfo info2 = new FileInfo(str5);
-                                ProductImage image = new ProductImage(info2.FullName);
-                                if (info2.Name.Contains("_1_2_1_"))
+                                FileInfo fileInfo = new FileInfo(file);
+                                ProductImage image = new ProductImage(fileInfo.FullName);
+                                if (fileInfo.Name.Contains("_1_2_1_"))
                                 {
                                     image.imageType = "1";
-                                    num = 1;
+                                    mainFound = 1;
                                 }
                                 else
                                 {
@@ -1420,71 +1419,71 @@ namespace UnionMallSync.Galsatia
                                 // The images are appended to the SKU's own imageList.
                                 // Uploadimgjson below indexes into this list.
                                 item.imageList.Add(image);
-                                num2++;
+                                taken++;
                             }
                             catch
                             {
                             }
                         }
-                        if ((num2 != 0) && (num == 0))
+                        if ((taken != 0) && (mainFound == 0))
                         {
-                            foreach (ProductImage image2 in item.imageList)
+                            foreach (ProductImage image in item.imageList)
                             {
-                                if (image2.ImagePath.Contains(colrId + "_1_2_"))
+                                if (image.ImagePath.Contains(colrId + "_1_2_"))
                                 {
-                                    image2.imageType = "1";
+                                    image.imageType = "1";
                                     break;
                                 }
                             }
                         }
-                        int num3 = 0;
-                        bool flag2 = false;
+                        int done = 0;
+                        bool failed = false;
                         for (int i = 0; i < item.imageList.Count; i++)
                         {
                             List<FormField> fields = Uploadimgjson(item, i);
-                            string info4 = string.Empty;
-                            bool flag3 = true;
-                            flag3 = ZouGalsatiaApi.PostImage2(fields, ref info4, true);
+                            string info = string.Empty;
+                            bool posted = true;
+                            posted = ZouGalsatiaApi.PostImage2(fields, ref info, true);
                             // Only the first failure of each SKU is recorded, and the response it
                             // carries is the one mailed.
-                            if (!flag3 && !flag2)
+                            if (!posted && !failed)
                             {
-                                flag2 = true;
-                                str3 = info4;
+                                failed = true;
+                                lastError = info;
                                 err.ItemID = item.itemId;
                                 err.ItemColorID = item.colrId;
                             }
                             else
                             {
-                                num3++;
+                                done++;
                             }
                         }
-                        if (flag2)
+                        if (failed)
                         {
-                            err.Donenum = num3;
-                            err.failnum = item.imageList.Count - num3;
-                            list2.Add(err);
+                            err.Donenum = done;
+                            err.failnum = item.imageList.Count - done;
+                            failures.Add(err);
                         }
                     }
                 }
-                if (list2.Count > 0)
+                if (failures.Count > 0)
                 {
-                    this.Log(str3, "F");
+                    this.Log(lastError, "F");
                     // Only the response of the last recorded failure is parsed and mailed. The
                     // per-SKU counts are listed below it.
-                    obj3 = JObject.Parse(str3);
+                    error = JObject.Parse(lastError);
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder textMessage = new StringBuilder();
                         textMessage.AppendLine("<span>走秀 运行单独上图ZouxiuUploadImage2()时出错:");
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错码:" + obj3["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错原因:" + obj3["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        if (obj3["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                        if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                         {
-                            textMessage.AppendLine("出错信息:" + obj3["data"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
                         }
                         textMessage.AppendLine("详细参数: ");
@@ -1498,9 +1497,9 @@ namespace UnionMallSync.Galsatia
                         textMessage.AppendLine("</br>");
                         textMessage.AppendLine("详细出错的SKU: ");
                         textMessage.AppendLine("</br>");
-                        foreach (UpImgErr err2 in list2)
+                        foreach (UpImgErr failure in failures)
                         {
-                            textMessage.AppendLine(string.Concat(new object[] { "Sku: ", err2.ItemID, " ;颜色ID: ", err2.ItemColorID, " ;成功上传图片数: ", err2.Donenum, " ;未上传图片数: ", err2.failnum }));
+                            textMessage.AppendLine(string.Concat("Sku: ", failure.ItemID, " ;颜色ID: ", failure.ItemColorID, " ;成功上传图片数: ", failure.Donenum, " ;未上传图片数: ", failure.failnum));
                         }
                         textMessage.AppendLine("</br>");
                         textMessage.AppendLine("</span>");
@@ -1523,27 +1522,26 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private bool ZouxiuUploadImage3(List<ZXITEM> param, string styleID)
         {
-            string str = @"\\fileserver.example\productphoto\" + styleID;
-            string path;
+            string folder = @"\\fileserver.example\productphoto\" + styleID;
+            string pattern;
             bool success = true;
             try
             {
-                bool flag2;
-                List<ZouGalsatiaItemPicture> list = new List<ZouGalsatiaItemPicture>();
-                List<ZouGalsatiaItemColr> list2 = this.sumonhandColrs(param);
-                List<ItemImgDone> list3 = new List<ItemImgDone>();
-                JObject obj3 = new JObject();
-                foreach (ZouGalsatiaItemColr colr in list2)
+                bool colrDone;
+                List<ZouGalsatiaItemColr> colrs = this.sumonhandColrs(param);
+                List<ItemImgDone> doneItems = new List<ItemImgDone>();
+                JObject error = new JObject();
+                foreach (ZouGalsatiaItemColr colr in colrs)
                 {
-                    path = colr.ItemColorID + "_*_" + "1000_1000.jpg";
+                    pattern = colr.ItemColorID + "_*_" + "1000_1000.jpg";
 
-                    if (!Directory.Exists(str))
+                    if (!Directory.Exists(folder))
                     {
                         break;
                     }
-                    string[] files = Directory.GetFiles(str, path);
-                    string str3 = string.Empty;
-                    flag2 = false;
+                    string[] files = Directory.GetFiles(folder, pattern);
+                    string lastError = string.Empty;
+                    colrDone = false;
                     foreach (ZXITEM itm in param)
                     {
                         if (itm.colrId != colr.ItemColorID)
@@ -1551,34 +1549,34 @@ namespace UnionMallSync.Galsatia
                             continue;
                         }
                         ItemImgDone item = new ItemImgDone();
-                        int num = 0;
-                        int num2 = 0;
-                        int num3 = 0;
-                        foreach (string str4 in files)
+                        int uploaded = 0;
+                        int mainFound = 0;
+                        int taken = 0;
+                        foreach (string file in files)
                         {
                             // At most 5 files per SKU are taken, in the order Directory.GetFiles
                             // returns them.
-                            if (num3 >= 5)
+                            if (taken >= 5)
                             {
                                 break;
                             }
-                            FileInfo info = new FileInfo(str4);
-                            ProductImage image = new ProductImage(info.FullName);
+                            FileInfo fileInfo = new FileInfo(file);
+                            ProductImage image = new ProductImage(fileInfo.FullName);
                             // A file whose name contains "_1_2_1_" is the main image (type "1").
                             // All others are gallery images (type "0").
-                            if (info.FullName.Contains("_1_2_1_"))
+                            if (fileInfo.FullName.Contains("_1_2_1_"))
                             {
                                 image.imageType = "1";
-                                num2 = 1;
+                                mainFound = 1;
                             }
                             else
                             {
                                 image.imageType = "0";
                             }
                             itm.imageList.Add(image);
-                            num3++;
+                            taken++;
                         }
-                        if ((num3 != 0) && (num2 == 0))
+                        if ((taken != 0) && (mainFound == 0))
                         {
                             foreach (ProductImage picture in itm.imageList)
                             {
@@ -1589,60 +1587,60 @@ namespace UnionMallSync.Galsatia
                                 }
                             }
                         }
-                        int num4 = 0;
+                        int mainUploaded = 0;
                         for (int i = 0; i < itm.imageList.Count; i++)
                         {
                             List<FormField> fields = Uploadimgjson(itm, i);
-                            string info3 = string.Empty;
-                            bool flag3 = true;
-                            flag3 = ZouGalsatiaApi.PostImage2(fields, ref info3, true);
-                            if (flag3)
+                            string info = string.Empty;
+                            bool posted = true;
+                            posted = ZouGalsatiaApi.PostImage2(fields, ref info, true);
+                            if (posted)
                             {
-                                num++;
+                                uploaded++;
                                 // Only images that uploaded successfully are kept for linking to
                                 // sibling SKUs.
                                 item.imageList.Add(itm.imageList[i]);
                                 if (itm.imageList[i].imageType == "1")
                                 {
-                                    num4++;
+                                    mainUploaded++;
                                 }
                             }
                             else
                             {
-                                str3 = info3;
+                                lastError = info;
                             }
                         }
                         // Takes the first SKU of a colour whose uploads all succeeded, or whose
                         // main image succeeded. Only that SKU keeps the uploaded files. The break
                         // means the other SKUs of that colour upload nothing themselves and are
                         // linked later in MatchImageUrl.
-                        if (num == itm.imageList.Count || num4 > 0)
+                        if (uploaded == itm.imageList.Count || mainUploaded > 0)
                         {
                             item.itemId = itm.itemId;
                             item.itemColorId = itm.colrId;
-                            list3.Add(item);
-                            flag2 = true;
+                            doneItems.Add(item);
+                            colrDone = true;
                             break;
                         }
                     }
                     // Mails only when no SKU of this colour succeeded. It reports the last failing
                     // response for that colour.
-                    if (!string.IsNullOrEmpty(str3) && !flag2)
+                    if (!string.IsNullOrEmpty(lastError) && !colrDone)
                     {
-                        this.Log(str3, "F");
-                        obj3 = JObject.Parse(str3);
+                        this.Log(lastError, "F");
+                        error = JObject.Parse(lastError);
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行ZouxiuUploadImage3()中的单独上图功能时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj3["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj3["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj3["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj3["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -1663,9 +1661,9 @@ namespace UnionMallSync.Galsatia
 
                 // Linking runs only when at least one colour found a SKU whose upload counts as
                 // done.
-                if (list3.Count != 0) {
+                if (doneItems.Count != 0) {
 
-                    MatchImageUrl(list3,param,styleID);
+                    MatchImageUrl(doneItems,param,styleID);
                 }
             }
             catch
@@ -1683,7 +1681,7 @@ namespace UnionMallSync.Galsatia
         private bool MatchImageUrl(List<ItemImgDone> UploadImgs,List<ZXITEM> param, string styleID)
         {
             bool success = true;
-            List<ZouGalsatiaItemPicture> list = new List<ZouGalsatiaItemPicture>();
+            List<ZouGalsatiaItemPicture> pictures = new List<ZouGalsatiaItemPicture>();
             
             foreach (ItemImgDone item in UploadImgs)
             {
@@ -1691,25 +1689,25 @@ namespace UnionMallSync.Galsatia
                 GalsatiaFtp ftp = new GalsatiaFtp("/" + item.itemId);
                 // An empty result means the uploaded SKU's folder gives no file name, so that
                 // colour gets no links at all.
-                string str2 = ftp.FileExist2();
-                if (string.IsNullOrEmpty(str2))
+                string mainFileName = ftp.FileExist2();
+                if (string.IsNullOrEmpty(mainFileName))
                 {
                     continue;
                 }
 
-                foreach (ZXITEM item2 in param)
+                foreach (ZXITEM sibling in param)
                 {
 
                     // Links images only to other SKUs of the same colour. The SKU that uploaded
                     // the files is skipped because it already has them.
-                    if (item2.colrId != item.itemColorId || item2.itemId==item.itemId)
+                    if (sibling.colrId != item.itemColorId || sibling.itemId==item.itemId)
                     {
                         continue;
                     }
                     foreach (ProductImage image in item.imageList)
                     {
                         ZouGalsatiaItemPicture picture = new ZouGalsatiaItemPicture();
-                        picture.itemId = item2.itemId;
+                        picture.itemId = sibling.itemId;
                         if (image.imageType == "0")
                         {
                             picture.imageType = "0";
@@ -1718,7 +1716,7 @@ namespace UnionMallSync.Galsatia
                             // sibling's item id is replaced by "/" and the uploaded item id, so a
                             // file under ...\productphoto\<11-char style>\ ends up under
                             // /<uploaded itemId>/. Backslashes are then turned into slashes.
-                            picture.imageurl = image.ImagePath.Replace(@"\\fileserver.example\productphoto\" + item2.itemId.Substring(0, 11), "/"+item.itemId);
+                            picture.imageurl = image.ImagePath.Replace(@"\\fileserver.example\productphoto\" + sibling.itemId.Substring(0, 11), "/"+item.itemId);
                             picture.imageurl = picture.imageurl.Replace(@"\", "/");
                         }
                         else
@@ -1726,9 +1724,9 @@ namespace UnionMallSync.Galsatia
                             picture.imageType = "1";
                             // The main image (type "1") takes the file name reported by the item's
                             // FTP folder, not the local file name.
-                            picture.imageurl = "/" + item.itemId + "/" + str2;
+                            picture.imageurl = "/" + item.itemId + "/" + mainFileName;
                         }
-                        list.Add(picture);
+                        pictures.Add(picture);
                     }
                     
 
@@ -1739,41 +1737,41 @@ namespace UnionMallSync.Galsatia
             {
                 string jsonString;
                 StringBuilder builder = new StringBuilder();
-                foreach (ZouGalsatiaItemPicture picture in list)
+                foreach (ZouGalsatiaItemPicture picture in pictures)
                 {
                     List<FormField> fields = imgjson(picture);
                     builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str4 = builder.ToString();
-                if (str4.Length > 0)
+                string picturesJson = builder.ToString();
+                if (picturesJson.Length > 0)
                 {
-                    str4 = str4.Substring(0, str4.Length - 1);
-                    jsonString = string.Format("{0}{1}{2}", "[", str4, "]");
+                    picturesJson = picturesJson.Substring(0, picturesJson.Length - 1);
+                    jsonString = string.Format("{0}{1}{2}", "[", picturesJson, "]");
                 }
                 else
                 {
                     jsonString = null;
                 }
-                string info2 = string.Empty;
-                bool flag2 = true;
+                string info = string.Empty;
+                bool accepted = true;
                 string requestMethod = "PUT";
-                flag2 = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref info2, true);
-                if (!flag2)
+                accepted = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref info, true);
+                if (!accepted)
                 {
-                    this.Log(info2, "F");
+                    this.Log(info, "F");
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
-                        JObject obj2 = JObject.Parse(info2);
+                        JObject error = JObject.Parse(info);
                         StringBuilder textMessage = new StringBuilder();
                         textMessage.AppendLine("<span>走秀 运行批量匹配图片MatchImageUrl()时出错:");
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                        if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                         {
-                            textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
                         }
                         textMessage.AppendLine("详细参数: ");
