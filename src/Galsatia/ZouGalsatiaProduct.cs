@@ -152,13 +152,13 @@ namespace UnionMallSync.Galsatia
         private List<ZXITEM> GetUploadZXItem(string styleid, List<ZXITEM> items)
         {
             List<ZXITEM> list = new List<ZXITEM>();
-            DataTable youLeItem = UMProductBLL.Instance.GetYouLeItem(GalsatiaSetting.UNION_MALL_ID, styleid);
-            if (youLeItem != null)
+            DataTable uploadedItems = UMProductBLL.Instance.GetYouLeItem(GalsatiaSetting.UNION_MALL_ID, styleid);
+            if (uploadedItems != null)
             {
                 foreach (ZXITEM zxitem in items)
                 {
                     bool notUploaded = true;
-                    foreach (DataRow row in youLeItem.Rows)
+                    foreach (DataRow row in uploadedItems.Rows)
                     {
                         if (row["skunid"].ToString() == zxitem.itemId)
                         {
