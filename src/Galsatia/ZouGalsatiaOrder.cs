@@ -28,7 +28,7 @@ namespace UnionMallSync.Galsatia
 
         public void Download()
         {
-           string x = string.Empty;
+           string errors = string.Empty;
            // The configured folder replaces the field's default path.
            fileDirectory = UnionMallSync.Properties.Settings.Default.GalsatiaOrder;
            
@@ -67,23 +67,23 @@ namespace UnionMallSync.Galsatia
                     {
                         this.Log(GalsatiaSetting.UNION_MALL_ID + "拉单错误信息：" + order.deal_code + ":" + order.create_time + 
                             "超过结算日期", "F");
-                        x += string.Format(GalsatiaSetting.UNION_MALL_ID + "拉单错误信息：{0}:{1}超过结算日期<br>", order.deal_code, order.create_time);
+                        errors += string.Format(GalsatiaSetting.UNION_MALL_ID + "拉单错误信息：{0}:{1}超过结算日期<br>", order.deal_code, order.create_time);
                     }
                 }
                 else
                 {
                     this.Log(GalsatiaSetting.UNION_MALL_ID + "拉单错误信息：" + order.deal_code + ":" + order.genOrderError, "F");
-                    x += string.Format(GalsatiaSetting.UNION_MALL_ID + "拉单错误信息：{0}:{1}<br>", order.deal_code, order.genOrderError);
+                    errors += string.Format(GalsatiaSetting.UNION_MALL_ID + "拉单错误信息：{0}:{1}<br>", order.deal_code, order.genOrderError);
                 }
             }
 
            
 
             // Mail goes out only when at least one order was rejected.
-            if (!string.IsNullOrEmpty(x))
+            if (!string.IsNullOrEmpty(errors))
             {
                 Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(GalsatiaSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(GalsatiaSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(GalsatiaSetting.UNION_MALL_ID, "C"),
-                GalsatiaSetting.UNION_MALL_ID + "拉单错误信息", x);
+                GalsatiaSetting.UNION_MALL_ID + "拉单错误信息", errors);
             }
             foreach (string file in parsedFiles)
             {
@@ -347,13 +347,13 @@ namespace UnionMallSync.Galsatia
                                 // skipped above.
                                 parsedFiles.Add(file);
                             }
-                            catch (Exception x)
+                            catch (Exception ex)
                             {
                                 olist.RemoveRange(startCount, olist.Count - startCount);
                                 StringBuilder sb = new StringBuilder();
                                 sb.AppendLine("<span>" + GalsatiaSetting.UNION_MALL_ID + "拉单错误信息:");
                                 sb.AppendLine("</br>");
-                                sb.AppendLine("错误:" + x.Message);
+                                sb.AppendLine("错误:" + ex.Message);
                                 sb.AppendLine("</br>");
                                 sb.AppendLine("文件:" + path.ToString());
                                 sb.AppendLine("</br>");
