@@ -36,43 +36,41 @@ namespace UnionMallSync.Galsatia
             {
                 string galsatiaProduct = Settings.Default.GalsatiaProduct;
                 string path = @"\\fileserver.example\productphoto\";
-                string str3 = string.Empty;
-                string str4 = string.Empty;
-                string str5 = string.Empty;
-                string str6 = dictionary["style"].ToString();
-                string str7 = dictionary["code"].ToString();
-                string str8 = dictionary["code1"].ToString();
-                string str9 = dictionary["colr"].ToString();
-                galsatiaProduct = galsatiaProduct + str7;
+                string pattern = string.Empty;
+                string style = dictionary["style"].ToString();
+                string code = dictionary["code"].ToString();
+                string code1 = dictionary["code1"].ToString();
+                string colr = dictionary["colr"].ToString();
+                galsatiaProduct = galsatiaProduct + code;
                 // Photo folders on the share are named by the first 11 characters of the style.
-                path = (path + SystemFunction.Left(str6.Trim(), 11)) + @"\";
+                path = (path + SystemFunction.Left(style.Trim(), 11)) + @"\";
                 if (!Directory.Exists(galsatiaProduct))
                 {
                     Directory.CreateDirectory(galsatiaProduct);
                 }
-                str5 = str9 + "_1_*_1000_1000.jpg";
+                pattern = colr + "_1_*_1000_1000.jpg";
                 if (Directory.Exists(galsatiaProduct))
                 {
-                    string[] files = Directory.GetFiles(path, str5);
-                    string destFileName = galsatiaProduct + @"\" + str8 + @"\";
+                    string[] files = Directory.GetFiles(path, pattern);
+                    string destFileName = galsatiaProduct + @"\" + code1 + @"\";
                     if (!Directory.Exists(destFileName))
                     {
                         Directory.CreateDirectory(destFileName);
                     }
-                    int num = 0;
-                    foreach (string str11 in files)
+                    int copied = 0;
+                    foreach (string file in files)
                     {
                         // Keeps only files whose name begins with the colour code, directly inside
                         // the style folder.
-                        if (str11.Contains(path + str9))
+                        if (file.Contains(path + colr))
                         {
-                            num++;
-                            if (num == 1)
+                            copied++;
+                            if (copied == 1)
                             {
-                                new ImageEditor().Edit(str11, galsatiaProduct + @"\e0.jpg", 700, 700, false, false);
+                                new ImageEditor().Edit(file, galsatiaProduct + @"\e0.jpg", 700, 700, false, false);
                             }
-                            Tools.Instance.CopyFile(str11, destFileName, destFileName + "ori" + num.ToString() + ".jpg");
-                            if (num >= 5)
+                            Tools.Instance.CopyFile(file, destFileName, destFileName + "ori" + copied.ToString() + ".jpg");
+                            if (copied >= 5)
                             {
                                 break;
                             }
@@ -90,10 +88,8 @@ namespace UnionMallSync.Galsatia
         {
             string galsatiaProduct = Settings.Default.GalsatiaProduct;
             string path = @"\\fileserver.example\productphoto\";
-            string source = string.Empty;
-            string str4 = string.Empty;
-            string str5 = string.Empty;
-            string str6 = string.Empty;
+            string colrId = string.Empty;
+            string pattern = string.Empty;
             galsatiaProduct = galsatiaProduct + SystemFunction.Left(style.Trim(), 11);
             path = (path + SystemFunction.Left(style.Trim(), 11)) + @"\";
             if (!Directory.Exists(galsatiaProduct))
@@ -104,41 +100,41 @@ namespace UnionMallSync.Galsatia
             // colour is copied. Otherwise every colour is copied.
             if (style.Trim().Length == 13)
             {
-                str5 = SystemFunction.Right(style.Trim(), 2);
-                str6 = str5 + "_1_*_1000_1000.jpg";
+                colrId = SystemFunction.Right(style.Trim(), 2);
+                pattern = colrId + "_1_*_1000_1000.jpg";
             }
             else
             {
-                str6 = "??_1_*_1000_1000.jpg";
+                pattern = "??_1_*_1000_1000.jpg";
             }
             if (Directory.Exists(galsatiaProduct))
             {
-                string[] files = Directory.GetFiles(path, str6);
-                List<string> list = new List<string>();
-                foreach (string str7 in files)
+                string[] files = Directory.GetFiles(path, pattern);
+                List<string> colrs = new List<string>();
+                foreach (string file in files)
                 {
                     // The first two characters of the file name are taken as the colour code.
-                    string item = SystemFunction.Left(Path.GetFileName(str7), 2);
-                    if (!list.Contains(item))
+                    string item = SystemFunction.Left(Path.GetFileName(file), 2);
+                    if (!colrs.Contains(item))
                     {
-                        list.Add(item);
+                        colrs.Add(item);
                     }
                 }
-                foreach (string str9 in list)
+                foreach (string colr in colrs)
                 {
-                    string destFileName = galsatiaProduct + @"\" + SystemFunction.Left(style.Trim(), 11) + str9 + @"\";
+                    string destFileName = galsatiaProduct + @"\" + SystemFunction.Left(style.Trim(), 11) + colr + @"\";
                     if (!Directory.Exists(destFileName))
                     {
                         Directory.CreateDirectory(destFileName);
                     }
-                    int num = 0;
-                    foreach (string str7 in files)
+                    int copied = 0;
+                    foreach (string file in files)
                     {
-                        if (Path.GetFileName(str7).StartsWith(str9))
+                        if (Path.GetFileName(file).StartsWith(colr))
                         {
-                            num++;
-                            Tools.Instance.CopyFile(str7, destFileName, destFileName + "ori" + num.ToString() + ".jpg");
-                            if (num >= 5)
+                            copied++;
+                            Tools.Instance.CopyFile(file, destFileName, destFileName + "ori" + copied.ToString() + ".jpg");
+                            if (copied >= 5)
                             {
                                 break;
                             }
@@ -156,21 +152,21 @@ namespace UnionMallSync.Galsatia
         private List<ZXITEM> GetUploadZXItem(string styleid, List<ZXITEM> items)
         {
             List<ZXITEM> list = new List<ZXITEM>();
-            DataTable youLeItem = UMProductBLL.Instance.GetYouLeItem(GalsatiaSetting.UNION_MALL_ID, styleid);
-            if (youLeItem != null)
+            DataTable uploadedItems = UMProductBLL.Instance.GetYouLeItem(GalsatiaSetting.UNION_MALL_ID, styleid);
+            if (uploadedItems != null)
             {
                 foreach (ZXITEM zxitem in items)
                 {
-                    bool flag = true;
-                    foreach (DataRow row in youLeItem.Rows)
+                    bool notUploaded = true;
+                    foreach (DataRow row in uploadedItems.Rows)
                     {
                         if (row["skunid"].ToString() == zxitem.itemId)
                         {
-                            flag = false;
+                            notUploaded = false;
                             break;
                         }
                     }
-                    if (flag)
+                    if (notUploaded)
                     {
                         list.Add(zxitem);
                     }
@@ -188,18 +184,18 @@ namespace UnionMallSync.Galsatia
             List<ZouGalsatiaItemColr> list = new List<ZouGalsatiaItemColr>();
             foreach (ZXITEM zxitem in param)
             {
-                bool flag = false;
+                bool found = false;
                 string colrId = zxitem.colrId;
                 string itemColor = zxitem.itemColor;
-                foreach (ZouGalsatiaItemColr colr2 in list)
+                foreach (ZouGalsatiaItemColr colr in list)
                 {
-                    if (colr2.ItemColorID == colrId)
+                    if (colr.ItemColorID == colrId)
                     {
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!found)
                 {
                     ZouGalsatiaItemColr item = new ZouGalsatiaItemColr {
                         ItemColorID = colrId,
@@ -225,7 +221,6 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         public string ConvertSize(string size)
         {
-            string str = string.Empty;
             switch (size)
             {
                 case "加小码":
@@ -257,7 +252,6 @@ namespace UnionMallSync.Galsatia
         {
             string galsatiaProduct = Settings.Default.GalsatiaProduct;
             string pathName = string.Empty;
-            string htmlDescCache = string.Empty;
             galsatiaProduct = galsatiaProduct + styleID;
             if (!Directory.Exists(galsatiaProduct))
             {
@@ -266,25 +260,22 @@ namespace UnionMallSync.Galsatia
             pathName = galsatiaProduct + @"\" + styleID + ".html";
             try
             {
-                StreamWriter writer = null;
-                writer = new StreamWriter(pathName, false, System.Text.Encoding.Unicode);
+                StreamWriter writer = new StreamWriter(pathName, false, System.Text.Encoding.Unicode);
                 string styleDesc = UMProductBLL.Instance.GetStyleDesc(styleID);
                 string styleDefaultColr = UMProductBLL.Instance.GetStyleDefaultColr(styleID);
-                string str5 = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, styleDesc);
-                str5 = str5.Replace("\"", "'");
-                htmlDescCache = str5;
-                writer.WriteLine(htmlDescCache);
+                string htmlDesc = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, styleDesc);
+                htmlDesc = htmlDesc.Replace("\"", "'");
+                writer.WriteLine(htmlDesc);
                 // The file is closed before the converter reads it back.
                 writer.Dispose();
                 writer.Close();
-                string input = pathName;
                 string filename = galsatiaProduct + @"\" + styleID + ".jpg";
-                HtmlConvertImg img = new HtmlConvertImg(input, 0, 0, 0, 0);
-                System.Drawing.Bitmap bitmap = img.GetBitmap();
+                HtmlConvertImg converter = new HtmlConvertImg(pathName, 0, 0, 0, 0);
+                System.Drawing.Bitmap bitmap = converter.GetBitmap();
                 // Crops 700 pixels wide (0x2bc), starting 10 pixels from the left edge, at full
                 // height.
-                System.Drawing.Bitmap image = Tools.KiCut(bitmap, 10, 0, 0x2bc, bitmap.Height);
-                image.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                System.Drawing.Bitmap cropped = Tools.KiCut(bitmap, 10, 0, 0x2bc, bitmap.Height);
+                cropped.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
             }
             catch
             {
@@ -429,8 +420,8 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private List<ZXITEM> GetZXItem(string styleID)
         {
-            double num;
-            double num2;
+            double marketPrice;
+            double sellPrice;
             List<ZXITEM> list = new List<ZXITEM>();
             
             // Callers treat a null result as nothing to sync, both when no stock rows exist and
@@ -443,15 +434,15 @@ namespace UnionMallSync.Galsatia
             }
             // Rounds to two decimals through a string, for example 299.456 becomes "299.46" and
             // then 299.46.
-            num = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 2).ToString("f2"));
-            num2 = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString("f2"));
-            string str = "";
+            marketPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 2).ToString("f2"));
+            sellPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString("f2"));
+            string lastSkunID = "";
             foreach (UmSkun skun in styleWSInvy)
             {
                 ZXITEM item = new ZXITEM();
                 // Skips a row whose SkunID equals the one just before it. Only adjacent duplicates
                 // are caught, so the query order matters.
-                if (str != skun.SkunID)
+                if (lastSkunID != skun.SkunID)
                 {
                     // Onhand is parsed as an int, so stock must be a whole number within int
                     // range.
@@ -465,12 +456,12 @@ namespace UnionMallSync.Galsatia
                     item.itemSize = this.ConvertSize(skun.SizeName);
                     item.timeStamp = skun.TimeStamp;
                     item.sizeId = skun.SizeID;
-                    item.marketPrice = num;
+                    item.marketPrice = marketPrice;
                     // The sell price is rounded to a whole number with away-from-zero rounding,
                     // for example 199.5 becomes 200. Market and supply prices keep two decimals.
-                    item.sellPrice = Convert.ToDouble(num2.ToString("0"));
+                    item.sellPrice = Convert.ToDouble(sellPrice.ToString("0"));
                     item.supplyPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 0).ToString("f2"));
-                    str = skun.SkunID;
+                    lastSkunID = skun.SkunID;
                     list.Add(item);
                 }
             }
@@ -487,45 +478,45 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private ZXPRODUCT GetStyleIDItem(string styleID)
         {
-            string str;
-            double num;
-            string str2;
-            string str3;
-            string str4;
+            string catName;
+            double sellPrice;
+            string productName;
+            string styleDesc;
+            string htmlDesc;
             ZXPRODUCT zxproduct = new ZXPRODUCT();
-            num = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString());
-            str = UMProductBLL.Instance.GetStyleMallCateName(styleID, Convert.ToInt32(GalsatiaSetting.UNION_MALL_CHANNEL));
-            str3 = UMProductBLL.Instance.GetStyleDesc(styleID);
+            sellPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 1).ToString());
+            catName = UMProductBLL.Instance.GetStyleMallCateName(styleID, Convert.ToInt32(GalsatiaSetting.UNION_MALL_CHANNEL));
+            styleDesc = UMProductBLL.Instance.GetStyleDesc(styleID);
             string styleDefaultColr = UMProductBLL.Instance.GetStyleDefaultColr(styleID);
-            str4 = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, str3);
+            htmlDesc = UMProductBLL.GetHtmlDesc(GalsatiaSetting.UNION_MALL_ID, styleID, styleDefaultColr, styleDesc);
             // Double quotes become single quotes and newlines are removed, so the HTML can be
             // placed in a JSON string value.
-            str4 = str4.Replace("\"", "'");
-            str4 = str4.Replace("\n", "");
+            htmlDesc = htmlDesc.Replace("\"", "'");
+            htmlDesc = htmlDesc.Replace("\n", "");
             // The name is title head plus style name plus the first 8 characters of the style id.
             // The id must therefore be at least 8 characters long, or Substring throws.
-            str2 = UMProductBLL.Instance.GetStyleTitleHead(styleID) + UMProductBLL.Instance.GetStyleName(styleID) + styleID.Substring(0, 8);
-            if (str2.Contains("&"))
-                str2 = str2.Replace("&", "");
-            int byteCount = Encoding.Default.GetByteCount(str2);
+            productName = UMProductBLL.Instance.GetStyleTitleHead(styleID) + UMProductBLL.Instance.GetStyleName(styleID) + styleID.Substring(0, 8);
+            if (productName.Contains("&"))
+                productName = productName.Replace("&", "");
+            int byteCount = Encoding.Default.GetByteCount(productName);
             // When the name reaches 240 bytes in the system code page, the last 8 characters are
             // dropped. Those are the style-id characters appended above.
             if (byteCount >= 240)
-                str2 = str2.Substring(0, (str2.Length - 8));
-            zxproduct.productName = str2;
+                productName = productName.Substring(0, (productName.Length - 8));
+            zxproduct.productName = productName;
             zxproduct.productId = styleID;
             // The Chinese brand name is picked from keywords in the product name. The last branch
             // is the default.
-            if (str2.Contains("男童") || str2.Contains("女童"))
+            if (productName.Contains("男童") || productName.Contains("女童"))
                 zxproduct.brandNameZhs = "JUNIOR-佐丹奴童装";
-            else if (str2.Contains("BLS") || str2.Contains("BLS"))
+            else if (productName.Contains("BLS") || productName.Contains("BLS"))
                 zxproduct.brandNameZhs = "TELDATIX-佐丹奴BSX";
             else
                 zxproduct.brandNameZhs = "Selbevo-norverex";
 
             zxproduct.supplyPrice = Convert.ToDouble(UMProductBLL.Instance.GetTypePrice(GalsatiaSetting.UNION_MALL_ID, styleID, 0).ToString());
-            zxproduct.productDesc = str4;
-            zxproduct.catName = str;
+            zxproduct.productDesc = htmlDesc;
+            zxproduct.catName = catName;
             return zxproduct;
         }
 
@@ -541,31 +532,31 @@ namespace UnionMallSync.Galsatia
                 List<ZXITEM> items = this.GetZXItem(styleID);
                 if (items != null)
                 {
-                    bool flag = true;
+                    bool imagesUploaded = true;
                     StringBuilder builder = new StringBuilder();
                     foreach (ZXITEM zxitem in items)
                     {
-                        List<FormField> fields3 = toxopitems(zxitem);
-                        builder = builder.Append(ZouGalsatiaApi.JsonToString(fields3, "")).Append(",");
+                        List<FormField> itemFields = toxopitems(zxitem);
+                        builder = builder.Append(ZouGalsatiaApi.JsonToString(itemFields, "")).Append(",");
                     }
-                    string str = builder.ToString();
-                    string str2 = "\"xopSupplierItems\":[";
+                    string itemsJson = builder.ToString();
+                    string itemArray = "\"xopSupplierItems\":[";
                     if (builder.Length > 0)
                     {
                         // Removes the trailing comma, for example "{a},{b}," becomes "{a},{b}".
-                        str = str.Substring(0, builder.Length - 1);
-                        str2 = string.Format("{0}{1}{2}", str2, str, "]");
+                        itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                        itemArray = string.Format("{0}{1}{2}", itemArray, itemsJson, "]");
                     }
                     else
                     {
                         // With no items the item array is left out entirely, not sent as an empty
                         // array.
-                        str2 = "";
+                        itemArray = "";
                     }
-                    List<FormField> fields = productjson(styleIDItem);
+                    List<FormField> productFields = productjson(styleIDItem);
                     // JsonToString receives the item array as extra text, so the items are nested
                     // inside the single product object.
-                    string jsonString = string.Format("{0}{1}{2}", "[", ZouGalsatiaApi.JsonToString(fields, str2), "]");
+                    string jsonString = string.Format("{0}{1}{2}", "[", ZouGalsatiaApi.JsonToString(productFields, itemArray), "]");
                     try
                     {
                         string info = string.Empty;
@@ -581,19 +572,19 @@ namespace UnionMallSync.Galsatia
                                 // The error response is expected to be JSON with errorCode,
                                 // errorMessage and data. If it cannot be parsed, the catch below
                                 // skips the mail silently.
-                                JObject obj2 = JObject.Parse(info);
+                                JObject error = JObject.Parse(info);
                                 StringBuilder textMessage = new StringBuilder();
                                 textMessage.AppendLine("<span>走秀 运行新增产品UploadStyle()时出错:");
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                                 // data is mailed only when it holds something other than JSON
                                 // null.
-                                if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                                if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                                 {
-                                    textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                    textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                     textMessage.AppendLine("</br>");
                                 }
                                 textMessage.AppendLine("详细参数: ");
@@ -620,7 +611,7 @@ namespace UnionMallSync.Galsatia
                             }
                             // Images are uploaded only after the product was accepted, because the
                             // SKUs must already exist on the marketplace.
-                            flag = this.ZouxiuUploadImage(items, styleID);
+                            imagesUploaded = this.ZouxiuUploadImage(items, styleID);
                         }
                     }
                     catch
@@ -641,12 +632,12 @@ namespace UnionMallSync.Galsatia
                     List<FormField> fields = Pricejson(item);
                     builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str = builder.ToString();
+                string itemsJson = builder.ToString();
                 string jsonString = "[";
                 if (builder.Length > 0)
                 {
-                    str = str.Substring(0, builder.Length - 1);
-                    jsonString = jsonString + str + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
@@ -663,17 +654,17 @@ namespace UnionMallSync.Galsatia
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新价格UpdateSkuPrice()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -711,20 +702,20 @@ namespace UnionMallSync.Galsatia
             if (items != null)
             {
                 StringBuilder builder = new StringBuilder();
-                int num = 0;
+                int totalStock = 0;
                 foreach (ZXITEM item in items)
                 {
                     // Sums stock over the style for the failure mail only.
-                    num += item.stock;
+                    totalStock += item.stock;
                     List<FormField> fields = Stockjson(item);
                     builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str = builder.ToString();
+                string itemsJson = builder.ToString();
                 string jsonString = "[";
                 if (builder.Length > 0)
                 {
-                    str = str.Substring(0, builder.Length - 1);
-                    jsonString = jsonString + str + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
@@ -741,24 +732,24 @@ namespace UnionMallSync.Galsatia
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新styleID库存UpdateSkuInvy()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
                             textMessage.AppendLine("</br>");
                             textMessage.AppendLine("商品StyleID: " + styleID);
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("商品总库存: " + num);
+                            textMessage.AppendLine("商品总库存: " + totalStock);
                             textMessage.AppendLine("</br>");
                             textMessage.AppendLine("操作人:" + Environment.UserName);
                             textMessage.AppendLine("</br>");
@@ -772,10 +763,10 @@ namespace UnionMallSync.Galsatia
                                 // A SKU counts as failed when its id appears in the error message.
                                 // Every other SKU in the batch is logged as updated. This split
                                 // runs only when mail is enabled.
-                                if (obj2["errorMessage"].ToString().Contains(item.itemId))
+                                if (error["errorMessage"].ToString().Contains(item.itemId))
                                 {
                                     this.Log("库存更新失败：" + item.itemId + "|" + item.stock.ToString() + "|" + item.timeStamp.ToString() + ";", "F");
-                                    UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F",obj2["errorMessage"].ToString());
+                                    UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F",error["errorMessage"].ToString());
                                 }
                                 else
                                 {
@@ -830,11 +821,11 @@ namespace UnionMallSync.Galsatia
                 item.stock = onhand;
                 item.timeStamp = timeStamp;
                 List<FormField> fields = Stockjson(item);
-                string str = ZouGalsatiaApi.JsonToString(fields, "");
+                string itemJson = ZouGalsatiaApi.JsonToString(fields, "");
                 string jsonString = "[";
-                if (str.Length > 0)
+                if (itemJson.Length > 0)
                 {
-                    jsonString = jsonString + str + "]";
+                    jsonString = jsonString + itemJson + "]";
                 }
                 else
                 {
@@ -850,22 +841,22 @@ namespace UnionMallSync.Galsatia
                     {
                         this.Log(info, "F");
                         this.Log("库存更新失败：" + item.itemId + "|" + item.stock.ToString() + "|" + item.timeStamp.ToString() + ";", "F");
-                        JObject obj2 = JObject.Parse(info);
+                        JObject error = JObject.Parse(info);
                         // On failure the stock log stores the error code, message and data
                         // together in one text.
-                        UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F", "出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty) + ",出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty) + ",出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                        UMProductBLL.Instance.SaveInvyLog(GalsatiaSetting.UNION_MALL_CHANNELID, item.itemId, item.timeStamp, item.stock, "F", "出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty) + ",出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty) + ",出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新sku库存updateskuInvy()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -911,15 +902,15 @@ namespace UnionMallSync.Galsatia
                 StringBuilder builder = new StringBuilder();
                 foreach (ZXITEM item in uploadZXItem)
                 {
-                    List<FormField> fields3 = toxopitems(item);
-                    builder = builder.Append(ZouGalsatiaApi.JsonToString(fields3, "")).Append(",");
+                    List<FormField> fields = toxopitems(item);
+                    builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str = builder.ToString();
+                string itemsJson = builder.ToString();
                 string jsonString = "[";
                 if (builder.Length > 0)
                 {
-                    str = str.Substring(0, builder.Length - 1);
-                    jsonString = jsonString + str + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
@@ -936,17 +927,17 @@ namespace UnionMallSync.Galsatia
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行增加SKU UpItems()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -978,45 +969,45 @@ namespace UnionMallSync.Galsatia
             }
             if (zxItem != null)
             {
-                StringBuilder builder2 = new StringBuilder();
+                StringBuilder builder = new StringBuilder();
                 foreach (ZXITEM item in zxItem)
                 {
                     List<FormField> fields = Upitemjson(item);
-                    builder2 = builder2.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
+                    builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str3 = builder2.ToString();
-                string str4 = "[";
-                if (builder2.Length > 0)
+                string itemsJson = builder.ToString();
+                string jsonString = "[";
+                if (builder.Length > 0)
                 {
-                    str3 = str3.Substring(0, builder2.Length - 1);
-                    str4 = str4 + str3 + "]";
+                    itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                    jsonString = jsonString + itemsJson + "]";
                 }
                 else
                 {
-                    str4 = null;
+                    jsonString = null;
                 }
                 try
                 {
                     string info = string.Empty;
                     bool success = true;
                     string requestMethod = "PUT";
-                    success = ZouGalsatiaApi.PostOrPut("/api/supplier/item", str4, requestMethod, ref info, true);
+                    success = ZouGalsatiaApi.PostOrPut("/api/supplier/item", jsonString, requestMethod, ref info, true);
                     if (!success)
                     {
                         this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj3 = JObject.Parse(info);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行更新已上传的Skun对应的商品UpItems()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj3["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj3["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj3["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj3["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -1052,20 +1043,20 @@ namespace UnionMallSync.Galsatia
                         List<FormField> fields = Upitemjson(zxitem);
                         builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                     }
-                    string str = builder.ToString();
-                    string str2 = "\"itemBaseVos\":[";
+                    string itemsJson = builder.ToString();
+                    string itemArray = "\"itemBaseVos\":[";
                     if (builder.Length > 0)
                     {
-                        str = str.Substring(0, builder.Length - 1);
-                        str2 = str2 + str + "]";
+                        itemsJson = itemsJson.Substring(0, builder.Length - 1);
+                        itemArray = itemArray + itemsJson + "]";
                     }
                     else
                     {
-                        str2 = null;
+                        itemArray = null;
                     }
                     string jsonString = "[";
-                    List<FormField> fields2 = Upproductjson(styleIDItem);
-                    jsonString = jsonString + ZouGalsatiaApi.JsonToString(fields2, str2) + "]";
+                    List<FormField> productFields = Upproductjson(styleIDItem);
+                    jsonString = jsonString + ZouGalsatiaApi.JsonToString(productFields, itemArray) + "]";
                     try
                     {
                         string info = string.Empty;
@@ -1077,17 +1068,17 @@ namespace UnionMallSync.Galsatia
                             this.Log(info, "F");
                             if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                             {
-                                JObject obj2 = JObject.Parse(info);
+                                JObject error = JObject.Parse(info);
                                 StringBuilder textMessage = new StringBuilder();
                                 textMessage.AppendLine("<span>走秀 运行更新已上传产品UpProduct()时出错:");
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
-                                textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
-                                if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                                if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                                 {
-                                    textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                    textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                     textMessage.AppendLine("</br>");
                                 }
                                 textMessage.AppendLine("详细参数: ");
@@ -1128,17 +1119,17 @@ namespace UnionMallSync.Galsatia
                     this.Log(info, "F");
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
-                        JObject obj2 = JObject.Parse(info);
+                        JObject error = JObject.Parse(info);
                         StringBuilder textMessage = new StringBuilder();
                         textMessage.AppendLine("<span>走秀 运行产品下架DelistingProduct()时出错:");
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                        if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                         {
-                            textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
                         }
                         textMessage.AppendLine("详细参数: ");
@@ -1209,97 +1200,96 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private bool ZouxiuUploadImage(List<ZXITEM> param, string styleID)
         {
-            string str = @"\\fileserver.example\productphoto\" + styleID;
-            string info = string.Empty;
+            string folder = @"\\fileserver.example\productphoto\" + styleID;
+            string pattern = string.Empty;
             bool success = true;
             // Returns false without any upload when the style has no photo folder on the share.
-            if (Directory.Exists(str))
+            if (Directory.Exists(folder))
             {
-                List<ZouGalsatiaItemPicture> list = new List<ZouGalsatiaItemPicture>();
+                List<ZouGalsatiaItemPicture> pictures = new List<ZouGalsatiaItemPicture>();
                 try
                 {
-                    List<ZouGalsatiaItemColr> list2 = this.sumonhandColrs(param);
+                    List<ZouGalsatiaItemColr> colrs = this.sumonhandColrs(param);
                     // All style folders live under /SELBEVO on the FTP server. The style folder is
                     // created here if it is missing.
                     GalsatiaFtp ftp = new GalsatiaFtp("/SELBEVO");
-                    bool flag2 = ftp.DirectoryExist(styleID);
-                    if (!flag2)
+                    bool ftpFolderExisted = ftp.DirectoryExist(styleID);
+                    if (!ftpFolderExisted)
                     {
                         ftp.MakeDir(styleID);
                     }
-                    GalsatiaFtp ftp2 = new GalsatiaFtp("/SELBEVO/" + styleID);
-                    foreach (ZouGalsatiaItemColr colr in list2)
+                    GalsatiaFtp styleFtp = new GalsatiaFtp("/SELBEVO/" + styleID);
+                    foreach (ZouGalsatiaItemColr colr in colrs)
                     {
                         string colrId = colr.ItemColorID;
                         // The pattern is "<colourId>_*_1000_1000.jpg", which matches only the
                         // 1000x1000 files of that colour.
-                        info = string.Format("{0}{1}{2}{3}", new object[] { colr.ItemColorID, "_*_", "", "1000_1000.jpg" });
-                        string[] files = Directory.GetFiles(str, info);
+                        pattern = string.Format("{0}{1}{2}{3}", colr.ItemColorID, "_*_", "", "1000_1000.jpg");
+                        string[] files = Directory.GetFiles(folder, pattern);
                         foreach (ZXITEM itm in param) {
 
                             if (itm.colrId != colrId)
                             {
                                 continue;
                             }
-                            int num = 0;
-                            int num2 = 0;
-                            foreach (string str3 in files)
+                            int mainFound = 0;
+                            int taken = 0;
+                            foreach (string file in files)
                             {
-                                // num2 > 4 caps each SKU at 5 pictures, the same cap used by the
+                                // taken > 4 caps each SKU at 5 pictures, the same cap used by the
                                 // other upload paths.
-                                if (num2 > 4)
+                                if (taken > 4)
                                 {
                                     break;
                                 }
                                 ZouGalsatiaItemPicture item = new ZouGalsatiaItemPicture();
-                                FileInfo info2 = new FileInfo(str3);
-                                bool flag3 = true;
+                                FileInfo fileInfo = new FileInfo(file);
+                                bool uploaded = true;
                                 // When the style folder already existed on FTP, a file is uploaded
                                 // only if it is not there yet. A folder created just now is empty,
                                 // so every file is uploaded.
-                                if (flag2)
+                                if (ftpFolderExisted)
                                 {
-                                    bool flag4 = ftp2.FileExist(info2.Name);
-                                    if (!flag4)
+                                    if (!styleFtp.FileExist(fileInfo.Name))
                                     {
-                                        flag3 = ftp2.Upload(info2.FullName, info2.Length);
+                                        uploaded = styleFtp.Upload(fileInfo.FullName, fileInfo.Length);
                                     }
                                 }
                                 else
                                 {
-                                    flag3 = ftp2.Upload(info2.FullName, info2.Length);
+                                    uploaded = styleFtp.Upload(fileInfo.FullName, fileInfo.Length);
                                 }
                                 // A file that failed to upload is left out of the url list, so no
                                 // link is sent for it.
-                                if (!flag3)
+                                if (!uploaded)
                                 {
                                     continue;
                                 }
                                 item.itemId = itm.itemId;
-                                item.imageurl = info2.FullName.Replace(@"\\fileserver.example\productphoto\", @"/SELBEVO/");
+                                item.imageurl = fileInfo.FullName.Replace(@"\\fileserver.example\productphoto\", @"/SELBEVO/");
                                 item.imageurl = item.imageurl.Replace(@"\", "/");
-                                if (info2.Name.Contains("_1_2_1_"))
+                                if (fileInfo.Name.Contains("_1_2_1_"))
                                 {
                                     item.imageType = "1";
-                                    num = 1;
+                                    mainFound = 1;
                                 }
                                 else
                                 {
                                     item.imageType = "0";
                                 }
-                                list.Add(item);
-                                num2++;
+                                pictures.Add(item);
+                                taken++;
                             }
                             // If files were taken but none matched "_1_2_1_", the first picture of
                             // this SKU whose url contains "<colour>_1_2_" is promoted to main
                             // image. This way the SKU still gets one main image.
-                            if (((num2 != 0) && (num == 0)) && (list.Count > 0))
+                            if (((taken != 0) && (mainFound == 0)) && (pictures.Count > 0))
                             {
-                                foreach (ZouGalsatiaItemPicture picture3 in list)
+                                foreach (ZouGalsatiaItemPicture picture in pictures)
                                 {
-                                    if ((picture3.itemId == itm.itemId) && picture3.imageurl.Contains(colrId + "_1_2_"))
+                                    if ((picture.itemId == itm.itemId) && picture.imageurl.Contains(colrId + "_1_2_"))
                                     {
-                                        picture3.imageType = "1";
+                                        picture.imageType = "1";
                                         break;
                                     }
                                 }
@@ -1308,44 +1298,44 @@ namespace UnionMallSync.Galsatia
                         
                     }
                     StringBuilder builder = new StringBuilder();
-                    foreach (ZouGalsatiaItemPicture picture in list)
+                    foreach (ZouGalsatiaItemPicture picture in pictures)
                     {
                         List<FormField> fields = imgjson(picture);
                         builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                     }
-                    string str4 = builder.ToString();
+                    string picturesJson = builder.ToString();
                     string jsonString = string.Empty;
-                    if (str4.Length > 0)
+                    if (picturesJson.Length > 0)
                     {
-                        str4 = str4.Substring(0, str4.Length - 1);
-                        jsonString = string.Format("{0}{1}{2}", "[", str4, "]");
+                        picturesJson = picturesJson.Substring(0, picturesJson.Length - 1);
+                        jsonString = string.Format("{0}{1}{2}", "[", picturesJson, "]");
                     }
                     else
                     {
                         jsonString = null;
                     }
-                    string str6 = string.Empty;
-                    bool flag5 = true;
+                    string info = string.Empty;
+                    bool accepted = true;
                     string requestMethod = "PUT";
                     // All pictures of all SKUs are sent in one PUT. An empty list sends a null
                     // body.
-                    flag5 = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref str6, true);
-                    if (!flag5)
+                    accepted = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref info, true);
+                    if (!accepted)
                     {
-                        this.Log(str6, "F");
+                        this.Log(info, "F");
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
-                            JObject obj2 = JObject.Parse(str6);
+                            JObject error = JObject.Parse(info);
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行批量上图ZouxiuUploadImage()时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -1379,25 +1369,25 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private bool ZouxiuUploadImage2(List<ZXITEM> param, string styleID)
         {
-            string str = @"\\fileserver.example\productphoto\" + styleID;
-            string info = string.Empty;
+            string folder = @"\\fileserver.example\productphoto\" + styleID;
+            string pattern = string.Empty;
             bool success = true;
             try
             {
-                List<ZouGalsatiaItemColr> list = this.sumonhandColrs(param);
-                List<UpImgErr> list2 = new List<UpImgErr>();
-                string str3 = string.Empty;
-                JObject obj3 = new JObject();
-                foreach (ZouGalsatiaItemColr colr in list)
+                List<ZouGalsatiaItemColr> colrs = this.sumonhandColrs(param);
+                List<UpImgErr> failures = new List<UpImgErr>();
+                string lastError = string.Empty;
+                JObject error = new JObject();
+                foreach (ZouGalsatiaItemColr colr in colrs)
                 {
                     string colrId = colr.ItemColorID;
-                    info = colrId + "_*_" + "1000_1000.jpg";
+                    pattern = colrId + "_*_" + "1000_1000.jpg";
                     // A missing style folder stops the colour loop, and no failure is recorded.
-                    if (!Directory.Exists(str))
+                    if (!Directory.Exists(folder))
                     {
                         break;
                     }
-                    string[] files = Directory.GetFiles(str, info);
+                    string[] files = Directory.GetFiles(folder, pattern);
                     foreach (ZXITEM item in param)
                     {
                         if (item.colrId != colrId)
@@ -1405,22 +1395,22 @@ namespace UnionMallSync.Galsatia
                             continue;
                         }
                         UpImgErr err = new UpImgErr();
-                        int num = 0;
-                        int num2 = 0;
-                        foreach (string str5 in files)
+                        int mainFound = 0;
+                        int taken = 0;
+                        foreach (string file in files)
                         {
                             try
                             {
-                                if (num2 >= 5)
+                                if (taken >= 5)
                                 {
                                     break;
                                 }
-                                FileInfo info2 = new FileInfo(str5);
-                                ProductImage image = new ProductImage(info2.FullName);
-                                if (info2.Name.Contains("_1_2_1_"))
+                                FileInfo fileInfo = new FileInfo(file);
+                                ProductImage image = new ProductImage(fileInfo.FullName);
+                                if (fileInfo.Name.Contains("_1_2_1_"))
                                 {
                                     image.imageType = "1";
-                                    num = 1;
+                                    mainFound = 1;
                                 }
                                 else
                                 {
@@ -1429,71 +1419,71 @@ namespace UnionMallSync.Galsatia
                                 // The images are appended to the SKU's own imageList.
                                 // Uploadimgjson below indexes into this list.
                                 item.imageList.Add(image);
-                                num2++;
+                                taken++;
                             }
                             catch
                             {
                             }
                         }
-                        if ((num2 != 0) && (num == 0))
+                        if ((taken != 0) && (mainFound == 0))
                         {
-                            foreach (ProductImage image2 in item.imageList)
+                            foreach (ProductImage image in item.imageList)
                             {
-                                if (image2.ImagePath.Contains(colrId + "_1_2_"))
+                                if (image.ImagePath.Contains(colrId + "_1_2_"))
                                 {
-                                    image2.imageType = "1";
+                                    image.imageType = "1";
                                     break;
                                 }
                             }
                         }
-                        int num3 = 0;
-                        bool flag2 = false;
+                        int done = 0;
+                        bool failed = false;
                         for (int i = 0; i < item.imageList.Count; i++)
                         {
                             List<FormField> fields = Uploadimgjson(item, i);
-                            string info4 = string.Empty;
-                            bool flag3 = true;
-                            flag3 = ZouGalsatiaApi.PostImage2(fields, ref info4, true);
+                            string info = string.Empty;
+                            bool posted = true;
+                            posted = ZouGalsatiaApi.PostImage2(fields, ref info, true);
                             // Only the first failure of each SKU is recorded, and the response it
                             // carries is the one mailed.
-                            if (!flag3 && !flag2)
+                            if (!posted && !failed)
                             {
-                                flag2 = true;
-                                str3 = info4;
+                                failed = true;
+                                lastError = info;
                                 err.ItemID = item.itemId;
                                 err.ItemColorID = item.colrId;
                             }
                             else
                             {
-                                num3++;
+                                done++;
                             }
                         }
-                        if (flag2)
+                        if (failed)
                         {
-                            err.Donenum = num3;
-                            err.failnum = item.imageList.Count - num3;
-                            list2.Add(err);
+                            err.Donenum = done;
+                            err.failnum = item.imageList.Count - done;
+                            failures.Add(err);
                         }
                     }
                 }
-                if (list2.Count > 0)
+                if (failures.Count > 0)
                 {
-                    this.Log(str3, "F");
+                    this.Log(lastError, "F");
                     // Only the response of the last recorded failure is parsed and mailed. The
                     // per-SKU counts are listed below it.
-                    obj3 = JObject.Parse(str3);
+                    error = JObject.Parse(lastError);
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
                         StringBuilder textMessage = new StringBuilder();
                         textMessage.AppendLine("<span>走秀 运行单独上图ZouxiuUploadImage2()时出错:");
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错码:" + obj3["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错原因:" + obj3["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        if (obj3["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                        if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                         {
-                            textMessage.AppendLine("出错信息:" + obj3["data"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
                         }
                         textMessage.AppendLine("详细参数: ");
@@ -1507,9 +1497,9 @@ namespace UnionMallSync.Galsatia
                         textMessage.AppendLine("</br>");
                         textMessage.AppendLine("详细出错的SKU: ");
                         textMessage.AppendLine("</br>");
-                        foreach (UpImgErr err2 in list2)
+                        foreach (UpImgErr failure in failures)
                         {
-                            textMessage.AppendLine(string.Concat(new object[] { "Sku: ", err2.ItemID, " ;颜色ID: ", err2.ItemColorID, " ;成功上传图片数: ", err2.Donenum, " ;未上传图片数: ", err2.failnum }));
+                            textMessage.AppendLine(string.Concat("Sku: ", failure.ItemID, " ;颜色ID: ", failure.ItemColorID, " ;成功上传图片数: ", failure.Donenum, " ;未上传图片数: ", failure.failnum));
                         }
                         textMessage.AppendLine("</br>");
                         textMessage.AppendLine("</span>");
@@ -1532,27 +1522,26 @@ namespace UnionMallSync.Galsatia
         /// </summary>
         private bool ZouxiuUploadImage3(List<ZXITEM> param, string styleID)
         {
-            string str = @"\\fileserver.example\productphoto\" + styleID;
-            string path;
+            string folder = @"\\fileserver.example\productphoto\" + styleID;
+            string pattern;
             bool success = true;
             try
             {
-                bool flag2;
-                List<ZouGalsatiaItemPicture> list = new List<ZouGalsatiaItemPicture>();
-                List<ZouGalsatiaItemColr> list2 = this.sumonhandColrs(param);
-                List<ItemImgDone> list3 = new List<ItemImgDone>();
-                JObject obj3 = new JObject();
-                foreach (ZouGalsatiaItemColr colr in list2)
+                bool colrDone;
+                List<ZouGalsatiaItemColr> colrs = this.sumonhandColrs(param);
+                List<ItemImgDone> doneItems = new List<ItemImgDone>();
+                JObject error = new JObject();
+                foreach (ZouGalsatiaItemColr colr in colrs)
                 {
-                    path = colr.ItemColorID + "_*_" + "1000_1000.jpg";
+                    pattern = colr.ItemColorID + "_*_" + "1000_1000.jpg";
 
-                    if (!Directory.Exists(str))
+                    if (!Directory.Exists(folder))
                     {
                         break;
                     }
-                    string[] files = Directory.GetFiles(str, path);
-                    string str3 = string.Empty;
-                    flag2 = false;
+                    string[] files = Directory.GetFiles(folder, pattern);
+                    string lastError = string.Empty;
+                    colrDone = false;
                     foreach (ZXITEM itm in param)
                     {
                         if (itm.colrId != colr.ItemColorID)
@@ -1560,34 +1549,34 @@ namespace UnionMallSync.Galsatia
                             continue;
                         }
                         ItemImgDone item = new ItemImgDone();
-                        int num = 0;
-                        int num2 = 0;
-                        int num3 = 0;
-                        foreach (string str4 in files)
+                        int uploaded = 0;
+                        int mainFound = 0;
+                        int taken = 0;
+                        foreach (string file in files)
                         {
                             // At most 5 files per SKU are taken, in the order Directory.GetFiles
                             // returns them.
-                            if (num3 >= 5)
+                            if (taken >= 5)
                             {
                                 break;
                             }
-                            FileInfo info = new FileInfo(str4);
-                            ProductImage image = new ProductImage(info.FullName);
+                            FileInfo fileInfo = new FileInfo(file);
+                            ProductImage image = new ProductImage(fileInfo.FullName);
                             // A file whose name contains "_1_2_1_" is the main image (type "1").
                             // All others are gallery images (type "0").
-                            if (info.FullName.Contains("_1_2_1_"))
+                            if (fileInfo.FullName.Contains("_1_2_1_"))
                             {
                                 image.imageType = "1";
-                                num2 = 1;
+                                mainFound = 1;
                             }
                             else
                             {
                                 image.imageType = "0";
                             }
                             itm.imageList.Add(image);
-                            num3++;
+                            taken++;
                         }
-                        if ((num3 != 0) && (num2 == 0))
+                        if ((taken != 0) && (mainFound == 0))
                         {
                             foreach (ProductImage picture in itm.imageList)
                             {
@@ -1598,60 +1587,60 @@ namespace UnionMallSync.Galsatia
                                 }
                             }
                         }
-                        int num4 = 0;
+                        int mainUploaded = 0;
                         for (int i = 0; i < itm.imageList.Count; i++)
                         {
                             List<FormField> fields = Uploadimgjson(itm, i);
-                            string info3 = string.Empty;
-                            bool flag3 = true;
-                            flag3 = ZouGalsatiaApi.PostImage2(fields, ref info3, true);
-                            if (flag3)
+                            string info = string.Empty;
+                            bool posted = true;
+                            posted = ZouGalsatiaApi.PostImage2(fields, ref info, true);
+                            if (posted)
                             {
-                                num++;
+                                uploaded++;
                                 // Only images that uploaded successfully are kept for linking to
                                 // sibling SKUs.
                                 item.imageList.Add(itm.imageList[i]);
                                 if (itm.imageList[i].imageType == "1")
                                 {
-                                    num4++;
+                                    mainUploaded++;
                                 }
                             }
                             else
                             {
-                                str3 = info3;
+                                lastError = info;
                             }
                         }
                         // Takes the first SKU of a colour whose uploads all succeeded, or whose
                         // main image succeeded. Only that SKU keeps the uploaded files. The break
                         // means the other SKUs of that colour upload nothing themselves and are
                         // linked later in MatchImageUrl.
-                        if (num == itm.imageList.Count || num4 > 0)
+                        if (uploaded == itm.imageList.Count || mainUploaded > 0)
                         {
                             item.itemId = itm.itemId;
                             item.itemColorId = itm.colrId;
-                            list3.Add(item);
-                            flag2 = true;
+                            doneItems.Add(item);
+                            colrDone = true;
                             break;
                         }
                     }
                     // Mails only when no SKU of this colour succeeded. It reports the last failing
                     // response for that colour.
-                    if (!string.IsNullOrEmpty(str3) && !flag2)
+                    if (!string.IsNullOrEmpty(lastError) && !colrDone)
                     {
-                        this.Log(str3, "F");
-                        obj3 = JObject.Parse(str3);
+                        this.Log(lastError, "F");
+                        error = JObject.Parse(lastError);
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                         {
                             StringBuilder textMessage = new StringBuilder();
                             textMessage.AppendLine("<span>走秀 运行ZouxiuUploadImage3()中的单独上图功能时出错:");
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错码:" + obj3["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            textMessage.AppendLine("出错原因:" + obj3["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
-                            if (obj3["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                            if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                             {
-                                textMessage.AppendLine("出错信息:" + obj3["data"].ToString().Trim().Replace("\"", string.Empty));
+                                textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                                 textMessage.AppendLine("</br>");
                             }
                             textMessage.AppendLine("详细参数: ");
@@ -1672,9 +1661,9 @@ namespace UnionMallSync.Galsatia
 
                 // Linking runs only when at least one colour found a SKU whose upload counts as
                 // done.
-                if (list3.Count != 0) {
+                if (doneItems.Count != 0) {
 
-                    MatchImageUrl(list3,param,styleID);
+                    MatchImageUrl(doneItems,param,styleID);
                 }
             }
             catch
@@ -1692,7 +1681,7 @@ namespace UnionMallSync.Galsatia
         private bool MatchImageUrl(List<ItemImgDone> UploadImgs,List<ZXITEM> param, string styleID)
         {
             bool success = true;
-            List<ZouGalsatiaItemPicture> list = new List<ZouGalsatiaItemPicture>();
+            List<ZouGalsatiaItemPicture> pictures = new List<ZouGalsatiaItemPicture>();
             
             foreach (ItemImgDone item in UploadImgs)
             {
@@ -1700,25 +1689,25 @@ namespace UnionMallSync.Galsatia
                 GalsatiaFtp ftp = new GalsatiaFtp("/" + item.itemId);
                 // An empty result means the uploaded SKU's folder gives no file name, so that
                 // colour gets no links at all.
-                string str2 = ftp.FileExist2();
-                if (string.IsNullOrEmpty(str2))
+                string mainFileName = ftp.FileExist2();
+                if (string.IsNullOrEmpty(mainFileName))
                 {
                     continue;
                 }
 
-                foreach (ZXITEM item2 in param)
+                foreach (ZXITEM sibling in param)
                 {
 
                     // Links images only to other SKUs of the same colour. The SKU that uploaded
                     // the files is skipped because it already has them.
-                    if (item2.colrId != item.itemColorId || item2.itemId==item.itemId)
+                    if (sibling.colrId != item.itemColorId || sibling.itemId==item.itemId)
                     {
                         continue;
                     }
                     foreach (ProductImage image in item.imageList)
                     {
                         ZouGalsatiaItemPicture picture = new ZouGalsatiaItemPicture();
-                        picture.itemId = item2.itemId;
+                        picture.itemId = sibling.itemId;
                         if (image.imageType == "0")
                         {
                             picture.imageType = "0";
@@ -1727,7 +1716,7 @@ namespace UnionMallSync.Galsatia
                             // sibling's item id is replaced by "/" and the uploaded item id, so a
                             // file under ...\productphoto\<11-char style>\ ends up under
                             // /<uploaded itemId>/. Backslashes are then turned into slashes.
-                            picture.imageurl = image.ImagePath.Replace(@"\\fileserver.example\productphoto\" + item2.itemId.Substring(0, 11), "/"+item.itemId);
+                            picture.imageurl = image.ImagePath.Replace(@"\\fileserver.example\productphoto\" + sibling.itemId.Substring(0, 11), "/"+item.itemId);
                             picture.imageurl = picture.imageurl.Replace(@"\", "/");
                         }
                         else
@@ -1735,9 +1724,9 @@ namespace UnionMallSync.Galsatia
                             picture.imageType = "1";
                             // The main image (type "1") takes the file name reported by the item's
                             // FTP folder, not the local file name.
-                            picture.imageurl = "/" + item.itemId + "/" + str2;
+                            picture.imageurl = "/" + item.itemId + "/" + mainFileName;
                         }
-                        list.Add(picture);
+                        pictures.Add(picture);
                     }
                     
 
@@ -1748,41 +1737,41 @@ namespace UnionMallSync.Galsatia
             {
                 string jsonString;
                 StringBuilder builder = new StringBuilder();
-                foreach (ZouGalsatiaItemPicture picture in list)
+                foreach (ZouGalsatiaItemPicture picture in pictures)
                 {
                     List<FormField> fields = imgjson(picture);
                     builder = builder.Append(ZouGalsatiaApi.JsonToString(fields, "")).Append(",");
                 }
-                string str4 = builder.ToString();
-                if (str4.Length > 0)
+                string picturesJson = builder.ToString();
+                if (picturesJson.Length > 0)
                 {
-                    str4 = str4.Substring(0, str4.Length - 1);
-                    jsonString = string.Format("{0}{1}{2}", "[", str4, "]");
+                    picturesJson = picturesJson.Substring(0, picturesJson.Length - 1);
+                    jsonString = string.Format("{0}{1}{2}", "[", picturesJson, "]");
                 }
                 else
                 {
                     jsonString = null;
                 }
-                string info2 = string.Empty;
-                bool flag2 = true;
+                string info = string.Empty;
+                bool accepted = true;
                 string requestMethod = "PUT";
-                flag2 = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref info2, true);
-                if (!flag2)
+                accepted = ZouGalsatiaApi.PostOrPut("/api/supplier/item/image", jsonString, requestMethod, ref info, true);
+                if (!accepted)
                 {
-                    this.Log(info2, "F");
+                    this.Log(info, "F");
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
-                        JObject obj2 = JObject.Parse(info2);
+                        JObject error = JObject.Parse(info);
                         StringBuilder textMessage = new StringBuilder();
                         textMessage.AppendLine("<span>走秀 运行批量匹配图片MatchImageUrl()时出错:");
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错码:" + obj2["errorCode"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错码:" + error["errorCode"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        textMessage.AppendLine("出错原因:" + obj2["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
+                        textMessage.AppendLine("出错原因:" + error["errorMessage"].ToString().Trim().Replace("\"", string.Empty));
                         textMessage.AppendLine("</br>");
-                        if (obj2["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
+                        if (error["data"].ToString().Trim().Replace("\"", string.Empty) != "null")
                         {
-                            textMessage.AppendLine("出错信息:" + obj2["data"].ToString().Trim().Replace("\"", string.Empty));
+                            textMessage.AppendLine("出错信息:" + error["data"].ToString().Trim().Replace("\"", string.Empty));
                             textMessage.AppendLine("</br>");
                         }
                         textMessage.AppendLine("详细参数: ");
