@@ -26,31 +26,31 @@ namespace UnionMallSync.TBC2C
             Item item = this.GetItem(IID, ref errmsg);
             if (item != null)
             {
-                long num;
+                long numIid;
                 string outerId;
-                string str = string.Empty;
-                string[] strArray = (item.PropertyAlias ?? string.Empty).Split(new char[] { ';' });
-                num = item.NumIid;
+                string defaultColor = string.Empty;
+                string[] propertyAliases = (item.PropertyAlias ?? string.Empty).Split(new char[] { ';' });
+                numIid = item.NumIid;
                 outerId = item.OuterId;
-                string str3 = string.Empty;
-                string str4 = string.Empty;
-                string str5 = string.Empty;
-                string str6 = string.Empty;
+                string tempStyle = string.Empty;
+                string sourceStyle = string.Empty;
+                string fakeStyle = string.Empty;
+                string photoStyle = string.Empty;
                 IDictionary splitStyleProperty = UMProductBLL.Instance.GetSplitStyleProperty(TBC2CSetting.UNION_MALL_ID, outerId);
                 if (splitStyleProperty != null)
                 {
-                    str3 = outerId;
-                    str4 = (string) splitStyleProperty["sourcestyle"];
-                    str5 = ((string) splitStyleProperty["fakestyle"]).Trim();
-                    str = (string) splitStyleProperty["defaultcolor"];
+                    tempStyle = outerId;
+                    sourceStyle = (string) splitStyleProperty["sourcestyle"];
+                    fakeStyle = ((string) splitStyleProperty["fakestyle"]).Trim();
+                    defaultColor = (string) splitStyleProperty["defaultcolor"];
                 }
                 else
                 {
-                    str4 = outerId;
+                    sourceStyle = outerId;
                 }
                 // Photos are looked up under the fake style when one is set, and otherwise under
                 // the source style or the listing's own outer id.
-                str6 = string.IsNullOrEmpty(str5) ? str4 : str5;
+                photoStyle = string.IsNullOrEmpty(fakeStyle) ? sourceStyle : fakeStyle;
                 // A listing with no outer id is left untouched. This check comes before any
                 // picture is deleted.
                 if (string.IsNullOrEmpty(outerId))
@@ -59,28 +59,28 @@ namespace UnionMallSync.TBC2C
                 }
                 // The colour falls back in a fixed order: the split record's default colour, then
                 // the "UpdateImage" style setting, then the style's default colour.
-                if (string.IsNullOrEmpty(str))
+                if (string.IsNullOrEmpty(defaultColor))
                 {
-                    str = UMProductBLL.Instance.GetStyleSetting(TBC2CSetting.UNION_MALL_ID, outerId, "UpdateImage");
+                    defaultColor = UMProductBLL.Instance.GetStyleSetting(TBC2CSetting.UNION_MALL_ID, outerId, "UpdateImage");
                 }
-                if (string.IsNullOrEmpty(str))
+                if (string.IsNullOrEmpty(defaultColor))
                 {
-                    str = UMProductBLL.Instance.GetStyleDefaultColr(outerId);
+                    defaultColor = UMProductBLL.Instance.GetStyleDefaultColr(outerId);
                 }
-                List<IDS> list = new List<IDS>();
-                for (int i = 0; i < strArray.Length; i++)
+                List<IDS> colrIds = new List<IDS>();
+                for (int i = 0; i < propertyAliases.Length; i++)
                 {
-                    string[] strArray2 = strArray[i].Split(new char[] { ':' });
+                    string[] aliasParts = propertyAliases[i].Split(new char[] { ':' });
                     // Each alias entry is read as "pid:vid:alias". Only entries whose alias
                     // contains a space are taken, and the colour id is the alias's first two
                     // characters. An entry with fewer than three parts would throw here.
-                    if (!string.IsNullOrEmpty(strArray[i]) && strArray2[2].Contains(" "))
+                    if (!string.IsNullOrEmpty(propertyAliases[i]) && aliasParts[2].Contains(" "))
                     {
-                        IDS sguest = new IDS();
-                        sguest.ColrPID = strArray2[0];
-                        sguest.ColrVID = strArray2[1];
-                        sguest.ColrID = strArray2[2].Substring(0, 2);
-                        list.Add(sguest);
+                        IDS ids = new IDS();
+                        ids.ColrPID = aliasParts[0];
+                        ids.ColrVID = aliasParts[1];
+                        ids.ColrID = aliasParts[2].Substring(0, 2);
+                        colrIds.Add(ids);
                     }
                 }
                 List<ItemImg> itemImgs = item.ItemImgs;
@@ -92,7 +92,7 @@ namespace UnionMallSync.TBC2C
                 {
                     if (j != 0)
                     {
-                        this.ItemImageDel(num, itemImgs[j].Id, ref errmsg);
+                        this.ItemImageDel(numIid, itemImgs[j].Id, ref errmsg);
                     }
                 }
                 int nowsort = 1;
@@ -106,8 +106,8 @@ namespace UnionMallSync.TBC2C
                     // path, 3 returns empty and 4 to 6 return paths, the loop stops after k = 6
                     // with positions 1 to 5 filled. The last argument tells the path lookup
                     // whether a split style record was found.
-                    string str8 = this.ItemImangeUpload(num, str6, str, k, ref errmsg, (splitStyleProperty == null) ? false : true, nowsort);
-                    if (!string.IsNullOrEmpty(str8))
+                    string photoPath = this.ItemImangeUpload(numIid, photoStyle, defaultColor, k, ref errmsg, splitStyleProperty != null, nowsort);
+                    if (!string.IsNullOrEmpty(photoPath))
                     {
                         nowsort++;
                     }
@@ -315,8 +315,8 @@ namespace UnionMallSync.TBC2C
                 string url = string.Empty;
                 string result = string.Empty;
                 string picpath = string.Empty;
-                ItemImgUploadRequest request2 = new ItemImgUploadRequest();
-                request2.NumIid = new long?(IID);
+                ItemImgUploadRequest request = new ItemImgUploadRequest();
+                request.NumIid = new long?(IID);
                 photoObj = this.GetPhotoPath(styleID, colrID, sort, split, nowsort);
                 // A missing photo file is skipped silently, but its path is still returned, and
                 // the caller counts any non-empty return as used.
@@ -327,38 +327,38 @@ namespace UnionMallSync.TBC2C
                     // Inserts the current tick count before the extension so each upload sends a
                     // fresh copy with a unique name. Both lower- and upper-case ".jpg" are
                     // handled. The source photo is never sent or deleted.
-                    string str11 = fileName.Replace(strSource, DateTime.Now.Ticks.ToString() + ".jpg");
+                    string lowerTicked = fileName.Replace(strSource, DateTime.Now.Ticks.ToString() + ".jpg");
                     string oldValue = ".JPG";
-                    string newFile = str11.Replace(oldValue, DateTime.Now.Ticks.ToString() + ".JPG");
+                    string newFile = lowerTicked.Replace(oldValue, DateTime.Now.Ticks.ToString() + ".JPG");
                     File.Copy(photoObj, newFile);
-                    ImageItem i;
-                    i = new ImageItem();
+                    ImageItem imageItem;
+                    imageItem = new ImageItem();
                     FileInfo file = new FileInfo(newFile);
-                    FileItem item2 = new FileItem(file);
-                    request2.Image = item2;
-                    i.FileName = file.Name;
-                    i.ImageUrl = this.ConvertUrl(newFile);
+                    FileItem fileItem = new FileItem(file);
+                    request.Image = fileItem;
+                    imageItem.FileName = file.Name;
+                    imageItem.ImageUrl = this.ConvertUrl(newFile);
                     // Only photo index 1 is marked as the main picture.
                     if (sort == 1)
                     {
-                        request2.IsMajor = true;
+                        request.IsMajor = true;
                     }
                     else
                     {
-                        request2.IsMajor = false;
+                        request.IsMajor = false;
                     }
-                    request2.Position = (long) nowsort;
+                    request.Position = nowsort;
                     ItemImgUploadResponse response = null;
                     // The main picture goes through the direct TOP client with the stored session.
                     // Other pictures go through the sync client, with the file described by an
                     // ImageItem and its URL.
                     if (sort == 1)
                     {
-                        response = TaobaoAPI.Instance.TopClient.Execute<ItemImgUploadResponse>(request2, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
+                        response = TaobaoAPI.Instance.TopClient.Execute<ItemImgUploadResponse>(request, TaobaoSetting.GetSessoinBySQL(TBC2CSetting.UNION_MALL_ID));
                     }
                     else
                     {
-                        response = TaobaoClient.Instance.SyncClient.ItemImgUploadExecute2(request2.NumIid.Value, i, request2.Position.Value, request2.IsMajor.Value, TBC2CSetting.UNION_MALL_NAME);
+                        response = TaobaoClient.Instance.SyncClient.ItemImgUploadExecute2(request.NumIid.Value, imageItem, request.Position.Value, request.IsMajor.Value, TBC2CSetting.UNION_MALL_NAME);
                     }
                     // The temporary copy is removed right after the call, whether or not the call
                     // succeeded. An exception from the call skips this.
@@ -368,7 +368,7 @@ namespace UnionMallSync.TBC2C
                         base.Log("Taobao ItemImangeUpload error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                         // Failures at position 6 are logged and mailed but are not added to
                         // errmsg.
-                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg) && (request2.Position.GetValueOrDefault() != 6L))
+                        if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg) && (request.Position.GetValueOrDefault() != 6L))
                         {
                             errmsg = errmsg + response.SubErrMsg + " ";
                         }
@@ -383,7 +383,7 @@ namespace UnionMallSync.TBC2C
                             msgStr.AppendLine("</br>");
                             msgStr.AppendLine("商品Sku= " + styleID);
                             msgStr.AppendLine("</br>");
-                            msgStr.AppendLine("商品IID= " + request2.NumIid);
+                            msgStr.AppendLine("商品IID= " + request.NumIid);
                             msgStr.AppendLine("</br>");
                             msgStr.AppendLine("操作人:" + Environment.UserName);
                             msgStr.AppendLine("</br>");
@@ -433,8 +433,7 @@ namespace UnionMallSync.TBC2C
         /// </summary>
         public string UpdateItemPPWWPic(string IID, string styleID)
         {
-            string str = null;
-            return str;
+            return null;
         }
     }
 }
