@@ -69,9 +69,7 @@ namespace UnionMallSync.TORSALIA
         /// </summary>
         public string GetImgUrl(string filename, string name)
         {
-            string msg = string.Empty;
-
-            return msg;
+            return string.Empty;
         }
 
         public void UpdateDesc(string styleID)
@@ -499,13 +497,13 @@ namespace UnionMallSync.TORSALIA
                         {
                             // Only the first search hit is fetched in full. Any further listings
                             // sharing the outer id are not returned.
-                            ItemSellerGetRequest request1 = new ItemSellerGetRequest();
+                            ItemSellerGetRequest detailRequest = new ItemSellerGetRequest();
                             // The trailing comma is sent to the platform as part of the field
                             // list.
-                            request1.Fields = "iid,detail_url,num_iid,title,nick,type,cid,seller_cids,props,input_pids,input_str,desc,pic_url,num,valid_thru,list_time,delist_time,stuff_status,location,price,post_fee,express_fee,ems_fee,has_discount,freight_payer,has_invoice,has_warranty,has_showcase,modified,increment,auto_repost,approve_status,postage_id,product_id,auction_point,property_alias,item_img,prop_img,sku,outer_id,is_virtual,is_taobao,is_ex,videos,is_3D,score,volume,one_station,desc_module_info,desc_modules,";
-                            request1.NumIid = og.Items[0].NumIid;
+                            detailRequest.Fields = "iid,detail_url,num_iid,title,nick,type,cid,seller_cids,props,input_pids,input_str,desc,pic_url,num,valid_thru,list_time,delist_time,stuff_status,location,price,post_fee,express_fee,ems_fee,has_discount,freight_payer,has_invoice,has_warranty,has_showcase,modified,increment,auto_repost,approve_status,postage_id,product_id,auction_point,property_alias,item_img,prop_img,sku,outer_id,is_virtual,is_taobao,is_ex,videos,is_3D,score,volume,one_station,desc_module_info,desc_modules,";
+                            detailRequest.NumIid = og.Items[0].NumIid;
 
-                            ItemSellerGetResponse response = TaobaoClient.Instance.SyncClient.ItemSellerGetExecute(request1, TORSALIASetting.UNION_MALL_NAME);
+                            ItemSellerGetResponse response = TaobaoClient.Instance.SyncClient.ItemSellerGetExecute(detailRequest, TORSALIASetting.UNION_MALL_NAME);
 
                             if (response.IsError)
                             {
@@ -620,16 +618,16 @@ namespace UnionMallSync.TORSALIA
                         string iid = UnionMallBll.UMProductBLL.Instance.LoadMallStyleID(TORSALIASetting.UNION_MALL_ID, styleID);
                         if (!string.IsNullOrEmpty(iid))
                         {
-                            ItemSellerGetRequest request1 = new ItemSellerGetRequest();
+                            ItemSellerGetRequest detailRequest = new ItemSellerGetRequest();
                             // This field list leaves out desc_modules, unlike the two lists above.
-                            request1.Fields = "iid,detail_url,num_iid,title,nick,type,cid,seller_cids,props,input_pids,input_str,desc,pic_url,num,valid_thru,list_time,delist_time,stuff_status,location,price,post_fee,express_fee,ems_fee,has_discount,freight_payer,has_invoice,has_warranty,has_showcase,modified,increment,auto_repost,approve_status,postage_id,product_id,auction_point,property_alias,item_img,prop_img,sku,outer_id,is_virtual,is_taobao,is_ex,videos,is_3D,score,volume,one_station,desc_module_info";
+                            detailRequest.Fields = "iid,detail_url,num_iid,title,nick,type,cid,seller_cids,props,input_pids,input_str,desc,pic_url,num,valid_thru,list_time,delist_time,stuff_status,location,price,post_fee,express_fee,ems_fee,has_discount,freight_payer,has_invoice,has_warranty,has_showcase,modified,increment,auto_repost,approve_status,postage_id,product_id,auction_point,property_alias,item_img,prop_img,sku,outer_id,is_virtual,is_taobao,is_ex,videos,is_3D,score,volume,one_station,desc_module_info";
                             // An id that is not a number throws here and is handled by the catch
                             // below.
-                            request1.NumIid = long.Parse(iid);
+                            detailRequest.NumIid = long.Parse(iid);
 
                             try
                             {
-                                ItemSellerGetResponse response = TaobaoClient.Instance.SyncClient.ItemSellerGetExecute(request1, TORSALIASetting.UNION_MALL_NAME);
+                                ItemSellerGetResponse response = TaobaoClient.Instance.SyncClient.ItemSellerGetExecute(detailRequest, TORSALIASetting.UNION_MALL_NAME);
                                 if (response.IsError)
                                 {
                                     Log("Taobao GetSearchItem error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
@@ -649,9 +647,9 @@ namespace UnionMallSync.TORSALIA
                                         emailString.AppendLine("</br>");
                                         emailString.AppendLine("商品Sku= " + styleID);
                                         emailString.AppendLine("</br>");
-                                        emailString.AppendLine("商品IID= " + request1.NumIid);
+                                        emailString.AppendLine("商品IID= " + detailRequest.NumIid);
                                         emailString.AppendLine("</br>");
-                                        emailString.AppendLine("其他参数: " + request1.Fields);
+                                        emailString.AppendLine("其他参数: " + detailRequest.Fields);
                                         emailString.AppendLine("</br>");
                                         emailString.AppendLine("操作人:" + Environment.UserName);
                                         emailString.AppendLine("</br>");
@@ -696,9 +694,9 @@ namespace UnionMallSync.TORSALIA
                                     emailString.AppendLine("</br>");
                                     emailString.AppendLine("商品Sku= " + styleID);
                                     emailString.AppendLine("</br>");
-                                    emailString.AppendLine("商品IID= " + request1.NumIid);
+                                    emailString.AppendLine("商品IID= " + detailRequest.NumIid);
                                     emailString.AppendLine("</br>");
-                                    emailString.AppendLine("其他参数: " + request1.Fields);
+                                    emailString.AppendLine("其他参数: " + detailRequest.Fields);
                                     emailString.AppendLine("</br>");
                                     emailString.AppendLine("操作人:" + Environment.UserName);
                                     emailString.AppendLine("</br>");
@@ -828,7 +826,7 @@ namespace UnionMallSync.TORSALIA
                     #endregion
 
                     #region 按产品属性ID对应的图片纠正商品图片
-                    int m = 0;
+                    int uploadCount = 0;
                     // Tries image slots 1 through 10 and stops once 5 uploads have returned a URL,
                     // so missing files are skipped without using up the five places.
                     for (int i = 1; i <= 10; i++)
@@ -836,9 +834,9 @@ namespace UnionMallSync.TORSALIA
                         string imgurl = ItemImangeUpload(ItemID, imagestyle, defaultcolor, i, ref errmsg, false);
                         if (!string.IsNullOrEmpty(imgurl))
                         {
-                            m++;
+                            uploadCount++;
                         }
-                        if (m == 5)
+                        if (uploadCount == 5)
                         {
                             break;
                         }
