@@ -230,10 +230,10 @@ namespace UnionMallSync.TORSALIA
                 // on the other axis; skunList is filled but never returned.
                 if (ds.Status == "U" && (sizeIDS.Count != 0))
                 {
-                    foreach (IDS ds1 in sizeIDS)
+                    foreach (IDS size in sizeIDS)
                     {
-                        if (ds1.Status == "Y" || ds1.Status == "U")
-                            skunList.Add(ds.ColrPID + ":" + ds.ColrVID + ";" + ds1.SizePID + ":" + ds1.SizeVID);
+                        if (size.Status == "Y" || size.Status == "U")
+                            skunList.Add(ds.ColrPID + ":" + ds.ColrVID + ";" + size.SizePID + ":" + size.SizeVID);
                     }
                 }
             }
@@ -241,10 +241,10 @@ namespace UnionMallSync.TORSALIA
             {
                 if (ds.Status == "U")
                 {
-                    foreach (IDS ds1 in colrIDS)
+                    foreach (IDS colr in colrIDS)
                     {
-                        if (ds1.Status == "Y" || ds1.Status == "U")
-                            skunList.Add(ds1.ColrPID + ":" + ds1.ColrVID + ";" + ds.SizePID + ":" + ds.SizeVID);
+                        if (colr.Status == "Y" || colr.Status == "U")
+                            skunList.Add(colr.ColrPID + ":" + colr.ColrVID + ";" + ds.SizePID + ":" + ds.SizeVID);
                     }
                 }
             }
@@ -322,18 +322,18 @@ namespace UnionMallSync.TORSALIA
                     {
                         if (sizeIDS.Count > 0)
                         {
-                            foreach (IDS ds1 in sizeIDS)
+                            foreach (IDS size in sizeIDS)
                             {
-                                if (ds1.Status == "Y")
+                                if (size.Status == "Y")
                                 {
                                     string _skunId = string.Empty;
                                     string stockSkun = "0";
                                     // The stock code is built as StyleID + ColorID + SizeID; a SKU
                                     // with no matching stock row keeps quantity "0" but still goes
                                     // out with its built code.
-                                    _skunId = ds.StyleID + ds.ColrID + ds1.SizeID;
+                                    _skunId = ds.StyleID + ds.ColrID + size.SizeID;
 
-                                    subskunSizeProps = subskunSizeProps + ds.ColrPID + ":" + ds.ColrVID + ";" + ds1.SizePID + ":" + ds1.SizeVID + ",";
+                                    subskunSizeProps = subskunSizeProps + ds.ColrPID + ":" + ds.ColrVID + ";" + size.SizePID + ":" + size.SizeVID + ",";
                                     foreach (UmSkun skunModel in sizeOSColrIDS_Stock)
                                     {
                                         if (_skunId == skunModel.SkunID)
