@@ -49,8 +49,8 @@ namespace UnionMallSync.TORSALIA
         /// </summary>
         private void UpdateOnsaleInvy(ref string errmsg)
         {
-            List<Top.Api.Domain.Item> list = GetOnSaleItems(ref errmsg);
-            foreach (Top.Api.Domain.Item item in list)
+            List<Top.Api.Domain.Item> items = GetOnSaleItems(ref errmsg);
+            foreach (Top.Api.Domain.Item item in items)
             {
                 // Items whose OuterId is "Y" are skipped; every other item is synced by its
                 // OuterId as the style ID.
@@ -75,9 +75,9 @@ namespace UnionMallSync.TORSALIA
         /// <returns></returns>
         public void UpdateDelistingInvy(ref string errmsg)
         {
-            List<Top.Api.Domain.Item> list = GetInventoryItems(ref errmsg);
-            list.Clear();
-            foreach (Top.Api.Domain.Item item in list)
+            List<Top.Api.Domain.Item> items = GetInventoryItems(ref errmsg);
+            items.Clear();
+            foreach (Top.Api.Domain.Item item in items)
             {
                 if (item.OuterId != "Y")
                 {
@@ -101,12 +101,12 @@ namespace UnionMallSync.TORSALIA
         public void updateSkuInvyNew(string styleID, ref string errmsg, int ivyType = 1)
         {
 
-            List<Top.Api.Domain.Item> list = GetSearchItem(styleID, ref errmsg);
-            if (!string.IsNullOrEmpty(styleID) && list != null)
+            List<Top.Api.Domain.Item> items = GetSearchItem(styleID, ref errmsg);
+            if (!string.IsNullOrEmpty(styleID) && items != null)
             {
-                if (list.Count > 0)
+                if (items.Count > 0)
                 {
-                    foreach (Top.Api.Domain.Item item in list)
+                    foreach (Top.Api.Domain.Item item in items)
                     {
                         List<Top.Api.Domain.Sku> skus = item.Skus;//商品SKU
                         List<Top.Api.Domain.Sku> skusDelisting = new List<Top.Api.Domain.Sku>();//需要从store中间表移除的list
@@ -125,28 +125,28 @@ namespace UnionMallSync.TORSALIA
                         string itemStatus = item.ApproveStatus;
                         // Current warehouse stock per SKU for the style; it drives every quantity
                         // pushed below.
-                        List<UnionMallBll.UmSkun> list2 = UnionMallBll.UMProductBLL.Instance.GetStyleWSInvy(styleID, TBULSetting.UNION_MALL_ID, 3);
+                        List<UnionMallBll.UmSkun> warehouseSkuns = UnionMallBll.UMProductBLL.Instance.GetStyleWSInvy(styleID, TBULSetting.UNION_MALL_ID, 3);
 
 
-                        if (list2.Count > 0 || list2.Count == 0)
+                        if (warehouseSkuns.Count > 0 || warehouseSkuns.Count == 0)
                         {
                             // Splits the store SKUs into two groups. A SKU whose OuterId matches a
                             // warehouse SkunID gets the warehouse on-hand as its new quantity. A
                             // SKU with no match is queued to be set to zero.
                             foreach (Top.Api.Domain.Sku sku in skus)
                             {
-                                bool bol = true;
-                                foreach (UnionMallBll.UmSkun skuns in list2)
+                                bool unmatched = true;
+                                foreach (UnionMallBll.UmSkun skuns in warehouseSkuns)
                                 {
                                     if (sku.OuterId == skuns.SkunID)
                                     {
                                         sku.Quantity = skuns.Onhand;
                                         skusOnSale.Add(sku);
-                                        bol = false;
+                                        unmatched = false;
                                         break;
                                     }
                                 }
-                                if (bol)
+                                if (unmatched)
                                 {
                                     skusDelisting.Add(sku);
                                 }
@@ -155,18 +155,18 @@ namespace UnionMallSync.TORSALIA
 
 
                             //在最新的Sku列表中遍历淘宝提交过来的Sku列表,淘宝上找不到,需要匹配进去
-                            foreach (UnionMallBll.UmSkun skunInside in list2)
+                            foreach (UnionMallBll.UmSkun skunInside in warehouseSkuns)
                             {
-                                bool bol = true;
+                                bool unmatched = true;
                                 foreach (Top.Api.Domain.Sku sku_Outside in skus)
                                 {
                                     if (sku_Outside.OuterId == skunInside.SkunID)
                                     {
-                                        bol = false;
+                                        unmatched = false;
                                         break;
                                     }
                                 }
-                                if (bol)
+                                if (unmatched)
                                 {
                                     skunlistNotFind.Add(skunInside);
                                 }
@@ -340,17 +340,17 @@ namespace UnionMallSync.TORSALIA
                             if (itemStatus == "instock")
                             {
                                 int totoalQty = 0;
-                                foreach (UnionMallBll.UmSkun skk in list2)
+                                foreach (UnionMallBll.UmSkun skk in warehouseSkuns)
                                 {
-                                    totoalQty += (int)skk.Onhand;
+                                    totoalQty += skk.Onhand;
                                 }
                                 if (totoalQty > 0) { ItemListing(iid, totoalQty, styleID, ref errmsg); }
                             }
                             // One log row per warehouse SKU, written with its timestamp and
                             // on-hand, whether or not that SKU was pushed.
-                            foreach (UnionMallBll.UmSkun skk in list2)
+                            foreach (UnionMallBll.UmSkun skk in warehouseSkuns)
                             {
-                                UnionMallBll.UMProductBLL.Instance.SaveInvyLog(TBULSetting.UNION_MALL_CHANNELID, skk.SkunID, skk.TimeStamp, int.Parse(skk.Onhand.ToString()), "Y", "");
+                                UnionMallBll.UMProductBLL.Instance.SaveInvyLog(TBULSetting.UNION_MALL_CHANNELID, skk.SkunID, skk.TimeStamp, skk.Onhand, "Y", "");
                             }
 
 
