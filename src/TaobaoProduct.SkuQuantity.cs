@@ -343,27 +343,27 @@ namespace UnionMallSync
 
                     if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
                     {
-                        StringBuilder sb1 = new StringBuilder();
-                        sb1.AppendLine("<span>淘宝 运行SkuAdd方法时出错:");
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("出错信息:" + rsp.SubErrMsg);
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("详细参数: ");
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("商品Iid= " + myReq.NumIid);
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("商品Skun= " + myReq.OuterId);
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("商品Properties： " + myReq.Properties);
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("商品库存： " + myReq.Quantity);
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("操作人:" + Environment.UserName);
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("操作机号:" + Environment.MachineName);
-                        sb1.AppendLine("</br>");
-                        sb1.AppendLine("</span>");
-                        ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuAdd方法时出错", sb1.ToString());
+                        StringBuilder sb = new StringBuilder();
+                        sb.AppendLine("<span>淘宝 运行SkuAdd方法时出错:");
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("出错信息:" + rsp.SubErrMsg);
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("详细参数: ");
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("商品Iid= " + myReq.NumIid);
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("商品Skun= " + myReq.OuterId);
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("商品Properties： " + myReq.Properties);
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("商品库存： " + myReq.Quantity);
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("操作人:" + Environment.UserName);
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("操作机号:" + Environment.MachineName);
+                        sb.AppendLine("</br>");
+                        sb.AppendLine("</span>");
+                        ErrSendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "淘宝 运行SkuAdd方法时出错", sb.ToString());
                     }
                     return false;
                 }
@@ -412,17 +412,17 @@ namespace UnionMallSync
 
                 if (colrList.Rows.Count > 0)
                 {
-                    foreach (UMProductDS.UMPropertyOptionRow row1 in colrList.Rows)
+                    foreach (UMProductDS.UMPropertyOptionRow colrRow in colrList.Rows)
                     {
                         if (sizeList.Rows.Count > 0)
                         {
-                            foreach (UMProductDS.UMPropertyOptionRow row2 in sizeList.Rows)
+                            foreach (UMProductDS.UMPropertyOptionRow sizeRow in sizeList.Rows)
                             {
                                 IDS idx = new IDS();
-                                idx.ColrPID = row1.PropertyID;
-                                idx.ColrVID = row1.OptionID;
-                                idx.SizePID = row2.PropertyID;
-                                idx.SizeVID = row2.OptionID;
+                                idx.ColrPID = colrRow.PropertyID;
+                                idx.ColrVID = colrRow.OptionID;
+                                idx.SizePID = sizeRow.PropertyID;
+                                idx.SizeVID = sizeRow.OptionID;
                                 idx.Status = "N";
                                 idxs.Add(idx);
                             }
@@ -430,8 +430,8 @@ namespace UnionMallSync
                         else
                         {
                             IDS idx = new IDS();
-                            idx.ColrPID = row1.PropertyID;
-                            idx.ColrVID = row1.OptionID;
+                            idx.ColrPID = colrRow.PropertyID;
+                            idx.ColrVID = colrRow.OptionID;
                             idx.Status = "N";
                             idxs.Add(idx);
                         }
