@@ -24,7 +24,7 @@ namespace UnionMallSync
         /// </summary>
         public string UpdateOnSaleShipping(ref string errmsg)
         {
-            string str = string.Empty;
+            string status = string.Empty;
             try
             {
                 // An exception here, including from the item list lookup, skips the whole loop and
@@ -51,14 +51,14 @@ namespace UnionMallSync
                         }
                     }
                 }
-                str = "全场收取运费更新成功";
+                status = "全场收取运费更新成功";
             }
             catch (Exception ex)
             {
-                str = ex.Message;
-                this.Log("全场收取运费" + str, "F");
+                status = ex.Message;
+                this.Log("全场收取运费" + status, "F");
             }
-            return str;
+            return status;
         }
         /// <summary>
         /// Switches seller-paid (free) or buyer-paid shipping on every listing found for a style.
@@ -72,12 +72,12 @@ namespace UnionMallSync
             {
                 if (itemIDs.Count > 0)
                 {
-                    string str = freeShipping ? "seller" : "buyer";
+                    string freightPayer = freeShipping ? "seller" : "buyer";
                     // Fixed postage template id. SkuFreeShip only sends it when the buyer pays.
-                    long FreightPostageID = 1687224;
+                    long FreightPostageID = TaobaoSetting.PostageID;
                     foreach (Item item in itemIDs)
                     {
-                        this.SkuFreeShip(item.NumIid, str, FreightPostageID, item.OuterId, string.Empty, ref errmsg);
+                        this.SkuFreeShip(item.NumIid, freightPayer, FreightPostageID, item.OuterId, string.Empty, ref errmsg);
                     }
                 }
                 else
@@ -97,7 +97,7 @@ namespace UnionMallSync
         /// </summary>
         public string SkuFreeShip(long IID, string freight_payer, long postage_id, string OutID, string Title,ref string errmsg)
         {
-            string str = string.Empty;
+            string result = string.Empty;
 
             ItemUpdateRequest request = new ItemUpdateRequest();
             request.NumIid = IID;
@@ -155,10 +155,10 @@ namespace UnionMallSync
                 // Failures are added to errmsg without duplicates, the same way as the API errors
                 // above.
                 if (!errmsg.Contains(ex.Message)) errmsg = errmsg + ex.Message + " ";
-                str = ex.Message.ToString();
+                result = ex.Message;
                 this.Log("运费修改失败" + OutID + ex.Message, "F");
             }
-            return str;
+            return result;
         }
         /// <summary>
         /// Turns member discount on or off for every listing of a style. It uses the same "not
@@ -192,7 +192,7 @@ namespace UnionMallSync
         /// </summary>
         public string HaveDiscount(long IID, bool discount, string OutID, ref string errmsg)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             ItemUpdateRequest request = new ItemUpdateRequest();
             request.NumIid = IID;
             request.HasDiscount = discount;
@@ -232,10 +232,10 @@ namespace UnionMallSync
             catch (Exception ex)
             {
                 if (!errmsg.Contains(ex.Message)) errmsg = errmsg + ex.Message + " ";
-                str = ex.Message.ToString();
+                result = ex.Message;
                 this.Log("设置会员折扣失败" + OutID + ex.Message, "F");
             }
-            return str;
+            return result;
         }
         /// <summary>
         /// Shortens the item code held in InputStr. Each occurrence of the full OuterId is replaced
@@ -244,7 +244,7 @@ namespace UnionMallSync
         /// </summary>
         public bool UpdateInputstr(Item item, ref string errmsg)
         {
-            bool flag = true;
+            bool succeeded = true;
 
             ItemUpdateRequest request = new ItemUpdateRequest();
             request.NumIid = item.NumIid;
@@ -266,7 +266,7 @@ namespace UnionMallSync
                     System.Diagnostics.Debug.WriteLine("更改货号结果:" + response.IsError.ToString() + " 错误:" + response.SubErrMsg);
                     if (response.IsError)
                     {
-                        flag = false;
+                        succeeded = false;
                         Log("Taobao SkuFreeShip error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");
                         if (response.SubErrMsg != null && !errmsg.Contains(response.SubErrMsg)) errmsg = errmsg + response.SubErrMsg + " ";           
                         if (ConfigurationManager.AppSettings["SendEmailStat"] == "Y")
@@ -298,11 +298,11 @@ namespace UnionMallSync
                     // Exceptions set the result to false and are added to errmsg, but they are not
                     // logged and send no mail.
                     if (!errmsg.Contains(ex.Message)) errmsg = errmsg + ex.Message + " ";
-                    flag = false;
+                    succeeded = false;
                 }
             }
-            else flag = false;
-            return flag;
+            else succeeded = false;
+            return succeeded;
         }
         /// <summary>
         /// Registers the item as a product with its custom properties, key properties and main
@@ -519,7 +519,7 @@ namespace UnionMallSync
                     }                
                 }            
             }
-            bool flag2 = false;
+            bool updated = false;
             ItemQuantityUpdateRequest request = new ItemQuantityUpdateRequest();
             request.NumIid = IID;
             request.Quantity= Invy;
@@ -555,7 +555,7 @@ namespace UnionMallSync
                                         if (!response.IsError)
                                         {
                                             UnionMallBll.UMProductBLL.Instance.SaveInvyLog(TaobaoSetting.UNION_MALL_CHANNELID, OuterID, Timestamp, int.Parse(Invy.ToString()), "Y", "");
-                                            flag2 = true;
+                                            updated = true;
                                             break;
                                         }
                                     }
@@ -594,7 +594,7 @@ namespace UnionMallSync
                         else
                         {
                             UnionMallBll.UMProductBLL.Instance.SaveInvyLog(TaobaoSetting.UNION_MALL_CHANNELID, OuterID, Timestamp, int.Parse(Invy.ToString()), "Y", "");
-                            flag2 = true;
+                            updated = true;
                             break;
                         }
                         i++;
@@ -619,7 +619,7 @@ namespace UnionMallSync
                     }
                 }
             }
-            return flag2;
+            return updated;
 
         }
     }
