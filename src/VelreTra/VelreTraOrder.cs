@@ -303,13 +303,13 @@ namespace UnionMallSync.VelreTra
                         Match matchViewTable = viewtablePattern.Match(html);
                         if (matchViewTable.Success)
                         {
-                            string target2 = matchViewTable.Groups[1].Value;
-                            Match matchTr2 = viewtrtdPattern.Match(target2);
-                            while (matchTr2.Success)
+                            string viewTableHtml = matchViewTable.Groups[1].Value;
+                            Match matchViewTr = viewtrtdPattern.Match(viewTableHtml);
+                            while (matchViewTr.Success)
                             {
-                                string soDate = matchTr2.Groups[2].Value;
-                                string styleName = matchTr2.Groups[4].Value;
-                                string stylecode = matchTr2.Groups[6].Value.Replace("货号", "").Replace("作废", "").Replace(" ", "");
+                                string soDate = matchViewTr.Groups[2].Value;
+                                string styleName = matchViewTr.Groups[4].Value;
+                                string stylecode = matchViewTr.Groups[6].Value.Replace("货号", "").Replace("作废", "").Replace(" ", "");
                                 string spitedstylecode = string.Empty;
                                 string color = string.Empty;
                                 // A 13-character code splits into an 11-character style and a
@@ -328,7 +328,7 @@ namespace UnionMallSync.VelreTra
                                     color = stylecode.Substring(8, 2);
                                 }
                                 
-                                string size = matchTr2.Groups[7].Value;
+                                string size = matchViewTr.Groups[7].Value;
                                 // Size "F" maps straight to "99". Every other size is looked up
                                 // from the 8-character style prefix.
                                 if (size == "F")
@@ -342,12 +342,12 @@ namespace UnionMallSync.VelreTra
                                 int qty = 0;
                                 // Only the status "卖货" counts as a sale. Every other status makes
                                 // the quantity negative, so it is booked as a return.
-                                if (matchTr2.Groups[12].Value == "卖货")
-                                    qty = int.Parse(matchTr2.Groups[8].Value);
+                                if (matchViewTr.Groups[12].Value == "卖货")
+                                    qty = int.Parse(matchViewTr.Groups[8].Value);
                                 else
-                                    qty = -int.Parse(matchTr2.Groups[8].Value);
-                                decimal dealingPrice = decimal.Parse(matchTr2.Groups[9].Value);
-                                decimal originalPrice = decimal.Parse(matchTr2.Groups[11].Value);
+                                    qty = -int.Parse(matchViewTr.Groups[8].Value);
+                                decimal dealingPrice = decimal.Parse(matchViewTr.Groups[9].Value);
+                                decimal originalPrice = decimal.Parse(matchViewTr.Groups[11].Value);
                                 // Grosses the portal price up by 0.82 before it becomes the line
                                 // amount. For example, 82 becomes 100. GetOrderItem then divides
                                 // that by |qty|, so with qty 2 the unit retail price is 50.
@@ -357,11 +357,11 @@ namespace UnionMallSync.VelreTra
                                 // never reach GetOrderItem's division.
                                 if (qty == 0)
                                 {
-                                    matchTr2 = matchTr2.NextMatch();
+                                    matchViewTr = matchViewTr.NextMatch();
                                     continue;
                                 }
                                 //写数据库
-                                UnionMallBll.UMOrderBLL.Instance.SaveMallSaleVELRETRA(DateTime.Parse(soDate), styleName, stylecode, matchTr2.Groups[7].Value, qty, dealingPrice, matchTr2.Groups[10].Value, originalPrice, matchTr2.Groups[12].Value, "", "");
+                                UnionMallBll.UMOrderBLL.Instance.SaveMallSaleVELRETRA(DateTime.Parse(soDate), styleName, stylecode, matchViewTr.Groups[7].Value, qty, dealingPrice, matchViewTr.Groups[10].Value, originalPrice, matchViewTr.Groups[12].Value, "", "");
 
                                 Order nOrder = new Order();
                                 string dealCode = string.Empty;
@@ -458,7 +458,7 @@ namespace UnionMallSync.VelreTra
                                         }
                                     }
                                 }
-                                matchTr2 = matchTr2.NextMatch();
+                                matchViewTr = matchViewTr.NextMatch();
                             }
                         }
                     }
@@ -997,8 +997,7 @@ namespace UnionMallSync.VelreTra
                                 // deal code, so the deal code depends on the exact file name.
                                 string filename = Path.GetFileName(srcfile).ToUpper().Replace(".XLSX", "");
                                 string query = "SELECT * FROM [Sheet1$]";
-                                DataSet ds = Tools.Instance.ImportFromExcel(srcfile, query);
-                                DataTable dt = ds.Tables[0];
+                                DataTable dt = Tools.Instance.ImportFromExcel(srcfile, query).Tables[0];
                                 string Date = DateTime.Today.ToString("yyyy-MM-dd");
                                 int qty = 0;
                                 foreach (DataRow rows in dt.Rows)
@@ -1159,12 +1158,12 @@ namespace UnionMallSync.VelreTra
         /// </summary>
         private bool ItemFinder(OrderItem item)
         {
-            bool x = false;
+            bool found = false;
             if (item.item_code == itemCode)
             {
-                x = true;
+                found = true;
             }
-            return x;
+            return found;
         }
 
         /// <summary>
@@ -1522,16 +1521,16 @@ namespace UnionMallSync.VelreTra
             List<spitItem> spitItems = new List<spitItem>();
 
             Tiger.EShop.Entity.SalesTransactionDS.AmazonSalesItemDataTable dtquery = Tiger.EShop.BusinessLogic.SalesTransactionLogicManager.Instance.GetSalesItemByShop(posshop, fdat, tdat);
-            foreach (Tiger.EShop.Entity.SalesTransactionDS.AmazonSalesItemRow row0 in dtquery.Rows) //select by shop
+            foreach (Tiger.EShop.Entity.SalesTransactionDS.AmazonSalesItemRow salesRow in dtquery.Rows) //select by shop
             {
                 // Zero-quantity sales rows are ignored. Only skuns absent from the month-end table
                 // are returned, with quantity negated and the recorded amount unchanged.
-                if (row0.Quantity != 0)
+                if (salesRow.Quantity != 0)
                 {
-                    DataRow[] drs = dts.Select("skun='" + row0.SKU + "'");
+                    DataRow[] drs = dts.Select("skun='" + salesRow.SKU + "'");
                     if (drs.Length == 0)
                     {
-                        spitItem spitem = new spitItem(row0.SKU, -1 * row0.Quantity, row0.Amount);
+                        spitItem spitem = new spitItem(salesRow.SKU, -1 * salesRow.Quantity, salesRow.Amount);
                         spitItems.Add(spitem);
                     }
                 }
