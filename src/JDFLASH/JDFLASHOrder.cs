@@ -176,14 +176,14 @@ namespace UnionMallSync.JDFLASH
                 if (strJSON.Contains("jingdong_vc_get_return_order_detail_responce"))
                 {
                     JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_get_return_order_detail_responce"];
-                    if (((Object)joCommon["code"]).ToString() == "0")
+                    if (joCommon["code"].ToString() == "0")
                     {
                         isDetailLoaded = true;
                         JObject joTemp = (JObject)joCommon["detailResultDto"];
                         JArray jarry = (JArray)joTemp["detailDtoList"];
                         foreach (JObject jo in jarry)
                         {
-                            JDVCReturnDetailModel detailmodel = JDFLASHAPI.JsonToObject<JDVCReturnDetailModel>(((Object)jo).ToString());
+                            JDVCReturnDetailModel detailmodel = JDFLASHAPI.JsonToObject<JDVCReturnDetailModel>(jo.ToString());
 
                             string gioSku = UMProductBLL.Instance.JDVC_GetSkuByWaid(detailmodel.wareId);
                             // Lines whose ware id has no matching back-office SKU are dropped
@@ -200,7 +200,7 @@ namespace UnionMallSync.JDFLASH
                     {
 
                         string msg = JDFLASHSetting.JDVCSIte + " 拉退货订单<br />";
-                        msg = " 拉退货订单 退货单号：" + model.returnId + " <br /> 原因:" + ((Object)joCommon).ToString();
+                        msg = " 拉退货订单 退货单号：" + model.returnId + " <br /> 原因:" + joCommon.ToString();
                         Log(msg, "F");
 
                         ErrSendMail(Tools.Instance.GetEmailRole(JDFLASHSetting.JDVCSIte, "F"), 
@@ -286,25 +286,25 @@ namespace UnionMallSync.JDFLASH
             if (strJSON.Contains("jingdong_vc_return_order_list_page_get_responce"))
             {
                 JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_return_order_list_page_get_responce"];
-                if (((Object)joCommon["code"]).ToString() == "0")
+                if (joCommon["code"].ToString() == "0")
                 {
                     JObject joTemp = (JObject)joCommon["roResultDto"];
                     // Convert.ToInt16 throws once recordCount goes past 32,767, and that aborts
                     // the whole list.
-                    recordCount = Convert.ToInt16(((Object)joTemp["recordCount"]).ToString());
+                    recordCount = Convert.ToInt16(joTemp["recordCount"].ToString());
                     JArray jarry = (JArray)joTemp["roDtoList"];
                     if (jarry.Count > 0)
                     {
                         foreach (JObject jo in jarry)
                         {
-                            JDVCReturnModel model = JDFLASHAPI.JsonToObject<JDVCReturnModel>(((Object)jo).ToString());
+                            JDVCReturnModel model = JDFLASHAPI.JsonToObject<JDVCReturnModel>(jo.ToString());
                             list.Add(model);
                         }
                     }
                 }
                 else
                 {
-                    message = ((Object)joCommon).ToString();
+                    message = joCommon.ToString();
                     return null;
                 }
             }
@@ -351,23 +351,23 @@ namespace UnionMallSync.JDFLASH
                     if (strJSON.Contains("jingdong_vc_return_order_list_page_get_responce"))
                     {
                         JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_return_order_list_page_get_responce"];
-                        if (((Object)joCommon["code"]).ToString() == "0")
+                        if (joCommon["code"].ToString() == "0")
                         {
                             JObject joTemp = (JObject)joCommon["roResultDto"];
-                            recordCount = Convert.ToInt16(((Object)joTemp["recordCount"]).ToString());
+                            recordCount = Convert.ToInt16(joTemp["recordCount"].ToString());
                             JArray jarry = (JArray)joTemp["roDtoList"];
                             if (jarry.Count > 0)
                             {
                                 foreach (JObject jo in jarry)
                                 {
-                                    JDVCReturnModel model = JDFLASHAPI.JsonToObject<JDVCReturnModel>(((Object)jo).ToString());
+                                    JDVCReturnModel model = JDFLASHAPI.JsonToObject<JDVCReturnModel>(jo.ToString());
                                     list.Add(model);
                                 }
                             }
                         }
                         else
                         {
-                            message = ((Object)joCommon).ToString();
+                            message = joCommon.ToString();
                             return null;
                         }
                     }
@@ -408,13 +408,11 @@ namespace UnionMallSync.JDFLASH
         {
             //1479047596000
 
-            DateTime dt = ConvertStringToDateTime(model.created_date);
-            model.created_date = dt.ToString("yyyy-MM-dd HH:mm:ss");
+            model.created_date = ConvertStringToDateTime(model.created_date).ToString("yyyy-MM-dd HH:mm:ss");
             // Missing storage and booking times are stored as empty strings, not converted.
             if (model.storage_time != null)
             {
-                DateTime dt1 = ConvertStringToDateTime(model.storage_time);
-                model.storage_time = dt1.ToString("yyyy-MM-dd HH:mm:ss");
+                model.storage_time = ConvertStringToDateTime(model.storage_time).ToString("yyyy-MM-dd HH:mm:ss");
             }
             else
             {
@@ -422,8 +420,7 @@ namespace UnionMallSync.JDFLASH
             }
             if (model.book_time != null)
             {
-                DateTime dt2 = ConvertStringToDateTime(model.book_time);
-                model.book_time = dt2.ToString("yyyy-MM-dd HH:mm:ss");
+                model.book_time = ConvertStringToDateTime(model.book_time).ToString("yyyy-MM-dd HH:mm:ss");
             }
             else
             {
@@ -561,17 +558,17 @@ namespace UnionMallSync.JDFLASH
                 if (strJSON.Contains("jingdong_vc_getpurchaseorderlist_responce"))
                 {
                     JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_getpurchaseorderlist_responce"];
-                    String code = ((Object)joCommon["code"]).ToString();
+                    String code = joCommon["code"].ToString();
                     if (code == "0")
                     {
                         JObject joTemp = (JObject)joCommon["jos_order_result_dto"];
-                        record_count = Convert.ToInt16(((Object)joTemp["record_count"]).ToString());
+                        record_count = Convert.ToInt16(joTemp["record_count"].ToString());
                         JArray jarry = (JArray)joTemp["purchase_order_list"];
                         if (jarry.Count > 0)
                         {
                             foreach (JObject jo in jarry)
                             {
-                                JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(((Object)jo).ToString());
+                                JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(jo.ToString());
                                 list.Add(model);
                             }
                         }
@@ -619,17 +616,17 @@ namespace UnionMallSync.JDFLASH
                         if (strJSON.Contains("jingdong_vc_getpurchaseorderlist_responce"))
                         {
                             JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_getpurchaseorderlist_responce"];
-                            String code = ((Object)joCommon["code"]).ToString();
+                            String code = joCommon["code"].ToString();
                             if (code == "0")
                             {
                                 JObject joTemp = (JObject)joCommon["jos_order_result_dto"];
-                                record_count = Convert.ToInt16(((Object)joTemp["record_count"]).ToString());
+                                record_count = Convert.ToInt16(joTemp["record_count"].ToString());
                                 JArray jarry = (JArray)joTemp["purchase_order_list"];
                                 if (jarry.Count > 0)
                                 {
                                     foreach (JObject jo in jarry)
                                     {
-                                        JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(((Object)jo).ToString());
+                                        JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(jo.ToString());
                                         list.Add(model);
                                     }
                                 }
@@ -692,23 +689,23 @@ namespace UnionMallSync.JDFLASH
                 {
                     JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_getpurchaseorderlist_responce"];
 
-                    if (((Object)joCommon["code"]).ToString() == "0")
+                    if (joCommon["code"].ToString() == "0")
                     {
                         JObject joTemp = (JObject)joCommon["jos_order_result_dto"];
-                        recordCount = Convert.ToInt16(((Object)joTemp["record_count"]).ToString());
+                        recordCount = Convert.ToInt16(joTemp["record_count"].ToString());
                         JArray jarry = (JArray)joTemp["purchase_order_list"];
                         if (jarry.Count > 0)
                         {
                             foreach (JObject jo in jarry)
                             {
-                                JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(((Object)jo).ToString());
+                                JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(jo.ToString());
                                 temp_list.Add(model);
                             }
                         }
                     }
                     else
                     {
-                        message = ((Object)joCommon).ToString();
+                        message = joCommon.ToString();
                         return false;
                     }
                 }
@@ -752,23 +749,23 @@ namespace UnionMallSync.JDFLASH
                         {
                             JObject joCommon = (JObject)JObject.Parse(strJSON)["jingdong_vc_getpurchaseorderlist_responce"];
 
-                            if (((Object)joCommon["code"]).ToString() == "0")
+                            if (joCommon["code"].ToString() == "0")
                             {
                                 JObject joTemp = (JObject)joCommon["jos_order_result_dto"];
-                                recordCount = Convert.ToInt16(((Object)joTemp["record_count"]).ToString());
+                                recordCount = Convert.ToInt16(joTemp["record_count"].ToString());
                                 JArray jarry = (JArray)joTemp["purchase_order_list"];
                                 if (jarry.Count > 0)
                                 {
                                     foreach (JObject jo in jarry)
                                     {
-                                        JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(((Object)jo).ToString());
+                                        JDVCPurchaseModel model = JDFLASHAPI.JsonToObject<JDVCPurchaseModel>(jo.ToString());
                                         temp_list.Add(model);
                                     }
                                 }
                             }
                             else
                             {
-                                message = ((Object)joCommon).ToString();
+                                message = joCommon.ToString();
                                 return false;
                             }
                         }
@@ -859,7 +856,7 @@ namespace UnionMallSync.JDFLASH
                         {
                             foreach (JObject jo in jarry)
                             {
-                                JDVCPurchaseDetailModel detailmodel = JDFLASHAPI.JsonToObject<JDVCPurchaseDetailModel>(((Object)jo).ToString());
+                                JDVCPurchaseDetailModel detailmodel = JDFLASHAPI.JsonToObject<JDVCPurchaseDetailModel>(jo.ToString());
 
                                 string gioSku = UMProductBLL.Instance.JDVC_GetSkuByWaid(detailmodel.ware_id);
                                 if (gioSku.Length == 0)
@@ -1147,16 +1144,16 @@ namespace UnionMallSync.JDFLASH
             if (!strfirst.Contains("error_response"))
             {
                 JObject etemp = (JObject)JObject.Parse(strfirst)["order_search_response"];
-                if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+                if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
                 {
                     JObject temp = (JObject)etemp["order_search"];
-                    if (Tools.Instance.Analysis(((Object)temp["order_total"]).ToString()) != string.Empty
-                        && ((Object)temp["order_total"]).ToString() != "0")
+                    if (Tools.Instance.Analysis(temp["order_total"].ToString()) != string.Empty
+                        && temp["order_total"].ToString() != "0")
                     {
                         // Page count is order_total / 100 + 1, a formula that adds one even when
                         // the total divides evenly. For example, 250 gives 3 pages and 200 also
                         // gives 3, so the last page may come back empty.
-                        total_num = int.Parse(Tools.Instance.Analysis(((Object)temp["order_total"]).ToString())) / 100 + 1;
+                        total_num = int.Parse(Tools.Instance.Analysis(temp["order_total"].ToString())) / 100 + 1;
                         JArray jarry = (JArray)temp["order_info_list"];
                         for (int i = 0; i < jarry.Count; i++)
                         {
@@ -1171,7 +1168,7 @@ namespace UnionMallSync.JDFLASH
                             if (!strfirst.Contains("error_response"))
                             {
                                 etemp = (JObject)JObject.Parse(strfirst)["order_printdata_response"]["order_printdata"];
-                                string shiparea = ((Object)etemp["cky2_name"]).ToString().Replace("LBP-", "").Replace("\"", "");
+                                string shiparea = etemp["cky2_name"].ToString().Replace("LBP-", "").Replace("\"", "");
 
                                 order.deal_code = dealCode;
                                 order.create_time = orderStartDate;
@@ -1217,11 +1214,11 @@ namespace UnionMallSync.JDFLASH
                         {
                             break;
                         }
-                        if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+                        if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
                         {
                             JObject temp = (JObject)etemp["order_search"];
-                            if (Tools.Instance.Analysis(((Object)temp["order_total"]).ToString()) != string.Empty
-                            && ((Object)temp["order_total"]).ToString() != "0")
+                            if (Tools.Instance.Analysis(temp["order_total"].ToString()) != string.Empty
+                            && temp["order_total"].ToString() != "0")
                             {
                                 JArray jarry = (JArray)temp["order_info_list"];
 
@@ -1238,7 +1235,7 @@ namespace UnionMallSync.JDFLASH
                                     if (!strfirst.Contains("error_response"))
                                     {
                                         etemp = (JObject)JObject.Parse(strfirst)["order_printdata_response"]["order_printdata"];
-                                        string shiparea = ((Object)etemp["cky2_name"]).ToString().Replace("LBP-", "").Replace("\"", "");
+                                        string shiparea = etemp["cky2_name"].ToString().Replace("LBP-", "").Replace("\"", "");
                                         order.deal_code = dealCode;
                                         order.create_time = orderStartDate;
                                         order.pay_time = System.DateTime.Now.ToString();
@@ -1296,13 +1293,13 @@ namespace UnionMallSync.JDFLASH
             if (!strfirst.Contains("error_response"))
             {
                 JObject etemp = (JObject)JObject.Parse(strfirst)["order_search_response"];
-                if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+                if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
                 {
                     JObject temp = (JObject)etemp["order_search"];
-                    if (Tools.Instance.Analysis(((Object)temp["order_total"]).ToString()) != string.Empty
-                        && ((Object)temp["order_total"]).ToString() != "0")
+                    if (Tools.Instance.Analysis(temp["order_total"].ToString()) != string.Empty
+                        && temp["order_total"].ToString() != "0")
                     {
-                        total_num = int.Parse(Tools.Instance.Analysis(((Object)temp["order_total"]).ToString())) / 100 + 1;
+                        total_num = int.Parse(Tools.Instance.Analysis(temp["order_total"].ToString())) / 100 + 1;
                         JArray jarry = (JArray)temp["order_info_list"];
                         for (int i = 0; i < jarry.Count; i++)
                         {
@@ -1357,11 +1354,11 @@ namespace UnionMallSync.JDFLASH
                         {
                             break;
                         }
-                        if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+                        if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
                         {
                             JObject temp = (JObject)etemp["order_search"];
-                            if (Tools.Instance.Analysis(((Object)temp["order_total"]).ToString()) != string.Empty
-                            && ((Object)temp["order_total"]).ToString() != "0")
+                            if (Tools.Instance.Analysis(temp["order_total"].ToString()) != string.Empty
+                            && temp["order_total"].ToString() != "0")
                             {
                                 JArray jarry = (JArray)temp["order_info_list"];
 
@@ -1416,7 +1413,7 @@ namespace UnionMallSync.JDFLASH
                 JObject temp = (JObject)JObject.Parse(strfirst)["after_search_response"]["after"];
                 // total_num / 10 + 1 pages are fetched, starting again at page 1, so the first
                 // request serves only to get the count.
-                count = int.Parse(Tools.Instance.Analysis(((Object)temp["total_num"]).ToString())) / 10 + 1;
+                count = int.Parse(Tools.Instance.Analysis(temp["total_num"].ToString())) / 10 + 1;
                 for (int i = 0; i < count; i++)
                 {
                     page = (i + 1).ToString();
@@ -1518,18 +1515,18 @@ namespace UnionMallSync.JDFLASH
             if (!strfirst.Contains("error_response"))
             {
                 JObject etemp = (JObject)JObject.Parse(strfirst)["order_get_response"];
-                if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+                if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
                 {
                     JObject order = (JObject)etemp["order"]["orderInfo"];
                     // Shipping goes ahead only in WAIT_SELLER_STOCK_OUT. LOCKED also blocks it,
                     // and in addition sends the urgent mail to the delivery and service addresses.
-                    if (!(Tools.Instance.Analysis(((Object)order["order_state"]).ToString()) == "WAIT_SELLER_STOCK_OUT") &&
-                        !(Tools.Instance.Analysis(((Object)order["order_state"]).ToString()) == "LOCKED"))
+                    if (!(Tools.Instance.Analysis(order["order_state"].ToString()) == "WAIT_SELLER_STOCK_OUT") &&
+                        !(Tools.Instance.Analysis(order["order_state"].ToString()) == "LOCKED"))
                     {
                         Log("JDFLASH已经执行过发货:" + orderid);
                         SendOrder = false;
                     }
-                    else if ((Tools.Instance.Analysis(((Object)order["order_state"]).ToString()) == "LOCKED"))
+                    else if ((Tools.Instance.Analysis(order["order_state"].ToString()) == "LOCKED"))
                     {
                         SendOrder = false;
 
@@ -1604,10 +1601,10 @@ namespace UnionMallSync.JDFLASH
             // There is no error_response check here. If the response has no order_get_response
             // node, the next line's code lookup throws on a null.
             JObject etemp = (JObject)JObject.Parse(strfirst)["order_get_response"];
-            if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+            if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
             {
                 JObject temp = (JObject)etemp["order"];
-                if (Tools.Instance.Analysis(((Object)temp["orderInfo"]).ToString()) != string.Empty)
+                if (Tools.Instance.Analysis(temp["orderInfo"].ToString()) != string.Empty)
                 {
                     JObject info = (JObject)temp["orderInfo"];
                     JObject consignee_info = (JObject)info["consignee_info"];
@@ -1941,10 +1938,10 @@ namespace UnionMallSync.JDFLASH
             string strfirst = String.Empty;
             JDInfObj.invokeApi(url, ref strfirst, true);
             JObject etemp = (JObject)JObject.Parse(strfirst)["order_get_response"];
-            if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+            if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
             {
                 JObject temp = (JObject)etemp["order"];
-                if (Tools.Instance.Analysis(((Object)temp["orderInfo"]).ToString()) != string.Empty)
+                if (Tools.Instance.Analysis(temp["orderInfo"].ToString()) != string.Empty)
                 {
                     JObject info = (JObject)temp["orderInfo"];
                     System.Text.StringBuilder strRemark = new System.Text.StringBuilder();
@@ -1977,7 +1974,7 @@ namespace UnionMallSync.JDFLASH
                 JObject etemp = (JObject)JObject.Parse(strfirst)["order_printdata_response"]["order_printdata"];
                 // The warehouse name is stored with any "LBP-" prefix and quote characters
                 // removed.
-                string shiparea = ((Object)etemp["cky2_name"]).ToString().Replace("LBP-", "").Replace("\"", "");
+                string shiparea = etemp["cky2_name"].ToString().Replace("LBP-", "").Replace("\"", "");
                 iorder.shiparea = shiparea;
                 iorder = DownloadNewOrderII(iorder);
             }
@@ -2018,13 +2015,13 @@ namespace UnionMallSync.JDFLASH
             if (!strfirst.Contains("error_response"))
             {
                 JObject etemp = (JObject)JObject.Parse(strfirst)["order_search_response"];
-                if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+                if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
                 {
                     JObject temp = (JObject)etemp["order_search"];
-                    if (Tools.Instance.Analysis(((Object)temp["order_total"]).ToString()) != string.Empty
-                        && ((Object)temp["order_total"]).ToString() != "0")
+                    if (Tools.Instance.Analysis(temp["order_total"].ToString()) != string.Empty
+                        && temp["order_total"].ToString() != "0")
                     {
-                        total_num = int.Parse(Tools.Instance.Analysis(((Object)temp["order_total"]).ToString())) / 100 + 1;
+                        total_num = int.Parse(Tools.Instance.Analysis(temp["order_total"].ToString())) / 100 + 1;
                         JArray jarry = (JArray)temp["order_info_list"];
                         for (int i = 0; i < jarry.Count; i++)
                         {
@@ -2062,15 +2059,15 @@ namespace UnionMallSync.JDFLASH
                         {
                             break;
                         }
-                        if (Tools.Instance.Analysis(((Object)etemp["code"]).ToString()) == "0")
+                        if (Tools.Instance.Analysis(etemp["code"].ToString()) == "0")
                         {
                             JObject temp = (JObject)etemp["order_search"];
-                            if (Tools.Instance.Analysis(((Object)temp["order_total"]).ToString()) != string.Empty
-                            && ((Object)temp["order_total"]).ToString() != "0")
+                            if (Tools.Instance.Analysis(temp["order_total"].ToString()) != string.Empty
+                            && temp["order_total"].ToString() != "0")
                             {
                                 // total_num is recomputed from each page, so the loop bound can
                                 // change while paging.
-                                total_num = int.Parse(Tools.Instance.Analysis(((Object)temp["order_total"]).ToString())) / 100 + 1;
+                                total_num = int.Parse(Tools.Instance.Analysis(temp["order_total"].ToString())) / 100 + 1;
                                 JArray jarry = (JArray)temp["order_info_list"];
 
                                 for (int j = 0; j < jarry.Count; j++)
