@@ -844,18 +844,18 @@ namespace UnionMallSync.Alibaba
 
 
                 //上款
-                IDictionary<string, string> param1 = new Dictionary<string, string>();
-                param1.Add("productID", offerId);
-                param1.Add("productInfo", param.ToString());
-                param1.Add("webSite", "1688");
+                IDictionary<string, string> apiParams = new Dictionary<string, string>();
+                apiParams.Add("productID", offerId);
+                apiParams.Add("productInfo", param.ToString());
+                apiParams.Add("webSite", "1688");
                 strSearch = "";
-                strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.edit", param1);
+                strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.edit", apiParams);
                 // An error reply is logged and mailed. Execution still continues to the productID
                 // check, which is simply absent in that case.
                 if (strSearch.Contains("errorMsg"))
                 {
-                    JObject response1 = JObject.Parse(strSearch);
-                    string errmsg = styleID + ":" + (string)response1["errorMsg"] + ",商城ID:" + offerId ;
+                    JObject errorResponse = JObject.Parse(strSearch);
+                    string errmsg = styleID + ":" + (string)errorResponse["errorMsg"] + ",商城ID:" + offerId ;
 
                     Log(styleID + AlibabaSetting.UNION_MALL_NAME + "上款失败," + errmsg, "F");
                     ErrSendMail(Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "C"), "1688 更新库存提示", errmsg.ToString());
@@ -931,19 +931,19 @@ namespace UnionMallSync.Alibaba
                 JObject imageObj = new JObject();
 
                 imageObj.Add("images", JToken.FromObject(imagelist));
-                IDictionary<string, string> param1 = new Dictionary<string, string>();
-                param1.Add("productID", offerId);
-                param1.Add("webSite", "1688");
-                param1.Add("image", imageObj.ToString());
+                IDictionary<string, string> apiParams = new Dictionary<string, string>();
+                apiParams.Add("productID", offerId);
+                apiParams.Add("webSite", "1688");
+                apiParams.Add("image", imageObj.ToString());
                 
-                param1.Add("subject", title);
+                apiParams.Add("subject", title);
                 string strSearch = "";
                 strSearch = "";
-                strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.incrementModify", param1);
+                strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.incrementModify", apiParams);
                 if (strSearch.Contains("errorMsg"))
                 {
-                    JObject response1 = JObject.Parse(strSearch);
-                    string errmsg = styleID + ":" + (string)response1["errorMsg"] + ",商城ID:" + offerId;
+                    JObject errorResponse = JObject.Parse(strSearch);
+                    string errmsg = styleID + ":" + (string)errorResponse["errorMsg"] + ",商城ID:" + offerId;
 
                     Log(styleID + AlibabaSetting.UNION_MALL_NAME + "上款失败," + errmsg, "F");
                     ErrSendMail(Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "C"), "1688 更新库存提示", errmsg.ToString());
@@ -1164,19 +1164,19 @@ namespace UnionMallSync.Alibaba
                 param.Add("amountOnSale", saleCount);
                 param.Add("skuList", JToken.FromObject(skuinfos));
 
-                JObject skupics1 = new JObject();
-                skupics1.Add(productFeatures, JToken.FromObject(skupics));
-                param.Add("skuPics", skupics1);
+                JObject skuPicPack = new JObject();
+                skuPicPack.Add(productFeatures, JToken.FromObject(skupics));
+                param.Add("skuPics", skuPicPack);
 
                
 
                
                 // The payload is flattened to one line before being sent as the "offer" field.
-                string Newtmallproduct = ((JObject)param).ToString().Replace("\r\n", "");
-                IDictionary<string, string> param1 = new Dictionary<string, string>();
-                param1.Add("offer", Newtmallproduct);
+                string Newtmallproduct = param.ToString().Replace("\r\n", "");
+                IDictionary<string, string> apiParams = new Dictionary<string, string>();
+                apiParams.Add("offer", Newtmallproduct);
 
-                string strSearch = AlibabaAPI.Instance.apiclick("param2/1/cn.alibaba.open/offer.new", param1);
+                string strSearch = AlibabaAPI.Instance.apiclick("param2/1/cn.alibaba.open/offer.new", apiParams);
                 JObject response = JObject.Parse(strSearch);
                 if (((string)response["result"]["success"]).ToString().ToUpper() == "TRUE")
                 {
@@ -1579,35 +1579,35 @@ namespace UnionMallSync.Alibaba
                 // The main picture is regenerated at its own width. If the result is 512000 bytes
                 // or more, it is rendered again one size down, at most twice. For example, 1000
                 // goes to 800, then 800 goes to 500.
-                Image img1 = Image.FromFile(imgUrl, false);
+                Image img = Image.FromFile(imgUrl, false);
 
 
                 string pathsource = imgUrl;
-                if (img1.Width == 500)
+                if (img.Width == 500)
                 {
                     imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, imgUrl, 500, 500, seqn, true, site ,"");
                 }
 
-                if (img1.Width == 800)
+                if (img.Width == 800)
                 {
                     imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, imgUrl, 800, 800, seqn, true, site, "");
                 }
 
-                if (img1.Width == 1000) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, imgUrl, 1000, 1000, seqn, true, site, "");
+                if (img.Width == 1000) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, imgUrl, 1000, 1000, seqn, true, site, "");
                 fileinfo = new FileInfo(imgUrl);
 
                 if (!(fileinfo.Length < 512000))
                 {
-                    img1 = Image.FromFile(imgUrl, false);
-                    if (img1.Width == 1000) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 800, 800, seqn, true, site, "");
-                    else if (img1.Width == 800) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 500, 500, seqn, true, site, "");
+                    img = Image.FromFile(imgUrl, false);
+                    if (img.Width == 1000) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 800, 800, seqn, true, site, "");
+                    else if (img.Width == 800) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 500, 500, seqn, true, site, "");
 
                     fileinfo = new FileInfo(imgUrl);
                     if (!(fileinfo.Length < 512000))
                     {
-                        img1 = Image.FromFile(imgUrl, false);
-                        if (img1.Width == 1000) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 800, 800, seqn, true, site, "");
-                        else if (img1.Width == 800) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 500, 500, seqn, true, site, "");
+                        img = Image.FromFile(imgUrl, false);
+                        if (img.Width == 1000) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 800, 800, seqn, true, site, "");
+                        else if (img.Width == 800) imgUrl = DownLoadImage.Instance.GenTaobaoPhoto(styleID + colorID, pathsource, 500, 500, seqn, true, site, "");
 
                     }
 
@@ -1917,7 +1917,7 @@ namespace UnionMallSync.Alibaba
                                 {
                                     if (iSkun.SkunID == skunId)
                                     {
-                                        this.SkuInvyUpdate(offerid, skunMall, int.Parse(iSkun.Onhand.ToString()), iSkun.TimeStamp, ref errormsg);
+                                        this.SkuInvyUpdate(offerid, skunMall, iSkun.Onhand, iSkun.TimeStamp, ref errormsg);
                                         head = true;
                                         break;
                                     }
@@ -2064,9 +2064,9 @@ namespace UnionMallSync.Alibaba
                                     if (iSkun.SkunID == skuncode)
                                     {
                                         head = true;
-                                        List<JObject> aSkun1 = new List<JObject>();
-                                        aSkun1.Add(skun);
-                                        bool success = this.SkuInvyUpdate(offerid, aSkun1, int.Parse(iSkun.Onhand.ToString()), iSkun.TimeStamp, ref errmsg);
+                                        List<JObject> oneSkun = new List<JObject>();
+                                        oneSkun.Add(skun);
+                                        bool success = this.SkuInvyUpdate(offerid, oneSkun, iSkun.Onhand, iSkun.TimeStamp, ref errmsg);
                                         // A local SKU is marked with whether its listing spec was
                                         // updated.
                                         iSkun.Status = success ? "Y" : "N";
@@ -2077,9 +2077,9 @@ namespace UnionMallSync.Alibaba
                                 // A marketplace spec with no local stock is set to zero.
                                 if (!head)
                                 {
-                                    List<JObject> aSkun1 = new List<JObject>();
-                                    aSkun1.Add(skun);
-                                    this.SkuInvyUpdate(offerid, aSkun1, 0, Guid.Empty, ref errmsg);
+                                    List<JObject> oneSkun = new List<JObject>();
+                                    oneSkun.Add(skun);
+                                    this.SkuInvyUpdate(offerid, oneSkun, 0, Guid.Empty, ref errmsg);
                                 }
                             }
 
@@ -2340,9 +2340,9 @@ namespace UnionMallSync.Alibaba
                             if (strSearch.Contains("success"))
                             {
                                 response = JObject.Parse(strSearch);
-                                string success1 = ((string)response["success"]);
+                                string successText = ((string)response["success"]);
 
-                                if (success1.ToLower().Trim() == "false")
+                                if (successText.ToLower().Trim() == "false")
                                 {
                                     string errmes = ((string)response["errorMessage"]);
                                     // Reaching this message means the delta was zero, so the
@@ -2566,11 +2566,11 @@ namespace UnionMallSync.Alibaba
             }
 
             // The JSON is flattened to one line before it goes into the "offer" field.
-            string Newtalbaodata = ((JObject)dataParam).ToString().Replace("\r\n", "");
-            IDictionary<string, string> param1 = new Dictionary<string, string>();
-            param1.Add("offer", Newtalbaodata);
+            string Newtalbaodata = dataParam.ToString().Replace("\r\n", "");
+            IDictionary<string, string> apiParams = new Dictionary<string, string>();
+            apiParams.Add("offer", Newtalbaodata);
 
-            string strSearch = AlibabaAPI.Instance.apiclick("param2/1/cn.alibaba.open/offer.modify.increment", param1);
+            string strSearch = AlibabaAPI.Instance.apiclick("param2/1/cn.alibaba.open/offer.modify.increment", apiParams);
             JObject response = JObject.Parse(strSearch);
             response = JObject.Parse(strSearch);
 
@@ -2599,21 +2599,21 @@ namespace UnionMallSync.Alibaba
                 if (param.Count == 1 && param.Keys.Contains("offerStatus"))
                 {
                     //暂时判断只有上下架导致失败 用全量解决
-                    param1 = new Dictionary<string, string>();
-                    param1.Add("productID", offerId);
-                    param1.Add("webSite", "1688");
-                    strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.get", param1);
+                    apiParams = new Dictionary<string, string>();
+                    apiParams.Add("productID", offerId);
+                    apiParams.Add("webSite", "1688");
+                    strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.get", apiParams);
                     JObject proInfo = (JObject)((JObject)JObject.Parse(strSearch))["productInfo"];
                     proInfo["status"] = "online";
                     string proinfostr = proInfo.ToString();
 
-                    param1 = new Dictionary<string, string>();
-                    param1.Add("productID", offerId);
+                    apiParams = new Dictionary<string, string>();
+                    apiParams.Add("productID", offerId);
                     // The outer braces are removed, the line breaks are stripped, and the braces
                     // are put back, so the product info goes out as one line.
-                    param1.Add("productInfo", "{" + proinfostr.Substring(1).Substring(0, proinfostr.Length - 2).Replace("\r\n", "") + "}");
-                    param1.Add("webSite", "1688");
-                    strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.edit", param1);
+                    apiParams.Add("productInfo", "{" + proinfostr.Substring(1).Substring(0, proinfostr.Length - 2).Replace("\r\n", "") + "}");
+                    apiParams.Add("webSite", "1688");
+                    strSearch = AlibabaAPI.Instance.apiclick("param2/1/com.alibaba.product/alibaba.product.edit", apiParams);
                     JObject updateResult = JObject.Parse(strSearch);
                     
 
@@ -2643,7 +2643,7 @@ namespace UnionMallSync.Alibaba
                 message.AppendLine("</br>");
                 message.AppendLine("错误: " + strSearch);
                 message.AppendLine("</br>");
-                message.AppendLine("参数: " + ((JObject)dataParam).ToString());
+                message.AppendLine("参数: " + dataParam.ToString());
                 message.AppendLine("</span>");
                 ErrSendMail(Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(AlibabaSetting.UNION_MALL_ID, "C"), "1688 增量更新商品失败", message.ToString());
             }
@@ -2688,22 +2688,22 @@ namespace UnionMallSync.Alibaba
 
 
             JArray baobei = new JArray();
-            JObject baobei1 = new JObject();
+            JObject features = new JObject();
             foreach (DataRow rowjd in aBaoBei.Rows)
             {
                 string property = rowjd["Property"].ToString();
                 string PropValue = rowjd["PropValue"].ToString();
                 string valueName = rowjd["ValueName"].ToString();
-                baobei1.Add(property, JToken.FromObject(valueName));
+                features.Add(property, JToken.FromObject(valueName));
             }
 
-            baobei1.Add("1398", JToken.FromObject(styleID));
-            baobei1.Add("2176", JToken.FromObject("安途"));
+            features.Add("1398", JToken.FromObject(styleID));
+            features.Add("2176", JToken.FromObject("安途"));
 
             JArray skunArr = new JArray();
 
             //类别下色号
-            JArray skunArr2 = new JArray();
+            JArray colrPicArr = new JArray();
 
             List<string> colorid = new List<string>();
             List<string> sizeid = new List<string>();
@@ -2739,9 +2739,9 @@ namespace UnionMallSync.Alibaba
                     skuColrPic = this.UploadImageByChannelLocal(styleID, pic, fileinfo.Name, "icons", AlibabaSetting.UNION_MALL_CHANNEL);
                     skucolrPic.Add(isku.StyleID + isku.ColorID, skuColrPic);
 
-                    JObject skuPropJack1 = new JObject();
-                    skuPropJack1.Add(thisColorvalueName, JToken.FromObject(skuColrPic));
-                    skunArr2.Add(skuPropJack1);
+                    JObject colrPicJack = new JObject();
+                    colrPicJack.Add(thisColorvalueName, JToken.FromObject(skuColrPic));
+                    colrPicArr.Add(colrPicJack);
                     // A colour goes into the feature table once, when its swatch is first looked
                     // up. The table is filled even if the upload returned an empty URL.
                     colorstr = colorstr + thisColorvalueName + "|";
@@ -2765,13 +2765,13 @@ namespace UnionMallSync.Alibaba
             colortalbe = colorstr.Substring(0, colorstr.Length - 1);
             sizetalble = sizestr.Substring(0, sizestr.Length - 1);
 
-            baobei1.Add(productFeatures, JToken.FromObject(colortalbe));
-            baobei1.Add(productFeaturesSku, JToken.FromObject(sizetalble));
+            features.Add(productFeatures, JToken.FromObject(colortalbe));
+            features.Add(productFeaturesSku, JToken.FromObject(sizetalble));
             
-            datas.Add("productFeatures", baobei1.ToString());
+            datas.Add("productFeatures", features.ToString());
             datas.Add("skuList", skunArr.ToString());
             JObject skuPhotePack = new JObject();
-            skuPhotePack.Add(productFeatures, JToken.FromObject(skunArr2));
+            skuPhotePack.Add(productFeatures, JToken.FromObject(colrPicArr));
             datas.Add("skuPics", skuPhotePack);
 
             success = this.incrementStyle(offerId, datas, ref errmsg);
