@@ -12,8 +12,8 @@ namespace UnionMallSync.LazadaNew
     /// <summary>
     /// 商品接口（/products/get, /product/create, /product/update, /product/price_quantity/update,
     /// /images/set, /product/remove, /image/migrate, /category/attributes/get）。
-    /// The first commit had no file for this class: it is written from LazadaNewProduct's calls,
-    /// in the way of LazadaOrder. Failures come back in the ref message, not as exceptions.
+    /// The calls that LazadaNewProduct makes, signed and sent in the way of LazadaOrder.
+    /// Failures come back in the ref message, not as exceptions.
     /// </summary>
     public class LazadaProduct : LazadaBase
     {
