@@ -1,5 +1,5 @@
-// The data contract of the refund site's service reference that IService and its callers use
-// (its generated Reference.cs was not in the first commit): the answer of SaveReturnOrder and
+// The data contract of the refund site's service reference that IService and its callers use:
+// the answer of SaveReturnOrder and
 // RejectOrder, whether the service accepted the return (result) and why not (errmsg).
 namespace UnionMallSync.RefundSiteTW {
     using System.Runtime.Serialization;
