@@ -1,8 +1,8 @@
 namespace UnionMallSync.Shopee
 {
     /// <summary>
-    /// The Shopee shop's keys and its id in the local catalogue (the first commit had no file for
-    /// this class). Mutable static fields, shared process-wide.
+    /// The Shopee shop's keys and its id in the local catalogue.
+    /// Mutable static fields, shared process-wide.
     /// </summary>
     public class ShopeeSetting
     {
