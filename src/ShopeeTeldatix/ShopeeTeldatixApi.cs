@@ -4,7 +4,7 @@ using UnionMallSync.Shopee;
 namespace UnionMallSync.ShopeeTeldatix
 {
     /// <summary>
-    /// Shopee API calls of the TELDATIX shop (the first commit had no file for this class): the
+    /// Shopee API calls of the TELDATIX shop: the
     /// same calls as ShopeeApi, signed with this shop's key.
     /// </summary>
     public class ShopeeTeldatixApi : ShopeeApi
