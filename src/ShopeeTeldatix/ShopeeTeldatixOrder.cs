@@ -1,8 +1,8 @@
 namespace UnionMallSync.ShopeeTeldatix
 {
     /// <summary>
-    /// The TELDATIX shop's order handler, which ShopeeOrder.Download runs after its own shop. The
-    /// first commit has no file and no order code for this shop: Download does nothing.
+    /// The TELDATIX shop's order handler, which ShopeeOrder.Download runs after its own shop. It
+    /// holds no order code for this shop: Download does nothing.
     /// </summary>
     public class ShopeeTeldatixOrder : Handler
     {
