@@ -1,8 +1,8 @@
 namespace UnionMallSync.ShopeeTeldatix
 {
     /// <summary>
-    /// The TELDATIX Shopee shop's keys and its id in the local catalogue (the first commit had no
-    /// file for this class). Mutable static fields, shared process-wide, like ShopeeSetting.
+    /// The TELDATIX Shopee shop's keys and its id in the local catalogue.
+    /// Mutable static fields, shared process-wide, like ShopeeSetting.
     /// </summary>
     public class ShopeeTeldatixSetting
     {
