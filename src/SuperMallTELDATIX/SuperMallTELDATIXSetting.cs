@@ -1,8 +1,8 @@
 namespace UnionMallSync.SuperMallTELDATIX
 {
     /// <summary>
-    /// The TELDATIX store's keys that SuperMallBSXAPI signs its requests with (the first commit
-    /// had no file for this class). Mutable static fields, shared process-wide, like SuperMallSetting.
+    /// The TELDATIX store's keys that SuperMallBSXAPI signs its requests with.
+    /// Mutable static fields, shared process-wide, like SuperMallSetting.
     /// </summary>
     public class SuperMallTELDATIXSetting
     {
