@@ -410,12 +410,12 @@ namespace UnionMallSync.TALRIBEX
                     return null;
                 }
 
-                string result1 = response.Result;
+                string tradeJson = response.Result;
                 // Quoted "true" and "false" are turned into bare JSON booleans before parsing, so
                 // that boolean fields of the trade are read as booleans.
-                result1 = result1.Replace("\"true\"", "true").Replace("\"false\"", "false");
+                tradeJson = tradeJson.Replace("\"true\"", "true").Replace("\"false\"", "false");
                 Top.Api.Response.TradeFullinfoGetResponse aaTrade =
-                   TopUtils.ParseResponse<Top.Api.Response.TradeFullinfoGetResponse>(result1);
+                   TopUtils.ParseResponse<Top.Api.Response.TradeFullinfoGetResponse>(tradeJson);
 
                 Top.Api.Domain.Trade Trade = new Top.Api.Domain.Trade();
                 Trade = aaTrade.Trade;
@@ -488,7 +488,7 @@ namespace UnionMallSync.TALRIBEX
                     // Payment is used only when DivideOrderFee is absent.
                     payment = decimal.Parse(item.DivideOrderFee == null ? item.Payment : item.DivideOrderFee);
                     bool bugeat = false;
-                    foreach (OrderItem item1 in o)
+                    foreach (OrderItem heldItem in o)
                     {
                         string outSkuid = "";
                         if (item.OuterSkuId == null)
@@ -499,7 +499,7 @@ namespace UnionMallSync.TALRIBEX
                         {
                             outSkuid = item.OuterSkuId;
                         }
-                        if (item1.skun == outSkuid)
+                        if (heldItem.skun == outSkuid)
                         {
                             bugeat = true;
                             decimal perprice = 0;
@@ -517,17 +517,17 @@ namespace UnionMallSync.TALRIBEX
                             }
                             // When the unit price matches, only the count grows and the price is
                             // left as is.
-                            if (item1.item_RetailPrice == perprice)
+                            if (heldItem.item_RetailPrice == perprice)
                             {
-                                item1.item_Count = item1.item_Count + Realcount;
+                                heldItem.item_Count = heldItem.item_Count + Realcount;
                             }
                             else
                             {
                                 // A repeated SKU at a new unit price is merged into one line at
                                 // the weighted average. Example: 2 units at 50 already held, then
                                 // 2 more paid 120 in total, gives (2*50+120)/4 = 55 for 4 units.
-                                item1.item_RetailPrice = (item1.item_RetailPrice * item1.item_Count + payment) / (item1.item_Count + Realcount);
-                                item1.item_Count = item1.item_Count + Realcount;
+                                heldItem.item_RetailPrice = (heldItem.item_RetailPrice * heldItem.item_Count + payment) / (heldItem.item_Count + Realcount);
+                                heldItem.item_Count = heldItem.item_Count + Realcount;
                             }
                             totalBought = totalBought + payment;
                             totalPayment = totalPayment + decimal.Parse(item.Payment);
@@ -536,31 +536,31 @@ namespace UnionMallSync.TALRIBEX
                     }
                     if (!bugeat)
                     {
-                        OrderItem item2 = new OrderItem();
-                        item2.item_Count = Convert.ToInt32(item.Num);
-                        item2.item_AdjustPrice = 0;
-                        item2.item_code = item.Iid;
-                        item2.item_DetailLink = item.PicPath;
-                        item2.item_name = item.Title;
+                        OrderItem newItem = new OrderItem();
+                        newItem.item_Count = Convert.ToInt32(item.Num);
+                        newItem.item_AdjustPrice = 0;
+                        newItem.item_code = item.Iid;
+                        newItem.item_DetailLink = item.PicPath;
+                        newItem.item_name = item.Title;
                         if (item.Status == "TRADE_CLOSED") //退款
                         {
-                            item2.item_RetailPrice = decimal.Parse(item.TotalFee) / item2.item_Count;
+                            newItem.item_RetailPrice = decimal.Parse(item.TotalFee) / newItem.item_Count;
                         }
                         else
                         {
-                            item2.item_RetailPrice = payment / item2.item_Count;
+                            newItem.item_RetailPrice = payment / newItem.item_Count;
                         }
-                        totalBought = totalBought + item2.item_RetailPrice * item2.item_Count;
+                        totalBought = totalBought + newItem.item_RetailPrice * newItem.item_Count;
                         totalPayment = totalPayment + decimal.Parse(item.Payment);
                         if (item.OuterSkuId == null)
                         {
-                            item2.skun = item.OuterIid;
+                            newItem.skun = item.OuterIid;
                         }
                         else
                         {
-                            item2.skun = item.OuterSkuId;
+                            newItem.skun = item.OuterSkuId;
                         }
-                        o.Add(item2);
+                        o.Add(newItem);
                     }
                 }
                 // The discount is whatever the item lines and freight come to above the cash
@@ -891,17 +891,17 @@ namespace UnionMallSync.TALRIBEX
             List<refundOrder> oRef = new List<refundOrder>();
             //买家申请退款，等待卖家同意
             oRef = GetRefundTradeListTaoBaoNew(Refund_Status.WAIT_SELLER_AGREE);
-            foreach (refundOrder item1 in oRef)
+            foreach (refundOrder refund in oRef)
             {
-                UMOrderBLL.Instance.SaveRefundOrder(TALRIBEXSetting.UNION_MALL_ID, item1.tid, "顾客申请退款 退款单号:" + item1.refundid + " 宝贝名称:" + item1.title);
+                UMOrderBLL.Instance.SaveRefundOrder(TALRIBEXSetting.UNION_MALL_ID, refund.tid, "顾客申请退款 退款单号:" + refund.refundid + " 宝贝名称:" + refund.title);
             }
             oRef.Clear();
 
             //卖家已经同意退款，等待买家退货，记录日志
             oRef = GetRefundTradeListTaoBaoNew(Refund_Status.WAIT_BUYER_RETURN_GOODS);
-            foreach (refundOrder item2 in oRef)
+            foreach (refundOrder refund in oRef)
             {
-                UMOrderBLL.Instance.SaveRefundOrderLog(TALRIBEXSetting.UNION_MALL_ID, item2.tid, item2.refundid, "卖家已经同意退款，等待买家退货 退款单号:" + item2.refundid + " 宝贝名称:" + item2.title);
+                UMOrderBLL.Instance.SaveRefundOrderLog(TALRIBEXSetting.UNION_MALL_ID, refund.tid, refund.refundid, "卖家已经同意退款，等待买家退货 退款单号:" + refund.refundid + " 宝贝名称:" + refund.title);
             }
 
             Log("TBBM拉退款订单结束:");
