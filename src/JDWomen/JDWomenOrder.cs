@@ -1401,20 +1401,20 @@ namespace UnionMallSync.JDWomen
                 for (int page = 1; page <= maxPage; page++)
                 {
                     result = GetWaitOutList(page);
-                    Match m1 = waitoutPattern.Match(result);
-                    if (m1.Success)
+                    Match tableMatch = waitoutPattern.Match(result);
+                    if (tableMatch.Success)
                     {
-                        string tableStr = m1.Groups[1].Value.Trim();
-                        Match m2 = orderinfoPattern.Match(tableStr);
-                        while (m2.Success)
+                        string tableStr = tableMatch.Groups[1].Value.Trim();
+                        Match orderMatch = orderinfoPattern.Match(tableStr);
+                        while (orderMatch.Success)
                         {
                             JDOrder order = new JDOrder();
-                            string id = m2.Groups[1].Value;
-                            string date = m2.Groups[4].Value;
+                            string id = orderMatch.Groups[1].Value;
+                            string date = orderMatch.Groups[4].Value;
                             order.jdID = id;
                             order.createTime = DateTime.Parse(date);
                             orderList.Add(order);
-                            m2 = m2.NextMatch();
+                            orderMatch = orderMatch.NextMatch();
                         }
                     }
                 }
@@ -1434,18 +1434,18 @@ namespace UnionMallSync.JDWomen
                 for (int page = 1; page <= maxPage; page++)
                 {
                     result = GetWaitOutList(page);
-                    Match m1 = waitoutPattern.Match(result);
-                    if (m1.Success)
+                    Match tableMatch = waitoutPattern.Match(result);
+                    if (tableMatch.Success)
                     {
-                        string tableStr = m1.Groups[1].Value.Trim();
-                        Match m2 = orderinfoPattern.Match(tableStr);
-                        while (m2.Success)
+                        string tableStr = tableMatch.Groups[1].Value.Trim();
+                        Match orderMatch = orderinfoPattern.Match(tableStr);
+                        while (orderMatch.Success)
                         {
                             Order order = new Order();
-                            string id = m2.Groups[1].Value;
-                            string payType = m2.Groups[3].Value;
-                            string date = m2.Groups[4].Value;
-                            string area = m2.Groups[8].Value;
+                            string id = orderMatch.Groups[1].Value;
+                            string payType = orderMatch.Groups[3].Value;
+                            string date = orderMatch.Groups[4].Value;
+                            string area = orderMatch.Groups[8].Value;
                             order.deal_code = id;
                             order.create_time = date;
                             order.pay_time = System.DateTime.Now.ToString();
@@ -1461,7 +1461,7 @@ namespace UnionMallSync.JDWomen
                             else
                                 order = GetOrderInfo(order);
                             orderList.Add(order);
-                            m2 = m2.NextMatch();
+                            orderMatch = orderMatch.NextMatch();
                         }
                     }
                 }
@@ -1547,16 +1547,16 @@ namespace UnionMallSync.JDWomen
                 if (item.Success)
                 {
                     string itemStr = item.Groups[1].Value;
-                    Match item1 = itemDetailPattern.Match(itemStr);
-                    while (item1.Success)
+                    Match itemMatch = itemDetailPattern.Match(itemStr);
+                    while (itemMatch.Success)
                     {
-                        string itemID = item1.Groups[1].Value;
-                        string itemName = item1.Groups[2].Value;
-                        decimal orgprice = decimal.Parse(item1.Groups[3].Value);
+                        string itemID = itemMatch.Groups[1].Value;
+                        string itemName = itemMatch.Groups[2].Value;
+                        decimal orgprice = decimal.Parse(itemMatch.Groups[3].Value);
                         // Column 4 is the line's discount and column 6 the quantity, so this gives
                         // a per-unit discount; a quantity of 0 throws.
-                        decimal discount = decimal.Parse(item1.Groups[4].Value) / int.Parse(item1.Groups[6].Value);
-                        int quantity = int.Parse(item1.Groups[6].Value);
+                        decimal discount = decimal.Parse(itemMatch.Groups[4].Value) / int.Parse(itemMatch.Groups[6].Value);
+                        int quantity = int.Parse(itemMatch.Groups[6].Value);
                         string newItemID = string.Empty;
                         decimal itemPoint = 0;
                         newItemID = GetSkun(itemName, itemID);
@@ -1567,7 +1567,7 @@ namespace UnionMallSync.JDWomen
                         newItemID = UMOrderBLL.Instance.GetNewSkun(JDWomenSetting.UNION_MALL_ID1, newItemID);
 
                         order.item_list.Add(new OrderItem(newItemID, itemPoint, orgprice - discount, quantity, itemName, itemID));
-                        item1 = item1.NextMatch();
+                        itemMatch = itemMatch.NextMatch();
                         desc.AppendLine(
                             "</br> 商品名称 " + itemName +
                             "</br> 商品价格 " + orgprice +
@@ -1726,17 +1726,17 @@ namespace UnionMallSync.JDWomen
                 if (items.Success)
                 {
                     string itemStr = items.Groups[1].Value;
-                    Match item1 = itemDetailPattern.Match(itemStr);
-                    while (item1.Success)
+                    Match itemMatch = itemDetailPattern.Match(itemStr);
+                    while (itemMatch.Success)
                     {
                         // One JDOrderItem object is overwritten for each row, and neither it nor
                         // the contact and address objects are attached to the returned order.
-                        item.itemID = item1.Groups[1].Value;
-                        item.itemName = item1.Groups[2].Value;
-                        item.itemPrice = decimal.Parse(item1.Groups[3].Value);
-                        item.itemDiscount = decimal.Parse(item1.Groups[4].Value);
-                        item.quantity = int.Parse(item1.Groups[6].Value);
-                        item1 = item1.NextMatch();
+                        item.itemID = itemMatch.Groups[1].Value;
+                        item.itemName = itemMatch.Groups[2].Value;
+                        item.itemPrice = decimal.Parse(itemMatch.Groups[3].Value);
+                        item.itemDiscount = decimal.Parse(itemMatch.Groups[4].Value);
+                        item.quantity = int.Parse(itemMatch.Groups[6].Value);
+                        itemMatch = itemMatch.NextMatch();
                     }
                 }
                 con.email = receive_email;
@@ -1777,29 +1777,29 @@ namespace UnionMallSync.JDWomen
                 for (int page = 1; page <= maxPage; page++)
                 {
                     result = GetHtml(string.Format(url, page));
-                    Match m1 = refundPattern.Match(result);
-                    if (m1.Success)
+                    Match listMatch = refundPattern.Match(result);
+                    if (listMatch.Success)
                     {
-                        string listStr = m1.Groups[1].Value.Trim();
-                        Match m2 = refundinfoPattern.Match(listStr);
-                        while (m2.Success)
+                        string listStr = listMatch.Groups[1].Value.Trim();
+                        Match refundMatch = refundinfoPattern.Match(listStr);
+                        while (refundMatch.Success)
                         {
-                            string id = m2.Groups[1].Value; //售后服务单号
-                            string itemname = m2.Groups[5].Value;
-                            string itemid = m2.Groups[4].Value;
+                            string id = refundMatch.Groups[1].Value; //售后服务单号
+                            string itemname = refundMatch.Groups[5].Value;
+                            string itemid = refundMatch.Groups[4].Value;
                             string skun = GetSkunOld(itemname, itemid);
                             // Returns whose mapped sku is not exactly 15 characters long are
-                            // skipped. m2 must be advanced before continue, or the loop would
+                            // skipped. refundMatch must be advanced before continue, or the loop would
                             // match the same row forever.
                             if (skun.Length != 15)
                             {
-                                m2 = m2.NextMatch();
+                                refundMatch = refundMatch.NextMatch();
                                 continue;
                             }
-                            string reason = m2.Groups[6].Value;
-                            string refundtype = m2.Groups[7].Value; //退款类型
-                            string status = m2.Groups[8].Value;
-                            m2 = m2.NextMatch();
+                            string reason = refundMatch.Groups[6].Value;
+                            string refundtype = refundMatch.Groups[7].Value; //退款类型
+                            string status = refundMatch.Groups[8].Value;
+                            refundMatch = refundMatch.NextMatch();
                             UMOrderBLL.Instance.RefundToData(JDWomenSetting.UNION_MALL_ID1, id, 0, reason, skun, refundtype, "", status);
                         }
                     }
@@ -1906,10 +1906,10 @@ namespace UnionMallSync.JDWomen
             string result = GetHtml(url);
             // The order status comes from column 6 of the first matching row on the all-orders
             // list.
-            Match m1 = orderinfoPattern.Match(result);
-            if (m1.Success)
+            Match orderMatch = orderinfoPattern.Match(result);
+            if (orderMatch.Success)
             {
-                string status = m1.Groups[6].Value;
+                string status = orderMatch.Groups[6].Value;
                 bool needSave = true;
                 string statusTime = string.Empty;
                 string statusReason = string.Empty;
@@ -1918,10 +1918,10 @@ namespace UnionMallSync.JDWomen
                 if (!status.Contains("删除") && !status.Contains("货到付款退货") && !status.Contains("自提退货") && !status.Contains("自提途中") && !status.Contains("锁定"))
                 {
                     url = "http://order.shop.360buy.com/order/order_orderInfoPage.action?orderId=" + orderid;
-                    string result2 = GetHtml(url);
+                    string detailHtml = GetHtml(url);
 
                     #region 处理已完成的订单
-                    Match mStatComplete = statcompletePattern.Match(result2);
+                    Match mStatComplete = statcompletePattern.Match(detailHtml);
                     // For completed orders the time comes from the completion block on the detail
                     // page.
                     if (mStatComplete.Success && status.Contains("完成"))
@@ -1932,15 +1932,15 @@ namespace UnionMallSync.JDWomen
                     else
                     {
                         #region 处理普通已签收的订单
-                        Match mStat = orderstatPattern.Match(result2);
+                        Match mStat = orderstatPattern.Match(detailHtml);
                         if (mStat.Success)
                         {
                             string mallinfo = mStat.Groups[1].Value.Trim();
-                            Match mStat1 = statdetailPattern.Match(mallinfo);
-                            while (mStat1.Success)
+                            Match statDetailMatch = statdetailPattern.Match(mallinfo);
+                            while (statDetailMatch.Success)
                             {
-                                statusTime = mStat1.Groups[1].Value;
-                                statusReason = mStat1.Groups[2].Value;
+                                statusTime = statDetailMatch.Groups[1].Value;
+                                statusReason = statDetailMatch.Groups[2].Value;
 
                                 // A tracking row counts as signed only when the order status is
                                 // one of the listed ones and the row text shows a delivery, but
@@ -1957,7 +1957,7 @@ namespace UnionMallSync.JDWomen
                                     // reason are stored.
                                     break;
                                 }
-                                mStat1 = mStat1.NextMatch();
+                                statDetailMatch = statDetailMatch.NextMatch();
                             }
 
                         }
@@ -2025,10 +2025,10 @@ namespace UnionMallSync.JDWomen
             // nothing.
             if (CheckLogin(url))
             {
-                StreamReader sr2 = new StreamReader(myBrowser.DocumentStream, Encoding.GetEncoding("gb2312"));
+                StreamReader sr = new StreamReader(myBrowser.DocumentStream, Encoding.GetEncoding("gb2312"));
                 // Line breaks, non-breaking-space entities and double spaces are removed so the
                 // patterns, written for tags with no whitespace between them, can match.
-                ret = sr2.ReadToEnd().Replace("\n", "").Replace("\r", "").Replace("&nbsp;", "").Replace("  ", "").Replace(" <", "<");
+                ret = sr.ReadToEnd().Replace("\n", "").Replace("\r", "").Replace("&nbsp;", "").Replace("  ", "").Replace(" <", "<");
             }
             return ret;
         }
