@@ -1485,13 +1485,13 @@ namespace UnionMallSync.SuNingOS
                         request.expressNo = expressNo;
                         request.expressCompCode = expressCompCode;
                         request.supplierCode = SuNingOSSetting.supplierCode;
-                        OrderDeliverModifyResponse response2 = TopClient.Execute(request);
+                        OrderDeliverModifyResponse modifyResponse = TopClient.Execute(request);
 
-                        if (response2.respError != null)
+                        if (modifyResponse.respError != null)
                         {
                             // When the modify call fails, ErrCode is set to the result field,
                             // replacing any text gathered for earlier orders.
-                            rsp.ErrCode = response2.result;
+                            rsp.ErrCode = modifyResponse.result;
                         }
 
                     }
@@ -1500,13 +1500,13 @@ namespace UnionMallSync.SuNingOS
                         suning_api_sdk.BizRequest.CustomSelfmarketRequest.OrderGetRequest request = new suning_api_sdk.BizRequest.CustomSelfmarketRequest.OrderGetRequest();
                         request.orderCode = orderRefer;
                         request.supplierCode = SuNingOSSetting.supplierCode;
-                        suning_api_sdk.BizResponse.CustomSelfmarketResponse.OrderGetResponse response2 = TopClient.Execute(request);
+                        suning_api_sdk.BizResponse.CustomSelfmarketResponse.OrderGetResponse orderResponse = TopClient.Execute(request);
 
                         // Status 20, 21 or 30 is treated as already shipped, and 40 as closed. The
                         // check against the exact text avoids adding a repeat of that single
                         // label. For any other status, the order's own error is appended, or a
                         // generic shipment failure.
-                        if (response2.status == "20" || response2.status == "21" || response2.status == "30") //已送货
+                        if (orderResponse.status == "20" || orderResponse.status == "21" || orderResponse.status == "30") //已送货
                         {
                             if (rsp.ErrCode == "订单已发货")
                             {
@@ -1516,9 +1516,9 @@ namespace UnionMallSync.SuNingOS
                             {
                                 rsp.ErrCode = rsp.ErrCode + "订单已发货|";
                             }
-                            rsp.ErrMsg = rsp.ErrMsg + "订单" + str_orderId + "状态：" + response2.status;
+                            rsp.ErrMsg = rsp.ErrMsg + "订单" + str_orderId + "状态：" + orderResponse.status;
                         }
-                        else if (response2.status == "40") //交易关闭
+                        else if (orderResponse.status == "40") //交易关闭
                         {
                             if (rsp.ErrCode == "订单已关闭")
                             {
@@ -1528,24 +1528,24 @@ namespace UnionMallSync.SuNingOS
                             {
                                 rsp.ErrCode = rsp.ErrCode + "订单已关闭|";
                             }
-                            rsp.ErrMsg = rsp.ErrMsg + "订单" + str_orderId + "状态：" + response2.status;
+                            rsp.ErrMsg = rsp.ErrMsg + "订单" + str_orderId + "状态：" + orderResponse.status;
                         }
                         else
                         {
-                            if (response2.respError != null)
+                            if (orderResponse.respError != null)
                             {
                                 // Error codes that contain "Order delivered!" are ignored, so an
                                 // order that has already shipped does not count as a failure.
-                                if (!response2.respError.error_code.Contains("Order delivered!"))
+                                if (!orderResponse.respError.error_code.Contains("Order delivered!"))
                                 {
-                                    rsp.ErrCode = rsp.ErrCode + response2.respError.error_code;
-                                    rsp.ErrMsg = rsp.ErrMsg + response2.respError.error_msg;
+                                    rsp.ErrCode = rsp.ErrCode + orderResponse.respError.error_code;
+                                    rsp.ErrMsg = rsp.ErrMsg + orderResponse.respError.error_msg;
                                 }
                             }
                             else
                             {
                                 rsp.ErrCode += "发货失败";
-                                rsp.ErrMsg = rsp.ErrMsg + "订单状态：" + response2.status;
+                                rsp.ErrMsg = rsp.ErrMsg + "订单状态：" + orderResponse.status;
                             }
                         }
                     }
