@@ -605,11 +605,11 @@ namespace UnionMallSync.SuNingOS
                         {
                             if (string.IsNullOrEmpty(posOrder._PosErr))
                             {
-                                int flag1 = 1;
-                                flag1 = posOrder._Pos;
+                                int posResult = 1;
+                                posResult = posOrder._Pos;
                                 // A _Pos of 0 with no error text is the only case counted as
                                 // success; all other replies are logged as failures.
-                                if (flag1 == 0)
+                                if (posResult == 0)
                                 {
                                     //正式删除
                                     POSClient.InsertEsordiByKEY(newOrderID, "SLEND", "");
