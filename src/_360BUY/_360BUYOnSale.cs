@@ -395,8 +395,8 @@ namespace UnionMallSync._360BUY
                             string JDID = m.Groups[2].Value;
 
                             //进入每件SKU档案
-                            string html1 = GetWareSku(JDID, "forSale");
-                            Match StockListMath = WareSkuListPattern.Match(html1);
+                            string skuHtml = GetWareSku(JDID, "forSale");
+                            Match StockListMath = WareSkuListPattern.Match(skuHtml);
                             if (StockListMath.Success)
                             {
                                 string StockList = StockListMath.Groups[1].Value.Trim();
@@ -719,15 +719,15 @@ namespace UnionMallSync._360BUY
             // never requested.
             string parameter = "{\"sku_id\":\"" + skuid +"\",\"evt_status\":\"IN_PROGREE\",\"page\":\"" + page + "\",\"page_size\":\"" + pageSize + "\"}";
 
-            _360BUYAPI request1 = new _360BUYAPI();
-            string url = request1.GetUrlApi2(apiname, parameter);
+            _360BUYAPI api = new _360BUYAPI();
+            string url = api.GetUrlApi2(apiname, parameter);
 
             string msg = string.Empty;
-            request1.invokeApi(url, ref msg, true);
+            api.invokeApi(url, ref msg, true);
 
-            JObject o_val1 = JObject.Parse(msg);
+            JObject root = JObject.Parse(msg);
             
-            JObject jobj = (JObject)o_val1["promotion_search_response"];
+            JObject jobj = (JObject)root["promotion_search_response"];
 
 
             string code = Tools.Instance.Analysis(jobj["code"].ToString());
@@ -778,11 +778,11 @@ namespace UnionMallSync._360BUY
             string fields = string.Empty;
             string parameter = "{\"cid\":\""+ "" + "\",\"end_modified\":\"\",\"page\":\"" + page + "\",\"page_size\":\""+ pageSize +"\",\"start_modified\":\"\"}";
 
-            _360BUYAPI request1 = new _360BUYAPI();
-            string url = request1.GetUrlApi2(apiname, parameter);
+            _360BUYAPI api = new _360BUYAPI();
+            string url = api.GetUrlApi2(apiname, parameter);
 
             string msg = string.Empty;
-            request1.invokeApi(url, ref msg, true);
+            api.invokeApi(url, ref msg, true);
 
             JObject jobj = (JObject)JObject.Parse(msg)["ware_listing_get_response"];
 
@@ -805,10 +805,10 @@ namespace UnionMallSync._360BUY
                         apiname = "360buy.ware.listing.get";
                         parameter = "{\"cid\":\"" + "" + "\",\"end_modified\":\"\",\"page\":\"" + i + "\",\"page_size\":\"" + pageSize + "\",\"start_modified\":\"\"}";
 
-                        url = request1.GetUrlApi2(apiname, parameter);
+                        url = api.GetUrlApi2(apiname, parameter);
 
                         msg = string.Empty;
-                        request1.invokeApi(url, ref msg, true);
+                        api.invokeApi(url, ref msg, true);
 
                         jobj = (JObject)JObject.Parse(msg)["ware_listing_get_response"];
 
@@ -835,10 +835,10 @@ namespace UnionMallSync._360BUY
                                     //重新调用商品详细
                                     apiname = "360buy.ware.get";
                                     parameter = "{\"fields\":\"\",\"ware_id\":\""+ wareid +"\"}";
-                                    url = request1.GetUrlApi2(apiname, parameter);
+                                    url = api.GetUrlApi2(apiname, parameter);
 
                                     msg = string.Empty;
-                                    request1.invokeApi(url, ref msg, true);
+                                    api.invokeApi(url, ref msg, true);
 
 
                                     Match descMath = DescPattern.Match(msg);
@@ -1094,10 +1094,10 @@ namespace UnionMallSync._360BUY
                                         fields = "sku_id,shop_id,ware_id,status,attributes,stock_num,jd_price,cost_price,market_price,outer_id,created,modified";
                                         parameter = "{\"fields\":\"" + fields + "\",\"sku_id\":\"" + ukusku + "\"}";
 
-                                        url = request1.GetUrlApi2(apiname, parameter);
+                                        url = api.GetUrlApi2(apiname, parameter);
 
                                         msg = string.Empty;
-                                        request1.invokeApi(url, ref msg, true);
+                                        api.invokeApi(url, ref msg, true);
 
                                         jobj = (JObject)JObject.Parse(msg)["ware_sku_get_response"];
 
