@@ -181,13 +181,13 @@ namespace UnionMallSync.VIP
                     // Each PO is marked as processing before it is downloaded and marked complete
                     // after. If the download throws, the second call never runs and the PO keeps
                     // the processing state.
-                    string sql1 = string.Format(newSaleProc, SqlText(PO), "", SqlText(tdat), VIPSetting.DownloadOrderState_Process);
-                    Tiger.Common.DBClient.NonQuery(sql1, Tools.tiger13eshopconn);
+                    string processingSql = string.Format(newSaleProc, SqlText(PO), "", SqlText(tdat), VIPSetting.DownloadOrderState_Process);
+                    Tiger.Common.DBClient.NonQuery(processingSql, Tools.tiger13eshopconn);
 
                     DownLoadOrderByAPI(PO, "", tdat);
 
-                    string sql2 = string.Format(newSaleProc, SqlText(PO), "", SqlText(tdat), VIPSetting.DownloadOrderState_Complete);
-                    Tiger.Common.DBClient.NonQuery(sql2, Tools.tiger13eshopconn);
+                    string completeSql = string.Format(newSaleProc, SqlText(PO), "", SqlText(tdat), VIPSetting.DownloadOrderState_Complete);
+                    Tiger.Common.DBClient.NonQuery(completeSql, Tools.tiger13eshopconn);
                 }
 
             }
@@ -572,10 +572,10 @@ namespace UnionMallSync.VIP
             string title = ds.Tables[0].Rows[0][0].ToString();
             DataTable table = ds.Tables[1];
             DataTable joinTable = ds.Tables[2];
-            string ds1 = table.Rows[0][0].ToString();
-            string ds2 = table.Rows[0][1].ToString();
-            string ds3 = table.Rows[0][2].ToString();
-            string ds4 = table.Rows[0][3].ToString();
+            string saleDate = table.Rows[0][0].ToString();
+            string salesText = table.Rows[0][1].ToString();
+            string gpText = table.Rows[0][2].ToString();
+            string gpRateText = table.Rows[0][3].ToString();
             decimal allSales = 0;
             decimal allGP = 0;
             StringBuilder sb = new StringBuilder();
@@ -630,18 +630,18 @@ namespace UnionMallSync.VIP
 
             // The day's totals come as formatted strings, so the commas are removed before
             // parsing. For example, "12,345" plus an adjustment of 655 gives 13,000.
-            allSales = Math.Round(Convert.ToDecimal(ds2.Replace(",", "")) + allSales, 2);
-            decimal allSales2 = Math.Round(Convert.ToDecimal(ds3.Replace(",", "")) + allGP, 2);
+            allSales = Math.Round(Convert.ToDecimal(salesText.Replace(",", "")) + allSales, 2);
+            decimal totalGP = Math.Round(Convert.ToDecimal(gpText.Replace(",", "")) + allGP, 2);
             // The "###,###" format prints no digits for zero, so a zero total appears empty in the
             // mail.
-            ds2 = allSales.ToString("###,###");
-            ds3 = allSales2.ToString("###,###");
+            salesText = allSales.ToString("###,###");
+            gpText = totalGP.ToString("###,###");
             // GP% is GP divided by (sales / 1.16) × 100. For example, GP 2,000 on sales 11,600
             // gives 2,000 / 10,000 = 20%. The "###,###" format drops the decimals, and sales of
             // zero divide by zero.
-            ds4 = Math.Round(Convert.ToDouble(allSales2) / (Convert.ToDouble(allSales) / 1.16) * 100, 2).ToString("###,###") + "%";
+            gpRateText = Math.Round(Convert.ToDouble(totalGP) / (Convert.ToDouble(allSales) / 1.16) * 100, 2).ToString("###,###") + "%";
 
-            string containT = string.Format(emailTemplate, ds1, ds2, ds3, ds4);
+            string containT = string.Format(emailTemplate, saleDate, salesText, gpText, gpRateText);
             containT = containT + adjustDetail + adjust2Detail;
             if (adjust)
             {
@@ -652,7 +652,7 @@ namespace UnionMallSync.VIP
             // The title is cut just after the 共计: marker and the adjusted sales total is appended.
             // If the marker is missing, IndexOf returns -1 and the cut keeps the first two
             // characters.
-            title = title.Substring(0, title.IndexOf("共计:") + 3) + ds2;
+            title = title.Substring(0, title.IndexOf("共计:") + 3) + salesText;
 
 
             if (containT.Length > 0)
@@ -1109,19 +1109,19 @@ namespace UnionMallSync.VIP
                 decimal newprice = price > 0 ? (price) / qty : 0;
                 if (qty != 0)
                 {
-                    DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
-                    if (dr1.Length != 0)
+                    DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
+                    if (sameSkuRows.Length != 0)
                     {
-                        dr1[0]["price"] = ((decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + newprice * qty) / (int.Parse(dr1[0]["qty"].ToString()) + qty));
-                        dr1[0]["qty"] = (int.Parse(dr1[0]["qty"].ToString()) + qty);
+                        sameSkuRows[0]["price"] = ((decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + newprice * qty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty));
+                        sameSkuRows[0]["qty"] = (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty);
                     }
                     else
                     {
-                        DataRow dr2 = basicData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = newprice;
-                        dr2["qty"] = qty;
-                        basicData.Rows.Add(dr2);
+                        DataRow newRow = basicData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = newprice;
+                        newRow["qty"] = qty;
+                        basicData.Rows.Add(newRow);
                     }
                 }
             }
@@ -1254,20 +1254,20 @@ namespace UnionMallSync.VIP
                 decimal price = decimal.Parse(dr["售价"].ToString());
                 if (qty != 0)
                 {
-                    DataRow[] dr1 = returnData.Select("skun='" + skun + "'");
-                    if (dr1.Length != 0)
+                    DataRow[] sameSkuRows = returnData.Select("skun='" + skun + "'");
+                    if (sameSkuRows.Length != 0)
                     {
-                        dr1[0]["price"] = ((decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + price * qty) / (int.Parse(dr1[0]["qty"].ToString()) + qty));
-                        dr1[0]["qty"] = (int.Parse(dr1[0]["qty"].ToString()) + qty);
+                        sameSkuRows[0]["price"] = ((decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + price * qty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty));
+                        sameSkuRows[0]["qty"] = (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty);
 
                     }
                     else
                     {
-                        DataRow dr2 = returnData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = price;
-                        dr2["qty"] = qty;
-                        returnData.Rows.Add(dr2);
+                        DataRow newRow = returnData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = price;
+                        newRow["qty"] = qty;
+                        returnData.Rows.Add(newRow);
                     }
                 }
             }
@@ -1280,19 +1280,19 @@ namespace UnionMallSync.VIP
                 decimal price = decimal.Parse(dr["售价"].ToString());
                 if (qty != 0)
                 {
-                    DataRow[] dr1 = salesData.Select("skun='" + skun + "'");
-                    if (dr1.Length != 0)
+                    DataRow[] sameSkuRows = salesData.Select("skun='" + skun + "'");
+                    if (sameSkuRows.Length != 0)
                     {
-                        dr1[0]["price"] = ((decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + price * qty) / (int.Parse(dr1[0]["qty"].ToString()) + qty));
-                        dr1[0]["qty"] = (int.Parse(dr1[0]["qty"].ToString()) + qty);
+                        sameSkuRows[0]["price"] = ((decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + price * qty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty));
+                        sameSkuRows[0]["qty"] = (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty);
                     }
                     else
                     {
-                        DataRow dr2 = salesData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = price;
-                        dr2["qty"] = qty;
-                        salesData.Rows.Add(dr2);
+                        DataRow newRow = salesData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = price;
+                        newRow["qty"] = qty;
+                        salesData.Rows.Add(newRow);
                     }
                 }
             }
@@ -1305,19 +1305,19 @@ namespace UnionMallSync.VIP
                 decimal price = decimal.Parse(dr["折后标准售价"].ToString());
                 if (qty != 0)
                 {
-                    DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
-                    if (dr1.Length != 0)
+                    DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
+                    if (sameSkuRows.Length != 0)
                     {
-                        dr1[0]["price"] = ((decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + price * qty) / (int.Parse(dr1[0]["qty"].ToString()) + qty));
-                        dr1[0]["qty"] = (int.Parse(dr1[0]["qty"].ToString()) + qty);
+                        sameSkuRows[0]["price"] = ((decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + price * qty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty));
+                        sameSkuRows[0]["qty"] = (int.Parse(sameSkuRows[0]["qty"].ToString()) + qty);
                     }
                     else
                     {
-                        DataRow dr2 = basicData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = price;
-                        dr2["qty"] = qty;
-                        basicData.Rows.Add(dr2);
+                        DataRow newRow = basicData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = price;
+                        newRow["qty"] = qty;
+                        basicData.Rows.Add(newRow);
                     }
                 }
             }
@@ -1327,22 +1327,22 @@ namespace UnionMallSync.VIP
                 string skun = dr["skun"].ToString();
                 int qty = int.Parse(dr["qty"].ToString());
                 decimal price = decimal.Parse(dr["price"].ToString());
-                DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
+                DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
 
-                if (dr1.Length != 0)
+                if (sameSkuRows.Length != 0)
                 {
                     // Customer returns are subtracted from the received quantity. A returned SKU
                     // that was never received becomes a row with a negative quantity at the return
                     // price.
-                    dr1[0]["qty"] = (int.Parse(dr1[0]["qty"].ToString()) - qty);
+                    sameSkuRows[0]["qty"] = (int.Parse(sameSkuRows[0]["qty"].ToString()) - qty);
                 }
                 else
                 {
-                    DataRow dr2 = basicData.NewRow();
-                    dr2["skun"] = skun;
-                    dr2["price"] = price;
-                    dr2["qty"] = (- qty);
-                    basicData.Rows.Add(dr2);
+                    DataRow newRow = basicData.NewRow();
+                    newRow["skun"] = skun;
+                    newRow["price"] = price;
+                    newRow["qty"] = (- qty);
+                    basicData.Rows.Add(newRow);
                 }
             }
 
@@ -1352,22 +1352,22 @@ namespace UnionMallSync.VIP
                 string skun = dr["skun"].ToString();
                 int qty = int.Parse(dr["qty"].ToString());
                 decimal price = decimal.Parse(dr["price"].ToString());
-                DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
+                DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
 
-                if (dr1.Length != 0)
+                if (sameSkuRows.Length != 0)
                 {
                     // Month-end stock is subtracted the same way, leaving received minus returned
                     // minus stock on hand as the quantity treated as sold.
-                    dr1[0]["qty"] = (int.Parse(dr1[0]["qty"].ToString()) - qty);
+                    sameSkuRows[0]["qty"] = (int.Parse(sameSkuRows[0]["qty"].ToString()) - qty);
 
                 }
                 else
                 {
-                    DataRow dr2 = basicData.NewRow();
-                    dr2["skun"] = skun;
-                    dr2["price"] = price;
-                    dr2["qty"] = (- qty);
-                    basicData.Rows.Add(dr2);
+                    DataRow newRow = basicData.NewRow();
+                    newRow["skun"] = skun;
+                    newRow["price"] = price;
+                    newRow["qty"] = (- qty);
+                    basicData.Rows.Add(newRow);
                 }
             }
 
@@ -1497,11 +1497,11 @@ namespace UnionMallSync.VIP
                 int sqty = jxsqty - 0 - oldsqty;//最后计算销售
                 decimal price = sqty != 0 ? jxsprice / sqty : 0;
 
-                DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
+                DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
                 // A second sheet row for a SKU already in basicData adds the history back in,
                 // because the history was already subtracted when the first row was handled. The
                 // row is then merged as a quantity-weighted average price.
-                if (dr1.Length != 0)
+                if (sameSkuRows.Length != 0)
                 {
                     sqty += oldsqty;
                     jxsprice += oldsprice;
@@ -1512,18 +1512,18 @@ namespace UnionMallSync.VIP
                         // If the merged quantity comes to exactly zero, the row is set to price 0
                         // and quantity 0 rather than dividing by zero. The emit loop then skips
                         // it.
-                        if (int.Parse(dr1[0]["qty"].ToString()) + sqty != 0)
+                        if (int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty != 0)
                         {
 
-                            decimal newprice = (decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + price * sqty) / (int.Parse(dr1[0]["qty"].ToString()) + sqty);
-                            int newqty = int.Parse(dr1[0]["qty"].ToString()) + sqty;
-                            dr1[0]["price"] = newprice;
-                            dr1[0]["qty"] = newqty;
+                            decimal newprice = (decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + price * sqty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty);
+                            int newqty = int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty;
+                            sameSkuRows[0]["price"] = newprice;
+                            sameSkuRows[0]["qty"] = newqty;
                         }
                         else
                         {
-                            dr1[0]["price"] = 0;
-                            dr1[0]["qty"] = 0;
+                            sameSkuRows[0]["price"] = 0;
+                            sameSkuRows[0]["qty"] = 0;
                         }
                     }
                 }
@@ -1537,11 +1537,11 @@ namespace UnionMallSync.VIP
                     }
                     else
                     {
-                        DataRow dr2 = basicData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = price;
-                        dr2["qty"] = sqty;
-                        basicData.Rows.Add(dr2);
+                        DataRow newRow = basicData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = price;
+                        newRow["qty"] = sqty;
+                        basicData.Rows.Add(newRow);
                     }
                 }
             }
@@ -1626,14 +1626,14 @@ namespace UnionMallSync.VIP
             if (order.item_list.Count > 0)
                 orders.Add(order);
 
-            decimal total22 = 0;
-            string s111 = "select ";
+            decimal totalCashSum = 0;
+            string totalCashSql = "select ";
             foreach (Order od in orders)
             {
-                total22 += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSum += od.totalCash;
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
             return orders;
         }
         private IDictionary<string, string> GenOrder4(DataSet ds, string po, DateTime beginDate, DateTime endDate, int endInvo = 0, int campaignID = 0)
@@ -1680,8 +1680,8 @@ namespace UnionMallSync.VIP
                 int saleQty = jxsqty - 0 - oldQty;//最后计算销售
                 decimal price = saleQty != 0 ? jxsprice / saleQty : 0;
 
-                DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
-                if (dr1.Length != 0)
+                DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
+                if (sameSkuRows.Length != 0)
                 {
                     saleQty += oldQty;
                     jxsprice += oldPrice;
@@ -1689,18 +1689,18 @@ namespace UnionMallSync.VIP
                     price = saleQty != 0 ? jxsprice / saleQty : 0;
                     if (saleQty != 0)
                     {
-                        if (int.Parse(dr1[0]["qty"].ToString()) + saleQty != 0)
+                        if (int.Parse(sameSkuRows[0]["qty"].ToString()) + saleQty != 0)
                         {
 
-                            decimal newprice = (decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + price * saleQty) / (int.Parse(dr1[0]["qty"].ToString()) + saleQty);
-                            int newqty = int.Parse(dr1[0]["qty"].ToString()) + saleQty;
-                            dr1[0]["price"] = newprice;
-                            dr1[0]["qty"] = newqty;
+                            decimal newprice = (decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + price * saleQty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + saleQty);
+                            int newqty = int.Parse(sameSkuRows[0]["qty"].ToString()) + saleQty;
+                            sameSkuRows[0]["price"] = newprice;
+                            sameSkuRows[0]["qty"] = newqty;
                         }
                         else
                         {
-                            dr1[0]["price"] = 0;
-                            dr1[0]["qty"] = 0;
+                            sameSkuRows[0]["price"] = 0;
+                            sameSkuRows[0]["qty"] = 0;
                         }
                     }
                 }
@@ -1712,11 +1712,11 @@ namespace UnionMallSync.VIP
                     }
                     else
                     {
-                        DataRow dr2 = basicData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = price;
-                        dr2["qty"] = saleQty;
-                        basicData.Rows.Add(dr2);
+                        DataRow newRow = basicData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = price;
+                        newRow["qty"] = saleQty;
+                        basicData.Rows.Add(newRow);
                     }
                 }
             }
@@ -1804,13 +1804,13 @@ namespace UnionMallSync.VIP
                 orders.Add(order);
 
             decimal calcorderTotal = default(decimal);
-            string s111 = "select ";
+            string totalCashSql = "select ";
             foreach (Order od in orders)
             {
                 calcorderTotal += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
             orderReturn.Add("newordersTotal", calcorderTotal.ToString());
             orderReturn.Add("orders", orders.Count.ToString());
             _dtoldsales = null;
@@ -1862,8 +1862,8 @@ namespace UnionMallSync.VIP
                 decimal price = sqty != 0 ? jxsprice / sqty : 0;
 
 
-                DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
-                if (dr1.Length != 0)
+                DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
+                if (sameSkuRows.Length != 0)
                 {
                     sqty += oldsqty;
                     jxsprice += oldsprice;
@@ -1871,18 +1871,18 @@ namespace UnionMallSync.VIP
                     price = sqty != 0 ? jxsprice / sqty : 0;
                     if (sqty != 0)
                     {
-                        if (int.Parse(dr1[0]["qty"].ToString()) + sqty != 0)
+                        if (int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty != 0)
                         {
 
-                            decimal newprice = (decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + price * sqty) / (int.Parse(dr1[0]["qty"].ToString()) + sqty);
-                            int newqty = int.Parse(dr1[0]["qty"].ToString()) + sqty;
-                            dr1[0]["price"] = newprice;
-                            dr1[0]["qty"] = newqty;
+                            decimal newprice = (decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + price * sqty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty);
+                            int newqty = int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty;
+                            sameSkuRows[0]["price"] = newprice;
+                            sameSkuRows[0]["qty"] = newqty;
                         }
                         else
                         {
-                            dr1[0]["price"] = 0;
-                            dr1[0]["qty"] = 0;
+                            sameSkuRows[0]["price"] = 0;
+                            sameSkuRows[0]["qty"] = 0;
                         }
                     }
                 }
@@ -1894,11 +1894,11 @@ namespace UnionMallSync.VIP
                     }
                     else
                     {
-                        DataRow dr2 = basicData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = price;
-                        dr2["qty"] = sqty;
-                        basicData.Rows.Add(dr2);
+                        DataRow newRow = basicData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = price;
+                        newRow["qty"] = sqty;
+                        basicData.Rows.Add(newRow);
                     }
                 }
             }
@@ -1982,14 +1982,14 @@ namespace UnionMallSync.VIP
             if (order.item_list.Count > 0)
                 orders.Add(order);
 
-            decimal total22 = 0;
-            string s111 = "select ";
+            decimal totalCashSum = 0;
+            string totalCashSql = "select ";
             foreach (Order od in orders)
             {
-                total22 += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSum += od.totalCash;
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
             // Clears the history cache so the next build queries it again.
             _dtoldsales = null;
             return orders;
@@ -2020,7 +2020,7 @@ namespace UnionMallSync.VIP
             DateTime BusinessDate = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd"));
 
             decimal total11=0;
-            string s111;
+            string totalCashSql;
  
             //vip金额、数量
             for (int a = 0; a < accountData.Rows.Count; a++)
@@ -2078,14 +2078,14 @@ namespace UnionMallSync.VIP
             if (order.item_list.Count > 0)
                 orders.Add(order);
 
-            decimal total22 = 0;
-            s111 = "select ";
+            decimal totalCashSum = 0;
+            totalCashSql = "select ";
             foreach (Order od in orders)
             {
-                total22 += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSum += od.totalCash;
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
 
             _dtoldsales = null;
             return orders;
@@ -2257,7 +2257,7 @@ namespace UnionMallSync.VIP
             DateTime BusinessDate = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd"));
 
             decimal total11=0;
-            string s111;
+            string totalCashSql;
  
             //vip金额、数量
             for (int a = 0; a < onlysku.Rows.Count; a++)
@@ -2313,14 +2313,14 @@ namespace UnionMallSync.VIP
             if (order.item_list.Count > 0)
                 orders.Add(order);
 
-            decimal total22 = 0;
-            s111 = "select ";
+            decimal totalCashSum = 0;
+            totalCashSql = "select ";
             foreach (Order od in orders)
             {
-                total22 += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSum += od.totalCash;
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
 
             _dtoldsales = null;
             return orders;
@@ -2356,19 +2356,19 @@ namespace UnionMallSync.VIP
 
                 if (sqty != 0)
                 {
-                    DataRow[] dr1 = basicData.Select("skun='" + skun + "'");
-                    if (dr1.Length != 0)
+                    DataRow[] sameSkuRows = basicData.Select("skun='" + skun + "'");
+                    if (sameSkuRows.Length != 0)
                     {
-                        dr1[0]["price"] = ((decimal.Parse(dr1[0]["price"].ToString()) * int.Parse(dr1[0]["qty"].ToString()) + price * sqty) / (int.Parse(dr1[0]["qty"].ToString()) + sqty));
-                        dr1[0]["qty"] = (int.Parse(dr1[0]["qty"].ToString()) + sqty);
+                        sameSkuRows[0]["price"] = ((decimal.Parse(sameSkuRows[0]["price"].ToString()) * int.Parse(sameSkuRows[0]["qty"].ToString()) + price * sqty) / (int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty));
+                        sameSkuRows[0]["qty"] = (int.Parse(sameSkuRows[0]["qty"].ToString()) + sqty);
                     }
                     else
                     {
-                        DataRow dr2 = basicData.NewRow();
-                        dr2["skun"] = skun;
-                        dr2["price"] = price;
-                        dr2["qty"] = sqty;
-                        basicData.Rows.Add(dr2);
+                        DataRow newRow = basicData.NewRow();
+                        newRow["skun"] = skun;
+                        newRow["price"] = price;
+                        newRow["qty"] = sqty;
+                        basicData.Rows.Add(newRow);
                     }
                 }
             }
@@ -2453,14 +2453,14 @@ namespace UnionMallSync.VIP
             if (order.item_list.Count > 0)
                 orders.Add(order);
 
-            decimal total22 = 0;
-            string s111 = "select ";
+            decimal totalCashSum = 0;
+            string totalCashSql = "select ";
             foreach (Order od in orders)
             {
-                total22 += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSum += od.totalCash;
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
             return orders;
         }
         //---update sales start---------------
@@ -2574,14 +2574,14 @@ namespace UnionMallSync.VIP
             if (order.item_list.Count > 0)
                 orders.Add(order);
 
-            decimal total22 = 0;
-            string s111 = "select ";
+            decimal totalCashSum = 0;
+            string totalCashSql = "select ";
             foreach (Order od in orders)
             {
-                total22 += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSum += od.totalCash;
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
             return orders;
         }
         /// <summary>
@@ -2683,14 +2683,14 @@ namespace UnionMallSync.VIP
             if (order.item_list.Count > 0)
                 orders.Add(order);
 
-            decimal total22 = 0;
-            string s111 = "select ";
+            decimal totalCashSum = 0;
+            string totalCashSql = "select ";
             foreach (Order od in orders)
             {
-                total22 += od.totalCash;
-                s111 = s111 + od.totalCash.ToString() + "+";
+                totalCashSum += od.totalCash;
+                totalCashSql = totalCashSql + od.totalCash.ToString() + "+";
             }
-            s111 = s111.Substring(0, s111.Length - 1);
+            totalCashSql = totalCashSql.Substring(0, totalCashSql.Length - 1);
             return orders;
         }
 
