@@ -124,13 +124,13 @@ namespace UnionMallSync.JalreLor
 
             string strbegin, strend, url,html;
             
-            DateTime dt1 = DateTime.Now;
-            dt1 = dt1.AddDays(-1);
-            strbegin = dt1.ToString("yyyy-MM-dd");
+            DateTime beginDay = DateTime.Now;
+            beginDay = beginDay.AddDays(-1);
+            strbegin = beginDay.ToString("yyyy-MM-dd");
 
-            DateTime dt2 = DateTime.Now;
-            dt2 = dt2.AddDays(-1);
-            strend = dt2.ToString("yyyy-MM-")+"01";
+            DateTime endDay = DateTime.Now;
+            endDay = endDay.AddDays(-1);
+            strend = endDay.ToString("yyyy-MM-")+"01";
 
             url = "http://admin.supplier-portal.example/supplier/zsupplier/detail_all";
             html = GetHtml(url, strend, strbegin);
@@ -147,8 +147,8 @@ namespace UnionMallSync.JalreLor
                     string skunCount = matchtd.Groups[2].Value;
                     if (skunCount != "0")
                     {
-                        string url1 = "http://admin.supplier-portal.example" + matchtd.Groups[7].Value;
-                        html = GetHtml(url1);
+                        string viewUrl = "http://admin.supplier-portal.example" + matchtd.Groups[7].Value;
+                        html = GetHtml(viewUrl);
                         Match matchview = viewtablePattern.Match(html);
                         if (matchview.Success)
                         {
@@ -159,17 +159,17 @@ namespace UnionMallSync.JalreLor
                                 string deal_time = matchviewtd.Groups[2].Value;
                                 string deal_no = matchviewtd.Groups[4].Value;
                                 string item_code = matchviewtd.Groups[6].Value.Replace("货号", "").Replace("作废", "").Replace(" ", "");
-                                string skun1 = string.Empty;
+                                string skunBase = string.Empty;
                                 string colorid = string.Empty;
 
                                 if (item_code.Length == 13)
                                 {
-                                    skun1 = item_code.Substring(0, 11);
+                                    skunBase = item_code.Substring(0, 11);
                                     colorid = item_code.Substring(11, 2);
                                 }
                                 else
                                 {
-                                    skun1 = item_code.Substring(0, 8)+"001";
+                                    skunBase = item_code.Substring(0, 8)+"001";
                                     colorid = item_code.Substring(8, 2);
                                 }
 
@@ -178,7 +178,7 @@ namespace UnionMallSync.JalreLor
                                     sizeid = "99";
                                 else
                                     sizeid = Tools.Instance.getSizeId(item_code.Substring(0, 8), sizeid);
-                                string skun = skun1 + colorid + sizeid;
+                                string skun = skunBase + colorid + sizeid;
                                 int skun_qty = 0;
                                 if (matchviewtd.Groups[12].Value == "卖货")
                                     skun_qty = int.Parse(matchviewtd.Groups[8].Value);
@@ -241,13 +241,13 @@ namespace UnionMallSync.JalreLor
                                         OrderItem myitem = myorder.item_list.Find(ItemFinder);
                                         if (myitem != null)
                                         {
-                                            decimal d1 = myitem.item_RetailPrice * myitem.item_Count;
-                                            decimal d2 = d1 + (orderitem.item_Count * orderitem.item_RetailPrice);
-                                            int i1 = myitem.item_Count;
-                                            int i2 = i1 + orderitem.item_Count;
-                                            myitem.item_Count = i2;
-                                            myitem.item_RetailPrice = decimal.Round(d2 / i2, 4);
-                                            myorder.totalCash = myorder.totalCash - d1 + (myitem.item_Count * myitem.item_RetailPrice);
+                                            decimal heldAmount = myitem.item_RetailPrice * myitem.item_Count;
+                                            decimal mergedAmount = heldAmount + (orderitem.item_Count * orderitem.item_RetailPrice);
+                                            int heldCount = myitem.item_Count;
+                                            int mergedCount = heldCount + orderitem.item_Count;
+                                            myitem.item_Count = mergedCount;
+                                            myitem.item_RetailPrice = decimal.Round(mergedAmount / mergedCount, 4);
+                                            myorder.totalCash = myorder.totalCash - heldAmount + (myitem.item_Count * myitem.item_RetailPrice);
                                         }
                                         else
                                         {
@@ -395,14 +395,14 @@ namespace UnionMallSync.JalreLor
                                 if (string.IsNullOrEmpty(deal_no)) continue;
 
                                 string item_no = ("0" + dr[3].ToString().Trim());
-                                string skun1 = item_no.Substring(0, 8) + "001";
+                                string skunBase = item_no.Substring(0, 8) + "001";
                                 string colorid = item_no.Substring(8, 2);
                                 string sizeid = dr[4].ToString().Trim();
                                 if (sizeid == "F")
                                     sizeid = "99";
                                 else
                                     sizeid = Tools.Instance.getSizeId(item_no.Substring(0, 8), sizeid);
-                                string skun = skun1 + colorid + sizeid;
+                                string skun = skunBase + colorid + sizeid;
                                 int skun_qty = 0;
                                 if (dr[9].ToString().Trim() == "卖货")
                                     skun_qty = int.Parse(dr[5].ToString().Trim());
@@ -450,13 +450,13 @@ namespace UnionMallSync.JalreLor
                                         {
                                             if ((myitem.item_Count * orderitem.item_Count) > 0)
                                             {
-                                                decimal d1 = myitem.item_Count * myitem.item_RetailPrice;
-                                                decimal d2 = d1 + (orderitem.item_Count * orderitem.item_RetailPrice);
-                                                int i1 = myitem.item_Count;
-                                                int i2 = i1 + orderitem.item_Count;
-                                                myitem.item_Count = i2;
-                                                myitem.item_RetailPrice = Decimal.Round(d2 / i2, 4);
-                                                myorder.totalCash = myorder.totalCash - d1 + (myitem.item_Count * myitem.item_RetailPrice);
+                                                decimal heldAmount = myitem.item_Count * myitem.item_RetailPrice;
+                                                decimal mergedAmount = heldAmount + (orderitem.item_Count * orderitem.item_RetailPrice);
+                                                int heldCount = myitem.item_Count;
+                                                int mergedCount = heldCount + orderitem.item_Count;
+                                                myitem.item_Count = mergedCount;
+                                                myitem.item_RetailPrice = Decimal.Round(mergedAmount / mergedCount, 4);
+                                                myorder.totalCash = myorder.totalCash - heldAmount + (myitem.item_Count * myitem.item_RetailPrice);
                                             }
                                             else
                                             {
@@ -737,34 +737,34 @@ namespace UnionMallSync.JalreLor
                                 }
                                 else
                                 {
-                                    StringBuilder sb1 = new StringBuilder();
-                                    sb1.AppendLine("<span>"+JalreLorSetting.UNION_MALL_ID1 + "自动补货:");
-                                    sb1.AppendLine("</br>");
-                                    sb1.AppendLine("补货单号:TELDATIX" + info._orderID);
-                                    sb1.AppendLine("</br>");
-                                    sb1.AppendLine("订单SKU数量:" + qty.ToString());
-                                    sb1.AppendLine("</br>");
-                                    sb1.AppendLine("实际SKU数量:" + qty.ToString());
-                                    sb1.AppendLine("</span>");
+                                    StringBuilder mailBody = new StringBuilder();
+                                    mailBody.AppendLine("<span>"+JalreLorSetting.UNION_MALL_ID1 + "自动补货:");
+                                    mailBody.AppendLine("</br>");
+                                    mailBody.AppendLine("补货单号:TELDATIX" + info._orderID);
+                                    mailBody.AppendLine("</br>");
+                                    mailBody.AppendLine("订单SKU数量:" + qty.ToString());
+                                    mailBody.AppendLine("</br>");
+                                    mailBody.AppendLine("实际SKU数量:" + qty.ToString());
+                                    mailBody.AppendLine("</span>");
                                     SystemFunction.SendMail(Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "F"),
                                         Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "T"),
-                                        Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "C"), JalreLorSetting.UNION_MALL_ID1 + " 自动补货出错", sb1.ToString());
+                                        Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "C"), JalreLorSetting.UNION_MALL_ID1 + " 自动补货出错", mailBody.ToString());
                                 }
                             }
                         }
                         catch (InvalidOperation ix)
                         {
-                            StringBuilder sb2 = new StringBuilder();
-                            sb2.AppendLine("<span>"+JalreLorSetting.UNION_MALL_ID1 + " 自动补货Error:");
-                            sb2.AppendLine("</br>");
-                            sb2.AppendLine("错误:" + ix.What);
-                            sb2.AppendLine("</br>");
-                            sb2.AppendLine("错误信息:" + ix.Why);
-                            sb2.AppendLine("</br>");
-                            sb2.AppendLine("</span>");
+                            StringBuilder errorMailBody = new StringBuilder();
+                            errorMailBody.AppendLine("<span>"+JalreLorSetting.UNION_MALL_ID1 + " 自动补货Error:");
+                            errorMailBody.AppendLine("</br>");
+                            errorMailBody.AppendLine("错误:" + ix.What);
+                            errorMailBody.AppendLine("</br>");
+                            errorMailBody.AppendLine("错误信息:" + ix.Why);
+                            errorMailBody.AppendLine("</br>");
+                            errorMailBody.AppendLine("</span>");
                             SystemFunction.SendMail(Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "F"),
                                 Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "T"),
-                                Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "C"), JalreLorSetting.UNION_MALL_ID1 + " 自动补货出错", sb2.ToString());
+                                Tools.Instance.GetEmailRole(JalreLorSetting.UNION_MALL_ID, "C"), JalreLorSetting.UNION_MALL_ID1 + " 自动补货出错", errorMailBody.ToString());
                         }
 
                     }
