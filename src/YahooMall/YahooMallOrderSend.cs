@@ -83,16 +83,16 @@ namespace UnionMallSync.YahooMall
                 {
                     isSuccess = false;
                     errMessage += OrderID + "超取订单包装确认出错:" + jo["ResponseMessage"].ToString() + "\n";
-                    JArray ddjs1 = (JArray)jo["FailedOrders"];
+                    JArray failedOrders = (JArray)jo["FailedOrders"];
                     // Each failure message is followed by the order codes it applies to, one per
                     // line.
-                    foreach (var item1 in ddjs1)
+                    foreach (var failed in failedOrders)
                     {
-                        errMessage += item1["FailedMessage"].ToString() + ":\n";
-                        JArray ddjs2 = (JArray)item1["OrderCodes"];
-                        foreach (JValue item2 in ddjs2)
+                        errMessage += failed["FailedMessage"].ToString() + ":\n";
+                        JArray orderCodes = (JArray)failed["OrderCodes"];
+                        foreach (JValue orderCode in orderCodes)
                         {
-                            errMessage += item2.ToString() + "\n";
+                            errMessage += orderCode.ToString() + "\n";
                         }
                     }
                 }
@@ -143,14 +143,14 @@ namespace UnionMallSync.YahooMall
                 {
                     isSuccess = false;
                     errMessage += OrderID + "三方出货确认出错:" + jo["ResponseMessage"].ToString() + "\n";
-                    JArray ddjs1 = (JArray)jo["FailedOrders"];
-                    foreach (var item1 in ddjs1)
+                    JArray failedOrders = (JArray)jo["FailedOrders"];
+                    foreach (var failed in failedOrders)
                     {
-                        errMessage += item1["FailedMessage"].ToString() + ":\n";
-                        JArray ddjs2 = (JArray)item1["OrderCodes"];
-                        foreach (JValue item2 in ddjs2)
+                        errMessage += failed["FailedMessage"].ToString() + ":\n";
+                        JArray orderCodes = (JArray)failed["OrderCodes"];
+                        foreach (JValue orderCode in orderCodes)
                         {
-                            errMessage += item2.ToString() + "\n";
+                            errMessage += orderCode.ToString() + "\n";
                         }
                     }
                 }
