@@ -304,7 +304,7 @@ namespace UnionMallSync.RedBaby
                             // Each flag is cleared when a remark in the process log shows that
                             // step has already been done. This keeps a repeated run from
                             // cancelling twice or sending the refund check twice.
-                            bool flag1 = true; bool flag2 = true;
+                            bool needCancel = true; bool needRefundCheck = true;
                             foreach (OrderDS.ProcessLogRow log in dtLog)
                             {
                                 if (!log.IsRemarkNull())
@@ -312,15 +312,15 @@ namespace UnionMallSync.RedBaby
                                     string remark = log.Remark;
                                     if (remark.Contains("此订单已经在红孩子后台取消"))
                                     {
-                                        flag1 = false;
+                                        needCancel = false;
                                     }
                                     if (remark.Contains("退款审核发送成功"))
                                     {
-                                        flag2 = false;
+                                        needRefundCheck = false;
                                     }
                                 }
                             }
-                            if (flag1)
+                            if (needCancel)
                             {
                                 // The cancel remark is written before the cancel attempt, so a
                                 // failed local cancel is not retried on later runs.
@@ -331,13 +331,13 @@ namespace UnionMallSync.RedBaby
                                     Tiger.EShop.BusinessLogic.OrderManager.Instance.SaveDTProcessLog("CN", "GIO", eshopid, "订单已经发货，需要撤件", "系统消息", "N");
                                 }
                             }
-                            if (flag2)
+                            if (needRefundCheck)
                             {
                                 int statuscode = OrderCancel(ordercode);
                                 //a)	将订单状态更新为待退款确认( WAIT_SYS_REFUND)， 
                                 if (statuscode == 1)
                                 {
-                                    // Only a successful send writes the remark that clears flag2.
+                                    // Only a successful send writes the remark that clears needRefundCheck.
                                     // After a failure the refund check is sent again on the next
                                     // run.
                                     Tiger.EShop.BusinessLogic.OrderManager.Instance.SaveDTProcessLog("CN", "GIO", eshopid, "退款审核发送成功", "系统消息", "N");
