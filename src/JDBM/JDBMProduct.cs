@@ -304,12 +304,12 @@ namespace UnionMallSync.JDBM
                 {
                     try
                     {
-                        DataTable dt1 = UMProductBLL.Instance.GetMallIDDT(JDBMSetting.UNION_MALL_ID, dr["skun"].ToString());
-                         if (dt1.Rows.Count>0)
+                        DataTable mallIds = UMProductBLL.Instance.GetMallIDDT(JDBMSetting.UNION_MALL_ID, dr["skun"].ToString());
+                         if (mallIds.Rows.Count>0)
                          {
-                             foreach (DataRow dr1 in dt1.Rows)
+                             foreach (DataRow mallIdRow in mallIds.Rows)
                              {
-                                 APIupdateInvy(dr1["ukusku"].ToString(), dr["onhand"].ToString(), dr["skun"].ToString(), new Guid( dr["rstamp"].ToString()));
+                                 APIupdateInvy(mallIdRow["ukusku"].ToString(), dr["onhand"].ToString(), dr["skun"].ToString(), new Guid( dr["rstamp"].ToString()));
                              }
                          }
                          else
@@ -378,12 +378,12 @@ namespace UnionMallSync.JDBM
                         if (dr["skun"].ToString().Contains(skun))
                         {
 
-                            DataTable dt1 = UMProductBLL.Instance.GetMallIDDT(JDBMSetting.UNION_MALL_ID, dr["skun"].ToString());
-                            if (dt1.Rows.Count > 0)
+                            DataTable mallIds = UMProductBLL.Instance.GetMallIDDT(JDBMSetting.UNION_MALL_ID, dr["skun"].ToString());
+                            if (mallIds.Rows.Count > 0)
                             {
-                                foreach (DataRow dr1 in dt1.Rows)
+                                foreach (DataRow mallIdRow in mallIds.Rows)
                                 {
-                                    APIupdateInvy(dr1["ukusku"].ToString(), dr["onhand"].ToString(), dr["skun"].ToString(), new Guid(dr["rstamp"].ToString()));
+                                    APIupdateInvy(mallIdRow["ukusku"].ToString(), dr["onhand"].ToString(), dr["skun"].ToString(), new Guid(dr["rstamp"].ToString()));
                                 }
                             }
                             else
