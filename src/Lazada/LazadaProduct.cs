@@ -52,8 +52,8 @@ namespace UnionMallSync.Lazada
 
                 if (name == "Bags and Travel")
                 {
-                    JArray arr2 = (JArray)row["children"];
-                    InsertProperty(arr2);
+                    JArray childCategories = (JArray)row["children"];
+                    InsertProperty(childCategories);
                     break;
                 }
             }
@@ -284,8 +284,8 @@ namespace UnionMallSync.Lazada
             dataTable.Columns.Add("status");
             // zzzz gives an offset with a colon, such as +08:00. InvariantInfo keeps the digits
             // and separators fixed.
-            string time1 = createdAfter.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
-            string time2 = createdBefore.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+            string createdAfterText = createdAfter.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+            string createdBeforeText = createdBefore.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
 
 
             Response response = new Response();
@@ -297,8 +297,8 @@ namespace UnionMallSync.Lazada
                 KeyValuePair<string, string> kv1 = new KeyValuePair<string, string>("Filter", filter);
                 KeyValuePair<string, string> kv2 = new KeyValuePair<string, string>("Limit", nums.ToString());
                 KeyValuePair<string, string> kv3 = new KeyValuePair<string, string>("Offset", offset);
-                KeyValuePair<string, string> kv4 = new KeyValuePair<string, string>("CreatedAfter", time1);
-                KeyValuePair<string, string> kv5 = new KeyValuePair<string, string>("CreatedBefore", time2);
+                KeyValuePair<string, string> kv4 = new KeyValuePair<string, string>("CreatedAfter", createdAfterText);
+                KeyValuePair<string, string> kv5 = new KeyValuePair<string, string>("CreatedBefore", createdBeforeText);
                 List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
                 list.Add(kv1);
                 list.Add(kv2);
@@ -308,17 +308,17 @@ namespace UnionMallSync.Lazada
                 string res = LazadaWebUtil.instance.MakeReuqestByPost(market,"GetProducts", list);
                 if (res.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(res);
-                    if (list3.Count == 0)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(res);
+                    if (lazadaItems.Count == 0)
                     {
                         break;
                     }
-                    if (list3 == null)
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "下载商品编码失败 :" + res;
                         return GetWriteLog(response,"",errMsg,false);
                     }
-                    foreach (var product in list3)
+                    foreach (var product in lazadaItems)
                     {
                         if (product.skuList.Count > 0)
                         {
@@ -359,13 +359,13 @@ namespace UnionMallSync.Lazada
             {
             }
 
-            string time1;
+            string createdAfterText;
             Response response;
             int nums;
             // Only products created in the last 10 days are pulled.
             DateTime nowt = DateTime.Now;
             nowt = nowt.AddDays(-10);
-            time1 = nowt.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+            createdAfterText = nowt.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
             response = new Response();
             nums = 20;
 
@@ -375,7 +375,7 @@ namespace UnionMallSync.Lazada
                 KeyValuePair<string, string> kv1 = new KeyValuePair<string, string>("Filter", "live");
                 KeyValuePair<string, string> kv2 = new KeyValuePair<string, string>("Limit", nums.ToString());
                 KeyValuePair<string, string> kv3 = new KeyValuePair<string, string>("Offset", offset);
-                KeyValuePair<string, string> kv5 = new KeyValuePair<string, string>("CreatedAfter", time1);
+                KeyValuePair<string, string> kv5 = new KeyValuePair<string, string>("CreatedAfter", createdAfterText);
                 List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
                 list.Add(kv1);
                 list.Add(kv2);
@@ -384,17 +384,17 @@ namespace UnionMallSync.Lazada
                 string result = LazadaWebUtil.instance.MakeReuqestByPost(market,"GetProducts", list);
                 if (result.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                    if (list3.Count == 0)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                    if (lazadaItems.Count == 0)
                     {
                         break;
                     }
-                    if (list3 == null)
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "下载商品编码失败 :" + result;
                         return GetWriteLog(response, "", errMsg, false);
                     }
-                    foreach (var product in list3)
+                    foreach (var product in lazadaItems)
                     {
                         if (product.skuList.Count > 0)
                         {
@@ -427,14 +427,14 @@ namespace UnionMallSync.Lazada
         /// <returns></returns>
         public Response DownLoadLazadaSkuByStyle(string market, string styleID)
         {
-            string time1;
+            string createdAfterText;
             Response response;
             int nums;
             DateTime nowt = DateTime.Now;
             // Looks back 16 days and searches on the first 8 characters of the style.
             // styleID.Substring throws when the ID is shorter than 8.
             nowt = nowt.AddDays(-16);
-            time1 = nowt.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+            createdAfterText = nowt.ToString("yyyy-MM-ddTHH:mm:sszzzz", System.Globalization.DateTimeFormatInfo.InvariantInfo);
             response = new Response();
             nums = 20;
 
@@ -453,17 +453,17 @@ namespace UnionMallSync.Lazada
                 string result = LazadaWebUtil.instance.MakeReuqestByPost(market,"GetProducts", list);
                 if (result.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                    if (list3.Count == 0)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                    if (lazadaItems.Count == 0)
                     {
                         break;
                     }
-                    if (list3 == null)
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "下载商品编码失败 :" + result;
                         return GetWriteLog(response, "", errMsg, false);
                     }
-                    foreach (var product in list3)
+                    foreach (var product in lazadaItems)
                     {
                         if (product.skuList.Count > 0)
                         {
@@ -1515,10 +1515,10 @@ namespace UnionMallSync.Lazada
             {
                 LazadaUploadItem lazadaUploadItem = new LazadaUploadItem();
                 lazadaUploadItem.rowList = new List<DataRow>();
-                string site2 = colorRow["colorCode"].ToString();
+                string colorCode = colorRow["colorCode"].ToString();
                 string RowName = colorRow["exist"].ToString();
                 lazadaUploadItem.exist = RowName;
-                lazadaUploadItem.color = site2;
+                lazadaUploadItem.color = colorCode;
                 foreach (DataRow skuRow in skuTable.Rows)
                 {
                     string curColor = colorRow["colorCode"].ToString();
@@ -2510,17 +2510,17 @@ namespace UnionMallSync.Lazada
                     string result = LazadaWebUtil.instance.MakeReuqestByPost(market, "GetProducts", list);
                     if (result.Contains("SuccessResponse"))
                     {
-                        List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                        if (list3.Count == 0)
+                        List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                        if (lazadaItems.Count == 0)
                         {
                             break;
                         }
-                        if (list3 == null)
+                        if (lazadaItems == null)
                         {
                             message = LazadaSetting.site + "下载商品编码失败 :" + result;
                             return false;
                         }
-                        foreach (var product in list3)
+                        foreach (var product in lazadaItems)
                         {
                             if (product.skuList.Count > 0)
                             {
@@ -3658,10 +3658,10 @@ namespace UnionMallSync.Lazada
                 string result = LazadaWebUtil.instance.MakeReuqestByPost("GetProducts", list);
                 if (result.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                    if (list3.Count == 0)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                    if (lazadaItems.Count == 0)
                     { continue; }
-                    if (list3 == null)
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "_" + market + " 自动拉sku<br />";
                         errMsg = " 自动拉sku失败 <br /> 原因:" + result;
@@ -3671,7 +3671,7 @@ namespace UnionMallSync.Lazada
                     }
                     else
                     {
-                        foreach (var product in list3)
+                        foreach (var product in lazadaItems)
                         {
                             if (product.skuList.Count > 0)
                             {
@@ -3853,8 +3853,8 @@ namespace UnionMallSync.Lazada
                 string result = LazadaWebUtil.instance.MakeReuqestByPost(market, "GetProducts", list);
                 if (result.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                    if (list3 == null)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "_" + market + " 自动拉sku<br />";
                         errMsg = " 自动拉sku失败 <br /> 原因:" + result;
@@ -3865,11 +3865,11 @@ namespace UnionMallSync.Lazada
                     }
                     else
                     {
-                        if (list3.Count == 0)
+                        if (lazadaItems.Count == 0)
                         {
                             break;
                         }
-                        foreach (var product in list3)
+                        foreach (var product in lazadaItems)
                         {
                             lazadaItemList.Add(product);
                         }
@@ -3925,17 +3925,17 @@ namespace UnionMallSync.Lazada
                 string result = LazadaWebUtil.instance.MakeReuqestByPost("GetProducts", list);
                 if (result.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                    if (list3.Count == 0)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                    if (lazadaItems.Count == 0)
                     {
                         continue;
                     }
-                    if (list3 == null)
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "获取商品编码 失败,原因:" + result;
                         return GetWriteLog(response, string.Empty, errMsg, false);
                     }
-                    foreach (var product in list3)
+                    foreach (var product in lazadaItems)
                     {
                         if (product.skuList.Count > 0)
                         {
@@ -3998,17 +3998,17 @@ namespace UnionMallSync.Lazada
                 string result = LazadaWebUtil.instance.MakeReuqestByPost("GetProducts", list);
                 if (result.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                    if (list3.Count == 0)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                    if (lazadaItems.Count == 0)
                     {
                         continue;
                     }
-                    if (list3 == null)
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "获取商品编码 失败,原因:" + result;
                         return GetWriteLog(response, string.Empty, errMsg, false);
                     }
-                    foreach (var product in list3)
+                    foreach (var product in lazadaItems)
                     {
                         if (product.skuList.Count > 0)
                         {
@@ -4068,17 +4068,17 @@ namespace UnionMallSync.Lazada
                 string result = LazadaWebUtil.instance.MakeReuqestByPost("GetProducts", list);
                 if (result.Contains("SuccessResponse"))
                 {
-                    List<LazadaItem> list3 = LazadaItem.ConvetToModel(result);
-                    if (list3.Count == 0)
+                    List<LazadaItem> lazadaItems = LazadaItem.ConvetToModel(result);
+                    if (lazadaItems.Count == 0)
                     {
                         continue;
                     }
-                    if (list3 == null)
+                    if (lazadaItems == null)
                     {
                         string errMsg = LazadaSetting.site + "获取商品编码 失败,原因:" + result;
                         return GetWriteLog(response, string.Empty, errMsg, false);
                     }
-                    foreach (var product in list3)
+                    foreach (var product in lazadaItems)
                     {
                         if (product.skuList.Count > 0)
                         {
@@ -4914,14 +4914,14 @@ namespace UnionMallSync.Lazada
             }
             foreach (LazadaExcelModel lazada in excelModelList)
             {
-                DataRow dr2 = dtResult.NewRow();
-                dr2["Venture"] = lazada.venture;
-                dr2["Seller Name"] = "Selbevo Official";
-                dr2["Lazada SKU"] = lazada.LazadaSKU;
-                dr2["Group Identifier"] = lazada.GroupIdentifier;
-                dr2["Group Attribute Name 1"] = lazada.attributeName1;
-                dr2["Group Attribute Name 2"] = string.Empty;
-                dtResult.Rows.Add(dr2);
+                DataRow excelRow = dtResult.NewRow();
+                excelRow["Venture"] = lazada.venture;
+                excelRow["Seller Name"] = "Selbevo Official";
+                excelRow["Lazada SKU"] = lazada.LazadaSKU;
+                excelRow["Group Identifier"] = lazada.GroupIdentifier;
+                excelRow["Group Attribute Name 1"] = lazada.attributeName1;
+                excelRow["Group Attribute Name 2"] = string.Empty;
+                dtResult.Rows.Add(excelRow);
             }
             string message = string.Empty;
             LazadaWebUtil.instance.ExportExcelToLocal(dtResult, "LAZADA组合Excel", ref message);
