@@ -365,10 +365,10 @@ namespace UnionMallSync.JDFLASH
 
                                 bool Issucc = true;
 
-                                foreach (DataRow dr1 in dt.Rows)
+                                foreach (DataRow skuRow in dt.Rows)
                                 {
 
-                                    string JDSKU = dr1["ukusku"].ToString().Trim();
+                                    string JDSKU = skuRow["ukusku"].ToString().Trim();
 
                                     // SKUs that are blank or marked "del" are skipped. If every
                                     // SKU is skipped, Issucc stays true and the style is taken off
@@ -397,7 +397,7 @@ namespace UnionMallSync.JDFLASH
                                             // marked "0".
                                             if (string.IsNullOrEmpty(Tools.Instance.Analysis(jdata["sku"].ToString())))//如果返回的结果集中  CODE为0的时候，sku的就不会有东西  更后的代码无法执行
                                             {
-                                                if (dr1["ukunum"].ToString().Trim() == "0")
+                                                if (skuRow["ukunum"].ToString().Trim() == "0")
                                                 {
                                                     UMProductBLL.Instance.GetSku(JDFLASHSetting.UNION_MALL_ID, style, JDSKU, "1");
                                                     UMProductBLL.Instance.SaveStyleOutID(JDFLASHSetting.UNION_MALL_ID, "", style, JDSKU);
@@ -412,7 +412,7 @@ namespace UnionMallSync.JDFLASH
 
                                                 // The SKU still exists, so the style stays tagged.
                                                 // It is restored to "0" if it had been flagged "1".
-                                                if (dr1["ukunum"].ToString().Trim() == "1")
+                                                if (skuRow["ukunum"].ToString().Trim() == "1")
                                                     UMProductBLL.Instance.GetSku(JDFLASHSetting.UNION_MALL_ID, skucode, skuid, "0");
 
                                                 //记录JD的WareID
@@ -671,16 +671,16 @@ namespace UnionMallSync.JDFLASH
                 string wareID = newdr[0].ToString();
                 wareID = wareID.Replace("\"", "");
                 //获取SKU的信息
-                Newtonsoft.Json.Linq.JObject inpara1 = new Newtonsoft.Json.Linq.JObject();
-                inpara1.Add("wareId", wareID);
+                Newtonsoft.Json.Linq.JObject inpara = new Newtonsoft.Json.Linq.JObject();
+                inpara.Add("wareId", wareID);
 
-                Newtonsoft.Json.Linq.JObject result1 = JDFLASHAPI.JingDongRequest("jingdong.vc.item.product.get", inpara1.ToString());
-                bool success1 = (bool)result1["is_success"];
-                if (success1)
+                Newtonsoft.Json.Linq.JObject productResult = JDFLASHAPI.JingDongRequest("jingdong.vc.item.product.get", inpara.ToString());
+                bool success = (bool)productResult["is_success"];
+                if (success)
                 {
-                    string str1 = result1["single_obj"].ToString();
+                    string productJson = productResult["single_obj"].ToString();
                     JavaScriptSerializer ser = new JavaScriptSerializer();
-                    JingdongProduct skuresult = ser.Deserialize<JingdongProduct>(str1);
+                    JingdongProduct skuresult = ser.Deserialize<JingdongProduct>(productJson);
 
                     // A ware with no SKU list still produces one row. Its wareId is used as the
                     // skuId, and its own itemNum is used as well.
@@ -718,7 +718,7 @@ namespace UnionMallSync.JDFLASH
                 else
                 {
                     // A failed product call is skipped, and the ware gets no rows.
-                    string str1 = result1.ToString();
+                    string errorText = productResult.ToString();
                 }
                 
 
@@ -873,11 +873,11 @@ namespace UnionMallSync.JDFLASH
 
                 apiPara = par.ToString();
 
-                string apiResult1 = JDFLASHAPI.MakeRequestByGet("jingdong.vc.item.products.find", apiPara);
+                string apiResult = JDFLASHAPI.MakeRequestByGet("jingdong.vc.item.products.find", apiPara);
 
                 try
                 {
-                    JArray wareInfos = (JArray)JObject.Parse(apiResult1)["jingdong_vc_item_products_find_responce"]["jos_result_dto"]["result"];
+                    JArray wareInfos = (JArray)JObject.Parse(apiResult)["jingdong_vc_item_products_find_responce"]["jos_result_dto"]["result"];
 
                     foreach (var wareInfo in wareInfos)
                     {
@@ -895,10 +895,10 @@ namespace UnionMallSync.JDFLASH
                         par["offset"] = maxPageIndex * 10 + int.Parse(par["offset"].ToString());
                         apiPara = apiPara.Replace("brandId", "brand_id").Replace("categoryId", "category_id").Replace("pageSize", "page_size");
                         apiPara = par.ToString();
-                        apiResult1 = JDFLASHAPI.MakeRequestByGet("jingdong.vc.item.products.find", apiPara);
+                        apiResult = JDFLASHAPI.MakeRequestByGet("jingdong.vc.item.products.find", apiPara);
                         try
                         {
-                            wareInfos = (JArray)JObject.Parse(apiResult1)["jingdong_vc_item_products_find_responce"]["jos_result_dto"]["result"];
+                            wareInfos = (JArray)JObject.Parse(apiResult)["jingdong_vc_item_products_find_responce"]["jos_result_dto"]["result"];
 
                             foreach (var wareInfo in wareInfos)
                             {
@@ -930,12 +930,12 @@ namespace UnionMallSync.JDFLASH
         private void DownloadSkubyWareId(string wareID)
         {
             //获取SKU的信息
-            Newtonsoft.Json.Linq.JObject inpara1 = new Newtonsoft.Json.Linq.JObject();
-            inpara1.Add("wareId", wareID);
+            Newtonsoft.Json.Linq.JObject inpara = new Newtonsoft.Json.Linq.JObject();
+            inpara.Add("wareId", wareID);
 
-            string apiPara1 = inpara1.ToString();
+            string apiPara = inpara.ToString();
 
-            string apiResult = JDFLASHAPI.MakeRequestByGet("jingdong.vc.item.product.get", apiPara1);
+            string apiResult = JDFLASHAPI.MakeRequestByGet("jingdong.vc.item.product.get", apiPara);
 
 
             try
