@@ -756,8 +756,8 @@ namespace UnionMallSync.SELVONIX
                     else
                     {
                         t = DateTime.Now;
-                        DateTime t1 = t.AddSeconds(2);
-                        while (t1.Ticks > DateTime.Now.Ticks)
+                        DateTime waitUntil = t.AddSeconds(2);
+                        while (waitUntil.Ticks > DateTime.Now.Ticks)
                         {
                             Application.DoEvents();
                         }
@@ -767,8 +767,8 @@ namespace UnionMallSync.SELVONIX
                 catch (Exception ex)
                 {
                     t = DateTime.Now;
-                     DateTime t1 = t.AddSeconds(2);
-                    while (t1.Ticks > DateTime.Now.Ticks)
+                     DateTime waitUntil = t.AddSeconds(2);
+                    while (waitUntil.Ticks > DateTime.Now.Ticks)
                     {
                         Application.DoEvents();
                     }
@@ -831,8 +831,8 @@ namespace UnionMallSync.SELVONIX
                             else
                             {
                                 t = DateTime.Now;
-                                DateTime t1 = t.AddSeconds(2);
-                                while (t1.Ticks > DateTime.Now.Ticks)
+                                DateTime waitUntil = t.AddSeconds(2);
+                                while (waitUntil.Ticks > DateTime.Now.Ticks)
                                 {
                                     Application.DoEvents();
                                 }
@@ -842,8 +842,8 @@ namespace UnionMallSync.SELVONIX
                         catch (Exception ex)
                         {
                             t = DateTime.Now;
-                            DateTime t1 = t.AddSeconds(2);
-                            while (t1.Ticks > DateTime.Now.Ticks)
+                            DateTime waitUntil = t.AddSeconds(2);
+                            while (waitUntil.Ticks > DateTime.Now.Ticks)
                             {
                                 Application.DoEvents();
                             }
@@ -2693,18 +2693,18 @@ namespace UnionMallSync.SELVONIX
                             order.employee = "system";
                             order.pay_time = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             UnionMallSync.POSSite.PosServiceClient pserv = new UnionMallSync.POSSite.PosServiceClient();
-                            DataTable dt1 = DBClient.GetDBData("unionmall_jingdong_GetPOSdetail '" + SqlText(eshopord) + "'", Tools.tiger13eshopconn).Tables[0];
+                            DataTable posDetail = DBClient.GetDBData("unionmall_jingdong_GetPOSdetail '" + SqlText(eshopord) + "'", Tools.tiger13eshopconn).Tables[0];
                             string skulist = "";
                             // The POS call takes "order|sku,sku,...", with each SKU repeated once
                             // per unit. For example, qty 2 of A and 1 of B gives "EO|A,A,B". The
                             // last comma is then cut off.
                             skulist = skulist + eshopord + "|";
-                            for (int ii = 0; ii < dt1.Rows.Count; ii++)
+                            for (int ii = 0; ii < posDetail.Rows.Count; ii++)
                             {
-                                int cc = int.Parse(dt1.Rows[ii]["qty"].ToString());
+                                int cc = int.Parse(posDetail.Rows[ii]["qty"].ToString());
                                 for (int jj = 0; jj < cc; jj++)
                                 {
-                                    skulist = skulist + dt1.Rows[ii]["skun"].ToString().Trim() + ",";
+                                    skulist = skulist + posDetail.Rows[ii]["skun"].ToString().Trim() + ",";
                                 }
                             }
                             // If there are no detail rows, this cuts the "|" after the order id
@@ -2882,10 +2882,10 @@ namespace UnionMallSync.SELVONIX
             {
                 trackingNo = oprow[0].ExpressNo;
             }
-            Tiger.EShop.Entity.OrderDS.OrderPropertyRow oprow1 = OrderManager.Instance.GetDTOrderProperty(orderid).FindByOrderIDKey(orderid, "CREFE");       //获取京东后台订单号
-            if (oprow1 != null)
+            Tiger.EShop.Entity.OrderDS.OrderPropertyRow crefeRow = OrderManager.Instance.GetDTOrderProperty(orderid).FindByOrderIDKey(orderid, "CREFE");       //获取京东后台订单号
+            if (crefeRow != null)
             {
-                jdid = oprow1.Value.Trim();
+                jdid = crefeRow.Value.Trim();
             }
             if (!string.IsNullOrEmpty(trackingNo) && !string.IsNullOrEmpty(jdid))
             {
@@ -3067,24 +3067,24 @@ namespace UnionMallSync.SELVONIX
                         string janStrirng = matcher.Groups[1].Value.Trim();
 
 
-                        Match matcher1 = orderinfoPattern.Match(janStrirng);
-                        while (matcher1.Success)
+                        Match orderMatch = orderinfoPattern.Match(janStrirng);
+                        while (orderMatch.Success)
                         {
                             JDOrder or = new JDOrder();
-                            string oderStr = matcher1.Groups[0].Value;          //总结果
-                            string boraID = matcher1.Groups[1].Value;           //京东号
-                            string buyerremark = matcher1.Groups[2].Value;
-                            string amounttype = matcher1.Groups[3].Value;
-                            string ctime = matcher1.Groups[4].Value;            //创建日期
-                            string buyerName = matcher1.Groups[5].Value;
-                            string ecode = matcher1.Groups[6].Value;
-                            string ostat = matcher1.Groups[7].Value;
-                            string shiparea = matcher1.Groups[8].Value;
-                            string xtime = matcher1.Groups[9].Value;
+                            string oderStr = orderMatch.Groups[0].Value;          //总结果
+                            string boraID = orderMatch.Groups[1].Value;           //京东号
+                            string buyerremark = orderMatch.Groups[2].Value;
+                            string amounttype = orderMatch.Groups[3].Value;
+                            string ctime = orderMatch.Groups[4].Value;            //创建日期
+                            string buyerName = orderMatch.Groups[5].Value;
+                            string ecode = orderMatch.Groups[6].Value;
+                            string ostat = orderMatch.Groups[7].Value;
+                            string shiparea = orderMatch.Groups[8].Value;
+                            string xtime = orderMatch.Groups[9].Value;
                             or.jdID = boraID;
                             or.createTime = System.DateTime.Parse(ctime);
                             li.Add(or);
-                            matcher1 = matcher1.NextMatch();
+                            orderMatch = orderMatch.NextMatch();
                         }
                     }
                 }
@@ -3114,20 +3114,20 @@ namespace UnionMallSync.SELVONIX
                         string janStrirng = matcher.Groups[1].Value.Trim();
 
 
-                        Match matcher1 = orderinfoPattern.Match(janStrirng);
-                        while (matcher1.Success)
+                        Match orderMatch = orderinfoPattern.Match(janStrirng);
+                        while (orderMatch.Success)
                         {
                             Order or = new Order();
-                            string oderStr = matcher1.Groups[0].Value;          //总结果
-                            string boraID = matcher1.Groups[1].Value;           //京东号
-                            string orderinfo = matcher1.Groups[2].Value;
-                            string buyerremark = matcher1.Groups[3].Value;      //订单备注
-                            string ctime = matcher1.Groups[4].Value;            //创建日期
-                            string ecode = matcher1.Groups[5].Value;
-                            string shiparea = matcher1.Groups[8].Value;         //运送区域
-                            string ostat = matcher1.Groups[9].Value;
-                            string xtime = matcher1.Groups[10].Value;
-                            string extra = matcher1.Groups[11].Value;
+                            string oderStr = orderMatch.Groups[0].Value;          //总结果
+                            string boraID = orderMatch.Groups[1].Value;           //京东号
+                            string orderinfo = orderMatch.Groups[2].Value;
+                            string buyerremark = orderMatch.Groups[3].Value;      //订单备注
+                            string ctime = orderMatch.Groups[4].Value;            //创建日期
+                            string ecode = orderMatch.Groups[5].Value;
+                            string shiparea = orderMatch.Groups[8].Value;         //运送区域
+                            string ostat = orderMatch.Groups[9].Value;
+                            string xtime = orderMatch.Groups[10].Value;
+                            string extra = orderMatch.Groups[11].Value;
                             or.deal_code = boraID;
 
                             or.create_time = ctime;
@@ -3143,7 +3143,7 @@ namespace UnionMallSync.SELVONIX
                                 or = GetOrderInfo(or);
 
                             li.Add(or);
-                            matcher1 = matcher1.NextMatch();
+                            orderMatch = orderMatch.NextMatch();
                         }
                     }
                 }
@@ -3210,10 +3210,10 @@ namespace UnionMallSync.SELVONIX
                 if (buyerRemarkMatcher.Success)
                 {
                     day = "京东订单备注: " + buyerRemarkMatcher.Groups[1].Value + " 支付方式：" + day;
-                    Match matcher1 = repairPattern.Match(buyerRemarkMatcher.Groups[1].Value, 0);
-                    if (matcher1.Success)
+                    Match repairMatch = repairPattern.Match(buyerRemarkMatcher.Groups[1].Value, 0);
+                    if (repairMatch.Success)
                     {
-                        order.rtnID = matcher1.Groups[1].Value;
+                        order.rtnID = repairMatch.Groups[1].Value;
                     }
                 }
 
@@ -3224,10 +3224,10 @@ namespace UnionMallSync.SELVONIX
                     day = "京东订单备注: " + buyerRemarkMatcher1.Groups[1].Value + " 支付方式：" + day;
 
 
-                    Match matcher1 = repairPattern.Match(buyerRemarkMatcher1.Groups[1].Value, 0);
-                    if (matcher1.Success)
+                    Match repairMatch = repairPattern.Match(buyerRemarkMatcher1.Groups[1].Value, 0);
+                    if (repairMatch.Success)
                     {
-                        order.rtnID = matcher1.Groups[1].Value;
+                        order.rtnID = repairMatch.Groups[1].Value;
                     }
                 }
 
@@ -3339,13 +3339,13 @@ namespace UnionMallSync.SELVONIX
 
             if (string.IsNullOrEmpty(eshopskun))
             {
-                Match matcher1 = skunPattern.Match(itemName);
-                if (matcher1.Success)
+                Match skunMatch = skunPattern.Match(itemName);
+                if (skunMatch.Success)
                 {
                     // Group 1 or group 2 holds the 8-digit style, depending on which alternative
                     // matched. The style gets 001 added, and the product is then saved before the
                     // SKU lookup is retried.
-                    itemStyle = matcher1.Groups[1].Value == "" ? matcher1.Groups[2].Value : matcher1.Groups[1].Value;
+                    itemStyle = skunMatch.Groups[1].Value == "" ? skunMatch.Groups[2].Value : skunMatch.Groups[1].Value;
                     if (!string.IsNullOrEmpty(itemStyle))
                     {
                         itemStyle = itemStyle + "001";
@@ -3493,22 +3493,22 @@ namespace UnionMallSync.SELVONIX
                     if (matcher.Success)
                     {
                         string janStrirng = matcher.Groups[1].Value.Trim();
-                        Match matcher1 = refundinfoPattern.Match(janStrirng);
-                        while (matcher1.Success)
+                        Match refundMatch = refundinfoPattern.Match(janStrirng);
+                        while (refundMatch.Success)
                         {
-                            string tradeid = matcher1.Groups[1].Value;
-                            string model = matcher1.Groups[5].Value;
-                            string dealcode = matcher1.Groups[4].Value;
+                            string tradeid = refundMatch.Groups[1].Value;
+                            string model = refundMatch.Groups[5].Value;
+                            string dealcode = refundMatch.Groups[4].Value;
                             string sku = GetSkunOld(model, dealcode);
                             // Returns whose SKU is not 15 characters long are skipped.
                             if (sku.Length != 15)
                             {
-                                matcher1 = matcher1.NextMatch(); continue;
+                                refundMatch = refundMatch.NextMatch(); continue;
                             }
-                            string todo = matcher1.Groups[6].Value;
-                            string backstat = matcher1.Groups[7].Value;
-                            string backtime = matcher1.Groups[8].Value;
-                            matcher1 = matcher1.NextMatch();
+                            string todo = refundMatch.Groups[6].Value;
+                            string backstat = refundMatch.Groups[7].Value;
+                            string backtime = refundMatch.Groups[8].Value;
+                            refundMatch = refundMatch.NextMatch();
                             UnionMallBll.UMOrderBLL.Instance.RefundToData(SELVONIXSetting.UNION_MALL_ID_Fater, tradeid, 0, todo, sku,
                                 backstat, "", backtime);
                         }
@@ -3617,47 +3617,47 @@ namespace UnionMallSync.SELVONIX
             string unionmallcode = orderstring.Substring(0, 16);
             string jdordercode = orderstring.Replace(unionmallcode + "_", "");
             string orderListstr = GetHtml("http://order.shop.360buy.com/order/sLbp_allList.action?oq.id=" + jdordercode);
-            Match matcher1 = orderinfoPattern.Match(orderListstr);
-            if (matcher1.Success)
+            Match orderMatch = orderinfoPattern.Match(orderListstr);
+            if (orderMatch.Success)
             {
-                string stattype3 = matcher1.Groups[6].Value;    //得到状态
+                string listStatus = orderMatch.Groups[6].Value;    //得到状态
                 bool flag = true;
                 string statime = string.Empty;
                 string detailstat = string.Empty;
                 // Deleted, returned, pickup-in-transit and locked orders skip the detail page, and
                 // their list status is stored as it is.
-                if (!stattype3.Contains("删除") && !stattype3.Contains("货到付款退货") && !stattype3.Contains("自提退货") && !stattype3.Contains("自提途中") && !stattype3.Contains("锁定"))
+                if (!listStatus.Contains("删除") && !listStatus.Contains("货到付款退货") && !listStatus.Contains("自提退货") && !listStatus.Contains("自提途中") && !listStatus.Contains("锁定"))
                 {
-                    string orderListstr3 = GetHtml("http://order.shop.360buy.com/order/order_orderInfoPage.action?orderId=" + jdordercode);
+                    string detailHtml = GetHtml("http://order.shop.360buy.com/order/order_orderInfoPage.action?orderId=" + jdordercode);
 
-                    Match matcher5 = statcompletePattern.Match(orderListstr3);
-                    if (matcher5.Success && stattype3.Contains("完成"))
+                    Match completeMatch = statcompletePattern.Match(detailHtml);
+                    if (completeMatch.Success && listStatus.Contains("完成"))
                     {
-                        statime = matcher5.Groups[1].Value.Trim() + " " + matcher5.Groups[2].Value.Trim();
+                        statime = completeMatch.Groups[1].Value.Trim() + " " + completeMatch.Groups[2].Value.Trim();
                     }
                     else
                     {
-                        Match matcher2 = orderstatPattern.Match(orderListstr3);
-                        if (matcher2.Success)
+                        Match statMatch = orderstatPattern.Match(detailHtml);
+                        if (statMatch.Success)
                         {
-                            string orderstr = matcher2.Groups[1].Value.Trim();
-                            Match matcher3 = statdetailPattern.Match(orderstr);
-                            while (matcher3.Success)
+                            string orderstr = statMatch.Groups[1].Value.Trim();
+                            Match statDetailMatch = statdetailPattern.Match(orderstr);
+                            while (statDetailMatch.Success)
                             {
-                                statime = matcher3.Groups[1].Value;
-                                detailstat = matcher3.Groups[2].Value;
+                                statime = statDetailMatch.Groups[1].Value;
+                                detailstat = statDetailMatch.Groups[2].Value;
 
                                 // The first tracking line that shows delivery, under a list status
                                 // that allows it, is stored as signed. Lines containing 未妥投 do not
                                 // count.
-                                if ((stattype3.Contains("等待确认收货") || stattype3.Contains("完成") || stattype3.Contains("收款确认(服务完成)") || stattype3.Contains("上门提货") || stattype3.Contains("等待发货")) && (detailstat.Contains("签收人") || detailstat.Contains("配送成功") || detailstat.Contains("妥投") || detailstat.Contains("已完成配送") || detailstat.Contains("已完成自提") || detailstat.Contains("移动POS信息反馈:派送运单支付,现金支付")) && !detailstat.Contains("未妥投"))
+                                if ((listStatus.Contains("等待确认收货") || listStatus.Contains("完成") || listStatus.Contains("收款确认(服务完成)") || listStatus.Contains("上门提货") || listStatus.Contains("等待发货")) && (detailstat.Contains("签收人") || detailstat.Contains("配送成功") || detailstat.Contains("妥投") || detailstat.Contains("已完成配送") || detailstat.Contains("已完成自提") || detailstat.Contains("移动POS信息反馈:派送运单支付,现金支付")) && !detailstat.Contains("未妥投"))
                                 {
                                     UnionMallBll.UMOrderBLL.Instance.SaveMallOrderStatus(unionmallcode, SELVONIXSetting.UNION_MALL_ID_Fater, jdordercode, "已签收", statime, detailstat);
                                     flag = false;
                                     break;
                                 }
 
-                                matcher3 = matcher3.NextMatch();
+                                statDetailMatch = statDetailMatch.NextMatch();
                             }
                         }
 
@@ -3665,7 +3665,7 @@ namespace UnionMallSync.SELVONIX
                 }
                 // If no signed line was found, the raw list status is stored.
                 if (flag)
-                    UnionMallBll.UMOrderBLL.Instance.SaveMallOrderStatus(unionmallcode, SELVONIXSetting.UNION_MALL_ID_Fater, jdordercode, stattype3, statime, detailstat);
+                    UnionMallBll.UMOrderBLL.Instance.SaveMallOrderStatus(unionmallcode, SELVONIXSetting.UNION_MALL_ID_Fater, jdordercode, listStatus, statime, detailstat);
 
 
             }
@@ -4195,8 +4195,8 @@ namespace UnionMallSync.SELVONIX
             string url = jdapi.GetUrlApi2(methodname, paramjson);
 
             jdapi.invokeApi(url, ref outputapiJson, true);
-            JObject a1 = JObject.Parse(outputapiJson);
-            JObject jo_order_search_response = (JObject)a1["order_printdata_response"];
+            JObject root = JObject.Parse(outputapiJson);
+            JObject jo_order_search_response = (JObject)root["order_printdata_response"];
             JObject printdata = (JObject)jo_order_search_response["order_printdata"];
             string freignt = ((object)printdata["freight"]).ToString();
             return freignt;
