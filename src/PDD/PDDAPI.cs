@@ -517,8 +517,8 @@ namespace UnionMallSync.PDD
                         // This waits about 2 seconds between attempts while pumping the UI message
                         // loop, so the form stays responsive. The UI thread can therefore re-enter
                         // other handlers during the wait.
-                        DateTime dt1 = DateTime.Now.AddSeconds(2);
-                        while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                        DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                        while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                         count++;
 
@@ -528,8 +528,8 @@ namespace UnionMallSync.PDD
                         sku_stock_update_response = (JObject)JObject.Parse(jsonResult)["sku_stock_update_response"];
                         if (sku_stock_update_response == null)
                         {
-                            DateTime dt1 = DateTime.Now.AddSeconds(2);
-                            while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                            DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                            while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                             count++;
                         }
@@ -539,8 +539,8 @@ namespace UnionMallSync.PDD
                 }
                 catch
                 {
-                    DateTime dt1 = DateTime.Now.AddSeconds(2);
-                    while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                    DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                    while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
                     count++;
                 }
             }
@@ -595,8 +595,8 @@ namespace UnionMallSync.PDD
 
             // This is a fixed pause of about 200 ms with message pumping before the token check.
             // The increment call is made only once, plus at most one retry after a refresh.
-            DateTime dt1 = DateTime.Now.AddMilliseconds(200);
-            while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+            DateTime waitUntil = DateTime.Now.AddMilliseconds(200);
+            while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
             if (jsonResult.Contains("\"error_code\":20000") || jsonResult.Contains("\"error_code\":1000000") || jsonResult.Contains("access_token已过期"))
             {
                 Instance.RefreshToken();
@@ -815,10 +815,10 @@ namespace UnionMallSync.PDD
             // converted to Unix seconds in UTC.
             DateTime startTime = DateTime.Now.AddDays(-2);
             DateTime endTime = startTime.AddMinutes(30);
-            TimeSpan ts1 = startTime.ToUniversalTime() - staTime;
-            start = (long)ts1.TotalSeconds;//取得秒
-            TimeSpan ts2 = endTime.ToUniversalTime() - staTime;
-            end = (long)ts2.TotalSeconds;//取得秒
+            TimeSpan startSinceEpoch = startTime.ToUniversalTime() - staTime;
+            start = (long)startSinceEpoch.TotalSeconds;//取得秒
+            TimeSpan endSinceEpoch = endTime.ToUniversalTime() - staTime;
+            end = (long)endSinceEpoch.TotalSeconds;//取得秒
 
             // errRsp here is the ref parameter, which shadows the field. The caller receives the
             // last page's Response, and its JsonResponse holds the last raw reply.
@@ -852,8 +852,8 @@ namespace UnionMallSync.PDD
                         if (jsonResult.Contains("\"error_code\":20000") || jsonResult.Contains("\"error_code\":1000000") || jsonResult.Contains("access_token已过期"))
                             Instance.RefreshToken();
 
-                        DateTime dt1 = DateTime.Now.AddSeconds(2);
-                        while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                        DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                        while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                         count++;
 
@@ -863,8 +863,8 @@ namespace UnionMallSync.PDD
                         refund_increment_get_response = (JObject)JObject.Parse(jsonResult)["refund_increment_get_response"];
                         if (refund_increment_get_response == null)
                         {
-                            DateTime dt1 = DateTime.Now.AddSeconds(2);
-                            while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                            DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                            while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                             count++;
 
@@ -875,8 +875,8 @@ namespace UnionMallSync.PDD
                 }
                 catch
                 {
-                    DateTime dt1 = DateTime.Now.AddSeconds(2);
-                    while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                    DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                    while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                     count++;
 
@@ -907,10 +907,10 @@ namespace UnionMallSync.PDD
                     string pageEnd = end.ToString();
                     startTime = startTime.AddMinutes(30);
                     endTime = startTime.AddMinutes(30);
-                    ts1 = startTime.ToUniversalTime() - staTime;
-                    start = (long)ts1.TotalSeconds;//取得秒
-                    ts2 = endTime.ToUniversalTime() - staTime;
-                    end = (long)ts2.TotalSeconds;//取得秒
+                    startSinceEpoch = startTime.ToUniversalTime() - staTime;
+                    start = (long)startSinceEpoch.TotalSeconds;//取得秒
+                    endSinceEpoch = endTime.ToUniversalTime() - staTime;
+                    end = (long)endSinceEpoch.TotalSeconds;//取得秒
                     //调用接口
                     if (refund_increment_get_response == null)
                     {
@@ -941,8 +941,8 @@ namespace UnionMallSync.PDD
 
                                 for (int i = 2; i <= (totalNum / 100) + 1; i++)
                                 {
-                                    DateTime dt1 = DateTime.Now.AddSeconds(10);
-                                    while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                                    DateTime waitUntil = DateTime.Now.AddSeconds(10);
+                                    while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
                                     errRsp = new Response();
                                     dic = new Dictionary<string, string>();
                                     dic.Add("type", "pdd.refund.list.increment.get");
@@ -965,8 +965,8 @@ namespace UnionMallSync.PDD
                                 lsRefundOrders.AddRange(GetRefundorders(jsonResult));
                                 // A single page is parsed, then the method waits 5 seconds, so
                                 // back-to-back callers are spaced out.
-                                DateTime dt1 = DateTime.Now.AddSeconds(5);
-                                while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                                DateTime waitUntil = DateTime.Now.AddSeconds(5);
+                                while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
                             }
                         }
                     }
@@ -1123,8 +1123,8 @@ namespace UnionMallSync.PDD
                     {
                         if (jsonResult.Contains("\"error_code\":20000") || jsonResult.Contains("\"error_code\":1000000") || jsonResult.Contains("access_token已过期"))
                             Instance.RefreshToken();
-                        DateTime dt1 = DateTime.Now.AddSeconds(2);
-                        while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                        DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                        while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                         remark_t = jsonResult;
                         dic = new Dictionary<string, string>();
@@ -1146,8 +1146,8 @@ namespace UnionMallSync.PDD
                     // jsonResult starts as an empty string, not null, so the failure text normally
                     // combines the last body and the full exception.
                     remark_t = jsonResult == null ? ex.Message : jsonResult + "|" + ex.ToString();
-                    DateTime dt1 = DateTime.Now.AddSeconds(2);
-                    while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                    DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                    while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                     // The rebuilt dictionary in this branch has no "page" entry, so retries after
                     // an exception rely on the platform's default page of 1.
@@ -1201,8 +1201,8 @@ namespace UnionMallSync.PDD
             {
 
                 int total_count = int.Parse(Tools.Instance.Analysis(order_sn_list_get_response["total_count"].ToString()));
-                DateTime dt1 = DateTime.Now.AddSeconds(2);
-                while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                 // Remaining pages run from 2 to total_count/100 + 1. For example, 250 orders gives
                 // pages 2 and 3 here, after the 2-second pause.
@@ -1237,8 +1237,8 @@ namespace UnionMallSync.PDD
                                 }
                                 else if (jsonResult.Contains("\"error_code\":20000") || jsonResult.Contains("\"error_code\":1000000") || jsonResult.Contains("access_token已过期"))
                                     Instance.RefreshToken();
-                                DateTime dt11 = DateTime.Now.AddSeconds(2);
-                                while (dt11.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                                DateTime retryWaitUntil = DateTime.Now.AddSeconds(2);
+                                while (retryWaitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                                 dic = new Dictionary<string, string>();
                                 dic.Add("type", "pdd.order.number.list.get");
@@ -1253,8 +1253,8 @@ namespace UnionMallSync.PDD
                         }
                         catch
                         {
-                            DateTime dt11 = DateTime.Now.AddSeconds(2);
-                            while (dt11.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                            DateTime retryWaitUntil = DateTime.Now.AddSeconds(2);
+                            while (retryWaitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
 
                             dic = new Dictionary<string, string>();
                             dic.Add("type", "pdd.order.number.list.get");
@@ -1335,8 +1335,8 @@ namespace UnionMallSync.PDD
 
                             if (jsonResult.Contains("\"error_code\":20000") || jsonResult.Contains("\"error_code\":1000000") || jsonResult.Contains("access_token已过期"))
                                 Instance.RefreshToken();
-                            DateTime dt1 = DateTime.Now.AddSeconds(2);
-                            while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                            DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                            while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
                             strErr = jsonResult;
                             count++;
 
@@ -1349,8 +1349,8 @@ namespace UnionMallSync.PDD
                     }
                     catch (Exception ext)
                     {
-                        DateTime dt1 = DateTime.Now.AddSeconds(2);
-                        while (dt1.Ticks > DateTime.Now.Ticks) Application.DoEvents();
+                        DateTime waitUntil = DateTime.Now.AddSeconds(2);
+                        while (waitUntil.Ticks > DateTime.Now.Ticks) Application.DoEvents();
                         strErr = jsonResult + "|" + ext.ToString();
                         count++;
                     }
