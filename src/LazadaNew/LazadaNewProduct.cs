@@ -310,8 +310,8 @@ namespace UnionMallSync.LazadaNew
                 styleToCheck = styleID.Substring(0, 11);
                 // The uploaded check takes the SKU in the second argument and a style in the
                 // third.
-                bool isUpload1 = Tools.Instance.Lazada_IsUpload(market, styleID, string.Empty);
-                if (!isUpload1)
+                bool isUploaded = Tools.Instance.Lazada_IsUpload(market, styleID, string.Empty);
+                if (!isUploaded)
                 {
                     string content = site + " AutoUpdateOnhand 自动更新库存 " + styleID + " 失败：还没上款";
                     GetWriteLog(styleID, content, true);
@@ -321,8 +321,8 @@ namespace UnionMallSync.LazadaNew
             else
             {
                 styleToCheck = styleID;
-                bool isUpload2 = Tools.Instance.Lazada_IsUpload(market, string.Empty, styleID);
-                if (!isUpload2)
+                bool isUploaded = Tools.Instance.Lazada_IsUpload(market, string.Empty, styleID);
+                if (!isUploaded)
                 {
                     string content = site + " AutoUpdateOnhand 自动更新库存 " + styleID + " 失败 原因：还没上款";
                     GetWriteLog(styleID, content, true);
@@ -369,10 +369,10 @@ namespace UnionMallSync.LazadaNew
                 Product pt = new Product();
                 pt.skus = new List<Sku>();
                 string colorCode = row["color"].ToString();
-                foreach (DataRow row2 in skuTable.Rows)
+                foreach (DataRow skuRow in skuTable.Rows)
                 {
-                    string color = row2["color"].ToString();
-                    string sku = row2["sku"].ToString();
+                    string color = skuRow["color"].ToString();
+                    string sku = skuRow["sku"].ToString();
                     //根据颜色构造sku和库存信息，相同颜色才放到一起
                     if (colorCode != color)
                     {
@@ -393,9 +393,9 @@ namespace UnionMallSync.LazadaNew
                                 itemSku.SellerSku = sku;
                             }
                             // Only the first inventory row for a SKU is used.
-                            foreach (DataRow row3 in dr)
+                            foreach (DataRow invyRow in dr)
                             {
-                                string quantity = row3["onhand"].ToString();
+                                string quantity = invyRow["onhand"].ToString();
                                 itemSku.quantity = quantity;
                                 itemSku.SellerSku = sku;
                                 break;
@@ -417,9 +417,9 @@ namespace UnionMallSync.LazadaNew
                             itemSku.quantity = "0";
                             itemSku.SellerSku = sku;
                         }
-                        foreach (DataRow row3 in dr)
+                        foreach (DataRow invyRow in dr)
                         {
-                            string quantity = row3["onhand"].ToString();
+                            string quantity = invyRow["onhand"].ToString();
                             itemSku.quantity = quantity;
                             itemSku.SellerSku = sku;
                             break;
@@ -655,10 +655,10 @@ namespace UnionMallSync.LazadaNew
                 Product pt = new Product();
                 pt.skus = new List<Sku>();
                 string colorCode = row["color"].ToString();
-                foreach (DataRow row2 in skuTable.Rows)
+                foreach (DataRow skuRow in skuTable.Rows)
                 {
-                    string sku = row2["sku"].ToString();
-                    string color = row2["color"].ToString();
+                    string sku = skuRow["sku"].ToString();
+                    string color = skuRow["color"].ToString();
                     if (color != colorCode)
                     {
                         continue;
@@ -932,10 +932,10 @@ namespace UnionMallSync.LazadaNew
                     }
                     if (itemSku.imageList == null || itemSku.imageList.Count == 0)
                     {
-                        string errMsg1 = styleId + "该款缺少图片";
+                        string noImageMsg = styleId + "该款缺少图片";
                         errMsgList.Add(successSku);
-                        errMsgList.Add(errMsg1);
-                        return GetWriteLog(response, styleId, errMsg1, false);
+                        errMsgList.Add(noImageMsg);
+                        return GetWriteLog(response, styleId, noImageMsg, false);
                     }
 
                     pt.skus.Add(itemSku);
@@ -1371,9 +1371,9 @@ namespace UnionMallSync.LazadaNew
             DataRow[] dr = invyTable.Select("sku = '" + sku + "'");
             if (dr.Length != 0)
             {
-                foreach (DataRow row1 in dr)
+                foreach (DataRow invyRow in dr)
                 {
-                    string qu = row1["onhand"].ToString();
+                    string qu = invyRow["onhand"].ToString();
                     skuModel.quantity = qu;
                     break;
                 }
@@ -2021,8 +2021,8 @@ namespace UnionMallSync.LazadaNew
         private bool GetUrlError(string curl)
         {
             // Returns true when the photo exists on the share, not when it is missing.
-            string strArgs1 = curl.Replace("http://images.brand-shop.example/", "\\\\photoserver.example\\").Replace("/", "\\");
-            if (File.Exists(strArgs1))
+            string photoPath = curl.Replace("http://images.brand-shop.example/", "\\\\photoserver.example\\").Replace("/", "\\");
+            if (File.Exists(photoPath))
             {
                 return true;
             }
@@ -2684,7 +2684,7 @@ namespace UnionMallSync.LazadaNew
                     return GetWriteLog(response, style, "删除失败:没上传过lazada", false);
                 }
                 LazadaProduct lazadaProduct = new LazadaProduct(market);
-                List<string> skuList1 = new List<string>();
+                List<string> skusToRemove = new List<string>();
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     string color = dr["colorCode"].ToString();
@@ -2695,14 +2695,14 @@ namespace UnionMallSync.LazadaNew
                         // code. A SKU shorter than 13 characters throws and is caught below.
                         if (style + color == sku.Substring(0, 13))
                         {
-                            skuList1.Add(sku);
+                            skusToRemove.Add(sku);
                         }
                     }
                 }
-                if (skuList1.Count > 0)
+                if (skusToRemove.Count > 0)
                 {
                     string aa = string.Empty;
-                    bool bule = lazadaProduct.RemoveProduct(skuList1, ref aa);
+                    bool bule = lazadaProduct.RemoveProduct(skusToRemove, ref aa);
                     if (!bule)
                     {
                         return GetWriteLog(response, style, "删除失败:" + aa, false);
@@ -2780,10 +2780,10 @@ namespace UnionMallSync.LazadaNew
                 pt.skus = new List<Sku>();
                 string colorCode = row["color"].ToString();
                 //上传款色更换一次图
-                foreach (DataRow row2 in skuTable.Rows)
+                foreach (DataRow skuRow in skuTable.Rows)
                 {
-                    string sku = row2["sku"].ToString();
-                    string color = row2["color"].ToString();
+                    string sku = skuRow["sku"].ToString();
+                    string color = skuRow["color"].ToString();
 
                     if (color != colorCode)
                     {
