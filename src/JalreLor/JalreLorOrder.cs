@@ -104,8 +104,8 @@ namespace UnionMallSync.JalreLor
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
 
                 parameters.Add("act", "signin");
-                parameters.Add("password", "PASSWORD_PLACEHOLDER");
-                parameters.Add("username", "supplier_user");
+                parameters.Add("password", System.Configuration.ConfigurationManager.AppSettings["JalreLorPassword"]);
+                parameters.Add("username", System.Configuration.ConfigurationManager.AppSettings["JalreLorUser"]);
 
                 HttpWebResponse hwr = _px.Init(url, parameters, _enc);
                 if (hwr != null)

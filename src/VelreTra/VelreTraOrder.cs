@@ -257,8 +257,8 @@ namespace UnionMallSync.VelreTra
                 string url = string.Format("http://partner.velretra.com/welcome/login");
                 IDictionary<string, string> srcParams = new Dictionary<string, string>();
                 srcParams.Add("act", "signin");
-                srcParams.Add("password", "YOUR_PASSWORD");
-                srcParams.Add("username", "supplier_user");
+                srcParams.Add("password", System.Configuration.ConfigurationManager.AppSettings["VelreTraPassword"]);
+                srcParams.Add("username", System.Configuration.ConfigurationManager.AppSettings["VelreTraUser"]);
                 System.Net.HttpWebResponse response = _px.Init(url, srcParams, _enc);
                 // Login counts as successful for any non-null response; the page content is not
                 // checked. Later requests reuse the session kept in _px.

@@ -116,8 +116,8 @@ namespace UnionMallSync.YouLe
             _px = new SimpleProxy();
             string url = "http://merchant2.ule.tom.com//seller/validateLogin.do";
             IDictionary<string, string> ps = new Dictionary<string, string>();
-            ps.Add("userEmail", "demo_merchant");
-            ps.Add("passwd", "YOUR_PASSWORD");
+            ps.Add("userEmail", System.Configuration.ConfigurationManager.AppSettings["YouLeOnSaleUser"]);
+            ps.Add("passwd", System.Configuration.ConfigurationManager.AppSettings["YouLeOnSalePassword"]);
             try
             {
                 HttpWebResponse response = _px.Init(url, ps, Encoding.UTF8);

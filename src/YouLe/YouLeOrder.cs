@@ -421,8 +421,8 @@ namespace UnionMallSync.YouLe
             _px = new SimpleProxy();
             string url = "http://merchant2.ule.tom.com//seller/validateLogin.do";
             IDictionary<string, string> param = new Dictionary<string, string>();
-            param.Add("userEmail", "YOUR_USER_EMAIL");
-            param.Add("passwd", "YOUR_PASSWORD_HASH");
+            param.Add("userEmail", System.Configuration.ConfigurationManager.AppSettings["YouLeOrderUser"]);
+            param.Add("passwd", System.Configuration.ConfigurationManager.AppSettings["YouLeOrderPassword"]);
             try
             {
                 HttpWebResponse response = _px.Init(url, param, Encoding.UTF8);

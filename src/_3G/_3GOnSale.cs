@@ -224,8 +224,8 @@ namespace UnionMallSync._3G
             string destUri = "http://mall.3g.cn/GGMallWeb/Global/Account/login";
 
             IDictionary<string, string> parameters = new Dictionary<string, string>();
-            parameters.Add("membername", "shopmember");
-            parameters.Add("password", "YOUR_PASSWORD");
+            parameters.Add("membername", System.Configuration.ConfigurationManager.AppSettings["_3GOnSaleMember"]);
+            parameters.Add("password", System.Configuration.ConfigurationManager.AppSettings["_3GOnSalePassword"]);
             parameters.Add("validCode", "false");
             try
             {

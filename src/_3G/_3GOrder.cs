@@ -588,8 +588,8 @@ namespace UnionMallSync._3G
             _px = new SimpleProxy();
             string url = "http://mall.3g.cn/GGMallWeb/Global/Account/Login";
             IDictionary<string, string> fields = new Dictionary<string, string>();
-            fields.Add("membername", "selbevo");
-            fields.Add("password", "YOUR_PASSWORD");
+            fields.Add("membername", System.Configuration.ConfigurationManager.AppSettings["_3GOrderMember"]);
+            fields.Add("password", System.Configuration.ConfigurationManager.AppSettings["_3GOrderPassword"]);
             fields.Add("validCode", "false");
             try
             {

@@ -287,6 +287,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("_3G", "Order", "VerifyOrder", id + "_" + deal);
 
             Done(run);
+            Assert.Equal("membername=selbevo&password=YOUR_PASSWORD&validCode=false", (string)run.Calls[0]["body"]);
             Assert.Equal("OrderSort.SortType=1&OrderSort.SortText=" + deal + "&PageInfo.CurrentPage=1&PageInfo.PageSize=20", (string)run.Calls[2]["body"]);
             Assert.Equal(new object[] { id, "已发货", "2026-12-02 10:00", "请尽快发货" },
                 Rows("select eshopid, status, statustime, remark from um_mallorderstatus where site = '3G' and mallorderid = @d", "@d", deal).Rows[0].ItemArray);
@@ -322,6 +323,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("_3G", "OnSale", "downAll");
 
             Done(run);
+            Assert.Equal("membername=shopmember&password=YOUR_PASSWORD&validCode=false", (string)run.Calls[0]["body"]);
             Func<string, object> tagged = k => Scalar("select count(*) from um_tagsale where channel = '16' and skuid = @k", "@k", k);
             Assert.Equal(new object[] { 1L, 0L, 1L, 0L }, new[] { a + "0101", a + "0102", b + "0101", gone + "0101" }.Select(tagged).ToArray());
             Func<string, object> price = st => Scalar("select price || status from um_onsaleprice where site = '3G' and styleid = @s", "@s", st);
@@ -691,6 +693,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("YouLe", "Order", "VerifyOrder", id + "_" + deal);
 
             Done(run);
+            Assert.Equal("userEmail=YOUR_USER_EMAIL&passwd=YOUR_PASSWORD_HASH", (string)run.Calls[0]["body"]);
             // The back office's page is read in the session of a login.
             Assert.Equal(new[] { "//seller/validateLogin.do", "/seller/index.do;jsessionid=A1B2", "/checkout/checkout/sellerOrderInfo.do" }, run.Calls.Select(c => (string)c["path"]));
             Assert.Equal("orderid=" + deal, (string)run.Calls[2]["query"]);
@@ -706,6 +709,7 @@ namespace UnionMallSync.Tests
 
             Done(run);
             Assert.Single(run.Calls);
+            Assert.Equal("userEmail=demo_merchant&passwd=YOUR_PASSWORD", (string)run.Calls[0]["body"]);
             Assert.Contains("YouLe后台登录失败|F", run.Log);
         }
 

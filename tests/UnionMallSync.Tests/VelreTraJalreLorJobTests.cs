@@ -105,6 +105,7 @@ namespace UnionMallSync.Tests
             JobRun run = Run("VelreTra", "Order", "Download");
 
             Assert.Equal("Y", run.Status);
+            Assert.Equal("act=signin&password=YOUR_PASSWORD&username=supplier_user", (string)run.Calls.Single(c => (string)c["path"] == "/welcome/login")["body"]);
             Assert.Equal(new object[] { "U1", code + "00105", 2, 50m, 82m, "已售" }, Rows("select dealno, skun, qty, price, amount, value2 from um_mallsale where site = 'VELRETRA' and saledate = @d::timestamp order by dealno", "@d", date).Rows[0].ItemArray);
             string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 0");
             Assert.Equal(new object[] { code + "0020599", 2, 50m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
