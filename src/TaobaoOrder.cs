@@ -438,6 +438,8 @@ namespace UnionMallSync
                                 {
                                     TaobaoClient.Instance.SyncClient.SaveProcessOrder(long.Parse(order.deal_code), "", "", TaobaoSetting.UNION_MALL_NAME);
                                     SystemFunction.SendMail(Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TaobaoSetting.UNION_MALL_ID, "C"), "Taobao拉单错误信息", tradeid + " " + orderid + " 总金额不对");
+                                    // The cleared mark stays: the trade is checked again on the next run.
+                                    return;
                                 }
                             }
                     }

@@ -946,6 +946,8 @@ namespace UnionMallSync.MIBERA
                                         {
                                              TaobaoClient.Instance.SyncClient.SaveProcessOrder(long.Parse(myorder.deal_code), "", "", MIBERASetting.UNION_MALL_NAME);
                                              SystemFunction.SendMail(Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(MIBERASetting.UNION_MALL_ID, "C"), "TBBSX拉单错误信息", tradeid + " " + CleanOrderID + " 总金额不对");
+                                             // The cleared mark stays: the trade is checked again on the next run.
+                                             return;
                                         }
                                     }
                                 }
@@ -2271,6 +2273,8 @@ namespace UnionMallSync.MIBERA
                                     {
                                         UMOrderBLL.Instance.QimenSaveProcessSatatus(processid, "F", "F", "tid:" + order.deal_code + " eshopid: " + CleanOrderID + " status:" + myESOrderState, MIBERASetting.UNION_MALL_CHANNELID);
                                     }
+                                    // The cleared mark stays: the trade is checked again on the next run.
+                                    return;
                                     
                                 }
                             }

@@ -609,6 +609,7 @@ namespace UnionMallSync.TBC2C
                                     // mailed.
                                     TaobaoClient.Instance.SyncClient.SaveProcessOrder(long.Parse(order.deal_code), "", "", TBC2CSetting.UNION_MALL_NAME);
                                     SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C拉单错误信息", tradeid + " " + orderid + " 总金额不对");
+                                    return;
                                 }
                             }
                     }
@@ -1958,6 +1959,7 @@ namespace UnionMallSync.TBC2C
                                 Tools.Instance.ErrSendMail(err, TBC2CSetting.UNION_MALL_ID);
                                 if (p != Guid.Empty)
                                     UMOrderBLL.Instance.QimenSaveProcessSatatus(p, "F", "F", "tid:" + order.deal_code + "eshopid: " + orderid, TBC2CSetting.UNION_MALL_CHANNELID);
+                                return;
 
                             }
                         }

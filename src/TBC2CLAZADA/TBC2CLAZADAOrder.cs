@@ -567,6 +567,7 @@ namespace UnionMallSync.TBC2CLAZADA
 							{
 								TaobaoClient.Instance.SyncClient.SaveProcessOrder(long.Parse(order.deal_code), "", "", TBC2CLAZADASetting.UNION_MALL_NAME);
 								Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CLAZADASetting.UNION_MALL_ID, "C"), "TBC2C拉单错误信息", tradeid + " " + orderID + " 总金额不对");
+								return;
 
 							}
 						}
@@ -1932,6 +1933,7 @@ namespace UnionMallSync.TBC2CLAZADA
                                 {
                                     UnionMallBll.UMOrderBLL.Instance.QimenSaveProcessSatatus(gpid, "F", "F", "tid:" + order.deal_code + "eshopid: " + orderID, TBC2CLAZADASetting.UNION_MALL_CHANNELID);
                                 }
+                                return;
                             }
                         }
                     }

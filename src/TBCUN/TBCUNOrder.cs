@@ -457,6 +457,8 @@ namespace UnionMallSync.TBCUN
                                 TaobaoClient.Instance.SyncClient.SaveProcessOrder(long.Parse(order.deal_code), "", "", TBCUNSetting.UNION_MALL_NAME);
                                 Tiger.Common.SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBCUNSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBCUNSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBCUNSetting.UNION_MALL_ID, "C")
                                , "TBCUN拉单错误信息", tradeid + " " + eOrderId + " 总金额不对" + "</br>操作人: " + System.Environment.UserName + "</br>操作机号: " + System.Environment.MachineName);
+                                // The cleared mark stays: the trade is checked again on the next run.
+                                return;
                             }
                         }
                     }

@@ -485,6 +485,24 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void TBCUNDownLoadTradeDetailNewLeavesTheMarkClearedWhenTheHeldOrdersAmountIsNotWhatWasPaid()
+        {
+            string tid = NewTid(), sku = NewCode("A", 14);
+            string id = ErpOrder("TBCUN", tid, "B", null);
+            string trade = "{\"trade_fullinfo_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"WAIT_SELLER_SEND_GOODS\",\"type\":\"fixed\",\"buyer_nick\":\"buyer\",\"created\":\"2026-12-01 10:00:00\","
+                + "\"pay_time\":\"2026-12-01 10:05:00\",\"payment\":\"188.00\",\"post_fee\":\"10.00\",\"cod_fee\":\"0.00\",\"orders\":{\"order\":[{\"num\":2,\"title\":\"T恤\",\"payment\":\"178.00\",\"outer_sku_id\":\"" + sku + "\"}]}}}}";
+            Answer(SyncHost, SyncPath, "GetOrderDetail", SyncResult("GetOrderDetail", Saved + "<a:Result>" + SecurityElement.Escape(trade) + "</a:Result>"));
+            Answer(SyncHost, SyncPath, "SaveProcessOrder", SyncResult("SaveProcessOrder", Saved));
+
+            JobRun run = Run("TBCUN", "Order", "DownLoadTradeDetailNew", tid);
+
+            Ok(run);
+            // The order holds no amount of the 188.00 paid: the trade's mark is cleared, and stays so.
+            Assert.Single(run.CallsTo("SaveProcessOrder"));
+            Assert.DoesNotContain(id, Body(run, "SaveProcessOrder"));
+        }
+
+        [Fact]
         public void TBCUNRefundOrderMarkSavesTheRefundsAskedForAndAgreed()
         {
             string asked = NewTid(), agreed = NewTid();

@@ -617,6 +617,21 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { id, "P" }, Sent(run, "SaveProcessOrder", "eid").Concat(Sent(run, "SaveProcessOrder", "estatus")));
         }
 
+        // An order held (B) for the trade, whose amount (none) is not the 188.00 paid: the trade's mark is cleared, and stays so.
+        [Fact]
+        public void DownLoadTradeDetailNewLeavesTheMarkClearedWhenTheHeldOrdersAmountIsNotWhatWasPaid()
+        {
+            string tid = NewTid(), sku;
+            string id = ErpOrder(tid, "B", null);
+            Sync("GetOrderDetail", Detail(PaidTrade(tid, out sku)));
+            Sync("SaveProcessOrder", new tmallsync.GetSaveResponse());
+
+            JobRun run = Run("MIBERA", "Order", "DownLoadTradeDetailNew", tid);
+
+            Ok(run);
+            Assert.DoesNotContain(id, run.CallsTo("SaveProcessOrder").Single()["body"].ToString());
+        }
+
         // The trades that SyncService lists (one page, then none) and its answer to the shipping call.
         private static void TradesAndSendGoods(params string[] tids)
         {
@@ -795,6 +810,20 @@ namespace UnionMallSync.Tests
             string saved = QimenBody(run, "selbevo.qimen.saveprocessorder");
             Assert.Contains("tid=" + tid + "&", saved);
             Assert.Contains("eid=" + id + "&", saved);
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailQimenLeavesTheMarkClearedWhenTheHeldOrdersAmountIsNotWhatWasPaid()
+        {
+            string tid = NewTid(), sku;
+            string id = ErpOrder(tid, "B", null);
+            Qimen("selbevo.order.getorddetail", QimenResult(new JObject { ["IsError"] = false, ["Result"] = PaidTrade(tid, out sku) }));
+            Qimen("selbevo.qimen.saveprocessorder", QimenResult(new JObject { ["IsError"] = false }));
+
+            JobRun run = Run("MIBERA", "Order", "DownLoadTradeDetailQimen", tid);
+
+            Ok(run);
+            Assert.DoesNotContain(id, run.CallsTo("selbevo.qimen.saveprocessorder").Single()["body"].ToString());
         }
 
         [Fact]

@@ -206,6 +206,21 @@ namespace UnionMallSync.Tests
             Assert.Contains("<estatus>T</estatus>", body);
         }
 
+        // An order held (B) for the trade, whose amount (none) is not the 188.00 paid: the trade's mark is cleared, and stays so.
+        [Fact]
+        public void DownLoadTradeDetailNewLeavesTheMarkClearedWhenTheHeldOrdersAmountIsNotWhatWasPaid()
+        {
+            string tid = NewTid(), sku;
+            string id = ErpOrder(tid, "B", null);
+            Answer(SyncHost, SyncPath, "GetOrderDetail", SyncResult("GetOrderDetail", Saved + "<a:Result>" + SecurityElement.Escape(PaidTrade(tid, out sku)) + "</a:Result>"));
+            Answer(SyncHost, SyncPath, "SaveProcessOrder", SyncResult("SaveProcessOrder", Saved));
+
+            JobRun run = Run(Site, "Order", "DownLoadTradeDetailNew", tid);
+
+            Ok(run);
+            Assert.DoesNotContain(id, run.CallsTo("SaveProcessOrder").Single()["body"].ToString());
+        }
+
         [Fact]
         public void RefundOrderMarkSavesTheRefundsAskedForAndAgreed()
         {
@@ -240,6 +255,20 @@ namespace UnionMallSync.Tests
             Assert.Contains("eid=" + id, body);
             Assert.Contains("nick=" + Uri.EscapeDataString(Shop), body);
             Assert.Contains("nick=" + Uri.EscapeDataString(Shop), Body(run, "selbevo.order.getorddetail"));
+        }
+
+        [Fact]
+        public void DownLoadTradeDetailQimenLeavesTheMarkClearedWhenTheHeldOrdersAmountIsNotWhatWasPaid()
+        {
+            string tid = NewTid(), sku;
+            string id = ErpOrder(tid, "B", null);
+            Qimen("selbevo.order.getorddetail", "{\"IsError\":false,\"Result\":" + JsonConvert.ToString(PaidTrade(tid, out sku)) + "}");
+            Qimen("selbevo.qimen.saveprocessorder", "{\"IsError\":false}");
+
+            JobRun run = Run(Site, "Order", "DownLoadTradeDetailQimen", tid);
+
+            Ok(run);
+            Assert.DoesNotContain(id, run.CallsTo("selbevo.qimen.saveprocessorder").Single()["body"].ToString());
         }
 
         [Fact]

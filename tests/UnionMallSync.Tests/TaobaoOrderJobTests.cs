@@ -174,6 +174,23 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownLoadTradeDetailNewLeavesTheMarkClearedWhenTheHeldOrdersAmountIsNotWhatWasPaid()
+        {
+            string tid = NewTid(), sku = NewCode("A", 14);
+            string id = ErpOrder(tid, "B", null);
+            string trade = "{\"trade_fullinfo_get_response\":{\"trade\":{\"tid\":" + tid + ",\"status\":\"WAIT_SELLER_SEND_GOODS\",\"type\":\"fixed\",\"buyer_nick\":\"buyer\",\"created\":\"2026-12-01 10:00:00\","
+                + "\"pay_time\":\"2026-12-01 10:05:00\",\"payment\":\"188.00\",\"post_fee\":\"10.00\",\"cod_fee\":\"0.00\",\"orders\":{\"order\":[{\"num\":2,\"title\":\"T-shirt\",\"payment\":\"178.00\",\"outer_sku_id\":\"" + sku + "\"}]}}}}";
+            Answer(SyncHost, SyncPath, "GetOrderDetail", SyncAnswer("GetOrderDetail", "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError><a:Result>" + System.Security.SecurityElement.Escape(trade) + "</a:Result>"));
+            Answer(SyncHost, SyncPath, "SaveProcessOrder", SyncAnswer("SaveProcessOrder", "<a:ErrMsg i:nil=\"true\"/><a:IsError>false</a:IsError>"));
+
+            JobRun run = Run("Taobao", "Order", "DownLoadTradeDetailNew", tid);
+
+            Assert.Equal("Y", run.Status);
+            // The order holds no amount of the 188.00 paid: the trade's mark is cleared, and stays so.
+            Assert.DoesNotContain(id, run.CallsTo("SaveProcessOrder").Single()["body"].ToString());
+        }
+
+        [Fact]
         public void RefundOrderMarkSavesTheRefundsAskedForAndAgreed()
         {
             string asked = NewTid(), agreed = NewTid();
