@@ -90,7 +90,7 @@ namespace UnionMallSync.AliExpress
             string sign = "";
             string signstr = methd;
             List<string> list = new List<string>();
-            foreach (var item in param)
+            foreach (var item in new SortedDictionary<string, string>(param, StringComparer.Ordinal))
             {
                 list.Add(item.Key + item.Value);
             }
@@ -348,7 +348,7 @@ namespace UnionMallSync.AliExpress
                 param.Add("token", token);
             param.Remove("sign");
             // Signed before method and partnerid are added, so only ts, token and the caller's own
-            // keys, in insertion order, go into the signature.
+            // keys, sorted by key, go into the signature.
             param.Add("sign", CreateSign(method,param));
             if (!param.ContainsKey("method"))
                 param.Add("method", method);
@@ -375,8 +375,8 @@ namespace UnionMallSync.AliExpress
 
             url += "?";
 
-            // The insertion order ts, token fixes the signed string: method + partnerID +
-            // "ts<time>token<token>" + partnerKey.
+            // CreateSign sorts the keys, so the signed string is method + partnerID +
+            // "token<token>ts<time>" + partnerKey.
             parameters.Add("ts", GetTime());
 
             parameters.Add("token", token);

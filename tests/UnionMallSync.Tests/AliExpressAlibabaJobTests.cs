@@ -255,6 +255,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void JstJobsSignTheRelayQueryWithItsKeysInOrder()
+        {
+            Answer(JstHost, JstPath, "logisticscompany.query", "{\"code\":0}");
+
+            JobRun run = Run("AliExpress", "Order", "testFunc");
+
+            string query = (string)run.CallsTo("logisticscompany.query").Single()["query"];
+            string ts = System.Text.RegularExpressions.Regex.Match(query, @"(^|&)ts=(\d+)").Groups[2].Value;
+            UnionMallSync.AliExpress.JST_AliexpressAPI api = UnionMallSync.AliExpress.JST_AliexpressAPI.Instance;
+            byte[] md5 = System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(
+                "logisticscompany.query" + api.partnerID + "token" + api.token + "ts" + ts + api.partnerKey));
+            Assert.Contains("sign=" + string.Concat(md5.Select(b => b.ToString("x2"))) + "&", query);
+        }
+
+        [Fact]
         public void JstCompletedOrderMarksTheOrderSentThroughTheRelay()
         {
             string oid = NewOrderId(), id = ErpOrder(oid, "Y", "LP00777");
