@@ -647,7 +647,7 @@ namespace UnionMallSync.CaiNiao
             reAddress.Province = or.province;
             reAddress.City = or.city;
             reAddress.Town = or.district;
-            reAddress.Detail = or.receive_postcode;
+            reAddress.Detail = or.receive_addr;
             recipient.Address = reAddress;
             wa.Recipient = recipient;
             Top.Api.Request.CainiaoWaybillIiUpdateRequest req = new Top.Api.Request.CainiaoWaybillIiUpdateRequest();
@@ -756,7 +756,7 @@ namespace UnionMallSync.CaiNiao
             reAddress.Province = or.province;
             reAddress.City = or.city;
             reAddress.Town = or.district;
-            reAddress.Detail = or.receive_postcode;
+            reAddress.Detail = or.receive_addr;
             recipient.Address = reAddress;
 
             List<Top.Api.Request.CainiaoWaybillIiGetRequest.TradeOrderInfoDtoDomain> LTradeOrderInfoDtos = new List<Top.Api.Request.CainiaoWaybillIiGetRequest.TradeOrderInfoDtoDomain>();
