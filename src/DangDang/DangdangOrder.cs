@@ -814,8 +814,8 @@ namespace UnionMallSync.DangDang
 
                 strBuilder.Append("<ItemInfo>");
 
-                // item_code is the seller's own item code (outerItemID, or the GetSkun lookup). It
-                // is not the platform's itemID.
+                // item_code is the platform's itemID (GetOrderInfo passes it as the line's
+                // itemCode); the seller's own code (outerItemID) is the line's skun.
                 strBuilder.Append("<itemID>" + item.item_code + "</itemID>");//商品编号,
                 strBuilder.Append("<sendGoodsCount>" + item.item_Count.ToString() + "</sendGoodsCount>");
 
