@@ -316,8 +316,14 @@ namespace UnionMallSync.Eshop
                                     newRow.ItemArray = esorddLocal.Rows[i42343].ItemArray;
                                     esorddNew.Rows.Add(newRow);
                                 }
+                                // One transaction: a batch that fails part way leaves no lines,
+                                // so the next run finds none and copies them all again.
                                 if (esorddNew.Rows.Count > 0)
-                                    esorddAdapter.Update(esorddNew);
+                                    using (System.Transactions.TransactionScope scope = new System.Transactions.TransactionScope())
+                                    {
+                                        esorddAdapter.Update(esorddNew);
+                                        scope.Complete();
+                                    }
                             }
                         }
                         catch (Exception ex)
