@@ -181,6 +181,7 @@ namespace UnionMallSync.HiTao
         public List<Order> GetOrderListHITAO(string location)
         {
             List<Order> ordersList = new List<Order>();
+            DateTime importTime = DateTime.Now;
 
             string[] files = Directory.GetFileSystemEntries(location);
             foreach (string fileName in files)
@@ -229,7 +230,7 @@ namespace UnionMallSync.HiTao
 
                             string _salePrice = _table5_5.Rows[i]["总金额"].ToString();
 
-                            DateTime saleOrderReturnDate = DateTime.Now;
+                            DateTime saleOrderReturnDate = importTime;
 
                             int n1 = int.Parse(_table5_5.Rows[i]["销售数量"].ToString());
 
@@ -240,14 +241,15 @@ namespace UnionMallSync.HiTao
                             string str = string.Empty;
                             if (n1 > 0)
                             {
-                                // The deal code holds only the shop, today's date and S or R, so
-                                // all sales rows from one run merge into a single order and all
-                                // return rows into another.
-                                str = "CID04" + " " + saleOrderReturnDate.Date.ToString("yyyy-MM-dd") + "  " + "S";
+                                // The deal code holds only the shop, the run's date and time and S
+                                // or R, so all sales rows from one run merge into a single order and
+                                // all return rows into another, and a later run on the same day
+                                // gets orders of its own.
+                                str = "CID04" + " " + saleOrderReturnDate.ToString("yyyy-MM-dd HH:mm:ss") + "  " + "S";
                             }
                             else
                             {
-                                str = "CID04" + " " + saleOrderReturnDate.Date.ToString("yyyy-MM-dd") + "  " + "R";
+                                str = "CID04" + " " + saleOrderReturnDate.ToString("yyyy-MM-dd HH:mm:ss") + "  " + "R";
 
                             }
                             o.deal_code = str;
