@@ -128,14 +128,14 @@ namespace UnionMallSync.NuoMi
                         {
                             foreach (DataRow dr in ds.Tables[0].Rows)
                             {
-                                string str_time1 = dr["支付时间"].ToString();
-
-                                DateTime pay_time1 = DateTime.Parse(str_time1);
-                                Order or = new Order();
                                 if (string.IsNullOrEmpty(dr["商品ID"].ToString()))
                                 {
                                     continue;
                                 }
+                                string str_time1 = dr["支付时间"].ToString();
+
+                                DateTime pay_time1 = DateTime.Parse(str_time1);
+                                Order or = new Order();
 
                                 string deal_code = dr["订单号"].ToString();
                                 string city = dr["市"].ToString();
