@@ -2102,11 +2102,11 @@ namespace UnionMallSync.JDSOP
                         for (int j = 0; j < coupons.Count; j++)
                         {
                             // Each coupon line is consumed at most once. When several coupons
-                            // target the same SKU, the last unused one is kept and all of them are
-                            // marked used.
+                            // target the same SKU, the first line of that SKU takes their sum and
+                            // all of them are marked used.
                             if (!coupons[j].IsUsed && coupons[j].SkuID == sku_id)
                             {
-                                ware_discount = coupons[j].Price;
+                                ware_discount += coupons[j].Price;
                                 coupons[j].IsUsed = true;
                             }
                         }

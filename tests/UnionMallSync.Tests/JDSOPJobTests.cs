@@ -234,6 +234,23 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownloadTakesEveryCouponLineOfTheSku()
+        {
+            string deal = NewID("9", 10), skun = NewStyle(5) + "0101";
+            Jd("360buy.order.search", JdSearch(deal));
+            Jd("360buy.order.print.data.get", PrintData);
+            // A second coupon line for the SKU: 16 off in all, 184 paid.
+            Jd("360buy.order.get", JdOrder(deal, skun, "WAIT_SELLER_STOCK_OUT").Replace("\"190.00\"", "\"184.00\"")
+                .Replace("\"10.00\"}]", "\"10.00\"},{\"order_id\":\"" + deal + "\",\"sku_id\":\"6001\",\"coupon_type\":\"100-店铺优惠\",\"coupon_price\":\"6.00\"}]"));
+
+            JobRun run = Run("JDSOP", "Order", "Download");
+
+            Ok(run);
+            string txnt = (string)Scalar("select oitxnt from esordi where oiprop = 'CREFE' and oivalu = @d", "@d", deal);
+            Assert.Equal(new object[] { skun, 2, 92m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @t", "@t", txnt).Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void DownloadLeavesAnOrderAlreadySavedAlone()
         {
             string deal = NewID("9", 10);
