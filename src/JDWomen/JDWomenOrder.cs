@@ -443,9 +443,9 @@ namespace UnionMallSync.JDWomen
         private void JDSendOutNew(string jdid)
         {
             string method = "360buy.order.lbp.outstorage";
-            // Every confirmation sends a fixed logistics id and waybill, with the mall order id
+            // The confirmation sends logistics id 0 and an empty waybill, with the mall order id
             // also used as trade_no.
-            string inputJson = "{\"logistics_id\":\"463\",\"order_id\":\"" + jdid + "\",\"package_num\":\"1\",\"send_type\":\"1\",\"trade_no\":\"" + jdid + "\",\"waybill\":\"7136729505\"}";
+            string inputJson = "{\"logistics_id\":\"0\",\"order_id\":\"" + jdid + "\",\"package_num\":\"1\",\"send_type\":\"1\",\"trade_no\":\"" + jdid + "\",\"waybill\":\"\"}";
             JDWomenAPI api = new JDWomenAPI();
             //连接请求API并返回JSON数据
             string outputJson = api.GetUrlApi2(method, inputJson);

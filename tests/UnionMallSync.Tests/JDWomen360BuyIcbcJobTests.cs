@@ -291,7 +291,7 @@ namespace UnionMallSync.Tests
             string txnt = Saved(deal);
             Assert.Equal(new object[] { "JINGDONG", "JDWOMEN" }, new object[] { Prop(txnt, "CFROM"), Prop(txnt, "SFROM") });
             Assert.Equal(new object[] { skun, 2, 95m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @t", "@t", txnt).Rows[0].ItemArray);
-            Assert.Equal("{\"logistics_id\":\"463\",\"order_id\":\"" + deal + "\",\"package_num\":\"1\",\"send_type\":\"1\",\"trade_no\":\"" + deal + "\",\"waybill\":\"7136729505\"}",
+            Assert.Equal("{\"logistics_id\":\"0\",\"order_id\":\"" + deal + "\",\"package_num\":\"1\",\"send_type\":\"1\",\"trade_no\":\"" + deal + "\",\"waybill\":\"\"}",
                 Param(run, "360buy.order.lbp.outstorage"));
         }
 
