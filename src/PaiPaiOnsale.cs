@@ -62,11 +62,9 @@ namespace UnionMallSync
 
             string errorCode = Tools.Instance.Analysis(j["errorCode"].ToString());
 
-            // countTotal is parsed before errorCode is checked, so an error reply without a
-            // numeric count throws here rather than being logged as a failure.
-            long countTotal = long.Parse(Tools.Instance.Analysis(j["countTotal"].ToString()));
             if (errorCode == "0")
             {
+                long countTotal = long.Parse(Tools.Instance.Analysis(j["countTotal"].ToString()));
                 // Page count is countTotal/40 + 1. Example: 80 items gives 3 pages, the last one
                 // empty, so jar may have no entries.
                 for (int k = 1; k <= (countTotal / 40 + 1); k++)

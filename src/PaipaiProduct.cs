@@ -327,11 +327,9 @@ using VirtualWare;
             result = PaiPaiApi.Instance.InvokeOpenApi("http://api.paipai.com/item/sellerSearchItemList.xhtml", formFields);
             JObject jsonData = JObject.Parse(result);
             string errorCode = Tools.Instance.Analysis(((string)jsonData["errorCode"]).ToString());
-            // countTotal is parsed before errorCode is checked, so the response must carry a
-            // numeric countTotal even when it reports an error.
-            long Count = long.Parse(Tools.Instance.Analysis(((string)jsonData["countTotal"]).ToString()));
             if (errorCode == "0")
             {
+                long Count = long.Parse(Tools.Instance.Analysis(((string)jsonData["countTotal"]).ToString()));
                 // Page count is Count / 40 + 1 with integer division. For 79 items that is 2
                 // pages. For 80 items it is 3 pages, and the third page comes back with an empty
                 // list.
@@ -416,9 +414,9 @@ using VirtualWare;
             result = PaiPaiApi.Instance.InvokeOpenApi("http://api.paipai.com/item/sellerSearchItemList.xhtml", formFields);
             JObject jsonData = JObject.Parse(result);
             string errorCode = Tools.Instance.Analysis(((string)jsonData["errorCode"]).ToString());
-            long Count = long.Parse(Tools.Instance.Analysis(((string)jsonData["countTotal"]).ToString()));
             if (errorCode == "0")
             {
+                long Count = long.Parse(Tools.Instance.Analysis(((string)jsonData["countTotal"]).ToString()));
                 // Page count as in GetSkus: Count / 40 + 1, so 80 items means 3 requests.
                 for (int i = 1; i <= Count / 40 + 1; i++)
                 {
@@ -490,9 +488,9 @@ using VirtualWare;
             result = PaiPaiApi.Instance.InvokeOpenApi("http://api.paipai.com/item/sellerSearchItemList.xhtml", formFields);
             JObject jsonData = JObject.Parse(result);
             string errorCode = Tools.Instance.Analysis(((string)jsonData["errorCode"]).ToString());
-            long Count = long.Parse(Tools.Instance.Analysis(((string)jsonData["countTotal"]).ToString()));
             if (errorCode == "0")
             {
+                long Count = long.Parse(Tools.Instance.Analysis(((string)jsonData["countTotal"]).ToString()));
                 // 40 items per page. Count / 40 + 1 pages are requested, so an exact multiple of
                 // 40 costs one extra empty request.
                 for (int i = 1; i <= Count / 40 + 1; i++)

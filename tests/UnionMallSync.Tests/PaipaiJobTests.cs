@@ -124,6 +124,16 @@ namespace UnionMallSync.Tests
             Assert.Contains("itemState=1", Sent(run, "/item/sellerSearchItemList.xhtml").Single());
         }
 
+        [Fact]
+        public void OnSaleGetOnsalesListLogsAnErrorReplyWithoutACountAsFailed()
+        {
+            Paipai("/item/sellerSearchItemList.xhtml", "{\"errorCode\":\"17\",\"errorMessage\":\"系统繁忙\"}");
+
+            JobRun run = Run("Paipai", "OnSale", "GetOnsalesList", "1");
+
+            Assert.Contains("PAIPAI下载在售库存失败|F", run.Log);
+        }
+
         // An ERP order of the Paipai shop for the deal, with its status, express number and courier.
         private static string ErpOrder(string deal, string status, string expressNo)
         {
@@ -319,6 +329,16 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.Equal("0", Scalar("select ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @c", "@c", onSale));
             Assert.Equal("1", Scalar("select ukunum from unskun where uksite = 'PAIPAI' and ukgsku = @c", "@c", inStore));
+        }
+
+        [Fact]
+        public void ProductItemListJobsLogAnErrorReplyWithoutACountAsFailed()
+        {
+            foreach (string[] job in new[] { new[] { "GetSkus", "PAIPAI更新SKU失败|F" }, new[] { "GetSkus2", "PAIPAI更新SKU失败|F" }, new[] { "GetOnsalesList", "PAIPAI下载在售库存失败|F" } })
+            {
+                Paipai("/item/sellerSearchItemList.xhtml", "{\"errorCode\":\"17\",\"errorMessage\":\"系统繁忙\"}");
+                Assert.Contains(job[1], Run("Paipai", "Product", job[0], "1").Log);
+            }
         }
 
         [Fact]
