@@ -732,8 +732,8 @@ namespace UnionMallSync.MOMO
                     MOMOAPI.Property shopee = new MOMOAPI.Property();
                     shopee.indexNo = "20171226055823094";
                     shopee.chosenItemNo = getMOMOColorID(colorKVP.Value);
-                    shopeepropList.Add(shopee);
-                    item.indexList = shopeepropList;
+                    item.indexList = new List<MOMOAPI.Property>(shopeepropList);
+                    item.indexList.Add(shopee);
                 }
                 item.batchSupNo = styleID.Substring(0, 8) + colorKVP.Key;
                 item.supGoodsName_serial = colorKVP.Key + " " + colorKVP.Value;

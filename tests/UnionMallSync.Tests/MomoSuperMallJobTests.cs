@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -134,6 +135,50 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Empty(run.Calls);
+        }
+
+        [Fact]
+        public void MomoUpdateItemSendsEachColourItemItsOwnColourOnly()
+        {
+            // A style in red and green with one property: each colour is sent as its own item with
+            // that property and its own colour (红 8, 绿 5). updateItem is no queue job (its caller
+            // passes the result lists by ref): called as that caller does, with the calls that the mall
+            // stand-in logged, in a working folder of its own. Its picture folder D:\MOMOIMG: Mono makes
+            // it under that name but deletes D:/MOMOIMG (MONO_IOMAP), which is kept there meanwhile.
+            string style = NewCode("S", 10), cat = "13" + new Random().Next(10000000, 99999999);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', 2), (@s || '0201', @s, '02', '绿色', '01', 'M', 2)", "@s", style);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'TC', 'T恤', 'a<br>\r\nb<br>\r\nc<br>\r\n')", "@s", style);
+            Exec("insert into um_category (site, categoryid) values ('MOMO_Standard', @c)", "@c", cat);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('MOMO_Standard', @s, @c)", "@s", style, "@c", cat);
+            Exec("insert into um_styleproperty (site, styleid, propertyid, optionid) values ('MOMO_Standard', @s, '11', 'a')", "@s", style);
+            foreach (string share in new[] { "1000", "細部圖", "600", "尺寸表" })
+                Directory.CreateDirectory("/10.30.20.50/電子商務部/website/" + share);
+            string calls = Path.Combine(MallHost, "calls.log"), dir = Directory.GetCurrentDirectory(), work = Path.Combine(Path.GetTempPath(), "unionmallsync-momo");
+            File.WriteAllText(calls, "");
+            Answer(Scm, Goods, "_", "{\"resultInfo\":{\"failCnt\":\"0\"}}");
+            List<string> errs = new List<string>(), stats = new List<string>(), styles = new List<string>();
+            bool done = false;
+            System.Threading.Thread keeper = new System.Threading.Thread(() => { while (!System.Threading.Volatile.Read(ref done)) { Directory.CreateDirectory(Path.Combine(work, "D:/MOMOIMG")); System.Threading.Thread.Sleep(1); } });
+            Directory.CreateDirectory(Path.Combine(work, "D:/MOMOIMG"));
+            keeper.Start();
+            Directory.SetCurrentDirectory(work);
+            try
+            {
+                new UnionMallSync.MOMO.MOMOProduct().updateItem(style, ref errs, ref stats, ref styles);
+            }
+            finally
+            {
+                System.Threading.Volatile.Write(ref done, true);
+                keeper.Join();
+                Directory.SetCurrentDirectory(dir);
+                Directory.Delete(Path.Combine(MallHost, "answers"), true);
+            }
+
+            JobRun run = new JobRun { Calls = File.ReadAllLines(calls).Where(l => l.Trim().Length > 0).Select(JObject.Parse).ToList() };
+            Assert.Equal(new[] { style + "01", style + "02" }, styles);
+            Assert.Equal(new[] { "11:a|20171226055823094:8", "11:a|20171226055823094:5" }, Momo(run, "tempReportGoods")
+                .Select(c => string.Join("|", Sent(c)["indexList"].Select(p => p["indexNo"] + ":" + p["chosenItemNo"]))));
         }
 
         [Theory]
