@@ -1051,7 +1051,7 @@ namespace UnionMallSync.Lazada
             string pattern = "http://images.example\\S*[^'\"\\s>](?:\\.jpg|gif)";
             Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
             MatchCollection matches = regex.Matches(htmlContent);
-            if (matches.Count > 1)
+            if (matches.Count > 0)
             {
                 for (int i = 0; i < matches.Count; i++)
                 {

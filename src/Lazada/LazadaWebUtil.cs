@@ -214,9 +214,7 @@ namespace UnionMallSync.Lazada
 
             MatchCollection mc = r.Matches(htmlContent);
 
-            // Only acts when there are at least two matches; content with a single image link is
-            // left unchanged.
-            if (mc.Count > 1)
+            if (mc.Count > 0)
             {
                 for (int i = 0; i < mc.Count; i++)
                 {

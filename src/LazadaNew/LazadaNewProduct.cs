@@ -1141,9 +1141,7 @@ namespace UnionMallSync.LazadaNew
             string reg = @"http://images.brand-shop.example\S*[^'""\s>](?:\.jpg|gif)";
             Regex r = new Regex(reg, RegexOptions.IgnoreCase);
             MatchCollection mc = r.Matches(htmlContent);
-            // Links are only rewritten when there are at least two matches. A description with a
-            // single image keeps its original link.
-            if (mc.Count > 1)
+            if (mc.Count > 0)
             {
                 for (int i = 0; i < mc.Count; i++)
                 {
@@ -1182,7 +1180,7 @@ namespace UnionMallSync.LazadaNew
             string reg = @"http://images.brand-shop.example\S*[^'""\s>](?:\.jpg|gif)";
             Regex r = new Regex(reg, RegexOptions.IgnoreCase);
             MatchCollection mc = r.Matches(htmlContent);
-            if (mc.Count > 1)
+            if (mc.Count > 0)
             {
                 for (int i = 0; i < mc.Count; i++)
                 {

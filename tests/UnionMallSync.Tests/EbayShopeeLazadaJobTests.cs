@@ -156,6 +156,35 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void LazadaRichTextWithOneImageHasItUploadedAndRelinked()
+        {
+            // No job lists a description (UploadProduct is empty): the methods are called as the uploads call them.
+            string style = NewCode("E"), name = "/productphoto/" + style + "/01_2_1_1_0800_1000.jpg";
+            Photos(@"\\fileserver.example\productphoto", style, "01_2_1_1_0800_1000.jpg");
+            Answer("api.sellercenter.lazada.com.my", "/", "_", "{\"SuccessResponse\":{\"Body\":{\"Image\":{\"Url\":\"https://lzd.example/up.jpg\",\"Code\":\"1\"}}}}");
+            Lazada("MY", "/image/migrate", "{\"image\":{\"url\":\"https://lzd.example/mig.jpg\"}}");
+            try
+            {
+                object util = typeof(UnionMallSync.Lazada.LazadaProduct).Assembly.GetType("UnionMallSync.Lazada.LazadaWebUtil").GetField("instance").GetValue(null);
+                object[] args = { "MY", "<img src=\"http://images.shop.example" + name + "\">" };
+                util.GetType().GetMethod("ChangHtmlLink").Invoke(util, args);
+                Assert.Equal("<img src=\"https://lzd.example/up.jpg\">", args[1]);
+
+                string html = "<img src=\"http://images.example" + name + "\">";
+                new UnionMallSync.Lazada.LazadaProduct().ChangHtmlLink("MY", ref html);
+                Assert.Equal("<img src=\"https://lzd.example/up.jpg\">", html);
+
+                html = "<img src=\"http://images.brand-shop.example" + name + "\">";
+                new UnionMallSync.LazadaNew.LazadaNewProduct().ChangHtmlLinkWithUrl("MY", ref html);
+                Assert.Equal("<img src=\"https://lzd.example/mig.jpg\">", html);
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(MallHost, "answers"), true);
+            }
+        }
+
+        [Fact]
         public void ShopeeStockOfEveryListingIsSentAfterNewListingsAreRecorded()
         {
             string style = Style("01", "02", 4);
