@@ -1055,6 +1055,9 @@ namespace UnionMallSync.SuNingOS
                     }
                 }
             }
+            // Each fetched row becomes a return order, its fields taken over by name.
+            SNRefundDataTable.AddRange(Newtonsoft.Json.JsonConvert.DeserializeObject<List<SNRefundOrder>>(Newtonsoft.Json.JsonConvert.SerializeObject(QueryRejecteds,
+                new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore })));
 
             return SNRefundDataTable;
 

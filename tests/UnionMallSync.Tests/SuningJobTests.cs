@@ -313,13 +313,29 @@ namespace UnionMallSync.Tests
         [Fact]
         public void OsRefundAsksForTheRefundsWaitingForTheSeller()
         {
-            Sn(Ok("queryRejected", "[{}]"));
+            Sn(Ok("queryRejected", "[]"));
 
             JobRun run = Run("SuNing", "Order", "Refund");
 
             Done(run);
             Assert.Contains("\"dealStatus\":\"WAIT_SELLER_AGREE\"", Sent(run).Single());
             Assert.Contains("SUNING退款订单总数0|", run.Log);
+        }
+
+        [Fact]
+        public void OsRefundSavesEachRefundThatSuningReturns()
+        {
+            string work = NewID("W"), item = NewID("D");
+            Sn(Ok("queryRejected", "[{\"workorOrdernum\":\"" + work + "\",\"omsOrderItemNo\":\"" + item + "\",\"refundFee\":\"59.00\",\"status\":\"01\",\"dealStatus\":\"11\","
+                + "\"cmmdtyCode\":\"1001\",\"supplierCmmdtyCode\":\"A0100010010\",\"returnReason\":\"F\",\"applyTime\":\"2026-12-01 10:00:00\",\"modifyTime\":\"2026-12-01 11:00:00\"}]"));
+
+            JobRun run = Run("SuNing", "Order", "Refund");
+
+            Done(run);
+            Assert.Contains("SUNING退款订单总数1|", run.Log);
+            DataTable saved = Rows("select orderid, amount, status, type, goodsid, skuid, reason, applytime from um_aftersale where site = 'SUNING' and afterid = @w", "@w", work);
+            Assert.Equal(new object[] { item, 59.00m, "01", "11", "1001", "A0100010010", "F", new DateTime(2026, 12, 1, 10, 0, 0) }, saved.Rows[0].ItemArray);
+            Assert.Contains(run.Mails, m => m.StartsWith("SUNING 退款订单" + item));
         }
 
         [Fact]
