@@ -143,8 +143,8 @@ namespace UnionMallSync.Tests
             // A style in red and green with one property: each colour is sent as its own item with
             // that property and its own colour (红 8, 绿 5). updateItem is no queue job (its caller
             // passes the result lists by ref): called as that caller does, with the calls that the mall
-            // stand-in logged, in a working folder of its own. Its picture folder D:\MOMOIMG: Mono makes
-            // it under that name but deletes D:/MOMOIMG (MONO_IOMAP), which is kept there meanwhile.
+            // stand-in logged, in RunDrawing's working folder. Its picture folder D:\MOMOIMG: Mono makes it
+            // under that name but deletes D:/MOMOIMG (MONO_IOMAP), which is kept there meanwhile.
             string style = NewCode("S", 10), cat = "13" + new Random().Next(10000000, 99999999);
             Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', 2), (@s || '0201', @s, '02', '绿色', '01', 'M', 2)", "@s", style);
             Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
@@ -154,28 +154,29 @@ namespace UnionMallSync.Tests
             Exec("insert into um_styleproperty (site, styleid, propertyid, optionid) values ('MOMO_Standard', @s, '11', 'a')", "@s", style);
             foreach (string share in new[] { "1000", "細部圖", "600", "尺寸表" })
                 Directory.CreateDirectory("/10.30.20.50/電子商務部/website/" + share);
-            string calls = Path.Combine(MallHost, "calls.log"), dir = Directory.GetCurrentDirectory(), work = Path.Combine(Path.GetTempPath(), "unionmallsync-momo");
-            File.WriteAllText(calls, "");
+            File.WriteAllText(Path.Combine(MallHost, "calls.log"), "");
             Answer(Scm, Goods, "_", "{\"resultInfo\":{\"failCnt\":\"0\"}}");
             List<string> errs = new List<string>(), stats = new List<string>(), styles = new List<string>();
-            bool done = false;
-            System.Threading.Thread keeper = new System.Threading.Thread(() => { while (!System.Threading.Volatile.Read(ref done)) { Directory.CreateDirectory(Path.Combine(work, "D:/MOMOIMG")); System.Threading.Thread.Sleep(1); } });
-            Directory.CreateDirectory(Path.Combine(work, "D:/MOMOIMG"));
-            keeper.Start();
-            Directory.SetCurrentDirectory(work);
-            try
+            JobRun run = RunDrawing(() =>
             {
-                new UnionMallSync.MOMO.MOMOProduct().updateItem(style, ref errs, ref stats, ref styles);
-            }
-            finally
-            {
-                System.Threading.Volatile.Write(ref done, true);
-                keeper.Join();
-                Directory.SetCurrentDirectory(dir);
-                Directory.Delete(Path.Combine(MallHost, "answers"), true);
-            }
+                bool done = false;
+                string folder = Path.Combine(Environment.CurrentDirectory, "D:/MOMOIMG");
+                System.Threading.Thread keeper = new System.Threading.Thread(() => { while (!System.Threading.Volatile.Read(ref done)) { Directory.CreateDirectory(folder); System.Threading.Thread.Sleep(1); } });
+                Directory.CreateDirectory(folder);
+                keeper.Start();
+                try
+                {
+                    new UnionMallSync.MOMO.MOMOProduct().updateItem(style, ref errs, ref stats, ref styles);
+                }
+                finally
+                {
+                    System.Threading.Volatile.Write(ref done, true);
+                    keeper.Join();
+                    Directory.Delete(Path.Combine(MallHost, "answers"), true);
+                }
+                return new JobRun { Calls = Calls() };
+            });
 
-            JobRun run = new JobRun { Calls = File.ReadAllLines(calls).Where(l => l.Trim().Length > 0).Select(JObject.Parse).ToList() };
             Assert.Equal(new[] { style + "01", style + "02" }, styles);
             Assert.Equal(new[] { "11:a|20171226055823094:8", "11:a|20171226055823094:5" }, Momo(run, "tempReportGoods")
                 .Select(c => string.Join("|", Sent(c)["indexList"].Select(p => p["indexNo"] + ":" + p["chosenItemNo"]))));

@@ -79,21 +79,29 @@ namespace UnionMallSync.Tests
             run.Status = Rows("select status from um_execute where sequence = @s", "@s", seq).Rows[0]["status"];
             run.Log = Rows("select message, status from um_executelog where sequence = @s order by id", "@s", seq)
                 .Rows.Cast<DataRow>().Select(r => r["message"] + "|" + r["status"]).ToList();
-            run.Calls = new List<JObject>();
-            if (File.Exists(calls))
+            run.Calls = Calls();
+            run.Mails = Directory.GetFiles(MailFolder).Where(m => !mailsBefore.Contains(m))
+                .OrderBy(m => File.GetLastWriteTimeUtc(m)).Select(m => Mail(File.ReadAllText(m))).ToList();
+            return run;
+        }
+
+        // The requests in the mall stand-in's calls log, in order.
+        internal static List<JObject> Calls()
+        {
+            List<JObject> calls = new List<JObject>();
+            string log = Path.Combine(MallHost, "calls.log");
+            if (File.Exists(log))
             {
-                using (FileStream f = new FileStream(calls, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (FileStream f = new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     string line;
                     StreamReader reader = new StreamReader(f, Encoding.UTF8);
                     while ((line = reader.ReadLine()) != null)
                         if (line.Trim().Length > 0)
-                            run.Calls.Add(JObject.Parse(line));
+                            calls.Add(JObject.Parse(line));
                 }
             }
-            run.Mails = Directory.GetFiles(MailFolder).Where(m => !mailsBefore.Contains(m))
-                .OrderBy(m => File.GetLastWriteTimeUtc(m)).Select(m => Mail(File.ReadAllText(m))).ToList();
-            return run;
+            return calls;
         }
 
         /// <summary>
