@@ -297,12 +297,14 @@ namespace UnionMallSync.M18
                                 }
                                 DataTable dt = XMLToTable(_file);
                                 //销售
-                                foreach (Order order in GetOrderListM18BySales_New(Day, dt, true))
+                                List<Order> sales = GetOrderListM18BySales_New(Day, dt, true);
+                                //退货
+                                List<Order> returns = GetOrderListM18BySales_New(Day, dt, false);
+                                foreach (Order order in sales)
                                 {
                                     orderList.Add(order);
                                 }
-                                //退货
-                                foreach (Order order in GetOrderListM18BySales_New(Day, dt, false))
+                                foreach (Order order in returns)
                                 {
                                     orderList.Add(order);
                                 }

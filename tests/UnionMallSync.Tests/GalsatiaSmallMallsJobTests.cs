@@ -310,6 +310,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void M18DownloadBooksNoSaleOfASheetWhoseReturnsCannotBeRead()
+        {
+            DateTime day = DateTime.Today.AddDays(-6);
+            string sku = DigitSku(), file = Path.Combine(M18Sheet(day, sku, 2, 180m, 0, 0m), day.ToString("yyyyMMdd") + ".xls");
+            // The line's return cells are left blank.
+            File.WriteAllText(file, File.ReadAllText(file, Encoding.GetEncoding("GB2312")).Replace("<td>0</td><td>0</td></tr>", "<td></td><td></td></tr>"), Encoding.GetEncoding("GB2312"));
+
+            JobRun run = Run("M18", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(0L, Scalar("select count(*) from esordd where odskun = @k", "@k", sku));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(file), "(已完成)(日期文件名错误)" + Path.GetFileName(file))));
+        }
+
+        [Fact]
         public void M18ModifyCancelsTheDaysSavedSaleAndSavesItAgain()
         {
             DateTime day = DateTime.Today.AddDays(-2);
