@@ -472,8 +472,8 @@ namespace UnionMallSync.LADYGO
         }
 
         /// <summary>
-        /// For returns (negative qty) the unit price is negated as well, so price times count stays
-        /// positive. For example, -2 at 40 gives -40 × -2 = 80.
+        /// For returns (negative qty) the unit price stays positive, so price times count is
+        /// negative. For example, -2 at 40 gives 40 × -2 = -80.
         /// </summary>
         private OrderItem GetOrderItem(string skun, int qty, decimal price, decimal disccount)
         {
@@ -484,7 +484,7 @@ namespace UnionMallSync.LADYGO
             oi.item_Count = qty;
             oi.item_DetailLink = string.Empty;
             oi.item_name = string.Empty;
-            oi.item_RetailPrice = Decimal.Round(qty < 0 ? -price : price, 4);
+            oi.item_RetailPrice = Decimal.Round(price, 4);
             oi.skun = oi.item_code;
             oi.discount = disccount;
             return oi;
