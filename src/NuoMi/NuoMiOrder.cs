@@ -18,6 +18,8 @@ namespace UnionMallSync.NuoMi
         //拉单程序
 
         string fileDirectory = "d:\\unionmall\\nuomiorder\\";
+        //已读取、待标记完成的文件
+        List<string> readFiles;
 
         public void Download()
         {
@@ -51,6 +53,7 @@ namespace UnionMallSync.NuoMi
             Log(NuoMiSetting.UNION_MALL_ID + "拉单程序开始:");
 
 
+            readFiles = new List<string>();
             System.Collections.Generic.List<Order> orderList = GetOrderListNuoMi(fileDirectory);
             //启动拉单程序，以订单列表为基础
             orderList.Sort(new CompareOrder());
@@ -96,6 +99,10 @@ namespace UnionMallSync.NuoMi
                     Log(NuoMiSetting.UNION_MALL_ID + "拉单错误信息：" + order.deal_code + ":" + order.genOrderError, "F");
                     tempError += string.Format(NuoMiSetting.UNION_MALL_ID + "拉单错误信息：{0}:{1}<br>", order.deal_code, order.genOrderError);
                 }
+            }
+            foreach (string filepath in readFiles)
+            {
+                File.Move(filepath, Path.GetDirectoryName(filepath) + "\\(已完成)" + Path.GetFileName(filepath));
             }
 
             if (!string.IsNullOrEmpty(tempError))
@@ -207,7 +214,7 @@ namespace UnionMallSync.NuoMi
                         }
                     }
                 }
-                File.Move(filepath, Path.GetDirectoryName(filepath) + "\\(已完成)" + Path.GetFileName(filepath));
+                readFiles.Add(filepath);
 
 
             }
