@@ -839,7 +839,7 @@ namespace UnionMallSync.Wish
                 {
                     ps.Add("parent_sku", parent_sku);
                 }
-                results = WishAPI.Instance.apiclick(WishSetting.EnableProductUrl, ps);
+                results = WishAPI.Instance.apiclick(WishSetting.DisableProductUrl, ps);
             }
             return results;
         }
