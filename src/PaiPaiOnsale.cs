@@ -14,12 +14,16 @@ namespace UnionMallSync
 
         public void GetOnSaleInvy(string styleID)
         {
-            // The channel's on-sale stock is cleared before downloading and checked afterwards, so
-            // a download that fails partway leaves the channel with only partial stock. styleID is
-            // not used.
-            UMOnSaleBLL.Instance.ClearOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString());
-            GetOnsalesList("1");
+            // The channel's stored stock is marked as the last full read and the download saves
+            // its rows over it; only a download that read every page without error then clears
+            // the rows it did not save again and is checked, so a failed one leaves the stored
+            // stock. styleID is not used.
             UMOnSaleBLL.Instance.CheckOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString());
+            if (GetOnsalesList("1"))
+            {
+                UMOnSaleBLL.Instance.ClearOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString(), "Y");
+                UMOnSaleBLL.Instance.CheckOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString());
+            }
         }
 
 
@@ -39,7 +43,7 @@ namespace UnionMallSync
         {
         }
 
-        public void GetOnsalesList(string itemstate)
+        public bool GetOnsalesList(string itemstate)
         {
             Log("PAIPAI开始下载在售库存", "");
             List<FormField> formFields = new List<FormField>();
@@ -108,11 +112,12 @@ namespace UnionMallSync
                     }
                 }
                 Log("PAIPAI下载在售库存结束", "");
+                return true;
             }
             else
             {
                 Log("PAIPAI下载在售库存失败", "F");
-
+                return false;
             }
         }
 

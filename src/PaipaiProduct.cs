@@ -60,14 +60,16 @@ using VirtualWare;
         /// <param name="type"></param>
         public void GetOnSaleInvy(string type)
         {
-            // Clear the saved on-sale stock for this channel before downloading. Without this,
-            // rows for items that are no longer on sale would survive into CheckOnSaleInvy.
-            UnionMallBll.UMOnSaleBLL.Instance.ClearOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString());
-            GetOnsalesList("1");
-
-            // Runs only after GetOnsalesList has gone through every page, so the check sees the
-            // complete download.
+            // Mark the saved on-sale stock for this channel as the last full read; the download
+            // saves its rows over it. A failed download leaves it as it was.
             UnionMallBll.UMOnSaleBLL.Instance.CheckOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString());
+            if (GetOnsalesList("1"))
+            {
+                // Runs only after GetOnsalesList has gone through every page: rows for items that
+                // are no longer on sale are cleared, so they don't survive into CheckOnSaleInvy.
+                UnionMallBll.UMOnSaleBLL.Instance.ClearOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString(), "Y");
+                UnionMallBll.UMOnSaleBLL.Instance.CheckOnSaleInvy(PaipaiSetting.UNION_MALL_CHANNELID.ToString());
+            }
         }
 
         /// <summary>
@@ -470,7 +472,7 @@ using VirtualWare;
 
         }
         //获取在售列表
-        public void GetOnsalesList(string itemstate)
+        public bool GetOnsalesList(string itemstate)
         {
             Log("PAIPAI开始下载在售库存", "");
             List<FormField> formFields = new List<FormField>();
@@ -532,10 +534,12 @@ using VirtualWare;
                 }
 
                 Log("PAIPAI下载在售库存结束", "");
+                return true;
             }
             else
             {
                 Log("PAIPAI下载在售库存失败", "F");
+                return false;
             }
         }
 

@@ -170,6 +170,15 @@ namespace UnionMallBll
         }
 
         /// <summary>
+        /// Clears the channel's stock on sale of one status: after a read, the rows still "Y" are
+        /// those of the read before that this read did not save again.
+        /// </summary>
+        public void ClearOnSaleInvy(string channel, string status)
+        {
+            Execute("delete from um_onsaleinvy where channel = @channel and status = @status", new SqlParameter("@channel", channel), new SqlParameter("@status", status));
+        }
+
+        /// <summary>
         /// Records the stock on sale of a SKU on the channel.
         /// </summary>
         public void SaveOnSaleInvy(string channel, string skuID, int quantity)

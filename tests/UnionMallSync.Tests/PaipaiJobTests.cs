@@ -113,6 +113,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void OnSaleGetOnSaleInvyKeepsTheStoredStockWhenTheDownloadFails()
+        {
+            string old = NewCode("OLD");
+            Exec("insert into um_onsaleinvy (channel, skuid, quantity, styleid, status) values ('2', @k, 9, '', 'Y')", "@k", old);
+            Items("GIO-" + NewCode("S", 11), "P1", "IS_FOR_SALE");
+            Paipai("/item/getItem.xhtml", "HTTP 500\n\n系统繁忙");
+
+            JobRun run = Run("Paipai", "OnSale", "GetOnSaleInvy", "x");
+
+            Assert.Equal("F", run.Status);
+            Assert.Equal(new object[] { 9, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '2' and skuid = @k", "@k", old).Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void OnSaleGetOnsalesListFailsOnTheMallsErrorCode()
         {
             Paipai("/item/sellerSearchItemList.xhtml", "{\"errorCode\":\"17\",\"countTotal\":\"0\"}");
@@ -367,6 +381,19 @@ namespace UnionMallSync.Tests
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(new object[] { sku, 3, "Y" }, Rows("select skuid, quantity, status from um_onsaleinvy where channel = '2'").Rows.Cast<DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
+        public void ProductGetOnSaleInvyKeepsTheStoredStockOnTheMallsErrorCode()
+        {
+            string old = NewCode("OLD");
+            Exec("insert into um_onsaleinvy (channel, skuid, quantity, styleid, status) values ('2', @k, 9, '', 'Y')", "@k", old);
+            Paipai("/item/sellerSearchItemList.xhtml", "{\"errorCode\":\"17\",\"countTotal\":\"0\"}");
+
+            JobRun run = Run("Paipai", "Product", "GetOnSaleInvy", "1");
+
+            Assert.Contains("PAIPAI下载在售库存失败|F", run.Log);
+            Assert.Equal(new object[] { 9, "Y" }, Rows("select quantity, status from um_onsaleinvy where channel = '2' and skuid = @k", "@k", old).Rows[0].ItemArray);
         }
 
         [Fact]
