@@ -119,18 +119,18 @@ namespace UnionMallSync
             }
         }
         /// <summary>
-        /// Deletes one property picture by id. A failure is logged, added to errmsg and, when
+        /// Deletes one item picture by id. A failure is logged, added to errmsg and, when
         /// SendEmailStat is "Y", emailed to the F/T/C mail roles.
         /// </summary>
         private void ItemImageDel(long iid, long id, ref string errmsg)
         {
-            ItemPropimgDeleteRequest req = new ItemPropimgDeleteRequest();
+            ItemImgDeleteRequest req = new ItemImgDeleteRequest();
 
             req.Id = id;
             req.NumIid = iid;
             try
             {             
-                ItemPropimgDeleteResponse rsp = TaobaoClient.Instance.SyncClient.ItemPropimgDeleteExecute2(req, TaobaoSetting.UNION_MALL_NAME);
+                ItemImgDeleteResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
                 if (rsp.IsError)
                 {
                     Log("Taobao ItemImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
@@ -163,11 +163,11 @@ namespace UnionMallSync
             {
                 if (!errmsg.Contains(ex.Message)) errmsg = errmsg + ex.Message + " ";
                 // Only an exception whose message is the localized null-reference text is retried.
-                // The retry uses the second client with a session read through GetSessoinBySQL.
-                // Any other exception is only added to errmsg.
+                // The retry sends the same request once more, with a session read through
+                // GetSessoinBySQL. Any other exception is only added to errmsg.
                 if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                 {
-                    ItemPropimgDeleteResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
+                    ItemImgDeleteResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(TaobaoSetting.UNION_MALL_ID));
                     if (rsp.IsError)
                     {
                         Log("Taobao ItemImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");

@@ -96,17 +96,17 @@ namespace UnionMallSync.TORSALIA
         }
 
         /// <summary>
-        /// Deletes one property image from a listing. It has one retry path through the TOP client.
+        /// Deletes one item image from a listing. It has one retry path through the TOP client.
         /// </summary>
         private void ItemImageDel(long iid, long id, ref string errmsg)
         {
-            ItemPropimgDeleteRequest req = new ItemPropimgDeleteRequest();
+            ItemImgDeleteRequest req = new ItemImgDeleteRequest();
             req.Id = id;
             req.NumIid = iid;
 
             try
             {
-                ItemPropimgDeleteResponse rsp = TaobaoClient.Instance.SyncClient.ItemPropimgDeleteExecute2(req,TBULSetting.UNION_MALL_NAME);
+                ItemImgDeleteResponse rsp = TaobaoAPI.Instance.TopClient.Execute<ItemImgDeleteResponse>(req,TBULSetting.TOP_SESSION);
 
                 if (rsp.IsError)
                 {
@@ -141,14 +141,14 @@ namespace UnionMallSync.TORSALIA
                 if (!errmsg.Contains(ex.Message)) errmsg += ex.Message + " ";
 
                 // Matches the message text of a .NET NullReferenceException under a
-                // Chinese-language runtime. Only that exception triggers one retry, sent straight
-                // through the TOP client with the session key. Other exceptions end here with only
-                // the error text kept.
+                // Chinese-language runtime. Only that exception triggers one retry, the same
+                // request sent once more through the TOP client with the session key. Other
+                // exceptions end here with only the error text kept.
                 if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                 {
                     // The retry is not wrapped in a try block, so an exception thrown here leaves
                     // the method.
-                    ItemPropimgDeleteResponse rsp = TaobaoAPI.Instance.TopClient.Execute<ItemPropimgDeleteResponse>(req,TBULSetting.TOP_SESSION);
+                    ItemImgDeleteResponse rsp = TaobaoAPI.Instance.TopClient.Execute<ItemImgDeleteResponse>(req,TBULSetting.TOP_SESSION);
                     if (rsp.IsError)
                     {
                         Log("Taobao ItemImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
