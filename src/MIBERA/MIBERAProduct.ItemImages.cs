@@ -98,17 +98,17 @@ namespace UnionMallSync.MIBERA
         }
 
         /// <summary>
-        /// Deletes one property image of an item. When the sync client throws a null-reference
-        /// exception, the delete is tried once more by another route.
+        /// Deletes one picture of an item. When the client throws a null-reference exception, the
+        /// delete is tried once more.
         /// </summary>
         private void ItemImageDel(long iid, long id, ref string errmsg)
         {
-            ItemPropimgDeleteRequest req = new ItemPropimgDeleteRequest();
+            ItemImgDeleteRequest req = new ItemImgDeleteRequest();
             req.Id = id;
             req.NumIid = iid;
             try
             {
-                ItemPropimgDeleteResponse rsp = TaobaoClient.Instance.SyncClient.ItemPropimgDeleteExecute2(req, MIBERASetting.UNION_MALL_NAME);
+                ItemImgDeleteResponse rsp = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
                 if (rsp.IsError)
                 {
                     Log("Taobao ItemImageDel error msg:" + rsp.ErrMsg + "; error code: " + rsp.ErrCode, "F");
@@ -140,15 +140,15 @@ namespace UnionMallSync.MIBERA
             {
                 if (!errmsg.Contains(ex.Message)) errmsg += ex.Message + " ";
                 // Only an exception whose message is the framework's Chinese null-reference text
-                // triggers a second attempt. That attempt goes through the direct TOP client with
-                // a session read from the database instead of the sync client. Any other exception
-                // is only recorded in errmsg.
+                // triggers a second attempt, the same request sent once more through the TOP client
+                // with a session read from the database. Any other exception is only recorded in
+                // errmsg.
                 if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                 {
                     // An exception thrown by this retry is only added to errmsg.
                     try
                     {
-                    ItemPropimgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
+                    ItemImgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TaobaoSetting.GetSessoinBySQL(MIBERASetting.UNION_MALL_ID));
                     if (response.IsError)
                     {
                         Log("Taobao ItemImageDel error msg:" + response.ErrMsg + "; error code: " + response.ErrCode, "F");

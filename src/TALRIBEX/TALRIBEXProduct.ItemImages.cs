@@ -113,14 +113,14 @@ namespace UnionMallSync.TALRIBEX
         /// <returns></returns>
         private void ItemImageDel(Int64 iid, Int64 id, ref string errmsg)
         {
-            Top.Api.Request.ItemPropimgDeleteRequest req = new Top.Api.Request.ItemPropimgDeleteRequest();
+            Top.Api.Request.ItemImgDeleteRequest req = new Top.Api.Request.ItemImgDeleteRequest();
             req.Id = id;
             req.NumIid = iid;
 
             try
             {
               
-                    ItemPropimgDeleteResponse response = TaobaoClient.Instance.SyncClient.ItemPropimgDeleteExecute2(req, TALRIBEXSetting.UNION_MALL_NAME);
+                    ItemImgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TALRIBEXSetting.TOP_SESSION);
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao ItemImageDel error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");
@@ -158,7 +158,7 @@ namespace UnionMallSync.TALRIBEX
                 {
                     try
                     {
-                    ItemPropimgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TALRIBEXSetting.TOP_SESSION);
+                    ItemImgDeleteResponse response = TaobaoAPI.Instance.TopClient.Execute(req, TALRIBEXSetting.TOP_SESSION);
                     if (response.IsError)
                     {
                         this.Log(String.Format("Taobao ItemImageDel error msg:{0}; error code: {1}", response.ErrMsg, response.ErrCode), "F");

@@ -215,13 +215,14 @@ namespace UnionMallSync.Tests
             long iid = MallItem(style);
             Exec("insert into um_style (style, defaultcolr) values (@s, '01')", "@s", style);
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + ",\"outer_id\":\"" + style + "\",\"item_imgs\":{\"item_img\":[{\"id\":11},{\"id\":12},{\"id\":13}]}}"));
-            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":12}}}");
             Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
             JobRun run = RunWithColourPhotos("MIBERA", "UpdateImage", style, style);
 
             Ok(run);
-            Assert.Equal(new[] { "12", "13" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            string[] deleted = run.CallsTo("taobao.item.img.delete").Select(c => Regex.Match(c["body"].ToString(), @"(?:^|&)id=(\d+)").Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "12", "13" }, deleted);
             SyncPhotosUploaded(run);
         }
 
@@ -234,13 +235,14 @@ namespace UnionMallSync.Tests
             Sync("GetItem", StoredItem("{\"num_iid\":" + iid + "}"));
             Sync("ItemSellerGetExecute", new ItemSellerGetResponse { Item = new Item { NumIid = iid, OuterId = style, PropertyAlias = "1627207:28341:01 Black;",
                 ItemImgs = new List<ItemImg> { new ItemImg { Id = 21 }, new ItemImg { Id = 22 } } } });
-            Sync("ItemPropimgDeleteExecute2", new ItemPropimgDeleteResponse());
+            Top("taobao.item.img.delete", "{\"item_img_delete_response\":{\"item_img\":{\"id\":22}}}");
             Sync("ItemImgUploadExecute2", new ItemImgUploadResponse());
 
             JobRun run = RunWithColourPhotos("MIBERA", "UpdateImageByProp", style, style);
 
             Ok(run);
-            Assert.Equal(new[] { "22" }, Sent(run, "ItemPropimgDeleteExecute2", "Id"));
+            Assert.Contains("id=22", Body(run, "taobao.item.img.delete"));
+            Assert.Single(run.CallsTo("taobao.item.img.delete"));
             SyncPhotosUploaded(run);
         }
 
