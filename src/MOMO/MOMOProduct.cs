@@ -971,6 +971,7 @@ namespace UnionMallSync.MOMO
                     List<string> oldNumberList = getSkuFromMOMOID(dr["prodid"].ToString().Trim());
                     for (int j = 0; j < GoodsQtyList.Count; j++)
                     {
+                        NewOnHandQty = 0; New_oumnum = 0;
                         // Only an exact single match on ssku is used. Zero or several matching
                         // rows fall into the else branch.
                         DataRow[] drs = dtskun.Select("ssku='" + GoodsQtyList[j].ENTP_GOODS_NO.Trim() + "'");
@@ -990,8 +991,7 @@ namespace UnionMallSync.MOMO
                         {
                             // A mall SKU with no single local row, and not in the list from
                             // getSkuFromMOMOID, is driven to zero by sending minus its mall
-                            // quantity. SKUs in that list keep the delta left over from the
-                            // previous row.
+                            // quantity. SKUs in that list are left unchanged.
                             if(!oldNumberList.Contains(GoodsQtyList[j].ENTP_GOODS_NO))
                             {
                                 New_oumnum = 0 - Convert.ToInt32(GoodsQtyList[j].ORDER_COUNSEL_QTY.ToString());

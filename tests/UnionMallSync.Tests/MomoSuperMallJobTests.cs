@@ -99,6 +99,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void MomoStockJobLeavesASpecItDownloadedButTheErpHasNotAsItIs()
+        {
+            // 001 has 3 (ERP 7: +4); 002 is a code of the item that the download keeps but no SKU of the ERP: no change.
+            string style = NewCode("S", 10), code = NewCode("G"), kept = NewCode("X", 11);
+            string one = Sku(style, "0101", 7, "MOMO", code);
+            string stock = List(Good(code, "001", Short(one), 3), Good(code, "002", kept, 5));
+            Answer(Scm, Goods, "_", stock, List(), stock, List(Good(code, "001", Short(one), 3)));
+
+            JobRun run = Run("MOMO", "Product", "UpdateOnhand", style);
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "001:4" }, Momo(run, "changeGoodsQty").Select(c => Sent(c)["goodsdtCode"] + ":" + Sent(c)["addReduceQty"]));
+        }
+
+        [Fact]
         public void MomoStockJobOfAStyleNotListedThereChangesNothing()
         {
             string style = NewCode("S", 10);
