@@ -991,10 +991,12 @@ namespace UnionMallSync.MOMO
                         {
                             // A mall SKU with no single local row, and not in the list from
                             // getSkuFromMOMOID, is driven to zero by sending minus its mall
-                            // quantity. SKUs in that list are left unchanged.
+                            // quantity, once: it counts as searched, so the second pass skips it.
+                            // SKUs in that list are left unchanged.
                             if(!oldNumberList.Contains(GoodsQtyList[j].ENTP_GOODS_NO))
                             {
                                 New_oumnum = 0 - Convert.ToInt32(GoodsQtyList[j].ORDER_COUNSEL_QTY.ToString());
+                                hasSearchList.Add(GoodsQtyList[j].ENTP_GOODS_NO);
                             }
                         }
                         // A zero delta is only logged and skipped. No call is made to the mall
@@ -1026,9 +1028,8 @@ namespace UnionMallSync.MOMO
                             Log(GoodsQtyList[j].GOODSDT_CODE.Trim() + "( " + GoodsQtyList[j].GOODSDT_CODE.Trim() + ")在" + MOMOSetting.UNION_MALL_NAME + "更新库存失败==>>" + ex.ToString(), "F");
                         }
                     }
-                    // A second pass over SKUs that found no local match in the first pass. Those
-                    // not in the old list are zeroed again, so in one run the same SKU can receive
-                    // the reset twice.
+                    // A second pass over SKUs that the first pass did not search. Those not in
+                    // the old list are zeroed.
                     for (int j = 0; j < GoodsQtyList.Count; j++)
                     {
                         if (!hasSearchList.Contains(GoodsQtyList[j].ENTP_GOODS_NO))

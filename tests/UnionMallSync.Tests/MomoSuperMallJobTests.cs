@@ -82,7 +82,7 @@ namespace UnionMallSync.Tests
         public void MomoStockJobSendsTheDifferenceOfEachSpecAndZeroesSpecsTheErpHasNot()
         {
             // The style's codes are downloaded (on sale, then off sale), then the mall's stock of its item:
-            // 001 has 3 (ERP 7: +4), 002 has 2 (ERP 2: unchanged), 003 is no SKU of the ERP (4: -4, sent in both passes).
+            // 001 has 3 (ERP 7: +4), 002 has 2 (ERP 2: unchanged), 003 is no SKU of the ERP (4: -4, sent once).
             string style = NewCode("S", 10), code = NewCode("G");
             string one = Sku(style, "0101", 7, "MOMO", code), two = Sku(style, "0102", 2, "MOMO", code);
             // The answers in turn: the two downloads, the stock, then each change's (a row back: done).
@@ -94,7 +94,7 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.Equal(new[] { "00", "11", "" }, Momo(run, "queryGoodsQtyBasic").Select(c => (string)Sent(c)["saleGB"]));
             Assert.Equal(code, (string)Sent(Momo(run, "queryGoodsQtyBasic")[2])["goodsCode"]);
-            Assert.Equal(new[] { "001:4", "003:-4", "003:-4" }, Momo(run, "changeGoodsQty").Select(c => Sent(c)["goodsdtCode"] + ":" + Sent(c)["addReduceQty"]));
+            Assert.Equal(new[] { "001:4", "003:-4" }, Momo(run, "changeGoodsQty").Select(c => Sent(c)["goodsdtCode"] + ":" + Sent(c)["addReduceQty"]));
             Assert.Contains(run.Log, l => l.StartsWith(code + "( 002)") && l.Contains("库存没有变化"));
         }
 
