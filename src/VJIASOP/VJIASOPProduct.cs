@@ -291,7 +291,8 @@ namespace UnionMallSync.VJIASOP
                     }
                     else
                     {
-                        i--;
+                        Log("下载商品编码第" + i + "页获取失败:" + s, "F");
+                        return;
                     }
                 }
             }

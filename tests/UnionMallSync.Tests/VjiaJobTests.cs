@@ -322,6 +322,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void VJIASOPDownloadSkuStopsAtAPageThatFails()
+        {
+            string page = Result("0", X("allpagenum", "1") + "<productlist></productlist>");
+            Svc("VjiaGetProductInfo/GetProductInfoService", "GetProductInfo", page, Result("1", ""), page);
+
+            JobRun run = Run("VJIASOP", "Product", "DownloadSku", "ALL");
+
+            Assert.Equal("Y", run.Status);
+            // The failed page is logged and not asked for again.
+            Assert.Equal(2, run.CallsTo("GetProductInfo").Count);
+            Assert.Contains(run.Log, l => l.StartsWith("下载商品编码第1页获取失败:") && l.EndsWith("|F"));
+        }
+
+        [Fact]
         public void VJIASOPUpdateOnhandSendsTheStylesStockLessTheBuffer()
         {
             string style = NewCode("S", 10);
