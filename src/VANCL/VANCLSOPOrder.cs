@@ -405,9 +405,9 @@ namespace UnionMallSync.VANCL
         {
             Order _trade = new Order();
             _trade.deal_code = tradeid;
-            GetOrderDetail(ref _trade);
             try
             {
+                GetOrderDetail(ref _trade);
                 if (!OrderManager.Instance.IsExists(VANCLSOPSetting.UNION_MALL_ID, tradeid))
                 {
                     //实物发票方式：63 不需要

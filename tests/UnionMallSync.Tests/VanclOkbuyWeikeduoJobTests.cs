@@ -135,13 +135,13 @@ namespace UnionMallSync.Tests
                 + "</orderlist>"), Result("1", ""));
         }
 
-        // The detail of a mall order (GetFormCodeInfo): two of the SKU at 89, no invoice.
-        private static void VanclDetail(string sku, string status = "待发货")
+        // The detail of a mall order (GetFormCodeInfo): two of the SKU at 89, no invoice; the details given before it first.
+        private static void VanclDetail(string sku, string status = "待发货", params string[] before)
         {
-            Svc("VjiaGetOrder/GetOrderService", "GetFormCodeInfo", Result("0", "<order>" + X("username", E("张三"), "transferprice", E("10"), "totalprice", E("178"), "unpaidprice", E("0"),
+            Svc("VjiaGetOrder/GetOrderService", "GetFormCodeInfo", before.Concat(new[] { Result("0", "<order>" + X("username", E("张三"), "transferprice", E("10"), "totalprice", E("178"), "unpaidprice", E("0"),
                 "orderdistributetime", E(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")), "comment", E(""), "paymenttype", E("在线支付"), "userphone", E("13800000000"), "usertel", E(""),
                 "postalcode", E("200000"), "address", E("上海（1）上海市（2）黄浦区（3）某路1号"), "areaid", E("0"), "needinvoice", E("false"), "orderstatusname", E(status),
-                "companyname", E("顺丰速运"), "dispatchno", E("SF300")) + "<orderdetail>" + X("sku", E("SK"), "barcode", E(sku), "qty", E("2"), "price", E("89"), "productname", E("T恤")) + "</orderdetail></order>"));
+                "companyname", E("顺丰速运"), "dispatchno", E("SF300")) + "<orderdetail>" + X("sku", E("SK"), "barcode", E(sku), "qty", E("2"), "price", E("89"), "productname", E("T恤")) + "</orderdetail></order>") }).ToArray());
         }
 
         [Fact]
@@ -157,6 +157,21 @@ namespace UnionMallSync.Tests
             string id = OrderOf("VANCLSOP", code);
             Assert.Equal(new object[] { sku, 2, 89m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
             Assert.Equal("13800000000@selbevo.com", Scalar("select ohcust from esordh where ohtxnt = @id", "@id", id));
+            Assert.Contains(">CANCELED<", (string)run.CallsTo("GetOrderByTime").Last()["body"]);
+        }
+
+        [Fact]
+        public void VanclDownloadGoesOnAfterAnOrderWhoseDetailCannotBeRead()
+        {
+            string bad = NewCode("VC"), code = NewCode("VC"), sku = NewSku();
+            VanclOrders(bad, code);
+            VanclDetail(sku, "待发货", Result("0", "<order>" + X("username", E("李四"), "transferprice", E("十元")) + "</order>"));
+
+            JobRun run = Run("VANCLSOP", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Empty(OrderOf("VANCLSOP", bad));
+            Assert.Equal(sku, Scalar("select odskun from esordd where odtxnt = @id", "@id", OrderOf("VANCLSOP", code)));
             Assert.Contains(">CANCELED<", (string)run.CallsTo("GetOrderByTime").Last()["body"]);
         }
 
