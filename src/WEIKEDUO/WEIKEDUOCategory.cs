@@ -160,20 +160,12 @@ namespace UnionMallSync.WEIKEDUO
                         c.IsClass = m1.Groups[3].Value;
                         c.NavProp = m1.Groups[4].Value;
 
-                        // ParentID is the id that was queried, so descendants added by the
-                        // recursion below keep their direct parent.
+                        // ParentID is the id that was queried.
                         c.ParentID = category;
 
                         m1 = m1.NextMatch();
 
                         clsCategory.Add(c);
-                        if (c.IsClass.ToUpper() == "0")
-                        {
-                            // Recursion flattens the whole subtree into the returned list, with
-                            // each parent before its children. Depth is bounded only by the remote
-                            // tree.
-                            clsCategory.AddRange(loadCategory(c.NavigationId));
-                        }
                     }
                 }
 

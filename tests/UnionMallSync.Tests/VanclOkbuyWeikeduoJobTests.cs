@@ -555,6 +555,22 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void WeikeduoGetStandCategoryAsksForEachCategorysChildrenOnce()
+        {
+            string top = NewCode("8", 8), mid = NewCode("7", 8), leaf = NewCode("6", 8);
+            Func<string, string, string> node = (nid, isClass) => "{\"errorCode\":0,\"errorMessage\":\"\",\"childList\":[{\"navigationId\":\"" + nid
+                + "\",\"navigationName\":\"类" + nid + "\",\"isClass\":\"" + isClass + "\",\"navProp\":\"\"}]}";
+            Answer("api.paipai.com", "/attr/getNavigationChildList.xhtml", "_", node(top, "0"), node(mid, "0"), node(leaf, "1"));
+
+            JobRun run = Run("WEIKEDUO", "Category", "GetStandCategory");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { "500788", top, mid }, Sent(run, "api.paipai.com", "/attr/getNavigationChildList.xhtml")
+                .Select(s => System.Text.RegularExpressions.Regex.Match(s, "navigationId=([^&]*)").Groups[1].Value).ToArray());
+            Assert.Equal(mid, Scalar("select parentid from um_category where site = 'WEIKEDUO' and categorytype = 0 and categoryid = @c", "@c", leaf));
+        }
+
+        [Fact]
         public void WeikeduoGetCustomerCategorySavesTheShopCategories()
         {
             string id = NewCode("9", 8);
