@@ -633,8 +633,9 @@ namespace UnionMallSync.VelreTra
         {
             #region 月结对单
             List<Order> orderList = new List<Order>();
-            string endDate = "2013-06-30";
-            string beginDate = "2013-06-01";
+            DateTime date = DateTime.Now.AddMonths(-1);
+            string endDate = date.ToString("yyyy-MM-") + DateTime.DaysInMonth(date.Year, date.Month);
+            string beginDate = date.ToString("yyyy-MM-") + "01";
 
             string url = "http://partner.velretra.com/supplier/main/sale";
             string html = GetHtml(url);
@@ -720,7 +721,7 @@ namespace UnionMallSync.VelreTra
             }
             Order nOrder = new Order();
             int j = 1;
-            // Month-end orders are numbered by j inside one fixed date range. GetNewOrder2 uses
+            // Month-end orders are numbered by j inside the month's date range. GetNewOrder2 uses
             // this deal code as given.
             string dealcode = "MonthEnd" + beginDate + "To" + endDate + " " + j.ToString();
             nOrder.deal_code = dealcode;

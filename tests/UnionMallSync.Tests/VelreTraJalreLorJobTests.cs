@@ -118,18 +118,25 @@ namespace UnionMallSync.Tests
         public void VelreTraMonthendBooksWhatTheMonthsSalesMissAgainstThePortalsList()
         {
             string code = NewCode("M", 7), real = NewCode("A", 14), gone = NewCode("A", 14);
+            // The month closed: last month.
+            DateTime month = DateTime.Today.AddMonths(-1);
+            string deal = "MonthEnd" + month.ToString("yyyy-MM-01") + "To" + month.ToString("yyyy-MM-") + DateTime.DaysInMonth(month.Year, month.Month) + " 1";
+            // The month's order of an earlier run is not this run's.
+            Exec("delete from esordi where oiprop = 'CREFE' and oivalu = @c", "@c", deal);
             SqlOn("insert into um_skun (skun, barcode) values (@p0, @p1)", Tools.tiger0, real, code + "0010599");
-            // June's sales of the shop so far: 3 of the listed sku (under its own code) and 1 the list no longer has.
-            SqlOn("insert into crctrh (thtdat, thshop, thcrid, thinvo) values ('2013-06-10', 'CID07', '999', 7001)", Tools.tiger0);
-            SqlOn("insert into crctrd (tdtdat, tdshop, tdcrid, tdinvo, tdsorr, tdskun, tdquty, tdsubt) values ('2013-06-10', 'CID07', '999', 7001, 'S', @p0, 3, 300), ('2013-06-10', 'CID07', '999', 7001, 'S', @p1, 1, 80)", Tools.tiger0, real, gone);
-            SaleList("U1|" + code + "00105|F|3|50|82|2013-06-02|已售", "U2|" + code + "00105|F|2|50|82|2013-06-03|已售");
+            // The month's sales of the shop so far: 3 of the listed sku (under its own code) and 1 the list no longer has.
+            int invoice = new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue);
+            SqlOn("insert into crctrh (thtdat, thshop, thcrid, thinvo) values (@p0, 'CID07', '999', @p1)", Tools.tiger0, new DateTime(month.Year, month.Month, 10), invoice);
+            SqlOn("insert into crctrd (tdtdat, tdshop, tdcrid, tdinvo, tdsorr, tdskun, tdquty, tdsubt) values (@p0, 'CID07', '999', @p1, 'S', @p2, 3, 300), (@p0, 'CID07', '999', @p1, 'S', @p3, 1, 80)", Tools.tiger0, new DateTime(month.Year, month.Month, 10), invoice, real, gone);
+            SaleList("U1|" + code + "00105|F|3|50|82|" + month.ToString("yyyy-MM-02") + "|已售", "U2|" + code + "00105|F|2|50|82|" + month.ToString("yyyy-MM-03") + "|已售");
 
             JobRun run = Run("VelreTra", "Order", "monthend");
 
             Assert.Equal("Y", run.Status);
             Assert.Equal(2L, Scalar("select count(*) from um_mallsale where site = 'VELRETRA' and flag = 'Y' and skun = @k", "@k", code + "0010599"));
-            string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "MonthEnd2013-06-01To2013-06-30 1");
-            Assert.Equal(new[] { real + ",2,100.00,S", gone + ",1,80.00,R" }, Rows("select odskun || ',' || odquty || ',' || odfpri || ',' || odtype from esordd where odtxnt = @id order by odtype desc", "@id", id).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).ToArray());
+            Assert.Contains("filter%5bstart%5d=" + month.ToString("yyyy-MM-01"), (string)run.Calls.First(c => (string)c["verb"] == "POST" && (string)c["path"] == "/supplier/main/sale/f")["body"]);
+            string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", deal);
+            Assert.Equal(new[] { real + ",2,100.00,S", gone + ",1,80.00,R" }, Rows("select odskun || ',' || odquty || ',' || odfpri || ',' || odtype from esordd where odtxnt = @id and odskun in (@a, @b) order by odtype desc", "@id", id, "@a", real, "@b", gone).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).ToArray());
         }
 
         [Fact]
