@@ -424,7 +424,7 @@ namespace UnionMallSync.Alibaba
                      }
                 }
 
-                price = price + (onePrice * oCount);
+                price = price + Math.Round(onePrice * oCount, 2);
                 OrderItem oi = new OrderItem();
                 oi.skun = BarCode;
                 oi.item_RetailPrice = onePrice;
@@ -435,9 +435,9 @@ namespace UnionMallSync.Alibaba
             o.item_list = orderitems;
 
             // Strict equality check: totalCash must equal freight plus the rounded line sum, e.g.
-            // 1500 + 3000 cents gives 15.00 + 30.00 = 45.00. A line whose per-unit price does not
-            // divide evenly can make this fail, and then the order is mailed about and skipped
-            // rather than saved.
+            // 1500 + 3000 cents gives 15.00 + 30.00 = 45.00. Each line is rounded to cents, so a
+            // per-unit price that does not divide evenly still adds up; when the sums differ, the
+            // order is mailed about and skipped rather than saved.
             if (o.totalCash != o.freight + price)
             {
                 Tiger.Common.SystemFunction.SendMail(

@@ -888,6 +888,23 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void DownloadSavesATradeWhoseLineTotalDoesNotDivideByItsQuantity()
+        {
+            string tid = NewId(), sku = NewCode("A", 14), spec = "sp" + tid;
+            Exec("insert into unskun (uksite, ukgsku, ukusku) values ('1688', @k, @sp)", "@k", sku, "@sp", spec);
+            Trades(tid);
+            // Three pieces for 50 in all, 10 carriage, 60 paid.
+            Answer(AliHost, Ali("param2/1/cn.alibaba.open/trade.order.detail.get"), "_", Trade(tid, "WAIT_SELLER_SEND", spec, sku)
+                .Replace("\"sumPayment\":20000", "\"sumPayment\":6000").Replace("\"amountWithDiscountAndPromotion\":19000,\"quantity\":2", "\"amountWithDiscountAndPromotion\":5000,\"quantity\":3"));
+
+            JobRun run = Run("Alibaba", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { sku, 3 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", Saved(tid)).Rows[0].ItemArray);
+            Assert.Empty(run.Mails);
+        }
+
+        [Fact]
         public void DownLoadTradeDetailNewHoldsATradeNotYetPaid()
         {
             string tid = NewId(), sku = NewCode("A", 14);
