@@ -4157,7 +4157,7 @@ namespace UnionMallSync.JDSOP
             order.create_time = DateTime.Now.AddDays(-1).Date.ToString(); ;
 
             MyController.SaveSaleTransection(order, orderid);
-            SalesTransactionLogicManager.Instance.GenCrctdr(DateTime.Now.AddDays(-2).Date, "CID08", "888");
+            SalesTransactionLogicManager.Instance.GenCrctdr(DateTime.Now.AddDays(-1).Date, "CID08", "888");
         }
 
         public void downloaddiffneworderMain()

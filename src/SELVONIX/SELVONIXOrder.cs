@@ -4065,7 +4065,7 @@ namespace UnionMallSync.SELVONIX
             order1.buyer_name = "Vjia@e-shop.example";
             order1.create_time = System.DateTime.Now.AddDays(-1).Date.ToString();
             MyController.SaveSaleTransection(order1, orderid);
-            SalesTransactionLogicManager.Instance.GenCrctdr(System.DateTime.Now.AddDays(-2).Date, "CID08", "888");
+            SalesTransactionLogicManager.Instance.GenCrctdr(System.DateTime.Now.AddDays(-1).Date, "CID08", "888");
         }
         public void downloaddiffneworderMain()
         {

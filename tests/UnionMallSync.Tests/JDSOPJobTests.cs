@@ -458,6 +458,20 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void PosorderMakesTheDailyRecordOfTheDayOfItsSale()
+        {
+            string skun = NewStyle(1) + "0101", txnt = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into esordd (odtxnt, odskun, odquty, odamnt) values (@t, @k, 2, 190)", "@t", txnt, "@k", skun);
+
+            JobRun run = Run("JDSOP", "Order", "posorder", txnt);
+
+            Ok(run);
+            // The sale is dated yesterday, and so is the register's daily record of the SKU.
+            Assert.Equal(190m, DBClient.GetScalar("select cramnt from crctdr where crshop = 'CID08' and crcrid = '888' and crskun = @k and crtdat = @d", new[] {
+                new SqlParameter("@k", skun), new SqlParameter("@d", DateTime.Today.AddDays(-1)) }, Tools.tiger0));
+        }
+
+        [Fact]
         public void DownloaddiffneworderSavesTheChangedOrderAgain()
         {
             string deal = NewID("9", 10), skun = NewStyle(5) + "0101", old = NewCode("GIOCN", 9);
