@@ -3897,7 +3897,7 @@ namespace UnionMallSync.JDSOP
 
             if (Tools.Instance.Analysis((result["code"]).ToString()) == "0")
             {
-                neweo = Tools.Instance.Analysis((result["waybill"]).ToString());
+                neweo = Tools.Instance.Analysis((result["order"]["orderInfo"]["waybill"]).ToString());
             }
 
             return neweo;

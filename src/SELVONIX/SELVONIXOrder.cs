@@ -3820,7 +3820,7 @@ namespace UnionMallSync.SELVONIX
 
             if (Tools.Instance.Analysis(jo["code"].ToString()) == "0")
             {
-                express = Tools.Instance.Analysis(jo["waybill"].ToString());
+                express = Tools.Instance.Analysis(jo["order"]["orderInfo"]["waybill"].ToString());
             }
             return express;
 
