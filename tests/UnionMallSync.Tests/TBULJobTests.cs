@@ -411,8 +411,7 @@ namespace UnionMallSync.Tests
             JobRun run = RunWithColourPhotos("TBUL", "UpdateImage", style, style);
 
             Ok(run);
-            string[] deleted = run.CallsTo("taobao.item.img.delete").Select(c => Regex.Match(c["body"].ToString(), @"(?:^|&)id=(\d+)").Groups[1].Value).ToArray();
-            Assert.Equal(new[] { "12", "13" }, deleted);
+            Assert.Equal(new[] { "12", "13" }, FormValues(run, "taobao.item.img.delete", "id"));
             SyncPhotosUploaded(run);
         }
 

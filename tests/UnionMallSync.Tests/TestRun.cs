@@ -183,6 +183,14 @@ namespace UnionMallSync.Tests
         }
 
         /// <summary>
+        /// The values of a form field in the run's requests of an API method, one a request.
+        /// </summary>
+        internal static string[] FormValues(JobRun run, string method, string name)
+        {
+            return run.CallsTo(method).Select(c => System.Web.HttpUtility.ParseQueryString(c["body"].ToString())[name]).ToArray();
+        }
+
+        /// <summary>
         /// The JSON parameters (360buy_param_json) of the run's i-th request of a JD API method.
         /// </summary>
         internal static string Param(JobRun run, string method, int i = 0)
