@@ -441,7 +441,7 @@ namespace UnionMallSync
         /// <summary>
         /// Follows the same slot rules as GetPhotoPath but returns the source paths as found,
         /// without compressing or regenerating them. The only exception is slots 3 and 4 over
-        /// 500000 bytes, which are recompressed in place.
+        /// 500000 bytes, which are recompressed to their 0800 name.
         /// </summary>
         public string GetPhotoPathTemp(string styleID, string colorID, int seqn)
         {
@@ -555,7 +555,7 @@ namespace UnionMallSync
                                 int value = 100;
                                 // Re-encodes the original at a quality lowered by 5 each pass
                                 // until the GUID temp file is under 500000 bytes. The temp file
-                                // then overwrites the source file.
+                                // then goes to the 0800 name, and the source file is kept.
                                 while (file.Length >= 500000)
                                 {
                                     value = value - 5;
@@ -563,6 +563,7 @@ namespace UnionMallSync
                                     imageChange.Thumbnail(photopath, dstpath, 800, 800, value, ImageChange.ImgThumbnailType.WH, 1);
                                     file = new FileInfo(dstpath);
                                 }
+                                photopath = photopath.Replace("1000_1000", "0800_0800");
                                 File.Copy(dstpath, photopath, true);
                                 File.Delete(dstpath);
                             }
