@@ -1091,8 +1091,8 @@ namespace UnionMallSync.TBC2C
                             bui.AppendLine("操作机号:" + Environment.MachineName);
                             bui.AppendLine("</br>");
                             bui.AppendLine("</span>");
-                            // The result turns false only when retries run out. Exceptions are
-                            // mailed and the same page is tried again.
+                            // The result turns false when retries run out, or when a page
+                            // throws; that is mailed and ends the scan.
                             isPass = false;
                             SystemFunction.SendMail(Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "F"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "T"), Tools.Instance.GetEmailRole(TBC2CSetting.UNION_MALL_ID, "C"), "TBC2C 运行GetRefundTradeListTaoBao方法时出错", bui.ToString());
                             break;
