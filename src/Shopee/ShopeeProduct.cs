@@ -542,58 +542,59 @@ namespace UnionMallSync.Shopee
             ds = UMProductBLL.Instance.GetStyleWSInvy_TWII(styleID, ShopeeSetting.UNION_MALL_ID);
             bool isFinded = false;
 
-            // There is no null check here, unlike UpdateOnhand. A null DataSet throws.
-            foreach (DataRow dr in ds.Tables[0].Rows)
-            {
-                long itemid = Convert.ToInt64(dr["prodid"]);
-                JArray ja = GetInvyShopee(itemid);
-
-                DataRow[] dw = ds.Tables[1].Select("prodid = '" + itemid + "'");
-                for (int i = 0; i < ja.Count; i++)
+            // A style that the lookup does not find (null DataSet) is reported below as not found.
+            if (ds != null)
+                foreach (DataRow dr in ds.Tables[0].Rows)
                 {
-                    foreach (DataRow item in dw)
+                    long itemid = Convert.ToInt64(dr["prodid"]);
+                    JArray ja = GetInvyShopee(itemid);
+
+                    DataRow[] dw = ds.Tables[1].Select("prodid = '" + itemid + "'");
+                    for (int i = 0; i < ja.Count; i++)
                     {
-                        if (item["skun"].ToString() == ja[i]["variation_sku"].ToString())
+                        foreach (DataRow item in dw)
                         {
-                            string skucode = item["skun"].ToString();
-
-                            isFinded = true;
-                            int dbskuqty = int.Parse(item["onhd"].ToString());
-                            int shopeeqty = int.Parse(ja[i]["stock"].ToString());
-
-                            int var = dbskuqty - shopeeqty;
-                            if (var != 0)
+                            if (item["skun"].ToString() == ja[i]["variation_sku"].ToString())
                             {
-                                string errMsg = "";
-                                long variationid = long.Parse(ja[i]["variation_id"].ToString());
-                                UpdateShopeeInvy(dbskuqty, variationid, itemid, ref errMsg);
+                                string skucode = item["skun"].ToString();
 
-                                if (!string.IsNullOrEmpty(errMsg))
+                                isFinded = true;
+                                int dbskuqty = int.Parse(item["onhd"].ToString());
+                                int shopeeqty = int.Parse(ja[i]["stock"].ToString());
+
+                                int var = dbskuqty - shopeeqty;
+                                if (var != 0)
                                 {
-                                    UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "F", errMsg);
-                                    errmsglist.Add(errMsg);
-                                    stylelist.Add(skucode);
-                                    statlist.Add("更新库存错误");
+                                    string errMsg = "";
+                                    long variationid = long.Parse(ja[i]["variation_id"].ToString());
+                                    UpdateShopeeInvy(dbskuqty, variationid, itemid, ref errMsg);
+
+                                    if (!string.IsNullOrEmpty(errMsg))
+                                    {
+                                        UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "F", errMsg);
+                                        errmsglist.Add(errMsg);
+                                        stylelist.Add(skucode);
+                                        statlist.Add("更新库存错误");
+                                    }
+                                    else
+                                    {
+                                        UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "Y", "");
+
+                                        errmsglist.Add(errMsg);
+                                        stylelist.Add(skucode);
+                                        // The count shown is the difference applied, not the new stock
+                                        // level.
+                                        statlist.Add("成功更新" + var + "件");
+                                    }
                                 }
                                 else
                                 {
-                                    UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "Y", "");
-
-                                    errmsglist.Add(errMsg);
-                                    stylelist.Add(skucode);
-                                    // The count shown is the difference applied, not the new stock
-                                    // level.
-                                    statlist.Add("成功更新" + var + "件");
+                                    UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, dbskuqty, "F", "库存与Shopee后台一致,不更新");
                                 }
-                            }
-                            else
-                            {
-                                UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, dbskuqty, "F", "库存与Shopee后台一致,不更新");
                             }
                         }
                     }
                 }
-            }
             if (!isFinded)
             {
                 errmsglist.Add("");

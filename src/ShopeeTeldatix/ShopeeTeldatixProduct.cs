@@ -441,7 +441,7 @@ namespace UnionMallSync.ShopeeTeldatix
             ds = UMProductBLL.Instance.GetStyleWSInvy_TWII(styleID, ShopeeTeldatixSetting.UNION_MALL_ID);
             bool findflag = false;
             
-               
+            if (ds != null)
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     Int64 itemid = Convert.ToInt64(dr["prodid"]);
