@@ -582,7 +582,7 @@ namespace UnionMallSync.Lazada
                 if (lazadaItem.skuList.Count > 0)
                 {
                     string message = string.Empty;
-                    bool isSuc = UploadImageAction("SetImages", lazadaItem, ref message);
+                    bool isSuc = UploadImageAction(market, "SetImages", lazadaItem, ref message);
                     if (isSuc)
                     {
                     }
@@ -600,7 +600,7 @@ namespace UnionMallSync.Lazada
         /// Posts a SetImages request with only SellerSku and the image list for each SKU, plus any
         /// product attributes.
         /// </summary>
-        private bool UploadImageAction(string action, LazadaItem product, ref string message)
+        private bool UploadImageAction(string market, string action, LazadaItem product, ref string message)
         {
             try
             {
@@ -645,8 +645,8 @@ namespace UnionMallSync.Lazada
                 // Re-inserts the encoding into the declaration, since ConvertXmlToString leaves it
                 // out.
                 string xmlStr = ConvertXmlToString(xmlDoc).Replace("version=\"1.0\"?>", "version=\"1.0\"  encoding=\"UTF-8\"?>");
-                // The image update is always posted to the MY market.
-                string res = LazadaWebUtil.instance.MakeReuqestByPost("MY", action, xmlStr);
+                // The image update is posted to the market whose images were migrated.
+                string res = LazadaWebUtil.instance.MakeReuqestByPost(market, action, xmlStr);
                 if (res.Contains("SuccessResponse"))
                 {
                     return true;
