@@ -297,6 +297,8 @@ namespace UnionMallSync.Lazada
             Stream stream = response.GetResponseStream();
             StreamReader streamReader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
             string destination = streamReader.ReadToEnd();
+            streamReader.Close();
+            response.Close();
 
             // The service reports an unknown style with a null result; "null" is returned before
             // any parsing, and lazdaHtml stays untouched.
@@ -353,8 +355,7 @@ namespace UnionMallSync.Lazada
                 SetLazadaHtmlBySealPhotos(market, lazdaHtml, styleID, oldWidth, imageUrls);
             }
 
-            // The response is closed only on this success path; the early "null" return and any
-            // exception leave it open.
+            // The response is already closed after reading; closing again has no effect.
             response.Close();
             return "Y";
             #endregion
