@@ -544,57 +544,57 @@ namespace UnionMallSync.Shopee
 
             // A style that the lookup does not find (null DataSet) is reported below as not found.
             if (ds != null)
-                foreach (DataRow dr in ds.Tables[0].Rows)
+            foreach (DataRow dr in ds.Tables[0].Rows)
+            {
+                long itemid = Convert.ToInt64(dr["prodid"]);
+                JArray ja = GetInvyShopee(itemid);
+
+                DataRow[] dw = ds.Tables[1].Select("prodid = '" + itemid + "'");
+                for (int i = 0; i < ja.Count; i++)
                 {
-                    long itemid = Convert.ToInt64(dr["prodid"]);
-                    JArray ja = GetInvyShopee(itemid);
-
-                    DataRow[] dw = ds.Tables[1].Select("prodid = '" + itemid + "'");
-                    for (int i = 0; i < ja.Count; i++)
+                    foreach (DataRow item in dw)
                     {
-                        foreach (DataRow item in dw)
+                        if (item["skun"].ToString() == ja[i]["variation_sku"].ToString())
                         {
-                            if (item["skun"].ToString() == ja[i]["variation_sku"].ToString())
+                            string skucode = item["skun"].ToString();
+
+                            isFinded = true;
+                            int dbskuqty = int.Parse(item["onhd"].ToString());
+                            int shopeeqty = int.Parse(ja[i]["stock"].ToString());
+
+                            int var = dbskuqty - shopeeqty;
+                            if (var != 0)
                             {
-                                string skucode = item["skun"].ToString();
+                                string errMsg = "";
+                                long variationid = long.Parse(ja[i]["variation_id"].ToString());
+                                UpdateShopeeInvy(dbskuqty, variationid, itemid, ref errMsg);
 
-                                isFinded = true;
-                                int dbskuqty = int.Parse(item["onhd"].ToString());
-                                int shopeeqty = int.Parse(ja[i]["stock"].ToString());
-
-                                int var = dbskuqty - shopeeqty;
-                                if (var != 0)
+                                if (!string.IsNullOrEmpty(errMsg))
                                 {
-                                    string errMsg = "";
-                                    long variationid = long.Parse(ja[i]["variation_id"].ToString());
-                                    UpdateShopeeInvy(dbskuqty, variationid, itemid, ref errMsg);
-
-                                    if (!string.IsNullOrEmpty(errMsg))
-                                    {
-                                        UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "F", errMsg);
-                                        errmsglist.Add(errMsg);
-                                        stylelist.Add(skucode);
-                                        statlist.Add("更新库存错误");
-                                    }
-                                    else
-                                    {
-                                        UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "Y", "");
-
-                                        errmsglist.Add(errMsg);
-                                        stylelist.Add(skucode);
-                                        // The count shown is the difference applied, not the new stock
-                                        // level.
-                                        statlist.Add("成功更新" + var + "件");
-                                    }
+                                    UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "F", errMsg);
+                                    errmsglist.Add(errMsg);
+                                    stylelist.Add(skucode);
+                                    statlist.Add("更新库存错误");
                                 }
                                 else
                                 {
-                                    UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, dbskuqty, "F", "库存与Shopee后台一致,不更新");
+                                    UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, var, "Y", "");
+
+                                    errmsglist.Add(errMsg);
+                                    stylelist.Add(skucode);
+                                    // The count shown is the difference applied, not the new stock
+                                    // level.
+                                    statlist.Add("成功更新" + var + "件");
                                 }
+                            }
+                            else
+                            {
+                                UMProductBLL.Instance.SaveInvyLog(ShopeeSetting.UNION_MALL_CHANNELID, skucode, Guid.Empty, dbskuqty, "F", "库存与Shopee后台一致,不更新");
                             }
                         }
                     }
                 }
+            }
             if (!isFinded)
             {
                 errmsglist.Add("");
