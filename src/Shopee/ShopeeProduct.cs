@@ -542,7 +542,8 @@ namespace UnionMallSync.Shopee
             ds = UMProductBLL.Instance.GetStyleWSInvy_TWII(styleID, ShopeeSetting.UNION_MALL_ID);
             bool isFinded = false;
 
-            // There is no null check here, unlike UpdateOnhand. A null DataSet throws.
+            // A style that the lookup does not find (null DataSet) is reported below as not found.
+            if (ds != null)
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 long itemid = Convert.ToInt64(dr["prodid"]);
