@@ -288,6 +288,10 @@ namespace UnionMallSync.YahooMall
                                              "YahooMall拉单错误信息",
                                              "StoreDelivery 超取业务有订单拉单出错.\n" + error.ToString());
             }
+            foreach (var item in orderlist)
+            {
+                DownLoadTradeDetailNew(item);
+            }
 
         }
 

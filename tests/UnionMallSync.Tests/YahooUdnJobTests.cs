@@ -197,16 +197,18 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void YahooCompleteOrderDownloadAsksForTheShippingOrdersOfFiftyDaysAgoAndSavesNone()
+        public void YahooCompleteOrderDownloadAsksForTheShippingOrdersOfFiftyDaysAgoAndSavesThem()
         {
+            string style = NewCode("S", 7) + "001", sku = style + "0101", no = sku.Substring(0, 8) + "0101";
+            Exec("insert into um_skun (skun, style, colrid, sizeid, onhand) values (@k, @s, '01', '01', 5)", "@k", sku, "@s", style);
             string code = NewCode("RM", 13);
-            Yahoo("StoreDelivery/GetShippingOrders", "{\"Orders\":[" + YahooOrder(code, "ABCDEFGH0101", 174, 1, "台北門市") + "]}");
+            Yahoo("StoreDelivery/GetShippingOrders", "{\"Orders\":[" + YahooOrder(code, no, 174, 1, "台北門市") + "]}");
 
             JobRun run = Run("YahooMall", "Order", "downloadCompleteOrder");
 
             Assert.Equal("Y", run.Status);
             Assert.StartsWith("{\"TransferDateStart\":\"" + DateTime.Now.AddDays(-55).ToString("yyyy-MM-dd"), Sent(run, "StoreDelivery/GetShippingOrders").Single());
-            Assert.Null(OrderOf(code));
+            Assert.Equal(new object[] { sku, 1, 200m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", OrderOf(code)).Rows[0].ItemArray);
         }
 
         [Fact]
