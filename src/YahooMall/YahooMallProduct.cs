@@ -406,15 +406,16 @@ namespace UnionMallSync.YahooMall
                                             string sizeimg = "D:\\電子商務部\\尺寸表\\";
 
                                      
-                                            // Main and inline images are matched by a fixed file
-                                            // prefix plus the color code. Detail and size images
-                                            // match the prefix only, so every color shares them.
+                                            // Main and inline images are matched by the style's
+                                            // first 8 characters plus the color code. Detail and
+                                            // size images match those 8 only, so every color
+                                            // shares them.
                                             // File patterns are case-insensitive.
-                                            string[] pngsArr1000 = System.IO.Directory.GetFiles(png1000, "05388001" + kv.Key + "*");  //查找文件时 不区分大小写
-                                            string[] pngsArr800 = System.IO.Directory.GetFiles(png800, "05388001*");
-                                            string[] pngsArr600 = System.IO.Directory.GetFiles(png600, "05388001" + kv.Key + "*");
+                                            string[] pngsArr1000 = System.IO.Directory.GetFiles(png1000, styleID.Substring(0, 8) + kv.Key + "*");  //查找文件时 不区分大小写
+                                            string[] pngsArr800 = System.IO.Directory.GetFiles(png800, styleID.Substring(0, 8) + "*");
+                                            string[] pngsArr600 = System.IO.Directory.GetFiles(png600, styleID.Substring(0, 8) + kv.Key + "*");
                                             // Only the first match is uploaded as the size chart.
-                                            string[] sizeimgArr = System.IO.Directory.GetFiles(sizeimg, "05388001-s*");
+                                            string[] sizeimgArr = System.IO.Directory.GetFiles(sizeimg, styleID.Substring(0, 8) + "-s*");
 
                                             List<string> img1000list = new List<string>();
                                             List<string> img800list = new List<string>();
