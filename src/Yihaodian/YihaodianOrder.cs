@@ -37,6 +37,7 @@ namespace UnionMallSync.Yihaodian
             fileDirectory = Properties.Settings.Default.YIHAODIANFile;
             // The cache is cleared so the ID lookups below read current data.
             OrderManager.Instance.RemoveAllOrderCache();
+            readFiles = new List<string>();
             List<Order> list = this.GetOrderListYihaodian(fileDirectory);
             foreach (Order order in list)
             {
@@ -67,6 +68,10 @@ namespace UnionMallSync.Yihaodian
                     MyController.SaveOrder(order, unionMallOrderID, "YIHAODIAN");
                     MyController.SaveSaleTransection(order, unionMallOrderID);
                 }
+            }
+            foreach (string filepath in readFiles)
+            {
+                File.Move(filepath, Path.GetDirectoryName(filepath) + "\\(已完成)" + Path.GetFileName(filepath));
             }
         }
         public void Download()
@@ -118,6 +123,7 @@ namespace UnionMallSync.Yihaodian
 
             Log("YIHAODIAN拉单程序开始:");
             fileDirectory = Properties.Settings.Default.YIHAODIANFile;
+            readFiles = new List<string>();
             List<Order> list = this.GetOrderListYihaodian(fileDirectory);
             // Spreadsheet orders are sorted with CompareOrder before saving. The existing comment
             // gives the order as oldest creation date first.
@@ -162,6 +168,10 @@ namespace UnionMallSync.Yihaodian
                     Log("YIHAODIAN拉单错误信息：" + order.deal_code + ":" + order.genOrderError, "F");
                     errorMsg += string.Format("YIHAODIAN拉单错误信息：{0}:{1}" + "<br>", order.deal_code, order.genOrderError);
                 }
+            }
+            foreach (string filepath in readFiles)
+            {
+                File.Move(filepath, Path.GetDirectoryName(filepath) + "\\(已完成)" + Path.GetFileName(filepath));
             }
             // Closing runs after the whole loop, so a date that receives several orders is closed
             // only once.
@@ -512,6 +522,8 @@ namespace UnionMallSync.Yihaodian
         }
 
         private string fileDirectory = "C:\\YIHAODIANFILE";
+        //已读取、待标记完成的文件
+        List<string> readFiles;
 
         /// <summary>
         /// 获取一号店Excel文件订单
@@ -656,10 +668,10 @@ namespace UnionMallSync.Yihaodian
                                     ol.Add(order);
                                 }
                             }
-                            // The file is renamed only after all its rows have been read. If an
-                            // exception is thrown earlier, the file stays unmarked and is read
-                            // again on the next run.
-                            File.Move(str, Path.GetDirectoryName(str) + "\\(已完成)" + Path.GetFileName(str));
+                            // The file is listed here and renamed by the caller only after its
+                            // orders have been saved. If an exception is thrown earlier, the file
+                            // stays unmarked and is read again on the next run.
+                            readFiles.Add(str);
                         }
                     }
                 }
