@@ -400,7 +400,8 @@ namespace UnionMallSync.VelreTra
                                 }
                                 else
                                 {
-                                    if (nOrder.item_list.Count >=200)
+                                    findDealCode = nOrder.deal_code;
+                                    if (orderList.Find(FindOrder).item_list.Count >=200)
                                     {
 
                                         //newOrder
@@ -574,7 +575,8 @@ namespace UnionMallSync.VelreTra
                         }
                         else
                         {
-                            if (nOrder.item_list.Count >= 200)
+                            findDealCode = nOrder.deal_code;
+                            if (orderList.Find(FindOrder).item_list.Count >= 200)
                             {
 
                                 //newOrder

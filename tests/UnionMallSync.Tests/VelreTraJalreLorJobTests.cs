@@ -115,6 +115,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void VelreTraDownloadStartsTheDaysNextOrderAfter200Lines()
+        {
+            string date = NewDate();
+            string[] codes = { NewCode("V", 7), NewCode("V", 7), NewCode("V", 7) };
+            // 201 sales of the day, each of its own sku; the list's other pages hold none.
+            SaleList(Enumerable.Range(0, 201).Select(i => "U" + i + "|" + codes[i / 100] + "001" + (i % 100).ToString("00") + "|F|1|50|82|" + date + "|已售").ToArray());
+            for (int p = 1; p <= 10; p++)
+                Answer("partner.velretra.com", "/supplier/main/sale/f/" + p * 20, "_", "<html></html>");
+
+            JobRun run = Run("VelreTra", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string first = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 0");
+            string next = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 1");
+            Assert.Equal(200L, Scalar("select count(*) from esordd where odtxnt = @id", "@id", first));
+            Assert.Equal(new object[] { codes[2] + "0010099", 1 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", next ?? "").Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
         public void VelreTraMonthendBooksWhatTheMonthsSalesMissAgainstThePortalsList()
         {
             string code = NewCode("M", 7), real = NewCode("A", 14), gone = NewCode("A", 14);
