@@ -1067,7 +1067,8 @@ namespace UnionMallSync.VelreTra
                                         else
                                         {
                                             #region Exist
-                                            if (nOrder.item_list.Count >= 200)
+                                            findDealCode = nOrder.deal_code;
+                                            if (orderList.Find(FindOrder).item_list.Count >= 200)
                                             {
                                                 #region newOrder
                                                 nOrder = GetNewOrder(nOrder, Date, filename, qty += 1);
