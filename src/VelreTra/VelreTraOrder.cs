@@ -814,7 +814,7 @@ namespace UnionMallSync.VelreTra
                             int originalQ = oPItem.item_Count;
                             int newQ = originalQ + oItem.item_Count;
                             oPItem.item_Count = newQ;
-                            oPItem.item_RetailPrice = newAmount;
+                            oPItem.item_RetailPrice = decimal.Round(newAmount / newQ, 4);
                             p.totalCash = p.totalCash - originalAmount + newAmount;
                         }
                         else
@@ -887,7 +887,7 @@ namespace UnionMallSync.VelreTra
                             int originalQ = oPItem.item_Count;
                             int newQ = originalQ + oItem.item_Count;
                             oPItem.item_Count = newQ;
-                            oPItem.item_RetailPrice = newAmount;
+                            oPItem.item_RetailPrice = decimal.Round(newAmount / newQ, 4);
                             p.totalCash = p.totalCash - originalAmount + newAmount;
                         }
                         else

@@ -159,6 +159,24 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void VelreTraMonthendJoinsTwoSalesOfOneSkuAtTheirUnitPrice()
+        {
+            string code = NewCode("M", 7), other = NewCode("M", 7);
+            DateTime month = DateTime.Today.AddMonths(-1);
+            string deal = "MonthEnd" + month.ToString("yyyy-MM-01") + "To" + month.ToString("yyyy-MM-") + DateTime.DaysInMonth(month.Year, month.Month) + " 1";
+            Exec("delete from esordi where oiprop = 'CREFE' and oivalu = @c", "@c", deal);
+            // The other style's sku is the ERP's code of this style's sku too.
+            SqlOn("insert into um_skun (skun, barcode) values (@p0, @p1)", Tools.tiger0, other + "0010599", code + "0010599");
+            SaleList("U1|" + code + "00105|F|1|50|82|" + month.ToString("yyyy-MM-02") + "|已售", "U2|" + other + "00105|F|2|50|82|" + month.ToString("yyyy-MM-03") + "|已售");
+
+            JobRun run = Run("VelreTra", "Order", "monthend");
+
+            Assert.Equal("Y", run.Status);
+            string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", deal);
+            Assert.Equal(new object[] { 3, 100m }, Rows("select odquty, odfpri from esordd where odtxnt = @id and odskun = @k", "@id", id, "@k", other + "0010599").Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void VelreTraSendGoodConfirmsTheRestockOrderAndItsDelivery()
         {
             string order = NewCode("R"), sku = NewCode("A", 14);
