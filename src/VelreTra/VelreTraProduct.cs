@@ -605,7 +605,9 @@ namespace UnionMallSync.VelreTra
 
             System.IO.Stream imageStream = httpWResp.GetResponseStream();
 
-            System.Drawing.Image image = System.Drawing.Image.FromStream(imageStream);
+            System.IO.MemoryStream imageData = new System.IO.MemoryStream();
+            imageStream.CopyTo(imageData);
+            System.Drawing.Image image = System.Drawing.Image.FromStream(imageData);
             imageStream.Close();
 
 
