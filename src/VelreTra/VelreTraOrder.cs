@@ -400,7 +400,8 @@ namespace UnionMallSync.VelreTra
                                 }
                                 else
                                 {
-                                    if (nOrder.item_list.Count >=200)
+                                    findDealCode = nOrder.deal_code;
+                                    if (orderList.Find(FindOrder).item_list.Count >=200)
                                     {
 
                                         //newOrder
@@ -574,7 +575,8 @@ namespace UnionMallSync.VelreTra
                         }
                         else
                         {
-                            if (nOrder.item_list.Count >= 200)
+                            findDealCode = nOrder.deal_code;
+                            if (orderList.Find(FindOrder).item_list.Count >= 200)
                             {
 
                                 //newOrder
@@ -812,7 +814,7 @@ namespace UnionMallSync.VelreTra
                             int originalQ = oPItem.item_Count;
                             int newQ = originalQ + oItem.item_Count;
                             oPItem.item_Count = newQ;
-                            oPItem.item_RetailPrice = newAmount;
+                            oPItem.item_RetailPrice = decimal.Round(newAmount / newQ, 4);
                             p.totalCash = p.totalCash - originalAmount + newAmount;
                         }
                         else
@@ -885,7 +887,7 @@ namespace UnionMallSync.VelreTra
                             int originalQ = oPItem.item_Count;
                             int newQ = originalQ + oItem.item_Count;
                             oPItem.item_Count = newQ;
-                            oPItem.item_RetailPrice = newAmount;
+                            oPItem.item_RetailPrice = decimal.Round(newAmount / newQ, 4);
                             p.totalCash = p.totalCash - originalAmount + newAmount;
                         }
                         else
@@ -1065,7 +1067,8 @@ namespace UnionMallSync.VelreTra
                                         else
                                         {
                                             #region Exist
-                                            if (nOrder.item_list.Count >= 200)
+                                            findDealCode = nOrder.deal_code;
+                                            if (orderList.Find(FindOrder).item_list.Count >= 200)
                                             {
                                                 #region newOrder
                                                 nOrder = GetNewOrder(nOrder, Date, filename, qty += 1);

@@ -115,6 +115,25 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void VelreTraDownloadStartsTheDaysNextOrderAfter200Lines()
+        {
+            string date = NewDate();
+            string[] codes = { NewCode("V", 7), NewCode("V", 7), NewCode("V", 7) };
+            // 201 sales of the day, each of its own sku; the list's other pages hold none.
+            SaleList(Enumerable.Range(0, 201).Select(i => "U" + i + "|" + codes[i / 100] + "001" + (i % 100).ToString("00") + "|F|1|50|82|" + date + "|已售").ToArray());
+            for (int p = 1; p <= 10; p++)
+                Answer("partner.velretra.com", "/supplier/main/sale/f/" + p * 20, "_", "<html></html>");
+
+            JobRun run = Run("VelreTra", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string first = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 0");
+            string next = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 1");
+            Assert.Equal(200L, Scalar("select count(*) from esordd where odtxnt = @id", "@id", first));
+            Assert.Equal(new object[] { codes[2] + "0010099", 1 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", next ?? "").Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
         public void VelreTraMonthendBooksWhatTheMonthsSalesMissAgainstThePortalsList()
         {
             string code = NewCode("M", 7), real = NewCode("A", 14), gone = NewCode("A", 14);
@@ -137,6 +156,24 @@ namespace UnionMallSync.Tests
             Assert.Contains("filter%5bstart%5d=" + month.ToString("yyyy-MM-01"), (string)run.Calls.First(c => (string)c["verb"] == "POST" && (string)c["path"] == "/supplier/main/sale/f")["body"]);
             string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", deal);
             Assert.Equal(new[] { real + ",2,100.00,S", gone + ",1,80.00,R" }, Rows("select odskun || ',' || odquty || ',' || odfpri || ',' || odtype from esordd where odtxnt = @id and odskun in (@a, @b) order by odtype desc", "@id", id, "@a", real, "@b", gone).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).ToArray());
+        }
+
+        [Fact]
+        public void VelreTraMonthendJoinsTwoSalesOfOneSkuAtTheirUnitPrice()
+        {
+            string code = NewCode("M", 7), other = NewCode("M", 7);
+            DateTime month = DateTime.Today.AddMonths(-1);
+            string deal = "MonthEnd" + month.ToString("yyyy-MM-01") + "To" + month.ToString("yyyy-MM-") + DateTime.DaysInMonth(month.Year, month.Month) + " 1";
+            Exec("delete from esordi where oiprop = 'CREFE' and oivalu = @c", "@c", deal);
+            // The other style's sku is the ERP's code of this style's sku too.
+            SqlOn("insert into um_skun (skun, barcode) values (@p0, @p1)", Tools.tiger0, other + "0010599", code + "0010599");
+            SaleList("U1|" + code + "00105|F|1|50|82|" + month.ToString("yyyy-MM-02") + "|已售", "U2|" + other + "00105|F|2|50|82|" + month.ToString("yyyy-MM-03") + "|已售");
+
+            JobRun run = Run("VelreTra", "Order", "monthend");
+
+            Assert.Equal("Y", run.Status);
+            string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", deal);
+            Assert.Equal(new object[] { 3, 100m }, Rows("select odquty, odfpri from esordd where odtxnt = @id and odskun = @k", "@id", id, "@k", other + "0010599").Rows[0].ItemArray);
         }
 
         [Fact]
