@@ -2992,6 +2992,22 @@ namespace UnionMallSync.JDSOP
             {
                 shipcode = "2170";
             }
+            else if (row.Value.Trim().ToUpper() == "EYB")
+            {
+                shipcode = "1274";
+            }
+            else if (row.Value.Trim().ToUpper() == "JDE" || row.Value.Trim().ToUpper() == "JCE")
+            {
+                shipcode = "2087";
+            }
+            else if (row.Value.Trim().ToUpper() == "STO")
+            {
+                shipcode = "470";
+            }
+            else if (row.Value.Trim().ToUpper() == "YTO")
+            {
+                shipcode = "463";
+            }
             return shipcode;
         }
 

@@ -2958,8 +2958,8 @@ namespace UnionMallSync.SELVONIX
             Tiger.EShop.Entity.OrderDS.OrderPropertyRow oprow = OrderManager.Instance.GetDTOrderProperty(orderid).FindByOrderIDKey(orderid, "SLEND");
 
             string logisticInt = "";
-            // Reverse of GetExpressCodeJDSOP for the carriers listed here. An unlisted code gives
-            // an empty id. A missing SLEND row throws, because oprow is used without a null check.
+            // Reverse of GetExpressCodeJDSOP. An unlisted code gives an empty id. A missing SLEND
+            // row throws, because oprow is used without a null check.
             if (oprow.Value.Trim().ToUpper() == "YDA")
             {
                 logisticInt = "1327";
@@ -2976,6 +2976,22 @@ namespace UnionMallSync.SELVONIX
             else if (oprow.Value.Trim().ToUpper() == "CHP")
             {
                 logisticInt = "2170";
+            }
+            else if (oprow.Value.Trim().ToUpper() == "EYB")
+            {
+                logisticInt = "1274";
+            }
+            else if (oprow.Value.Trim().ToUpper() == "JDE" || oprow.Value.Trim().ToUpper() == "JCE")
+            {
+                logisticInt = "2087";
+            }
+            else if (oprow.Value.Trim().ToUpper() == "STO")
+            {
+                logisticInt = "470";
+            }
+            else if (oprow.Value.Trim().ToUpper() == "YTO")
+            {
+                logisticInt = "463";
             }
             return logisticInt;
 

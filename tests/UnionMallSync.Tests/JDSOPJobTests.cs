@@ -324,6 +324,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void RemarkSendsTheLogisticsIdOfAJDEOrder()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "JDE0004", "SLEND", "JDE");
+            Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDSOP", "Order", "Remark", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":2087,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"JDE0004\"}", Param(run, "360buy.order.sop.waybill.update"));
+        }
+
+        [Fact]
         public void JDStoreOrderPostsTheWarehouseOrderJDShipped()
         {
             string deal = NewID("9", 10), skun = NewStyle(1) + "0101";

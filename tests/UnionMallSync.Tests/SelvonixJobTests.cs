@@ -166,6 +166,19 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void RemarkSendsTheLogisticsIdOfAnSTOOrder()
+        {
+            string deal = NewID("9", 10);
+            string txnt = NewOrder(deal, "Y", "STO0004", "SLEND", "STO");
+            Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
+
+            JobRun run = Run("JDBSX", "Order", "Remark", txnt);
+
+            Ok(run);
+            Assert.Equal("{\"logistics_id\":470,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"STO0004\"}", Param(run, "360buy.order.sop.waybill.update"));
+        }
+
+        [Fact]
         public void JDStoreOrderPostsTheWarehouseOrderJDShipped()
         {
             string deal = NewID("9", 10), skun = NewStyle(1) + "0101";
