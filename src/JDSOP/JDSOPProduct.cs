@@ -1105,7 +1105,7 @@ namespace UnionMallSync.JDSOP
                             // Zeroing uses an empty Guid as stamp, so its invy log entry cannot be
                             // tied back to a source row.
                             APIupdateInvy(row["ukusku"].ToString(), "0", skun, new Guid());
-                            UMProductBLL.Instance.GetSku(JDSOPSetting.UNION_MALL_ID, row["ukgsku"].ToString(), dtJD[0]["ukusku"].ToString(), "1", dtJD[0]["ukgsty"].ToString());
+                            UMProductBLL.Instance.GetSku(JDSOPSetting.UNION_MALL_ID, row["ukgsku"].ToString(), row["ukusku"].ToString(), "1", dtJD[0]["ukgsty"].ToString());
                         }
 
                     }

@@ -1292,7 +1292,7 @@ namespace UnionMallSync.SELVONIX
                                             // The zeroed duplicates are logged with Guid.Empty
                                             // because they carry no stock change of their own.
                                             APIupdateInvy(other["ukusku"].ToString(), "0", dr["skun"].ToString(), Guid.Empty);
-                                            UMProductBLL.Instance.GetSku(SELVONIXSetting.UNION_MALL_ID, other["ukgsku"].ToString(), onSale["ukusku"].ToString(), "1", onSale["ukusty"].ToString());
+                                            UMProductBLL.Instance.GetSku(SELVONIXSetting.UNION_MALL_ID, other["ukgsku"].ToString(), other["ukusku"].ToString(), "1", onSale["ukusty"].ToString());
                                         }
                                     }
                                     else
