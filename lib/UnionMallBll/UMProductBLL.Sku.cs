@@ -184,11 +184,11 @@ namespace UnionMallBll
         }
 
         /// <summary>
-        /// The rows kept for a SKU on the site: skun, ukusku, ukusty, ukunum.
+        /// The rows kept for a SKU on the site: skun (and as ukgsku), ukgsty, ukusku, ukusty, ukunum.
         /// </summary>
         public DataTable GetMallIDDT(string site, string skunID)
         {
-            return Query("select ukgsku as skun, ukusku, ukusty, ukunum from unskun where uksite = @site and ukgsku = @gsku order by modifytime desc", P("@site", site), P("@gsku", skunID));
+            return Query("select ukgsku as skun, ukgsku, ukgsty, ukusku, ukusty, ukunum from unskun where uksite = @site and ukgsku = @gsku order by modifytime desc", P("@site", site), P("@gsku", skunID));
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace UnionMallBll
         /// </summary>
         public DataTable GetMallIDDT(string site, string skunID, string styleID)
         {
-            return Query("select ukgsku as skun, ukusku, ukusty, ukunum from unskun where uksite = @site and ukgsku = @gsku and ukgsty = @style order by modifytime desc",
+            return Query("select ukgsku as skun, ukgsku, ukgsty, ukusku, ukusty, ukunum from unskun where uksite = @site and ukgsku = @gsku and ukgsty = @style order by modifytime desc",
                 P("@site", site), P("@gsku", skunID), P("@style", StyleOf(styleID)));
         }
 
