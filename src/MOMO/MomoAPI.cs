@@ -115,12 +115,12 @@ namespace UnionMallSync.MOMO
             test = test.Replace("\r", "");
             test = test.Replace("\t", "");
             // The non-greedy pattern removes every <...> run, including any that sit inside string
-            // values, so HTML markup in descriptions or messages is gone before the second parse.
+            // values. test is only searched for the shape's key below; the records are parsed from
+            // strJson, so values keep such text.
             System.Text.RegularExpressions.Regex r2 = new System.Text.RegularExpressions.Regex(@"<.*?>");
             test = r2.Replace(test, "");
-            // Every backslash is removed from the flattened text before it is parsed again, so any
-            // escape sequences in the payload no longer exist when the text is parsed a second
-            // time.
+            // Every backslash is removed from test too. strJson keeps its escapes, so a value holding
+            // a quote still parses.
             test = test.Replace("\\", "");
             // The checks use IndexOf > 0 and not >= 0 because the text always starts with '{'. Any
             // key can only match at position 1 or later. The checks are plain substring tests, so
@@ -129,8 +129,8 @@ namespace UnionMallSync.MOMO
             if (test.IndexOf("dataList") > 0)
             {
 
-                JArray jObject = (JArray)JObject.Parse(test)["dataList"];
-                JArray basicCheckMsgList = (JArray)JObject.Parse(test)["basicCheckMsgList"];
+                JArray jObject = (JArray)JObject.Parse(strJson)["dataList"];
+                JArray basicCheckMsgList = (JArray)JObject.Parse(strJson)["basicCheckMsgList"];
 
                 // When basicCheckMsgList is present, dataList is taken as it is, even if it is
                 // null. A null here makes the caller's Count access throw rather than return an
@@ -145,7 +145,7 @@ namespace UnionMallSync.MOMO
                         datalist = jObject;
                     else
                     {
-                        JObject jo = JObject.Parse(test);
+                        JObject jo = JObject.Parse(strJson);
                         // This fallback runs only when the response has no dataList array. It
                         // requires totalCount and successCount to exist, or the indexer returns
                         // null and ToString throws.
@@ -162,8 +162,8 @@ namespace UnionMallSync.MOMO
             }else if(test.IndexOf("resultInfo") > 0)
             {
 
-                JObject jObject = (JObject)JObject.Parse(test)["resultInfo"];
-                JArray basicCheckMsgList = (JArray)JObject.Parse(test)["basicCheckMsgList"];
+                JObject jObject = (JObject)JObject.Parse(strJson)["resultInfo"];
+                JArray basicCheckMsgList = (JArray)JObject.Parse(strJson)["basicCheckMsgList"];
                 
                 if (basicCheckMsgList != null)
                 {
@@ -176,7 +176,7 @@ namespace UnionMallSync.MOMO
                     else
                     {
                             
-                            JObject jo = JObject.Parse(test);
+                            JObject jo = JObject.Parse(strJson);
                             string totalCount = jo["totalCount"].ToString();
                             string successCount = jo["successCount"].ToString();
                             if (successCount == totalCount)
@@ -187,8 +187,8 @@ namespace UnionMallSync.MOMO
                    
             }else if(test.IndexOf("successList") > 0 && test.IndexOf("failList") > 0)
             {
-                JArray jObject = (JArray)JObject.Parse(test)["successList"];
-                JArray jObjectFail = (JArray)JObject.Parse(test)["failList"];
+                JArray jObject = (JArray)JObject.Parse(strJson)["successList"];
+                JArray jObjectFail = (JArray)JObject.Parse(strJson)["failList"];
                 datalist = jObject;
             }
            // Any response that matches none of the three shapes falls through to the empty array

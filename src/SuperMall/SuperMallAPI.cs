@@ -154,7 +154,9 @@ namespace UnionMallSync.SuperMall
             str = str.Replace("\t", "");
 
             //去除反斜線編碼
-            str = str.Replace("\\","");
+            // Only the backslash of a \uXXXX escape is dropped, so uncode can rebuild those names;
+            // other escapes (\" \\ \/) stay and are read by the parse.
+            str = Regex.Replace(str, @"\\(?=u[0-9a-fA-F]{4})", "");
             JObject jbobj = (JObject)JObject.Parse(str)["Response"];
             string state = jbobj["@Status"].ToString();
             if (state == "ok")

@@ -269,6 +269,24 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void MomoOrderDownloadSavesAnOrderWhoseNoteHoldsQuotesAndTagLikeText()
+        {
+            // The buyer's note holds quotes and text in angle brackets; the order is read and saved all the same.
+            string style = NewCode("S", 10), code = NewCode("G");
+            string one = Sku(style, "0101", 5, "MOMO", code);
+            string home = "2026" + new Random().Next(100000000, 999999999) + "0";
+            JObject row = JObject.Parse(OrderRow(home + "-001-001-001", Short(one), 1, 85));
+            row["msgNote"] = "請放\"管理室\" <週末勿送>";
+            Answer(Scm, Orders, "_", List(row.ToString()), List(), List());
+
+            JobRun run = Run("MOMO", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { one + ":1" }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", OrderOf(home))
+                .Rows.Cast<DataRow>().Select(r => string.Join(":", r.ItemArray)));
+        }
+
+        [Fact]
         public void MomoOrderCompleteConfirmsEachItemOfAnUnsentOrderWithTheCarrierAndTrackingNumber()
         {
             // An ERP order of a MOMO deal (dated 2026-12-01) with two items, sent by 宅急便 (ZJB) under a tracking number.
@@ -442,6 +460,19 @@ namespace UnionMallSync.Tests
             Assert.Equal("Y", run.Status);
             Assert.All(Yahoo(run, "v1/Product/GetMainList"), q => Assert.Contains("ProductStatus=NotOnline&", q));
             Assert.Equal(new object[] { item, "0" }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void SuperMallSkuDownloadReadsAnItemWhoseNameHoldsAQuote()
+        {
+            // The item's name is 12" Tee (the quote escaped in the answer); its SKU is kept.
+            string item = NewCode("P"), mallSku = NewCode("M", 11);
+            Answer(YahooHost, "/stauth/v1/Product/GetMainList", "_", Page(item + ":" + mallSku).Replace("\"Name\":\"n\"", "\"Name\":\"12\\\" Tee\""), Page());
+
+            JobRun run = Run("SuperMall", "Product", "GetSkusOnline");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { item, "1" }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
         }
 
         [Theory]
