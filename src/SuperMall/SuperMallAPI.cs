@@ -533,9 +533,9 @@ namespace UnionMallSync.SuperMall
             querystring = getQueryString(this.m_listParam);
             byte[] content = getMultipartData(querystring);
             this.m_strBoundary = invokeApi(this.m_strURL, content);
-            // Parses the raw reply directly instead of going through returnJsonData, so @Status is
-            // not checked. A reply without ProductId throws here.
-            JObject jb = (JObject)Newtonsoft.Json.Linq.JObject.Parse(this.m_strBoundary)["Response"];
+            // Returns "" unless the status is ok, as the other submits do.
+            JObject jb = returnJsonData(this.m_strBoundary);
+            if (jb.Count == 0) return "";
             string productId = jb["ProductId"].ToString();
             return productId;
         }

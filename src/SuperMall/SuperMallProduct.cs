@@ -292,10 +292,16 @@ namespace UnionMallSync.SuperMall
                             // only: "T-01Red" for the first colour and "T-02Blue" for the second.
                             title = basetitle + "-" + ss.Key + ss.Value; 
                             // The submit is called twice per colour, once with a last argument of
-                            // 0 and once with 1. Only the second result is kept, and it is not
-                            // checked.
+                            // 0 and once with 1. Only the second result is kept: a colour the mall
+                            // rejects is added to the lists with the mall's reply.
                             SuperMallAPI.Instance.Product_SubmitVerifyMain_New0(title, categoryid.ToString(), ShippingFeeId, mprice, nprice, promotn_price, desc, PayTypeId1, ShippingId1, mweight, sizelist, styl,  0);
                             string rsts = SuperMallAPI.Instance.Product_SubmitVerifyMain_New0(title, categoryid.ToString(), ShippingFeeId, mprice, nprice, promotn_price, desc, PayTypeId1, ShippingId1, mweight, sizelist,  styl, 1);
+                            if (string.IsNullOrEmpty(rsts))
+                            {
+                                errmsglist.Add(SuperMallAPI.Instance.getResponseString());
+                                statlist.Add("上款失败");
+                                stylelist.Add(styleID + ss.Key);
+                            }
                         }
                     }
                 }

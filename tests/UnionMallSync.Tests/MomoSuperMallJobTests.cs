@@ -583,5 +583,35 @@ namespace UnionMallSync.Tests
             Assert.Contains(asked, q => q.Contains("CategoryId=" + leaf + "&"));
             Assert.DoesNotContain(asked, q => q.Contains("CategoryId=" + parent + "&"));
         }
+
+        [Fact]
+        public void SuperMallUpdateItemListsTheColourTheMallRejects()
+        {
+            // A style in red and green: the mall takes red and rejects green, which alone is listed as failed
+            // with the mall's reply. updateItem is no queue job (its caller passes the result lists by ref):
+            // called as that caller does.
+            string style = NewCode("S", 10), cat = "13" + new Random().Next(10000000, 99999999);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', 2), (@s || '0201', @s, '02', '绿色', '01', 'M', 2)", "@s", style);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'TC', 'T恤', 'abc')", "@s", style);
+            Exec("insert into um_category (site, categoryid) values ('SuperMall', @c)", "@c", cat);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('SuperMall', @s, @c)", "@s", style, "@c", cat);
+            string rejected = "{\"Response\":{\"@Status\":\"fail\",\"ErrorList\":{\"Error\":{\"@Code\":\"1\",\"Message\":\"bad spec\"}}}}";
+            Answer(YahooHost, "/stauth/v2/Product/SubmitVerifyMain", "_", Ok("\"ProductId\":\"P1\""));
+            Answer(YahooHost, "/stauth/v2/Product/SubmitMain", "_", Ok("\"ProductId\":\"P1\""), rejected);
+            List<string> errs = new List<string>(), stats = new List<string>(), styles = new List<string>();
+            try
+            {
+                new UnionMallSync.SuperMall.SuperMallProduct().updateItem(style, ref errs, ref stats, ref styles);
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(MallHost, "answers"), true);
+            }
+
+            Assert.Equal(new[] { style + "02" }, styles);
+            Assert.Equal(new[] { "上款失败" }, stats);
+            Assert.Contains("bad spec", errs.Single());
+        }
     }
 }
