@@ -59,6 +59,8 @@ namespace UnionMallSync.MOMO
         public string CreateZip(string styleID,string colorID)
         {
             string path = @"D:\MOMOIMG";
+            // A call that threw leaves its images behind: they are cleared before this colour's.
+            if (Directory.Exists(path)) Directory.Delete(path, true);
             DirectoryInfo myfolder = Directory.CreateDirectory(path);
             string StyleImagePath = @"\\10.30.20.50\電子商務部\website\1000\";
             string detailImagePath = @"\\10.30.20.50\電子商務部\website\細部圖\";
@@ -151,7 +153,8 @@ namespace UnionMallSync.MOMO
             FastZip.CreateZip(@"D:\MOMOIMG.zip", path, true, "");
             string result = Convert.ToBase64String(File.ReadAllBytes(@"D:\MOMOIMG.zip"));
             // Both the folder and the zip are removed only after the bytes are read. An exception
-            // before this point leaves them behind, and the next call reuses the same paths.
+            // before this point leaves them behind; the next call clears the folder first and
+            // overwrites the zip.
             Directory.Delete(path, true);
             File.Delete(@"D:\MOMOIMG.zip");
             return result;
