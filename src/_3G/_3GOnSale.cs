@@ -22,7 +22,7 @@ namespace UnionMallSync._3G
 
         private SimpleProxy _px = null;
 
-        private Regex pagePattern = new Regex(@"共(\d{2,3})页");
+        private Regex pagePattern = new Regex(@"共(\d{1,3})页");
         private Regex productListPattern = new Regex(@"<table class=""content_list"" .*?>(.*?)</table>");
         private Regex productItem = new Regex(@"<tr><td>.*?</td><td><a.*?>(.*?)</a></td><td>.*?</td><td>.*?</td><td>(.*?)</td><td>.*?</td><td>.*?</td><td>.*?</td><td>.*?</td><td>(.*?)</td><td><a href=""(.*?)"" .*?>.*?</a></td><td>(.*?)</td><td>.*?</td><td>.*?</td></tr>");
         private Regex productSkunList = new Regex(@"<table class=""content_list"" cellspacing=""0"">(.*?)</table>");

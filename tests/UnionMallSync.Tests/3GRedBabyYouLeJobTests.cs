@@ -331,6 +331,21 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void ThreeGOnSaleDownAllReadsAListOfOnePage()
+        {
+            string a = NewCode("S", 10);
+            G3Login("/GGMallWeb/Global/Account/login");
+            Answer(Mall3G, "/GGMallWeb/Global/product/Sort", "_", G3Products(a, "159.00", "2020-01-01 10:00:00").Replace("共10页", "共1页"));
+            Answer(Mall3G, "/GGMallWeb/Global/product/Edit/" + a, "_", G3Product(a, 5));
+
+            JobRun run = Run("_3G", "OnSale", "downAll");
+
+            Done(run);
+            Assert.Equal(1L, Scalar("select count(*) from um_tagsale where channel = '16' and skuid = @k", "@k", a + "0101"));
+            Assert.Equal("159.00Y", Scalar("select price || status from um_onsaleprice where site = '3G' and styleid = @s", "@s", a));
+        }
+
+        [Fact]
         public void ThreeGStatementGetListImportsTheNewStatementFilesAndMarksThemDone()
         {
             string folder = "/var/lib/unionmallsync/_3GStatement/", name = NewCode("B") + ".txt", done = "(已完成)" + NewCode("B") + ".txt", deal = NewDeal();
