@@ -620,9 +620,9 @@ namespace UnionMallSync
                     {
                         foreach (AddressDS.DistrictRow row in addressDs.District)
                         {
-                            // order.district must not be null. An empty value matches the first
-                            // district row.
-                            if (row.LocalName.Contains(order.district.Trim()))
+                            // order.district must not be null. Only districts of the matched city
+                            // count; an empty value matches that city's first district row.
+                            if (row.CityID == cityID && row.LocalName.Contains(order.district.Trim()))
                             {
                                 districtID = row.DistrictID;
                                 break;

@@ -231,6 +231,26 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void ThreeGDownloadSavesTheDistrictOfTheOrdersCity()
+        {
+            string deal = NewDeal(), sku = Style(5) + "0101", city = NewCode("C"), district = NewCode("D") + "区";
+            int cityId = Convert.ToInt32(Scalar("select coalesce(max(cicity), 900000) + 1 from escity"));
+            int distId = Convert.ToInt32(Scalar("select coalesce(max(dsdist), 900000) + 2 from esdist"));
+            Exec("insert into escity (cicity, ciprov, ciname) values (@c, 1, @n)", "@c", cityId, "@n", city);
+            // A district of the same name in another city comes first.
+            Exec("insert into esdist (dsdist, dscity, dsname) values (@d, @c, @n)", "@d", distId - 1, "@c", cityId + 1, "@n", district);
+            Exec("insert into esdist (dsdist, dscity, dsname) values (@d, @c, @n)", "@d", distId, "@c", cityId, "@n", district);
+            Answer(Mall3G, "/CommService/OrderListQuery.ashx", "_", "<msg><body><OrderList>" + G3Order(deal, sku).Replace("上海市</CityName><AreaName>黄浦区", city + "市</CityName><AreaName>" + district) + "</OrderList></body></msg>",
+                "<msg><body><OrderList></OrderList></body></msg>");
+
+            JobRun run = RunIn(null, "_3G", "Order", "Download");
+
+            Done(run);
+            string id = OrderManager.Instance.GetGenedOrderID("3G", deal);
+            Assert.Equal(distId, Scalar("select lddist from eslcdi join esrciv on rclkey = ldlkey join esordh on ohrgid = rcguid where ohtxnt = @id", "@id", id));
+        }
+
+        [Fact]
         public void ThreeGCompletedSendsTheShippedStatusWithTheCarrierAndExpressNumber()
         {
             string deal = NewDeal(), id = ErpOrder("3G", deal, "Y", "SF1234567890", "SFE");
