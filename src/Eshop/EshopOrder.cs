@@ -680,12 +680,13 @@ namespace UnionMallSync.Eshop
                     string d = headRow["pdat"].ToString();
                     string t = headRow["ptyp"].ToString();
                     string m = headRow["pamt"].ToString();
+                    try
+                    {
                     Log("检查是否已经拉单:" + o);
                     System.Diagnostics.Debug.WriteLine(o);
                     // A value of "1" means the order is already recorded locally, and only the
                     // cloud log call runs. Any other result, including an empty one, goes to full
-                    // entry. A null scalar throws here, and nothing in this pass catches it, so it
-                    // ends the whole run.
+                    // entry. A null scalar throws here, and the order is logged only.
                     string alreadyDownloaded = Tiger.Common.DBClient.GetScalar("Azuretolocal_downloadneworder_checkdownload '" + EscapeSql(o) + "','" + EscapeSql(s) + "','" + EscapeSql(d) + "','" + EscapeSql(t) + "','" + EscapeSql(m) + "'", Tools.tiger13eshopconn).ToString();
                     if (alreadyDownloaded == "1")
                     {
@@ -697,9 +698,8 @@ namespace UnionMallSync.Eshop
                     {
                         System.Diagnostics.Debug.WriteLine("开始录入" + o);
                         Log("开始录入:" + o);
-                        // This fetch has no try block. A missing order or a result with fewer than
-                        // nine tables throws out of downloadorder and stops the remaining market
-                        // rows.
+                        // A missing order or a result with fewer than nine tables throws here, and
+                        // the order is logged only.
                         DataSet ds = Tiger.Common.DBClient.GetDBData("Azuretolocal_downloadneworder_detail '" + EscapeSql(o) + "'", oAzure);
                         DataTable esordhCloud = ds.Tables[0];
                         DataTable esorddCloud = ds.Tables[1];
@@ -1166,6 +1166,10 @@ namespace UnionMallSync.Eshop
                             Tiger.Common.DBClient.GetDBData("Azuretolocal_downloadneworder_log '" + EscapeSql(o) + "','" + EscapeSql(s) + "','" + EscapeSql(t) + "','" + EscapeSql(m) + "'", oAzure);
                             Log("完成:" + o);
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {Log(o+"拉单错误");
                     }
                 }
             }
