@@ -620,9 +620,9 @@ namespace UnionMallSync
                     {
                         foreach (AddressDS.DistrictRow row in addressDs.District)
                         {
-                            // order.district must not be null. Only districts of the matched city
-                            // count; an empty value matches that city's first district row.
-                            if (row.CityID == cityID && row.LocalName.Contains(order.district.Trim()))
+                            // order.district must not be null. Once a city is matched, only its
+                            // districts count; an empty value matches the first such row.
+                            if ((cityID == 0 || row.CityID == cityID) && row.LocalName.Contains(order.district.Trim()))
                             {
                                 districtID = row.DistrictID;
                                 break;
