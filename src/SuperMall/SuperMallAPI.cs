@@ -154,7 +154,9 @@ namespace UnionMallSync.SuperMall
             str = str.Replace("\t", "");
 
             //去除反斜線編碼
-            str = str.Replace("\\","");
+            // Only the backslash of a \uXXXX escape is dropped, so uncode can rebuild those names;
+            // other escapes (\" \\ \/) stay and are read by the parse.
+            str = Regex.Replace(str, @"\\(?=u[0-9a-fA-F]{4})", "");
             JObject jbobj = (JObject)JObject.Parse(str)["Response"];
             string state = jbobj["@Status"].ToString();
             if (state == "ok")
@@ -531,9 +533,9 @@ namespace UnionMallSync.SuperMall
             querystring = getQueryString(this.m_listParam);
             byte[] content = getMultipartData(querystring);
             this.m_strBoundary = invokeApi(this.m_strURL, content);
-            // Parses the raw reply directly instead of going through returnJsonData, so @Status is
-            // not checked. A reply without ProductId throws here.
-            JObject jb = (JObject)Newtonsoft.Json.Linq.JObject.Parse(this.m_strBoundary)["Response"];
+            // Returns "" unless the status is ok, as the other submits do.
+            JObject jb = returnJsonData(this.m_strBoundary);
+            if (jb.Count == 0) return "";
             string productId = jb["ProductId"].ToString();
             return productId;
         }

@@ -231,6 +231,26 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void ThreeGDownloadSavesTheDistrictOfTheOrdersCity()
+        {
+            string deal = NewDeal(), sku = Style(5) + "0101", city = NewCode("C"), district = NewCode("D") + "区";
+            int cityId = Convert.ToInt32(Scalar("select coalesce(max(cicity), 900000) + 1 from escity"));
+            int distId = Convert.ToInt32(Scalar("select coalesce(max(dsdist), 900000) + 2 from esdist"));
+            Exec("insert into escity (cicity, ciprov, ciname) values (@c, 1, @n)", "@c", cityId, "@n", city);
+            // A district of the same name in another city comes first.
+            Exec("insert into esdist (dsdist, dscity, dsname) values (@d, @c, @n)", "@d", distId - 1, "@c", cityId + 1, "@n", district);
+            Exec("insert into esdist (dsdist, dscity, dsname) values (@d, @c, @n)", "@d", distId, "@c", cityId, "@n", district);
+            Answer(Mall3G, "/CommService/OrderListQuery.ashx", "_", "<msg><body><OrderList>" + G3Order(deal, sku).Replace("上海市</CityName><AreaName>黄浦区", city + "市</CityName><AreaName>" + district) + "</OrderList></body></msg>",
+                "<msg><body><OrderList></OrderList></body></msg>");
+
+            JobRun run = RunIn(null, "_3G", "Order", "Download");
+
+            Done(run);
+            string id = OrderManager.Instance.GetGenedOrderID("3G", deal);
+            Assert.Equal(distId, Scalar("select lddist from eslcdi join esrciv on rclkey = ldlkey join esordh on ohrgid = rcguid where ohtxnt = @id", "@id", id));
+        }
+
+        [Fact]
         public void ThreeGCompletedSendsTheShippedStatusWithTheCarrierAndExpressNumber()
         {
             string deal = NewDeal(), id = ErpOrder("3G", deal, "Y", "SF1234567890", "SFE");
@@ -328,6 +348,21 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { 1L, 0L, 1L, 0L }, new[] { a + "0101", a + "0102", b + "0101", gone + "0101" }.Select(tagged).ToArray());
             Func<string, object> price = st => Scalar("select price || status from um_onsaleprice where site = '3G' and styleid = @s", "@s", st);
             Assert.Equal(new object[] { "159.00Y", "169.00Y", "99N" }, new[] { a, b, gone }.Select(price).ToArray());
+        }
+
+        [Fact]
+        public void ThreeGOnSaleDownAllReadsAListOfOnePage()
+        {
+            string a = NewCode("S", 10);
+            G3Login("/GGMallWeb/Global/Account/login");
+            Answer(Mall3G, "/GGMallWeb/Global/product/Sort", "_", G3Products(a, "159.00", "2020-01-01 10:00:00").Replace("共10页", "共1页"));
+            Answer(Mall3G, "/GGMallWeb/Global/product/Edit/" + a, "_", G3Product(a, 5));
+
+            JobRun run = Run("_3G", "OnSale", "downAll");
+
+            Done(run);
+            Assert.Equal(1L, Scalar("select count(*) from um_tagsale where channel = '16' and skuid = @k", "@k", a + "0101"));
+            Assert.Equal("159.00Y", Scalar("select price || status from um_onsaleprice where site = '3G' and styleid = @s", "@s", a));
         }
 
         [Fact]

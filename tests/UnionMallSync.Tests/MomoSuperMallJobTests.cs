@@ -269,6 +269,24 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
+        public void MomoOrderDownloadSavesAnOrderWhoseNoteHoldsQuotesAndTagLikeText()
+        {
+            // The buyer's note holds quotes and text in angle brackets; the order is read and saved all the same.
+            string style = NewCode("S", 10), code = NewCode("G");
+            string one = Sku(style, "0101", 5, "MOMO", code);
+            string home = "2026" + new Random().Next(100000000, 999999999) + "0";
+            JObject row = JObject.Parse(OrderRow(home + "-001-001-001", Short(one), 1, 85));
+            row["msgNote"] = "請放\"管理室\" <週末勿送>";
+            Answer(Scm, Orders, "_", List(row.ToString()), List(), List());
+
+            JobRun run = Run("MOMO", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new[] { one + ":1" }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", OrderOf(home))
+                .Rows.Cast<DataRow>().Select(r => string.Join(":", r.ItemArray)));
+        }
+
+        [Fact]
         public void MomoOrderCompleteConfirmsEachItemOfAnUnsentOrderWithTheCarrierAndTrackingNumber()
         {
             // An ERP order of a MOMO deal (dated 2026-12-01) with two items, sent by 宅急便 (ZJB) under a tracking number.
@@ -444,6 +462,19 @@ namespace UnionMallSync.Tests
             Assert.Equal(new object[] { item, "0" }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
         }
 
+        [Fact]
+        public void SuperMallSkuDownloadReadsAnItemWhoseNameHoldsAQuote()
+        {
+            // The item's name is 12" Tee (the quote escaped in the answer); its SKU is kept.
+            string item = NewCode("P"), mallSku = NewCode("M", 11);
+            Answer(YahooHost, "/stauth/v1/Product/GetMainList", "_", Page(item + ":" + mallSku).Replace("\"Name\":\"n\"", "\"Name\":\"12\\\" Tee\""), Page());
+
+            JobRun run = Run("SuperMall", "Product", "GetSkusOnline");
+
+            Assert.Equal("Y", run.Status);
+            Assert.Equal(new object[] { item, "1" }, Rows("select ukusty, ukunum from unskun where uksite = 'SuperMall' and ukgsku = @k", "@k", mallSku).Rows[0].ItemArray);
+        }
+
         [Theory]
         [InlineData("GetSkusOnline", "Online", "1")]
         [InlineData("GetSkuOnlineLowstock", "OnlineLowstock", "1")]
@@ -551,6 +582,36 @@ namespace UnionMallSync.Tests
             List<string> asked = Yahoo(run, "v1/MallCategory/GetDetail");
             Assert.Contains(asked, q => q.Contains("CategoryId=" + leaf + "&"));
             Assert.DoesNotContain(asked, q => q.Contains("CategoryId=" + parent + "&"));
+        }
+
+        [Fact]
+        public void SuperMallUpdateItemListsTheColourTheMallRejects()
+        {
+            // A style in red and green: the mall takes red and rejects green, which alone is listed as failed
+            // with the mall's reply. updateItem is no queue job (its caller passes the result lists by ref):
+            // called as that caller does.
+            string style = NewCode("S", 10), cat = "13" + new Random().Next(10000000, 99999999);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', 2), (@s || '0201', @s, '02', '绿色', '01', 'M', 2)", "@s", style);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'TC', 'T恤', 'abc')", "@s", style);
+            Exec("insert into um_category (site, categoryid) values ('SuperMall', @c)", "@c", cat);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('SuperMall', @s, @c)", "@s", style, "@c", cat);
+            string rejected = "{\"Response\":{\"@Status\":\"fail\",\"ErrorList\":{\"Error\":{\"@Code\":\"1\",\"Message\":\"bad spec\"}}}}";
+            Answer(YahooHost, "/stauth/v2/Product/SubmitVerifyMain", "_", Ok("\"ProductId\":\"P1\""));
+            Answer(YahooHost, "/stauth/v2/Product/SubmitMain", "_", Ok("\"ProductId\":\"P1\""), rejected);
+            List<string> errs = new List<string>(), stats = new List<string>(), styles = new List<string>();
+            try
+            {
+                new UnionMallSync.SuperMall.SuperMallProduct().updateItem(style, ref errs, ref stats, ref styles);
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(MallHost, "answers"), true);
+            }
+
+            Assert.Equal(new[] { style + "02" }, styles);
+            Assert.Equal(new[] { "上款失败" }, stats);
+            Assert.Contains("bad spec", errs.Single());
         }
     }
 }
