@@ -152,6 +152,21 @@ namespace UnionMallSync.Tests
             Assert.Empty(run.Calls);
         }
 
+        /// <summary>
+        /// A new style in red and green (one size M, 2 of each), priced 299/199, with its TC name and
+        /// text, in a new category of the site: what updateItem reads.
+        /// </summary>
+        private static string RedAndGreenStyle(string site, string desc)
+        {
+            string style = NewCode("S", 10), cat = "13" + new Random().Next(10000000, 99999999);
+            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', 2), (@s || '0201', @s, '02', '绿色', '01', 'M', 2)", "@s", style);
+            Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
+            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'TC', 'T恤', @d)", "@s", style, "@d", desc);
+            Exec("insert into um_category (site, categoryid) values (@site, @c)", "@site", site, "@c", cat);
+            Exec("insert into um_stylecategory (site, styleid, categoryid) values (@site, @s, @c)", "@site", site, "@s", style, "@c", cat);
+            return style;
+        }
+
         [Fact]
         public void MomoUpdateItemSendsEachColourItemItsOwnColourOnly()
         {
@@ -160,12 +175,7 @@ namespace UnionMallSync.Tests
             // passes the result lists by ref): called as that caller does, with the calls that the mall
             // stand-in logged, in RunDrawing's working folder. Its picture folder D:\MOMOIMG: Mono makes it
             // under that name but deletes D:/MOMOIMG (MONO_IOMAP), which is kept there meanwhile.
-            string style = NewCode("S", 10), cat = "13" + new Random().Next(10000000, 99999999);
-            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', 2), (@s || '0201', @s, '02', '绿色', '01', 'M', 2)", "@s", style);
-            Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
-            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'TC', 'T恤', 'a<br>\r\nb<br>\r\nc<br>\r\n')", "@s", style);
-            Exec("insert into um_category (site, categoryid) values ('MOMO_Standard', @c)", "@c", cat);
-            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('MOMO_Standard', @s, @c)", "@s", style, "@c", cat);
+            string style = RedAndGreenStyle("MOMO_Standard", "a<br>\r\nb<br>\r\nc<br>\r\n");
             Exec("insert into um_styleproperty (site, styleid, propertyid, optionid) values ('MOMO_Standard', @s, '11', 'a')", "@s", style);
             foreach (string share in new[] { "1000", "細部圖", "600", "尺寸表" })
                 Directory.CreateDirectory("/10.30.20.50/電子商務部/website/" + share);
@@ -590,12 +600,7 @@ namespace UnionMallSync.Tests
             // A style in red and green: the mall takes red and rejects green, which alone is listed as failed
             // with the mall's reply. updateItem is no queue job (its caller passes the result lists by ref):
             // called as that caller does.
-            string style = NewCode("S", 10), cat = "13" + new Random().Next(10000000, 99999999);
-            Exec("insert into um_skun (skun, style, colrid, colrname, sizeid, sizename, onhand) values (@s || '0101', @s, '01', '红色', '01', 'M', 2), (@s || '0201', @s, '02', '绿色', '01', 'M', 2)", "@s", style);
-            Exec("insert into um_style (style, oriprice, price) values (@s, 299, 199)", "@s", style);
-            Exec("insert into um_stylelang (style, lang, stylename, styledesc) values (@s, 'TC', 'T恤', 'abc')", "@s", style);
-            Exec("insert into um_category (site, categoryid) values ('SuperMall', @c)", "@c", cat);
-            Exec("insert into um_stylecategory (site, styleid, categoryid) values ('SuperMall', @s, @c)", "@s", style, "@c", cat);
+            string style = RedAndGreenStyle("SuperMall", "abc");
             string rejected = "{\"Response\":{\"@Status\":\"fail\",\"ErrorList\":{\"Error\":{\"@Code\":\"1\",\"Message\":\"bad spec\"}}}}";
             Answer(YahooHost, "/stauth/v2/Product/SubmitVerifyMain", "_", Ok("\"ProductId\":\"P1\""));
             Answer(YahooHost, "/stauth/v2/Product/SubmitMain", "_", Ok("\"ProductId\":\"P1\""), rejected);
