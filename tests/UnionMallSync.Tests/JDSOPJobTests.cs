@@ -294,17 +294,20 @@ namespace UnionMallSync.Tests
             Assert.Contains("\"waybill\":\"SF7654321\"", Param(run, "360buy.order.sop.outstorage"));
         }
 
-        [Fact]
-        public void RemarkSendsTheWaybillOfTheOrderAgain()
+        [Theory]
+        [InlineData("YD0001", "YDA", 1327)]
+        // One of the carriers that GetExpressCodeJDSOP writes beside YDA, SFE, EMS and CHP.
+        [InlineData("JDE0004", "JDE", 2087)]
+        public void RemarkSendsTheWaybillOfTheOrderAgain(string waybill, string carrier, int logisticsId)
         {
             string deal = NewID("9", 10);
-            string txnt = NewOrder(deal, "Y", "YD0001", "SLEND", "YDA");
+            string txnt = NewOrder(deal, "Y", waybill, "SLEND", carrier);
             Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
 
             JobRun run = Run("JDSOP", "Order", "Remark", txnt);
 
             Ok(run);
-            Assert.Equal("{\"logistics_id\":1327,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"YD0001\"}", Param(run, "360buy.order.sop.waybill.update"));
+            Assert.Equal("{\"logistics_id\":" + logisticsId + ",\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"" + waybill + "\"}", Param(run, "360buy.order.sop.waybill.update"));
             Assert.Contains("JDSOP重新标记快递号成功|", run.Log);
         }
 
@@ -321,19 +324,6 @@ namespace UnionMallSync.Tests
             Assert.Equal("{\"logistics_id\":467,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"SF0002\"}", Param(run, "360buy.order.sop.waybill.update"));
             Assert.Contains("JDSOP重新标记快递号成功|", run.Log);
             Assert.Empty(run.Mails);
-        }
-
-        [Fact]
-        public void RemarkSendsTheLogisticsIdOfAJDEOrder()
-        {
-            string deal = NewID("9", 10);
-            string txnt = NewOrder(deal, "Y", "JDE0004", "SLEND", "JDE");
-            Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
-
-            JobRun run = Run("JDSOP", "Order", "Remark", txnt);
-
-            Ok(run);
-            Assert.Equal("{\"logistics_id\":2087,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"JDE0004\"}", Param(run, "360buy.order.sop.waybill.update"));
         }
 
         [Fact]

@@ -135,17 +135,20 @@ namespace UnionMallSync.Tests
             Assert.Contains(run.Log, l => l.StartsWith("JDSOPOrder Completed(" + txnt + ")执行成功"));
         }
 
-        [Fact]
-        public void RemarkSendsTheWaybillOfTheOrderAgain()
+        [Theory]
+        [InlineData("YD0001", "YDA", 1327)]
+        // One of the carriers that GetExpressCodeJDSOP writes beside YDA, SFE, EMS and CHP.
+        [InlineData("STO0004", "STO", 470)]
+        public void RemarkSendsTheWaybillOfTheOrderAgain(string waybill, string carrier, int logisticsId)
         {
             string deal = NewID("9", 10);
-            string txnt = NewOrder(deal, "Y", "YD0001", "SLEND", "YDA");
+            string txnt = NewOrder(deal, "Y", waybill, "SLEND", carrier);
             Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
 
             JobRun run = Run("JDBSX", "Order", "Remark", txnt);
 
             Ok(run);
-            Assert.Equal("{\"logistics_id\":1327,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"YD0001\"}", Param(run, "360buy.order.sop.waybill.update"));
+            Assert.Equal("{\"logistics_id\":" + logisticsId + ",\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"" + waybill + "\"}", Param(run, "360buy.order.sop.waybill.update"));
             Assert.Contains("JDSOP重新标记快递号成功|", run.Log);
         }
 
@@ -163,19 +166,6 @@ namespace UnionMallSync.Tests
             Assert.Equal("{\"logistics_id\":465,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"EMS0003\"}", Param(run, "360buy.order.sop.waybill.update"));
             Assert.Contains("JDSOP重新标记快递号错误!" + refused + "|F", run.Log);
             Assert.Contains(run.Mails, m => m.StartsWith("JDSOP 运行Remark方法时出错\n") && m.Contains("商城订单编号= " + deal));
-        }
-
-        [Fact]
-        public void RemarkSendsTheLogisticsIdOfAnSTOOrder()
-        {
-            string deal = NewID("9", 10);
-            string txnt = NewOrder(deal, "Y", "STO0004", "SLEND", "STO");
-            Jd("360buy.order.sop.waybill.update", "{\"order_sop_waybill_update_response\":{\"code\":\"0\"}}");
-
-            JobRun run = Run("JDBSX", "Order", "Remark", txnt);
-
-            Ok(run);
-            Assert.Equal("{\"logistics_id\":470,\"order_id\":\"" + deal + "\",\"trade_no\":\"R" + deal + "\",\"waybill\":\"STO0004\"}", Param(run, "360buy.order.sop.waybill.update"));
         }
 
         [Fact]
