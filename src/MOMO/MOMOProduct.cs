@@ -59,9 +59,9 @@ namespace UnionMallSync.MOMO
         public string CreateZip(string styleID,string colorID)
         {
             string path = @"D:\MOMOIMG";
-            // A call that threw leaves its images behind: they are cleared before this colour's.
-            if (Directory.Exists(path)) Directory.Delete(path, true);
             DirectoryInfo myfolder = Directory.CreateDirectory(path);
+            // A call that threw leaves its images behind: they are cleared before this colour's.
+            foreach (FileInfo old in myfolder.GetFiles()) old.Delete();
             string StyleImagePath = @"\\10.30.20.50\電子商務部\website\1000\";
             string detailImagePath = @"\\10.30.20.50\電子商務部\website\細部圖\";
             string thumbnailPath = @"\\10.30.20.50\電子商務部\website\600\";
