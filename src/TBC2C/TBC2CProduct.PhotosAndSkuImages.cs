@@ -377,11 +377,8 @@ namespace UnionMallSync.TBC2C
                             {
                                 string nowpic = string.Format(@"\\imagesrv.example\productphoto\{0}\{1}_1_2_{2}_0800_0800.jpg", styleID, colorID, "1");
 
-                                // The compressed result is overwritten right away, so the 1000
-                                // source path is returned. The CompressTaoBaoPhoto call is kept
-                                // only for what it writes.
+                                // The 0800 copy that CompressTaoBaoPhoto writes is returned.
                                 photopath = DownLoadImage.Instance.CompressTaoBaoPhoto(styleID, path, nowpic, false);
-                                photopath = path;
                             }
                             else
                             {

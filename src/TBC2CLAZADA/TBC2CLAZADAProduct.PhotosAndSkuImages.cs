@@ -382,7 +382,7 @@ namespace UnionMallSync.TBC2CLAZADA
                         else
                         {
                             // seqn 6 uses the colour's first tiled photo. CompressTaoBaoPhoto
-                            // writes the 0800 copy to targetPath.
+                            // writes the 0800 copy to targetPath, and that copy is returned.
                             if (seqn == 6)
                             {
                                 // 通过1of // 检查尺寸
@@ -391,7 +391,6 @@ namespace UnionMallSync.TBC2CLAZADA
                                 {
                                     string targetPath = string.Format(@"\\photohost.example\productphoto\{0}\{1}_1_2_{2}_0800_0800.jpg", styleID, colorID, "1");
                                     path = DownLoadPhoto.DownLoadImage.Instance.CompressTaoBaoPhoto(styleID, st, targetPath, false);
-                                    path = st;
                                 }
                                 else
                                     path = string.Empty;

@@ -464,6 +464,9 @@ namespace UnionMallSync.Tests
             Ok(run);
             Assert.Equal(new[] { "12", "13" }, FormValues(run, "taobao.item.img.delete", "id"));
             PhotosUploaded(run);
+            // Position 6: view 1 as compressed to its 0800 name, not the 1000 original.
+            Assert.Equal("6", Sent(run, "ItemImgUploadExecute2", "position")[4]);
+            Assert.Matches(@"^01_1_2_1_0800_0800\d+\.jpg$", Sent(run, "ItemImgUploadExecute2", "FileName")[4]);
         }
 
         [Fact]
