@@ -2228,10 +2228,8 @@ namespace UnionMallSync.TBC2CLAZADA
                                 }
                                 else
                                     value.SetInputFieldValue(modeljs.Id, "");
-                                // Adds the same complex value once per sub-field, so the list
-                                // holds as many entries as there are sub-fields.
-                                values.Add(value);
                             }
+                            values.Add(value);
 
                         }
                         else
@@ -2257,8 +2255,8 @@ namespace UnionMallSync.TBC2CLAZADA
                                 }
                                 else
                                     value.SetInputFieldValue(modeljs.Id, "");
-                                values.Add(value);
                             }
+                            values.Add(value);
                         }
                     }
                     else if (brand != "KID")
@@ -2283,8 +2281,8 @@ namespace UnionMallSync.TBC2CLAZADA
                                 }
                                 else
                                     value.SetInputFieldValue(modeljs.Id, "");
-                                values.Add(value);
                             }
+                            values.Add(value);
 
                         }
                         else
@@ -2308,8 +2306,8 @@ namespace UnionMallSync.TBC2CLAZADA
                                 }
                                 else
                                     value.SetInputFieldValue(modeljs.Id, "");
-                                values.Add(value);
                             }
+                            values.Add(value);
                         }
                     }
                     modelfield.SetComplexValues(values);
