@@ -586,6 +586,7 @@ namespace UnionMallSync.JalreLor
             {
                 try
                 {
+                    builder.Clear();
                     HttpWebResponse hwr = _px.GetResource(url);
                     Stream serverStream = hwr.GetResponseStream();
                     TextReader reader = new StreamReader(serverStream, _enc);
@@ -635,6 +636,7 @@ namespace UnionMallSync.JalreLor
             {
                 try
                 {
+                    builder.Clear();
                     HttpWebResponse hwr = _px.PostData(url, parameters,_enc);
                     Stream serverStream = hwr.GetResponseStream();
                     TextReader reader = new StreamReader(serverStream, _enc);

@@ -1270,13 +1270,14 @@ namespace UnionMallSync.VelreTra
             string em = string.Empty;
             StringBuilder outputHtml = new StringBuilder();
             string line;
-            // Up to three attempts. The first full read ends the loop. If all three fail, the
-            // failure is logged and whatever was collected is returned. An empty string simply
-            // makes the table regexes fail, so no orders are produced.
+            // Up to three attempts. The first full read ends the loop. Each attempt starts from an
+            // empty page. If all three fail, the failure is logged and what the last attempt read
+            // is returned. An empty string simply makes the table regexes fail, so no orders are produced.
             for (int i = 0; i < 3; i++)
             {
                 try
                 {
+                    outputHtml.Clear();
                     System.Net.HttpWebResponse response = _px.GetResource(url);
                     Stream Answer = response.GetResponseStream();
                     TextReader textReader = new StreamReader(Answer);
@@ -1317,6 +1318,7 @@ namespace UnionMallSync.VelreTra
             {
                 try
                 {
+                    outputHtml.Clear();
                     // Posts the date filter using the GB2312 encoding from _enc, the same encoding
                     // used at login. filter[year] is always "all", so only start and end narrow
                     // the result.

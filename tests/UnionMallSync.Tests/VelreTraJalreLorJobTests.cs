@@ -67,14 +67,16 @@ namespace UnionMallSync.Tests
         }
 
         // The partner portal's sale list (one page): rows of uid, style code (13), size, quantity,
-        // dealing price, price, date and status; the login and the list's first page answered too.
-        private static void SaleList(params string[] rows)
+        // dealing price, price, date and status; the login and the list's first page answered too; returns that page.
+        private static string SaleList(params string[] rows)
         {
             Answer("partner.velretra.com", "/welcome/login", "_", "<html>ok</html>");
             Answer("partner.velretra.com", "/supplier/main/sale", "_", "<html>sale</html>");
-            Answer("partner.velretra.com", "/supplier/main/sale/f", "_", "<div>共" + rows.Length + "条记录</div>\n<table class=\"tbList\"><tr><th>序号</th></tr>"
+            string page = "<div>共" + rows.Length + "条记录</div>\n<table class=\"tbList\"><tr><th>序号</th></tr>"
                 + string.Concat(rows.Select(r => r.Split('|')).Select(c => "\n\t<tr><td>1</td><td><a href=\"/x\">" + c[0] + "</a></td><td>" + c[1] + "</td><td>名</td><td>" + c[2] + "</td><td>" + c[3]
-                + "</td><td>" + c[4] + "</td><td>x</td><td>" + c[5] + "</td><td>" + c[6] + "</td><td class=\"tdLastBorderNorm\">" + c[7] + "</td></tr>")) + "</table>");
+                + "</td><td>" + c[4] + "</td><td>x</td><td>" + c[5] + "</td><td>" + c[6] + "</td><td class=\"tdLastBorderNorm\">" + c[7] + "</td></tr>")) + "</table>";
+            Answer("partner.velretra.com", "/supplier/main/sale/f", "_", page);
+            return page;
         }
 
         // A date and time (of the sale list) that no other test uses.
@@ -131,6 +133,22 @@ namespace UnionMallSync.Tests
             string next = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 1");
             Assert.Equal(200L, Scalar("select count(*) from esordd where odtxnt = @id", "@id", first));
             Assert.Equal(new object[] { codes[2] + "0010099", 1 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", next ?? "").Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+        }
+
+        [Fact]
+        public void VelreTraDownloadReadsAPageAgainWithoutWhatABrokenOffReadGave()
+        {
+            string code = NewCode("V", 7), date = NewDate();
+            string page = SaleList("U1|" + code + "00105|F|2|50|82|" + date + "|已售");
+            // The list is asked for with the date filter, then as its first page: that read breaks off after the first row (a bad chunk), the next one is whole.
+            string part = page.Substring(0, page.IndexOf("</tr>", page.IndexOf(">U1<")) + 5) + new string('\n', 4096);
+            Answer("partner.velretra.com", "/supplier/main/sale/f", "_", page, "HTTP 200\nTransfer-Encoding: chunked\n\n" + System.Text.Encoding.UTF8.GetByteCount(part).ToString("x") + "\r\n" + part + "\r\nZZ\r\n", page);
+
+            JobRun run = Run("VelreTra", "Order", "Download");
+
+            Assert.Equal("Y", run.Status);
+            string id = Tiger.EShop.BusinessLogic.OrderManager.Instance.GetGenedOrderID("VELRETRA", "CID07 " + date + " S 0");
+            Assert.Equal(new object[] { code + "0010599", 2 }, Rows("select odskun, odquty from esordd where odtxnt = @id", "@id", id).Rows.Cast<System.Data.DataRow>().Single().ItemArray);
         }
 
         [Fact]
