@@ -750,8 +750,8 @@ namespace UnionMallSync.SuNing
                                         string ukskun = UMProductBLL.Instance.GetGIOSkuByUnimallItem(sku, SuNingSOPSetting.UNION_MALL_ID);
                                         // An item with no mapped internal SKU puts the item in
                                         // genOrderError and stops reading the rest of the file.
-                                        // Orders built so far are kept, and the file is still
-                                        // renamed as done.
+                                        // Orders built so far are kept, and the file is left in
+                                        // place to be read again.
                                         if (string.IsNullOrEmpty(ukskun))
                                         {
                                             order.genOrderError = sku;
@@ -1050,7 +1050,8 @@ namespace UnionMallSync.SuNing
                                     }
                                 }
 
-                                File.Move(sourceFile, Path.GetDirectoryName(sourceFile) + "\\(已完成)" + Path.GetFileName(sourceFile));
+                                if (string.IsNullOrEmpty(order.genOrderError))
+                                    File.Move(sourceFile, Path.GetDirectoryName(sourceFile) + "\\(已完成)" + Path.GetFileName(sourceFile));
                             }
                             catch (Exception ex)
                             {
