@@ -611,12 +611,12 @@ namespace UnionMallSync.MOMO
                     
                     
             Posdesc = "";
-            // Builds the short content text from the first three segments before "<br>". The text
-            // must contain at least three "<br>" markers, or IndexOf returns -1 and Substring
-            // throws.
-            for (int i = 0; i < 3; i++)
+            // Builds the short content text from the first three segments before "<br>". Text
+            // left after the last marker is the last segment.
+            for (int i = 0; i < 3 && temp != ""; i++)
             {
                 int desclength = temp.IndexOf("<br>");
+                if (desclength < 0) desclength = temp.Length;
                     
                 // Each of the first three description lines is cut to 14 characters when it is
                 // longer than 15; a line of exactly 15 characters is kept whole.
@@ -630,7 +630,7 @@ namespace UnionMallSync.MOMO
                 }
                 // Skips the "<br>" marker plus the two characters after it. For "abc<br>\r\ndef"
                 // the next pass starts at "def".
-                temp = temp.Substring(desclength + 6);
+                temp = temp.Substring(Math.Min(desclength + 6, temp.Length));
 
             }
             KeyValuePair<string, string> priceList = UMProductBLL.Instance.GetMoMoPrice(styleID);

@@ -167,15 +167,18 @@ namespace UnionMallSync.Tests
             return style;
         }
 
-        [Fact]
-        public void MomoUpdateItemSendsEachColourItemItsOwnColourOnly()
+        [Theory]
+        [InlineData("a<br>\r\nb<br>\r\nc<br>\r\nd<br>\r\n", "a\r\nb\r\nc\r\n")]
+        [InlineData("a<br>\r\nb", "a\r\nb\r\n")]
+        public void MomoUpdateItemSendsEachColourItemItsOwnColourOnly(string desc, string content)
         {
             // A style in red and green with one property: each colour is sent as its own item with
-            // that property and its own colour (红 8, 绿 5). updateItem is no queue job (its caller
+            // that property and its own colour (红 8, 绿 5), and the text's first three lines (as many
+            // as it has) as its content. updateItem is no queue job (its caller
             // passes the result lists by ref): called as that caller does, with the calls that the mall
             // stand-in logged, in RunDrawing's working folder. Its picture folder D:\MOMOIMG: Mono makes it
             // under that name but deletes D:/MOMOIMG (MONO_IOMAP), which is kept there meanwhile.
-            string style = RedAndGreenStyle("MOMO_Standard", "a<br>\r\nb<br>\r\nc<br>\r\n");
+            string style = RedAndGreenStyle("MOMO_Standard", desc);
             Exec("insert into um_styleproperty (site, styleid, propertyid, optionid) values ('MOMO_Standard', @s, '11', 'a')", "@s", style);
             foreach (string share in new[] { "1000", "細部圖", "600", "尺寸表" })
                 Directory.CreateDirectory("/10.30.20.50/電子商務部/website/" + share);
@@ -205,6 +208,7 @@ namespace UnionMallSync.Tests
             Assert.Equal(new[] { style + "01", style + "02" }, styles);
             Assert.Equal(new[] { "11:a|20171226055823094:8", "11:a|20171226055823094:5" }, Momo(run, "tempReportGoods")
                 .Select(c => string.Join("|", Sent(c)["indexList"].Select(p => p["indexNo"] + ":" + p["chosenItemNo"]))));
+            Assert.All(Momo(run, "tempReportGoods"), c => Assert.Equal(content, (string)Sent(c)["content"]));
         }
 
         [Theory]
