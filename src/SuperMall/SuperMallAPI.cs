@@ -265,9 +265,8 @@ namespace UnionMallSync.SuperMall
                     ProductAttribute.IsMust = j["IsMust"].ToString().Replace("\"", "");
                     ProductAttribute.Type = j["Type"].ToString().Replace("\"", "");
 
-                    JObject objSpecList = (JObject)i["SpecList"];
-                    // Reads "Spec" from the category's SpecList, so every attribute receives the
-                    // same spec strings.
+                    JObject objSpecList = (JObject)j["SpecList"];
+                    // Reads "Spec" from the attribute's own SpecList.
                     JArray jobjSpec = (JArray)objSpecList["Spec"];
                     foreach (JObject k in jobjSpec)
                     {

@@ -254,7 +254,7 @@ namespace UnionMallSync.SuperMallTELDATIX
                         MallCategory_GetDetail_ProductAttribute.IsMust = ProductAttribute["IsMust"].ToString().Replace("\"", "");
                         MallCategory_GetDetail_ProductAttribute.Type = ProductAttribute["Type"].ToString().Replace("\"", "");
 
-                        JObject SpecListJObject = (JObject)category["SpecList"];
+                        JObject SpecListJObject = (JObject)ProductAttribute["SpecList"];
                         JArray SpecListJArray = (JArray)SpecListJObject["Spec"];
                         foreach (JObject Speclist in SpecListJArray)
                         {

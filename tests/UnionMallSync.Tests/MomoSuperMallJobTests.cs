@@ -584,11 +584,12 @@ namespace UnionMallSync.Tests
         [Fact]
         public void SuperMallPropertyDownloadAsksForTheDetailOfEachLeafCategory()
         {
-            // A parent and its leaf; the first detail has no attribute list (skipped), the next one has.
-            string parent = NewCode("C"), leaf = NewCode("C");
-            Exec("insert into um_category (site, categoryid, parentid, isparent) values ('SuperMall', @p, '', true), ('SuperMall', @l, @p, false)", "@p", parent, "@l", leaf);
+            // A parent and two leaves; the first detail has no attribute list (skipped), the next one has
+            // one attribute with its specs.
+            string parent = NewCode("C"), leaf = NewCode("C"), leaf2 = NewCode("C");
+            Exec("insert into um_category (site, categoryid, parentid, isparent) values ('SuperMall', @p, '', true), ('SuperMall', @l, @p, false), ('SuperMall', @l2, @p, false)", "@p", parent, "@l", leaf, "@l2", leaf2);
             Answer(YahooHost, "/stauth/v1/MallCategory/GetDetail", "_", Ok("\"SuccessList\":{\"CategoryList\":{\"@Count\":\"1\",\"Category\":[{}]}}"),
-                Ok("\"SuccessList\":{\"CategoryList\":{\"@Count\":\"1\",\"Category\":[{\"ProductAttributeList\":{\"ProductAttribute\":[{\"Name\":\"材質\",\"IsMust\":\"Y\",\"Type\":\"1\"}],\"Spec\":[{\"v\":\"1\"}]}}]}}"));
+                Ok("\"SuccessList\":{\"CategoryList\":{\"@Count\":\"1\",\"Category\":[{\"ProductAttributeList\":{\"ProductAttribute\":[{\"Name\":\"材質\",\"IsMust\":\"Y\",\"Type\":\"1\",\"SpecList\":{\"Spec\":[{\"v\":\"1\"}]}}]}}]}}"));
 
             JobRun run = Run("SuperMall", "Property", "DownLoad");
 
