@@ -1503,12 +1503,12 @@ foreach (JObject i in jobjImageName)
         #endregion
         #region Product/UpdateSpec 商品修改
         /// <summary>
-        /// Posts to the AddSpec endpoint with a SpecId. Returns (ProductId, SpecId), or a default
+        /// Posts to the UpdateSpec endpoint with a SpecId. Returns (ProductId, SpecId), or a default
         /// pair when the status is not ok.
         /// </summary>
         public KeyValuePair<string, string> Product_UpdateSpec(string ProductId, string SpecId, string CustomizedProductId)
         {
-            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/AddSpec?";
+            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/UpdateSpec?";
             this.m_listParam = new List<KeyValuePair<string, string>>();
             /****************************
                                  * 程式碼開始

@@ -2407,7 +2407,7 @@ string SpecId,
 string CustomizedProductId
     )
         {
-            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/AddSpec?";
+            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/UpdateSpec?";
 
             m_listParam = new List<KeyValuePair<string, string>>();
             m_listParam.Add(new KeyValuePair<string, string>("ProductId", ProductId));
