@@ -1661,12 +1661,12 @@ foreach (JObject i in jobjImageName)
         #endregion
         #region Product/商品上架
         /// <summary>
-        /// Posts to the DeleteSpec endpoint with only a ProductId, and reads product ids from a
+        /// Posts to the Online endpoint with only a ProductId, and reads product ids from a
         /// "ProductId" object holding a "Product" array.
         /// </summary>
         public List<string> Product_Online(string ProductId)
         {
-            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/DeleteSpec?";
+            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/Online?";
             this.m_listParam = new List<KeyValuePair<string, string>>();
             /****************************
              * 程式碼開始

@@ -2681,7 +2681,7 @@ decimal SpecDimension2DescriptionId
         /// </summary>
         public List<string> Product_Online(string ProductId)
         {
-            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/DeleteSpec?";
+            m_strURL = "https://tw.ews.mall.yahooapis.com/stauth/v1/Product/Online?";
 
             m_listParam = new List<KeyValuePair<string, string>>();
             m_listParam.Add(new KeyValuePair<string, string>("ProductId", ProductId));
