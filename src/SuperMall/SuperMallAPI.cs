@@ -205,8 +205,7 @@ namespace UnionMallSync.SuperMall
                 category.Level = i["Level"].ToString().Replace("\"", "");
                 category.Sorting = i["Sorting"].ToString().Replace("\"", "");
                 category.Url = i["Url"].ToString().Replace("\"", "");
-                // Names arrive with their escapes stripped, so uncode rebuilds them. Text before
-                // the first 'u' is lost.
+                // Names arrive with their escapes stripped, so uncode rebuilds them.
                 category.Name = uncode(i["_Name"].ToString());
                 // Categories whose name contains this text are never added, and the one with Id
                 // 152981957 is skipped as well. All other categories are kept.
@@ -2192,9 +2191,8 @@ foreach (JObject i in jobjImageName)
                     product.ProductName = productobj["_ProductName"].ToString();
                     product.ProductName = uncode(product.ProductName);
                     product.Spec = productobj["_Spec"].ToString();                    
-                    // Only decoded when a 'u' appears after the first character. A spec starting
-                    // with 'u' or containing none is kept as is.
-                    if (product.Spec.IndexOf("u") > 0) product.Spec = uncode(product.Spec);
+                    // Only decoded when it holds a 'u'. A spec containing none is kept as is.
+                    if (product.Spec.IndexOf("u") >= 0) product.Spec = uncode(product.Spec);
                     order.OrderProductList.Add(product);
                 }
                 else
@@ -2219,7 +2217,7 @@ foreach (JObject i in jobjImageName)
                     product.ProductName = productlist[a]["_ProductName"].ToString();
                     product.ProductName = uncode(product.ProductName);
                     product.Spec = productlist[a]["_Spec"].ToString();
-                    if (product.Spec.IndexOf("u") > 0) product.Spec = uncode(product.Spec);
+                    if (product.Spec.IndexOf("u") >= 0) product.Spec = uncode(product.Spec);
                     order.OrderProductList.Add(product);
                 }
         }
@@ -2918,19 +2916,20 @@ foreach (JObject i in jobjImageName)
             string sText = "";
             if (!string.IsNullOrEmpty(str))
             {
-                // "//" is removed before splitting, so a doubled slash never reaches the hex
-                // parse.
-                string[] asRet = str.Replace("//", "").Split('u');
+                // "//" is removed before splitting. The text is split at each 'u' that four hex
+                // digits follow, so every piece after the first starts with its code unit.
+                string[] asRet = Regex.Split(str.Replace("//", ""), "u(?=[0-9a-fA-F]{4})");
 
-                // String.Split always returns at least one element, so this branch cannot be
-                // reached. Input with no 'u' goes through the loop with nothing after index 0 and
-                // returns "".
+                // Regex.Split always returns at least one element, so this branch cannot be
+                // reached. The text before the first escape (all of it when there is none) is
+                // kept as it is.
                 if (asRet.Length == 0)
                 {
                     return str;
                 }
                 try
                 {
+                    sText = asRet[0];
                     // 從第 2 個字起進行反解碼
                     for (int i = 1; i < asRet.Length; i++)
                     {
@@ -2952,8 +2951,8 @@ foreach (JObject i in jobjImageName)
                 }
                 catch (FormatException e)
                 {
-                    // A bad hex piece replaces the whole result with the exception message, not
-                    // the partly decoded text.
+                    // Each piece after the first starts with four hex digits, so the parse does
+                    // not fail; were it to, the result would be the exception message.
                     sText = e.Message;
                 }
             }
