@@ -273,8 +273,7 @@ namespace UnionMallSync.JDSOP
         }
 
         /// <summary>
-        /// Copies the marketplace parent order id into PARID. The loop runs once per row of
-        /// tmp_order, but every pass looks up the same fixed deal code and does not use the row.
+        /// Copies the marketplace parent order id into PARID, for the order of each row of tmp_order.
         /// </summary>
         public void DownloadParentOrderID()
         {
@@ -284,7 +283,7 @@ namespace UnionMallSync.JDSOP
             for (int j = 0; j < data.Rows.Count;j++ )
             {
                 Order order = new Order();
-                order.deal_code = "49312895151";
+                order.deal_code = data.Rows[j]["oivalu"].ToString();
                 order = DownloadNewOrderII_stat(order);
                 // ParentOrderID is trimmed here, so it must not be null. DownloadNewOrderII_stat
                 // sets it from the reply.

@@ -225,9 +225,7 @@ namespace UnionMallSync.SELVONIX
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 Order order = new Order();
-                // Every row queries the same fixed deal code, so the table rows only control how
-                // many times the loop runs.
-                order.deal_code = "49312895151";
+                order.deal_code = dt.Rows[i]["oivalu"].ToString();
                 order = DownloadNewOrderII_stat(order);
                 if (!string.IsNullOrEmpty(order.ParentOrderID.Trim()))
                 {

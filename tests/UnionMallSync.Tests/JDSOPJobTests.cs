@@ -420,9 +420,9 @@ namespace UnionMallSync.Tests
         [Fact]
         public void DownloadParentOrderIDKeepsTheParentOfTheOrder()
         {
-            string txnt = NewOrder("49312895151", "Y", "");
-            Exec("insert into tmp_order (oivalu) values (@v)", "@v", NewID("9", 10));
-            Jd("360buy.order.get", JdOrder("49312895151", "X", "FINISHED_L", ",\"parent_order_id\":\"4930000001\""));
+            string deal = NewID("9", 10), txnt = NewOrder(deal, "Y", "");
+            Exec("insert into tmp_order (oivalu) values (@v)", "@v", deal);
+            Jd("360buy.order.get", JdOrder(deal, "X", "FINISHED_L", ",\"parent_order_id\":\"4930000001\""));
 
             JobRun run = Run("JDSOP", "Order", "DownloadParentOrderID");
 
