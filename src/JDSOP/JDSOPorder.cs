@@ -4082,6 +4082,8 @@ namespace UnionMallSync.JDSOP
 
              }
 
+             if (string.IsNullOrEmpty(ascorderid))
+                 return diff;
              string sqlupdate = "finishDiffOrder '{0}','{1}'";
              DataTable diffordered = DBClient.GetDBData(string.Format(sqlupdate, SqlText(orderid), SqlText(ascorderid)), Tools.tiger13eshopconn).Tables[0];
 
@@ -4292,6 +4294,8 @@ namespace UnionMallSync.JDSOP
 
             }
 
+            if (string.IsNullOrEmpty(ascorderid))
+                return;
             sqlupdate = "UPDATE dbo.esordh SET ohstat = 'Y' WHERE ohtxnt = '" + SqlText(ascorderid) + "'";
             string sqlupdate2 = "UPDATE tmp_jdorder7 SET nwordn = '" + SqlText(ascorderid) + "' WHERE oivalu = '" + SqlText(CREFE) + "' AND nwordn = ''";
             DBClient.NonQuery(sqlupdate, Tools.tiger13eshopconn);

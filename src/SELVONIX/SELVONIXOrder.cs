@@ -3997,6 +3997,8 @@ namespace UnionMallSync.SELVONIX
                     }
                 }
             }
+            if (string.IsNullOrEmpty(crefeID))
+                return diffAmnt;
             string sql1 = "finishDiffOrder '{0}','{1}'";
             DataTable dt11 = DBClient.GetDBData(string.Format(sql1, SqlText(orderid), SqlText(crefeID)), Tools.tiger13eshopconn).Tables[0];
             Order order1 = new Order();
@@ -4180,7 +4182,8 @@ namespace UnionMallSync.SELVONIX
                 }
 
             }
-            // If no order was created, crefeID is empty and both updates use an empty id.
+            if (string.IsNullOrEmpty(crefeID))
+                return;
             string sqlupdateA = "UPDATE dbo.esordh SET ohstat = 'Y' WHERE ohtxnt = '" + SqlText(crefeID) + "'";
             string sqlupdateB = "UPDATE tmp_jdorder7 SET nwordn = '"+ SqlText(crefeID) + "' WHERE oivalu = '" + SqlText(CREFE) + "' AND nwordn = ''";
             DBClient.NonQuery(sqlupdateA, Tools.tiger13eshopconn);

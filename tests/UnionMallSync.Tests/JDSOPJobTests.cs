@@ -508,6 +508,26 @@ namespace UnionMallSync.Tests
             Assert.Equal(-95m, Sale(returnOrder, "999"));
         }
 
+        // JD's seller price is not what the lines come to: no new order is saved, so neither job posts a sale.
+        [Theory]
+        [InlineData("downloaddiffneworder")]
+        [InlineData("genJDDifforderMain")]
+        public void TheDifferenceJobsPostNoSaleWhenTheOrderIsNotSaved(string method)
+        {
+            string deal = NewID("9", 10), old = NewCode("GIOCN", 9), returnOrder = NewOrder(NewID("9", 10), "Y", "");
+            Exec("insert into tmp_jdorder7 (oitxnt, oivalu, rtordr, oidiff) values (@o, @d, @r, 5)", "@o", old, "@d", deal, "@r", returnOrder);
+            Jd("360buy.order.print.data.get", PrintData);
+            Jd("360buy.order.get", JdOrder(deal, NewStyle(5) + "0101", "WAIT_SELLER_STOCK_OUT").Replace("\"order_seller_price\":\"190.00\"", "\"order_seller_price\":\"180.00\""));
+            object sales = Scalar("select count(*) from esoinv where ivtxnt = ''");
+
+            JobRun run = Run("JDSOP", "Order", method, method == "genJDDifforderMain" ? "" : deal);
+            Exec("delete from tmp_jdorder7 where oitxnt = @o", "@o", old);
+
+            Assert.Contains(run.Log, l => l.StartsWith("JDSOP下载订单 订单金额出错 订单号:" + deal));
+            Assert.Null(Prop(returnOrder, "INVOC"));
+            Assert.Equal(sales, Scalar("select count(*) from esoinv where ivtxnt = ''"));
+        }
+
         [Fact]
         public void GetOnSaleSkuListSavesWhatIsOnSaleAtJD()
         {
