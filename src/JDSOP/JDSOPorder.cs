@@ -2987,7 +2987,7 @@ namespace UnionMallSync.JDSOP
             {
                 shipcode = "465";
             }
-            else if (row.Value.Trim().ToUpper() == "CHP")
+            else if (row.Value.Trim().ToUpper() == "CHP" || row.Value.Trim().ToUpper() == "EMP")
             {
                 shipcode = "2170";
             }
@@ -3006,6 +3006,10 @@ namespace UnionMallSync.JDSOP
             else if (row.Value.Trim().ToUpper() == "YTO")
             {
                 shipcode = "463";
+            }
+            else if (row.Value.Trim().ToUpper() == "ZTO")
+            {
+                shipcode = "1499";
             }
             return shipcode;
         }

@@ -2956,8 +2956,9 @@ namespace UnionMallSync.SELVONIX
             Tiger.EShop.Entity.OrderDS.OrderPropertyRow oprow = OrderManager.Instance.GetDTOrderProperty(orderid).FindByOrderIDKey(orderid, "SLEND");
 
             string logisticInt = "";
-            // Reverse of GetExpressCodeJDSOP. An unlisted code gives an empty id. A missing SLEND
-            // row throws, because oprow is used without a null check.
+            // Reverse of GetExpressCodeJDSOP, with ZTO and EMP as OrderController.GetShipCodeJDSOP
+            // ships them. An unlisted code gives an empty id. A missing SLEND row throws, because
+            // oprow is used without a null check.
             if (oprow.Value.Trim().ToUpper() == "YDA")
             {
                 logisticInt = "1327";
@@ -2971,7 +2972,7 @@ namespace UnionMallSync.SELVONIX
             {
                 logisticInt = "465";
             }
-            else if (oprow.Value.Trim().ToUpper() == "CHP")
+            else if (oprow.Value.Trim().ToUpper() == "CHP" || oprow.Value.Trim().ToUpper() == "EMP")
             {
                 logisticInt = "2170";
             }
@@ -2990,6 +2991,10 @@ namespace UnionMallSync.SELVONIX
             else if (oprow.Value.Trim().ToUpper() == "YTO")
             {
                 logisticInt = "463";
+            }
+            else if (oprow.Value.Trim().ToUpper() == "ZTO")
+            {
+                logisticInt = "1499";
             }
             return logisticInt;
 

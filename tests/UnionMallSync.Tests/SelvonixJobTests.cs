@@ -139,6 +139,8 @@ namespace UnionMallSync.Tests
         [InlineData("YD0001", "YDA", 1327)]
         // One of the carriers that GetExpressCodeJDSOP writes beside YDA, SFE, EMS and CHP.
         [InlineData("STO0004", "STO", 470)]
+        // A carrier that the shipping step (OrderController.GetShipCodeJDSOP) sends to JD as 1499.
+        [InlineData("ZTO0005", "ZTO", 1499)]
         public void RemarkSendsTheWaybillOfTheOrderAgain(string waybill, string carrier, int logisticsId)
         {
             string deal = NewID("9", 10);
