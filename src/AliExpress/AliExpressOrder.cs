@@ -437,7 +437,7 @@ namespace UnionMallSync.AliExpress
                 {
                     for (int i = 0; i < msgList.Count; i++)
                     {
-                        remark += msgList[i]["111"].ToString();
+                        remark += msgList[i]["content"].ToString();
                     }
                 }
                 or.Remark = remark;

@@ -30,13 +30,13 @@ namespace UnionMallSync.Tests
         }
 
         [Fact]
-        public void DownloadSavesTheOrderWaitingForShipmentNetOfTheCommission()
+        public void DownloadSavesTheOrderWaitingForShipmentNetOfTheCommissionWithTheBuyersMessage()
         {
             string oid = NewOrderId(), sku = NewCode("A", 14);
             string list = "{\"totalItem\":1,\"orderList\":[{\"orderId\":" + oid + ",\"orderStatus\":\"WAIT_SELLER_SEND_GOODS\",\"productList\":[{\"childId\":1" + oid + ",\"logisticsType\":\"CAINIAO_STANDARD\",\"sendGoodsOperator\":\"SELLER_SEND_GOODS\"}]}]}";
             Answer(AeHost, Ae("api.findOrderListQuery"), "_", list);
             Answer(AeHost, Ae("api.findOrderById"), "_", "{\"id\":" + oid + ",\"receiptAddress\":{\"country\":\"US\",\"city\":\"Austin\",\"province\":\"Texas\",\"detailAddress\":\"1 Main St\",\"contactPerson\":\"Ann Lee\",\"zip\":\"78701\",\"mobileNo\":\"5125550100\"},"
-                + "\"buyerInfo\":{\"email\":\"ann@example.com\",\"loginId\":\"ann1\"},\"orderAmount\":{\"cent\":20000},\"logisticsAmount\":{\"cent\":0},"
+                + "\"buyerInfo\":{\"email\":\"ann@example.com\",\"loginId\":\"ann1\"},\"orderAmount\":{\"cent\":20000},\"logisticsAmount\":{\"cent\":0},\"orderMsgList\":[{\"content\":\"Gift wrap, please\"}],"
                 + "\"childOrderList\":[{\"id\":1" + oid + ",\"skuCode\":\"" + sku + "\",\"productCount\":2,\"productPrice\":{\"cent\":10000},\"initOrderAmt\":{\"cent\":20000}}]}");
 
             JobRun run = Run("AliExpress", "Order", "Download");
@@ -46,6 +46,7 @@ namespace UnionMallSync.Tests
             Assert.Equal("ALIEXPRESS", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'CFROM'", "@id", id));
             Assert.Equal("WYW", Scalar("select oivalu from esordi where oitxnt = @id and oiprop = 'SLEST'", "@id", id));
             Assert.Equal(new object[] { sku, 2, 92m }, Rows("select odskun, odquty, odfpri from esordd where odtxnt = @id", "@id", id).Rows[0].ItemArray);
+            Assert.Equal(1L, Scalar("select count(*) from esordl where oltxnt = @id and olrmrk = @r", "@id", id, "@r", "订单备注：Gift wrap, please"));
         }
 
         // An ERP order of AliExpress for the mall order, with its status and express number.
