@@ -439,8 +439,6 @@ namespace UnionMallSync.AliExpress
 
             HttpWebRequest req = GetWebRequest(methd, "POST");
             req.ContentType = "multipart/form-data;boundary=" + boundary;
-            // This assignment replaces the multipart content type set on the line above.
-            req.ContentType = "application/x-www-from-urlencoded";
 
             Stream postStream = req.GetRequestStream();
 
@@ -451,9 +449,8 @@ namespace UnionMallSync.AliExpress
             FileItem item = posdata;
             string formdata;
             formdata = string.Format(formdataTemplate, "srcFileName", item.GetFileName(), item.GetMimeType());
-            // This replaces the header built on the line above. The replacement has no CRLF
-            // between the headers or before the body.
-            formdata = "Content-Disposition:form-data;name=\"image\";filename=\"C:\\jdfile\\4.jpg\"Content-Type:image/jpeg";
+            // This replaces the header built on the line above.
+            formdata = "Content-Disposition:form-data;name=\"image\";filename=\"C:\\jdfile\\4.jpg\"\r\nContent-Type:image/jpeg\r\n\r\n";
             byte[] formdatabytes = System.Text.Encoding.UTF8.GetBytes(formdata);
 
             //先写入分隔线
