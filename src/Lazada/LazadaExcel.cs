@@ -608,6 +608,8 @@ namespace UnionMallSync.Lazada
         {
             Microsoft.Office.Interop.Excel.Worksheet mySheet = openExcelWorksheet(fileName);
             System.Data.DataTable dt=  GetTHExpressNoExcelWorksheetRowsData(mySheet);
+            ((Workbook)mySheet.Parent).Close(false, Missing.Value, Missing.Value);
+            mySheet.Application.Quit();
 
             // Any of the listed price or SKU column titles missing makes the indexer throw out of
             // the loop. Rows with the literal text "NULL" in the required prices are skipped, but

@@ -69,6 +69,11 @@ namespace Microsoft.Office.Interop.Excel
 
         internal string FullName { get; set; }
 
+        public Application Application
+        {
+            get { return application; }
+        }
+
         public Sheets Worksheets
         {
             get { return sheets; }

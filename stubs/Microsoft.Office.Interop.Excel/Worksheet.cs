@@ -27,6 +27,19 @@ namespace Microsoft.Office.Interop.Excel
 
         public string Name { get; set; }
 
+        public Application Application
+        {
+            get { return workbook.Application; }
+        }
+
+        /// <summary>
+        /// The workbook that holds the sheet.
+        /// </summary>
+        public object Parent
+        {
+            get { return workbook; }
+        }
+
         public Shapes Shapes
         {
             get { return shapes; }
